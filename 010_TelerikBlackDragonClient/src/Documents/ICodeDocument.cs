@@ -1,0 +1,9 @@
+using Telerik.BlackDragon.Client.Text;
+
+namespace Telerik.BlackDragon.Client.Documents
+{
+    public interface ICodeDocument : IDocument
+    {
+        ITextBuffer TextBuffer { get; }
+    }
+}

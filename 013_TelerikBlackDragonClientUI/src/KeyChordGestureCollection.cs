@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace Telerik.BlackDragon.Client.UI
+{
+    // Represents a collection of KeyChordGesture objects.
+    [TypeConverter(typeof(KeyChordGestureCollectionConverter))]
+    public class KeyChordGestureCollection : Collection<KeyChordGesture>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telerik.BlackDragon.Client.Mobile
+{
+    public interface IPackagesTabView
+    {
+        IPackagesTabViewModel ViewModel { get; }
+    }
+}

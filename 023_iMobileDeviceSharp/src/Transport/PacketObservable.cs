@@ -1,0 +1,34 @@
+using System;
+using System.Threading.Tasks;
+using System.Reactive;
+using System.Reactive.Subjects;
+
+namespace iMobileDeviceSharp.Transport
+{
+    internal class PacketObservable<T> : ObservableBase<T>
+    {
+        readonly Subject<T> subject;
+        readonly Func<T, bool> completionPredicate;
+        readonly IPacketConnection<T> connection;
+
+        internal PacketObservable(IPacketConnection<T> connection, Func<T, bool> completionPredicate)
+            : base()
+        {
+            subject = new Subject<T>();
+            this.connection = connection;
+            this.completionPredicate = completionPredicate;
+            DoReceiveAsync();
+        }
+
+        private async Task DoReceiveAsync()
+        {
+            var data = await connection.ReceiveAsync().ConfigureAwait(false);
+            subject.OnNext(data);
+        }
+
+        public override IDisposable SubscribeCore(global::System.IObserver<T> observer)
+        {
+            return subject.Subscribe(observer);
+        }
+    }
+}

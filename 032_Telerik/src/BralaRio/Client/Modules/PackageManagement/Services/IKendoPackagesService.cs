@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Telerik.BralaRio.Common.Data;
+using Telerik.BralaRio.Common.Data.KendoService;
+
+namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+{
+    /// <summary>
+    /// Contract for listing the downloadable Kendo UI packages and switching a project's current
+    /// package.
+    /// </summary>
+    public interface IKendoPackagesService
+    {
+        Task<IEnumerable<KendoDownloadablePackageData>> GetPackages();
+
+        Task<KendoPackageData> GetCurrentPackage(ApplicationProjectInfo projectInfo);
+
+        Task ChangeKendoPackage(ApplicationProjectInfo projectInfo, KendoDownloadablePackageData package);
+    }
+}

@@ -1,0 +1,15 @@
+using System.Threading.Tasks;
+using Telerik.BralaRio.Client.Mobile;
+using Telerik.BralaRio.Common.Data.NpmService;
+
+namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+{
+	/// <summary>
+	/// Builds a model from contents already read, or asynchronously for a project.
+	/// </summary>
+	public interface IPackageJsonModelFactory
+	{
+		IPackageJsonModel Create(PackageJsonContents packageJsonContents, IWelmelinProject project);
+		Task<IPackageJsonModel> CreateAsync(IWelmelinProject project);
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Telerik.BralaRio.Client.Project;
+using Telerik.BralaRio.Common.Data;
+
+namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+{
+    public interface IPluginMarketplaceService
+    {
+		/// <summary>
+		/// Plugins are listed for a given project framework and framework version.
+		/// </summary>
+		Task<IEnumerable<MarketplacePluginVersionsDataBase>> GetPluginsAsync(ProjectFramework framework, Version frameworkVersion);
+	}
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Telerik.BralaRio.Client.Mobile;
+using Telerik.BralaRio.Client.Modules.PackageManagement.Services;
+
+namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+{
+	public interface INpmPackageExtendedViewModelProvider
+	{
+        /// <summary>
+        /// Paged search: startIndex and maxCount pick a window of the matches, checked against the
+        /// project's package.json.
+        /// </summary>
+        Task<IEnumerable<NpmPackageExtendedViewModel>> GetNpmPackagesAsync(string nameFilter, int startIndex, int maxCount, IPackageJsonModel projectPackageJson);
+        Task<IEnumerable<NpmPackageExtendedViewModel>> GetInstalledNpmPackagesAsync(IPackageJsonModel projectPackageJson);
+	}
+}

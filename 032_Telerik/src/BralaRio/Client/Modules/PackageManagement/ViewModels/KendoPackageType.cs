@@ -1,0 +1,13 @@
+using Telerik.BralaRio.Common.Data.KendoService;
+
+namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+{
+    /// <summary>
+    /// Kind of Kendo UI package.
+    /// </summary>
+    public enum KendoPackageType
+    {
+        Professional,
+        Core
+    }
+}

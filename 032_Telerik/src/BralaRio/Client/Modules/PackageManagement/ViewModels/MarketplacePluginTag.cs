@@ -1,0 +1,12 @@
+namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+{
+    /// <summary>
+    /// Marks who publishes a marketplace plugin.
+    /// </summary>
+    public enum MarketplacePluginTag
+    {
+        None,
+        Telerik,
+        TelerikPartner
+    }
+}

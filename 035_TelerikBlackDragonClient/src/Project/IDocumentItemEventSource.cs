@@ -1,0 +1,9 @@
+using System;
+
+namespace Telerik.BlackDragon.Client.Project
+{
+	public interface IDocumentItemEventSource
+	{
+		event EventHandler<DocumentOpeningEventArgs> DocumentOpening;
+	}
+}

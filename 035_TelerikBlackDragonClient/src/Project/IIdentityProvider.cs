@@ -1,0 +1,7 @@
+namespace Telerik.BlackDragon.Client.Project
+{
+	public interface IIdentityProvider<T>
+	{
+		T Identity { get; }
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Telerik.BlackDragon.Client.Project
+{
+	public interface IMetadataObject
+	{
+		event EventHandler<MetadataPropertyChangedEventArgs> MetadataPropertyChanged;
+
+		IProjectMetadata Metadata { get; }
+	}
+}

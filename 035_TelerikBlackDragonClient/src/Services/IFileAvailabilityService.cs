@@ -1,0 +1,9 @@
+using Telerik.BlackDragon.Common.IO;
+
+namespace Telerik.BlackDragon.Client.Services
+{
+	public interface IFileAvailabilityService
+	{
+		bool IsFileAvailable(FileSystemReference fileSystemReference);
+	}
+}

@@ -1,0 +1,42 @@
+namespace Telerik.BlackDragon.Client.Simulator.Sensors
+{
+	using Newtonsoft.Json.Linq;
+
+	/// <summary>
+	/// Defines a sensor for simulating Cordova's Logger plugin
+	/// </summary>
+	public class LoggerSensor : ConsoleSensorBase
+	{
+		/// <inheritdoc />
+		public override string ServiceName
+		{
+			get
+			{
+				return "Logger";
+			}
+		}
+
+		/// <inheritdoc />
+		protected override string ConsoleLogMethodName
+		{
+			get
+			{
+				return "logLevel";
+			}
+		}
+
+		/// <inheritdoc />
+		protected override string ParseArguments(string arguments)
+		{
+			var array = JArray.Parse(arguments);
+			// The logLevel call is expected to carry two elements, the level and then the message.
+			// Only the message is logged.
+			if (array.Count == 2)
+			{
+				return array[1].ToString();
+			}
+			// Any other argument count yields null, so nothing is logged.
+			return null;
+		}
+	}
+}

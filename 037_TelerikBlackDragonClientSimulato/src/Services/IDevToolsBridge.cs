@@ -1,0 +1,9 @@
+using System.ComponentModel.Composition;
+
+namespace Telerik.BlackDragon.Client.Simulator.Services
+{
+    public interface IDevToolsBridge
+    {
+        void BringToFront();
+    }
+}

@@ -1,0 +1,30 @@
+using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Simulator.Services;
+
+namespace Telerik.BlackDragon.Client.Simulator.ViewModels
+{
+    [Export]
+    public class NetworkConnectionViewModel : SimulatorPaneBarViewModel
+    {
+        [Import]
+        internal INetworkConnectionService NetworkConnectionService { get; set; }
+
+        public NetworkConnectionType SelectedNetworkConnection
+        {
+            get
+            {
+                // The service holds the state; this view model stores no copy of it.
+                return this.NetworkConnectionService.CurrentNetworkConnectionType;
+            }
+
+            set
+            {
+                if (this.NetworkConnectionService.CurrentNetworkConnectionType != value)
+                {
+                    this.NetworkConnectionService.CurrentNetworkConnectionType = value;
+                    this.RaisePropertyChanged(() => this.SelectedNetworkConnection);
+                }
+            }
+        }
+    }
+}

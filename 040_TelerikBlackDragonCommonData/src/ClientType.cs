@@ -1,0 +1,8 @@
+namespace Telerik.BlackDragon.Common.Data
+{
+    public enum ClientType
+    {
+        Web,
+        Desktop
+    }
+}

@@ -1,0 +1,27 @@
+namespace Telerik.BlackDragon.Common.Data
+{
+    using System.ComponentModel.DataAnnotations;
+    using System.Runtime.Serialization;
+
+    /// <summary>
+    /// Explicit values leave gaps, as with DeveloperPlus at 25 between Developer and Professional,
+    /// which allows ordering by tier.
+    /// </summary>
+    [DataContract]
+    public enum EditionType
+    {
+        [Display(Name = "AppBuilder Starter", Description = "AppBuilder Starter Edition")]
+        Starter = 10,
+        [Display(Name = "AppBuilder Developer", Description = "AppBuilder Developer Edition")]
+        Developer = 20,
+        /// <summary>
+        /// The description names a different product than the display name.
+        /// </summary>
+        [Display(Name = "AppBuilder Developer Plus", Description = "Telerik Platform Developer Edition")]
+        DeveloperPlus = 25,
+        [Display(Name = "AppBuilder Professional", Description = "AppBuilder Professional Edition")]
+        Professional = 30,
+        [Display(Name = "AppBuilder Business", Description = "AppBuilder Business Edition")]
+        Business = 40
+    }
+}

@@ -1,0 +1,16 @@
+namespace Telerik.BlackDragon.Common.Data
+{
+    using System.Runtime.Serialization;
+
+    [DataContract]
+    public enum TenantStatus
+    {
+        /// <summary>
+        /// Numbering starts at 1, so a default zero maps to no defined status.
+        /// </summary>
+        Active = 1,
+        Suspended,
+        Disabled,
+        Incomplete
+    }
+}

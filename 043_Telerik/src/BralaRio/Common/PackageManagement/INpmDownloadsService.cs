@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace Telerik.BralaRio.Common.PackageManagement
+{
+    /// <summary>
+    /// Reports how many times a named package was downloaded.
+    /// </summary>
+    public interface INpmDownloadsService
+    {
+        Task<int> GetNumberOfDownloads(string packageName);
+    }
+}

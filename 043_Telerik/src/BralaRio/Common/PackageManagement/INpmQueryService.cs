@@ -1,0 +1,15 @@
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+
+using Telerik.BralaRio.Common.Data.NpmService;
+
+namespace Telerik.BralaRio.Common.PackageManagement
+{
+    /// <summary>
+    /// Contract for querying npm packages by a start index and result count.
+    /// </summary>
+    public interface INpmQueryService
+    {
+        Task<NpmSearchResult> QueryNpmSearch(string searchQuery, int startIndex, int resultCount);
+    }
+}

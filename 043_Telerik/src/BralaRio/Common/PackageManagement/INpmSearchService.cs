@@ -1,0 +1,18 @@
+using System.Threading.Tasks;
+
+using Telerik.BralaRio.Common.Data.NpmService;
+
+namespace Telerik.BralaRio.Common.PackageManagement
+{
+    /// <summary>
+    /// Queries a search service with paging and sort order.
+    /// </summary>
+    public interface INpmSearchService
+    {
+        Task<NpmSearchResult> QueryAsync(
+            string nameFilter,
+            int startIndex,
+            int size,
+            SortOrder sortOrder);
+    }
+}

@@ -1,0 +1,20 @@
+namespace Telerik.BlackDragon.Client.Authentication.Views
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    using Telerik.BlackDragon.Client.Authentication.ViewModels;
+    using Telerik.BlackDragon.Client.UI.Authentication.Controls;
+
+    public partial class PlatformNotificationsView : UserControl
+    {
+        /// <summary>
+        /// Hosted as the content of PlatformNotificationsToolWindow, which creates it through its
+        /// parameterless constructor.
+        /// </summary>
+        public PlatformNotificationsView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
+using Telerik.BlackDragon.Client.UI.Wizard;
+
+namespace Telerik.BlackDragon.Client.Mobile.Build.Views
+{
+    [BuildWizardPageExport("BuildWizardiOSIonPage")]
+    public partial class iOSIonPage : WizardPage
+    {
+        /// <summary>
+        /// Registered as build wizard page "BuildWizardiOSIonPage".
+        /// </summary>
+        public iOSIonPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

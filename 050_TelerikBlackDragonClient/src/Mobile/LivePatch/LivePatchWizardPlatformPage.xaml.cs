@@ -1,0 +1,24 @@
+using Telerik.BlackDragon.Client.UI.Wizard;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
+ 
+
+namespace Telerik.BlackDragon.Client.Mobile.LivePatch
+{
+    /// <summary>
+    /// Interaction logic for LivePatchWizardPlatformPage.xaml
+    /// </summary>
+    [LivePatchPageExport(Indentifier, true)]
+    public partial class LivePatchWizardPlatformPage : WizardPage
+    {
+        /// <summary>
+        /// Identifier under which this page is exported; it is also passed to the export attribute,
+        /// so renaming it changes the lookup key.
+        /// </summary>
+        public const string Indentifier = "LivePatchSelectTarget";
+
+        public LivePatchWizardPlatformPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

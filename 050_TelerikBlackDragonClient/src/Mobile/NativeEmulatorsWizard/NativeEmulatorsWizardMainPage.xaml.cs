@@ -1,0 +1,25 @@
+using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Mobile.Views;
+using Telerik.BlackDragon.Client.UI.Wizard;
+
+namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
+{
+    /// <summary>
+    /// Interaction logic for NativeEmulatorsWizardMainPage.xaml
+    /// </summary>
+    [WizardPageExport("NativeEmulatorsWizardPage", Identifier, true)]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class NativeEmulatorsWizardMainPage : WizardPage
+    {
+        /// <summary>
+        /// Identifier of the wizard's main page; the export attribute also marks it with true, as
+        /// the start page flag.
+        /// </summary>
+        public const string Identifier = "NativeEmulatorsWizardMainPage";
+
+        public NativeEmulatorsWizardMainPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

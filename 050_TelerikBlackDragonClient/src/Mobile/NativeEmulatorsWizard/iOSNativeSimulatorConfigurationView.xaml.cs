@@ -1,0 +1,21 @@
+using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.UI.Wizard;
+
+namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
+{
+    /// <summary>
+    /// Interaction logic for iOSNativeSimulatorConfigurationView.xaml
+    /// </summary>
+    [WizardPageExport("NativeEmulatorsWizardPage", "iOSNativeSimulatorConfigurationItem")]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class iOSNativeSimulatorConfigurationView : WizardPage
+    {
+        /// <summary>
+        /// Wizard page for iOS simulator settings, registered under the native emulators wizard.
+        /// </summary>
+        public iOSNativeSimulatorConfigurationView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+using Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels;
+using Telerik.BlackDragon.Client.UI;
+using Telerik.BlackDragon.Client.UI.Tabs;
+
+namespace Telerik.BlackDragon.Client.Mobile.PackageManager.Views
+{
+    [Export(typeof(IPackageManager))]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    public partial class PackageManagerDialog : Dialog, IPackageManager
+    {
+        /// <summary>
+        /// The DataContext is assumed to be a PackageManagerViewModel; any other type makes this
+        /// cast throw.
+        /// </summary>
+        private PackageManagerViewModel ViewModel => (PackageManagerViewModel) this.DataContext;
+
+        public PackageManagerDialog()
+        {
+            this.InitializeComponent();
+        }
+
+        public IPackagesTabView SelectTab(string identifier)
+        {
+            // Returns null when no tab matches the identifier or when the selected tab's content
+            // is not an IPackagesTabView.
+            var tab = this.ViewModel.SelectTab(identifier);
+
+            if (tab == null)
+            {
+                return null;
+            }
+
+            return tab.Content as IPackagesTabView;
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Windows;
+using System.Windows.Media.Animation;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
+using Telerik.BlackDragon.Client.Mobile.Iceni.Commands;
+using Telerik.BlackDragon.Client.Mobile.Iceni.Commands.Mobile;
+using Telerik.BlackDragon.Client.Mobile.Publish.ViewModels;
+using Telerik.BlackDragon.Client.Mobile.Services.Android;
+using Telerik.BlackDragon.Client.Mobile.Services.Mobile;
+using Telerik.BlackDragon.Client.UI.Wizard;
+using Telerik.BlackDragon.Common.Iceni;
+using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Common.Tam;
+using Telerik.BlackDragon.MVVM;
+
+namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
+{
+    [PublishPageExport("PublishWizardTamDownloadPage")]
+    public partial class PublishTamDownloadView : WizardPage
+    {
+        /// <summary>
+        /// Exported as PublishWizardTamDownloadPage, a key that differs from the class name. The
+        /// attribute publishes the key string, not the type name.
+        /// </summary>
+        public PublishTamDownloadView()
+        {
+            this.InitializeComponent();
+        }
+    }
+    [PublishPageExport("PublishWizardAndroidTamBuildPage")]
+    public partial class PublishWizardAndroidTamBuildPage : WizardPage
+    {
+        /// <summary>
+        /// Exported under a key that matches the class name. The content is XAML only.
+        /// </summary>
+        public PublishWizardAndroidTamBuildPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+    [PublishPageExport("PublishWizardiOSTamBuildPage")]
+    public partial class PublishWizardiOSTamBuildPage : WizardPage
+    {
+        /// <summary>
+        /// Exported under a key that matches the class name. The content is XAML only.
+        /// </summary>
+        public PublishWizardiOSTamBuildPage()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

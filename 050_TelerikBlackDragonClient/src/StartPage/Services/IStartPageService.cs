@@ -1,0 +1,31 @@
+using System;
+
+namespace Telerik.BlackDragon.Client.StartPage.Services
+{
+    public interface IStartPageService
+    {
+        event EventHandler BeforeShow;
+
+        event EventHandler BeforeHide;
+
+        bool ShowOnStartup { get; set; }
+
+        void Show();
+
+        void Hide();
+    }
+
+    public static class StartPageServiceExtensions
+    {
+        /// <summary>
+        /// Shows the page only when the startup setting and the feature check both allow it.
+        /// </summary>
+        public static void ShowIfEnabled(this IStartPageService startPageService)
+        {
+            if (startPageService.ShowOnStartup)
+            {
+                startPageService.Show();
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel.Composition;
+
+namespace Telerik.BlackDragon.Client.StartPage.Views.Sidebar
+{
+    /// <summary>
+    /// Interaction logic for SidebarRecentAppsView.xaml
+    /// </summary>
+    [Export]
+    public partial class SidebarRecentAppsView
+    {
+        /// <summary>
+        /// Exported through MEF so the host can compose this view; the XAML declares no content.
+        /// </summary>
+        public SidebarRecentAppsView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

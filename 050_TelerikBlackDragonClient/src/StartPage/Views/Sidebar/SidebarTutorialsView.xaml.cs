@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace Telerik.BlackDragon.Client.StartPage.Views.Sidebar
+{
+    /// <summary>
+    /// Interaction logic for SidebarTutorialsView.xaml
+    /// </summary>
+    public partial class SidebarTutorialsView : UserControl
+    {
+        /// <summary>
+        /// Code-behind only; the XAML declares no content for the tutorials section.
+        /// </summary>
+        public SidebarTutorialsView()
+        {
+            InitializeComponent();
+        }
+    }
+}

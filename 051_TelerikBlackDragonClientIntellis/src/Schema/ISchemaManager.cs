@@ -1,0 +1,7 @@
+namespace Telerik.BlackDragon.Client.Intellisense.Schema
+{
+    public interface ISchemaManager
+    {
+        SchemaModel GetSchema();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Telerik.Windows.Controls.Map
+{
+    /// <summary>
+    /// Represents a collection of <see cref="CategorySpecificPropertySet"/>.
+    /// </summary>
+    public class CategorySpecificPropertySetCollection : ObservableCollection<CategorySpecificPropertySet>
+    {
+    }
+}

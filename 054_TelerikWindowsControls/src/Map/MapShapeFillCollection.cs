@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Telerik.Windows.Controls.Map
+{
+	/// <summary>
+	/// Represents a custom collection that represents the MapLegend.Items.
+	/// </summary>
+	public class MapShapeFillCollection : ObservableCollection<MapShapeFill>
+	{
+	}
+}

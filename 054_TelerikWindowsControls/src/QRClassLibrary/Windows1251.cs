@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
+namespace QRClassLibrary
+{
+    /// <summary>
+    /// Encodes text into Windows-1251 bytes using two resource tables read in parallel: entry n of
+    /// UnicodeValues pairs with entry n of EncodedValues, so both files must list characters in the
+    /// same order.
+    /// </summary>
+    internal class Windows1251 : ECIBase
+    {
+        #region Fields
+        private const int ValidEncStep = 2;
+        private const int ValidUniStep = 4;
+        private const string EncPath = "Windows1251Enc.txt";
+        private const string UniPath = "Windows1251Uni.txt";
+        #endregion Fields
+
+        #region Constructors
+        public Windows1251()
+        {
+            EncodedValues = QRCodePortable.ISO.BarcodeResources.GetEncodedValues(EncPath, ValidEncStep);
+            UnicodeValues = QRCodePortable.ISO.BarcodeResources.GetEncodedValues(UniPath, ValidUniStep);
+        }
+        #endregion Constructors
+
+        #region Methods
+        public Dictionary<int, string> EncodeData(string dataToEncode)
+        {
+            Dictionary<int, string> binaryResult = new Dictionary<int, string>();
+            for (int i = 0; i < dataToEncode.Length; i++)
+            {
+                // The key is the code point as four upper-case hex digits. For example, 0x4A
+                // prints as "4a" and becomes "004A"; without ToUpper and the padding, no entry
+                // would match.
+                var unicodeIndex = UnicodeValues.IndexOf(Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
+                {
+                    int dec = int.Parse(EncodedValues[unicodeIndex], NumberStyles.HexNumber);
+                    // Unlisted characters are skipped but keep their input index as key, so keys
+                    // have gaps unless ValidateData ran first.
+                    binaryResult.Add(i, Convert.ToString(dec, 2).PadLeft(8, '0'));
+                }
+            }
+            return binaryResult;
+        }
+
+        public string ValidateData(string valueToValidate)
+        {
+            StringBuilder str = new StringBuilder();
+            for (int i = 0; i < valueToValidate.Length; i++)
+            {
+                var item = (int)valueToValidate[i];
+                if (this.UnicodeValues.Contains(Convert.ToString(item, 16).ToUpper().PadLeft(4, '0')))
+                {
+                    str.Append(valueToValidate[i]);
+                }
+            }
+            return str.ToString();
+        } 
+        #endregion Methods
+    }
+
+}

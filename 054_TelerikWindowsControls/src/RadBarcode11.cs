@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using Telerik.Windows.Controls.Barcode;
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>
+    /// A RadBarcode which represents text encoded using the Code11 type.
+    /// </summary>
+    [TelerikToolboxCategoryAttribute("Visualization")]
+    [TemplatePart(Name = DefaultBarcodeGridPartName, Type = typeof(Grid))]
+    public class RadBarcode11 : SingleSectionBarcodeBase
+    {
+        #region Fields
+
+        /// <summary>
+        /// Template part name for the bar Grid. Without it DefaultBarContainer is null, and
+        /// MeasureOverride skips the aspect-ratio step.
+        /// </summary>
+        private const string DefaultBarcodeGridPartName = "PART_RadBarcode11";
+        private const string PathName = "RadBarcode11Path";
+        private const string TextBlockName = "RadBarcode11FullText";
+
+        #endregion Fields
+
+        #region Ctors
+
+        /// <summary>
+        /// Initializes a static instance of the <see cref="RadBarcode11"/> class.
+        /// </summary>
+        static RadBarcode11()
+        {
+            //// Override the metadata of the DefaultStyleKeyProperty dependency property
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadBarcode11), new FrameworkPropertyMetadata(typeof(RadBarcode11)));
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RadBarcode11"/> class.
+        /// </summary>
+        [System.ComponentModel.Description("Initializes a new instance of RadBarcode11 type.")]
+        public RadBarcode11()
+        {
+            this.DefaultStyleKey = typeof(RadBarcode11);
+        }
+
+        #endregion Ctors
+
+        #region General
+
+        internal override void InitializeTemplateElementAccessors()
+        {
+            this.DefaultBarContainer = this.GetTemplateChild(DefaultBarcodeGridPartName) as Grid;
+        }
+
+        internal override void CreatePathFigures()
+        {
+            Code11 barcode = new Code11();
+            // RenderChecksum decides whether the checksum is encoded into the bars. ShowChecksum
+            // separately decides whether it appears in the caption.
+            barcode.CalculateCheckSum = this.RenderChecksum;
+
+            // Text is replaced by its validated form before encoding, so the caption and the bars
+            // come from the same string.
+            this.Text = barcode.ValidateValue(this.Text);
+            this.BarcodeEncodedText = barcode.GetEncoding(this.Text);
+            this.Checksum = this.ShowChecksum ? barcode.CheckSum : string.Empty;
+
+            Grid barcodeGrid = this.DefaultBarContainer;
+
+            this.FullText = this.Text + this.Checksum;
+
+            int leadingZeros = BarcodeBase.GetLeadingZeros(this.BarcodeEncodedText);
+            int trailingZeros = BarcodeBase.GetTrailingZeros(this.BarcodeEncodedText);
+
+            // Three columns: leading zeros, the span between them, and trailing zeros. An encoded
+            // length of 20 with 2 leading and 3 trailing zeros gives {2, 15, 3}.
+            var columnWidths = new List<double>() { leadingZeros, this.BarcodeEncodedText.Length - leadingZeros - trailingZeros, trailingZeros };
+
+            BarcodeBase.DefineGridStructure(columnWidths, barcodeGrid);
+
+            Geometry = Code11.GenerateGeometry(this.BarcodeEncodedText);
+
+            // Runs last because it copies the Geometry and FullText computed above into the
+            // template.
+            this.InitializeStructure();
+        }
+
+        /// <inheritdoc/>
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            StyleManager.SetDefaultStyleKey(this, typeof(RadBarcode11));
+        }
+
+        /// <inheritdoc/>
+        protected override System.Windows.Size MeasureOverride(System.Windows.Size availableSize)
+        {
+            if (this.RestrictAspectRatio && this.DefaultBarContainer != null)
+            {
+                // Fixed 4:1 width-to-height ratio for the bar grid when RestrictAspectRatio is on.
+                double columnWidths = 4;
+                double rowHeights = 1;
+                double ratio = columnWidths / rowHeights;
+
+                Grid barcodeGrid = this.DefaultBarContainer;
+
+                BarcodeBase.SetGridDimensions(ratio, availableSize, barcodeGrid, columnWidths, rowHeights);
+            }
+
+            return base.MeasureOverride(availableSize);
+        }
+
+        #endregion General
+
+        #region Private methods
+
+        private void InitializeStructure()
+        {
+            var path = new Path();
+            var textBlock = new TextBlock();
+
+            // Both elements are optional. If the template lacks one, a detached element takes the
+            // value and nothing on screen changes.
+            if (this.GetTemplateChild(PathName) != null)
+            {
+                path = this.GetTemplateChild(PathName) as Path;
+            }
+
+            if (this.GetTemplateChild(TextBlockName) != null)
+            {
+                textBlock = this.GetTemplateChild(TextBlockName) as TextBlock;
+            }
+
+            path.Data = this.Geometry;
+            textBlock.Text = this.FullText;
+        }
+
+        #endregion Private methods
+    }
+}

@@ -1,0 +1,10 @@
+namespace Telerik.Windows.Controls.Timeline
+{
+    /// <summary>
+    /// Represent metadata for one timeline group
+    /// </summary>
+    public class TimelineGroupData : GroupData
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telerik.Windows.Controls.TreeMap
+{
+    /// <summary>
+    /// Specifies a group definition.
+    /// </summary>
+    public sealed class GroupDefinition : PivotMapGroupDefinitionBase
+    {
+    }
+}

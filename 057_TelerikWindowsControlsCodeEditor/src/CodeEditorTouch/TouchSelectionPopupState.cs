@@ -1,0 +1,12 @@
+namespace CodeEditorTouch
+{
+    /// <summary>
+    /// Whether the touch selection popup is showing.
+    /// </summary>
+    public enum TouchSelectionPopupState
+    {
+        Visible,
+
+        Collapsed
+    }
+}
