@@ -4,9 +4,9 @@ using Telerik.BlackDragon.Common.ServiceModel.Http;
 namespace Telerik.BlackDragon.Common.Data
 {
     /// <summary>
-    /// The file is named for marketplace plugins, but the type declared here is IMarketplaceData.
+    /// A plugin as the marketplace lists it.
     /// </summary>
-    public interface IMarketplaceData
+    public interface IMarketplacePluginData : IPluginData
     {
         MarketplacePluginPublisher Publisher { get; set; }
 

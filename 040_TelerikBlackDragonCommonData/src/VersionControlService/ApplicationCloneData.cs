@@ -16,7 +16,7 @@ namespace Telerik.BlackDragon.Common.Data.VersionControlService
         /// <summary>
         /// Logs the Framework entry of AppData.
         /// </summary>
-        [LogFormat(nameof(Framework))]
+        [LogFormat("Framework")]
         public IDictionary<string, object> AppData { get; set; }
     }
 }

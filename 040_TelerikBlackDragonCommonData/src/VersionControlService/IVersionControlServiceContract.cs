@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Common.Diff.Models;
-using Telerik.BlackDragon.Common.Models;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 
 namespace Telerik.BlackDragon.Common.Data.VersionControlService
