@@ -13,6 +13,11 @@ namespace Telerik.BlackDragon
             return source == null || !source.Any();
         }
 
+        public static IEnumerable<T> Sort<T>(this IEnumerable<T> source)
+        {
+            return source.OrderBy(item => item);
+        }
+
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue))
         {
             TValue value;

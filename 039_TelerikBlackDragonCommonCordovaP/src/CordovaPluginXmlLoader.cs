@@ -108,7 +108,7 @@ namespace Telerik.BlackDragon.Common.CordovaPlugins
         {
             switch (platformType)
             {
-                case DevicePlatform.Ios:
+                case DevicePlatform.iOS:
                     return PlatformsXmlLoader.LoadiOSSpecificProperties(element);
                 case DevicePlatform.Android:
                     return PlatformsXmlLoader.LoadAndroidSpecificProperties(element);

@@ -66,9 +66,7 @@ namespace Telerik.BlackDragon.Common.Windows
 
         public static bool ValidateSize(long imageSizeBytes, int maxAllowedSizeMB)
         {
-            // Both operands are int, so the product overflows past 2047 MB before the comparison
-            // widens it to long.
-            var result = imageSizeBytes <= maxAllowedSizeMB * mbConvertFactor;
+            var result = imageSizeBytes <= (long)maxAllowedSizeMB * mbConvertFactor;
             return result;
         }
 

@@ -14,9 +14,19 @@ namespace Telerik.BlackDragon.Common.Helpers
             return Enum.GetValues(typeof(T)).Cast<T>();
         }
 
-        public static T Parse<T>(string value, bool ignoreCase)
+        /// <summary>
+        /// Gives null for a name or number that is not a defined value of T.
+        /// </summary>
+        public static T? Parse<T>(string value, bool ignoreCase)
+            where T : struct
         {
-            return (T)Enum.Parse(typeof(T), value, ignoreCase);
+            T result;
+            if (Enum.TryParse(value, ignoreCase, out result) && Enum.IsDefined(typeof(T), result))
+            {
+                return result;
+            }
+
+            return null;
         }
     }
 }

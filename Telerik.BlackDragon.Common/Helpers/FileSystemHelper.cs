@@ -1,9 +1,10 @@
-namespace Telerik.BlackDragon.Common.IO
+namespace Telerik.BlackDragon.Common.Helpers
 {
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.IO;
+    using Telerik.BlackDragon.Common.IO;
     using System.Linq;
     using System.Threading;
 

@@ -1,7 +1,8 @@
-namespace Telerik.BlackDragon.Common.IO
+namespace Telerik.BlackDragon.Common.Helpers
 {
     using System.Collections.Generic;
     using System.IO;
+    using Telerik.BlackDragon.Common.IO;
 
     /// <summary>
     /// Operations on the local file system; a path may name a file or a directory where both make sense.
