@@ -120,7 +120,7 @@ namespace Telerik.BlackDragon.Common.Settings
             }
         }
 
-        public static ISettings CreateDefaultSettings(IEnumerable<TypeRegistration> settingTypes)
+        public static ISettings CreateDefaultSettings(this IEnumerable<TypeRegistration> settingTypes)
         {
             var sett = new SettingsImplementation();
 
