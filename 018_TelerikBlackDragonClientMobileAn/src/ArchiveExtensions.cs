@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using SharpCompress.Common;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
@@ -36,7 +36,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
                         Directory.CreateDirectory(destinationDirectory);
                     }
 
-                    entry.WriteToFile(destination, ExtractOptions.Overwrite);
+                    entry.WriteToFile(destination, new ExtractionOptions { Overwrite = true });
                 }
             }
         }

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using SharpCompress.Archive.Zip;
+using SharpCompress.Archives.Zip;
 
 namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
 {

@@ -3,8 +3,8 @@ using System.IO;
 
 using Telerik.BlackDragon.Common.Data;
 
-using SharpCompress.Archive;
-using SharpCompress.Archive.Zip;
+using SharpCompress.Archives;
+using SharpCompress.Archives.Zip;
 
 namespace Telerik.BlackDragon.Common.Templating
 {

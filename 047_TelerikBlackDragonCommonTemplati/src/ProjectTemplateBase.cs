@@ -5,7 +5,7 @@ using System.Linq;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Templating.VisualStudio;
 
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 
 namespace Telerik.BlackDragon.Common.Templating
 {

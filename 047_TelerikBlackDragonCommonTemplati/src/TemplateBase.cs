@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Templating.VisualStudio;
 
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 
 namespace Telerik.BlackDragon.Common.Templating
 {

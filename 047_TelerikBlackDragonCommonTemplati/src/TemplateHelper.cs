@@ -5,8 +5,8 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.IO;
 
-using SharpCompress.Archive;
-using SharpCompress.Archive.Zip;
+using SharpCompress.Archives;
+using SharpCompress.Archives.Zip;
 
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Templating.VisualStudio;

@@ -1,5 +1,5 @@
 using System;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using System.IO;
 
 namespace Telerik.BlackDragon.Common.Templating

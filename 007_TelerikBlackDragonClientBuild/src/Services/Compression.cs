@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SharpCompress.Common;
-using SharpCompress.Compressor.Deflate;
+using SharpCompress.Compressors.Deflate;
 
 namespace Telerik.BlackDragon.Client.Build.Services
 {

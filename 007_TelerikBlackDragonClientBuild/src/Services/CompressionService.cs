@@ -2,7 +2,7 @@ using System.IO;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Common.Helpers;
 using SharpCompress.Common;
-using SharpCompress.Writer;
+using SharpCompress.Writers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,7 @@ namespace Telerik.BlackDragon.Client.Build.Services
             var abprojectIncluded = false;
             // The writer must be disposed before the destination stream so the zip is finished
             // while the stream is still open.
-            using (var writer = WriterFactory.Open(destinationStream, ArchiveType.Zip, new CompressionInfo { DeflateCompressionLevel = compression.DeflateCompressionLevel, Type = compression.CompressionType }))
+            using (var writer = WriterFactory.Open(destinationStream, ArchiveType.Zip, new SharpCompress.Writers.Zip.ZipWriterOptions(compression.CompressionType) { DeflateCompressionLevel = compression.DeflateCompressionLevel }))
             {
                 foreach (var sourceFile in sourceFiles)
                 {

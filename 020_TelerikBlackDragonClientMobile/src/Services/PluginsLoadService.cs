@@ -3,8 +3,8 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Common.Helpers;
-using SharpCompress.Reader.Zip;
-using SharpCompress.Reader;
+using SharpCompress.Readers.Zip;
+using SharpCompress.Readers;
 using SharpCompress.Common;
 
 namespace Telerik.BlackDragon.Client.Mobile.Services
@@ -84,7 +84,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
                     // is created on demand.
                     this.FileSystemHelper.EnsureDirectoryExists(pluginContentsDirectory);
 
-                    archiveStream.WriteEntryToFile(pluginContentsPath, ExtractOptions.Overwrite);
+                    archiveStream.WriteEntryToFile(pluginContentsPath, new ExtractionOptions { Overwrite = true });
                 }
             }
         }

@@ -279,7 +279,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
 
                 filteredEntries.ForEach(e => sevenZipArchive.RemoveEntry(e));
 
-                sevenZipArchive.SaveTo(archiveLocation, SharpCompress.Common.CompressionType.Deflate);
+                sevenZipArchive.SaveTo(archiveLocation, new SharpCompress.Writers.WriterOptions(SharpCompress.Common.CompressionType.Deflate));
             }
         }
 

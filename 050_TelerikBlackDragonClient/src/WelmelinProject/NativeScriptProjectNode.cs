@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudioTools;
 using Microsoft.VisualStudioTools.Project;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using Telerik.BlackDragon.Client.Modules.NativeScript;
 using Telerik.BlackDragon.Client.Mobile.PackageManager;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;

@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using Microsoft.VisualStudio;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using SharpCompress.Common;
 using Telerik.BlackDragon.Client.Extensions;
 using Telerik.BlackDragon.Common;
@@ -138,7 +138,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
                 }
 
                 this.FileSystemHelper.EnsureDirectoryExists(Path.GetDirectoryName(destinationFilePath));
-                item.WriteToFile(destinationFilePath, ExtractOptions.Overwrite);
+                item.WriteToFile(destinationFilePath, new ExtractionOptions { Overwrite = true });
             }
 
             return newProjectLocation;

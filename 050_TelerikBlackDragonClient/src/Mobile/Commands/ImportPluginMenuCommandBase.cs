@@ -13,7 +13,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Commands
     using WelmelinProject.PackageManager;
     using PackageManager;
     using Properties;
-    using SharpCompress.Archive;
+    using SharpCompress.Archives;
 
     /// <summary>
     /// Base for the import-plugin menu commands. Subclasses add only their menu placement and

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using Telerik.BlackDragon.Client.WelmelinProject;
 
 namespace Telerik.BlackDragon.Client.Mobile.PackageManager

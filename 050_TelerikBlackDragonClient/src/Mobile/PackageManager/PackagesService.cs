@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using Telerik.BlackDragon.Client.Extensions;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.Logging;

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using Telerik.BlackDragon.Client.WelmelinProject;
 
 namespace Telerik.BlackDragon.Client.Mobile.PackageManager

@@ -16,7 +16,7 @@ namespace Telerik.BlackDragon.Client.Tutorials.NativeJsBridges
     using Mobile;
     using Mobile.Simulator.Services;
     using Project;
-    using SharpCompress.Archive;
+    using SharpCompress.Archives;
     using SharpCompress.Common;
     using UI.Services;
     using VersionControl;
@@ -258,7 +258,7 @@ namespace Telerik.BlackDragon.Client.Tutorials.NativeJsBridges
                     var entryTargetPath = Path.Combine(projectPath, entry.GetFilePath());
                     this.FileSystemHelper.EnsureDirectoryExists(Path.GetDirectoryName(entryTargetPath));
 
-                    entry.WriteToFile(entryTargetPath, ExtractOptions.Overwrite);
+                    entry.WriteToFile(entryTargetPath, new ExtractionOptions { Overwrite = true });
                 }
 
                 // Shared app resources are copied over the extracted files after extraction, so

@@ -4,7 +4,7 @@ using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.IO;
 using System.IO;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using SharpCompress.Common;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.Mobile.PackageManager;
