@@ -11,5 +11,13 @@ namespace Telerik.BlackDragon
         {
             return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
         }
+
+        /// <summary>
+        /// Removes the prefix once when the value starts with it; for example "v1.2.0" with "v" gives "1.2.0".
+        /// </summary>
+        public static string TrimStart(this string value, string prefix, StringComparison comparisonType)
+        {
+            return value.StartsWith(prefix, comparisonType) ? value.Substring(prefix.Length) : value;
+        }
     }
 }

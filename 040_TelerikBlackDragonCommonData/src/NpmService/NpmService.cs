@@ -14,6 +14,16 @@ namespace Telerik.BlackDragon.Common.Data.NpmService
     {
         Default,
         RatingAscending,
-        RatingDescending
+        RatingDescending,
+
+        /// <summary>
+        /// The most popular first, that is the highest rated.
+        /// </summary>
+        Popularity = RatingDescending,
+
+        /// <summary>
+        /// The most relevant first, the search's own order.
+        /// </summary>
+        RelevanceDesc = Default
     }
 }

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     /// <summary>
     /// Reports how many times a named package was downloaded.

@@ -1,9 +1,9 @@
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 
-using Telerik.BralaRio.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.Data.NpmService;
 
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     /// <summary>
     /// Contract for querying npm packages by a start index and result count.

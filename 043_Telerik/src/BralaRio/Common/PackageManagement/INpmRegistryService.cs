@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 
-using Telerik.BralaRio.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.Data.NpmService;
 
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     /// <summary>
     /// Looks up package and version details in the npm registry and reads its web search pages.

@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
 
-using Telerik.BralaRio.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.Data.NpmService;
 
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     /// <summary>
     /// Queries a search service with paging and sort order.

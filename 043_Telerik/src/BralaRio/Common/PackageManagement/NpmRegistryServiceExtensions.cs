@@ -4,9 +4,9 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 
-using Telerik.BralaRio.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.Data.NpmService;
 
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     public static class NpmRegistryServiceExtensions
     {

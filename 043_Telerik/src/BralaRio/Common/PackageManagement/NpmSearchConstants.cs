@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     public static class NpmSearchConstants
     {

@@ -5,12 +5,12 @@ using System.Threading.Tasks;
 
 using Newtonsoft.Json;
 
-using Telerik.BralaRio.Common.Data.NpmService;
-using Telerik.BralaRio.Common.ServiceModel.Http;
+using Telerik.BlackDragon.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.ServiceModel.Http;
 
 using Uri = System.Uri;
 
-namespace Telerik.BralaRio.Common.PackageManagement
+namespace Telerik.BlackDragon.Common.PackageManagement
 {
     /// <summary>
     /// Exported through MEF; the HttpClient is created lazily on first use.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telerik.BralaRio.Common.Data;
-using Telerik.BralaRio.Common.Data.KendoService;
+using Telerik.BlackDragon.Common.Data;
+using Telerik.BlackDragon.Common.Data.KendoService;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
 {

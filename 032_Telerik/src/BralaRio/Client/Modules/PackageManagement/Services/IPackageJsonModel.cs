@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
-using Telerik.BralaRio.Common.Data.DependencyVariables;
-using Telerik.BralaRio.Common.Data.NpmService;
-using Telerik.BralaRio.Common.IO;
+using Telerik.BlackDragon.Common.Data.DependencyVariables;
+using Telerik.BlackDragon.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.IO;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
 {

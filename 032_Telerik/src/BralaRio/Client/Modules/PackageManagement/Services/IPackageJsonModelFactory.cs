@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using Telerik.BralaRio.Client.Mobile;
-using Telerik.BralaRio.Common.Data.NpmService;
+using Telerik.BlackDragon.Common.Data.NpmService;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Telerik.BralaRio.Client.Project;
-using Telerik.BralaRio.Common.Data;
+using Telerik.BlackDragon.Common.Data;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
 {

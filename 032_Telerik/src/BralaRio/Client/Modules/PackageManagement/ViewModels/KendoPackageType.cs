@@ -1,4 +1,4 @@
-using Telerik.BralaRio.Common.Data.KendoService;
+using Telerik.BlackDragon.Common.Data.KendoService;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
 {

@@ -12,7 +12,7 @@ namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
     using Telerik.BralaRio.Client.Services;
     using Telerik.BralaRio.Client.UI.Commands;
     using Telerik.BralaRio.Client.UI.ViewModels;
-    using Telerik.BralaRio.Common.Data;
+    using Telerik.BlackDragon.Common.Data;
 
     public abstract class PackagesViewModelBase<T> : ItemSelectionViewModelBase<T>, IPackagesTabViewModel, IPartImportsSatisfiedNotification
         where T : class, IIdentifiable

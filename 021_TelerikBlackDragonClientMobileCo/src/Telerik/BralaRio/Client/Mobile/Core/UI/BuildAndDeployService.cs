@@ -8,9 +8,9 @@ using Telerik.BralaRio.Client.Mobile.Deployment;
 using Telerik.BralaRio.Client.Mobile.Extensions;
 using Telerik.BralaRio.Client.Project;
 using Telerik.BralaRio.Client.Services;
-using Telerik.BralaRio.Common.Data;
-using Telerik.BralaRio.Common.Data.MobileService;
-using Telerik.BralaRio.Common.IO;
+using Telerik.BlackDragon.Common.Data;
+using Telerik.BlackDragon.Common.Data.MobileService;
+using Telerik.BlackDragon.Common.IO;
 
 namespace Telerik.BralaRio.Client.Mobile.Core.UI
 {

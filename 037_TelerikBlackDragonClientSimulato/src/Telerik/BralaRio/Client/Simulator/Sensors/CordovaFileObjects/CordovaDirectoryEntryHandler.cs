@@ -7,7 +7,7 @@ namespace Telerik.BralaRio.Client.Simulator.Sensors.CordovaFileObjects
     using Newtonsoft.Json.Linq;
 
     using Telerik.BralaRio.Client.Simulator.Sensors;
-    using Telerik.BralaRio.Common.Helpers;
+    using Telerik.BlackDragon.Common.Helpers;
 
     internal class CordovaDirectoryEntryHandler : CordovaEntryHandlersBase, ICordovaFileObjectsHandler
     {
