@@ -62,7 +62,8 @@ namespace Telerik.BlackDragon.Common.Settings
         {
             var registrations = settingTypes.ToArray();
             var settings = new SettingsImplementation();
-            var document = XDocument.Load(xmlReader);
+            // Layout whitespace would stand between the members that the serializer reads.
+            var document = XDocument.Load(XmlReader.Create(xmlReader, new XmlReaderSettings { IgnoreWhitespace = true }));
             foreach (var element in document.Root.Elements())
             {
                 settings.SetUnknown(element.Name.LocalName, element);
