@@ -1,0 +1,19 @@
+namespace Telerik.BlackDragon.Common.Data
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// A project in a solution tree as the server lists it: its place in the solution and its items, folders
+    /// included.
+    /// </summary>
+    public class ProjectData : IWorkspaceItemData
+    {
+        public string Name { get; set; }
+
+        public string Framework { get; set; }
+
+        public string RelativePath { get; set; }
+
+        public IEnumerable<ProjectItemInfo> Items { get; set; }
+    }
+}
