@@ -55,7 +55,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 
             try
             {
-                SemVer.Version semanticFrameworkVersion = frameworkVersion.ToSemanticVersion();
+                SemanticVersioning.Version semanticFrameworkVersion = frameworkVersion.ToSemanticVersion();
                 List<MarketplacePluginVersionsDataBase> filteredPlugins = new List<MarketplacePluginVersionsDataBase>();
 
                 foreach (MarketplacePluginVersionsDataBase plugin in plugins)
@@ -95,7 +95,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
             }
         }
 
-        private bool IsFrameworkVersionSupported(SemVer.Version frameworkVersion, string supportedVersion)
+        private bool IsFrameworkVersionSupported(SemanticVersioning.Version frameworkVersion, string supportedVersion)
         {
             try
             {

@@ -14,7 +14,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels {
     using Common.Data.NpmService;
     using Common.Extensions;
     using Common.PackageManagement;
-    using SemVersion = SemVer.Version;
+    using SemVersion = SemanticVersioning.Version;
 
     /// <summary>
     /// Two instances are equal when their Name values match ordinally, so version, rating and
