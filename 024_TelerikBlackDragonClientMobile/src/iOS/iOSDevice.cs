@@ -364,7 +364,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
                 if (this.getInstalledApplicationsTask == null || this.getInstalledApplicationsTask.IsFaulted)
                 {
                     // Each new fetch is attempted up to 3 times before the task is left faulted.
-                    this.getInstalledApplicationsTask = Telerik.BlackDragon.Common.Tasks.TaskHelpers.Retry(() => this.GetInstalledApplicationsAsyncCore(), 3);
+                    this.getInstalledApplicationsTask = TaskHelpers.Retry(() => this.GetInstalledApplicationsAsyncCore(), 3);
                 }
             }
             return this.getInstalledApplicationsTask;
