@@ -6,7 +6,7 @@ namespace Telerik.BlackDragon.Common.ServiceModel.Http.Duplex {
         /// <summary>
         /// Only the first type from GetUnderlyingTypes is tested; First throws when there is none.
         /// </summary>
-        public static bool IsSessionFactory(MethodInfo method) {
+        public static bool IsSessionFactory(this MethodInfo method) {
             return typeof(IOperationSession).IsAssignableFrom(method.ReturnType.GetUnderlyingTypes().First());
         }
     }

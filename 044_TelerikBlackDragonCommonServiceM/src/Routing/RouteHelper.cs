@@ -113,7 +113,7 @@ namespace Telerik.BlackDragon.Common.ServiceModel.Http.Routing
             return string.Empty;
         }
 
-        internal static string RemoveRouteWildcards(string routeTemplate)
+        internal static string RemoveRouteWildcards(this string routeTemplate)
         {
             return routeTemplate.Replace(WildcardRoutePlaceholderStartingSegment, RoutePlaceholderStartingSegment);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Common.ServiceModel.Http.Routing;
 
