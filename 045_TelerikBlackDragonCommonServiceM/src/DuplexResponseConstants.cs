@@ -4,7 +4,6 @@ namespace Telerik.BlackDragon.Common.ServiceModel.Http.Duplex
 
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
-    using Telerik.BlackDragon.Common.Extensions;
 
     /// <summary>
     /// Key names shared by the writer and reader of duplex response messages; changing a value
