@@ -64,9 +64,9 @@ namespace Telerik.DynamicProxy
                 this.invocation = invocation;
             }
 
-            public Abstraction.Argument[] Arguments
+            public Abstraction.InvocationArgument[] Arguments
             {
-                get { return this.invocation.Arguments.Select(a => new Abstraction.Argument(a)).ToArray(); }
+                get { return this.invocation.Arguments.Select(a => new Abstraction.InvocationArgument(a)).ToArray(); }
             }
 
             public System.Reflection.MethodInfo Method

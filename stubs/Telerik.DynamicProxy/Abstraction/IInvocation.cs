@@ -6,7 +6,7 @@ namespace Telerik.DynamicProxy.Abstraction
 {
     public interface IInvocation
     {
-        Argument[] Arguments { get; }
+        InvocationArgument[] Arguments { get; }
 
         MethodInfo Method { get; }
 

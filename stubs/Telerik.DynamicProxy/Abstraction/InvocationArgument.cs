@@ -1,9 +1,9 @@
 // Stands in for the argument entries of Telerik.DynamicProxy.Abstraction.IInvocation.Arguments.
 namespace Telerik.DynamicProxy.Abstraction
 {
-    public class Argument
+    public class InvocationArgument
     {
-        public Argument(object value)
+        public InvocationArgument(object value)
         {
             this.Value = value;
         }
