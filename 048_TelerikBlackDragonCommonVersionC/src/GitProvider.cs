@@ -919,7 +919,7 @@ namespace Telerik.BlackDragon.Common.VersionControl.Providers
                 .Concat(indexDiff.GetAdded().Union(indexDiff.GetUntracked()).Select(p => CreateChange(p, ChangeType.Added)))
                 .Concat(indexDiff.GetModified().Union(indexDiff.GetChanged()).Select(p => CreateChange(p, ChangeType.Modified)))
                 .Concat(indexDiff.GetRemoved().Union(indexDiff.GetMissing()).Select(p => CreateChange(p, ChangeType.Deleted)))
-                .Concat(indexDiff.GetConflicting().Select(p => CreateChange(p, ChangeType.Conflicting)));
+                .Concat(indexDiff.GetConflicting().Select(p => CreateChange(p, ChangeType.Conflict)));
 
             changeResolver.AddChanges(statusData);
         }
@@ -991,7 +991,7 @@ namespace Telerik.BlackDragon.Common.VersionControl.Providers
                 case DiffEntry.ChangeType.RENAME:
                     return CreateChange(newPath, oldPath, ChangeType.Renamed);
                 default:
-                    return CreateChange(newPath, ChangeType.Unchanged);
+                    return CreateChange(newPath, ChangeType.None);
             }
         }
 

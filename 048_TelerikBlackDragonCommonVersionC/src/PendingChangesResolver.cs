@@ -76,7 +76,7 @@ namespace Telerik.BlackDragon.Common.VersionControl.Providers
 
         private IEnumerable<ChangeItemData> ResolveCore()
         {
-            // Destination paths (add, update, undelete, rename target) and source paths (delete,
+            // Destination paths (add, update, rename target) and source paths (delete,
             // rename source) are tracked apart, so a delete of a path does not hide an add of it.
             var processedNewPaths = new HashSet<string>();
             var processedOldPaths = new HashSet<string>();
@@ -91,23 +91,22 @@ namespace Telerik.BlackDragon.Common.VersionControl.Providers
 
                 switch (changeType)
                 {
-                    case ChangeType.Add:
-                    case ChangeType.Update:
-                    case ChangeType.Undelete:
+                    case ChangeType.Added:
+                    case ChangeType.Modified:
                         if (processedNewPaths.Add(filePath))
                         {
                             yield return changeItem;
                         }
 
                         break;
-                    case ChangeType.Delete:
+                    case ChangeType.Deleted:
                         if (processedOldPaths.Add(filePath))
                         {
                             yield return changeItem;
                         }
 
                         break;
-                    case ChangeType.Rename:
+                    case ChangeType.Renamed:
                         // Short-circuit: if the target was already seen, the source is not marked,
                         // so a later delete of the old path can still be reported. Other change
                         // types fall through and are dropped.
