@@ -428,9 +428,18 @@ namespace NGit.Api
             this.patterns.Add(pattern);
         }
 
+        /// <summary>
+        /// A pattern that matches no file on disk adds nothing.
+        /// </summary>
         public void Call()
         {
-            var result = this.repository.Run(new[] { "add", "--ignore-removal", "--" }.Concat(this.patterns));
+            var existing = this.patterns.Where(p => File.Exists(Path.Combine(this.repository.WorkTree, p)) || Directory.Exists(Path.Combine(this.repository.WorkTree, p))).ToList();
+            if (existing.Count == 0)
+            {
+                return;
+            }
+
+            var result = this.repository.Run(new[] { "add", "--ignore-removal", "--" }.Concat(existing));
             if (!result.Error.StartsWith("The following paths are ignored"))
             {
                 GitProgram.Check(result);
@@ -464,7 +473,13 @@ namespace NGit.Api
 
         public void Call()
         {
-            this.repository.Check(new[] { "rm", "-r", "-f", "-q", "--ignore-unmatch", this.cached ? "--cached" : "-r", "--" }.Concat(this.patterns).ToArray());
+            var args = new List<string> { "rm", "-r", "-f", "-q", "--ignore-unmatch" };
+            if (this.cached)
+            {
+                args.Add("--cached");
+            }
+
+            this.repository.Check(args.Concat(new[] { "--" }).Concat(this.patterns).ToArray());
         }
     }
 
