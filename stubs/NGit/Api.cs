@@ -440,7 +440,7 @@ namespace NGit.Api
             }
 
             var result = this.repository.Run(new[] { "add", "--ignore-removal", "--" }.Concat(existing));
-            if (!result.Error.StartsWith("The following paths are ignored"))
+            if (!result.Error.Contains("The following paths are ignored"))
             {
                 GitProgram.Check(result);
             }
