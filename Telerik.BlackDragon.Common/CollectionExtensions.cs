@@ -23,21 +23,5 @@ namespace Telerik.BlackDragon
             TValue value;
             return dictionary.TryGetValue(key, out value) ? value : defaultValue;
         }
-
-        /// <summary>
-        /// Gives the value under the key when there is one of type T.
-        /// </summary>
-        public static bool TryGetValueAndCast<TKey, T>(this IDictionary<TKey, object> dictionary, TKey key, out T value)
-        {
-            object found;
-            if (dictionary.TryGetValue(key, out found) && found is T)
-            {
-                value = (T)found;
-                return true;
-            }
-
-            value = default(T);
-            return false;
-        }
     }
 }
