@@ -13,6 +13,22 @@ namespace Telerik.BlackDragon
             return source == null || !source.Any();
         }
 
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items.ToArray())
+            {
+                collection.Add(item);
+            }
+        }
+
+        public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items.ToArray())
+            {
+                collection.Remove(item);
+            }
+        }
+
         public static IEnumerable<T> Sort<T>(this IEnumerable<T> source)
         {
             return source.OrderBy(item => item);

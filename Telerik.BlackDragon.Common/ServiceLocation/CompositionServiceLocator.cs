@@ -6,7 +6,8 @@ namespace Telerik.BlackDragon.Common.ServiceLocation
     using System.Linq;
 
     /// <summary>
-    /// Locates services among the exports of a MEF export provider (the composition container).
+    /// Locates services among the exports of a MEF export provider (the composition container), by the contract name
+    /// of the type or by a given one.
     /// </summary>
     public class CompositionServiceLocator : IServiceLocator
     {
@@ -17,44 +18,30 @@ namespace Telerik.BlackDragon.Common.ServiceLocation
             this.exportProvider = exportProvider;
         }
 
-        public T GetInstance<T>()
-        {
-            return this.exportProvider.GetExportedValue<T>();
-        }
-
-        public T GetInstance<T>(string key)
-        {
-            return this.exportProvider.GetExportedValue<T>(key);
-        }
-
         public object GetInstance(Type serviceType)
         {
-            var instance = this.GetService(serviceType);
+            return this.GetInstance(serviceType, null);
+        }
+
+        public object GetInstance(Type serviceType, string key)
+        {
+            var instance = this.GetExportedValue(serviceType, key);
             if (instance == null)
             {
-                throw new ImportCardinalityMismatchException("No export was found for " + serviceType + ".");
+                throw new ImportCardinalityMismatchException("No export was found for " + (key ?? serviceType.ToString()) + ".");
             }
 
             return instance;
         }
 
-        public bool TryGetInstance<T>(out T instance)
-        {
-            var export = this.exportProvider.GetExports<T>().FirstOrDefault();
-            instance = export != null ? export.Value : default(T);
-            return export != null;
-        }
-
-        public T GetService<T>()
-        {
-            T instance;
-            this.TryGetInstance(out instance);
-            return instance;
-        }
-
         public object GetService(Type serviceType)
         {
-            var contractName = AttributedModelServices.GetContractName(serviceType);
+            return this.GetExportedValue(serviceType, null);
+        }
+
+        private object GetExportedValue(Type serviceType, string key)
+        {
+            var contractName = key ?? AttributedModelServices.GetContractName(serviceType);
             var export = this.exportProvider.GetExports(serviceType, null, contractName).FirstOrDefault();
             return export != null ? export.Value : null;
         }

@@ -3,24 +3,16 @@ namespace Telerik.BlackDragon.Common.ServiceLocation
     using System;
 
     /// <summary>
-    /// Finds the services the composition holds; GetInstance throws when there is none, TryGetInstance says so.
+    /// Finds the services the composition holds; GetInstance throws when there is none, GetService gives null.
+    /// ServiceLocatorExtensions adds the typed forms.
     /// </summary>
     public interface IServiceLocator : IServiceProvider
     {
-        T GetInstance<T>();
+        object GetInstance(Type serviceType);
 
         /// <summary>
         /// The service exported under the given contract name.
         /// </summary>
-        T GetInstance<T>(string key);
-
-        object GetInstance(Type serviceType);
-
-        bool TryGetInstance<T>(out T instance);
-
-        /// <summary>
-        /// The service, or null when there is none.
-        /// </summary>
-        T GetService<T>();
+        object GetInstance(Type serviceType, string key);
     }
 }

@@ -1,23 +1,16 @@
 namespace System.Threading.Tasks
 {
     /// <summary>
-    /// A completion source for a task without a result, and shortcuts for tasks that are already finished.
+    /// A completion source whose result nobody reads, and shortcuts for tasks that are already finished.
     /// </summary>
-    public class TaskCompletionSource
+    public class TaskCompletionSource : TaskCompletionSource<object>
     {
-        private readonly TaskCompletionSource<object> source = new TaskCompletionSource<object>();
-
         /// <summary>
         /// A task that has already run to completion.
         /// </summary>
         public static Task CompletedTask
         {
             get { return New(); }
-        }
-
-        public Task Task
-        {
-            get { return this.source.Task; }
         }
 
         public static Task New()
@@ -41,32 +34,12 @@ namespace System.Threading.Tasks
 
         public void SetResult()
         {
-            this.source.SetResult(null);
+            this.SetResult(null);
         }
 
         public bool TrySetResult()
         {
-            return this.source.TrySetResult(null);
-        }
-
-        public void SetException(Exception exception)
-        {
-            this.source.SetException(exception);
-        }
-
-        public bool TrySetException(Exception exception)
-        {
-            return this.source.TrySetException(exception);
-        }
-
-        public void SetCanceled()
-        {
-            this.source.SetCanceled();
-        }
-
-        public bool TrySetCanceled()
-        {
-            return this.source.TrySetCanceled();
+            return this.TrySetResult(null);
         }
     }
 }
