@@ -7,5 +7,14 @@ namespace Telerik.BlackDragon.Common.Settings
 	{
 		User,
 		SolutionUser,
+
+		/// <summary>
+		/// The names below are the ones some setting classes and services use for the two stores: the user's file
+		/// and the per-solution file.
+		/// </summary>
+		Global = User,
+		Application = User,
+		UserOnly = User,
+		Solution = SolutionUser,
 	}
 }
