@@ -29,11 +29,6 @@ namespace Telerik.BlackDragon
             }
         }
 
-        public static IEnumerable<T> Sort<T>(this IEnumerable<T> source)
-        {
-            return source.OrderBy(item => item);
-        }
-
         public static TValue GetValueOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default(TValue))
         {
             TValue value;
