@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telerik.BralaRio.Client.Project;
+using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common.Data;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Telerik.BralaRio.Client.Mobile.Core.UI.ViewModels;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 
 namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
 {

@@ -6,10 +6,10 @@ namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
     using System.Diagnostics.CodeAnalysis;
     using System.Linq;
     using System.Threading.Tasks;
-    using Telerik.BralaRio.Client.ComponentModel;
-    using Telerik.BralaRio.Client.Logging;
+    using Telerik.BlackDragon.Client.ComponentModel;
+    using Telerik.BlackDragon.Client.Logging;
     using Telerik.BralaRio.Client.Mobile;
-    using Telerik.BralaRio.Client.Services;
+    using Telerik.BlackDragon.Client.Services;
     using Telerik.BralaRio.Client.UI.Commands;
     using Telerik.BralaRio.Client.UI.ViewModels;
     using Telerik.BlackDragon.Common.Data;
