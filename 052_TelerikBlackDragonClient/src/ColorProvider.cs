@@ -12,6 +12,8 @@ namespace Telerik.BlackDragon.Client
     [PartCreationPolicy(CreationPolicy.Shared)]
     internal sealed partial class ColorProvider : IColorProvider
     {
+        private readonly IVsUIShell5 shell;
+
         /// <summary>
         /// Shared MEF part, so one instance serves every importer. The shell lookup may yield null
         /// if the service is missing or lacks IVsUIShell5; TryGetColor then logs the failure and

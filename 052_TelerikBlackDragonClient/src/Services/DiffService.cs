@@ -43,10 +43,8 @@ namespace Telerik.BlackDragon.Client.Services
                 rightLabel = rightLabel ?? System.IO.Path.GetFileName(rightFilePath);
                 var views = string.Format("{0} <-> {1}", leftLabel, rightLabel);
 
-                // The right file is marked temporary, and a single combined view is preferred over
-                // two side-by-side panes.
-                var vsDiffOption = __VSDIFFSERVICEOPTIONS.VSDIFFOPT_RightFileIsTemporary 
-                    | __VSDIFFSERVICEOPTIONS.VSDIFFOPT_PreferSingleView;
+                // The right file is marked temporary.
+                var vsDiffOption = __VSDIFFSERVICEOPTIONS.VSDIFFOPT_RightFileIsTemporary;
 
                 var vsDifferenceView = vsDifferenceService.OpenComparisonWindow2(
                     leftFilePath,
