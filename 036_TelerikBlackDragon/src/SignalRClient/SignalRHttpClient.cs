@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using Microsoft.AspNet.SignalR.Client;
 using Microsoft.AspNet.SignalR.Client.Http;
 
 namespace SignalRClient
@@ -22,13 +23,17 @@ namespace SignalRClient
       this.httpClient = httpClient;
     }
 
-    public Task<IResponse> Get(string url, Action<IRequest> prepareRequest)
+    public void Initialize(IConnection connection)
+    {
+    }
+
+    public Task<IResponse> Get(string url, Action<IRequest> prepareRequest, bool isLongRunning)
     {
       var httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url);
       return this.CreateRequest(httpRequestMessage, prepareRequest);
     }
 
-    public Task<IResponse> Post(string url, Action<IRequest> prepareRequest, IDictionary<string, string> postData)
+    public Task<IResponse> Post(string url, Action<IRequest> prepareRequest, IDictionary<string, string> postData, bool isLongRunning)
     {
       var httpRequestMessage = new HttpRequestMessage(HttpMethod.Post, url);
       // With null postData the POST has no body, and setting content headers on it then throws.

@@ -3,6 +3,7 @@ namespace Telerik.BlackDragon.Client.ServerClient.Duplex
     using System;
     using System.Collections.Generic;
     using System.Net;
+    using System.Security.Cryptography.X509Certificates;
     using Microsoft.AspNet.SignalR.Client;
     using Microsoft.AspNet.SignalR.Client.Http;
     using Microsoft.AspNet.SignalR.Client.Transports;
@@ -181,6 +182,65 @@ namespace Telerik.BlackDragon.Client.ServerClient.Duplex
         public void Trace(TraceLevels level, string format, params object[] args)
         {
             this.innerConneciton.Trace(level, format, args);
+        }
+
+        public Version Protocol
+        {
+            get { return this.innerConneciton.Protocol; }
+            set { this.innerConneciton.Protocol = value; }
+        }
+
+        public TimeSpan TransportConnectTimeout
+        {
+            get { return this.innerConneciton.TransportConnectTimeout; }
+            set { this.innerConneciton.TransportConnectTimeout = value; }
+        }
+
+        public TimeSpan TotalTransportConnectTimeout
+        {
+            get { return this.innerConneciton.TotalTransportConnectTimeout; }
+        }
+
+        public TimeSpan ReconnectWindow
+        {
+            get { return this.innerConneciton.ReconnectWindow; }
+            set { this.innerConneciton.ReconnectWindow = value; }
+        }
+
+        public DateTime LastMessageAt
+        {
+            get { return this.innerConneciton.LastMessageAt; }
+        }
+
+        public DateTime LastActiveAt
+        {
+            get { return this.innerConneciton.LastActiveAt; }
+        }
+
+        public X509CertificateCollection Certificates
+        {
+            get { return this.innerConneciton.Certificates; }
+        }
+
+        public IWebProxy Proxy
+        {
+            get { return this.innerConneciton.Proxy; }
+            set { this.innerConneciton.Proxy = value; }
+        }
+
+        public void Stop(Exception error)
+        {
+            this.innerConneciton.Stop(error);
+        }
+
+        public void MarkLastMessage()
+        {
+            this.innerConneciton.MarkLastMessage();
+        }
+
+        public void MarkActive()
+        {
+            this.innerConneciton.MarkActive();
         }
 
         public void OnResilientError(Exception error)

@@ -16,6 +16,7 @@ namespace Telerik.BralaRio.Client.ServerClient.Duplex
         private readonly IClientTransport innerTransport;
         private readonly BlockingCollection<Tuple<string, TaskCompletionSource<object>>> unsentMessages;
         private Connection connection;
+        private string connectionData;
 
         public ResilientTransport(IClientTransport innerTransport)
         {
@@ -41,9 +42,9 @@ namespace Telerik.BralaRio.Client.ServerClient.Duplex
             this.innerTransport.Dispose();
         }
 
-        public Task<NegotiationResponse> Negotiate(IConnection connection)
+        public Task<NegotiationResponse> Negotiate(IConnection connection, string connectionData)
         {
-            return this.innerTransport.Negotiate(connection);
+            return this.innerTransport.Negotiate(connection, connectionData);
         }
 
         /// <summary>
@@ -53,6 +54,7 @@ namespace Telerik.BralaRio.Client.ServerClient.Duplex
         public Task Start(IConnection connection, string data, CancellationToken disconnectToken)
         {
             this.connection = (Connection)connection;
+            this.connectionData = data;
             this.connection.Reconnected += this.OnReconnected;
             this.connection.Closed += this.OnClosed;
 
@@ -82,7 +84,7 @@ namespace Telerik.BralaRio.Client.ServerClient.Duplex
                 try
                 {
                     var c = new ResilientConnectionWrapper(this.connection);
-                    await this.innerTransport.Send(c, item.Item1);
+                    await this.innerTransport.Send(c, item.Item1, this.connectionData);
                     item.Item2.TrySetResult(null);
                 }
                 catch (Exception ex)
@@ -93,12 +95,12 @@ namespace Telerik.BralaRio.Client.ServerClient.Duplex
             }
         }
 
-        public async Task Send(IConnection connection, string data)
+        public async Task Send(IConnection connection, string data, string connectionData)
         {
             try
             {
                 var c = new ResilientConnectionWrapper(this.connection);
-                await this.innerTransport.Send(c, data);
+                await this.innerTransport.Send(c, data, connectionData);
             }
             catch
             {
@@ -109,9 +111,9 @@ namespace Telerik.BralaRio.Client.ServerClient.Duplex
             }
         }
 
-        public void Abort(IConnection connection, TimeSpan timeout)
+        public void Abort(IConnection connection, TimeSpan timeout, string connectionData)
         {
-            this.innerTransport.Abort(connection, timeout);
+            this.innerTransport.Abort(connection, timeout, connectionData);
         }
 
         public string Name
