@@ -1,0 +1,23 @@
+namespace Telerik.BlackDragon
+{
+    using System;
+
+    /// <summary>
+    /// String comparisons used across the product.
+    /// </summary>
+    public static class StringExtensions
+    {
+        public static bool EqualsOrdinalIgnoreCase(this string value, string other)
+        {
+            return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Removes the prefix once when the value starts with it; for example "v1.2.0" with "v" gives "1.2.0".
+        /// </summary>
+        public static string TrimStart(this string value, string prefix, StringComparison comparisonType)
+        {
+            return value.StartsWith(prefix, comparisonType) ? value.Substring(prefix.Length) : value;
+        }
+    }
+}
