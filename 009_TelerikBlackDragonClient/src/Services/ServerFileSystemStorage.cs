@@ -145,7 +145,7 @@ namespace Telerik.BlackDragon.Client.Services
             // Operations are grouped into a streamed auto-batch keyed by the operation's source
             // reference.
             var result = this.ServiceContext
-                                .GetAutoBatchContext(BatchOperationType.Streamed)
+                                .GetAutoBatchContext(BatchOperationType.FileSystemModification)
                                 .GetAutoBatchContext(storageOperation.Source)
                                 .GetExecutor<IApplicationFileSystemServiceContract>()
                                 .ExecuteAsync(serviceSetup);
