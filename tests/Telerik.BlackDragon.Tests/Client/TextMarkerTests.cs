@@ -1,12 +1,38 @@
 using Telerik.BlackDragon.Client.Markers.Implementation;
 using Telerik.BlackDragon.Client.Text;
 using Telerik.BlackDragon.Client.Text.Versioning;
+using Telerik.BlackDragon.Common.IO;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Client
 {
     public class TextMarkerTests
     {
+        private class ShiftingTranslator : IVersionedSpanTranslator
+        {
+            public VersionedSpan TranslateTo(VersionedSpan versionedSpan, int version)
+            {
+                return new VersionedSpan(versionedSpan.Span.ShiftForward(new TextLocation(2, 1)), version);
+            }
+        }
+
+        [Fact]
+        public void ProviderUsesTheFileTranslatorWhileRegisteredAndTheDefaultOtherwise()
+        {
+            var provider = new VersionedSpanTranslatorProvider();
+            var file = FileSystemReference.Create(@"app\index.js");
+            var span = new VersionedSpan(new TextSpan(1, 1, 1, 4), 1);
+
+            provider.RegisterFileTranslator(file, new ShiftingTranslator());
+
+            Assert.Equal(new TextSpan(2, 1, 2, 4), provider.GetTranslator(FileSystemReference.Create(@"app\index.js")).TranslateTo(span, 2).Span);
+            Assert.Equal(span.Span, provider.GetTranslator(FileSystemReference.Create(@"app\other.js")).TranslateTo(span, 2).Span);
+
+            provider.UnregisterFileTranslator(file);
+
+            Assert.IsType<DefaultVersionedSpanTranslator>(provider.GetTranslator(file));
+        }
+
         [Fact]
         public void DefaultTranslatorRelabelsOlderSpansAndKeepsNewerOnes()
         {
