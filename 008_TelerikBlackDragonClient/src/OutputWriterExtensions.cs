@@ -1,4 +1,5 @@
 using System;
+using Telerik.BlackDragon.Client.Services;
 
 namespace Telerik.BlackDragon.Client
 {
