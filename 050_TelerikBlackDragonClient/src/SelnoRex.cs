@@ -1,0 +1,167 @@
+using System;
+using System.ComponentModel.Composition;
+using System.IO;
+using System.Runtime.InteropServices;
+using EnvDTE;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudioTools.Project;
+using Telerik.BlackDragon.Client.Bootstrapping;
+using Telerik.BlackDragon.Client.Identifiers;
+using Telerik.BlackDragon.Client.Services;
+
+namespace Telerik.BlackDragon.Client
+{
+    /// <summary>
+    /// The Visual Studio package. Initialize composes the extension's parts from the package's
+    /// folder (the package itself is composed too, so its imports start the command routing),
+    /// registers the project factories and raises Initialized. VsInitialized follows once the
+    /// shell has left its zombie state, that is when the DTE can be used.
+    /// </summary>
+    [PackageRegistration(UseManagedResourcesOnly = true)]
+    [Guid(SelnoRexIdentifiers.SelnoRexGuid)]
+    [ProvideMenuResource("Menus.ctmenu", 1)]
+    [ProvideAutoLoad(UIContextGuids80.NoSolution)]
+    [ProvideAutoLoad(UIContextGuids80.SolutionExists)]
+    [Export(typeof(ISelnoRex))]
+    [Export(typeof(IToolWindowContainer))]
+    public sealed partial class SelnoRex : CommonProjectPackage, ISelnoRex, IToolWindowContainer, IVsShellPropertyEvents
+    {
+        private PackageBootstrapper bootstrapper;
+        private uint shellPropertyEventsCookie;
+
+        public event EventHandler Initialized;
+        public event EventHandler VsInitialized;
+        public event EventHandler Disposing;
+
+        public DTE DTE
+        {
+            get { return this.GetService<DTE>(); }
+        }
+
+        /// <summary>
+        /// The folder of the package's assembly; the other parts and resources ship beside it.
+        /// </summary>
+        public string ExtensionRootFolder
+        {
+            get { return Path.GetDirectoryName(typeof(SelnoRex).Assembly.Location); }
+        }
+
+        public bool IsVsInitialized { get; private set; }
+
+        /// <summary>
+        /// Importing the command source creates the service that hands every [MenuCommand]
+        /// export to the shell.
+        /// </summary>
+        [Import]
+        internal IMenuCommandSource MenuCommandSource { get; set; }
+
+        public T GetService<T>()
+            where T : class
+        {
+            return this.GetService(typeof(T)) as T;
+        }
+
+        public TInterface GetService<TInterface, TService>()
+            where TInterface : class
+        {
+            return this.GetService(typeof(TService)) as TInterface;
+        }
+
+        public TToolWindow FindToolWindow<TToolWindow>(int id)
+            where TToolWindow : ToolWindowPane
+        {
+            return (TToolWindow)this.FindToolWindow(typeof(TToolWindow), id, true);
+        }
+
+        /// <summary>
+        /// Satisfies the imports of the window's content from the package's container.
+        /// </summary>
+        public void InitToolWindow<TToolWindow>(TToolWindow toolWindow)
+            where TToolWindow : ToolWindowPane
+        {
+            if (toolWindow.Content != null)
+            {
+                this.bootstrapper.Container.SatisfyImportsOnce(toolWindow.Content);
+            }
+        }
+
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            this.bootstrapper = new PackageBootstrapper(this);
+            this.bootstrapper.Run();
+            this.RegisterProjectFactories();
+
+            this.Initialized?.Invoke(this, EventArgs.Empty);
+
+            this.WatchVsInitialization();
+        }
+
+        /// <summary>
+        /// Creates the project factories, satisfies their imports and registers them with the
+        /// shell; the project-system files hold it.
+        /// </summary>
+        partial void RegisterProjectFactories();
+
+        /// <summary>
+        /// The shell is initialized when it is no longer a zombie. If it already is, VsInitialized
+        /// is raised at once; otherwise when the shell reports the change.
+        /// </summary>
+        private void WatchVsInitialization()
+        {
+            var shell = this.GetService<IVsShell, SVsShell>();
+            object isZombie;
+            ErrorHandler.ThrowOnFailure(shell.GetProperty((int)__VSSPROPID.VSSPROPID_Zombie, out isZombie));
+            if ((bool)isZombie)
+            {
+                ErrorHandler.ThrowOnFailure(shell.AdviseShellPropertyChanges(this, out this.shellPropertyEventsCookie));
+            }
+            else
+            {
+                this.OnVsInitialized();
+            }
+        }
+
+        public int OnShellPropertyChange(int propid, object var)
+        {
+            if (propid == (int)__VSSPROPID.VSSPROPID_Zombie && !(bool)var)
+            {
+                this.StopWatchingShell();
+                this.OnVsInitialized();
+            }
+
+            return VSConstants.S_OK;
+        }
+
+        private void OnVsInitialized()
+        {
+            this.IsVsInitialized = true;
+            this.VsInitialized?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void StopWatchingShell()
+        {
+            if (this.shellPropertyEventsCookie != 0)
+            {
+                var shell = this.GetService<IVsShell, SVsShell>();
+                shell?.UnadviseShellPropertyChanges(this.shellPropertyEventsCookie);
+                this.shellPropertyEventsCookie = 0;
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.Disposing?.Invoke(this, EventArgs.Empty);
+                this.StopWatchingShell();
+                this.bootstrapper?.Container?.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+    }
+}
