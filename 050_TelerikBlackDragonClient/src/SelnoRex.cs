@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -15,8 +16,8 @@ namespace Telerik.BlackDragon.Client
 {
     /// <summary>
     /// The Visual Studio package. Initialize composes the extension's parts from the package's
-    /// folder (the package itself is composed too, so its imports start the command routing),
-    /// registers the project factories and raises Initialized. VsInitialized follows once the
+    /// folder (the package itself is composed too, so its imports start the controllers and the
+    /// command routing), registers the project factories and raises Initialized. VsInitialized follows once the
     /// shell has left its zombie state, that is when the DTE can be used.
     /// </summary>
     [PackageRegistration(UseManagedResourcesOnly = true)]
@@ -57,17 +58,12 @@ namespace Telerik.BlackDragon.Client
         [Import]
         internal IMenuCommandSource MenuCommandSource { get; set; }
 
-        public T GetService<T>()
-            where T : class
-        {
-            return this.GetService(typeof(T)) as T;
-        }
-
-        public TInterface GetService<TInterface, TService>()
-            where TInterface : class
-        {
-            return this.GetService(typeof(TService)) as TInterface;
-        }
+        /// <summary>
+        /// Importing the controllers creates them, so each one subscribes to the package's and
+        /// the application's events before Initialized is raised.
+        /// </summary>
+        [ImportMany]
+        internal IEnumerable<IController> Controllers { get; set; }
 
         public TToolWindow FindToolWindow<TToolWindow>(int id)
             where TToolWindow : ToolWindowPane

@@ -5,7 +5,7 @@ using System.ComponentModel.Composition.Primitives;
 using System.Linq;
 
 using Telerik.BlackDragon.Client.Filtering;
-using Telerik.BlackDragon.Client.VSEnvironment;
+using static Telerik.BlackDragon.Client.VSEnvironment;
 
 namespace Telerik.BlackDragon.Client.Composition
 {
@@ -54,15 +54,15 @@ namespace Telerik.BlackDragon.Client.Composition
             // 12.
             if (VisualStudioVersion.MajorVersion == 10)
             {
-                return VisualStudioVersions.VisualStudioVersion10;
+                return VisualStudioVersions.VS10;
             }
             else if (VisualStudioVersion.MajorVersion == 11)
             {
-                return VisualStudioVersions.VisualStudioVersion11;
+                return VisualStudioVersions.VS11;
             }
             else
             {
-                return VisualStudioVersions.VisualStudioVersion12;
+                return VisualStudioVersions.VS12;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Telerik.BlackDragon.Client.Composition
             {
                 var partPackageVersion = (VisualStudioVersions)partPackageVersionIdentifier;
                 // The metadata is read as a set of version flags. A part tagged
-                // VisualStudioVersion10 | VisualStudioVersion12 is kept on 10 and 12 but dropped
+                // VS10 | VS12 is kept on 10 and 12 but dropped
                 // on 11.
                 return partPackageVersion.HasFlag(version);
             }
