@@ -1,8 +1,7 @@
-using Telerik.BlackDragon.Client.Utility;
+using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Services;
-using Telerik.BlackDragon.Client.UI.Resources;
 using Telerik.BlackDragon.Client.UI.Services;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.Win32;

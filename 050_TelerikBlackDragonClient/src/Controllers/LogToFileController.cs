@@ -3,11 +3,7 @@ using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Commands;
 using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Project;
-using Telerik.BlackDragon.Client.Modules.Configuration;
 using System.Security.Cryptography.X509Certificates;
-using Telerik.BlackDragon.ServiceModel.Next;
-using Telerik.BlackDragon.ServiceModel.Next.Authentication;
-using Telerik.BlackDragon.ServiceModel.Next.Data.Http;
 using Telerik.BlackDragon.Client.Modules.PackageManagement;
 using Telerik.BlackDragon.Client;
 

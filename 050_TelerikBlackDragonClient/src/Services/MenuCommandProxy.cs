@@ -2,7 +2,6 @@ using System;
 using Microsoft.VisualStudio.Shell;
 using Telerik.BlackDragon.Client.CommandModel;
 using Telerik.BlackDragon.Client.Commands;
-using Telerik.BlackDragon.Client.UI.Xaml;
 using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Services
@@ -116,17 +115,16 @@ namespace Telerik.BlackDragon.Client.Services
 
 		private void UpdateStatus()
 		{
-			// Other behaviors leave Enabled and Visible unchanged; Forbidden hides the command
-			// regardless of CanExecute.
+			// Hidden hides the command regardless of CanExecute.
 			switch (this.commandMetadata.VisibilityBehavior)
 			{
-				case InteractionItemVisibilityBehavior.DisableOnly:
+				case InteractionItemVisibilityBehavior.Visible:
 					base.Enabled = this.CanExecute();
 					break;
-				case InteractionItemVisibilityBehavior.Forbidden:
+				case InteractionItemVisibilityBehavior.Hidden:
 					base.Visible = false;
 					break;
-				case InteractionItemVisibilityBehavior.DisableAndHide:
+				case InteractionItemVisibilityBehavior.HideDisabled:
 					base.Visible = this.CanExecute();
 					break;
 			}

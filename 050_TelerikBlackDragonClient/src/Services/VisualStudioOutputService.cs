@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile;
-using Telerik.BlackDragon.Client.Services.Events;
 using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Services

@@ -2,10 +2,8 @@ using System;
 using System.Reflection;
 using System.Windows;
 using System.ComponentModel.Composition;
-using Telerik.BlackDragon.Client.Environment;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Services;
-using Telerik.BlackDragon.Common.Threading;
 using Telerik.Ice.Client.Configuration;
 using Telerik.BlackDragon.Client.Project;
 
