@@ -8,9 +8,13 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudioTools.Project;
+using Telerik.BlackDragon.Client.Attributes;
+using Telerik.BlackDragon.Client.Authentication.Views;
 using Telerik.BlackDragon.Client.Bootstrapping;
 using Telerik.BlackDragon.Client.Identifiers;
 using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Client.StartPage.Views;
+using Telerik.SelnoRex.DataNavigator.Views;
 
 namespace Telerik.BlackDragon.Client
 {
@@ -25,6 +29,11 @@ namespace Telerik.BlackDragon.Client
     [ProvideMenuResource("Menus.ctmenu", 1)]
     [ProvideAutoLoad(UIContextGuids80.NoSolution)]
     [ProvideAutoLoad(UIContextGuids80.SolutionExists)]
+    [ProvideToolWindow(typeof(StartPageToolWindow))]
+    [SetToolWindowDockingOptions(typeof(StartPageToolWindow))]
+    [ProvideToolWindow(typeof(PlatformNotificationsToolWindow))]
+    [ProvideToolWindow(typeof(CloudCodeDebugToolWindow))]
+    [ProvideFrameControl(SelnoRexIdentifiers.PlatformNotificationsFactoryGuid, SelnoRexIdentifiers.PlatformNotificationsFactoryName, SelnoRexIdentifiers.SelnoRexGuid, SelnoRexIdentifiers.PlatformNotificationsElementId)]
     [Export(typeof(ISelnoRex))]
     [Export(typeof(IToolWindowContainer))]
     public sealed partial class SelnoRex : CommonProjectPackage, ISelnoRex, IToolWindowContainer, IVsShellPropertyEvents
