@@ -1606,7 +1606,7 @@ namespace Telerik.Windows.Controls
             {
                 validationErrors.AddRange(idataErrorInfo.GetErrorsForProperty(propertyName));
             }
-            Telerik.Windows.Data.INotifyDataErrorInfo notifyDataErrorInfo = dataItem as Telerik.Windows.Data.INotifyDataErrorInfo;
+            System.ComponentModel.INotifyDataErrorInfo notifyDataErrorInfo = dataItem as System.ComponentModel.INotifyDataErrorInfo;
             if (notifyDataErrorInfo != null && notifyDataErrorInfo.GetErrorsForProperty(propertyName) != null)
             {
                 validationErrors.AddRange(notifyDataErrorInfo.GetErrorsForProperty(propertyName));

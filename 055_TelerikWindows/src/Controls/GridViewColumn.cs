@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Data;
 using Telerik.Windows.Data.Expressions;
 using Expression = System.Linq.Expressions.Expression;

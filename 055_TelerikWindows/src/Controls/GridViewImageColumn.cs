@@ -5,6 +5,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Telerik.Windows.Data;
+using Telerik.Windows.Controls.GridView;
 
 namespace Telerik.Windows.Controls
 {

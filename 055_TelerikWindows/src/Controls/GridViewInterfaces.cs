@@ -841,6 +841,7 @@ namespace Telerik.Windows.Controls.GridView
     using System.ComponentModel;
     using System.Windows;
     using System.Windows.Controls;
+    using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
     using System.Windows.Controls.Primitives;
     using System.Windows.Media.Animation;
     using Telerik.Windows.Controls.GridView.Helpers;

@@ -6,7 +6,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.MaskedInput;
-using Telerik.Windows.Controls.MaskedInput.Sections;
 
 namespace Telerik.Windows.Controls
 {

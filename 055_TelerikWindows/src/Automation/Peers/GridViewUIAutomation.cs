@@ -8,7 +8,6 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using Telerik.Windows.Controls.Data;
 
 namespace Telerik.Windows.Automation.Peers
 {

@@ -11,8 +11,6 @@ using System.Windows.Media;
 using Telerik.Windows.Controls.GridView.Helpers;
 using Telerik.Windows.Data;
 #if !WINDOWS_PHONE && !SILVERLIGHT
-using Telerik.Windows.Controls.Animation;
-using Telerik.Windows.Input;
 #endif
 
 namespace Telerik.Windows.Controls.GridView

@@ -4,7 +4,6 @@ namespace Telerik.Windows.Controls.GridView
     using System.Globalization;
     using System.Windows;
     using System.Windows.Data;
-    using Telerik.Windows.Controls.Filtering;
     using Telerik.Windows.Data;
 
     /// <summary>

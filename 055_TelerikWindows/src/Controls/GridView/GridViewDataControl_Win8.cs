@@ -9,14 +9,13 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls.GridView.Commands;
-using Telerik.Windows.Core;
 
 namespace Telerik.Windows.Controls.GridView
 {
     /// <summary>
     /// Represents a data control that presents the data in grid like fashion. This class allows you to move outside of its borders when Tabbing is applied on last and first cells.
     /// </summary>
-    public partial class GridViewDataControl : BaseItemsControl, IScrollingServiceCore, Telerik.Windows.Controls.IScrollingInfo, IDataControl, Telerik.Windows.Data.IWeakEventListener<System.ComponentModel.PropertyChangedEventArgs>, Telerik.Windows.Data.IWeakEventListener<Telerik.Windows.Data.DataErrorsChangedEventArgs>
+    public partial class GridViewDataControl : BaseItemsControl, IScrollingServiceCore, Telerik.Windows.Controls.IScrollingInfo, IDataControl, Telerik.Windows.Data.IWeakEventListener<System.ComponentModel.PropertyChangedEventArgs>, Telerik.Windows.Data.IWeakEventListener<System.ComponentModel.DataErrorsChangedEventArgs>
     {
         /// <summary>
         /// The static constructor runs before any static member of this type is first used, so

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Telerik.Windows.Controls.GridView.Helpers;
 using Telerik.Windows.Data;
-using Telerik.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Controls.Primitives;
 

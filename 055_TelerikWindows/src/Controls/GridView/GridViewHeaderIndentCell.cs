@@ -4,7 +4,6 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using Telerik.Windows.Automation.Peers;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Primitives;
 
 namespace Telerik.Windows.Controls.GridView
 {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Telerik.Windows.Controls.GridView.Helpers;
 using System.Windows.Input;
-using Telerik.Windows.Controls.Primitives;
 using System.Collections.Specialized;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Data;
 using Telerik.Windows.Input.Touch;
 using Telerik.Windows.Input.Touch.Arguments;

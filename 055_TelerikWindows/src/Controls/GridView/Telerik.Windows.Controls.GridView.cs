@@ -22,9 +22,7 @@ namespace Telerik.Windows.Controls.GridView
     using Telerik.Windows.Automation.Peers;
     using Telerik.Windows.Controls;
     using Telerik.Windows.Controls.GridView.Commands;
-    using Telerik.Windows.Controls.Localization;
     using Telerik.Windows.Data;
-    using Telerik.Windows.Utilities;
     using GridViewColumn = Telerik.Windows.Controls.GridViewColumn;
     #endregion
 

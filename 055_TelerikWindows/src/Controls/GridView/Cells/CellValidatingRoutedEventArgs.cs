@@ -1,4 +1,5 @@
 using Telerik.Windows;
+using System.Windows.Controls;
 
 namespace Telerik.Windows.Controls.GridView.Cells
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using Telerik.Windows.Controls.GridView.Core;
-using Telerik.Windows.Controls.GridView.Providers;
 using Telerik.Windows.Data;
 using SelectionMode = System.Windows.Controls.SelectionMode;
 
@@ -148,7 +146,7 @@ namespace Telerik.Windows.Controls.GridView.Selection
             // A Clear during a batch is committed right away in a separate batch, and then a fresh
             // empty batch is opened so the caller's EndSelection still has one to close.
             if (ChangeInProgress &&
-                e.ChangeType == NotifyCellInfoCollectionChangedAction.Clear)
+                e.ChangeType == CellInfoCollectionChangeType.Critical)
             {
                 InteruptCurrentChangeAndCommitCriticalChange(e);
             }

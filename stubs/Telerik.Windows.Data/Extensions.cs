@@ -1,0 +1,421 @@
+// Stand-in for the data core's extension methods (Telerik.Windows.Data): facts about types, conversions,
+// property infos, queries and sequences that the control parts call.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Dynamic;
+using System.Globalization;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Data;
+using Expression = System.Linq.Expressions.Expression;
+
+namespace Telerik.Windows.Data
+{
+    /// <summary>Facts about types.</summary>
+    public static class TypeExtensions
+    {
+        private static readonly Type[] NumericTypes =
+        {
+            typeof(byte), typeof(sbyte), typeof(short), typeof(ushort), typeof(int), typeof(uint),
+            typeof(long), typeof(ulong), typeof(float), typeof(double), typeof(decimal),
+        };
+
+        /// <summary>True when a value of the type can be used where the other type is expected.</summary>
+        public static bool IsCompatibleWith(this Type source, Type target)
+        {
+            if (source == null || target == null)
+            {
+                return false;
+            }
+
+            if (target.IsAssignableFrom(source))
+            {
+                return true;
+            }
+
+            var sourceCore = source.GetNonNullableType();
+            var targetCore = target.GetNonNullableType();
+            return sourceCore == targetCore && (!source.IsValueType || target.IsNullableType() || !source.IsNullableType());
+        }
+
+        public static bool IsNullableType(this Type type)
+        {
+            return type != null && Nullable.GetUnderlyingType(type) != null;
+        }
+
+        public static Type GetNonNullableType(this Type type)
+        {
+            return type == null ? null : (Nullable.GetUnderlyingType(type) ?? type);
+        }
+
+        public static bool IsNumericType(this Type type)
+        {
+            return type != null && NumericTypes.Contains(type.GetNonNullableType());
+        }
+
+        /// <summary>True for dynamic objects and types that describe their own properties.</summary>
+        public static bool IsDynamic(this Type type)
+        {
+            return type != null && (type == typeof(object) || type.IsDynamicMetaObjectProvider() || typeof(ICustomTypeDescriptor).IsAssignableFrom(type));
+        }
+
+        public static bool IsDynamicMetaObjectProvider(this Type type)
+        {
+            return type != null && typeof(IDynamicMetaObjectProvider).IsAssignableFrom(type);
+        }
+
+        /// <summary>The default value of the type (null for reference types).</summary>
+        public static object DefaultValue(this Type type)
+        {
+            return type != null && type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+        }
+
+        /// <summary>True when values of the type can be ordered.</summary>
+        public static bool CanSort(this Type type)
+        {
+            var core = type.GetNonNullableType();
+            return core != null && (typeof(IComparable).IsAssignableFrom(core) || core.IsDynamic());
+        }
+
+        /// <summary>True when values of the type can be compared by a filter.</summary>
+        public static bool CanFilter(this Type type)
+        {
+            var core = type.GetNonNullableType();
+            return core != null && (core.IsPrimitive || core.IsEnum || core == typeof(string) || core == typeof(decimal) || core == typeof(DateTime)
+                || core == typeof(TimeSpan) || core == typeof(Guid) || typeof(IComparable).IsAssignableFrom(core) || core.IsDynamic());
+        }
+
+        /// <summary>The filter operators that make sense for values of the type.</summary>
+        public static IEnumerable<FilterOperator> ApplicableFilterOperators(this Type type)
+        {
+            var core = type.GetNonNullableType();
+            var operators = new List<FilterOperator> { FilterOperator.IsEqualTo, FilterOperator.IsNotEqualTo };
+            if (core == typeof(string))
+            {
+                operators.AddRange(new[]
+                {
+                    FilterOperator.StartsWith, FilterOperator.Contains, FilterOperator.DoesNotContain, FilterOperator.EndsWith,
+                    FilterOperator.IsContainedIn, FilterOperator.IsNotContainedIn, FilterOperator.IsEmpty, FilterOperator.IsNotEmpty,
+                });
+            }
+
+            if (core != typeof(bool) && core != null && (core == typeof(string) || typeof(IComparable).IsAssignableFrom(core)))
+            {
+                operators.AddRange(new[] { FilterOperator.IsLessThan, FilterOperator.IsLessThanOrEqualTo, FilterOperator.IsGreaterThanOrEqualTo, FilterOperator.IsGreaterThan });
+            }
+
+            if (type != null && (!type.IsValueType || type.IsNullableType()))
+            {
+                operators.AddRange(new[] { FilterOperator.IsNull, FilterOperator.IsNotNull });
+            }
+
+            return operators;
+        }
+
+        /// <summary>Converts the value to the type; false when it can't.</summary>
+        public static bool TryConvert(this object value, Type type, out object result)
+        {
+            result = null;
+            if (type == null)
+            {
+                return false;
+            }
+
+            if (value == null)
+            {
+                result = type.DefaultValue();
+                return !type.IsValueType || type.IsNullableType();
+            }
+
+            if (type.IsInstanceOfType(value))
+            {
+                result = value;
+                return true;
+            }
+
+            var core = type.GetNonNullableType();
+            try
+            {
+                if (core.IsEnum)
+                {
+                    result = Enum.Parse(core, value.ToString(), true);
+                    return true;
+                }
+
+                var converter = TypeDescriptor.GetConverter(core);
+                if (converter.CanConvertFrom(value.GetType()))
+                {
+                    result = converter.ConvertFrom(null, CultureInfo.CurrentCulture, value);
+                    return true;
+                }
+
+                result = System.Convert.ChangeType(value, core, CultureInfo.CurrentCulture);
+                return true;
+            }
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                result = null;
+                return false;
+            }
+        }
+
+        /// <summary>True when the text is a dotted path of identifiers (indexers allowed).</summary>
+        public static bool IsPropertyPathValid(this string path)
+        {
+            if (string.IsNullOrWhiteSpace(path))
+            {
+                return false;
+            }
+
+            foreach (var part in path.Split('.'))
+            {
+                var name = part.Trim();
+                if (name.Length == 0)
+                {
+                    return false;
+                }
+
+                if (name.StartsWith("[", StringComparison.Ordinal) && name.EndsWith("]", StringComparison.Ordinal))
+                {
+                    continue;
+                }
+
+                if (!(char.IsLetter(name[0]) || name[0] == '_') || !name.All(c => char.IsLetterOrDigit(c) || c == '_'))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+    }
+
+    /// <summary>Facts about the properties of an item type.</summary>
+    public static class ItemPropertyInfoExtensions
+    {
+        public static Type Type(this ItemPropertyInfo info)
+        {
+            return info.PropertyType;
+        }
+
+        public static T GetAttribute<T>(this ItemPropertyInfo info) where T : Attribute
+        {
+            return info.GetAttributes<T>().FirstOrDefault();
+        }
+
+        public static IEnumerable<T> GetAttributes<T>(this ItemPropertyInfo info) where T : Attribute
+        {
+            var descriptor = info.Descriptor as PropertyDescriptor;
+            if (descriptor != null)
+            {
+                return descriptor.Attributes.OfType<T>();
+            }
+
+            var property = info.Descriptor as PropertyInfo;
+            return property != null ? property.GetCustomAttributes(typeof(T), true).OfType<T>() : Enumerable.Empty<T>();
+        }
+
+        /// <summary>The display name: from a Display or DisplayName attribute, else the property name.</summary>
+        public static string DisplayName(this ItemPropertyInfo info)
+        {
+            var display = info.GetAttribute<DisplayAttribute>();
+            if (display != null && display.GetName() != null)
+            {
+                return display.GetName();
+            }
+
+            var displayName = info.GetAttribute<DisplayNameAttribute>();
+            return displayName != null && !string.IsNullOrEmpty(displayName.DisplayName) ? displayName.DisplayName : info.Name;
+        }
+
+        public static bool IsReadOnly(this ItemPropertyInfo info)
+        {
+            var descriptor = info.Descriptor as PropertyDescriptor;
+            if (descriptor != null && descriptor.IsReadOnly)
+            {
+                return true;
+            }
+
+            var property = info.Descriptor as PropertyInfo;
+            if (property != null && !property.CanWrite)
+            {
+                return true;
+            }
+
+            var readOnly = info.GetAttribute<ReadOnlyAttribute>();
+            var editable = info.GetAttribute<EditableAttribute>();
+            return (readOnly != null && readOnly.IsReadOnly) || (editable != null && !editable.AllowEdit);
+        }
+
+        /// <summary>True when the property can be edited (for a new item, an Editable attribute's AllowInitialValue counts).</summary>
+        public static bool IsEditable(this ItemPropertyInfo info, bool isNewItem)
+        {
+            var editable = info.GetAttribute<EditableAttribute>();
+            if (isNewItem && editable != null && editable.AllowInitialValue)
+            {
+                return true;
+            }
+
+            return !info.IsReadOnly();
+        }
+
+        /// <summary>True for properties of simple types (no nested objects to edit).</summary>
+        public static bool IsPropertySimple(this ItemPropertyInfo info)
+        {
+            var type = info.PropertyType.GetNonNullableType();
+            return type != null && (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid));
+        }
+
+        /// <summary>The format of a DisplayFormat attribute, or null.</summary>
+        public static string DataFormatString(this ItemPropertyInfo info)
+        {
+            var format = info.GetAttribute<DisplayFormatAttribute>();
+            return format != null ? format.DataFormatString : null;
+        }
+
+        public static object GetValue(this ItemPropertyInfo info, object item)
+        {
+            var descriptor = info.Descriptor as PropertyDescriptor;
+            if (descriptor != null)
+            {
+                return descriptor.GetValue(item);
+            }
+
+            var property = info.Descriptor as PropertyInfo;
+            return property != null ? property.GetValue(item, null) : ObjectDataBinder.GetValue(item, info.Name);
+        }
+
+        public static void SetValue(this ItemPropertyInfo info, object item, object value)
+        {
+            var descriptor = info.Descriptor as PropertyDescriptor;
+            if (descriptor != null)
+            {
+                descriptor.SetValue(item, value);
+                return;
+            }
+
+            var property = info.Descriptor as PropertyInfo;
+            if (property != null)
+            {
+                property.SetValue(item, value, null);
+            }
+            else
+            {
+                ObjectDataBinder.SetValue(item, info.Name, value);
+            }
+        }
+    }
+
+    /// <summary>Finds the properties of item types.</summary>
+    public static class ItemPropertyInfoHelper
+    {
+        /// <summary>The property at the path on the type, or null.</summary>
+        public static ItemPropertyInfo GetItemProperty(string propertyPath, Type itemType)
+        {
+            if (string.IsNullOrEmpty(propertyPath) || itemType == null)
+            {
+                return null;
+            }
+
+            Type type = itemType;
+            PropertyDescriptor descriptor = null;
+            foreach (var part in propertyPath.Split('.'))
+            {
+                descriptor = TypeDescriptor.GetProperties(type).Find(part.Trim(), false);
+                if (descriptor == null)
+                {
+                    return null;
+                }
+
+                type = descriptor.PropertyType;
+            }
+
+            return new ItemPropertyInfo(propertyPath, descriptor.PropertyType, descriptor);
+        }
+
+        /// <summary>For strings and primitives there are no columns of properties: the item itself is the one value.</summary>
+        public static IEnumerable<ItemPropertyInfo> GetPropertyDescriptorsForStringOrPrimitiveElementType(Type itemType)
+        {
+            return new[] { new ItemPropertyInfo(string.Empty, itemType, null) };
+        }
+    }
+
+    /// <summary>Queries over sequences whose element type is known only at run time.</summary>
+    public static class QueryableExtensions
+    {
+        public static IList ToIList(this IQueryable source)
+        {
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(source.ElementType));
+            foreach (var item in source)
+            {
+                list.Add(item);
+            }
+
+            return list;
+        }
+
+        public static IQueryable Take(this IQueryable source, int count)
+        {
+            return source.Provider.CreateQuery(Expression.Call(typeof(Queryable), "Take", new[] { source.ElementType }, source.Expression, Expression.Constant(count)));
+        }
+
+        /// <summary>The distinct values of the selector over the source.</summary>
+        public static IQueryable SelectDistinct(this IQueryable source, LambdaExpression selector)
+        {
+            var select = Expression.Call(typeof(Queryable), "Select", new[] { source.ElementType, selector.Body.Type }, source.Expression, Expression.Quote(selector));
+            var distinct = Expression.Call(typeof(Queryable), "Distinct", new[] { selector.Body.Type }, select);
+            return source.Provider.CreateQuery(distinct);
+        }
+
+        /// <summary>The distinct values of a member path over the source, typed as memberType.</summary>
+        public static IQueryable SelectDistinct(this IQueryable source, Type memberType, string memberPath)
+        {
+            var parameter = Expression.Parameter(source.ElementType, "item");
+            var body = Telerik.Windows.Data.Expressions.MemberAccessExpressionBuilderBase.MemberAccess(parameter, memberPath, memberType, new Telerik.Windows.Data.Expressions.ExpressionBuilderOptions());
+            return source.SelectDistinct(Expression.Lambda(body, parameter));
+        }
+
+        /// <summary>True for the in-memory LINQ provider.</summary>
+        public static bool IsLinqToObjectsProvider(this IQueryProvider provider)
+        {
+            return provider != null && provider.GetType().FullName.StartsWith("System.Linq.EnumerableQuery", StringComparison.Ordinal);
+        }
+    }
+
+    /// <summary>Sequence helpers.</summary>
+    public static class EnumerableExtensions
+    {
+        public static int Count(this IEnumerable source)
+        {
+            var collection = source as ICollection;
+            return collection != null ? collection.Count : source.Cast<object>().Count();
+        }
+
+        public static bool IsNotEmpty<T>(this IEnumerable<T> source)
+        {
+            return source != null && source.Any();
+        }
+
+        /// <summary>The items and, depth first, all their descendants.</summary>
+        public static IEnumerable<T> SelectRecursive<T>(this IEnumerable<T> source, Func<T, IEnumerable<T>> children)
+        {
+            foreach (var item in source)
+            {
+                yield return item;
+                var inner = children(item);
+                if (inner != null)
+                {
+                    foreach (var descendant in inner.SelectRecursive(children))
+                    {
+                        yield return descendant;
+                    }
+                }
+            }
+        }
+    }
+}
