@@ -331,6 +331,16 @@ namespace Telerik.Windows.Controls
             return AreClose(size1.Width, size2.Width) && AreClose(size1.Height, size2.Height);
         }
 
+        public static bool AreClose(Vector vector1, Vector vector2)
+        {
+            return AreClose(vector1.X, vector2.X) && AreClose(vector1.Y, vector2.Y);
+        }
+
+        public static bool AreClose(Rect rect1, Rect rect2)
+        {
+            return AreClose(rect1.X, rect2.X) && AreClose(rect1.Y, rect2.Y) && AreClose(rect1.Width, rect2.Width) && AreClose(rect1.Height, rect2.Height);
+        }
+
         public static bool AreClose(Point point1, Point point2)
         {
             return AreClose(point1.X, point2.X) && AreClose(point1.Y, point2.Y);
@@ -637,7 +647,7 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        protected void RaisePropertyChanged(string propertyName)
+        public void RaisePropertyChanged(string propertyName)
         {
             this.OnPropertyChanged(propertyName);
         }
@@ -680,5 +690,17 @@ namespace Telerik.Windows.Controls
         CommitEdit,
         CancelEdit,
         None,
+    }
+}
+
+namespace Telerik.Windows.Media
+{
+    /// <summary>Shared frozen brushes.</summary>
+    public static class Brushes
+    {
+        public static System.Windows.Media.Brush Transparent
+        {
+            get { return System.Windows.Media.Brushes.Transparent; }
+        }
     }
 }

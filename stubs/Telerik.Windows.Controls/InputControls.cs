@@ -375,6 +375,7 @@ namespace Telerik.Windows.Controls.MaskedInput
         DateTime,
         Currency,
         Text,
+        DefaultMaskType,
         DateTimeMask = DateTime,
     }
 
@@ -642,6 +643,19 @@ namespace Telerik.Windows.Controls.Filtering.Editors
 
         /// <summary>Gets or sets the automation id given to the editor when it was first made.</summary>
         public string CachedAutomationId { get; set; }
+    }
+
+    /// <summary>Automation of a watermark text box.</summary>
+    public class RadWatermarkTextBoxAutomationPeer : TextBoxAutomationPeer
+    {
+        public RadWatermarkTextBoxAutomationPeer(RadWatermarkTextBox owner) : base(owner)
+        {
+        }
+
+        protected override string GetClassNameCore()
+        {
+            return this.Owner.GetType().Name;
+        }
     }
 
     /// <summary>Automation of a string filter editor.</summary>

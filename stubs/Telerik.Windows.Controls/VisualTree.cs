@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
@@ -86,6 +87,63 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        /// <summary>Visual descendants of the type, not looking inside elements of the stop type.</summary>
+        public static IEnumerable<T> ChildrenOfType<T>(this DependencyObject element, Type stopAt) where T : DependencyObject
+        {
+            var queue = new Queue<DependencyObject>();
+            queue.Enqueue(element);
+            while (queue.Count > 0)
+            {
+                var current = queue.Dequeue();
+                int count = current is Visual ? VisualTreeHelper.GetChildrenCount(current) : 0;
+                for (int i = 0; i < count; i++)
+                {
+                    var child = VisualTreeHelper.GetChild(current, i);
+                    if (child is T)
+                    {
+                        yield return (T)child;
+                    }
+
+                    if (stopAt == null || !stopAt.IsInstanceOfType(child))
+                    {
+                        queue.Enqueue(child);
+                    }
+                }
+            }
+        }
+
+        /// <summary>The ancestors of the type, nearest first.</summary>
+        public static IEnumerable<T> GetAncestors<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.GetParents().OfType<T>();
+        }
+
+        /// <summary>The bindings of the element (and, when asked, its descendants) whose data is the given data context or item.</summary>
+        public static List<BindingExpression> GetBindingExpressionFromSingleElement(this FrameworkElement element, object dataContext, object dataItem, bool includeDescendants)
+        {
+            var result = new List<BindingExpression>();
+            var elements = new List<DependencyObject> { element };
+            if (includeDescendants)
+            {
+                elements.AddRange(element.GetChildren());
+            }
+
+            foreach (var current in elements)
+            {
+                var enumerator = current.GetLocalValueEnumerator();
+                while (enumerator.MoveNext())
+                {
+                    var expression = BindingOperations.GetBindingExpression(current, enumerator.Current.Property);
+                    if (expression != null && (expression.DataItem == dataContext || expression.DataItem == dataItem))
+                    {
+                        result.Add(expression);
+                    }
+                }
+            }
+
+            return result;
+        }
+
         /// <summary>The descendant with the name, or null.</summary>
         public static FrameworkElement GetChildByName(this DependencyObject element, string name)
         {
@@ -157,9 +215,10 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>Removes the validation error template of the element (it shows errors its own way).</summary>
-        public static void RemoveErrorTemplate(this FrameworkElement element)
+        public static T RemoveErrorTemplate<T>(this T element) where T : FrameworkElement
         {
             Validation.SetErrorTemplate(element, null);
+            return element;
         }
     }
 }

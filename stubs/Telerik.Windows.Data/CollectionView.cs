@@ -17,7 +17,7 @@ namespace Telerik.Windows.Data
     /// <summary>A view with filter and sort descriptors.</summary>
     public interface IQueryableCollectionView : ICollectionView
     {
-        FilterDescriptorCollection FilterDescriptors { get; }
+        CompositeFilterDescriptorCollection FilterDescriptors { get; }
 
         SortDescriptorCollection SortDescriptors { get; }
 
@@ -33,7 +33,7 @@ namespace Telerik.Windows.Data
     /// <summary>A view over a sequence: filtered, sorted and grouped by its descriptors.</summary>
     public class QueryableCollectionView : IQueryableCollectionView, IEditableCollectionView, IList, INotifyPropertyChanged
     {
-        private readonly FilterDescriptorCollection filterDescriptors = new FilterDescriptorCollection();
+        private readonly CompositeFilterDescriptorCollection filterDescriptors = new CompositeFilterDescriptorCollection();
         private readonly SortDescriptorCollection sortDescriptors = new SortDescriptorCollection();
         private readonly GroupDescriptorCollection groupDescriptors = new GroupDescriptorCollection();
         private readonly ObservableCollection<object> groups = new ObservableCollection<object>();
@@ -90,9 +90,19 @@ namespace Telerik.Windows.Data
         /// <summary>Gets the type of the items.</summary>
         public Type ItemType { get; private set; }
 
-        public FilterDescriptorCollection FilterDescriptors
+        public CompositeFilterDescriptorCollection FilterDescriptors
         {
             get { return this.filterDescriptors; }
+        }
+
+        /// <summary>Gets the source as a query.</summary>
+        public IQueryable QueryableSourceCollection
+        {
+            get
+            {
+                var queryable = this.sourceCollection as IQueryable;
+                return queryable ?? System.Linq.Queryable.AsQueryable(this.sourceCollection.Cast<object>().ToList());
+            }
         }
 
         public SortDescriptorCollection SortDescriptors
@@ -545,7 +555,8 @@ namespace Telerik.Windows.Data
         {
             var predicates = this.filterDescriptors.Select(this.CompileFilter).ToList();
             var filter = this.Filter;
-            return items.Where(item => predicates.All(p => p(item)) && (filter == null || filter(item)));
+            bool any = this.filterDescriptors.LogicalOperator == FilterCompositionLogicalOperator.Or;
+            return items.Where(item => (predicates.Count == 0 || (any ? predicates.Any(p => p(item)) : predicates.All(p => p(item)))) && (filter == null || filter(item)));
         }
 
         /// <summary>The items sorted by the group keys (outermost first), then by the sort descriptors.</summary>

@@ -339,6 +339,34 @@ namespace Telerik.Windows.Data
         }
     }
 
+    /// <summary>Keys of keyed collections.</summary>
+    public static class KeyedCollection
+    {
+        /// <summary>The key that stands for a null value (a dictionary key can't be null).</summary>
+        public static readonly object NullValue = new object();
+    }
+
+    /// <summary>Read-only copies and sort descriptions.</summary>
+    public static class CollectionConversions
+    {
+        public static ReadOnlyCollection<T> ToReadOnlyCollection<T>(this IEnumerable<T> source)
+        {
+            return new ReadOnlyCollection<T>(source.ToList());
+        }
+
+        /// <summary>The sort descriptor of a sort description.</summary>
+        public static SortDescriptor AsSortDescriptor(this SortDescription description)
+        {
+            return new SortDescriptor { Member = description.PropertyName, SortDirection = description.Direction };
+        }
+
+        /// <summary>The member access of the binding's path, compiled to take and give objects.</summary>
+        public static Func<object, object> CreateMemberAccessFunc(this System.Windows.Data.Binding binding, Type itemType, Type memberType)
+        {
+            return BindingToExpressionHelper.CreateUntypedMemberAccessFunc(BindingToExpressionHelper.CreateDynamicMemberAccessLambdaExpression(binding, itemType, memberType));
+        }
+    }
+
     /// <summary>Comparisons of sequences.</summary>
     public static class CollectionHelper
     {
@@ -358,6 +386,30 @@ namespace Telerik.Windows.Data
                 {
                     return false;
                 }
+            }
+
+            return true;
+        }
+
+        /// <summary>True when both hold the same items (by the comparison), in any order.</summary>
+        public static bool AreEquivalent<T>(IEnumerable<T> first, IEnumerable<T> second, Func<T, T, bool> areEqual)
+        {
+            var a = (first ?? Enumerable.Empty<T>()).ToList();
+            var b = (second ?? Enumerable.Empty<T>()).ToList();
+            if (a.Count != b.Count)
+            {
+                return false;
+            }
+
+            foreach (var item in a)
+            {
+                int index = b.FindIndex(other => areEqual(item, other));
+                if (index < 0)
+                {
+                    return false;
+                }
+
+                b.RemoveAt(index);
             }
 
             return true;
@@ -509,12 +561,13 @@ namespace Telerik.Windows.Data
     /// <summary>Validation errors of the error interfaces.</summary>
     public static class DataErrorInfoExtensions
     {
-        public static IEnumerable GetErrorsForProperty(this INotifyDataErrorInfo source, string propertyName)
+        public static IEnumerable<string> GetErrorsForProperty(this INotifyDataErrorInfo source, string propertyName)
         {
-            return source.GetErrors(propertyName);
+            var errors = source.GetErrors(propertyName);
+            return errors == null ? null : errors.Cast<object>().Where(e => e != null).Select(e => e.ToString()).ToList();
         }
 
-        public static IEnumerable GetErrorsForProperty(this IDataErrorInfo source, string propertyName)
+        public static IEnumerable<string> GetErrorsForProperty(this IDataErrorInfo source, string propertyName)
         {
             var error = string.IsNullOrEmpty(propertyName) ? source.Error : source[propertyName];
             return string.IsNullOrEmpty(error) ? null : new[] { error };

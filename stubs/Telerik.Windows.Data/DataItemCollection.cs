@@ -57,7 +57,7 @@ namespace Telerik.Windows.Data
             get { return this.view.ItemType; }
         }
 
-        public FilterDescriptorCollection FilterDescriptors
+        public CompositeFilterDescriptorCollection FilterDescriptors
         {
             get { return this.view.FilterDescriptors; }
         }
@@ -87,10 +87,8 @@ namespace Telerik.Windows.Data
             get { return this.view.IsLoading; }
         }
 
-        public bool IsAsynchronous
-        {
-            get { return this.view.IsAsynchronous; }
-        }
+        /// <summary>Gets or sets a value indicating whether loading was asked to run in the background (views here load at once).</summary>
+        public bool IsAsynchronous { get; set; }
 
         public int Count
         {
@@ -119,7 +117,7 @@ namespace Telerik.Windows.Data
         }
 
         /// <summary>True when the source is already a view that the control should use as it is.</summary>
-        public static bool ShouldWorkDirectlyWithSource(IEnumerable source)
+        public static bool ShouldWorkDirectlyWithSource(object source)
         {
             return source is QueryableCollectionView;
         }
@@ -130,6 +128,35 @@ namespace Telerik.Windows.Data
             this.itemsSource = source;
             var sourceView = source as QueryableCollectionView;
             this.SetView(sourceView ?? new QueryableCollectionView(source ?? this.ownItems));
+        }
+
+        /// <summary>Shows the items of the source, typed as the item type.</summary>
+        public void SetItemsSource(IEnumerable source, Type itemType)
+        {
+            this.itemsSource = source;
+            var sourceView = source as QueryableCollectionView;
+            this.SetView(sourceView ?? new QueryableCollectionView(source ?? this.ownItems, itemType));
+        }
+
+        private IDisposable deferral;
+
+        /// <summary>Holds back the view's updates until ResumeNotifications.</summary>
+        public void SuspendNotifications()
+        {
+            if (this.deferral == null)
+            {
+                this.deferral = this.view.DeferRefresh();
+            }
+        }
+
+        public void ResumeNotifications()
+        {
+            if (this.deferral != null)
+            {
+                var pending = this.deferral;
+                this.deferral = null;
+                pending.Dispose();
+            }
         }
 
         /// <summary>Goes back to the control's own items.</summary>
@@ -455,11 +482,6 @@ namespace Telerik.Windows.Data
                 this.view.CurrentChanged -= this.OnViewCurrentChanged;
                 this.view.CurrentChanging -= this.OnViewCurrentChanging;
                 this.view.PropertyChanged -= this.OnViewPropertyChanged;
-                var hierarchical = this.view as HierarchicalCollectionView;
-                if (hierarchical != null)
-                {
-                    hierarchical.GroupCollectionChanged -= this.OnViewGroupCollectionChanged;
-                }
             }
 
             this.view = newView;
@@ -467,11 +489,6 @@ namespace Telerik.Windows.Data
             this.view.CurrentChanged += this.OnViewCurrentChanged;
             this.view.CurrentChanging += this.OnViewCurrentChanging;
             this.view.PropertyChanged += this.OnViewPropertyChanged;
-            var newHierarchical = this.view as HierarchicalCollectionView;
-            if (newHierarchical != null)
-            {
-                newHierarchical.GroupCollectionChanged += this.OnViewGroupCollectionChanged;
-            }
 
             this.OnViewCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             this.OnViewPropertyChanged(this, new PropertyChangedEventArgs("CollectionView"));
@@ -513,10 +530,6 @@ namespace Telerik.Windows.Data
             }
         }
 
-        private void OnViewGroupCollectionChanged(object sender, NotifyGroupCollectionChangedEventArgs e)
-        {
-            this.OnGroupCollectionChanged(e);
-        }
     }
 
     /// <summary>How the children of an item are found in hierarchical data.</summary>
@@ -595,9 +608,6 @@ namespace Telerik.Windows.Data
             }
         }
 
-        /// <summary>Raised when an item is expanded or collapsed.</summary>
-        public event EventHandler<NotifyGroupCollectionChangedEventArgs> GroupCollectionChanged;
-
         public bool AutoLoadHierarchy { get; private set; }
 
         public RadObservableCollection<HierarchyDescriptor> HierarchyDescriptors
@@ -621,7 +631,6 @@ namespace Telerik.Windows.Data
             if (item != null && this.expanded.Add(item))
             {
                 this.Refresh();
-                this.RaiseGroupChanged(NotifyGroupCollectionChangedAction.ItemExpanded, item);
             }
         }
 
@@ -630,7 +639,6 @@ namespace Telerik.Windows.Data
             if (item != null && this.expanded.Remove(item))
             {
                 this.Refresh();
-                this.RaiseGroupChanged(NotifyGroupCollectionChangedAction.ItemCollapsed, item);
             }
         }
 
@@ -724,15 +732,6 @@ namespace Telerik.Windows.Data
             }
 
             return new object[0];
-        }
-
-        private void RaiseGroupChanged(NotifyGroupCollectionChangedAction action, object item)
-        {
-            var handler = this.GroupCollectionChanged;
-            if (handler != null)
-            {
-                handler(this, new NotifyGroupCollectionChangedEventArgs(action, item));
-            }
         }
     }
 }

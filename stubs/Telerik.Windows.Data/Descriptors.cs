@@ -307,9 +307,10 @@ namespace Telerik.Windows.Data
     {
     }
 
-    /// <summary>Composite filters.</summary>
-    public class CompositeFilterDescriptorCollection : ObservableItemCollection<CompositeFilterDescriptor>
+    /// <summary>The filters of a view, combined with a logical operator (And by default).</summary>
+    public class CompositeFilterDescriptorCollection : FilterDescriptorCollection
     {
+        public FilterCompositionLogicalOperator LogicalOperator { get; set; }
     }
 
     /// <summary>Base of the sort descriptors.</summary>
@@ -329,7 +330,11 @@ namespace Telerik.Windows.Data
             return this.CreateSortKeyExpression(parameterExpression);
         }
 
-        protected abstract Expression CreateSortKeyExpression(ParameterExpression parameterExpression);
+        /// <summary>The sort key of an item: by default the item itself.</summary>
+        protected virtual Expression CreateSortKeyExpression(ParameterExpression parameterExpression)
+        {
+            return parameterExpression;
+        }
 
         internal virtual SortDescription? ToSortDescription()
         {
@@ -670,6 +675,16 @@ namespace Telerik.Windows.Data
             var value = evaluator.GetValue(BindingEvaluator.ValueProperty);
             BindingOperations.ClearBinding(evaluator, BindingEvaluator.ValueProperty);
             return value;
+        }
+
+        /// <summary>Sets the value at the binding's path on the item.</summary>
+        public static void SetValue(object item, BindingBase binding, object value)
+        {
+            var single = binding as Binding;
+            if (single != null && single.Path != null)
+            {
+                SetValue(item, single.Path.Path, value);
+            }
         }
 
         public static void SetValue(object item, string propertyPath, object value)

@@ -235,10 +235,10 @@ namespace Telerik.Windows.Data.Expressions
     /// <summary>Compiled predicates of a lambda, cached per item type.</summary>
     public class FuncCache<TResult>
     {
-        private readonly LambdaExpression expression;
+        private readonly Expression expression;
         private readonly Dictionary<Type, Delegate> cache = new Dictionary<Type, Delegate>();
 
-        public FuncCache(LambdaExpression expression)
+        public FuncCache(Expression expression)
         {
             this.expression = expression;
         }
@@ -249,7 +249,12 @@ namespace Telerik.Windows.Data.Expressions
             if (!this.cache.TryGetValue(itemType, out compiled))
             {
                 var parameter = System.Linq.Expressions.Expression.Parameter(typeof(object), "item");
-                var body = ParameterRewriter.Rewrite(this.expression, parameter);
+                var node = this.expression as NodeExpression;
+                var lambda = node != null ? node.ToLambda(itemType, null) : this.expression;
+                var typed = System.Linq.Expressions.Expression.Parameter(itemType, "typed");
+                var body = (Expression)System.Linq.Expressions.Expression.Invoke(
+                    System.Linq.Expressions.Expression.Lambda(ParameterRewriter.Rewrite(lambda, typed), typed),
+                    System.Linq.Expressions.Expression.Convert(parameter, itemType));
                 if (body.Type != typeof(TResult))
                 {
                     body = System.Linq.Expressions.Expression.Convert(body, typeof(TResult));

@@ -82,6 +82,18 @@ namespace Telerik.Windows.Data
             return core != null && (typeof(IComparable).IsAssignableFrom(core) || core.IsDynamic());
         }
 
+        /// <summary>True when items can be grouped by values of the type (values that compare equal).</summary>
+        public static bool CanGroup(this Type type)
+        {
+            return type != null;
+        }
+
+        /// <summary>True for primitive types and other value types (structs, enums).</summary>
+        public static bool IsPrimitiveOrValueType(this Type type)
+        {
+            return type != null && (type.IsPrimitive || type.IsValueType);
+        }
+
         /// <summary>True when values of the type can be compared by a filter.</summary>
         public static bool CanFilter(this Type type)
         {
@@ -380,6 +392,37 @@ namespace Telerik.Windows.Data
             return source.SelectDistinct(Expression.Lambda(body, parameter));
         }
 
+        /// <summary>The items in their natural order.</summary>
+        public static IQueryable Ordered(this IQueryable source)
+        {
+            var item = Expression.Parameter(source.ElementType, "item");
+            return source.OrderBy(Expression.Lambda(item, item));
+        }
+
+        public static IQueryable OrderBy(this IQueryable source, LambdaExpression keySelector)
+        {
+            return source.Provider.CreateQuery(Expression.Call(typeof(Queryable), "OrderBy", new[] { source.ElementType, keySelector.Body.Type }, source.Expression, Expression.Quote(keySelector)));
+        }
+
+        public static IQueryable Where(this IQueryable source, LambdaExpression predicate)
+        {
+            return source.Provider.CreateQuery(Expression.Call(typeof(Queryable), "Where", new[] { source.ElementType }, source.Expression, Expression.Quote(predicate)));
+        }
+
+        /// <summary>The items that pass every filter.</summary>
+        public static IQueryable Where(this IQueryable source, IEnumerable<IFilterDescriptor> filters)
+        {
+            var item = Expression.Parameter(source.ElementType, "item");
+            Expression body = null;
+            foreach (var filter in filters)
+            {
+                var part = filter.CreateFilterExpression(item);
+                body = body == null ? part : Expression.AndAlso(body, part);
+            }
+
+            return body == null ? source : source.Where(Expression.Lambda(body, item));
+        }
+
         /// <summary>True for the in-memory LINQ provider.</summary>
         public static bool IsLinqToObjectsProvider(this IQueryProvider provider)
         {
@@ -394,6 +437,23 @@ namespace Telerik.Windows.Data
         {
             var collection = source as ICollection;
             return collection != null ? collection.Count : source.Cast<object>().Count();
+        }
+
+        /// <summary>The position of the item in the sequence, or -1.</summary>
+        public static int IndexOf(IEnumerable source, object item)
+        {
+            int index = 0;
+            foreach (var current in source)
+            {
+                if (object.Equals(current, item))
+                {
+                    return index;
+                }
+
+                index++;
+            }
+
+            return -1;
         }
 
         public static bool IsNotEmpty<T>(this IEnumerable<T> source)

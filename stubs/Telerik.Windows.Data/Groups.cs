@@ -40,7 +40,7 @@ namespace Telerik.Windows.Data
     public class QueryableCollectionViewGroup : IGroup
     {
         private readonly List<object> items = new List<object>();
-        private readonly List<IGroup> subgroups = new List<IGroup>();
+        private readonly List<QueryableCollectionViewGroup> subgroups = new List<QueryableCollectionViewGroup>();
         private AggregateResultCollection aggregateResults;
 
         public QueryableCollectionViewGroup(object key, QueryableCollectionViewGroup parent)
@@ -78,15 +78,20 @@ namespace Telerik.Windows.Data
             get { return this.HasSubgroups ? this.subgroups.Count : this.items.Count; }
         }
 
-        public ReadOnlyCollection<IGroup> Subgroups
+        public ReadOnlyCollection<QueryableCollectionViewGroup> Subgroups
         {
             get { return this.subgroups.AsReadOnly(); }
+        }
+
+        ReadOnlyCollection<IGroup> IGroup.Subgroups
+        {
+            get { return this.subgroups.Cast<IGroup>().ToList().AsReadOnly(); }
         }
 
         /// <summary>Gets the subgroups by position.</summary>
         public IList<IGroup> KeyedCollection
         {
-            get { return this.subgroups; }
+            get { return this.subgroups.Cast<IGroup>().ToList(); }
         }
 
         /// <summary>Gets the results of the aggregate functions over the group's leaf items.</summary>
@@ -110,14 +115,14 @@ namespace Telerik.Windows.Data
             get { return this.items; }
         }
 
-        internal List<IGroup> SubgroupList
+        internal List<QueryableCollectionViewGroup> SubgroupList
         {
             get { return this.subgroups; }
         }
 
         public int IndexOf(object item)
         {
-            return this.HasSubgroups ? this.subgroups.IndexOf(item as IGroup) : this.items.IndexOf(item);
+            return this.HasSubgroups ? this.subgroups.IndexOf(item as QueryableCollectionViewGroup) : this.items.IndexOf(item);
         }
 
         /// <summary>The innermost group that holds the item.</summary>
@@ -128,7 +133,7 @@ namespace Telerik.Windows.Data
                 return this.items.Contains(item) ? this : null;
             }
 
-            foreach (QueryableCollectionViewGroup subgroup in this.subgroups)
+            foreach (var subgroup in this.subgroups)
             {
                 var found = subgroup.FindLastLevelGroupByItem(item);
                 if (found != null)
@@ -220,7 +225,7 @@ namespace Telerik.Windows.Data
     /// <summary>A group was expanded or collapsed.</summary>
     public class NotifyGroupCollectionChangedEventArgs : EventArgs
     {
-        public NotifyGroupCollectionChangedEventArgs(NotifyGroupCollectionChangedAction action, object affectedGroup)
+        public NotifyGroupCollectionChangedEventArgs(NotifyGroupCollectionChangedAction action, IGroup affectedGroup)
         {
             this.Action = action;
             this.AffectedGroup = affectedGroup;
@@ -228,6 +233,6 @@ namespace Telerik.Windows.Data
 
         public NotifyGroupCollectionChangedAction Action { get; private set; }
 
-        public object AffectedGroup { get; private set; }
+        public IGroup AffectedGroup { get; private set; }
     }
 }

@@ -16,7 +16,7 @@ namespace Telerik.Windows.Controls
     /// The base of the data controls: items from an items source (through a collection view), the
     /// current item, the selected items and the table definition of hierarchical data.
     /// </summary>
-    public abstract class DataControl : Control, Telerik.Windows.Data.Selection.ISelectorInternal
+    public abstract class DataControl : Control, Telerik.Windows.Data.Selection.ISelectorInternal, INotifyPropertyChanged
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(object), typeof(DataControl), new PropertyMetadata(null, OnItemsSourcePropertyChanged));
@@ -44,6 +44,8 @@ namespace Telerik.Windows.Controls
             this.items.CollectionChanged += (s, e) => this.OnItemsCollectionChanged(s, e);
             this.selectedItems.CollectionChanged += this.OnSelectedItemsCollectionChanged;
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// Occurs when items are selected or unselected.
@@ -248,6 +250,24 @@ namespace Telerik.Windows.Controls
         {
             args.RoutedEvent = SelectionChangedEvent;
             this.RaiseEvent(args);
+        }
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        /// <summary>
+        /// The style key of the control for the theme of the given element (or its own).
+        /// </summary>
+        internal object GetDefaultStyleKey(DependencyObject themeSource)
+        {
+            var theme = (themeSource != null ? StyleManager.GetTheme(themeSource) : null) ?? StyleManager.GetTheme(this) ?? StyleManager.ApplicationTheme;
+            return ThemeResourceKey.GetDefaultStyleKey(theme, this.GetType());
         }
 
         /// <summary>
@@ -591,14 +611,23 @@ namespace Telerik.Windows.Controls
         {
         }
 
-        internal void ClearIsSelectedProperty()
+        /// <summary>
+        /// Drops the row's own selection state (when asked), so a reused row starts unselected.
+        /// </summary>
+        internal void ClearIsSelectedProperty(bool clear = true)
         {
-            this.ClearValue(IsSelectedProperty);
+            if (clear)
+            {
+                this.ClearValue(IsSelectedProperty);
+            }
         }
 
-        internal void ClearIsCurrentProperty()
+        internal void ClearIsCurrentProperty(bool clear = true)
         {
-            this.ClearValue(IsCurrentProperty);
+            if (clear)
+            {
+                this.ClearValue(IsCurrentProperty);
+            }
         }
 
         protected virtual void OnItemChanged(object oldItem, object newItem)

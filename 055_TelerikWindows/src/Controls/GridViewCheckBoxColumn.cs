@@ -92,7 +92,7 @@ namespace Telerik.Windows.Controls
         {
             CheckBox checkBox = new CheckBox();
             checkBox.IsThreeState = this.IsThreeState;
-            GridViewDataColumn.ApplyCheckBoxMargin((Control)checkBox, (GridViewColumn)this);
+            GridViewDataColumn.ApplyCheckBoxMargin(checkBox, this);
             TouchInteraction.SetBehavior((DependencyObject)checkBox, (TouchInputBehavior)new CheckBoxTouchInputBehavior());
             if (this.DataMemberBinding != null && this.DataMemberBinding.Path != null && this.DataMemberBinding.Path.Path != null)
             {

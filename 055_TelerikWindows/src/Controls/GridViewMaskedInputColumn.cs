@@ -87,7 +87,7 @@ namespace Telerik.Windows.Controls
 
             if (type == typeof(DateTime))
             {
-                return MaskType.DateTimeMask;
+                return MaskedInput.MaskType.DateTimeMask;
             }
 
             if (type.IsNumericType())
@@ -96,14 +96,14 @@ namespace Telerik.Windows.Controls
                 // and double are numeric but map to Numeric.
                 if (type.IsAssignableFrom(typeof(decimal)))
                 {
-                    return MaskType.Currency;
+                    return MaskedInput.MaskType.Currency;
                 }
 
-                return MaskType.Numeric;
+                return MaskedInput.MaskType.Numeric;
             }
 
             // Any other non-null type, including bool or string, falls back to Text.
-            return MaskType.Text;
+            return MaskedInput.MaskType.Text;
         }
 
         /// <summary>
@@ -205,26 +205,26 @@ namespace Telerik.Windows.Controls
         {
             // A null MaskType, which happens when DataType is unknown, falls to the default branch
             // and produces a text editor.
-            switch (this.MaskType ?? MaskType.DefaultMaskType)
+            switch (this.MaskType ?? MaskedInput.MaskType.DefaultMaskType)
             {
-                case MaskType.DateTimeMask:
+                case MaskedInput.MaskType.DateTimeMask:
                     var dateTimeMaskedInput = new RadMaskedDateTimeInput();
                     // BindingTarget records which property holds the edited value for the editor
                     // that was just created.
                     this.BindingTarget = RadMaskedDateTimeInput.ValueProperty;
                     dateTimeMaskedInput.SetBinding(RadMaskedDateTimeInput.ValueProperty, valueBinding);
                     return dateTimeMaskedInput;
-                case MaskType.Numeric:
+                case MaskedInput.MaskType.Numeric:
                     var numericMasketInput = new RadMaskedNumericInput();
                     this.BindingTarget = RadMaskedNumericInput.ValueProperty;
                     numericMasketInput.SetBinding(RadMaskedNumericInput.ValueProperty, valueBinding);
                     return numericMasketInput;
-                case MaskType.Currency:
+                case MaskedInput.MaskType.Currency:
                     var curencyInput = new RadMaskedCurrencyInput();
                     this.BindingTarget = RadMaskedCurrencyInput.ValueProperty;
                     curencyInput.SetBinding(RadMaskedCurrencyInput.ValueProperty, valueBinding);
                     return curencyInput;
-                case MaskType.Text:
+                case MaskedInput.MaskType.Text:
                 default:
                     var textMaskedInput = new RadMaskedTextInput();
                     this.BindingTarget = RadMaskedTextInput.ValueProperty;
@@ -240,21 +240,21 @@ namespace Telerik.Windows.Controls
             var formatString = this.ReadLocalValue(GridViewBoundColumnBase.DataFormatStringProperty);
             if (formatString == DependencyProperty.UnsetValue)
             {
-                switch (this.MaskType ?? MaskType.DefaultMaskType)
+                switch (this.MaskType ?? MaskedInput.MaskType.DefaultMaskType)
                 {
-                    case MaskType.DateTimeMask:
+                    case MaskedInput.MaskType.DateTimeMask:
                         // For dates the mask also serves as the display format, so display and
                         // edit look alike.
                         this.DataFormatString = this.Mask;
                         break;
-                    case MaskType.Currency:
+                    case MaskedInput.MaskType.Currency:
                         // "c" is the standard .NET currency format, used for decimal columns shown
                         // with Currency.
                         this.DataFormatString = "c";
                         break;
-                    case MaskType.Numeric:
-                    case MaskType.Text:
-                    case MaskType.DefaultMaskType:
+                    case MaskedInput.MaskType.Numeric:
+                    case MaskedInput.MaskType.Text:
+                    case MaskedInput.MaskType.DefaultMaskType:
                     default:
                         break;
                 }

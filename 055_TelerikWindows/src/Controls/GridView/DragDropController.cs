@@ -697,7 +697,7 @@ namespace Telerik.Windows.Controls.GridView
 
             if (e.Effects == DragDropEffects.None)
             {
-                this.HideDropMarks(element);
+                HideDropMarks(element);
             }
 
             if (element != null)
@@ -745,7 +745,7 @@ namespace Telerik.Windows.Controls.GridView
                 this.ShouldCancelColumnReorder = true;
             }
 
-            this.HideDropMarks(cell);
+            HideDropMarks(cell);
 
             this.isDraggingOverGroupPanel = false;
 
@@ -784,7 +784,7 @@ namespace Telerik.Windows.Controls.GridView
             bool isLayoutUpdate = false;
             int draggedDisplayIndex = dragOptions != null ? dragOptions.CurrentDisplayIndex : -1;
 
-            this.HideDropMarks(cell);
+            HideDropMarks(cell);
 
             GridViewColumn destinationColumn = null;
 

@@ -151,7 +151,7 @@ namespace Telerik.Windows.Controls.GridView {
                         break;
                 }
             } else {
-                container = this.gridViewDataControl.GetContainerForItemInternal(item);
+                container = (IVirtualizedContainer)this.gridViewDataControl.GetContainerForItemInternal(item);
             }
 
             // Add throws if the item is already realized, so callers must try GetContainerForItem

@@ -261,7 +261,7 @@ namespace Telerik.Windows.Controls.GridView
             DragElementActionProperty = DependencyProperty.Register("EnableSelectOnDrag",
                 typeof(Telerik.Windows.Controls.GridView.Selection.DragAction),
                 typeof(GridViewDataControl),
-                new PropertyMetadata(Selection.DragAction.Select));
+                new PropertyMetadata(Telerik.Windows.Controls.GridView.Selection.DragAction.Select));
 
             // Selection defaults to a single item.
             SelectionModeProperty =

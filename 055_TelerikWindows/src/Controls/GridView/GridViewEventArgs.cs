@@ -101,7 +101,7 @@ namespace Telerik.Windows.Controls.GridView
 
         public GridViewEditAction EditAction { get; set; }
 
-        public FrameworkElement EditingElement { get; set; }
+        public object EditingElement { get; set; }
     }
 
     /// <summary>
@@ -131,7 +131,7 @@ namespace Telerik.Windows.Controls.GridView
 
         public string ErrorMessage { get; set; }
 
-        public FrameworkElement EditingElement { get; set; }
+        public object EditingElement { get; set; }
     }
 
     /// <summary>
@@ -324,7 +324,7 @@ namespace Telerik.Windows.Controls.GridView
     /// </summary>
     public class GridViewGroupingEventArgs : CancelRoutedEventArgs
     {
-        public GridViewGroupingEventArgs(IGroupDescriptor groupDescriptor, GroupingEventAction action, int index)
+        public GridViewGroupingEventArgs(IGroupDescriptor groupDescriptor, GroupingEventAction action, int? index)
         {
             this.GroupDescriptor = groupDescriptor;
             this.Action = action;
@@ -335,7 +335,7 @@ namespace Telerik.Windows.Controls.GridView
 
         public GroupingEventAction Action { get; private set; }
 
-        public int Index { get; private set; }
+        public int? Index { get; private set; }
     }
 
     /// <summary>
@@ -475,7 +475,7 @@ namespace Telerik.Windows.Controls.GridView
             this.Styles = new List<ExcelMLStyle>();
         }
 
-        public IList<ExcelMLStyle> Styles { get; private set; }
+        public List<ExcelMLStyle> Styles { get; private set; }
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Automation.Peers;
+using Telerik.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Telerik.Windows.Controls.GridView.Helpers;

@@ -60,7 +60,7 @@ namespace Telerik.Windows.Controls.GridView
         /// <summary>
         /// Gets or sets the panel that hosts the cells (set by the panel itself).
         /// </summary>
-        internal Panel ItemsHost { get; set; }
+        internal UIElement ItemsHost { get; set; }
 
         internal GridViewCellsPanel GridViewCellsPanel
         {

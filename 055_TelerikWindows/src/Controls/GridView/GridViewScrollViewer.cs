@@ -217,7 +217,7 @@ namespace Telerik.Windows.Controls.GridView
         /// </summary>
         internal void AddOrRemoveNewRowIfNeeded()
         {
-            if (this.ParentDataControl.EffectiveNewRowPosition == NewRowPosition.Top)
+            if (this.ParentDataControl.EffectiveNewRowPosition == GridViewNewRowPosition.Top)
             {
                 this.AddRowToRootPanel(this.NewRow, GridViewScrollViewer.NewRowProperty);
             }
@@ -330,7 +330,7 @@ namespace Telerik.Windows.Controls.GridView
             // Header goes first, then the new-item row, then the footer, so each insert index
             // matches the slots already filled.
             this.AddRowToRootPanel(this.HeaderRow, GridViewScrollViewer.HeaderRowProperty);
-            if (this.ParentDataControl.EffectiveNewRowPosition == NewRowPosition.Top)
+            if (this.ParentDataControl.EffectiveNewRowPosition == GridViewNewRowPosition.Top)
             {
                 this.AddRowToRootPanel(this.NewRow, GridViewScrollViewer.NewRowProperty);
             }
@@ -362,7 +362,7 @@ namespace Telerik.Windows.Controls.GridView
         /// </summary>
         private void OnVerticalScrollBarScroll(object sender, ScrollEventArgs e)
         {
-            if (this.ParentDataControl != null && this.ParentDataControl.ScrollMode == ScrollMode.Deferred)
+            if (this.ParentDataControl != null && this.ParentDataControl.ScrollMode == ScrollUpdateMode.Deferred)
             {
                 if (e.ScrollEventType == ScrollEventType.ThumbTrack
                     || e.ScrollEventType == ScrollEventType.ThumbPosition)
@@ -373,7 +373,7 @@ namespace Telerik.Windows.Controls.GridView
             switch (e.ScrollEventType)
             {
                 case ScrollEventType.EndScroll:
-                    if (this.ParentDataControl != null && this.ParentDataControl.ScrollMode == ScrollMode.Deferred)
+                    if (this.ParentDataControl != null && this.ParentDataControl.ScrollMode == ScrollUpdateMode.Deferred)
                     {
                         this.ParentDataControl.UpdateScrollIndicator(false, -1);
                     }

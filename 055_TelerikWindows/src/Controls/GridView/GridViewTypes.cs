@@ -633,3 +633,67 @@ namespace Telerik.Windows.Controls.GridView.Helpers
         }
     }
 }
+
+namespace Telerik.Windows.Controls.GridView
+{
+    /// <summary>
+    /// Shared boxed booleans, so property values do not box anew.
+    /// </summary>
+    internal static class BooleanBoxes
+    {
+        public static readonly object TrueBox = true;
+        public static readonly object FalseBox = false;
+
+        public static object Box(bool value)
+        {
+            return value ? TrueBox : FalseBox;
+        }
+    }
+}
+
+namespace Telerik.Windows.Controls.GridView
+{
+    using System.Windows.Controls.Primitives;
+
+    /// <summary>
+    /// A change of the items of a container generator: what happened at which generator position,
+    /// to how many items and realized containers.
+    /// </summary>
+    public class ItemsChangedEventArgs : EventArgs
+    {
+        public ItemsChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction action, GeneratorPosition position, int itemCount, int itemUICount)
+            : this(action, position, new GeneratorPosition(-1, 0), itemCount, itemUICount)
+        {
+        }
+
+        public ItemsChangedEventArgs(System.Collections.Specialized.NotifyCollectionChangedAction action, GeneratorPosition position, GeneratorPosition oldPosition, int itemCount, int itemUICount)
+        {
+            this.Action = action;
+            this.Position = position;
+            this.OldPosition = oldPosition;
+            this.ItemCount = itemCount;
+            this.ItemUICount = itemUICount;
+        }
+
+        public System.Collections.Specialized.NotifyCollectionChangedAction Action { get; private set; }
+
+        public GeneratorPosition Position { get; private set; }
+
+        public GeneratorPosition OldPosition { get; private set; }
+
+        public int ItemCount { get; private set; }
+
+        public int ItemUICount { get; private set; }
+    }
+
+    /// <summary>
+    /// The grid's messages.
+    /// </summary>
+    internal static class SR
+    {
+        public static string GetString(string name)
+        {
+            return LocalizationManager.GetString(name);
+        }
+    }
+}

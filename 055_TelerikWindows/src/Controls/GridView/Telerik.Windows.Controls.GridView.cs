@@ -1514,7 +1514,7 @@ namespace Telerik.Windows.Controls.GridView
                     return null;
                 }
 
-                return new GridViewCellAutomationPeer(this, parentPeer);
+                return new Telerik.Windows.Automation.Peers.GridViewCellAutomationPeer(this, parentPeer);
             }
             else
             {

@@ -160,9 +160,17 @@ namespace Telerik.Windows.Controls.TreeListView
         /// <summary>
         /// The text of the items of a cue, for use where no visual can be shown.
         /// </summary>
-        public static string GetNonVisualRepresentation(IEnumerable items)
+        public static string GetNonVisualRepresentation(object item)
         {
-            return items == null ? string.Empty : string.Join(", ", items.Cast<object>().Select(i => Convert.ToString(i, System.Globalization.CultureInfo.CurrentCulture)));
+            var row = item as GridViewRowItem;
+            var value = row != null ? row.Item : item;
+            var items = value as IEnumerable;
+            if (items != null && !(value is string))
+            {
+                return string.Join(", ", items.Cast<object>().Select(i => Convert.ToString(i, System.Globalization.CultureInfo.CurrentCulture)));
+            }
+
+            return Convert.ToString(value, System.Globalization.CultureInfo.CurrentCulture) ?? string.Empty;
         }
 
         /// <summary>
@@ -211,5 +219,61 @@ namespace Telerik.Windows.Controls
         public GridViewRow TargetDropItem { get; private set; }
 
         public TreeListViewDropPosition DropPosition { get; set; }
+    }
+}
+
+namespace Telerik.Windows.Controls
+{
+    using System.Windows.Data;
+    using Telerik.Windows.Data;
+
+    /// <summary>
+    /// The table definition of a tree list: its relation finds an item's children through a property path.
+    /// </summary>
+    public class TreeListViewTableDefinition : GridViewTableDefinition
+    {
+        /// <summary>
+        /// Gets or sets the binding to the children of an item; setting it makes the relation.
+        /// </summary>
+        public Binding ItemsSource
+        {
+            get
+            {
+                var relation = this.Relation as TreeListRelation;
+                return relation != null ? relation.ItemsSource : null;
+            }
+
+            set
+            {
+                this.Relation = value != null ? new TreeListRelation(value) : null;
+            }
+        }
+
+        /// <summary>
+        /// Children of an item through a binding path of the item.
+        /// </summary>
+        public class TreeListRelation : RelationBase
+        {
+            public TreeListRelation(Binding itemsSource)
+            {
+                this.ItemsSource = itemsSource;
+                this.IsSelfReference = true;
+            }
+
+            public Binding ItemsSource { get; private set; }
+
+            /// <summary>
+            /// The children of the item.
+            /// </summary>
+            public IEnumerable GetDataSource(object item)
+            {
+                return ObjectDataBinder.GetValue(item, this.ItemsSource) as IEnumerable;
+            }
+
+            public override object GetDataSource(object parentItem, IEnumerable rootItems)
+            {
+                return this.GetDataSource(parentItem);
+            }
+        }
     }
 }
