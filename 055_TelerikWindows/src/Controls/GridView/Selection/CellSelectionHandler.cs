@@ -543,9 +543,7 @@ namespace Telerik.Windows.Controls.GridView.Selection
         {
             int rowIndex = this.owner.Items.IndexOf(cellInfo.Item);
             int columnIndex = cellInfo.Column.DisplayIndex;
-            // The arguments are passed as (rowIndex, columnIndex), the opposite order to the
-            // (column, row) style of CellRegion constructors.
-            return new CellLocation(rowIndex, columnIndex);
+            return new CellLocation(columnIndex, rowIndex);
         }
         private static int numberOfVisibleCellsThreshhold = 700;
     }
