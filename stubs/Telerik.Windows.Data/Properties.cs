@@ -5,3 +5,4 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("Telerik.Windows.Controls.Data")]
 [assembly: InternalsVisibleTo("Telerik.Windows.Controls.DataVisualization")]
 [assembly: InternalsVisibleTo("Telerik.Windows.Controls.GridView")]
+[assembly: System.Windows.Markup.XmlnsDefinition("http://schemas.telerik.com/2008/xaml/presentation", "Telerik.Windows.Data")]
