@@ -24,6 +24,32 @@ namespace Telerik.Windows.Data
         GroupDescriptorCollection GroupDescriptors { get; }
     }
 
+    /// <summary>A view shown a page at a time.</summary>
+    public interface IPagedCollectionView
+    {
+        event EventHandler<EventArgs> PageChanged;
+
+        bool CanChangePage { get; }
+
+        int PageIndex { get; }
+
+        int PageSize { get; set; }
+
+        int ItemCount { get; }
+
+        int TotalItemCount { get; }
+
+        bool MoveToFirstPage();
+
+        bool MoveToLastPage();
+
+        bool MoveToNextPage();
+
+        bool MoveToPreviousPage();
+
+        bool MoveToPage(int pageIndex);
+    }
+
     /// <summary>A source that exposes itself as a query.</summary>
     public interface IQueryableSource
     {
@@ -31,7 +57,7 @@ namespace Telerik.Windows.Data
     }
 
     /// <summary>A view over a sequence: filtered, sorted and grouped by its descriptors.</summary>
-    public class QueryableCollectionView : IQueryableCollectionView, IEditableCollectionView, IList, INotifyPropertyChanged
+    public class QueryableCollectionView : IQueryableCollectionView, IEditableCollectionView, IPagedCollectionView, IList, INotifyPropertyChanged
     {
         private readonly CompositeFilterDescriptorCollection filterDescriptors = new CompositeFilterDescriptorCollection();
         private readonly SortDescriptorCollection sortDescriptors = new SortDescriptorCollection();
@@ -43,6 +69,8 @@ namespace Telerik.Windows.Data
         private int currentPosition = -1;
         private object currentItem;
         private QueryableCollectionViewGroupRoot root;
+        private int pageSize;
+        private int pageIndex = -1;
 
         public QueryableCollectionView(IEnumerable sourceCollection) : this(sourceCollection, null)
         {
@@ -134,10 +162,91 @@ namespace Telerik.Windows.Data
             get { return this.view.Count; }
         }
 
-        /// <summary>Gets the number of source items before filtering.</summary>
-        public int TotalItemCount
+        /// <summary>Raised when another page is shown.</summary>
+        public event EventHandler<EventArgs> PageChanged;
+
+        /// <summary>Gets the number of items that pass the filters (on all pages).</summary>
+        public int TotalItemCount { get; private set; }
+
+        /// <summary>Gets or sets how many items a page shows (0: no paging).</summary>
+        public int PageSize
         {
-            get { return this.sourceCollection.Cast<object>().Count(); }
+            get
+            {
+                return this.pageSize;
+            }
+
+            set
+            {
+                if (value < 0)
+                {
+                    throw new ArgumentOutOfRangeException("value");
+                }
+
+                this.pageSize = value;
+                this.pageIndex = value > 0 ? Math.Max(0, this.pageIndex) : -1;
+                this.RefreshOrDefer();
+                this.OnPropertyChanged("PageSize");
+            }
+        }
+
+        /// <summary>Gets the index of the shown page (-1 without paging).</summary>
+        public int PageIndex
+        {
+            get { return this.pageIndex; }
+        }
+
+        public bool CanChangePage
+        {
+            get { return this.pageSize > 0; }
+        }
+
+        private int PageCount
+        {
+            get { return this.pageSize > 0 ? Math.Max(1, (this.TotalItemCount + this.pageSize - 1) / this.pageSize) : 0; }
+        }
+
+        public bool MoveToFirstPage()
+        {
+            return this.MoveToPage(0);
+        }
+
+        public bool MoveToLastPage()
+        {
+            return this.MoveToPage(this.PageCount - 1);
+        }
+
+        public bool MoveToNextPage()
+        {
+            return this.MoveToPage(this.pageIndex + 1);
+        }
+
+        public bool MoveToPreviousPage()
+        {
+            return this.MoveToPage(this.pageIndex - 1);
+        }
+
+        /// <summary>Shows the page; false when paging is off or the page does not exist.</summary>
+        public bool MoveToPage(int pageIndex)
+        {
+            if (!this.CanChangePage || pageIndex < 0 || pageIndex >= this.PageCount)
+            {
+                return false;
+            }
+
+            if (pageIndex != this.pageIndex)
+            {
+                this.pageIndex = pageIndex;
+                this.Refresh();
+                this.OnPropertyChanged("PageIndex");
+                var handler = this.PageChanged;
+                if (handler != null)
+                {
+                    handler(this, EventArgs.Empty);
+                }
+            }
+
+            return true;
         }
 
         public int ItemCount
@@ -610,7 +719,15 @@ namespace Telerik.Windows.Data
         /// <summary>The view's items in order (the filtered and sorted source).</summary>
         protected virtual List<object> BuildView()
         {
-            return this.SortItems(this.FilterItems(this.sourceCollection.Cast<object>())).ToList();
+            var items = this.SortItems(this.FilterItems(this.sourceCollection.Cast<object>())).ToList();
+            this.TotalItemCount = items.Count;
+            if (this.pageSize > 0)
+            {
+                this.pageIndex = Math.Min(Math.Max(0, this.pageIndex), this.PageCount - 1);
+                items = items.Skip(this.pageIndex * this.pageSize).Take(this.pageSize).ToList();
+            }
+
+            return items;
         }
 
         private void Rebuild()

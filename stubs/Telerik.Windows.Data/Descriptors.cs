@@ -261,8 +261,16 @@ namespace Telerik.Windows.Data
         }
     }
 
+    /// <summary>Filters combined with a logical operator.</summary>
+    public interface ICompositeFilterDescriptor : IFilterDescriptor
+    {
+        FilterDescriptorCollection FilterDescriptors { get; }
+
+        FilterCompositionLogicalOperator LogicalOperator { get; set; }
+    }
+
     /// <summary>Filters combined with And or Or.</summary>
-    public class CompositeFilterDescriptor : FilterDescriptorBase
+    public class CompositeFilterDescriptor : FilterDescriptorBase, ICompositeFilterDescriptor
     {
         private readonly FilterDescriptorCollection filterDescriptors = new FilterDescriptorCollection();
         private FilterCompositionLogicalOperator logicalOperator;

@@ -19,7 +19,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
 using Telerik.Windows.Automation.Peers;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls.Data;
 using Telerik.Windows.Controls.Data.PropertyGrid;

@@ -3,7 +3,6 @@ namespace Telerik.Windows.Controls.Data
     using System.Collections.Generic;
     using System.Windows.Input;
 
-    using Telerik.Windows.Controls.Input;
 
     /// <summary>
     /// Implemented by controls that map a key press to commands and handle the key themselves.

@@ -1,7 +1,6 @@
 using System.Windows;
 using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls.Filtering.Editors;
 using System.ComponentModel;
 

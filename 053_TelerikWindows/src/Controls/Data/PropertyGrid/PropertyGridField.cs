@@ -10,7 +10,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.ComponentModel;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Data;
 using System.ComponentModel.DataAnnotations;
 using Telerik.Windows.Automation.Peers;
