@@ -9,17 +9,13 @@ namespace Telerik.BlackDragon.Tests.GridView
 {
     public class GridViewLengthAndClipboardTests
     {
-        [Theory]
-        [InlineData("Auto", GridViewLengthUnitType.Auto, 1)]
-        [InlineData("*", GridViewLengthUnitType.Star, 1)]
-        [InlineData("2.5*", GridViewLengthUnitType.Star, 2.5)]
-        [InlineData("120", GridViewLengthUnitType.Pixel, 120)]
-        public void ColumnWidthTextParsesToItsKindAndValue(string text, GridViewLengthUnitType unitType, double value)
+        [Fact]
+        public void ColumnWidthTextParsesToItsKindAndValue()
         {
-            var length = (GridViewLength)new GridViewLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, text);
-
-            Assert.Equal(unitType, length.UnitType);
-            Assert.Equal(value, length.Value);
+            AssertParses("Auto", GridViewLengthUnitType.Auto, 1);
+            AssertParses("*", GridViewLengthUnitType.Star, 1);
+            AssertParses("2.5*", GridViewLengthUnitType.Star, 2.5);
+            AssertParses("120", GridViewLengthUnitType.Pixel, 120);
         }
 
         [Fact]
@@ -42,6 +38,14 @@ namespace Telerik.BlackDragon.Tests.GridView
             Assert.Equal(2, table.Count);
             Assert.Equal(new[] { "a", "b" }, table[0]);
             Assert.Equal(new[] { "c", string.Empty }, table[1]);
+        }
+
+        private static void AssertParses(string text, GridViewLengthUnitType unitType, double value)
+        {
+            var length = (GridViewLength)new GridViewLengthConverter().ConvertFrom(null, CultureInfo.InvariantCulture, text);
+
+            Assert.Equal(unitType, length.UnitType);
+            Assert.Equal(value, length.Value);
         }
 
         [Fact]
