@@ -667,6 +667,20 @@ namespace Telerik.Windows.Controls
         }
     }
 
+    /// <summary>Negates a boolean, both ways.</summary>
+    public class InvertedBooleanConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool && (bool)value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !(value is bool && (bool)value);
+        }
+    }
+
     /// <summary>True when visible.</summary>
     public class VisibilityToBooleanConverter : IValueConverter
     {

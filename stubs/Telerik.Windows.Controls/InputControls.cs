@@ -676,3 +676,35 @@ namespace Telerik.Windows.Controls.Filtering.Editors
         }
     }
 }
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>A radio button.</summary>
+    public class RadRadioButton : RadioButton
+    {
+    }
+
+    /// <summary>A header that shows or hides its content.</summary>
+    public class RadExpander : Expander
+    {
+    }
+
+    /// <summary>An editor of a color: its template edits SelectedColor as text (#AARRGGBB or a color name).</summary>
+    public class RadColorEditor : Control
+    {
+        public static readonly DependencyProperty SelectedColorProperty = DependencyProperty.Register(
+            "SelectedColor", typeof(System.Windows.Media.Color), typeof(RadColorEditor),
+            new FrameworkPropertyMetadata(System.Windows.Media.Colors.Black, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        static RadColorEditor()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadColorEditor), new FrameworkPropertyMetadata(typeof(RadColorEditor)));
+        }
+
+        public System.Windows.Media.Color SelectedColor
+        {
+            get { return (System.Windows.Media.Color)this.GetValue(SelectedColorProperty); }
+            set { this.SetValue(SelectedColorProperty, value); }
+        }
+    }
+}

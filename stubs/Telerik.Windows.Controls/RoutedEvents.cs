@@ -68,10 +68,10 @@ namespace Telerik.Windows.Controls
     /// <summary>Selection change with the added and removed items.</summary>
     public class SelectionChangeEventArgs : RadRoutedEventArgs
     {
-        public SelectionChangeEventArgs(System.Collections.IList addedItems, System.Collections.IList removedItems)
+        public SelectionChangeEventArgs(System.Collections.Generic.IEnumerable<object> addedItems, System.Collections.Generic.IEnumerable<object> removedItems)
         {
-            this.AddedItems = addedItems ?? new object[0];
-            this.RemovedItems = removedItems ?? new object[0];
+            this.AddedItems = addedItems != null ? new System.Collections.Generic.List<object>(addedItems) : new System.Collections.Generic.List<object>();
+            this.RemovedItems = removedItems != null ? new System.Collections.Generic.List<object>(removedItems) : new System.Collections.Generic.List<object>();
         }
 
         public System.Collections.IList AddedItems { get; private set; }

@@ -35,6 +35,13 @@ namespace Telerik.Windows.Data
         /// <summary>Raised when a group is expanded or collapsed in a tree view.</summary>
         public event EventHandler<NotifyGroupCollectionChangedEventArgs> GroupCollectionChanged;
 
+        /// <summary>
+        /// How the descriptors of this collection relate to those of a QueryableCollectionView source. Such a
+        /// source is used directly, so its descriptors are this collection's in every mode and changes reach
+        /// the source; the mode is kept for the callers that set it.
+        /// </summary>
+        public SynchronizationMode DescriptorsSynchronizationMode { get; set; }
+
         /// <summary>Gets the view the items come from.</summary>
         public QueryableCollectionView CollectionView
         {
@@ -733,5 +740,17 @@ namespace Telerik.Windows.Data
 
             return new object[0];
         }
+    }
+}
+
+namespace Telerik.Windows.Data
+{
+    /// <summary>Directions in which descriptors are kept in step with a source view.</summary>
+    public enum SynchronizationMode
+    {
+        TwoWay,
+        OneWayToSource,
+        OneWay,
+        None
     }
 }

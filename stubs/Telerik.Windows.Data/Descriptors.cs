@@ -316,9 +316,55 @@ namespace Telerik.Windows.Data
     }
 
     /// <summary>The filters of a view, combined with a logical operator (And by default).</summary>
-    public class CompositeFilterDescriptorCollection : FilterDescriptorCollection
+    public class CompositeFilterDescriptorCollection : FilterDescriptorCollection, ICompositeFilterDescriptor
     {
-        public FilterCompositionLogicalOperator LogicalOperator { get; set; }
+        private FilterCompositionLogicalOperator logicalOperator;
+
+        public FilterCompositionLogicalOperator LogicalOperator
+        {
+            get { return this.logicalOperator; }
+            set { this.logicalOperator = value; this.OnPropertyChanged(new PropertyChangedEventArgs("LogicalOperator")); }
+        }
+
+        /// <summary>The collection itself: it is the root composite of a view's filters.</summary>
+        FilterDescriptorCollection ICompositeFilterDescriptor.FilterDescriptors
+        {
+            get { return this; }
+        }
+
+        public Expression CreateFilterExpression(Expression instance)
+        {
+            Expression result = null;
+            foreach (var descriptor in this)
+            {
+                var part = descriptor.CreateFilterExpression(instance);
+                result = result == null ? part : (this.LogicalOperator == FilterCompositionLogicalOperator.And ? Expression.AndAlso(result, part) : Expression.OrElse(result, part));
+            }
+
+            return result ?? Expression.Constant(true);
+        }
+    }
+
+    /// <summary>A filter given as a typed predicate.</summary>
+    public class FilterDescriptor<T> : FilterDescriptorBase
+    {
+        private Expression<Func<T, bool>> filteringExpression;
+
+        public Expression<Func<T, bool>> FilteringExpression
+        {
+            get { return this.filteringExpression; }
+            set { this.filteringExpression = value; this.OnPropertyChanged("FilteringExpression"); }
+        }
+
+        protected override Expression CreateFilterExpression(ParameterExpression parameterExpression)
+        {
+            if (this.filteringExpression == null)
+            {
+                return Expression.Constant(true);
+            }
+
+            return Telerik.Windows.Data.Expressions.ParameterRewriter.Rewrite(this.filteringExpression, parameterExpression);
+        }
     }
 
     /// <summary>Base of the sort descriptors.</summary>

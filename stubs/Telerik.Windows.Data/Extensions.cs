@@ -283,6 +283,46 @@ namespace Telerik.Windows.Data
             return type != null && (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal) || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid));
         }
 
+        /// <summary>The Order of a Display attribute, or null.</summary>
+        public static int? Order(this ItemPropertyInfo info)
+        {
+            var display = info.GetAttribute<DisplayAttribute>();
+            return display != null ? display.GetOrder() : null;
+        }
+
+        /// <summary>The description from a Display or Description attribute, or null.</summary>
+        public static string Description(this ItemPropertyInfo info)
+        {
+            var display = info.GetAttribute<DisplayAttribute>();
+            if (display != null && display.GetDescription() != null)
+            {
+                return display.GetDescription();
+            }
+
+            var description = info.GetAttribute<DescriptionAttribute>();
+            return description != null ? description.Description : null;
+        }
+
+        /// <summary>False when a Display attribute says AutoGenerateField = false or the property is not browsable.</summary>
+        public static bool ShouldAutoGenerateField(this ItemPropertyInfo info)
+        {
+            var display = info.GetAttribute<DisplayAttribute>();
+            if (display != null && display.GetAutoGenerateField().HasValue)
+            {
+                return display.GetAutoGenerateField().Value;
+            }
+
+            var browsable = info.GetAttribute<BrowsableAttribute>();
+            return browsable == null || browsable.Browsable;
+        }
+
+        /// <summary>The AutoGenerateFilter of a Display attribute, or null when it is not set.</summary>
+        public static bool? ShouldAutoGenerateFilter(this ItemPropertyInfo info)
+        {
+            var display = info.GetAttribute<DisplayAttribute>();
+            return display != null ? display.GetAutoGenerateFilter() : null;
+        }
+
         /// <summary>The format of a DisplayFormat attribute, or null.</summary>
         public static string DataFormatString(this ItemPropertyInfo info)
         {
@@ -351,9 +391,10 @@ namespace Telerik.Windows.Data
         }
 
         /// <summary>For strings and primitives there are no columns of properties: the item itself is the one value.</summary>
-        public static IEnumerable<ItemPropertyInfo> GetPropertyDescriptorsForStringOrPrimitiveElementType(Type itemType)
+        /// <summary>One descriptor, "Value", whose value is the item itself (for lists of strings, numbers or nullables).</summary>
+        public static PropertyDescriptorCollection GetPropertyDescriptorsForStringOrPrimitiveElementType(Type itemType)
         {
-            return new[] { new ItemPropertyInfo(string.Empty, itemType, null) };
+            return new PropertyDescriptorCollection(new PropertyDescriptor[] { new FuncPropertyDescriptor("Value", itemType, itemType, item => item, null) });
         }
     }
 
@@ -402,6 +443,23 @@ namespace Telerik.Windows.Data
         public static IQueryable OrderBy(this IQueryable source, LambdaExpression keySelector)
         {
             return source.Provider.CreateQuery(Expression.Call(typeof(Queryable), "OrderBy", new[] { source.ElementType, keySelector.Body.Type }, source.Expression, Expression.Quote(keySelector)));
+        }
+
+        /// <summary>The items ordered by the sort descriptors, the first one outermost.</summary>
+        public static IQueryable Sort(this IQueryable source, IEnumerable<ISortDescriptor> sortDescriptors)
+        {
+            var item = Expression.Parameter(source.ElementType, "item");
+            var expression = source.Expression;
+            bool first = true;
+            foreach (var descriptor in sortDescriptors)
+            {
+                var key = descriptor.CreateSortKeyExpression(item);
+                string method = (first ? "OrderBy" : "ThenBy") + (descriptor.SortDirection == ListSortDirection.Descending ? "Descending" : string.Empty);
+                expression = Expression.Call(typeof(Queryable), method, new[] { source.ElementType, key.Type }, expression, Expression.Quote(Expression.Lambda(key, item)));
+                first = false;
+            }
+
+            return first ? source : source.Provider.CreateQuery(expression);
         }
 
         public static IQueryable Where(this IQueryable source, LambdaExpression predicate)
@@ -461,6 +519,28 @@ namespace Telerik.Windows.Data
             return source != null && source.Any();
         }
 
+        public static bool IsNotEmpty(this IEnumerable source)
+        {
+            if (source == null)
+            {
+                return false;
+            }
+
+            var enumerator = source.GetEnumerator();
+            try
+            {
+                return enumerator.MoveNext();
+            }
+            finally
+            {
+                var disposable = enumerator as IDisposable;
+                if (disposable != null)
+                {
+                    disposable.Dispose();
+                }
+            }
+        }
+
         /// <summary>The items and, depth first, all their descendants.</summary>
         public static IEnumerable<T> SelectRecursive<T>(this IEnumerable<T> source, Func<T, IEnumerable<T>> children)
         {
@@ -476,6 +556,156 @@ namespace Telerik.Windows.Data
                     }
                 }
             }
+        }
+    }
+}
+
+namespace Telerik.Windows.Data
+{
+    /// <summary>Orders item properties by the Order of their Display attribute; properties without one come after (as order 10000).</summary>
+    public sealed class ItemPropertyInfoOrderComparer : IComparer<ItemPropertyInfo>
+    {
+        public static readonly ItemPropertyInfoOrderComparer Instance = new ItemPropertyInfoOrderComparer();
+
+        public int Compare(ItemPropertyInfo x, ItemPropertyInfo y)
+        {
+            return (x != null ? x.Order() ?? 10000 : 10000).CompareTo(y != null ? y.Order() ?? 10000 : 10000);
+        }
+    }
+
+    /// <summary>Descriptors of properties: item property infos, data tables, XML nodes, attributes.</summary>
+    public static class PropertyDescriptorExtensions
+    {
+        public static ItemPropertyInfo ToItemProperty(this PropertyDescriptor descriptor)
+        {
+            return new ItemPropertyInfo(descriptor.Name, descriptor.PropertyType, descriptor);
+        }
+
+        /// <summary>The column descriptors of a table (those its rows show).</summary>
+        public static PropertyDescriptorCollection GetPropertyDescriptorCollection(this System.Data.DataTable table)
+        {
+            return ((ITypedList)table.DefaultView).GetItemProperties(null);
+        }
+
+        /// <summary>True when the type implements IEquatable of itself.</summary>
+        public static bool IsIEquatable(this Type type)
+        {
+            return type != null && typeof(IEquatable<>).MakeGenericType(type).IsAssignableFrom(type);
+        }
+
+        /// <summary>The description of a member (an enum value, say) from a Description or Display attribute, or null.</summary>
+        public static string Description(this MemberInfo member)
+        {
+            var description = member.GetCustomAttributes(typeof(DescriptionAttribute), true).OfType<DescriptionAttribute>().FirstOrDefault();
+            if (description != null)
+            {
+                return description.Description;
+            }
+
+            var display = member.GetCustomAttributes(typeof(DisplayAttribute), true).OfType<DisplayAttribute>().FirstOrDefault();
+            return display != null ? display.GetDescription() : null;
+        }
+    }
+
+    /// <summary>Property descriptors of list items that have no CLR properties of interest.</summary>
+    public static class ListBindingHelper
+    {
+        /// <summary>One descriptor per attribute (named as the attribute) and per child element (named as the element, valued by its text) of the node.</summary>
+        public static PropertyDescriptorCollection GetXmlNodeProperties(System.Xml.XmlNode node)
+        {
+            var descriptors = new List<PropertyDescriptor>();
+            if (node != null)
+            {
+                if (node.Attributes != null)
+                {
+                    foreach (System.Xml.XmlAttribute attribute in node.Attributes)
+                    {
+                        var name = attribute.Name;
+                        descriptors.Add(new FuncPropertyDescriptor(name, typeof(System.Xml.XmlNode), typeof(string),
+                            item => { var a = ((System.Xml.XmlNode)item).Attributes[name]; return a != null ? a.Value : null; },
+                            (item, value) => { var a = ((System.Xml.XmlNode)item).Attributes[name]; if (a != null) a.Value = Convert.ToString(value, CultureInfo.InvariantCulture); }));
+                    }
+                }
+
+                foreach (var element in node.ChildNodes.OfType<System.Xml.XmlElement>())
+                {
+                    if (!descriptors.Any(d => d.Name == element.Name))
+                    {
+                        var name = element.Name;
+                        descriptors.Add(new FuncPropertyDescriptor(name, typeof(System.Xml.XmlNode), typeof(string),
+                            item => { var e = ((System.Xml.XmlNode)item)[name]; return e != null ? e.InnerText : null; },
+                            (item, value) => { var e = ((System.Xml.XmlNode)item)[name]; if (e != null) e.InnerText = Convert.ToString(value, CultureInfo.InvariantCulture); }));
+                    }
+                }
+            }
+
+            return new PropertyDescriptorCollection(descriptors.ToArray());
+        }
+    }
+}
+
+namespace Telerik.Windows.Data
+{
+    /// <summary>A property read (and, when a setter is given, written) through delegates.</summary>
+    internal sealed class FuncPropertyDescriptor : PropertyDescriptor
+    {
+        private readonly Type componentType;
+        private readonly Type propertyType;
+        private readonly Func<object, object> getter;
+        private readonly Action<object, object> setter;
+
+        public FuncPropertyDescriptor(string name, Type componentType, Type propertyType, Func<object, object> getter, Action<object, object> setter)
+            : base(name, null)
+        {
+            this.componentType = componentType;
+            this.propertyType = propertyType;
+            this.getter = getter;
+            this.setter = setter;
+        }
+
+        public override Type ComponentType
+        {
+            get { return this.componentType; }
+        }
+
+        public override bool IsReadOnly
+        {
+            get { return this.setter == null; }
+        }
+
+        public override Type PropertyType
+        {
+            get { return this.propertyType; }
+        }
+
+        public override bool CanResetValue(object component)
+        {
+            return false;
+        }
+
+        public override object GetValue(object component)
+        {
+            return component == null ? null : this.getter(component);
+        }
+
+        public override void ResetValue(object component)
+        {
+        }
+
+        public override void SetValue(object component, object value)
+        {
+            if (this.setter == null)
+            {
+                throw new NotSupportedException(this.Name + " is read-only.");
+            }
+
+            this.setter(component, value);
+            this.OnValueChanged(component, EventArgs.Empty);
+        }
+
+        public override bool ShouldSerializeValue(object component)
+        {
+            return false;
         }
     }
 }

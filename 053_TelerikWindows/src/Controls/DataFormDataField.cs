@@ -203,7 +203,7 @@ namespace Telerik.Windows.Controls
 
             if (label != null)
             {
-                if (this.LabelPosition == LabelPosition.Top)
+                if (this.LabelPosition == LabelPosition.Above)
                 {
                     label.SetValue(Grid.RowProperty, 1);
                     label.SetValue(Grid.ColumnProperty, 0);
@@ -217,7 +217,7 @@ namespace Telerik.Windows.Controls
 
             if (grid != null && grid.ColumnDefinitions.Count > 0)
             {
-                if (this.LabelPosition == LabelPosition.Top)
+                if (this.LabelPosition == LabelPosition.Above)
                 {
                     grid.ColumnDefinitions[0].Width = new GridLength(1, GridUnitType.Star);
                 }

@@ -453,7 +453,7 @@ namespace Telerik.Windows.Controls.Data.DataFilter
                         else if (value is string)
                         {
                             object convertedValue;
-                            bool success = TypeExtensions.TryConvert(value, this.MemberType, out convertedValue);
+                            bool success = Telerik.Windows.Data.TypeExtensions.TryConvert(value, this.MemberType, out convertedValue);
                             if (success)
                             {
                                 this.SetValue(convertedValue);

@@ -82,7 +82,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
                     // With a property set active, the type comes from the PropertyInfos entry
                     // whose name matches the source property. First throws if there is no such
                     // entry.
-                    if (parentField.ParentPropertyGrid.PropertySetViewModel != null && parentField.ParentPropertyGrid.PropertySetMode != PropertySetMode.Off)
+                    if (parentField.ParentPropertyGrid.PropertySetViewModel != null && parentField.ParentPropertyGrid.PropertySetMode != PropertySetOperation.None)
                     {
                         binding = PropertyGridEditorFactory.CreatePropertySetBinding(def, parentField.ParentPropertyGrid, parentField.ParentPropertyGrid.PropertySetViewModel.PropertyInfos.Where(pi => pi.PropertyName == def.SourceProperty.Name).First().PropertyType);
                     }

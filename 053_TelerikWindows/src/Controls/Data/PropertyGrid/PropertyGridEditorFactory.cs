@@ -443,7 +443,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
 
                 // DropDown and Modal styles wrap the editor in a host control. The Default style
                 // returns the editor itself.
-                if (attribute.EditorStyle != EditorStyle.Default)
+                if (attribute.EditorStyle != EditorStyle.None)
                 {
                     return SetContainerStyle(attribute, editor, editorPropertyBinding);
                 }

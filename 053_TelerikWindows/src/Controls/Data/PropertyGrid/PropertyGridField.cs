@@ -272,7 +272,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             // Computed before the template is applied and before the IsExpanded binding is set, so
             // it reflects the field's current value; OnIsExpandedChanged recomputes it with the
             // same three conditions on each later change.
-            this.ShouldDisplayNestedItemsControl = (this.ParentPropertyGrid.RenderMode != PropertyGridRenderMode.Flat) && 
+            this.ShouldDisplayNestedItemsControl = (this.ParentPropertyGrid.RenderMode != RenderMode.Flat) && 
                         (this.ParentPropertyGrid.NestedPropertiesVisibility == Visibility.Visible) &&
                         this.IsExpanded;
 
@@ -302,7 +302,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
                 // In Single mode a cached editor is reused for the same definition; a cached entry
                 // is returned only when caching is enabled and the entry is non-null, otherwise
                 // the content becomes null rather than being rebuilt.
-                if (this.ParentPropertyGrid.PropertySetMode == PropertyGridPropertySetMode.Single && this.ParentPresenter.EditorsCache.ContainsKey(contextPropertyDefinition))
+                if (this.ParentPropertyGrid.PropertySetMode == PropertySetOperation.None && this.ParentPresenter.EditorsCache.ContainsKey(contextPropertyDefinition))
                 {
                     editor = this.ParentPresenter.EditorsCache[contextPropertyDefinition];
                     if ((this.ParentPropertyGrid.EnableEditorCaching) && (editor != null))
@@ -313,7 +313,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
                 else
                 {
                     newContent = this.PrepareContent();
-                    if (this.ParentPropertyGrid.PropertySetMode == PropertyGridPropertySetMode.Single && this.ParentPropertyGrid.EnableEditorCaching)
+                    if (this.ParentPropertyGrid.PropertySetMode == PropertySetOperation.None && this.ParentPropertyGrid.EnableEditorCaching)
                     {
                         // Adds only on a cache miss, because the branch above takes every
                         // definition already in the cache, so Add never meets a duplicate key
@@ -353,7 +353,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             // In multi-item mode with a property-set view model, every editor binds to the shared
             // view model instead of a single item, and the editor-attribute rules below are
             // skipped.
-            if (this.ParentPropertyGrid.PropertySetMode != PropertyGridPropertySetMode.Single && this.ParentPropertyGrid.PropertySetViewModel != null)
+            if (this.ParentPropertyGrid.PropertySetMode != PropertySetOperation.None && this.ParentPropertyGrid.PropertySetViewModel != null)
             {
                 content.DataContext = this.ParentPropertyGrid.PropertySetViewModel;
                 return;
@@ -844,7 +844,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
 
         private ItemPropertyInfo DetermineSourceProperty(PropertyDefinition propertyDefinition)
         {
-            if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.PropertySetViewModel != null && this.ParentPropertyGrid.PropertySetMode != PropertyGridPropertySetMode.Single)
+            if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.PropertySetViewModel != null && this.ParentPropertyGrid.PropertySetMode != PropertySetOperation.None)
             {
                 {
                     Binding bnd = propertyDefinition.Binding as Binding;
@@ -937,7 +937,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             // For multiple items the editor type comes from the property-set metadata matched by
             // property name, since the items may not share one declaring type; a null fieldType
             // leaves that choice to the factory.
-            if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.Item is IEnumerable && this.ParentPropertyGrid.PropertySetMode != PropertyGridPropertySetMode.Single && propertyDefinition.SourceProperty != null)
+            if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.Item is IEnumerable && this.ParentPropertyGrid.PropertySetMode != PropertySetOperation.None && propertyDefinition.SourceProperty != null)
             {
                 PropertySetPropertyInfo item = this.parentPropertyGrid.PropertySetViewModel.PropertyInfos.Where(pi => pi.PropertyName == propertyDefinition.SourceProperty.Name).FirstOrDefault();
                 if (item != null)
@@ -1137,7 +1137,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
                 return;
             }
 
-            field.ShouldDisplayNestedItemsControl = (field.ParentPropertyGrid.RenderMode != PropertyGridRenderMode.Flat) &&
+            field.ShouldDisplayNestedItemsControl = (field.ParentPropertyGrid.RenderMode != RenderMode.Flat) &&
                         (field.ParentPropertyGrid.NestedPropertiesVisibility == Visibility.Visible) &&
                         field.IsExpanded;
 

@@ -456,7 +456,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         {
             // Nested rows are flattened into the list only when NestedPropertiesVisibility is
             // Default. In every other case the input is returned unflattened.
-            if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.NestedPropertiesVisibility == NestedPropertiesVisibility.Default)
+            if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.NestedPropertiesVisibility == Visibility.Visible)
             {
                 List<PropertyDefinition> result = new List<PropertyDefinition>();
                 foreach (var propertyDef in propertyDefinitions)
