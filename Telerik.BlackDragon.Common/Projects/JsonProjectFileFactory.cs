@@ -1,0 +1,48 @@
+namespace Telerik.BlackDragon.Common.Projects
+{
+    using System.IO;
+    using Telerik.BlackDragon.Common.Validation;
+
+    /// <summary>
+    /// Opens and creates the JSON project files of a folder, resolving their schemas with the given resolver.
+    /// </summary>
+    public class JsonProjectFileFactory : IJsonProjectFileFactory
+    {
+        public JsonProjectFileFactory(ISchemaResolver<ISchema> schemaResolver)
+        {
+            this.SchemaResolver = schemaResolver;
+        }
+
+        public ISchemaResolver<ISchema> SchemaResolver { get; private set; }
+
+        /// <summary>
+        /// Reads the project files of the folder without schemas.
+        /// </summary>
+        public static IJsonProjectFile Load(string projectDirectory)
+        {
+            return new JsonProjectFileFactory(null).Load(projectDirectory, null);
+        }
+
+        public bool Exists(string projectDirectory)
+        {
+            return File.Exists(Path.Combine(projectDirectory, ".abproject"));
+        }
+
+        public IJsonProjectFile Create(string projectDirectory)
+        {
+            return new JsonProjectFile(projectDirectory, this.SchemaResolver, null);
+        }
+
+        IJsonProjectFile IJsonProjectFileFactory.Load(string projectDirectory)
+        {
+            return this.Load(projectDirectory, null);
+        }
+
+        public IJsonProjectFile Load(string projectDirectory, ISchema schema)
+        {
+            var projectFile = new JsonProjectFile(projectDirectory, this.SchemaResolver, schema);
+            projectFile.Load();
+            return projectFile;
+        }
+    }
+}
