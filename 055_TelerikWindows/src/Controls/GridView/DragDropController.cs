@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.DragDrop;
 using Telerik.Windows.DragDrop.Behaviors;
 using DragEventHandler = Telerik.Windows.DragDrop.DragEventHandler;
@@ -698,7 +697,7 @@ namespace Telerik.Windows.Controls.GridView
 
             if (e.Effects == DragDropEffects.None)
             {
-                this.HideDropMarks(element);
+                HideDropMarks(element);
             }
 
             if (element != null)
@@ -746,7 +745,7 @@ namespace Telerik.Windows.Controls.GridView
                 this.ShouldCancelColumnReorder = true;
             }
 
-            this.HideDropMarks(cell);
+            HideDropMarks(cell);
 
             this.isDraggingOverGroupPanel = false;
 
@@ -785,7 +784,7 @@ namespace Telerik.Windows.Controls.GridView
             bool isLayoutUpdate = false;
             int draggedDisplayIndex = dragOptions != null ? dragOptions.CurrentDisplayIndex : -1;
 
-            this.HideDropMarks(cell);
+            HideDropMarks(cell);
 
             GridViewColumn destinationColumn = null;
 
