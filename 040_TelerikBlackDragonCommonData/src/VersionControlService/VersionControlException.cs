@@ -135,4 +135,17 @@ namespace Telerik.BlackDragon.Common.Data.VersionControlService
         {
         }
     }
+
+    [Serializable]
+    public class RepositoryNotFoundException : VersionControlException
+    {
+        public RepositoryNotFoundException() : base()
+        {
+        }
+
+        protected RepositoryNotFoundException(SerializationInfo serializationInfo, StreamingContext streamingContext)
+            : base(serializationInfo, streamingContext)
+        {
+        }
+    }
 }
