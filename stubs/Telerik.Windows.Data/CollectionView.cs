@@ -9,6 +9,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Data;
 using Expression = System.Linq.Expressions.Expression;
 
@@ -64,6 +65,8 @@ namespace Telerik.Windows.Data
         private readonly GroupDescriptorCollection groupDescriptors = new GroupDescriptorCollection();
         private readonly ObservableCollection<object> groups = new ObservableCollection<object>();
         private IEnumerable sourceCollection;
+        private SelectDescriptorCollection selectDescriptors;
+        private bool? createsOwnView;
         private List<object> view = new List<object>();
         private int deferLevel;
         private int currentPosition = -1;
@@ -123,8 +126,23 @@ namespace Telerik.Windows.Data
             get { return this.filterDescriptors; }
         }
 
+        /// <summary>The projections of the items (read through reflection by views that project).</summary>
+        internal SelectDescriptorCollection SelectDescriptors
+        {
+            get
+            {
+                if (this.selectDescriptors == null)
+                {
+                    this.selectDescriptors = new SelectDescriptorCollection();
+                    this.selectDescriptors.CollectionChanged += (s, e) => this.RefreshOrDefer();
+                }
+
+                return this.selectDescriptors;
+            }
+        }
+
         /// <summary>Gets the source as a query.</summary>
-        public IQueryable QueryableSourceCollection
+        public virtual IQueryable QueryableSourceCollection
         {
             get
             {
@@ -709,16 +727,49 @@ namespace Telerik.Windows.Data
 
         protected void OnPropertyChanged(string propertyName)
         {
+            this.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
             var handler = this.PropertyChanged;
             if (handler != null)
             {
-                handler(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, e);
             }
+        }
+
+        /// <summary>The items as the view shows them; the default keeps them as they are, a view that projects overrides it.</summary>
+        protected virtual IQueryable ApplySelectDescriptors(IQueryable queryable)
+        {
+            return queryable;
+        }
+
+        /// <summary>
+        /// The query of the view. A view that overrides it builds the whole query (filter, sort, group order and page, with
+        /// the queryable extensions); its result is then the view as is. By default the view is computed in memory.
+        /// </summary>
+        protected virtual IQueryable CreateView()
+        {
+            return this.ApplySelectDescriptors(this.QueryableSourceCollection);
         }
 
         /// <summary>The view's items in order (the filtered and sorted source).</summary>
         protected virtual List<object> BuildView()
         {
+            if (this.createsOwnView == null)
+            {
+                var method = this.GetType().GetMethod("CreateView", BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                this.createsOwnView = method != null && method.DeclaringType != typeof(QueryableCollectionView);
+            }
+
+            if (this.createsOwnView.Value)
+            {
+                this.TotalItemCount = this.FilterItems(this.ApplySelectDescriptors(this.QueryableSourceCollection).Cast<object>()).Count();
+                this.pageIndex = this.pageSize > 0 ? Math.Min(Math.Max(0, this.pageIndex), this.PageCount - 1) : this.pageIndex;
+                return this.CreateView().Cast<object>().ToList();
+            }
+
             var items = this.SortItems(this.FilterItems(this.sourceCollection.Cast<object>())).ToList();
             this.TotalItemCount = items.Count;
             if (this.pageSize > 0)

@@ -505,6 +505,22 @@ namespace Telerik.Windows.Data
     {
     }
 
+    /// <summary>A projection of an item to one member of the projected item.</summary>
+    public interface ISelectDescriptor
+    {
+        Type ProjectedMemberType { get; }
+
+        string ProjectedMemberName { get; }
+
+        Expression CreateSelectExpression(Expression instance);
+    }
+
+    /// <summary>The projections of a view and the type the items are projected to.</summary>
+    public class SelectDescriptorCollection : RadObservableCollection<ISelectDescriptor>
+    {
+        public Type ProjectedType { get; set; }
+    }
+
     /// <summary>Groupings of a view.</summary>
     public class GroupDescriptorCollection : ObservableItemCollection<IGroupDescriptor>
     {

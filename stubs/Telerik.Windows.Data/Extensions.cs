@@ -445,17 +445,41 @@ namespace Telerik.Windows.Data
             return source.Provider.CreateQuery(Expression.Call(typeof(Queryable), "OrderBy", new[] { source.ElementType, keySelector.Body.Type }, source.Expression, Expression.Quote(keySelector)));
         }
 
+        /// <summary>The items ordered by the group keys, outermost first (the view forms the groups from this order).</summary>
+        public static IQueryable GroupBy(this IQueryable source, IEnumerable<IGroupDescriptor> groupDescriptors)
+        {
+            return source.OrderByKeys(groupDescriptors.Select(g => Tuple.Create<Func<ParameterExpression, Expression>, bool>(g.CreateGroupKeyExpression, g.SortDirection == ListSortDirection.Descending)));
+        }
+
+        /// <summary>The items of one page (all of them when the page size is 0).</summary>
+        public static IQueryable Page(this IQueryable source, int pageIndex, int pageSize)
+        {
+            if (pageSize <= 0)
+            {
+                return source;
+            }
+
+            var skipped = Expression.Call(typeof(Queryable), "Skip", new[] { source.ElementType }, source.Expression, Expression.Constant(Math.Max(0, pageIndex) * pageSize));
+            return source.Provider.CreateQuery(skipped).Take(pageSize);
+        }
+
         /// <summary>The items ordered by the sort descriptors, the first one outermost.</summary>
         public static IQueryable Sort(this IQueryable source, IEnumerable<ISortDescriptor> sortDescriptors)
+        {
+            return source.OrderByKeys(sortDescriptors.Select(d => Tuple.Create<Func<ParameterExpression, Expression>, bool>(d.CreateSortKeyExpression, d.SortDirection == ListSortDirection.Descending)));
+        }
+
+        /// <summary>The items ordered by each key in turn (each key: its expression over the item, and whether it descends).</summary>
+        private static IQueryable OrderByKeys(this IQueryable source, IEnumerable<Tuple<Func<ParameterExpression, Expression>, bool>> keys)
         {
             var item = Expression.Parameter(source.ElementType, "item");
             var expression = source.Expression;
             bool first = true;
-            foreach (var descriptor in sortDescriptors)
+            foreach (var key in keys)
             {
-                var key = descriptor.CreateSortKeyExpression(item);
-                string method = (first ? "OrderBy" : "ThenBy") + (descriptor.SortDirection == ListSortDirection.Descending ? "Descending" : string.Empty);
-                expression = Expression.Call(typeof(Queryable), method, new[] { source.ElementType, key.Type }, expression, Expression.Quote(Expression.Lambda(key, item)));
+                var body = key.Item1(item);
+                string method = (first ? "OrderBy" : "ThenBy") + (key.Item2 ? "Descending" : string.Empty);
+                expression = Expression.Call(typeof(Queryable), method, new[] { source.ElementType, body.Type }, expression, Expression.Quote(Expression.Lambda(body, item)));
                 first = false;
             }
 
