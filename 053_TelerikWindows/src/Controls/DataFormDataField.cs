@@ -193,7 +193,7 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>
-        /// Top puts the label in row 1, column 0 and stretches the first column. Any other position
+        /// Above puts the label in row 1, column 0 and stretches the first column. Any other position
         /// puts it in row 0, column 1 and sizes that column to its content.
         /// </summary>
         private void PlaceLabel()

@@ -441,7 +441,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
 					SetDefaultStyleToEditor(editor, theme);
 				}
 
-                // DropDown and Modal styles wrap the editor in a host control. The Default style
+                // DropDown and Modal styles wrap the editor in a host control. The None style
                 // returns the editor itself.
                 if (attribute.EditorStyle != EditorStyle.None)
                 {

@@ -299,7 +299,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             if (this.ParentPropertyGrid.Item != null && contextPropertyDefinition != null && this.ParentPresenter != null)
             {
                 FrameworkElement editor = null;
-                // In Single mode a cached editor is reused for the same definition; a cached entry
+                // Without a property set (None) a cached editor is reused for the same definition; a cached entry
                 // is returned only when caching is enabled and the entry is non-null, otherwise
                 // the content becomes null rather than being rebuilt.
                 if (this.ParentPropertyGrid.PropertySetMode == PropertySetOperation.None && this.ParentPresenter.EditorsCache.ContainsKey(contextPropertyDefinition))

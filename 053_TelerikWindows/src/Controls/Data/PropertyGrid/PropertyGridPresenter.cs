@@ -455,7 +455,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         private IEnumerable<PropertyDefinition> RetrieveNestedPropertyDefinitions(IEnumerable<PropertyDefinition> propertyDefinitions)
         {
             // Nested rows are flattened into the list only when NestedPropertiesVisibility is
-            // Default. In every other case the input is returned unflattened.
+            // Visible. In every other case the input is returned unflattened.
             if (this.ParentPropertyGrid != null && this.ParentPropertyGrid.NestedPropertiesVisibility == Visibility.Visible)
             {
                 List<PropertyDefinition> result = new List<PropertyDefinition>();
