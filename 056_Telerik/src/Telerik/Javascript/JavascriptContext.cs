@@ -75,9 +75,90 @@ namespace Telerik.Javascript
 		protected Dictionary<String, String> natives;
 		protected Dictionary<String, ModuleWrapper> nativesBindings;
 
-		public void SetParameter(String iName, Object iObject)
+		/// <summary>
+		/// Creates the isolate and its context and gives scripts the system console as "console".
+		/// </summary>
+		public unsafe JavascriptContext()
+		{
+			isolate = Isolate.New();
+			mContext = v8.Context.New(isolate);
+			natives = new Dictionary<String, String>();
+			nativesBindings = new Dictionary<String, ModuleWrapper>();
+			systemConsole = new Telerik.Javascript.SystemConsole();
+			SetParameter("console", systemConsole);
+		}
+
+		public void SetParameter(String iName, object iObject)
 		{
 			SetParameter(iName, iObject, SetParameterOptions.None);
+		}
+
+		public unsafe void SetParameter(String iName, object iObject, SetParameterOptions options)
+		{
+			Locker* locker = Enter();
+			try
+			{
+				Context.SetGlobal(iName, iObject);
+			}
+			finally
+			{
+				Exit(locker);
+			}
+		}
+
+		/// <summary>
+		/// Reads a global: objects come back as IDictionary&lt;String, Object&gt;, arrays as Object[].
+		/// </summary>
+		public unsafe object GetParameter(String iName)
+		{
+			Locker* locker = Enter();
+			try
+			{
+				return Context.GetGlobal(iName);
+			}
+			finally
+			{
+				Exit(locker);
+			}
+		}
+
+		/// <summary>
+		/// Runs the script and returns its completion value; a compile or run error throws JavascriptException.
+		/// </summary>
+		public unsafe object Run(String iScript)
+		{
+			Locker* locker = Enter();
+			try
+			{
+				String complaint;
+				object result = Context.Run(iScript, "V8.NET", out complaint);
+				if (complaint != null)
+				{
+					fixed (char* text = complaint)
+						throw new JavascriptException(text);
+				}
+				return result;
+			}
+			finally
+			{
+				Exit(locker);
+			}
+		}
+
+		protected virtual void RegisterModule(String name, String javascript)
+		{
+			natives[name] = javascript;
+		}
+
+		protected unsafe virtual void DisposeCore()
+		{
+			if (mContext == null)
+				return;
+			v8.Context.Dispose(mContext);
+			Isolate.Dispose(isolate);
+			mContext = null;
+			isolate = null;
+			nativesBindings.Clear();
 		}
 
 		/// <summary>
