@@ -1,7 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Telerik.Windows.Controls.CodeEditor.Document;
-using Telerik.Windows.Controls.CodeEditor.FormatProvider;
 using Telerik.Windows.Controls.CodeEditor.Measurement;
 using Telerik.Windows.Controls.CodeEditor.UI;
 using Telerik.Windows.Controls.CodeEditor.Folding;

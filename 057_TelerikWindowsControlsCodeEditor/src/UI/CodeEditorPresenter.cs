@@ -9,12 +9,12 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using Telerik.Windows.Controls.CodeEditor.Actions;
     using Telerik.Windows.Controls.CodeEditor.UI.Input;
     using Telerik.Windows.Controls.CodeEditor.UI.Layers;
     using Telerik.Windows.Controls.CodeEditor.Utilities;
     using Telerik.Windows.Documents.Code.Text;
     using KeyboardHelper = Telerik.Windows.Controls.CodeEditor.Utilities.KeyboardHelper;
+    using InputType = Telerik.Windows.Controls.CodeEditor.UI.Input.InputType;
 
     #endregion
 

@@ -105,7 +105,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
             this.ToolTip.SetBinding(OpacityProperty, new Binding() { Source = this, Path = new PropertyPath("Opacity") });
             // The tooltip shows the selected item's description; CompletionInfo raises
             // PropertyChanged for Description, so the tooltip updates when it changes.
-            this.ToolTip.SetBinding(ContentProperty, new Binding() { Source = this, Path = new PropertyPath("SelectedItem.Description") });
+            this.ToolTip.SetBinding(ContentControl.ContentProperty, new Binding() { Source = this, Path = new PropertyPath("SelectedItem.Description") });
         }
 
         private static void OnSelectedItemPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)

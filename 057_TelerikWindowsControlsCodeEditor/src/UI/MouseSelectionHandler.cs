@@ -4,6 +4,7 @@ using System.Windows.Input;
 using Telerik.Windows.Controls.CodeEditor.UI.Input;
 using Telerik.Windows.Controls.CodeEditor.Utilities;
 using Telerik.Windows.Documents.Code.Text;
+using InputType = Telerik.Windows.Controls.CodeEditor.UI.Input.InputType;
 
 namespace Telerik.Windows.Controls.CodeEditor.UI
 {

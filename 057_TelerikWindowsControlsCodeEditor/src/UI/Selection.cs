@@ -390,7 +390,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
             // Mode is restored first because the branch below and span computation depend on it.
             this.Mode = selectionState.Mode;
 
-            if (this.Mode == TextSelectionMode.String)
+            if (this.Mode == TextSelectionMode.Simple)
             {
                 //// easy case - just select from the start end to the selection end.
                 this.Select(selectionState.StartPosition, selectionState.EndPosition);
@@ -455,7 +455,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
         internal List<Span> GetSelectedSpans(int startLine, int endLine)
         {
             List<Span> spans = new List<Span>();
-            if (this.Mode == TextSelectionMode.String)
+            if (this.Mode == TextSelectionMode.Simple)
             {
                 spans.Add(Span.FromBounds(this.StartPosition.Index, this.EndPosition.Index));
             }

@@ -96,7 +96,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 		{
 			Selection selection = this.codeEditorPresenter.Editor.Selection;
 
-			if (selection.Mode == TextSelectionMode.Stream)
+			if (selection.Mode == TextSelectionMode.Simple)
 			{
 				return lineLayoutBox.BoundingRectangle;
 			}
@@ -161,7 +161,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 
 					realLineRect.Height += CodeEditorLayout.LINE_SPACING;
 
-					if (editor.Selection.Mode == TextSelectionMode.Stream)
+					if (editor.Selection.Mode == TextSelectionMode.Simple)
 					{
 						if (lineIndex == 0 && editor.Selection.StartPosition.LineNumber == lineLayoutBox.ParentLineBox.LineNumber)
 						{

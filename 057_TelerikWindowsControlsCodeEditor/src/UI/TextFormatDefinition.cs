@@ -1,5 +1,4 @@
 using System.Windows.Media;
-using Telerik.Windows.Controls.CodeEditor.Theming;
 
 namespace Telerik.Windows.Controls.CodeEditor.UI
 {
