@@ -406,8 +406,8 @@ namespace Telerik.Windows.Documents.Code.Text
     }
 
     /// <summary>
-    /// A text buffer. Each edit makes a new snapshot: PreviewTextContentChanged runs first (positions still refer to
-    /// the old text), then TextContentChanged.
+    /// A text buffer. Each edit makes a new snapshot: TextContentChanging runs before it, then PreviewTextContentChanged
+    /// (for positions that map themselves onto the new snapshot), then TextContentChanged.
     /// </summary>
     public class TextDocument
     {
@@ -474,13 +474,13 @@ namespace Telerik.Windows.Documents.Code.Text
                 string newText = oldText.Substring(0, span.Start) + change.NewText + oldText.Substring(span.End);
                 TextSnapshot after = new TextSnapshot(this, before.Version.CreateNext(change), newText);
                 TextContentChangedEventArgs args = new TextContentChangedEventArgs(before, after);
+                this.CurrentSnapshot = after;
                 EventHandler<TextContentChangedEventArgs> preview = this.PreviewTextContentChanged;
                 if (preview != null)
                 {
                     preview(this, args);
                 }
 
-                this.CurrentSnapshot = after;
                 EventHandler<TextContentChangedEventArgs> changed = this.TextContentChanged;
                 if (changed != null)
                 {
