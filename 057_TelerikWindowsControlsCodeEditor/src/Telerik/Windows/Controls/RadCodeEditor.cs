@@ -981,8 +981,8 @@ namespace Telerik.Windows.Controls
         private void RegisterDefaultKeyBindings()
         {
             ICommand move = this.Commands.MoveCaretCommand;
-            this.KeyBindings.RegisterCommandOrShift(move, Key.Left, ModifierKeys.None, CaretMovementType.MoveToPreviousCharacter);
-            this.KeyBindings.RegisterCommandOrShift(move, Key.Right, ModifierKeys.None, CaretMovementType.MoveToNextCharacter);
+            this.KeyBindings.RegisterCommandOrShiftOrAlt(move, Key.Left, ModifierKeys.None, CaretMovementType.MoveToPreviousCharacter);
+            this.KeyBindings.RegisterCommandOrShiftOrAlt(move, Key.Right, ModifierKeys.None, CaretMovementType.MoveToNextCharacter);
             this.KeyBindings.RegisterCommandOrShiftOrAlt(move, Key.Up, ModifierKeys.None, CaretMovementType.MoveLineUp);
             this.KeyBindings.RegisterCommandOrShiftOrAlt(move, Key.Down, ModifierKeys.None, CaretMovementType.MoveLineDown);
             this.KeyBindings.RegisterCommandOrShift(move, Key.PageUp, ModifierKeys.None, CaretMovementType.MovePageUp);
