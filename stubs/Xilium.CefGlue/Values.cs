@@ -2,6 +2,7 @@
 // managed memory because there is no engine behind them.
 namespace Xilium.CefGlue
 {
+    using System;
     using System.Collections.Generic;
     using System.Linq;
 
@@ -127,15 +128,12 @@ namespace Xilium.CefGlue
         public static CefV8Value CreateObject() { return new CefV8Value(Kind.Object, null); }
         public static CefV8Value CreateFunction(string name, CefV8Handler handler) { return new CefV8Value(Kind.Function, name, handler); }
 
+        /// <summary>
+        /// The new array has its length but no elements yet, as in V8.
+        /// </summary>
         public static CefV8Value CreateArray(int length)
         {
-            var array = new CefV8Value(Kind.Array, null);
-            for (var i = 0; i < length; i++)
-            {
-                array.SetValue(i, CreateUndefined());
-            }
-
-            return array;
+            return new CefV8Value(Kind.Array, length);
         }
 
         public bool GetBoolValue() { return this.IsBool && (bool)this.value; }
@@ -145,7 +143,14 @@ namespace Xilium.CefGlue
 
         public int GetArrayLength()
         {
-            return this.IsArray ? this.keys.Count : 0;
+            if (!this.IsArray)
+            {
+                return 0;
+            }
+
+            int index;
+            var highestIndex = this.keys.Select(key => int.TryParse(key, out index) ? index : -1).DefaultIfEmpty(-1).Max();
+            return Math.Max((int)this.value, highestIndex + 1);
         }
 
         public string[] GetKeys()
