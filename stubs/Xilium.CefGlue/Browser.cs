@@ -75,11 +75,6 @@ namespace Xilium.CefGlue
             client.NotifyAfterCreated(browser);
         }
 
-        public CefBrowser GetBrowser()
-        {
-            return this.browser;
-        }
-
         /// <summary>
         /// Tells the client's life span handler that the browser is going away.
         /// </summary>
@@ -146,7 +141,7 @@ namespace Xilium.CefGlue
 
         public CefV8Context V8Context
         {
-            get { return this.v8Context ?? (this.v8Context = new CefV8Context(this)); }
+            get { return this.v8Context ?? (this.v8Context = new CefV8Context()); }
         }
 
         /// <summary>

@@ -112,7 +112,6 @@ namespace Xilium.CefGlue
         public bool IsDouble { get { return this.kind == Kind.Double || this.kind == Kind.Int; } }
         public bool IsString { get { return this.kind == Kind.String; } }
         public bool IsArray { get { return this.kind == Kind.Array; } }
-        public bool IsFunction { get { return this.kind == Kind.Function; } }
 
         /// <summary>
         /// As in V8, arrays and functions are objects too.
@@ -203,16 +202,14 @@ namespace Xilium.CefGlue
     }
 
     /// <summary>
-    /// A script context: its global object, and the frame and browser it belongs to.
+    /// A frame's script context and its global object.
     /// </summary>
     public sealed class CefV8Context
     {
         private readonly CefV8Value global = CefV8Value.CreateObject();
-        private readonly CefFrame frame;
 
-        internal CefV8Context(CefFrame frame)
+        internal CefV8Context()
         {
-            this.frame = frame;
         }
 
         public bool Enter() { return true; }
@@ -220,9 +217,5 @@ namespace Xilium.CefGlue
         public bool Exit() { return true; }
 
         public CefV8Value GetGlobal() { return this.global; }
-
-        public CefFrame GetFrame() { return this.frame; }
-
-        public CefBrowser GetBrowser() { return this.frame.Browser; }
     }
 }
