@@ -14,11 +14,13 @@ namespace PackageHost
 {
     /// <summary>
     /// Does what Visual Studio does when it loads the package: on its UI thread (an STA thread
-    /// with a dispatcher), it creates the package, sites it with the shell's service provider,
-    /// which makes the package initialize, and closes it at the end.
+    /// with a dispatcher), it creates the package from its registered class, sites it with the
+    /// shell's service provider, which makes the package initialize, and closes it at the end.
     /// </summary>
     public static class Program
     {
+        private const string PackageClass = "Telerik.BlackDragon.Client.SelnoRex, Telerik.BlackDragon.SelnoRex";
+
         [STAThread]
         public static int Main(string[] args)
         {
@@ -42,7 +44,8 @@ namespace PackageHost
                 { typeof(SVsShell).GUID, shell },
             };
 
-            var package = new SelnoRex();
+            // The host knows the package by the class name that its registration names.
+            var package = (ISelnoRex)Activator.CreateInstance(Type.GetType(PackageClass, true));
             package.Initialized += (s, e) => Console.WriteLine("Initialized: parts composed from " + package.ExtensionRootFolder);
             package.VsInitialized += (s, e) => Console.WriteLine("VsInitialized");
             ErrorHandler.ThrowOnFailure(((IVsPackage)package).SetSite(site));
