@@ -1,7 +1,14 @@
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Composition;
+using Telerik.BlackDragon.Client.Filtering;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Package
@@ -12,6 +19,69 @@ namespace Telerik.BlackDragon.Tests.Package
     /// </summary>
     public class PackageCatalogTests
     {
+        public interface IPart
+        {
+        }
+
+        [Export(typeof(IPart))]
+        public class AnyVersionPart : IPart
+        {
+        }
+
+        [Export(typeof(IPart))]
+        [PartMetadata(VSVersionCompositionConstants.MetadataName, VisualStudioVersions.VS11)]
+        public class Vs11Part : IPart
+        {
+        }
+
+        [Export(typeof(IPart))]
+        [PartMetadata(VSVersionCompositionConstants.MetadataName, VisualStudioVersions.VS10 | VisualStudioVersions.VS12)]
+        public class Vs10And12Part : IPart
+        {
+        }
+
+        /// <summary>
+        /// The IDE as the package sees it: only the DTE's version and edition are read.
+        /// </summary>
+        private class Dte : RealProxy
+        {
+            private readonly string version;
+
+            public Dte(string version)
+                : base(typeof(EnvDTE.DTE))
+            {
+                this.version = version;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var value = call.MethodName == "get_Version" ? this.version : "Community";
+                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        private static string[] PartsFor(string ideVersion)
+        {
+            var dte = new Dte(ideVersion).GetTransparentProxy();
+            typeof(VSEnvironment).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { dte });
+
+            var parts = new TypeCatalog(typeof(AnyVersionPart), typeof(Vs11Part), typeof(Vs10And12Part));
+            using (var container = new CompositionContainer(new VSVersionFilteringCatalog(parts)))
+            {
+                return container.GetExportedValues<IPart>().Select(part => part.GetType().Name).OrderBy(name => name).ToArray();
+            }
+        }
+
+        [Fact]
+        public void TakesThePartsTaggedForTheRunningIdeVersion()
+        {
+            Assert.Equal(new[] { "AnyVersionPart", "Vs11Part" }, PartsFor("11.0"));
+
+            // Any version after 12 counts as 12.
+            Assert.Equal(new[] { "AnyVersionPart", "Vs10And12Part" }, PartsFor("14.0.25420.1"));
+        }
+
         [Fact]
         public void ReadsOnlyTheDllsDirectlyInThePackageFolderThatPassTheFilter()
         {
