@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Design;
 using System.Linq;
-using EnvDTE;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Commands;
 using Telerik.BlackDragon.Client.ComponentModel;
@@ -64,21 +63,6 @@ namespace Telerik.BlackDragon.Tests.Package
             public void ShowContextMenu(CommandID menuID, int x, int y) => throw new NotSupportedException();
         }
 
-        private class Package : ISelnoRex
-        {
-            public event EventHandler Initialized;
-            public event EventHandler VsInitialized;
-            public event EventHandler Disposing;
-
-            public MenuService MenuService { get; } = new MenuService();
-
-            public DTE DTE => null;
-            public string ExtensionRootFolder => null;
-            public bool IsVsInitialized => true;
-
-            public object GetService(Type serviceType) => serviceType == typeof(IMenuCommandService) ? this.MenuService : null;
-        }
-
         [Fact]
         public void TheIdeRunsTheCommandsThatThePredicatesSupport()
         {
@@ -86,16 +70,16 @@ namespace Telerik.BlackDragon.Tests.Package
             var catalog = new TypeCatalog(typeof(Telerik.BlackDragon.Client.Services.MenuCommandService), interactionContext, typeof(OpenCommand), typeof(SignedInCommand), typeof(SignedOut));
             using (var container = new CompositionContainer(catalog))
             {
-                var package = new Package();
-                container.ComposeExportedValue<ISelnoRex>(package);
+                var menuService = new MenuService();
+                container.ComposeExportedValue<ISelnoRex>(new TestPackage { { typeof(IMenuCommandService), menuService } });
 
                 container.GetExportedValue<IMenuCommandSource>();
-                foreach (var command in package.MenuService.Commands)
+                foreach (var command in menuService.Commands)
                 {
                     command.Invoke();
                 }
 
-                var commands = package.MenuService.Commands.ToDictionary(command => command.CommandID.ID);
+                var commands = menuService.Commands.ToDictionary(command => command.CommandID.ID);
                 Assert.Equal(new[] { 4242, 4243 }, commands.Keys.OrderBy(id => id));
                 Assert.True(commands[4242].Enabled);
                 Assert.False(commands[4243].Enabled);

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using EnvDTE;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Logging;
@@ -21,23 +20,6 @@ namespace Telerik.BlackDragon.Tests.Package
     /// </summary>
     public class PackageLifetimeTests
     {
-        private class Package : ISelnoRex
-        {
-            public event EventHandler Initialized;
-            public event EventHandler VsInitialized;
-            public event EventHandler Disposing;
-
-            public DTE DTE => null;
-            public string ExtensionRootFolder => null;
-            public bool IsVsInitialized => false;
-
-            public object GetService(Type serviceType) => null;
-
-            public void Initialize() => this.Initialized?.Invoke(this, EventArgs.Empty);
-
-            public void Dispose() => this.Disposing?.Invoke(this, EventArgs.Empty);
-        }
-
         /// <summary>
         /// Answers every call of an interface with the value the function gives for the method's name.
         /// </summary>
@@ -69,7 +51,7 @@ namespace Telerik.BlackDragon.Tests.Package
                 parts.GetType("Telerik.SelnoRex.Services.PackageLifetimeService", true));
             using (var container = new CompositionContainer(catalog))
             {
-                var package = new Package();
+                var package = new TestPackage();
                 var general = Answers<IGeneralSection>.With(name => "http://127.0.0.1/");
                 container.ComposeExportedValue<ISelnoRex>(package);
                 container.ComposeExportedValue(Answers<ILogger>.With(name => null));
