@@ -163,7 +163,6 @@ namespace Telerik.BlackDragon.Client
             {
                 this.Disposing?.Invoke(this, EventArgs.Empty);
                 this.StopWatchingShell();
-                this.bootstrapper?.Container?.Dispose();
             }
 
             base.Dispose(disposing);
