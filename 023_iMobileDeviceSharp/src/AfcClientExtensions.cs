@@ -15,10 +15,16 @@ public static class AfcClientExtensions
     /// <returns>True if the path exists, false otherwise.</returns>
     public static async Task<bool> PathExistsAsync(this AfcClient client, string path)
     {
-        // A missing path is reported as a null file info, which maps to false.
-        var stat = await client.GetFileInfoAsync(path).ConfigureAwait(continueOnCapturedContext: false);
-        
-        return stat != null;
+        // A missing path is reported as an ObjectNotFound status, which maps to false.
+        try
+        {
+            var stat = await client.GetFileInfoAsync(path).ConfigureAwait(continueOnCapturedContext: false);
+            return stat != null;
+        }
+        catch (AfcException e) when (e.ErrorCode == AfcErrorCode.ObjectNotFound)
+        {
+            return false;
+        }
     }
 
     /// <summary>
@@ -29,9 +35,9 @@ public static class AfcClientExtensions
     /// <returns>A <see cref="MemoryStream"/> that as its contents simulates the contents of the requested file.</returns>
     public async static Task<MemoryStream> ReadFileAsync(this AfcClient client, string path)
     {
-        // The returned stream is cast to AfcStream below, so FileOpenAsync has to hand back that
+        // The returned stream is cast to AfcStream below, so OpenFileAsync has to hand back that
         // type.
-        Stream file = await client.FileOpenAsync(path, AfcFileMode.mode_rdonly).ConfigureAwait(continueOnCapturedContext: false);
+        Stream file = await client.OpenFileAsync(path, FileAccess.Read).ConfigureAwait(continueOnCapturedContext: false);
 
         //Capture the file into a memory buffer:
         MemoryStream finalBuffer = new MemoryStream(4096);
@@ -66,7 +72,7 @@ public static class AfcClientExtensions
     public static async Task WriteFileAsync(this AfcClient client, string path, Stream file)
     {
         // Copies the source in 4096-byte chunks from its current position to its end.
-        var stream = (AfcStream)await client.FileOpenAsync(path, AfcFileMode.mode_wr).ConfigureAwait(continueOnCapturedContext: false);
+        var stream = (AfcStream)await client.OpenFileAsync(path, FileAccess.Write).ConfigureAwait(continueOnCapturedContext: false);
         byte[] bytes = new byte[4096];
         int read;
 

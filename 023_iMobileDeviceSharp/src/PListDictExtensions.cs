@@ -1,7 +1,6 @@
 using System;
 
 using CE.iPhone.PList;
-using CE.iPhone.PList.Internal;
 
 namespace iMobileDeviceSharp
 {

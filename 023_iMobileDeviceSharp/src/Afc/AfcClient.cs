@@ -11,6 +11,8 @@ namespace iMobileDeviceSharp.Afc
 	/// </summary>
 	public sealed class AfcClient : IDisposable
 	{
+		public const string AfcServiceName = "com.apple.afc";
+
 		#region Member Variables
 
 		private readonly AfcConnection afcConnection;
@@ -40,7 +42,7 @@ namespace iMobileDeviceSharp.Afc
 
 			AfcPacket response = await this.SendAndThrowIfNotSuccessful(request).ConfigureAwait(false);
 
-			return new AfcStat(response.Data);
+			return new AfcStat(System.Text.Encoding.UTF8.GetString(response.Data));
 		}
 
 		/// <summary>
@@ -131,7 +133,7 @@ namespace iMobileDeviceSharp.Afc
 			// The size is fetched before opening so the stream knows the file length without
 			// another round trip.
 			AfcStat stat = await this.GetFileInfoAsync(path).ConfigureAwait(false);
-			long fileSize = stat.FileSize;
+			long fileSize = stat.Size;
 
 			long handle = await this.OpenFileAsync(path, this.FileAccessToAfcFileMode(access)).ConfigureAwait(false);
 			AfcStream stream = new AfcStream(this, handle, fileSize, access);

@@ -46,7 +46,7 @@ namespace iMobileDeviceSharp.NotificationProxy
             var connection = await connectionFactory.ConnectAsync("com.apple.mobile.notification_proxy", true).ConfigureAwait(false);
             var plistConnection = new PListConnection(connection, PListFormat.Xml);
             var observable = plistConnection
-                .ObserveReceive()
+                .Observe()
                 .Where(plist => plist.ContainsKey("Command", "RelayNotification"))
                 .Select(plist => new { plist, name = plist.GetValue<string>("Name") })
                 .Where(e => notifications.Contains(e.name));

@@ -28,7 +28,7 @@ namespace iMobileDeviceSharp.Transport
             var payload = new byte[header.Length + buffer.Length];
             Buffer.BlockCopy(header, 0, payload, 0, header.Length);
             Buffer.BlockCopy(buffer, 0, payload, header.Length, buffer.Length);
-            await innerConnection.SendAsync(payload, 0, payload.Length).ConfigureAwait(false);
+            await StreamConnection.SendAsync(payload, 0, payload.Length).ConfigureAwait(false);
         }
 
         protected override async Task<T> ReceiveCoreAsync()
@@ -47,7 +47,7 @@ namespace iMobileDeviceSharp.Transport
             var totalRead = 0;
             while (totalRead < buffer.Length)
             {
-                var read = await innerConnection.ReceiveAsync(buffer, totalRead, buffer.Length - totalRead).ConfigureAwait(false);
+                var read = await StreamConnection.ReceiveAsync(buffer, totalRead, buffer.Length - totalRead).ConfigureAwait(false);
                 if (read <= 0)
                 {
                     break;

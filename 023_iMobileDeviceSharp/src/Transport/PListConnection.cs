@@ -8,7 +8,7 @@ namespace iMobileDeviceSharp.Transport
     {
         public PListFormat PListFormat { get; private set; }
 
-        public PListConnection(IStreamConnection innerConnection, PListFormat plistFormat)
+        public PListConnection(IStreamConnection innerConnection, PListFormat plistFormat = PListFormat.Binary)
             : base(innerConnection)
         {
             PListFormat = plistFormat;

@@ -20,13 +20,31 @@ namespace iMobileDeviceSharp.Transport
             DoReceiveAsync();
         }
 
+        /// <summary>
+        /// Receives packets until one matches the completion predicate; a failed receive ends the stream with the error.
+        /// </summary>
         private async Task DoReceiveAsync()
         {
-            var data = await connection.ReceiveAsync().ConfigureAwait(false);
-            subject.OnNext(data);
+            try
+            {
+                while (true)
+                {
+                    var data = await connection.ReceiveAsync().ConfigureAwait(false);
+                    subject.OnNext(data);
+                    if (completionPredicate(data))
+                    {
+                        subject.OnCompleted();
+                        return;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                subject.OnError(e);
+            }
         }
 
-        public override IDisposable SubscribeCore(global::System.IObserver<T> observer)
+        protected override IDisposable SubscribeCore(global::System.IObserver<T> observer)
         {
             return subject.Subscribe(observer);
         }

@@ -12,7 +12,7 @@ namespace iMobileDeviceSharp.Discovery.USB.Helpers
     /// Wraps one socket to the usbmux service and frames every message as a 16-byte header followed
     /// by its payload.
     /// </summary>
-    internal sealed class Communicator : IDisposable
+    internal sealed partial class Communicator : IDisposable
     {
         internal Socket Socket { get; private set; }
 
@@ -32,18 +32,19 @@ namespace iMobileDeviceSharp.Discovery.USB.Helpers
 
         public void Dispose()
         {
-            this.Socket.Dispose();
+            // After GetConnection the socket belongs to the returned connection.
+            this.Socket?.Dispose();
         }
 
         public Task ConnectAsync()
         {
             if (this.Socket.AddressFamily == AddressFamily.InterNetwork)
             {
-                return this.Socket.ConnectAsync(new IPEndPoint(IPAddress.Loopback, 27015));
+                return SocketExtensions.ConnectAsync(this.Socket, new IPEndPoint(IPAddress.Loopback, 27015));
             }
             else
             {
-                return this.Socket.ConnectAsync(new Mono.Unix.UnixEndPoint("/var/run/usbmuxd"));
+                return SocketExtensions.ConnectAsync(this.Socket, new Mono.Unix.UnixEndPoint("/var/run/usbmuxd"));
             }
         }
 
@@ -105,6 +106,8 @@ namespace iMobileDeviceSharp.Discovery.USB.Helpers
             internal MessageType Type { get; private set; }
 
             internal byte[] Data { get; private set; }
+
+            internal PListDict Dictionary => PListHelper.DeserializeDictionary(this.Data);
 
             internal Message(MessageType type, byte[] data)
             {

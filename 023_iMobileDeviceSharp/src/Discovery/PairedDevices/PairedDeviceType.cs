@@ -1,0 +1,7 @@
+namespace iMobileDeviceSharp.Discovery.PairedDevices
+{
+    public enum PairedDeviceType
+    {
+        AppleWatch
+    }
+}
