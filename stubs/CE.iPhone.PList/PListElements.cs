@@ -100,7 +100,7 @@ namespace CE.iPhone.PList
     {
         public void Add(string key, string value)
         {
-            this.Add(key, new PListString(value));
+            base.Add(key, new PListString(value));
         }
     }
 }

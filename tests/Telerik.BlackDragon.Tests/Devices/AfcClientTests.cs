@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using iMobileDeviceSharp.Afc;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Devices
+{
+    public class AfcClientTests
+    {
+        private const ushort AfcPort = 49300;
+
+        /// <summary>
+        /// An AFC peer: for each 40-byte-header request it records the operation and path and answers with
+        /// the (operation, payload) the reply function gives.
+        /// </summary>
+        private static void ServeAfc(FakeDevice device, List<string> requests, Func<long, string, Tuple<long, byte[]>> reply)
+        {
+            device.Serve(AfcPort, stream =>
+            {
+                byte[] header;
+                while ((header = FakeDevice.ReadExactly(stream, 40)) != null)
+                {
+                    Assert.Equal("CFA6LPAA", Encoding.ASCII.GetString(header, 0, 8));
+                    var payload = FakeDevice.ReadExactly(stream, (int)(BitConverter.ToInt64(header, 8) - 40));
+                    var operation = BitConverter.ToInt64(header, 32);
+                    var path = Encoding.UTF8.GetString(payload).TrimEnd('\0');
+                    lock (requests) { requests.Add(operation + ":" + path); }
+
+                    var answer = reply(operation, path);
+                    var response = new MemoryStream();
+                    var writer = new BinaryWriter(response);
+                    writer.Write(Encoding.ASCII.GetBytes("CFA6LPAA"));
+                    writer.Write(40L + answer.Item2.Length);
+                    writer.Write(40L + answer.Item2.Length);
+                    writer.Write(BitConverter.ToInt64(header, 24));
+                    writer.Write(answer.Item1);
+                    writer.Write(answer.Item2);
+                    stream.Write(response.ToArray(), 0, (int)response.Length);
+                }
+            });
+        }
+
+        private static Tuple<long, byte[]> Status(long code)
+        {
+            return Tuple.Create(1L, BitConverter.GetBytes(code));
+        }
+
+        [Fact]
+        public async Task ListsADirectoryAndReadsFileInfo()
+        {
+            var requests = new List<string>();
+            using (var device = new FakeDevice())
+            {
+                ServeAfc(device, requests, (operation, path) =>
+                    operation == 3 ? Tuple.Create(2L, Encoding.UTF8.GetBytes(".\0..\0www\0index.html\0"))
+                    : Tuple.Create(2L, Encoding.UTF8.GetBytes("st_size\0" + "42\0st_ifmt\0S_IFDIR\0")));
+
+                using (var afc = new AfcClient(await device.ConnectAsync(AfcPort)))
+                {
+                    Assert.Equal(new[] { ".", "..", "www", "index.html" }, await afc.GetDirectoryContentsAsync("/Documents"));
+                    var stat = await afc.GetFileInfoAsync("/Documents/www");
+                    Assert.Equal(42, stat.Size);
+                    Assert.Equal(AfcFileKind.Directory, stat.Kind);
+                }
+            }
+
+            Assert.Equal(new[] { "3:/Documents", "10:/Documents/www" }, requests);
+        }
+
+        [Fact]
+        public async Task StatusRepliesMapToExistenceAndErrors()
+        {
+            var requests = new List<string>();
+            using (var device = new FakeDevice())
+            {
+                ServeAfc(device, requests, (operation, path) =>
+                    path == "/missing" ? Status(8)
+                    : path == "/private" ? Status(10)
+                    : Status(0));
+
+                using (var afc = new AfcClient(await device.ConnectAsync(AfcPort)))
+                {
+                    Assert.False(await afc.PathExistsAsync("/missing"));
+                    var denied = await Assert.ThrowsAsync<AfcException>(() => afc.PathExistsAsync("/private"));
+                    Assert.Equal(AfcErrorCode.PermDenied, denied.ErrorCode);
+                    await afc.CreateDirectoryAsync("/PublicStaging");
+                }
+            }
+
+            Assert.Equal("9:/PublicStaging", requests.Last());
+        }
+    }
+}
