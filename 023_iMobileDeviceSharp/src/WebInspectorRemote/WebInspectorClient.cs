@@ -313,9 +313,9 @@ namespace iMobileDeviceSharp.WebInspectorRemote
                 this.connection = new WIRConnection(connection);
                 await this.SetupAsync().ConfigureAwait(false);
                 // Subscribing only after SetupAsync completes means _rpc_reportIdentifier: is
-                // always sent before the first receive. Observable.StartAsync runs ReceiveAsync
-                // once, so this subscription delivers a single message and then completes.
-                this.connectionSubscriptionToken = Observable.StartAsync(() => this.connection.ReceiveAsync()).Subscribe(this.OnRpcMessageReceived, this.OnRpcError);
+                // always sent before the first receive. ReceiveAsync runs again after each message
+                // until the subscription is disposed or a receive fails.
+                this.connectionSubscriptionToken = Observable.FromAsync(() => this.connection.ReceiveAsync()).Repeat().Subscribe(this.OnRpcMessageReceived, this.OnRpcError);
             }
             else
             {
