@@ -131,9 +131,14 @@ namespace iMobileDeviceSharp.Afc
 		public async Task<Stream> OpenFileAsync(string path, FileAccess access)
 		{
 			// The size is fetched before opening so the stream knows the file length without
-			// another round trip.
-			AfcStat stat = await this.GetFileInfoAsync(path).ConfigureAwait(false);
-			long fileSize = stat.Size;
+			// another round trip. A write-only open creates or truncates the file (which may not
+			// exist yet), so its length starts at 0.
+			long fileSize = 0;
+			if (access != FileAccess.Write)
+			{
+				AfcStat stat = await this.GetFileInfoAsync(path).ConfigureAwait(false);
+				fileSize = stat.Size;
+			}
 
 			long handle = await this.OpenFileAsync(path, this.FileAccessToAfcFileMode(access)).ConfigureAwait(false);
 			AfcStream stream = new AfcStream(this, handle, fileSize, access);

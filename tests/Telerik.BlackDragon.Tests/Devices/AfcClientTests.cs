@@ -27,7 +27,10 @@ namespace Telerik.BlackDragon.Tests.Devices
                     Assert.Equal("CFA6LPAA", Encoding.ASCII.GetString(header, 0, 8));
                     var payload = FakeDevice.ReadExactly(stream, (int)(BitConverter.ToInt64(header, 8) - 40));
                     var operation = BitConverter.ToInt64(header, 32);
-                    var path = Encoding.UTF8.GetString(payload).TrimEnd('\0');
+                    // A file open carries an 8-byte mode before the path; file operations carry the handle.
+                    var path = operation == 13 ? BitConverter.ToInt64(payload, 0) + " " + Encoding.UTF8.GetString(payload, 8, payload.Length - 8).TrimEnd('\0')
+                        : operation >= 15 && operation <= 20 ? BitConverter.ToInt64(payload, 0) + " " + Encoding.UTF8.GetString(payload, 8, payload.Length - 8)
+                        : Encoding.UTF8.GetString(payload).TrimEnd('\0');
                     lock (requests) { requests.Add(operation + ":" + path); }
 
                     var answer = reply(operation, path);
@@ -92,6 +95,27 @@ namespace Telerik.BlackDragon.Tests.Devices
             }
 
             Assert.Equal("9:/PublicStaging", requests.Last());
+        }
+
+        [Fact]
+        public async Task UploadsANewFileThroughAWriteOnlyStream()
+        {
+            var requests = new List<string>();
+            using (var device = new FakeDevice())
+            {
+                ServeAfc(device, requests, (operation, path) =>
+                    operation == 10 ? Status(8)
+                    : operation == 13 ? Tuple.Create(14L, BitConverter.GetBytes(7L))
+                    : Status(0));
+
+                using (var afc = new AfcClient(await device.ConnectAsync(AfcPort)))
+                using (var local = new MemoryStream(Encoding.ASCII.GetBytes("package bytes")))
+                {
+                    await afc.WriteFileAsync("PublicStaging/app.ipa", local);
+                }
+            }
+
+            Assert.Equal(new[] { "13:3 PublicStaging/app.ipa", "16:7 package bytes", "20:7 " }, requests);
         }
     }
 }
