@@ -13,7 +13,7 @@ namespace Telerik.BlackDragon.Client.ServerClient
     /// Collects requests, sends them as one multipart batch, and completes each caller's task from
     /// the part whose Content-ID matches the one stamped on its request.
     /// </summary>
-    internal class HttpBatchOperationContext : IHttpBatchOperationContext
+    internal class HttpBatchOperationContext : IHttpBatchOperationContext, IHttpRequestQueue
     {
         private readonly IHttpRequestQueue requestQueue;
         private readonly Uri serverUri;

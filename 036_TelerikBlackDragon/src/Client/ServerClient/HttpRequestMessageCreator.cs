@@ -55,7 +55,7 @@ namespace Telerik.BlackDragon.Client.ServerClient
 
         private static readonly MediaTypeHeaderValue anyMediaType = new MediaTypeHeaderValue("*/*");
 
-        public static async Task<Exception> AsExceptionAsync(HttpResponseMessage response)
+        public static async Task<Exception> AsExceptionAsync(this HttpResponseMessage response)
         {
             Exception exception;
             if (response.Content != null && KnownMediaTypes.WelmelinException.Equals(response.Content.Headers.ContentType))
@@ -179,7 +179,7 @@ namespace Telerik.BlackDragon.Client.ServerClient
                     case ParameterBinding.FromRoute:
                         urlTemplate = BindParameter(urlTemplate, parameter, argument);
                         break;
-                    case ParameterBinding.FromUri:
+                    case ParameterBinding.FromQuery:
                         AddQueryArgument(parameter, argument, queryArguments);
                         break;
                     case ParameterBinding.FromBody:

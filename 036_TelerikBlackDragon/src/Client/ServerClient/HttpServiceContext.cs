@@ -9,6 +9,7 @@ using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Collections;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.ServerClient.Duplex;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Configuration;

@@ -2,6 +2,7 @@ using System;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Timers;
+using Telerik.BlackDragon.Client.Core;
 
 namespace Telerik.BlackDragon.Client.ServerClient
 {

@@ -174,11 +174,6 @@ namespace Telerik.BlackDragon.Client.ServerClient.Duplex
             this.innerConneciton.PrepareRequest(request);
         }
 
-        public void UpdateLastKeepAlive()
-        {
-            this.innerConneciton.UpdateLastKeepAlive();
-        }
-
         public void Trace(TraceLevels level, string format, params object[] args)
         {
             this.innerConneciton.Trace(level, format, args);
