@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Common.Diagnostics;
 using Telerik.BlackDragon.Common.IO;
 
 namespace Telerik.BlackDragon.Client.Documents

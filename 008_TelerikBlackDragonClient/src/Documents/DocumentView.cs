@@ -1,4 +1,3 @@
-using Telerik.BlackDragon.Common.Diagnostics;
 
 namespace Telerik.BlackDragon.Client.Documents
 {

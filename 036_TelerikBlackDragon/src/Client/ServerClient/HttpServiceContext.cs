@@ -13,7 +13,6 @@ using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.ServerClient.Duplex;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Configuration;
-using Telerik.BlackDragon.Common.Diagnostics;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Common.ServiceModel.Http.Formatting;
