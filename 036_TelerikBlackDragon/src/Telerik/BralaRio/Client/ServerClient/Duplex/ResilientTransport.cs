@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR.Client;
 using Microsoft.AspNet.SignalR.Client.Transports;
 
-namespace Telerik.BralaRio.Client.ServerClient.Duplex
+namespace Telerik.BlackDragon.Client.ServerClient.Duplex
 {
     /// <summary>
     /// Forwards everything to the inner transport except Send, whose failures are held until the
