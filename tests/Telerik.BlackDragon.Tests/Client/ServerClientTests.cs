@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Concurrent;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.ServerClient;
+using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Common.ServiceModel.Http;
+using Telerik.BlackDragon.Common.ServiceModel.Http.Routing;
+using Telerik.Ice.Client.Configuration;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Client
+{
+    public class ServerClientTests : IDisposable
+    {
+        public class Item
+        {
+            public string Name { get; set; }
+        }
+
+        [Route("items")]
+        public interface IItemServiceContract
+        {
+            Task<Item> GetItem(int id, [FromQuery] string filter);
+
+            [Route("{id}/name"), HttpMethod("put")]
+            Task Rename(string id, [FromBody] string name);
+        }
+
+        private class ClientFactory : HttpClientFactoryBase
+        {
+            protected override HttpClientHandler CreateHttpClientHandler()
+            {
+                return new HttpClientHandler();
+            }
+        }
+
+        /// <summary>
+        /// Reads the client configuration from a file whose Ice/general section points the server
+        /// address at the listener this test starts.
+        /// </summary>
+        private class FileConfigurationService : ConfigurationServiceBase
+        {
+            private readonly string path;
+
+            public FileConfigurationService(string path)
+            {
+                this.path = path;
+            }
+
+            protected override System.Configuration.Configuration GetClientConfiguration()
+            {
+                var map = new ExeConfigurationFileMap { ExeConfigFilename = this.path };
+                return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            }
+        }
+
+        private class ApplicationService : IApplicationService
+        {
+            public event EventHandler Startup;
+            public event EventHandler<ApplicationExitingEventArgs> Exiting;
+            public event EventHandler<ApplicationExitedEventArgs> Exited;
+
+            public Task EnsureLoaded()
+            {
+                return Task.FromResult(0);
+            }
+
+            public void Start()
+            {
+            }
+
+            public void Exit()
+            {
+            }
+        }
+
+        private readonly HttpListener listener = new HttpListener();
+        private readonly ConcurrentQueue<string> received = new ConcurrentQueue<string>();
+        private readonly string configurationPath = Path.GetTempFileName();
+        private readonly IHttpServiceContext context;
+
+        public ServerClientTests()
+        {
+            var socket = new TcpListener(IPAddress.Loopback, 0);
+            socket.Start();
+            var port = ((IPEndPoint)socket.LocalEndpoint).Port;
+            socket.Stop();
+
+            var address = "http://127.0.0.1:" + port + "/";
+            this.listener.Prefixes.Add(address);
+            this.listener.Start();
+            Task.Run(() => this.Serve());
+
+            File.WriteAllText(this.configurationPath,
+                "<configuration><configSections><sectionGroup name=\"Ice\"><section name=\"general\" type=\"" +
+                typeof(GeneralSection).AssemblyQualifiedName + "\"/></sectionGroup></configSections>" +
+                "<Ice><general serverAddress=\"" + address.TrimEnd('/') + "\"/></Ice></configuration>");
+
+            // The service context is composed as the program composes it: from the part's own
+            // exports, with the host's factory, configuration and application services handed in.
+            var container = new CompositionContainer(new AssemblyCatalog(typeof(IHttpServiceContext).Assembly));
+            container.ComposeExportedValue<IHttpClientFactory>(new ClientFactory());
+            container.ComposeExportedValue<IConfigurationService>(new FileConfigurationService(this.configurationPath));
+            container.ComposeExportedValue<IApplicationService>(new ApplicationService());
+            container.ComposeExportedValue<ICompositionService>(container);
+            this.context = container.GetExportedValue<IHttpServiceContext>();
+        }
+
+        public void Dispose()
+        {
+            this.listener.Close();
+            File.Delete(this.configurationPath);
+        }
+
+        private async Task Serve()
+        {
+            while (this.listener.IsListening)
+            {
+                HttpListenerContext call;
+                try
+                {
+                    call = await this.listener.GetContextAsync();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+
+                var request = new HttpRequestMessage(new System.Net.Http.HttpMethod(call.Request.HttpMethod), call.Request.Url);
+                var body = new MemoryStream();
+                call.Request.InputStream.CopyTo(body);
+                request.Content = new ByteArrayContent(body.ToArray());
+                if (call.Request.ContentType != null)
+                {
+                    request.Content.Headers.TryAddWithoutValidation("Content-Type", call.Request.ContentType);
+                }
+
+                var response = request.RequestUri.AbsolutePath == "/api/batch"
+                    ? await this.AnswerBatch(request, call.Request.Headers["X-Sequential-Batch"])
+                    : await this.Answer(request);
+
+                call.Response.StatusCode = (int)response.StatusCode;
+                if (response.Content != null)
+                {
+                    call.Response.ContentType = response.Content.Headers.ContentType.ToString();
+                    var bytes = await response.Content.ReadAsByteArrayAsync();
+                    call.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                }
+
+                call.Response.Close();
+            }
+        }
+
+        private async Task<HttpResponseMessage> Answer(HttpRequestMessage request)
+        {
+            var text = request.Content == null ? string.Empty : await request.Content.ReadAsStringAsync();
+            this.received.Enqueue(request.Method + " " + request.RequestUri.PathAndQuery + " " + text);
+
+            var segments = request.RequestUri.AbsolutePath.Trim('/').Split('/');
+            if (request.Method == System.Net.Http.HttpMethod.Get && segments.Length == 3 && segments[2] != "0")
+            {
+                var name = "item " + segments[2] + " " + request.RequestUri.Query;
+                return new HttpResponseMessage(HttpStatusCode.OK)
+                {
+                    Content = new StringContent("{\"Name\":\"" + name + "\"}", Encoding.UTF8, "application/json")
+                };
+            }
+
+            return new HttpResponseMessage(request.Method == System.Net.Http.HttpMethod.Put ? HttpStatusCode.NoContent : HttpStatusCode.NotFound);
+        }
+
+        private async Task<HttpResponseMessage> AnswerBatch(HttpRequestMessage batch, string sequential)
+        {
+            this.received.Enqueue("BATCH sequential=" + sequential);
+            var parts = await batch.Content.ReadAsMultipartAsync();
+            var answer = new MultipartContent("mixed");
+            foreach (var part in parts.Contents)
+            {
+                var inner = await part.ReadAsHttpRequestMessageAsync();
+                var response = await this.Answer(inner);
+                response.Headers.Add("Content-ID", inner.Headers.GetValues("Content-ID").Single());
+                answer.Add(new HttpMessageContent(response));
+            }
+
+            return new HttpResponseMessage(HttpStatusCode.OK) { Content = answer };
+        }
+
+        [Fact]
+        public async Task OperationsGoToTheConfiguredServerAsRoutedRequests()
+        {
+            var executor = this.context.GetExecutor<IItemServiceContract>();
+
+            var item = await executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(7, "new"));
+            await executor.ExecuteAsync(service => service.Rename("7", "renamed"));
+
+            Assert.Equal("item 7 ?filter=new", item.Name);
+            Assert.Equal(new[] { "GET /api/items/7?filter=new ", "PUT /api/items/7/name \"renamed\"" }, this.received.ToArray());
+        }
+
+        [Fact]
+        public async Task FailedStatusesFaultTheOperationAndReachTheErrorEvent()
+        {
+            HttpRequestErrorEventArgs error = null;
+            this.context.RequestError += (sender, args) => error = args;
+
+            var executor = this.context.GetExecutor<IItemServiceContract>();
+
+            await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
+            Assert.NotNull(error);
+        }
+
+        [Fact]
+        public async Task BatchedOperationsTravelInOneRequestAndAnswerEachCaller()
+        {
+            var batch = this.context.CreateBatchContext();
+            var executor = batch.GetExecutor<IItemServiceContract>();
+
+            var first = executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(1, "a"));
+            var second = executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(2, "b"));
+            await batch.SendBatchAsync(true);
+
+            Assert.Equal("item 1 ?filter=a", (await first).Name);
+            Assert.Equal("item 2 ?filter=b", (await second).Name);
+            Assert.Equal("BATCH sequential=True", this.received.First());
+        }
+
+        [Fact]
+        public async Task AutoBatchSendsRequestsMadeCloseTogetherAsOneBatch()
+        {
+            var executor = this.context.GetAutoBatchContext("files").GetExecutor<IItemServiceContract>();
+
+            var first = executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(3, null));
+            var second = executor.ExecuteAsync(service => service.Rename("3", "x"));
+
+            Assert.Equal("item 3 ?filter=", (await first).Name);
+            await second;
+            Assert.Equal(1, this.received.Count(line => line.StartsWith("BATCH")));
+        }
+    }
+}
