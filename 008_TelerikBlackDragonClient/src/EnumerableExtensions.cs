@@ -15,5 +15,20 @@ namespace Telerik.BlackDragon.Client
                 action(item);
             }
         }
+
+        /// <summary>
+        /// Keeps the first item of each key, in the order of the sequence.
+        /// </summary>
+        public static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector)
+        {
+            var keys = new HashSet<TKey>();
+            foreach (var item in items)
+            {
+                if (keys.Add(keySelector(item)))
+                {
+                    yield return item;
+                }
+            }
+        }
     }
 }

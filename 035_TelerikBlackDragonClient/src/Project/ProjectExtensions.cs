@@ -76,7 +76,7 @@ namespace Telerik.BlackDragon.Client.Project
         /// </summary>
         public static IEnumerable<FileSystemReference> GetCurrentProjectFilesForAllConfigurations(this IProject project)
         {
-            var configurations = project.Metadata.GetAllConfigurations();
+            var configurations = ((IMetadataObject)project).Metadata.GetAllConfigurations();
 			return GetCurrentProjectFiles(project, configurations);
         }
     }

@@ -1,0 +1,9 @@
+namespace Telerik.BlackDragon.Client.Project
+{
+    /// <summary>
+    /// A project item that stands for a folder.
+    /// </summary>
+    public interface IDirectoryProjectItem : IProjectItem
+    {
+    }
+}
