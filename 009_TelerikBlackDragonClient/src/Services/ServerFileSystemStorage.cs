@@ -6,6 +6,7 @@ namespace Telerik.BlackDragon.Client.Services
     using System.Threading.Tasks;
 
     using Telerik.BlackDragon.Client;
+    using Telerik.BlackDragon.Client.Core;
     using Telerik.BlackDragon.Client.Core.Services.ProgressNotification;
     using Telerik.BlackDragon.Client.IO;
     using Telerik.BlackDragon.Client.Notifications;
