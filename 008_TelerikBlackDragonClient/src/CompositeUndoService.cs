@@ -327,7 +327,7 @@ namespace Telerik.BlackDragon.Client
 
         private void OnServiceUndoStackChanged(object sender, UndoStackChangedEventArgs e)
         {
-            if (e.Action == UndoStackChangedAction.Add)
+            if (e.Action == UndoStackChangedAction.UnitAdded)
             {
                 // The cast to the concrete UndoService means events from other IUndoService
                 // implementations throw an InvalidCastException here.
