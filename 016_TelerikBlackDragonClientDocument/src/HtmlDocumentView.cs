@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Documents.Types;
-using Telerik.BlackDragon.Client.TextEditor;
 
 namespace Telerik.BlackDragon.Client.Documents
 {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Core.Text;
+using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.IO;
 
