@@ -4,7 +4,6 @@ using System;
 using System.IO;
 using System.Linq;
 
-using Telerik.BlackDragon.Common.Logging;
 
 #endregion Usings
 

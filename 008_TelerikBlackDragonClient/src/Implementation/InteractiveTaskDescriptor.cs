@@ -5,7 +5,6 @@ using Telerik.BlackDragon.Client.Collections;
 using Telerik.BlackDragon.Client.ComponentModel;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Helpers;
-using Telerik.BlackDragon.Common.Logging;
 
 namespace Telerik.BlackDragon.Client.Implementation
 {

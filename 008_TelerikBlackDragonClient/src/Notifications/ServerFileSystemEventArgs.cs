@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Telerik.BlackDragon.Common.IO;
-using Telerik.BlackDragon.Common.Logging;
 
 namespace Telerik.BlackDragon.Client.Notifications
 {

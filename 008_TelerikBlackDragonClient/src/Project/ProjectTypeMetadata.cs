@@ -34,6 +34,16 @@ namespace Telerik.BlackDragon.Client.Project
 
 			return Enumerable.Empty<Guid>();
 		}
+
+		/// <summary>
+		/// Metadata that names no project types applies to every project; otherwise one of its
+		/// types must be among the project's.
+		/// </summary>
+		public static bool IsSupportedProjectType(this IProjectTypeMetadata projectTypeMetadata, IEnumerable<Guid> projectTypeGuids)
+		{
+			return !projectTypeMetadata.HasProjectTypeGuids()
+				|| projectTypeMetadata.GetProjectTypeGuids().Intersect(projectTypeGuids).Any();
+		}
 	}
 	
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Field, AllowMultiple = false)]

@@ -31,7 +31,7 @@ namespace Telerik.BlackDragon.Client.Services
                 TSettings settings2 = settings.Get<TSettings>();
                 if (callback(settings2) == true) 
                 {
-                    await service.SaveSolutionUserSettingsAsync(settings).ConfigureAwait(false);
+                    await service.SaveSolutionUserSettings(settings).ConfigureAwait(false);
                 }
             });
         }

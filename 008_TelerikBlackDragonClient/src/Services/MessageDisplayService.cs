@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Core;
 
 namespace Telerik.BlackDragon.Client.Services
 {

@@ -11,7 +11,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementations
         private void OnDomainException(object sender, UnhandledExceptionEventArgs e) {
             // ExceptionObject may be a non-Exception object, in which case the error is raised
             // with a null exception.
-            var eventArgs = new ErrorEventArgs(e.ExceptionObject as Exception, handled: true);
+            var eventArgs = new ErrorEventArgs(e.ExceptionObject as Exception, isCritical: true);
             RaiseErrorOccured(eventArgs);
         }
     }

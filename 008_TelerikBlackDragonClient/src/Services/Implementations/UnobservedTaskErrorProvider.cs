@@ -11,7 +11,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementations
 
         private void OnTaskException(object sender, UnobservedTaskExceptionEventArgs e) {
             // Starts unhandled; subscribers set Handled to claim the exception.
-            var eventArgs = new ErrorEventArgs(e.Exception, handled: false);
+            var eventArgs = new ErrorEventArgs(e.Exception, isCritical: false);
             RaiseErrorOccured(eventArgs);
 
             // Only a claimed exception is marked observed; otherwise the runtime's default
