@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Interactivity;
+using TriggerAction = System.Windows.Interactivity.TriggerAction;
+using TriggerBase = System.Windows.Interactivity.TriggerBase;
 
 namespace Telerik.BlackDragon.Client.UI
 {

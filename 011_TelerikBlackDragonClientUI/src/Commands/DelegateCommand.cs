@@ -12,6 +12,11 @@ namespace Telerik.BlackDragon.Client.UI.Commands
         {
         }
 
+        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod)
+            : base(o => executeMethod((T)o), o => canExecuteMethod((T)o))
+        {
+        }
+
         public bool CanExecute(T parameter)
         {
             return base.CanExecute(parameter);
@@ -27,6 +32,11 @@ namespace Telerik.BlackDragon.Client.UI.Commands
     {
         public DelegateCommand(Action executeMethod)
             : this(executeMethod, () => true)
+        {
+        }
+
+        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod)
+            : base(o => executeMethod(), o => canExecuteMethod())
         {
         }
 
