@@ -29,9 +29,9 @@ namespace Telerik.BlackDragon.Client.UI
         {
             get
             {
-                // With Dynamic visibility the group is visible only while at least one child
+                // With HideDisabled visibility the group is visible only while at least one child
                 // command can execute. An empty group is therefore hidden.
-                if (commandGroup.VisibilityBehavior == InteractionItemVisibilityBehavior.Dynamic)
+                if (commandGroup.VisibilityBehavior == InteractionItemVisibilityBehavior.HideDisabled)
                 {
                     return Children.OfType<CommandModel>().Any(commandModel => commandModel.CanExecute);
                 }
@@ -65,9 +65,9 @@ namespace Telerik.BlackDragon.Client.UI
                     return false;
                 }
 
-                // Under Dynamic behavior a default command exists only while it can execute. Under
+                // Under Sticky behavior a default command exists only while it can execute. Under
                 // the other modes, any non-null default counts.
-                return commandGroup.DefaultBehavior != DefaultCommandBehavior.Dynamic ||
+                return commandGroup.DefaultBehavior != DefaultCommandBehavior.Sticky ||
                     defaultCommand.CanExecute;
             }
         }
@@ -158,12 +158,12 @@ namespace Telerik.BlackDragon.Client.UI
 
         private void OnCanExecuteChanged(object sender, EventArgs<CommandModel> eventArgs)
         {
-            if (commandGroup.VisibilityBehavior == InteractionItemVisibilityBehavior.Dynamic)
+            if (commandGroup.VisibilityBehavior == InteractionItemVisibilityBehavior.HideDisabled)
             {
                 RaisePropertyChanged(() => IsVisible);
             }
 
-            if (commandGroup.DefaultBehavior == DefaultCommandBehavior.Dynamic)
+            if (commandGroup.DefaultBehavior == DefaultCommandBehavior.Sticky)
             {
                 RaisePropertyChanged(() => HasDefaultCommand);
             }
@@ -182,9 +182,9 @@ namespace Telerik.BlackDragon.Client.UI
 
         private void OnCommandExecuted(object sender, EventArgs<CommandModel> eventArgs)
         {
-            if (commandGroup.DefaultBehavior == DefaultCommandBehavior.Dynamic)
+            if (commandGroup.DefaultBehavior == DefaultCommandBehavior.Sticky)
             {
-                // Under Dynamic behavior the most recently executed command becomes the default.
+                // Under Sticky behavior the most recently executed command becomes the default.
                 DefaultCommand = eventArgs.Value;
             }
 

@@ -43,15 +43,15 @@ namespace Telerik.BlackDragon.Client.UI
         {
             get
             {
-                // With IfCanBeExecuted the item shows only while the command can run, so
+                // With HideDisabled the item shows only while the command can run, so
                 // visibility changes together with CanExecute.
-                if (this.command.VisibilityBehavior == InteractionItemVisibilityBehavior.IfCanBeExecuted)
+                if (this.command.VisibilityBehavior == InteractionItemVisibilityBehavior.HideDisabled)
                 {
                     return this.UICommand.CanBeExecuted;
                 }
 
-                // Any behavior other than IfCanBeExecuted and Alawys yields hidden.
-                return this.command.VisibilityBehavior == InteractionItemVisibilityBehavior.Alawys;
+                // Any behavior other than HideDisabled and Visible yields hidden.
+                return this.command.VisibilityBehavior == InteractionItemVisibilityBehavior.Visible;
             }
         }
 

@@ -69,7 +69,7 @@ namespace Telerik.BlackDragon.Client.UI.Behaviors
                 EventHandler onPopupClosed = (o, _) => subscription.Dispose();
                 // HandleOnce is used so the Closed handler does not pile up across repeated
                 // openings.
-                onPopupClosed.HandleOnce(h => popup.Closed += h, h => popup.Closed -= h);
+                EventHelper.HandleOnce(onPopupClosed, h => popup.Closed += h, h => popup.Closed -= h);
             }
         }
     }

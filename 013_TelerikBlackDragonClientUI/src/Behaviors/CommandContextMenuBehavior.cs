@@ -59,7 +59,7 @@ namespace Telerik.BlackDragon.Client.UI.Behaviors
             // The point is relative to the associated element, and that element is passed along as
             // the placement target.
             var clickPoint = e.GetPosition(this.AssociatedObject);
-            ContextMenuService.ShowContextMenuAsync(this.menuIdentifier, clickPoint, this.AssociatedObject, this.CommandsSource, this.CommandsParameter);
+            ContextMenuService.ShowContextMenuAsync(this.menuIdentifier, clickPoint, this.AssociatedObject, Rect.Empty, this.CommandsSource, this.CommandsParameter);
         }
 
         protected override void OnDetaching()

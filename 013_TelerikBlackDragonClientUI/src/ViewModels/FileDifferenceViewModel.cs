@@ -3,8 +3,8 @@ using Telerik.BlackDragon.Client;
 namespace Telerik.BlackDragon.Client.UI.ViewModels
 {
     /// <summary>
-    /// Maps a file difference to which sides exist: Added means no local copy, Removed means no
-    /// server copy, any other type has both.
+    /// Maps a file difference to which sides exist: RemoteVersioOnly means no local copy,
+    /// LocalVersionOnly means no server copy, any other type has both.
     /// </summary>
     public class FileDifferenceViewModel : ViewModelBase
     {
@@ -25,12 +25,12 @@ namespace Telerik.BlackDragon.Client.UI.ViewModels
 
         public bool HasRemoteVersion
         {
-            get { return this.fileDifference.DifferenceType != DifferenceType.Removed; }
+            get { return this.fileDifference.DifferenceType != DifferenceType.LocalVersionOnly; }
         }
 
         public bool HasLocalVersion
         {
-            get { return this.fileDifference.DifferenceType != DifferenceType.Added; }
+            get { return this.fileDifference.DifferenceType != DifferenceType.RemoteVersioOnly; }
         }
 
         public bool IsModified

@@ -254,11 +254,11 @@ namespace Telerik.BlackDragon.Client.UI.Wizard
         {
             switch (e.Direction)
             {
-                // Any direction other than Next or Back is ignored.
-                case NavigationDirection.Next:
+                // Any direction other than Forward or Backward is ignored.
+                case NavigationDirection.Forward:
                     this.NavigateTo(e.Identifier, e.Data, e.SetDefault);
                     break;
-                case NavigationDirection.Back:
+                case NavigationDirection.Backward:
                     this.GoBackTo(e.Identifier);
                     break;
             }
