@@ -14,16 +14,16 @@ namespace Telerik.BlackDragon.Client.UI.Helpers
             switch (image)
             {
                 case NotificationImage.Information:
-                case NotificationImage.Remark:
+                case NotificationImage.Asterisk:
                     imageSourceResource = "InformationImageSource";
                     break;
                 case NotificationImage.Error:
-                case NotificationImage.CriticalError:
-                case NotificationImage.FatalError:
+                case NotificationImage.Hand:
+                case NotificationImage.Stop:
                     imageSourceResource = "ErrorImageSource";
                     break;
                 case NotificationImage.Warning:
-                case NotificationImage.Alert:
+                case NotificationImage.Exclamation:
                     imageSourceResource = "WarningImageSource";
                     break;
                 case NotificationImage.Question:

@@ -76,7 +76,7 @@ namespace Telerik.BlackDragon.Client.UI.Panes
             // Order comes from the orderer using each pane as its IInteractable, not from
             // insertion order.
             this.panes = new OrderedObservableCollection<TPane>(
-                new AdaptingOrderer<TPane, IInteractable>(pane => pane));
+                new AdaptingOrderer<TPane, IInteractable>(pane => (IInteractable)pane));
 
             this.ClearCurrentPaneCommand = new DelegateCommand(this.OnClearCurrentPane);
         }
