@@ -176,7 +176,7 @@ namespace Telerik.BlackDragon.Client.UI
         /// Weak event manager so the data object's ErrorsChanged does not keep validation rules and
         /// their bindings alive.
         /// </summary>
-        private class ErrorsChangedWeakEventManager : WeakEventManager<INotifyDataErrorInfo>
+        private class ErrorsChangedWeakEventManager : WeakEventManager
         {
             internal static ErrorsChangedWeakEventManager Current
             {
