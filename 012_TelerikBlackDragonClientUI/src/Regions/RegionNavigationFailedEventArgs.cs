@@ -1,0 +1,9 @@
+namespace Telerik.BlackDragon.Client.UI.Regions
+{
+    /// <summary>
+    /// Arguments of IRegionNavigationService.NavigationFailed.
+    /// </summary>
+    public class RegionNavigationFailedEventArgs : System.EventArgs
+    {
+    }
+}

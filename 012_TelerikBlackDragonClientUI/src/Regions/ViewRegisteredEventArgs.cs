@@ -1,0 +1,9 @@
+namespace Telerik.BlackDragon.Client.UI.Regions
+{
+    /// <summary>
+    /// Arguments of IRegionViewRegistry.ContentRegistered.
+    /// </summary>
+    public class ViewRegisteredEventArgs : System.EventArgs
+    {
+    }
+}
