@@ -100,7 +100,7 @@ namespace Telerik.BlackDragon.Client.UI
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            this.resultTaskCompletionSource.SetResult(MessageBoxResult.Ok);
+            this.resultTaskCompletionSource.SetResult(MessageBoxResult.OK);
             this.Close();
         }
 
@@ -125,12 +125,12 @@ namespace Telerik.BlackDragon.Client.UI
         {
             switch (buttons)
             {
-                case MessageBoxButton.Ok:
+                case MessageBoxButton.OK:
                     this.YesButton.Visibility = this.NoButton.Visibility = this.CancelButton.Visibility = Visibility.Collapsed;
                     this.OkButton.Visibility = Visibility.Visible;
                     break;
 
-                case MessageBoxButton.OkCancel:
+                case MessageBoxButton.OKCancel:
                     this.YesButton.Visibility = this.NoButton.Visibility = Visibility.Collapsed;
                     this.OkButton.Visibility = this.CancelButton.Visibility = Visibility.Visible;
                     break;
