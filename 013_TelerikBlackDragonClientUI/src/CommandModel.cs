@@ -117,7 +117,7 @@ namespace Telerik.BlackDragon.Client.UI
 
         private void OnCanBeExecutedChanged(object sender, EventArgs eventArgs)
         {
-            // IsVisible depends on CanBeExecuted under IfCanBeExecuted, so both properties are
+            // IsVisible depends on CanBeExecuted under HideDisabled, so both properties are
             // refreshed before listeners get CanExecuteChanged.
             this.RaisePropertyChanged(() => this.IsVisible);
             this.RaisePropertyChanged(() => this.CanExecute);

@@ -1,0 +1,80 @@
+using System;
+using System.Windows.Input;
+using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.CommandModel;
+using Telerik.BlackDragon.Client.UI;
+using Telerik.BlackDragon.Client.UI.ViewModels;
+using Xunit;
+using CommandModel = Telerik.BlackDragon.Client.UI.CommandModel;
+
+namespace Telerik.BlackDragon.Tests.UI
+{
+    public class CommandModelTests
+    {
+        private class SwitchableCommand : Command
+        {
+            public bool CanRun;
+
+            public override string Identifier
+            {
+                get { return "Test.Switchable"; }
+            }
+
+            public override InteractionItemVisibilityBehavior VisibilityBehavior
+            {
+                get { return InteractionItemVisibilityBehavior.HideDisabled; }
+            }
+
+            public override bool CanExecute(object parameter)
+            {
+                return this.CanRun;
+            }
+
+            protected override void ExecuteCore(object parameter)
+            {
+            }
+
+            public void Switch(bool canRun)
+            {
+                this.CanRun = canRun;
+                this.RaiseCanExecuteChanged();
+            }
+        }
+
+        [Fact]
+        public void HideDisabledCommandShowsOnlyWhileItCanRunAndPassesOnCanExecuteChanged()
+        {
+            var command = new SwitchableCommand();
+            var model = new CommandModel(command);
+            Assert.False(model.IsVisible);
+
+            // The model's CanExecuteChanged reaches the UI command through the weak event source.
+            int uiChanges = 0;
+            model.Command.CanExecuteChanged += (s, e) => uiChanges++;
+            command.Switch(true);
+            Assert.Equal(1, uiChanges);
+
+            // The view asks again, as WPF does on CanExecuteChanged; the model follows the answer.
+            int modelChanges = 0;
+            model.CanExecuteChanged += (s, e) => modelChanges++;
+            Assert.True(model.Command.CanExecute(null));
+            Assert.True(model.IsVisible);
+            Assert.Equal(1, modelChanges);
+        }
+
+        [Fact]
+        public void FileDifferenceTellsWhichSidesExist()
+        {
+            var localOnly = new FileDifferenceViewModel(new FileDifference { DifferenceType = DifferenceType.LocalVersionOnly });
+            Assert.True(localOnly.HasLocalVersion);
+            Assert.False(localOnly.HasRemoteVersion);
+
+            var remoteOnly = new FileDifferenceViewModel(new FileDifference { DifferenceType = DifferenceType.RemoteVersioOnly });
+            Assert.False(remoteOnly.HasLocalVersion);
+            Assert.True(remoteOnly.HasRemoteVersion);
+
+            var modified = new FileDifferenceViewModel(new FileDifference { DifferenceType = DifferenceType.Modified });
+            Assert.True(modified.HasLocalVersion && modified.HasRemoteVersion && modified.IsModified);
+        }
+    }
+}
