@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Telerik.Windows.Controls.Map.GeoSpatial;
 
 namespace Telerik.Windows.Controls.Map
 {

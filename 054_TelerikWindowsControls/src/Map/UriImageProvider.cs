@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Telerik.Windows.Controls.Map.GeoSpatial;
 
 namespace Telerik.Windows.Controls.Map
 {
@@ -39,7 +38,7 @@ namespace Telerik.Windows.Controls.Map
         /// Gets the SpatialReference.
         /// </summary>
         /// <value>The spatial reference.</value>
-        public override GeoSpatial.ISpatialReference SpatialReference
+        public override ISpatialReference SpatialReference
         {
             get
             {
