@@ -88,11 +88,6 @@ namespace Telerik.Windows.Controls.Map
     }
 
     /// <summary>
-    /// Handles a request of a virtualization layer for the items of a region.
-    /// </summary>
-    public delegate void BackgroundItemsRequestEventHandler(object sender, BackgroundItemsRequestEventArgs e);
-
-    /// <summary>
     /// Tells of a map property that is about to change (the change cannot be cancelled).
     /// </summary>
     public class PropertyChangingEventArgs : EventArgs
