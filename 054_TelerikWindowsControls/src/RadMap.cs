@@ -13,10 +13,9 @@ using System.Windows.Media;
 using System.Windows.Data;
 using System.Windows.Media.Animation;
 using Telerik.Windows.Automation.Peers;
-using Telerik.Windows.Controls.Buttons;
 using Telerik.Windows.Controls.Map;
-using Telerik.Windows.Controls.Primitives;
 using PropertyChangingEventArgs = Telerik.Windows.Controls.Map.PropertyChangingEventArgs;
+using SourceChangedEventArgs = Telerik.Windows.Controls.Map.SourceChangedEventArgs;
 
 namespace Telerik.Windows.Controls
 {

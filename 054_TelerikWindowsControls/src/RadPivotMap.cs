@@ -9,7 +9,6 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Telerik.Windows.Automation.Peers;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Controls.TreeMap;
 using Telerik.Windows.Data;
 

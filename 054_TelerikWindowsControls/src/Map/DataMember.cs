@@ -82,6 +82,11 @@ namespace Telerik.Windows.Controls.Map
         /// Field from the datasource will be interpreted as zoom range end value.
         /// </summary>
         [Description("Field from the datasource will be interpreted as zoom range end value.")]
-        ZoomRangeMax
+        ZoomRangeMax,
+        /// <summary>
+        /// The field is not interpreted as any map member.
+        /// </summary>
+        [Description("The field is not interpreted as any map member.")]
+        Unknown
     }
 }

@@ -3,6 +3,7 @@ namespace Telerik.Windows.Controls.Map
     using System;
     using System.ComponentModel;
     using System.Globalization;
+    using System.Windows;
 
     /// <summary>
     /// A geographic point: latitude and longitude in degrees (or in the reference units of the
@@ -26,6 +27,7 @@ namespace Telerik.Windows.Controls.Map
         /// <param name="latitude">The latitude.</param>
         /// <param name="longitude">The longitude.</param>
         public Location(double latitude, double longitude)
+            : this()
         {
             this.latitude = latitude;
             this.longitude = longitude;
@@ -51,11 +53,27 @@ namespace Telerik.Windows.Controls.Map
         }
 
         /// <summary>
+        /// Gets or sets a description of the place (a route waypoint's name).
+        /// </summary>
+        public string Description { get; set; }
+
+        /// <summary>
+        /// Gets or sets how a geocoding service computed the location.
+        /// </summary>
+        public string CalculationMethod { get; set; }
+
+        /// <summary>
         /// Gets a value indicating whether this is <see cref="Empty"/>.
         /// </summary>
         public bool IsEmpty
         {
             get { return !this.hasValue; }
+        }
+
+        /// <summary>Gets the point (longitude, latitude) of a location.</summary>
+        public static explicit operator Point(Location location)
+        {
+            return new Point(location.Longitude, location.Latitude);
         }
 
         public static bool operator ==(Location location1, Location location2)

@@ -29,6 +29,36 @@ namespace Telerik.Windows.Controls.Map
             this.east = Math.Max(corner1.Longitude, corner2.Longitude);
         }
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="LocationRect"/> struct from its
+        /// north-west corner and its size in degrees.
+        /// </summary>
+        public LocationRect(double north, double west, double width, double height)
+            : this(new Location(north, west), new Location(north - height, west + width))
+        {
+        }
+
+        /// <summary>Gets or sets the Z index of the items the region holds.</summary>
+        public int ZIndex { get; set; }
+
+        /// <summary>
+        /// Gets a key of the region: equal regions with equal Z indices have equal keys.
+        /// </summary>
+        public int UniqueId
+        {
+            get
+            {
+                unchecked
+                {
+                    int hash = this.north.GetHashCode();
+                    hash = (hash * 397) ^ this.west.GetHashCode();
+                    hash = (hash * 397) ^ this.south.GetHashCode();
+                    hash = (hash * 397) ^ this.east.GetHashCode();
+                    return (hash * 397) ^ this.ZIndex;
+                }
+            }
+        }
+
         public double North
         {
             get { return this.north; }
@@ -144,6 +174,33 @@ namespace Telerik.Windows.Controls.Map
             return new LocationRect(
                 new Location(Math.Max(this.north, rect.north), Math.Min(this.west, rect.west)),
                 new Location(Math.Min(this.south, rect.south), Math.Max(this.east, rect.east)));
+        }
+
+        public static bool operator ==(LocationRect rect1, LocationRect rect2)
+        {
+            return rect1.Equals(rect2);
+        }
+
+        public static bool operator !=(LocationRect rect1, LocationRect rect2)
+        {
+            return !rect1.Equals(rect2);
+        }
+
+        /// <summary>Gets whether the other rectangle has the same borders.</summary>
+        public override bool Equals(object obj)
+        {
+            if (!(obj is LocationRect))
+            {
+                return false;
+            }
+
+            LocationRect other = (LocationRect)obj;
+            return this.north == other.north && this.west == other.west && this.south == other.south && this.east == other.east;
+        }
+
+        public override int GetHashCode()
+        {
+            return this.north.GetHashCode() ^ this.west.GetHashCode() ^ this.south.GetHashCode() ^ this.east.GetHashCode();
         }
 
         public override string ToString()

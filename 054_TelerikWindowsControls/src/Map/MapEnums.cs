@@ -84,7 +84,8 @@ namespace Telerik.Windows.Controls.Map
         MultipointZ = 18,
         PointM = 21,
         PolylineM = 23,
-        PolygonM = 25
+        PolygonM = 25,
+        MultipointM = 28
     }
 
     /// <summary>

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Telerik.Windows.Controls.ConverterGallery;
 
 namespace Telerik.Windows.Controls.Map
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Input;
 namespace Telerik.Windows.Controls.Map
 {

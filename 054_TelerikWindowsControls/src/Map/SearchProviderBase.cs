@@ -1,5 +1,4 @@
 using System;
-using Telerik.Windows.Controls.Map.XPath;
 using Telerik.Windows.Controls.Map.WPFBingSearchService;
 using System.Runtime.Serialization.Json;
 using System.ServiceModel;

@@ -134,7 +134,7 @@ namespace Telerik.Windows.Controls.Map
                 if (record.PropertySet.ContainsKey(field.FieldName))
                 {
                     string val = header.Encoding.GetString(recordContent, start, (int)field.FieldLengthInBytes);
-                    switch (field.FieldType)
+                    switch ((char)field.FieldType)
                     {
                         case 'N':
                         case 'F':

@@ -51,7 +51,10 @@ namespace Telerik.Windows.Controls.Map
         }
 
         /// <summary>Gets the address of a tile, or null where there is none.</summary>
-        protected abstract Uri GetTile(int tileLevel, int tilePositionX, int tilePositionY);
+        protected virtual Uri GetTile(int tileLevel, int tilePositionX, int tilePositionY)
+        {
+            return null;
+        }
 
         /// <summary>Gets the name a tile is cached under.</summary>
         protected virtual string GetCachedTileName(int tileLevel, int tilePositionX, int tilePositionY)
