@@ -42,7 +42,7 @@ namespace Telerik.Windows.Controls.Map
         /// <returns>The specified tile uri.</returns>
         protected override Uri GetTile(int tileLevel, int tilePositionX, int tilePositionY)
         {
-            int zoomLevel = this.ConvertTileToZoomLevel(tileLevel);
+            int zoomLevel = ConvertTileToZoomLevel(tileLevel);
             
             StringBuilder builder = new StringBuilder();
             // The row (Y) comes before the column (X); zoom 3, X 5, Y 2 gives

@@ -250,7 +250,7 @@ namespace Telerik.Windows.Controls.Map
                 Options = new ImageryMetadataOptions
                 {
                     Heading = new Heading { Orientation = 45.0d },
-                    UriScheme = ProtocolHelper.Scheme == "http" ? Map.VEWPFImageryService.UriScheme.HTTP : Map.VEWPFImageryService.UriScheme.HTTPS
+                    UriScheme = ProtocolHelper.Scheme == "http" ? Map.VEWPFImageryService.UriScheme.Http : Map.VEWPFImageryService.UriScheme.Https
                 }
             };
 

@@ -182,7 +182,7 @@ namespace Telerik.Windows.Controls.Map
             if (this.tileInfo != null && this.initialized && this.BingBirdsEyeProjection != null)
             {
                 int zoomLevel = ConvertTileToZoomLevel(tileLevel);
-                string quadKey = BingTileMapSource.TileXYToQuadKey(tilePositionX, tilePositionY, zoomLevel);
+                string quadKey = BingRestTileMapSource.TileXYToQuadKey(tilePositionX, tilePositionY, zoomLevel);
 
                 string imageUrl = this.tileInfo.ImageUrl;
                 imageUrl = ProtocolHelper.SetScheme(imageUrl);

@@ -39,7 +39,7 @@ namespace Telerik.Windows.Controls.Map
         /// </summary>
         protected override Uri GetTile(int tileLevel, int tilePositionX, int tilePositionY)
         {
-            int zoomLevel = this.ConvertTileToZoomLevel(tileLevel);
+            int zoomLevel = ConvertTileToZoomLevel(tileLevel);
             if (zoomLevel > this.SourceMaxZoomLevel)
             {
                 return null;

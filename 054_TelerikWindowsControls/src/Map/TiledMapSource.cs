@@ -45,7 +45,7 @@ namespace Telerik.Windows.Controls.Map
             return zoomLevel + ZoomToTileLevel;
         }
 
-        protected int ConvertTileToZoomLevel(int tileLevel)
+        protected static int ConvertTileToZoomLevel(int tileLevel)
         {
             return tileLevel - ZoomToTileLevel;
         }
@@ -69,7 +69,7 @@ namespace Telerik.Windows.Controls.Map
             EventHandler<TileInvalidatedEventArgs> handler = this.TileInvalidated;
             if (handler != null)
             {
-                handler(this, new TileInvalidatedEventArgs(this.ConvertTileToZoomLevel(tileLevel), tilePositionX, tilePositionY));
+                handler(this, new TileInvalidatedEventArgs(ConvertTileToZoomLevel(tileLevel), tilePositionX, tilePositionY));
             }
         }
     }

@@ -79,7 +79,7 @@ namespace Telerik.Windows.Controls.Map
 		{
 			if (!string.IsNullOrEmpty(this.BaseUri))
 			{
-				int tileZoomLevel = base.ConvertTileToZoomLevel(tileLevel);
+				int tileZoomLevel = ConvertTileToZoomLevel(tileLevel);
 				string uriString = this.BaseUri + string.Format(CultureInfo.InvariantCulture, "?Service=WMS&Request=GetMap&VERSION={0}&{1}&FORMAT={2}&BBox={3}&Width={4}&Height={5}&Layers={6}", new object[]
 				{
 					this.Version, 
