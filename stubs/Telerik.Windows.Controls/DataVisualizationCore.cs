@@ -1,0 +1,301 @@
+// Stand-in for the control core pieces the data visualization controls use (Telerik.Windows.Controls): the range
+// slider with a selection span, the selection range value, the tooltip and its attached service, the date type
+// converter and the toolbox category names. Plain WPF underneath.
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>The toolbox categories of the controls.</summary>
+    public static class ControlCategory
+    {
+        public const string Visualization = "Data Visualization";
+    }
+
+    /// <summary>A range from Start to End.</summary>
+    public struct SelectionRange<T> : IEquatable<SelectionRange<T>>
+    {
+        public SelectionRange(T start, T end) : this()
+        {
+            this.Start = start;
+            this.End = end;
+        }
+
+        public T Start { get; private set; }
+
+        public T End { get; private set; }
+
+        public static bool operator ==(SelectionRange<T> left, SelectionRange<T> right)
+        {
+            return left.Equals(right);
+        }
+
+        public static bool operator !=(SelectionRange<T> left, SelectionRange<T> right)
+        {
+            return !left.Equals(right);
+        }
+
+        public bool Equals(SelectionRange<T> other)
+        {
+            return object.Equals(this.Start, other.Start) && object.Equals(this.End, other.End);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is SelectionRange<T> && this.Equals((SelectionRange<T>)obj);
+        }
+
+        public override int GetHashCode()
+        {
+            return (this.Start == null ? 0 : this.Start.GetHashCode()) ^ (this.End == null ? 0 : this.End.GetHashCode());
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} - {1}", this.Start, this.End);
+        }
+    }
+
+    /// <summary>A control that selects a range of values.</summary>
+    public interface IRangeSelector<T>
+    {
+        event RadRoutedEventHandler SelectionChanged;
+
+        T SelectionStart { get; set; }
+
+        T SelectionEnd { get; set; }
+
+        SelectionRange<T> Selection { get; set; }
+    }
+
+    /// <summary>A slider whose thumbs select a range between Minimum and Maximum.</summary>
+    public class RadSlider : RangeBase
+    {
+        public static readonly DependencyProperty SelectionProperty = DependencyProperty.Register(
+            "Selection", typeof(SelectionRange<double>), typeof(RadSlider), new PropertyMetadata(new SelectionRange<double>(0, 0), OnSelectionPropertyChanged, CoerceSelection));
+
+        public static readonly DependencyProperty MinimumRangeSpanProperty = DependencyProperty.Register(
+            "MinimumRangeSpan", typeof(double), typeof(RadSlider), new PropertyMetadata(0d, OnRangeSpanChanged));
+
+        public static readonly DependencyProperty MaximumRangeSpanProperty = DependencyProperty.Register(
+            "MaximumRangeSpan", typeof(double), typeof(RadSlider), new PropertyMetadata(double.PositiveInfinity, OnRangeSpanChanged));
+
+        public static readonly RoutedEvent SelectionChangedEvent = EventManager.RegisterRoutedEvent(
+            "SelectionChanged", RoutingStrategy.Bubble, typeof(RadRoutedEventHandler), typeof(RadSlider));
+
+        public event RadRoutedEventHandler SelectionChanged
+        {
+            add { this.AddHandler(SelectionChangedEvent, value); }
+            remove { this.RemoveHandler(SelectionChangedEvent, value); }
+        }
+
+        public SelectionRange<double> Selection
+        {
+            get { return (SelectionRange<double>)this.GetValue(SelectionProperty); }
+            set { this.SetValue(SelectionProperty, value); }
+        }
+
+        public double SelectionStart
+        {
+            get { return this.Selection.Start; }
+            set { this.Selection = new SelectionRange<double>(value, Math.Max(value, this.SelectionEnd)); }
+        }
+
+        public double SelectionEnd
+        {
+            get { return this.Selection.End; }
+            set { this.Selection = new SelectionRange<double>(Math.Min(this.SelectionStart, value), value); }
+        }
+
+        /// <summary>Gets the length of the selection.</summary>
+        public double SelectionRange
+        {
+            get { return this.SelectionEnd - this.SelectionStart; }
+        }
+
+        public double MinimumRangeSpan
+        {
+            get { return (double)this.GetValue(MinimumRangeSpanProperty); }
+            set { this.SetValue(MinimumRangeSpanProperty, value); }
+        }
+
+        public double MaximumRangeSpan
+        {
+            get { return (double)this.GetValue(MaximumRangeSpanProperty); }
+            set { this.SetValue(MaximumRangeSpanProperty, value); }
+        }
+
+        protected virtual void OnSelectionChanged()
+        {
+            this.RaiseEvent(new RadRoutedEventArgs(SelectionChangedEvent, this));
+        }
+
+        protected override void OnMinimumChanged(double oldMinimum, double newMinimum)
+        {
+            base.OnMinimumChanged(oldMinimum, newMinimum);
+            this.CoerceValue(SelectionProperty);
+        }
+
+        protected override void OnMaximumChanged(double oldMaximum, double newMaximum)
+        {
+            base.OnMaximumChanged(oldMaximum, newMaximum);
+            this.CoerceValue(SelectionProperty);
+        }
+
+        private static void OnSelectionPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((RadSlider)d).OnSelectionChanged();
+        }
+
+        private static void OnRangeSpanChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            d.CoerceValue(SelectionProperty);
+        }
+
+        /// <summary>Keeps the selection inside Minimum..Maximum and its length between the range spans.</summary>
+        private static object CoerceSelection(DependencyObject d, object value)
+        {
+            RadSlider slider = (RadSlider)d;
+            SelectionRange<double> range = (SelectionRange<double>)value;
+            double start = Math.Max(slider.Minimum, Math.Min(range.Start, slider.Maximum));
+            double end = Math.Max(start, Math.Min(range.End, slider.Maximum));
+            double span = Math.Min(Math.Max(end - start, slider.MinimumRangeSpan), Math.Min(slider.MaximumRangeSpan, slider.Maximum - slider.Minimum));
+            if (end - start != span)
+            {
+                end = Math.Min(start + span, slider.Maximum);
+                start = end - span;
+            }
+
+            return new SelectionRange<double>(start, end);
+        }
+    }
+
+    /// <summary>A tooltip of the controls.</summary>
+    public class RadToolTip : ToolTip
+    {
+    }
+
+    /// <summary>Attached tooltip settings; the content and template become a tooltip of the element.</summary>
+    public static class RadToolTipService
+    {
+        public static readonly DependencyProperty ToolTipContentProperty = DependencyProperty.RegisterAttached(
+            "ToolTipContent", typeof(object), typeof(RadToolTipService), new PropertyMetadata(null, OnToolTipChanged));
+
+        public static readonly DependencyProperty ToolTipContentTemplateProperty = DependencyProperty.RegisterAttached(
+            "ToolTipContentTemplate", typeof(DataTemplate), typeof(RadToolTipService), new PropertyMetadata(null, OnToolTipChanged));
+
+        public static readonly DependencyProperty IsEnabledProperty = DependencyProperty.RegisterAttached(
+            "IsEnabled", typeof(bool), typeof(RadToolTipService), new PropertyMetadata(true, OnIsEnabledChanged));
+
+        public static object GetToolTipContent(DependencyObject element)
+        {
+            return element.GetValue(ToolTipContentProperty);
+        }
+
+        public static void SetToolTipContent(DependencyObject element, object value)
+        {
+            element.SetValue(ToolTipContentProperty, value);
+        }
+
+        public static DataTemplate GetToolTipContentTemplate(DependencyObject element)
+        {
+            return (DataTemplate)element.GetValue(ToolTipContentTemplateProperty);
+        }
+
+        public static void SetToolTipContentTemplate(DependencyObject element, DataTemplate value)
+        {
+            element.SetValue(ToolTipContentTemplateProperty, value);
+        }
+
+        public static bool GetIsEnabled(DependencyObject element)
+        {
+            return (bool)element.GetValue(IsEnabledProperty);
+        }
+
+        public static void SetIsEnabled(DependencyObject element, bool value)
+        {
+            element.SetValue(IsEnabledProperty, value);
+        }
+
+        public static PlacementMode GetPlacement(DependencyObject element)
+        {
+            return ToolTipService.GetPlacement(element);
+        }
+
+        public static Rect GetPlacementRectangle(DependencyObject element)
+        {
+            return ToolTipService.GetPlacementRectangle(element);
+        }
+
+        public static UIElement GetPlacementTarget(DependencyObject element)
+        {
+            return ToolTipService.GetPlacementTarget(element);
+        }
+
+        public static double GetHorizontalOffset(DependencyObject element)
+        {
+            return ToolTipService.GetHorizontalOffset(element);
+        }
+
+        public static double GetVerticalOffset(DependencyObject element)
+        {
+            return ToolTipService.GetVerticalOffset(element);
+        }
+
+        public static int GetInitialShowDelay(DependencyObject element)
+        {
+            return ToolTipService.GetInitialShowDelay(element);
+        }
+
+        public static int GetShowDuration(DependencyObject element)
+        {
+            return ToolTipService.GetShowDuration(element);
+        }
+
+        public static int GetBetweenShowDelay(DependencyObject element)
+        {
+            return ToolTipService.GetBetweenShowDelay(element);
+        }
+
+        public static void SetBetweenShowDelay(DependencyObject element, int value)
+        {
+            ToolTipService.SetBetweenShowDelay(element, value);
+        }
+
+        private static void OnToolTipChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            object content = GetToolTipContent(d);
+            DataTemplate template = GetToolTipContentTemplate(d);
+            d.SetValue(FrameworkElement.ToolTipProperty, content == null && template == null ? null : new RadToolTip { Content = content, ContentTemplate = template });
+        }
+
+        private static void OnIsEnabledChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ToolTipService.SetIsEnabled(d, (bool)e.NewValue);
+        }
+    }
+
+    /// <summary>Converts strings to dates in the invariant culture (the culture XAML is written in).</summary>
+    public class DateTimeTypeConverter : TypeConverter
+    {
+        public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+        {
+            return sourceType == typeof(string) || base.CanConvertFrom(context, sourceType);
+        }
+
+        public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+        {
+            string text = value as string;
+            if (text != null)
+            {
+                return DateTime.Parse(text, CultureInfo.InvariantCulture);
+            }
+
+            return base.ConvertFrom(context, culture, value);
+        }
+    }
+}
