@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Telerik.Windows.Controls.TimeBar;
-using Telerik.Windows.Documents.Utils;
 using Telerik.Windows.Input.Touch;
 using Telerik.Windows.Input.Touch.Arguments;
 using Telerik.Windows.Input.Touch.TouchableElements;

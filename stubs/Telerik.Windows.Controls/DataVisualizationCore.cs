@@ -93,6 +93,18 @@ namespace Telerik.Windows.Controls
             remove { this.RemoveHandler(SelectionChangedEvent, value); }
         }
 
+        public RadSlider()
+        {
+            this.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler((s, e) => this.Raise(this.DragStarted, new RadDragStartedEventArgs())));
+            this.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler((s, e) => this.Raise(this.DragCompleted, new RadDragCompletedEventArgs())));
+        }
+
+        /// <summary>Occurs when a thumb of the slider starts to be dragged.</summary>
+        public event EventHandler<RadDragStartedEventArgs> DragStarted;
+
+        /// <summary>Occurs when a thumb of the slider is released.</summary>
+        public event EventHandler<RadDragCompletedEventArgs> DragCompleted;
+
         public SelectionRange<double> Selection
         {
             get { return (SelectionRange<double>)this.GetValue(SelectionProperty); }
@@ -151,6 +163,14 @@ namespace Telerik.Windows.Controls
             ((RadSlider)d).OnSelectionChanged();
         }
 
+        private void Raise<TArgs>(EventHandler<TArgs> handler, TArgs args)
+        {
+            if (handler != null)
+            {
+                handler(this, args);
+            }
+        }
+
         private static void OnRangeSpanChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             d.CoerceValue(SelectionProperty);
@@ -172,6 +192,16 @@ namespace Telerik.Windows.Controls
 
             return new SelectionRange<double>(start, end);
         }
+    }
+
+    /// <summary>A thumb of a slider started to be dragged.</summary>
+    public class RadDragStartedEventArgs : RadRoutedEventArgs
+    {
+    }
+
+    /// <summary>A thumb of a slider was released.</summary>
+    public class RadDragCompletedEventArgs : RadRoutedEventArgs
+    {
     }
 
     /// <summary>A tooltip of the controls.</summary>
@@ -296,6 +326,140 @@ namespace Telerik.Windows.Controls
             }
 
             return base.ConvertFrom(context, culture, value);
+        }
+    }
+}
+
+namespace Telerik.Windows.Controls.WriteableBitmapExtensions
+{
+    using System.Windows.Media;
+    using System.Windows.Media.Imaging;
+
+    /// <summary>Drawing on a 32-bit writeable bitmap with colors packed as ARGB integers.</summary>
+    public static class WriteableBitmapExtensions
+    {
+        /// <summary>Packs the color as A, R, G, B bytes from the high byte down (the memory order of Bgra32).</summary>
+        public static int ToColorInt(this Color color)
+        {
+            return (color.A << 24) | (color.R << 16) | (color.G << 8) | color.B;
+        }
+
+        /// <summary>Fills the pixels from (x1, y1) up to but not including (x2, y2), clipped to the bitmap.</summary>
+        public static void DrawFilledRectangle(this WriteableBitmap bitmap, int x1, int y1, int x2, int y2, int color)
+        {
+            x1 = Math.Max(0, x1);
+            y1 = Math.Max(0, y1);
+            x2 = Math.Min(bitmap.PixelWidth, x2);
+            y2 = Math.Min(bitmap.PixelHeight, y2);
+            if (x2 <= x1 || y2 <= y1)
+            {
+                return;
+            }
+
+            int width = x2 - x1;
+            int[] pixels = new int[width * (y2 - y1)];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                pixels[i] = color;
+            }
+
+            bitmap.WritePixels(new Int32Rect(x1, y1, width, y2 - y1), pixels, width * 4, 0);
+        }
+    }
+}
+
+namespace Telerik.Windows.Input.Touch.Arguments
+{
+    /// <summary>A pinch began.</summary>
+    public class PinchStardedArguments
+    {
+    }
+
+    /// <summary>A pinch goes on; Factor is the distance between the fingers over the distance at the start.</summary>
+    public class PinchArguments
+    {
+        public PinchArguments(double factor)
+        {
+            this.Factor = factor;
+        }
+
+        public double Factor { get; private set; }
+    }
+
+    /// <summary>A pinch ended.</summary>
+    public class PinchFinishedArguments
+    {
+    }
+}
+
+namespace Telerik.Windows.Input.Touch.TouchableElements
+{
+    using System.Windows;
+    using Telerik.Windows.Input.Touch.Arguments;
+
+    /// <summary>Any element the touch manager hands gestures to.</summary>
+    public interface ITouchableElement
+    {
+    }
+
+    /// <summary>A touchable element that stacks with the touchable elements of its parents.</summary>
+    public interface IStackCollectionElement
+    {
+    }
+
+    /// <summary>An element that zooms by pinches.</summary>
+    public interface IPinchTouchableElement
+    {
+        bool CanPinch { get; }
+
+        void PinchStarted(PinchStardedArguments args);
+
+        void Pinch(PinchArguments args);
+
+        void PinchFinished(PinchFinishedArguments args);
+    }
+
+    /// <summary>A tap-touchable element that holds its owner weakly.</summary>
+    public abstract class TapTouchableElementBase : ITapTouchableElement
+    {
+        private readonly WeakReference owner;
+
+        protected TapTouchableElementBase(WeakReference owner)
+        {
+            this.owner = owner;
+        }
+
+        /// <summary>Gets the owner, or null once it was collected.</summary>
+        public UIElement Owner
+        {
+            get { return this.owner == null ? null : this.owner.Target as UIElement; }
+        }
+
+        public virtual string Name
+        {
+            get { return this.GetType().Name; }
+        }
+
+        public virtual bool CanTap
+        {
+            get { return true; }
+        }
+
+        public virtual bool CanTapAndMove
+        {
+            get { return true; }
+        }
+
+        public abstract void TapDown(TapDownArguments args);
+
+        public abstract void TapMove(TapMoveArguments args);
+
+        public abstract void TapUp(TapUpArguments args);
+
+        public virtual bool IsTouchInside(Point position)
+        {
+            UIElement element = this.Owner;
+            return element != null && new Rect(element.RenderSize).Contains(position);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Telerik.Windows.Data
         {
         }
 
-        public event EventHandler<NotifyCollectionChangedEventArgs> CollectionChanging;
+        public event EventHandler<CollectionChangingEventArgs> CollectionChanging;
 
         public bool NotificationsSuspended
         {
@@ -124,31 +124,40 @@ namespace Telerik.Windows.Data
             }
         }
 
-        protected virtual void OnCollectionChanging(NotifyCollectionChangedEventArgs e)
+        /// <summary>Tells the listeners of the coming change; returns false when one of them cancelled it.</summary>
+        protected virtual bool OnCollectionChanging(CollectionChangingEventArgs e)
         {
             var handler = this.CollectionChanging;
             if (handler != null)
             {
                 handler(this, e);
             }
+
+            return !e.Cancel;
         }
 
         protected override void InsertItem(int index, T item)
         {
-            this.OnCollectionChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
-            base.InsertItem(index, item);
+            if (this.OnCollectionChanging(new CollectionChangingEventArgs(CollectionChangeAction.Add, item, index)))
+            {
+                base.InsertItem(index, item);
+            }
         }
 
         protected override void RemoveItem(int index)
         {
-            this.OnCollectionChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, this[index], index));
-            base.RemoveItem(index);
+            if (this.OnCollectionChanging(new CollectionChangingEventArgs(CollectionChangeAction.Remove, this[index], index)))
+            {
+                base.RemoveItem(index);
+            }
         }
 
         protected override void ClearItems()
         {
-            this.OnCollectionChanging(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-            base.ClearItems();
+            if (this.OnCollectionChanging(new CollectionChangingEventArgs(CollectionChangeAction.Refresh, null, -1)))
+            {
+                base.ClearItems();
+            }
         }
 
         protected override void SetItem(int index, T item)

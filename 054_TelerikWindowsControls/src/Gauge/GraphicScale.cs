@@ -1452,12 +1452,6 @@ namespace Telerik.Windows.Controls.Gauge
         }
 
         /// <summary>
-        /// When overridden in a derived class, this method positions DependencyObjects.
-        /// </summary>
-        /// <param name="obj">Object to position.</param>
-        protected abstract void PositionObject(DependencyObject obj);
-
-        /// <summary>
         /// A visible range group contributes its child ranges to Items; the group itself is never
         /// added. Hidden groups contribute nothing.
         /// </summary>

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Telerik.Windows.Automation.Peers;
-using Telerik.Windows.Controls.Gauge.Primitives;
 
 namespace Telerik.Windows.Controls.Gauge
 {

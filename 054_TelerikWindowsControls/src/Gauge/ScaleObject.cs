@@ -1,8 +1,5 @@
 using System;
-using Telerik.Windows.Controls.Primitives;
 using System.Windows.Data;
-using Telerik.Windows.Controls.Gauge.Primitives;
-using Telerik.Windows.Controls.Gauge.Base;
 namespace Telerik.Windows.Controls.Gauge
 {
     using System.Windows;

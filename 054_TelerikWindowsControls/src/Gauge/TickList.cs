@@ -1,5 +1,4 @@
 using System;
-using Telerik.Windows.Controls.Gauge.Commands;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Windows;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Controls.TimeBar;
 using Telerik.Windows.Data;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Automation.Peers;
-using Telerik.Windows.Controls.Primitives;
 
 namespace Telerik.Windows.Controls.TimeBar
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Telerik.Windows.Threading;
 
 namespace Telerik.Windows.Controls.TimeBar
 {

@@ -1,5 +1,6 @@
 using System.Linq.Expressions;
 using System.Windows;
+using Expression = System.Linq.Expressions.Expression;
 
 namespace Telerik.Windows.Controls.TreeMap
 {

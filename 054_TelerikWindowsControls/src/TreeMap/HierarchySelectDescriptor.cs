@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using Telerik.Windows.Data;
 
 namespace Telerik.Windows.Controls.TreeMap
 {
