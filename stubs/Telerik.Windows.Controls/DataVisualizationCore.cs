@@ -1,15 +1,52 @@
 // Stand-in for the control core pieces the data visualization controls use (Telerik.Windows.Controls): the range
-// slider with a selection span, the selection range value, the tooltip and its attached service, the date type
-// converter and the toolbox category names. Plain WPF underneath.
+// slider with its selection and drag events, the selection range value, the tooltip and its attached service, child,
+// parent and style key helpers, the date type converter, the toolbox category names, the touch pinch and tap element
+// bases, and filling rectangles on a writeable bitmap. Plain WPF underneath.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
 {
+    /// <summary>Finds elements below an element.</summary>
+    public static class FindChildExtensions
+    {
+        /// <summary>The first visual descendant of the type (breadth first), or null.</summary>
+        public static T FindChildByType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return System.Linq.Enumerable.FirstOrDefault(element.ChildrenOfType<T>());
+        }
+
+        /// <summary>The first visual descendant of the type (breadth first), or null.</summary>
+        public static T GetFirstDescendantOfType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.FindChildByType<T>();
+        }
+
+        /// <summary>All visual descendants of the type, breadth first.</summary>
+        public static IEnumerable<T> GetChildren<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.ChildrenOfType<T>();
+        }
+
+        /// <summary>The nearest ancestor of the type, or null.</summary>
+        public static T GetParent<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.ParentOfType<T>();
+        }
+
+        /// <summary>Sets the style key of the control for its current theme.</summary>
+        public static void SetDefaultStyleKey(this Control control, Type type)
+        {
+            StyleManager.SetDefaultStyleKey(control, type);
+        }
+    }
+
     /// <summary>The toolbox categories of the controls.</summary>
     public static class ControlCategory
     {
@@ -25,9 +62,9 @@ namespace Telerik.Windows.Controls
             this.End = end;
         }
 
-        public T Start { get; private set; }
+        public T Start { get; set; }
 
-        public T End { get; private set; }
+        public T End { get; set; }
 
         public static bool operator ==(SelectionRange<T> left, SelectionRange<T> right)
         {

@@ -164,6 +164,17 @@ namespace Telerik.Windows.Controls
         /// <summary>The elements of the type under the point (relative to the element), topmost first.</summary>
         public static IEnumerable<T> GetElementsInHostCoordinates<T>(this UIElement element, Point point) where T : DependencyObject
         {
+            return GetHitElements<T>(element, new PointHitTestParameters(point));
+        }
+
+        /// <summary>The elements of the type that the rectangle (relative to the element) touches.</summary>
+        public static IEnumerable<T> GetElementsInHostCoordinates<T>(this UIElement element, Rect rect) where T : DependencyObject
+        {
+            return GetHitElements<T>(element, new GeometryHitTestParameters(new RectangleGeometry(rect)));
+        }
+
+        private static IEnumerable<T> GetHitElements<T>(UIElement element, HitTestParameters parameters) where T : DependencyObject
+        {
             var result = new List<T>();
             if (element == null)
             {
@@ -192,7 +203,7 @@ namespace Telerik.Windows.Controls
 
                     return HitTestResultBehavior.Continue;
                 },
-                new PointHitTestParameters(point));
+                parameters);
             return result;
         }
 

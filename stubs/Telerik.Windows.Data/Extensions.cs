@@ -522,7 +522,7 @@ namespace Telerik.Windows.Data
         }
 
         /// <summary>The position of the item in the sequence, or -1.</summary>
-        public static int IndexOf(IEnumerable source, object item)
+        public static int IndexOf(this IEnumerable source, object item)
         {
             int index = 0;
             foreach (var current in source)

@@ -1167,7 +1167,7 @@ namespace Telerik.Windows.Controls.TimeBar
         /// </summary>
         private void OnMouseLeaveLeft()
         {
-            if (this.shouldScroll && this.IsDragging && this.TimeBar.ScrollMode != Controls.ScrollMode.None)
+            if (this.shouldScroll && this.IsDragging && this.TimeBar.ScrollMode != ScrollMode.None)
             {
                 this.StartTimer(this.ScrollLeft);
             }
@@ -1175,7 +1175,7 @@ namespace Telerik.Windows.Controls.TimeBar
 
         private void OnMouseLeaveRight()
         {
-            if (this.shouldScroll && this.IsDragging && this.TimeBar.ScrollMode != Controls.ScrollMode.None)
+            if (this.shouldScroll && this.IsDragging && this.TimeBar.ScrollMode != ScrollMode.None)
             {
                 this.StartTimer(this.ScrollRight);
             } 

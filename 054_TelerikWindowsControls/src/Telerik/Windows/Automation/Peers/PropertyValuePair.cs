@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 
 namespace Telerik.Windows.Automation.Peers
 {
@@ -39,6 +40,36 @@ namespace Telerik.Windows.Automation.Peers
                 new PropertyValuePair("IsEnabled", element.IsEnabled),
                 new PropertyValuePair("Visibility", element.Visibility)
             };
+        }
+
+        /// <summary>
+        /// Lists the general properties and the content of a content control.
+        /// </summary>
+        public static List<PropertyValuePair> ListContentControlProperties(this ContentControl control)
+        {
+            List<PropertyValuePair> properties = control.ListControlProperties();
+            properties.Add(new PropertyValuePair("Content", control.Content));
+            return properties;
+        }
+
+        /// <summary>
+        /// Lists the general properties and the item count of an items control.
+        /// </summary>
+        public static List<PropertyValuePair> ListItemsControlProperties(this ItemsControl control)
+        {
+            List<PropertyValuePair> properties = control.ListControlProperties();
+            properties.Add(new PropertyValuePair("ItemsCount", control.Items.Count));
+            return properties;
+        }
+
+        /// <summary>
+        /// Lists the items control properties and the header of a headered items control.
+        /// </summary>
+        public static List<PropertyValuePair> ListHeaderedItemsControlProperties(this HeaderedItemsControl control)
+        {
+            List<PropertyValuePair> properties = control.ListItemsControlProperties();
+            properties.Add(new PropertyValuePair("Header", control.Header));
+            return properties;
         }
 
         /// <summary>
