@@ -40,6 +40,12 @@ namespace Telerik.Windows.Controls
             return element.ParentOfType<T>();
         }
 
+        /// <summary>True when the property has a local value on the element.</summary>
+        public static bool IsLocalValueSet(this DependencyObject element, DependencyProperty property)
+        {
+            return element.ReadLocalValue(property) != DependencyProperty.UnsetValue;
+        }
+
         /// <summary>Sets the style key of the control for its current theme.</summary>
         public static void SetDefaultStyleKey(this Control control, Type type)
         {
@@ -244,6 +250,28 @@ namespace Telerik.Windows.Controls
     /// <summary>A tooltip of the controls.</summary>
     public class RadToolTip : ToolTip
     {
+        private Point mousePosition;
+
+        /// <summary>Gets or sets the element the tooltip belongs to; it is placed relative to it.</summary>
+        public FrameworkElement Owner
+        {
+            get { return this.PlacementTarget as FrameworkElement; }
+            set { this.PlacementTarget = value; }
+        }
+
+        /// <summary>Gets or sets the mouse position over the owner; a relatively placed tooltip opens there.</summary>
+        public Point MousePosition
+        {
+            get { return this.mousePosition; }
+            set
+            {
+                this.mousePosition = value;
+                if (this.Placement == PlacementMode.Relative)
+                {
+                    this.PlacementRectangle = new Rect(value, new Size(0, 0));
+                }
+            }
+        }
     }
 
     /// <summary>Attached tooltip settings; the content and template become a tooltip of the element.</summary>
@@ -379,6 +407,27 @@ namespace Telerik.Windows.Controls.WriteableBitmapExtensions
         public static int ToColorInt(this Color color)
         {
             return (color.A << 24) | (color.R << 16) | (color.G << 8) | color.B;
+        }
+
+        /// <summary>The B, G, R, A bytes of the packed color with the color channels premultiplied by alpha (Pbgra32).</summary>
+        public static byte[] ToColorBytesPbgra32(this int color)
+        {
+            int alpha = (color >> 24) & 0xFF;
+            Func<int, byte> premultiply = shift => (byte)((((color >> shift) & 0xFF) * alpha) / 255);
+            return new[] { premultiply(0), premultiply(8), premultiply(16), (byte)alpha };
+        }
+
+        /// <summary>Fills the destination with the pattern repeated from its start (the last repeat may be cut).</summary>
+        public static void FastCopyRepeat(this byte[] pattern, byte[] destination)
+        {
+            int filled = Math.Min(pattern.Length, destination.Length);
+            Buffer.BlockCopy(pattern, 0, destination, 0, filled);
+            while (filled < destination.Length)
+            {
+                int count = Math.Min(filled, destination.Length - filled);
+                Buffer.BlockCopy(destination, 0, destination, filled, count);
+                filled += count;
+            }
         }
 
         /// <summary>Fills the pixels from (x1, y1) up to but not including (x2, y2), clipped to the bitmap.</summary>

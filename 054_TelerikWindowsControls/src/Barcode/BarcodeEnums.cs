@@ -76,3 +76,19 @@ namespace Telerik.Windows.Controls.Barcode.CodeTypes.BarcodeReader
         Dark
     }
 }
+
+namespace Telerik.Windows.Controls.Barcode.CodeTypes.BarcodeReader
+{
+    /// <summary>
+    /// How the rows of a placed segment overlap the rows of a new segment.
+    /// </summary>
+    internal enum InterceptionType
+    {
+        NoInterception,
+        Equal,
+        LocalExceed,
+        ExceedLocal,
+        ContainedInSegment,
+        ExceedSegment
+    }
+}

@@ -187,13 +187,13 @@ namespace Telerik.Windows.Controls.Gauge
                 var oldCollection = eventArgs.OldValue as NumberPositionCollection;
                 if (oldCollection != null)
                 {
-                    oldCollection.CollectionChanged -= numericIndicator.Positions_CollectionChanged;
+                    ((INotifyCollectionChanged)oldCollection).CollectionChanged -= numericIndicator.Positions_CollectionChanged;
                 }
 
                 var newCollection = eventArgs.NewValue as NumberPositionCollection;
                 if (newCollection != null)
                 {
-                    newCollection.CollectionChanged += numericIndicator.Positions_CollectionChanged;
+                    ((INotifyCollectionChanged)newCollection).CollectionChanged += numericIndicator.Positions_CollectionChanged;
                 }
             }
         }

@@ -1174,13 +1174,13 @@ namespace Telerik.Windows.Controls.Gauge
                 var oldScaleRangeCollection = eventArgs.OldValue as GaugeCustomItemCollection;
                 if (oldScaleRangeCollection != null)
                 {
-                    oldScaleRangeCollection.CollectionChanged -= context.OnCustomItemCollectionChanged;
+                    ((INotifyCollectionChanged)oldScaleRangeCollection).CollectionChanged -= context.OnCustomItemCollectionChanged;
                     context.ClearCustomItems(oldScaleRangeCollection);
                 }
                 var newScaleRangeCollection = eventArgs.NewValue as GaugeCustomItemCollection;
                 if (newScaleRangeCollection != null)
                 {
-                    newScaleRangeCollection.CollectionChanged += context.OnCustomItemCollectionChanged;
+                    ((INotifyCollectionChanged)newScaleRangeCollection).CollectionChanged += context.OnCustomItemCollectionChanged;
                     if (newScaleRangeCollection.ItemTemplate == null && newScaleRangeCollection.ItemTemplateSelector == null)
                     {
                         newScaleRangeCollection.ItemTemplate = context.CustomItemTemplate;

@@ -120,6 +120,14 @@ namespace Telerik.Windows.Controls.Timeline
         }
 
         /// <summary>
+        /// Gets the length of the item in ticks, which orders items whose edges fall at the same time.
+        /// </summary>
+        public long Ticks
+        {
+            get { return this.Duration.Ticks; }
+        }
+
+        /// <summary>
         /// Gets the group key read through GroupPath, or null without a path.
         /// </summary>
         public object Group

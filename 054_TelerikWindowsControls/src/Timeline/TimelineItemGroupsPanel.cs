@@ -80,7 +80,7 @@ namespace Telerik.Windows.Controls.Timeline
 			var baseSize = base.ArrangeOverride(finalSize);
 
 			double verticalOffset = 0;
-			if (this.VerticalScrollBar != null && this.VerticalScrollBar.ScrollBarVisibility != System.Windows.Controls.Primitives.ScrollBarVisibility.Hidden)
+			if (this.VerticalScrollBar != null && this.VerticalScrollBar.ScrollBarVisibility != System.Windows.Controls.ScrollBarVisibility.Hidden)
 			{
 				// SelectionStart is a fraction of the content height, e.g. 0.25 of 800 pixels
 				// scrolls the groups up by 200.
@@ -153,7 +153,7 @@ namespace Telerik.Windows.Controls.Timeline
 
 			var padding = this.Padding;
 			var paddingTotal = padding.Top + padding.Bottom;
-			if (this.VerticalScrollBar == null || this.VerticalScrollBar.ScrollBarVisibility == System.Windows.Controls.Primitives.ScrollBarVisibility.Hidden)
+			if (this.VerticalScrollBar == null || this.VerticalScrollBar.ScrollBarVisibility == System.Windows.Controls.ScrollBarVisibility.Hidden)
 			{
 				// VerticalScrollBar is not specified. Performing another measure phase because the available size may be exceeded.
 				if (!double.IsInfinity(availableSize.Height))
@@ -278,7 +278,7 @@ namespace Telerik.Windows.Controls.Timeline
 		{
 			TimelineScrollBar vsb = this.VerticalScrollBar;
 
-			if (vsb != null && vsb.ScrollBarVisibility != System.Windows.Controls.Primitives.ScrollBarVisibility.Hidden)
+			if (vsb != null && vsb.ScrollBarVisibility != System.Windows.Controls.ScrollBarVisibility.Hidden)
 			{
 				double oldValue = vsb.SelectionStart;
 				// The visible fraction is available height over content height, e.g. 400 of 1000
@@ -309,7 +309,7 @@ namespace Telerik.Windows.Controls.Timeline
 
 			// The clip starts below the top padding so scrolled content never draws over it;
 			// without a visible scroll bar the clip is removed.
-			if (vsb != null && vsb.ScrollBarVisibility != System.Windows.Controls.Primitives.ScrollBarVisibility.Hidden)
+			if (vsb != null && vsb.ScrollBarVisibility != System.Windows.Controls.ScrollBarVisibility.Hidden)
 			{
 				geometry = new RectangleGeometry();
 				geometry.Rect = new Rect(
