@@ -1,7 +1,7 @@
 // Stand-in for the control core pieces the data visualization controls use (Telerik.Windows.Controls): the range
 // slider with its selection and drag events, the selection range value, the tooltip and its attached service, child,
 // parent and style key helpers, the date type converter, the toolbox category names, the touch pinch and tap element
-// bases, and filling rectangles on a writeable bitmap. Plain WPF underneath.
+// bases, filling rectangles on a writeable bitmap, and named storyboard animations. Plain WPF underneath.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -547,5 +547,204 @@ namespace Telerik.Windows.Input.Touch.TouchableElements
             UIElement element = this.Owner;
             return element != null && new Rect(element.RenderSize).Contains(position);
         }
+    }
+}
+
+namespace Telerik.Windows.Controls.Animation
+{
+    using System.Collections.ObjectModel;
+    using System.Windows.Media.Animation;
+
+    /// <summary>An animation a control plays by name; it builds a storyboard for the control and fills in its values.</summary>
+    public abstract class RadAnimation
+    {
+        /// <summary>Gets or sets the name the control plays the animation by.</summary>
+        public string AnimationName { get; set; }
+
+        public abstract Storyboard CreateAnimation(FrameworkElement control);
+
+        public virtual void UpdateAnimation(FrameworkElement control, Storyboard storyboard, params object[] args)
+        {
+        }
+
+        /// <summary>The duration for moving over the length: a quarter second plus a tenth per 100 pixels, at most one second.</summary>
+        public static double GetDurationSecondsForLength(double pixels)
+        {
+            return Math.Min(1.0, 0.25 + (Math.Abs(pixels) / 1000));
+        }
+
+        /// <summary>The element of the control's template with the name, or the control itself when no name is given.</summary>
+        protected static FrameworkElement FindTarget(FrameworkElement control, string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return control;
+            }
+
+            var templated = control as Control;
+            return (templated != null && templated.Template != null ? templated.Template.FindName(name, templated) : control.FindName(name)) as FrameworkElement;
+        }
+    }
+
+    /// <summary>The animations of a control, by name.</summary>
+    public class AnimationSelector : Collection<RadAnimation>
+    {
+        public RadAnimation SelectAnimation(FrameworkElement control, string name)
+        {
+            return System.Linq.Enumerable.FirstOrDefault(this, animation => animation.AnimationName == name);
+        }
+    }
+
+    /// <summary>Plays the named animations of controls.</summary>
+    public static class AnimationManager
+    {
+        public static readonly DependencyProperty AnimationSelectorProperty = DependencyProperty.RegisterAttached(
+            "AnimationSelector", typeof(AnimationSelector), typeof(AnimationManager), new PropertyMetadata(null));
+
+        public static readonly DependencyProperty IsAnimationEnabledProperty = DependencyProperty.RegisterAttached(
+            "IsAnimationEnabled", typeof(bool), typeof(AnimationManager), new PropertyMetadata(true));
+
+        static AnimationManager()
+        {
+            IsGlobalAnimationEnabled = true;
+        }
+
+        public static bool IsGlobalAnimationEnabled { get; set; }
+
+        public static AnimationSelector GetAnimationSelector(DependencyObject element)
+        {
+            return (AnimationSelector)element.GetValue(AnimationSelectorProperty);
+        }
+
+        public static void SetAnimationSelector(DependencyObject element, AnimationSelector value)
+        {
+            element.SetValue(AnimationSelectorProperty, value);
+        }
+
+        public static bool GetIsAnimationEnabled(DependencyObject element)
+        {
+            return (bool)element.GetValue(IsAnimationEnabledProperty);
+        }
+
+        public static void SetIsAnimationEnabled(DependencyObject element, bool value)
+        {
+            element.SetValue(IsAnimationEnabledProperty, value);
+        }
+
+        /// <summary>
+        /// Plays the control's animation with the name and calls back when it ends; without such an
+        /// animation (or with animations off) the callback runs at once. Returns whether an animation plays.
+        /// </summary>
+        public static bool Play(FrameworkElement control, string name, Action completeCallback = null, params object[] args)
+        {
+            var selector = GetAnimationSelector(control);
+            var animation = IsGlobalAnimationEnabled && GetIsAnimationEnabled(control) && selector != null ? selector.SelectAnimation(control, name) : null;
+            var storyboard = animation == null ? null : animation.CreateAnimation(control);
+            if (storyboard == null)
+            {
+                if (completeCallback != null)
+                {
+                    completeCallback();
+                }
+
+                return false;
+            }
+
+            animation.UpdateAnimation(control, storyboard, args);
+            if (completeCallback != null)
+            {
+                AddCallback(storyboard, completeCallback);
+            }
+
+            storyboard.Begin(control, true);
+            return true;
+        }
+
+        /// <summary>Runs the callback once when the storyboard completes.</summary>
+        public static void AddCallback(Storyboard storyboard, Action callback)
+        {
+            EventHandler handler = null;
+            handler = (s, e) =>
+            {
+                storyboard.Completed -= handler;
+                callback();
+            };
+            storyboard.Completed += handler;
+        }
+    }
+
+    /// <summary>The easing functions of the animations.</summary>
+    public static class Easings
+    {
+        public static readonly IEasingFunction SlideDown1 = new CubicEase { EasingMode = EasingMode.EaseOut };
+    }
+
+    /// <summary>Builds storyboards fluently: Animate(target) then the animated properties as (time, value) pairs.</summary>
+    public static class AnimationExtensions
+    {
+        public static AnimationContext Create()
+        {
+            return new AnimationContext(new Storyboard());
+        }
+
+        /// <summary>Starts over on an existing storyboard: its animations are replaced.</summary>
+        public static AnimationContext Update(Storyboard storyboard)
+        {
+            storyboard.Children.Clear();
+            return new AnimationContext(storyboard);
+        }
+
+        public static AnimationContext Animate(this AnimationContext context, FrameworkElement target)
+        {
+            context.Target = target;
+            return context;
+        }
+
+        /// <summary>Animates the height through the given (seconds, value) pairs.</summary>
+        public static AnimationContext Height(this AnimationContext context, params double[] timeValuePairs)
+        {
+            var animation = new DoubleAnimationUsingKeyFrames();
+            for (int i = 0; i + 1 < timeValuePairs.Length; i += 2)
+            {
+                animation.KeyFrames.Add(new SplineDoubleKeyFrame(timeValuePairs[i + 1], KeyTime.FromTimeSpan(TimeSpan.FromSeconds(timeValuePairs[i]))));
+            }
+
+            Storyboard.SetTarget(animation, context.Target);
+            Storyboard.SetTargetProperty(animation, new PropertyPath(FrameworkElement.HeightProperty));
+            context.Instance.Children.Add(animation);
+            context.Last = animation;
+            return context;
+        }
+
+        /// <summary>Eases the key frames of the last animation added.</summary>
+        public static AnimationContext Easings(this AnimationContext context, IEasingFunction easing)
+        {
+            var frames = context.Last as DoubleAnimationUsingKeyFrames;
+            if (frames != null)
+            {
+                for (int i = 0; i < frames.KeyFrames.Count; i++)
+                {
+                    var frame = frames.KeyFrames[i];
+                    frames.KeyFrames[i] = new EasingDoubleKeyFrame(frame.Value, frame.KeyTime, easing);
+                }
+            }
+
+            return context;
+        }
+    }
+
+    /// <summary>A storyboard being built, with the element its next animations target.</summary>
+    public class AnimationContext
+    {
+        public AnimationContext(Storyboard instance)
+        {
+            this.Instance = instance;
+        }
+
+        public Storyboard Instance { get; private set; }
+
+        public FrameworkElement Target { get; set; }
+
+        internal System.Windows.Media.Animation.Timeline Last { get; set; }
     }
 }

@@ -159,7 +159,7 @@ namespace Telerik.Windows.Controls
     }
 
     /// <summary>Hit testing and transforms.</summary>
-    public static class UIElementExtensions
+    public static class VisualTreeHelperExtensions
     {
         /// <summary>The elements of the type under the point (relative to the element), topmost first.</summary>
         public static IEnumerable<T> GetElementsInHostCoordinates<T>(this UIElement element, Point point) where T : DependencyObject

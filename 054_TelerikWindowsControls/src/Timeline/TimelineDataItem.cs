@@ -187,5 +187,15 @@ namespace Telerik.Windows.Controls.Timeline
         /// Gets or sets the position of the item in the source, which orders the items when rows are assigned.
         /// </summary>
         public int OriginalIndex { get; set; }
+
+        /// <summary>
+        /// Gets or sets the position of the item in the laid out order, which is its container's index in the panel.
+        /// </summary>
+        public int Index { get; set; }
+
+        /// <summary>
+        /// Gets or sets the number of rows of the item's group, which bounds how its rows share the panel height.
+        /// </summary>
+        public int RowsInGroup { get; set; }
     }
 }
