@@ -240,7 +240,7 @@ namespace Telerik.Windows.Controls
 		{
 			base.OnSizeChanged(sender, e);
 			// Keeps the shaded normal band in step with the new render size.
-			this.NormalRangeRect = CalculateNormalRect(this.RenderSize, YRange);
+			this.NormalRangeRect = this.CalculateNormalRect(this.RenderSize, YRange);
 		}
 
 		/// <summary>

@@ -29,6 +29,18 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>All visual descendants of the type, breadth first.</summary>
+        public static IEnumerable<T> FindChildrenByType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.ChildrenOfType<T>();
+        }
+
+        /// <summary>The size with both sides rounded to whole pixels.</summary>
+        public static Size Round(this Size size)
+        {
+            return new Size(Math.Round(size.Width), Math.Round(size.Height));
+        }
+
+        /// <summary>All visual descendants of the type, breadth first.</summary>
         public static IEnumerable<T> GetChildren<T>(this DependencyObject element) where T : DependencyObject
         {
             return element.ChildrenOfType<T>();
@@ -407,6 +419,12 @@ namespace Telerik.Windows.Controls.WriteableBitmapExtensions
         public static int ToColorInt(this Color color)
         {
             return (color.A << 24) | (color.R << 16) | (color.G << 8) | color.B;
+        }
+
+        /// <summary>Unpacks a color packed as A, R, G, B bytes from the high byte down.</summary>
+        public static Color ToColor(this int color)
+        {
+            return Color.FromArgb((byte)(color >> 24), (byte)(color >> 16), (byte)(color >> 8), (byte)color);
         }
 
         /// <summary>The B, G, R, A bytes of the packed color with the color channels premultiplied by alpha (Pbgra32).</summary>

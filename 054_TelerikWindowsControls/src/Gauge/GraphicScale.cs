@@ -1594,7 +1594,7 @@ namespace Telerik.Windows.Controls.Gauge
                     this.CalculateBoundsOfElement(this.ScalePath, ref leftTop, ref rightBottom);
                 }
 
-                Panel panel = ItemsControlExtensions.GetItemsPanel(this);
+                Panel panel = this.GetItemsPanel();
                 if (panel != null)
                 {
                     this.CalculateBounds(panel, ref leftTop, ref rightBottom);

@@ -565,7 +565,7 @@ namespace Telerik.Windows.Controls.Gauge
                         // instead of Background.
                         if (source is NumericIndicator)
                         {
-                            BindingOperations.SetBinding(source, Indicator.ForegroundProperty, b);
+                            BindingOperations.SetBinding(source, System.Windows.Controls.Control.ForegroundProperty, b);
                         }
                         else if (bar != null)
                         {
@@ -574,12 +574,12 @@ namespace Telerik.Windows.Controls.Gauge
                             if (bar.RangeColorMode == RangeColorMode.Default ||
                                 bar.RangeColorMode == RangeColorMode.DefaultAnimated)
                             {
-                                BindingOperations.SetBinding(source, Indicator.BackgroundProperty, b);
+                                BindingOperations.SetBinding(source, System.Windows.Controls.Control.BackgroundProperty, b);
                             }
                         }
                         else
                         {
-                            BindingOperations.SetBinding(source, Indicator.BackgroundProperty, b);
+                            BindingOperations.SetBinding(source, System.Windows.Controls.Control.BackgroundProperty, b);
                         }
                     }
 
@@ -621,12 +621,12 @@ namespace Telerik.Windows.Controls.Gauge
                                 {
                                     // Clearing Background drops the range binding and lets the
                                     // style or local default apply again.
-                                    source.ClearValue(Indicator.BackgroundProperty);
+                                    source.ClearValue(System.Windows.Controls.Control.BackgroundProperty);
                                 }
                             }
                             else
                             {
-                                source.ClearValue(Indicator.BackgroundProperty);
+                                source.ClearValue(System.Windows.Controls.Control.BackgroundProperty);
                             }
                         }
 

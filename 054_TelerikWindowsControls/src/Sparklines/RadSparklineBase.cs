@@ -582,7 +582,7 @@ namespace Telerik.Windows.Controls.Sparklines
                         // EmptyPointBehavior.Skip, empty points are also removed, so they take no
                         // slot in indexed mode either.
                         dataPoints = this.projectedView.Cast<VisualDataPoint>().Where(dataPoint => dataPoint.XValue.HasValue);
-                        if (this.EmptyPointBehavior == EmptyPointBehavior.Skip)
+                        if (this.EmptyPointBehavior == EmptyPointBehavior.DropPoint)
                         {
                             dataPoints = dataPoints.Where(dataPoint => !dataPoint.IsEmpty);
                         }
