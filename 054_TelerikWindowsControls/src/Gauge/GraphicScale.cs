@@ -1452,12 +1452,6 @@ namespace Telerik.Windows.Controls.Gauge
         }
 
         /// <summary>
-        /// When overridden in a derived class, this method positions DependencyObjects.
-        /// </summary>
-        /// <param name="obj">Object to position.</param>
-        protected abstract void PositionObject(DependencyObject obj);
-
-        /// <summary>
         /// A visible range group contributes its child ranges to Items; the group itself is never
         /// added. Hidden groups contribute nothing.
         /// </summary>
@@ -1600,7 +1594,7 @@ namespace Telerik.Windows.Controls.Gauge
                     this.CalculateBoundsOfElement(this.ScalePath, ref leftTop, ref rightBottom);
                 }
 
-                Panel panel = ItemsControlExtensions.GetItemsPanel(this);
+                Panel panel = this.GetItemsPanel();
                 if (panel != null)
                 {
                     this.CalculateBounds(panel, ref leftTop, ref rightBottom);

@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Telerik.Windows.Automation.Peers;
-using Telerik.Windows.Controls.Gauge.Primitives;
 
 namespace Telerik.Windows.Controls.Gauge
 {
@@ -1175,13 +1174,13 @@ namespace Telerik.Windows.Controls.Gauge
                 var oldScaleRangeCollection = eventArgs.OldValue as GaugeCustomItemCollection;
                 if (oldScaleRangeCollection != null)
                 {
-                    oldScaleRangeCollection.CollectionChanged -= context.OnCustomItemCollectionChanged;
+                    ((INotifyCollectionChanged)oldScaleRangeCollection).CollectionChanged -= context.OnCustomItemCollectionChanged;
                     context.ClearCustomItems(oldScaleRangeCollection);
                 }
                 var newScaleRangeCollection = eventArgs.NewValue as GaugeCustomItemCollection;
                 if (newScaleRangeCollection != null)
                 {
-                    newScaleRangeCollection.CollectionChanged += context.OnCustomItemCollectionChanged;
+                    ((INotifyCollectionChanged)newScaleRangeCollection).CollectionChanged += context.OnCustomItemCollectionChanged;
                     if (newScaleRangeCollection.ItemTemplate == null && newScaleRangeCollection.ItemTemplateSelector == null)
                     {
                         newScaleRangeCollection.ItemTemplate = context.CustomItemTemplate;
