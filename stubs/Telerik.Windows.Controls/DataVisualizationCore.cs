@@ -17,12 +17,6 @@ namespace Telerik.Windows.Controls
     public static class FindChildExtensions
     {
         /// <summary>The first visual descendant of the type (breadth first), or null.</summary>
-        public static T FindChildByType<T>(this DependencyObject element) where T : DependencyObject
-        {
-            return System.Linq.Enumerable.FirstOrDefault(element.ChildrenOfType<T>());
-        }
-
-        /// <summary>The first visual descendant of the type (breadth first), or null.</summary>
         public static T GetFirstDescendantOfType<T>(this DependencyObject element) where T : DependencyObject
         {
             return element.FindChildByType<T>();

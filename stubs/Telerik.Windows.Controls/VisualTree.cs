@@ -58,6 +58,12 @@ namespace Telerik.Windows.Controls
     /// <summary>Finds descendants.</summary>
     public static class ChildrenOfTypeExtensions
     {
+        /// <summary>The first visual descendant of the type (breadth first), or null.</summary>
+        public static T FindChildByType<T>(this DependencyObject element) where T : DependencyObject
+        {
+            return element.ChildrenOfType<T>().FirstOrDefault();
+        }
+
         /// <summary>All visual descendants of the type, breadth first.</summary>
         public static IEnumerable<T> ChildrenOfType<T>(this DependencyObject element) where T : DependencyObject
         {
