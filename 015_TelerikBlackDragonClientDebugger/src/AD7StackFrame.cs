@@ -4,9 +4,6 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Telerik.Bdp.Client.Core;
-using Telerik.BlackDragon.Client.JSEngine;
-using Telerik.BlackDragon.Client.JSEngine.Utilities;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Debugger.Interop;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 
 namespace Telerik.BlackDragon.Client.DebuggerEngine
 {

@@ -1,5 +1,4 @@
 using System;
-using Telerik.BlackDragon.Client.JSEngine;
 
 namespace Telerik.BlackDragon.Client.DebuggerEngine
 {

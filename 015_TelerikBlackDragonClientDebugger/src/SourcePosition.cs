@@ -1,9 +1,26 @@
+using System.Diagnostics;
+
 namespace Telerik.BlackDragon.Client.DebuggerEngine
 {
     /// <summary>
+    /// Defines type of <see cref="SourcePosition"/>
+    /// </summary>
+    public enum SourcePositionType
+    {
+        /// <summary>
+        /// Says whether Line and Column count from zero or from one, so callers must convert before
+        /// mixing positions.
+        /// </summary>
+        ZeroBased,
+        OneBased
+    }
+
+    /// <summary>
+    /// Represents an instruction position within original source.
     /// A line and column plus the base they are counted from; the conversions keep the two bases
     /// from being mixed.
     /// </summary>
+    [DebuggerDisplay(@"\{Line: {Line}, Column: {Column}, IndexType: {Type}\}")]
     public sealed class SourcePosition
     {
         public int Column { get; private set; }
@@ -13,6 +30,13 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
         public SourcePositionType Type { get; private set; }
 
         public SourcePosition() : this(0, 0, SourcePositionType.ZeroBased)
+        {
+        }
+
+        /// <summary>
+        /// A zero-based position, as the device debug protocols report it.
+        /// </summary>
+        public SourcePosition(int line, int column) : this(line, column, SourcePositionType.ZeroBased)
         {
         }
 

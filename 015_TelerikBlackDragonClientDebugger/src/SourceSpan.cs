@@ -68,7 +68,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
         {
             var chars = text.ToCharArray();
             int start = chars.TakeWhile(c => char.IsWhiteSpace(c)).Count();
-            int end = chars.Length - chars.Reverse().TakeWhile(c => char.IsWhiteSpace(c)).Count() - 1;
+            int end = chars.Length - Enumerable.Reverse(chars).TakeWhile(c => char.IsWhiteSpace(c)).Count() - 1;
 
             return new SourceSpan(line, line, start, end, type);
         }

@@ -42,6 +42,20 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.Controllers
         public ISolutionExplorerSelectionService SolutionService { get; set; }
 
         /// <summary>
+        /// Follows the debugger's run and design modes and the documents opened and closed meanwhile.
+        /// </summary>
+        public void OnImportsSatisfied()
+        {
+            Events events = ((_DTE)this.SelnoRex.DTE).Events;
+            this.debuggerEvents = events.DebuggerEvents;
+            this.debuggerEvents.OnEnterRunMode += this.OnEnterRunMode;
+            this.debuggerEvents.OnEnterDesignMode += this.OnEnterDesignMode;
+            this.documentEvents = events.get_DocumentEvents(null);
+            this.documentEvents.DocumentOpened += this.OnDocumentOpened;
+            this.documentEvents.DocumentClosing += this.OnDocumentClosing;
+        }
+
+        /// <summary>
         /// Subscribes to every document open at the moment the session starts. Documents opened
         /// later are picked up by OnDocumentOpened.
         /// </summary>
@@ -156,7 +170,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.Controllers
             if (this.isDebuggerRunning)
             {
                 eventArgs.Cancel();
-                MessageService.ShowMessage(Resources.DebugEditMessage, Resources.DebugEditCaption, MessageBoxButton.Ok, NotificationImage.Warning);
+                MessageService.ShowMessage(Resources.DebugEditMessage, Resources.DebugEditCaption, MessageBoxButton.OK, NotificationImage.Warning);
             }
         }
     }

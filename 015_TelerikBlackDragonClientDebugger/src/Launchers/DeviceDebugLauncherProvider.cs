@@ -16,7 +16,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.Launchers
     /// follow the device service as devices come and go.
     /// </summary>
     [Export(typeof(IDebugLauncherProvider))]
-    [PartMetadata("VisualStudioTargetVersion", VisualStudioVersions.VS2012)]
+    [PartMetadata("VisualStudioTargetVersion", VisualStudioVersions.VS11)]
     internal class DeviceDebugLauncherProvider : IDebugLauncherProvider, IPartImportsSatisfiedNotification
     {
         #region Events
