@@ -1,9 +1,11 @@
 namespace Telerik.BlackDragon
 {
     using System;
+    using System.IO;
+    using System.Text;
 
     /// <summary>
-    /// String comparisons used across the product.
+    /// String helpers used across the product.
     /// </summary>
     public static class StringExtensions
     {
@@ -18,6 +20,14 @@ namespace Telerik.BlackDragon
         public static string TrimStart(this string value, string prefix, StringComparison comparisonType)
         {
             return value.StartsWith(prefix, comparisonType) ? value.Substring(prefix.Length) : value;
+        }
+
+        /// <summary>
+        /// Gets a readable stream over the UTF-8 bytes of the value.
+        /// </summary>
+        public static Stream AsStream(this string value)
+        {
+            return new MemoryStream(Encoding.UTF8.GetBytes(value));
         }
     }
 }

@@ -5,6 +5,15 @@ namespace Telerik.BlackDragon.Common
 
     public static class UriExtensions
     {
+        /// <summary>
+        /// Appends a relative path to the URI with one slash between them; for example "http://host/res" and
+        /// "icons/a.png" give "http://host/res/icons/a.png".
+        /// </summary>
+        public static Uri Append(this Uri uri, string relativePath)
+        {
+            return new Uri(uri.AbsoluteUri.TrimEnd('/') + "/" + relativePath.Replace('\\', '/').TrimStart('/'));
+        }
+
         private const ulong PathNotCanonical = 0x10;
 
         private const ulong QueryNotCanonical = 0x20;

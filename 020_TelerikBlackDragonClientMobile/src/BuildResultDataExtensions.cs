@@ -33,7 +33,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 		public static bool IsBuildSuccessful(this BuildResultData buildResultData)
 		{
 			var buildTarget = GetBuildResult(buildResultData);
-			var result = buildTarget != null && buildTarget.Status == TargetResultStatus.Successful;
+			var result = buildTarget != null && buildTarget.Status == TargetResultStatus.Success;
 			return result;
 		}
 

@@ -21,7 +21,7 @@ namespace Telerik.BlackDragon.Client.Mobile
         public bool Validate(DevicePlatform platform, out string message)
         {
             message = null;
-                if (this.Status != TargetResultStatus.Executed)
+                if (this.Status != TargetResultStatus.Success)
                 {
                     message = string.Format(Resources.BuildFailed, platform);
                 }

@@ -56,7 +56,7 @@ namespace Telerik.BlackDragon.Client.Mobile
                 },
                 new LiveSyncInfo
                 {
-                    TargetPlatform = DevicePlatform.WindowsPhone,
+                    TargetPlatform = DevicePlatform.WP8,
                     TargetFramework = ProjectFramework.Cordova,
                     LiveSyncUrlFormat = "{0}/Mist/MobilePackage/redirect?token={1}&appId={2}&configuration={3}",
                     IsCustomUrlScheme = false

@@ -14,5 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile
             // one in Items wins.
             return liveSyncRegistry.Items.FirstOrDefault(liveSyncContext => liveSyncContext.RootReference == rootReference);
         }
+
+        /// <summary>
+        /// Gets the live sync context whose root holds the given file or folder; null when none does.
+        /// </summary>
+        public static ILiveSyncContext GetContext(this ILiveSyncRegistry liveSyncRegistry, FileSystemReference reference)
+        {
+            return liveSyncRegistry.Items.FirstOrDefault(liveSyncContext => liveSyncContext.RootReference.IsAncestorOf(reference));
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace Telerik.BlackDragon.Client.Mobile
         {
             // Windows Phone uses the product ID as its identifier and ignores the configuration,
             // so every configuration gives the same value.
-            if (platform == DevicePlatform.WindowsPhone)
+            if (platform == DevicePlatform.WP8)
             {
                 // The "B" format puts braces around the GUID, for example
                 // {00000000-0000-0000-0000-000000000000}, matching the form SetProductID stores.

@@ -311,7 +311,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 
 		private void AssertBatchOperationRunning(RemoteStorageOperation operation)
 		{
-			if (operation.Type != RemoteStorageOperationType.BatchOperation && this.runningBatchesCount < 1)
+			if (operation.Type != RemoteStorageOperationType.EnqueueBatch && operation.Type != RemoteStorageOperationType.DequeueBatch && this.runningBatchesCount < 1)
 			{
 				throw new InvalidOperationException(string.Format("Can not {0} because no batch operation has started", operation.Type));
 			}

@@ -37,7 +37,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 
 		public static bool IsUrlPathFormat(this TaskItemData item)
 		{
-			return item.ContainsKeyWithValue("Format", AcceptResultsEnum.UrlPath);
+			return item.ContainsKeyWithValue("Format", AcceptResultsEnum.Url);
 		}
 
 		public static bool IsDispositionBuildResult(this TaskItemData item)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Data;
 

@@ -154,9 +154,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
             // Operation types with no case here write nothing.
             switch (operation)
             {
-                // Copy is reported as a save of the source file. FilteredCopy below is the one
-                // reported as a copy from source to target.
-                case RemoteStorageOperationType.Copy:
+                case RemoteStorageOperationType.Save:
                     {
                         this.outputWriter.WriteLine(Resources.SaveCompleted, source.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
@@ -166,7 +164,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
                         this.outputWriter.WriteLine(Resources.DeleteCompleted, source.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
                     break;
-                case RemoteStorageOperationType.Move:
+                case RemoteStorageOperationType.Rename:
                 {
                     // Equal display names with different paths mean the file went to another
                     // folder, so the full paths are written. Different names are reported as a
@@ -186,7 +184,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
                         this.outputWriter.WriteLine(Resources.CreateCompleted, source.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
                     break;
-                case RemoteStorageOperationType.FilteredCopy:
+                case RemoteStorageOperationType.Copy:
                     {
                         this.outputWriter.WriteLine(Resources.CopyCompleted, source.DisplayName, target.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
@@ -205,7 +203,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
             // below is still written.
             switch (operation)
             {
-                case RemoteStorageOperationType.Copy:
+                case RemoteStorageOperationType.Save:
                     {
                         this.outputWriter.WriteLine(Resources.SaveFailed, source.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
@@ -215,7 +213,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
                         this.outputWriter.WriteLine(Resources.DeleteFailed, source.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
                     break;
-                case RemoteStorageOperationType.Move:
+                case RemoteStorageOperationType.Rename:
                     {
                         // Same move-versus-rename split as in OutputOperationCompleted, so success
                         // and failure messages stay paired.
@@ -234,7 +232,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
                         this.outputWriter.WriteLine(Resources.CreateFailed, source.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }
                     break;
-                case RemoteStorageOperationType.FilteredCopy:
+                case RemoteStorageOperationType.Copy:
                     {
                         this.outputWriter.WriteLine(Resources.CopyFailed, source.DisplayName, target.DisplayName, mobileDevice.DisplayName, mobileApplication.Identifier);
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.UI;

@@ -89,9 +89,9 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice
 
         public void OnImportsSatisfied()
         {
-            // Only AppBuilder apps on Android get a resource cache; on every other case
+            // Only Cordova apps on Android get a resource cache; on every other case
             // resourcesCache stays null and no caching is done.
-            if (this.RemoteDebuggable.Framework == ProjectFramework.AppBuilder && this.RemoteDebuggable.Platform == DevicePlatform.Android)
+            if (this.RemoteDebuggable.Framework == ProjectFramework.Cordova && this.RemoteDebuggable.Platform == DevicePlatform.Android)
             {
                 this.resourcesCache = this.ResourcesCacheFactory.Create(this.RemoteDebuggable.FrontendStartupAddress);
                 // Major version 5 or higher turns on both screencast disabling and script
@@ -287,7 +287,7 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice
             Version latestLegacyProtocolVersion;
             Version[] legacyProtocolVersions;
 
-            if (this.RemoteDebuggable.Framework == ProjectFramework.AppBuilder)
+            if (this.RemoteDebuggable.Framework == ProjectFramework.Cordova)
             {
                 latestLegacyProtocolVersion = cordovaiOSInspectorProtocolLatestLegacyVersion;
                 legacyProtocolVersions = cordovaiOSInspectorProtocolLegacyVersions;

@@ -1,6 +1,5 @@
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
-using Telerik.BlackDragon.Client.ViewModel;
 
 namespace Telerik.BlackDragon.Client.Mobile.Deployment
 {

@@ -65,7 +65,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
                 ? cacheRoot
                 : cacheRoot + Path.DirectorySeparatorChar;
 
-            using (var archiveStream = ZipReader.Open(pluginsContents, null, Options.KeepStreamsOpen))
+            using (var archiveStream = ZipReader.Open(pluginsContents, new ReaderOptions { LeaveStreamOpen = true }))
             {
                 while (archiveStream.MoveToNextEntry())
                 {

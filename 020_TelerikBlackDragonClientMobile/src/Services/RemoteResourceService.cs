@@ -5,6 +5,7 @@ using Telerik.BlackDragon.Client.Logging;
 using System.Threading.Tasks;
 using System;
 using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.IO;
 
