@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Telerik.BlackDragon.Client.DebuggerEngine.Properties;
 using Telerik.BlackDragon.Client.DebuggerEngine.Services;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
