@@ -13,7 +13,6 @@ using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.CordovaPlugins;
 using Telerik.BlackDragon.Common.Data;
-using Telerik.BlackDragon.Common.Data.Configuration;
 using Telerik.BlackDragon.Common.Data.DependencyVariables;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Telerik.BlackDragon.Common.Helpers;

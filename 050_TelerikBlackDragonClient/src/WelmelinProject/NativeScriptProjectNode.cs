@@ -16,7 +16,6 @@ using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.MobileService;
-using Telerik.BlackDragon.Common.Diagnostics;
 using Telerik.BlackDragon.Common.Extensions;
 using Telerik.BlackDragon.Common.Helpers;
 using FrameworkVersion = Telerik.BlackDragon.Common.Data.FrameworkVersion;

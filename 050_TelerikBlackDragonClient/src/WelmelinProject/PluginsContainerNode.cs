@@ -4,10 +4,8 @@ using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell.Interop;
-using Microsoft.VisualStudioTools.MSBuild;
 using Microsoft.VisualStudioTools.Project;
 using Telerik.BlackDragon.Client.Identifiers;
-using Telerik.BlackDragon.Client.SelnoRex;
 
 namespace Telerik.BlackDragon.Client.WelmelinProject
 {

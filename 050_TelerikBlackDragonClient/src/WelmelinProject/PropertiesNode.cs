@@ -1,4 +1,3 @@
-using Telerik.BlackDragon.Client.SelnoRex;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.OLE.Interop;
 using Microsoft.VisualStudio.Shell;
@@ -8,7 +7,6 @@ using System;
 using System.ComponentModel.Design;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
-using Microsoft.VisualStudioTools.MSBuild;
 using ErrorHandler = Microsoft.VisualStudio.ErrorHandler;
 using OleConstants = Microsoft.VisualStudio.OLE.Interop.OleConstants;
 using VSConstants = Microsoft.VisualStudio.VSConstants;

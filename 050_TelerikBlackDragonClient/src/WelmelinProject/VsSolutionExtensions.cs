@@ -4,7 +4,6 @@ using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Helpers;
-using Telerik.BlackDragon.Common.Logging;
 
 namespace Telerik.BlackDragon.Client.WelmelinProject
 {

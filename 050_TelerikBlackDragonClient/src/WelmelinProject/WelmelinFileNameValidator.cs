@@ -1,5 +1,4 @@
 using Microsoft.VisualStudioTools.Project;
-using Telerik.BlackDragon.Common.Data.CodeEditor;
 using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.WelmelinProject

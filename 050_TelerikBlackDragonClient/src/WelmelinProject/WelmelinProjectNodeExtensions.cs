@@ -2,18 +2,10 @@ using System.IO;
 using EnvDTE;
 using Telerik.BlackDragon;
 using Telerik.BlackDragon.Client.WelmelinProject;
-using Telerik.BlackDragon.Client.NativeScriptProject;
-using Telerik.BlackDragon.Client.NativeScriptProject.Services;
 using Telerik.BlackDragon.Client.Mobile.Core;
-using Telerik.BlackDragon.Client.Mobile.Core.Commands;
-using Telerik.BlackDragon.Client.Mobile.Iceni.Commands;
 using Telerik.BlackDragon.Client.Project;
-using Telerik.BlackDragon.Client.Utilities.IO;
 using Telerik.BlackDragon.Common;
-using Telerik.BlackDragon.Common.FileSystem;
 using Telerik.BlackDragon.Common.IO;
-using Telerik.BlackDragon.Common.NativeScript.NpmRegistry;
-using Telerik.BlackDragon.Common.Versioning;
 using Microsoft.VisualStudioTools.Project;
 using Newtonsoft.Json;
 
