@@ -1,4 +1,10 @@
 // Stand-in for the project-system base's node of the solution explorer tree (Microsoft.VisualStudioTools.Project.HierarchyNode).
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Design;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
+
 namespace Microsoft.VisualStudioTools.Project
 {
     /// <summary>
@@ -6,5 +12,155 @@ namespace Microsoft.VisualStudioTools.Project
     /// </summary>
     public abstract class HierarchyNode
     {
+        private readonly List<HierarchyNode> children = new List<HierarchyNode>();
+
+        protected HierarchyNode()
+        {
+            this.IsVisible = true;
+        }
+
+        protected HierarchyNode(ProjectNode root)
+            : this()
+        {
+            this.ProjectMgr = root;
+        }
+
+        protected HierarchyNode(ProjectNode root, ProjectElement element)
+            : this(root)
+        {
+            this.ItemNode = element;
+        }
+
+        public ProjectNode ProjectMgr { get; set; }
+
+        public ProjectElement ItemNode { get; protected set; }
+
+        public HierarchyNode Parent { get; set; }
+
+        public IEnumerable<HierarchyNode> AllChildren
+        {
+            get { return this.children.ToArray(); }
+        }
+
+        /// <summary>
+        /// This node and every node below it.
+        /// </summary>
+        public IEnumerable<HierarchyNode> AllNodes
+        {
+            get
+            {
+                yield return this;
+                foreach (var child in this.children.ToArray())
+                {
+                    foreach (var node in child.AllNodes)
+                    {
+                        yield return node;
+                    }
+                }
+            }
+        }
+
+        public bool IsVisible { get; set; }
+
+        public bool IsExcluded { get; set; }
+
+        /// <summary>
+        /// True for a file or folder that is on disk but not an item of the project.
+        /// </summary>
+        public bool IsNonMemberItem { get; set; }
+
+        public virtual string Url
+        {
+            get { return this.ItemNode != null ? this.ItemNode.GetFullPathForElement() : null; }
+        }
+
+        public virtual string Caption
+        {
+            get { return System.IO.Path.GetFileName(this.Url); }
+        }
+
+        public virtual Guid ItemTypeGuid
+        {
+            get { return Guid.Empty; }
+        }
+
+        protected virtual int ImageIndex
+        {
+            get { return -1; }
+        }
+
+        protected virtual int OpenImageIndex
+        {
+            get { return this.ImageIndex; }
+        }
+
+        public virtual int SortPriority
+        {
+            get { return 0; }
+        }
+
+        public virtual CommandID MenuCommand { get; }
+
+        public virtual VsStateIcon StateIconIndex
+        {
+            get { return VsStateIcon.STATEICON_NOSTATEICON; }
+        }
+
+        protected virtual bool CanRename
+        {
+            get { return true; }
+        }
+
+        public void AddChild(HierarchyNode node)
+        {
+            node.Parent = this;
+            this.children.Add(node);
+        }
+
+        public void RemoveChild(HierarchyNode node)
+        {
+            this.children.Remove(node);
+        }
+
+        public virtual string GetMkDocument()
+        {
+            return this.Url;
+        }
+
+        public virtual string GetEditLabel()
+        {
+            return this.Caption;
+        }
+
+        public virtual int ExecCommandOnNode(Guid cmdGroup, uint cmd, uint nCmdexecopt, IntPtr pvaIn, IntPtr pvaOut)
+        {
+            return (int)Microsoft.VisualStudio.OLE.Interop.Constants.OLECMDERR_E_NOTSUPPORTED;
+        }
+
+        public virtual int QueryStatusOnNode(Guid cmdGroup, uint cmd, IntPtr pCmdText, ref QueryStatusResult result)
+        {
+            result |= QueryStatusResult.SUPPORTED | QueryStatusResult.ENABLED;
+            return VSConstants.S_OK;
+        }
+
+        protected virtual void DoDefaultAction()
+        {
+        }
+
+        protected virtual NodeProperties CreatePropertiesObject()
+        {
+            return new NodeProperties(this);
+        }
+
+        protected virtual string PrepareSelectedNodesForClipBoard()
+        {
+            return this.GetMkDocument();
+        }
+
+        protected virtual int ExcludeFromProjectOverride()
+        {
+            this.IsNonMemberItem = true;
+            return VSConstants.S_OK;
+        }
     }
 }

@@ -47,6 +47,16 @@ namespace Microsoft.VisualStudioTools.Project
 
         protected abstract ProjectNode CreateProjectCore();
 
+        /// <summary>
+        /// The node that an outer (flavoring) project aggregates.
+        /// </summary>
+        protected override object PreCreateForOuter(IntPtr outerProjectIUnknown)
+        {
+            var node = this.CreateProjectCore();
+            node.BuildEngine = this.PrepareBuildEngine();
+            return node;
+        }
+
         protected virtual bool ValidateProjectName(string projectName, out string errorMessage)
         {
             errorMessage = null;

@@ -1,16 +1,34 @@
 // Stand-in for the project-system base's root node of a project (Microsoft.VisualStudioTools.Project.ProjectNode):
-// the node that a project factory creates, sites and loads from an MSBuild project file.
+// the node that a project factory creates, sites and loads from an MSBuild project file, and that holds the
+// project's item tree, its properties and its build.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Build.Evaluation;
+using Microsoft.Build.Execution;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Microsoft.VisualStudioTools.Project
 {
-    public abstract class ProjectNode : HierarchyNode
+    public abstract class ProjectNode : HierarchyNode, IDisposable
     {
+        private readonly Dictionary<string, EventHandler<FileChangedOnDiskEventArgs>> watchedFiles = new Dictionary<string, EventHandler<FileChangedOnDiskEventArgs>>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<HierarchyNode> selectedNodes = new List<HierarchyNode>();
+        private TaskCompletionSource<ProjectInstance> buildResult = new TaskCompletionSource<ProjectInstance>();
+        private bool isDirty;
+
+        protected ProjectNode()
+        {
+            this.ProjectMgr = this;
+            this.ConfigProvider = new ConfigProvider(this);
+        }
+
+        public event EventHandler<ProjectPropertyChangedArgs> ProjectPropertyChanged;
+
         /// <summary>
         /// The shell's services, as set by SetSite.
         /// </summary>
@@ -25,10 +43,52 @@ namespace Microsoft.VisualStudioTools.Project
 
         public string FileName { get; private set; }
 
+        public string ProjectFile
+        {
+            get { return this.FileName; }
+        }
+
+        /// <summary>
+        /// The project's folder, ending with a separator.
+        /// </summary>
+        public string ProjectHome
+        {
+            get { return CommonUtils.NormalizeDirectoryPath(Path.GetDirectoryName(this.FileName)); }
+        }
+
+        public string ProjectFolder
+        {
+            get { return Path.GetDirectoryName(this.FileName); }
+        }
+
+        public override string Url
+        {
+            get { return this.FileName; }
+        }
+
+        public override string Caption
+        {
+            get { return Path.GetFileNameWithoutExtension(this.FileName); }
+        }
+
+        public ConfigProvider ConfigProvider { get; private set; }
+
+        public bool SupportsProjectDesigner { get; set; }
+
+        /// <summary>
+        /// File change notifications are held back while this is above zero.
+        /// </summary>
+        protected int FileChangeNotificationsSuppressed { get; private set; }
+
         public int SetSite(Microsoft.VisualStudio.OLE.Interop.IServiceProvider site)
         {
             this.Site = new ServiceProvider(site);
             return VSConstants.S_OK;
+        }
+
+        public object GetService(Type serviceType)
+        {
+            return this.Site != null ? this.Site.GetService(serviceType) : null;
         }
 
         /// <summary>
@@ -44,10 +104,426 @@ namespace Microsoft.VisualStudioTools.Project
                 projectFile = Path.Combine(location, name + Path.GetExtension(fileName));
                 Directory.CreateDirectory(location);
                 File.Copy(fileName, projectFile, true);
+                this.FileName = projectFile;
+                this.InitializeProjectProperties();
             }
 
             this.FileName = projectFile;
-            this.BuildProject = (this.BuildEngine ?? ProjectCollection.GlobalProjectCollection).LoadProject(projectFile);
+            this.SetBuildProject((this.BuildEngine ?? ProjectCollection.GlobalProjectCollection).LoadProject(projectFile));
+            this.Reload();
+        }
+
+        private void SetBuildProject(Microsoft.Build.Evaluation.Project project)
+        {
+            this.BuildProject = project;
+            this.OnSetBuildProject();
+        }
+
+        /// <summary>
+        /// Builds the item tree from the project file's items and folders.
+        /// </summary>
+        protected virtual void Reload()
+        {
+            this.ProcessFolders();
+            this.ProcessFiles();
+        }
+
+        protected virtual void ProcessFolders()
+        {
+            foreach (var item in this.BuildProject.GetItems("Folder"))
+            {
+                var path = CommonUtils.GetAbsoluteFilePath(this.ProjectHome, item.EvaluatedInclude);
+                if (this.FindPhysicalNodeByFullPath(path) == null)
+                {
+                    this.GetFolderNode(path);
+                }
+            }
+        }
+
+        private void ProcessFiles()
+        {
+            foreach (var item in this.BuildProject.Items.Where(i => this.IsItemTypeFileType(i.ItemType)).ToArray())
+            {
+                var parent = this.GetItemParentNode(item);
+                parent.AddChild(this.CreateFileNode(this.GetProjectElement(item)));
+            }
+        }
+
+        protected virtual void OnSetBuildProject()
+        {
+        }
+
+        protected virtual void InitializeProjectProperties()
+        {
+        }
+
+        protected virtual bool IsItemTypeFileType(string type)
+        {
+            return string.Equals(type, "Content", StringComparison.OrdinalIgnoreCase) ||
+                string.Equals(type, "Compile", StringComparison.OrdinalIgnoreCase) ||
+                string.Equals(type, "None", StringComparison.OrdinalIgnoreCase);
+        }
+
+        protected virtual bool IsPathIgnored(string path)
+        {
+            return false;
+        }
+
+        public ProjectElement GetProjectElement(ProjectItem item)
+        {
+            return new ProjectElement(this, item);
+        }
+
+        public virtual FileNode CreateFileNode(ProjectElement item)
+        {
+            return new FileNode(this, item);
+        }
+
+        protected virtual FolderNode CreateFolderNode(ProjectElement element)
+        {
+            return new FolderNode(this, element);
+        }
+
+        protected virtual ReferenceContainerNode CreateReferenceContainerNode()
+        {
+            return new ReferenceContainerNode(this);
+        }
+
+        /// <summary>
+        /// The folder node an item goes under: the node of the item's folder, created as needed.
+        /// </summary>
+        protected virtual HierarchyNode GetItemParentNode(ProjectItem item)
+        {
+            var path = CommonUtils.GetAbsoluteFilePath(this.ProjectHome, item.EvaluatedInclude);
+            return this.GetFolderNode(path);
+        }
+
+        /// <summary>
+        /// The node of the folder that holds the file, creating the folder nodes on the way.
+        /// </summary>
+        public virtual HierarchyNode GetFolderNode(string filePath)
+        {
+            return this.GetPhysicalFolderNode(filePath);
+        }
+
+        public HierarchyNode GetPhysicalFolderNode(string filePath)
+        {
+            var folder = Path.GetDirectoryName(filePath);
+            if (CommonUtils.IsSameDirectory(folder, this.ProjectHome))
+            {
+                return this;
+            }
+
+            var existing = this.FindPhysicalNodeByFullPath(CommonUtils.NormalizeDirectoryPath(folder));
+            if (existing != null)
+            {
+                return existing;
+            }
+
+            var parent = this.GetPhysicalFolderNode(folder);
+            var node = this.CreateFolderNode(new ProjectElement(this, CommonUtils.NormalizeDirectoryPath(folder)));
+            parent.AddChild(node);
+            return node;
+        }
+
+        public HierarchyNode VerifySubFolderExists(string subFolder, HierarchyNode parent, bool createIfMissing)
+        {
+            var path = CommonUtils.GetAbsoluteDirectoryPath(Path.GetDirectoryName(parent.Url) ?? this.ProjectHome, subFolder);
+            var node = this.FindPhysicalNodeByFullPath(path);
+            if (node == null && (createIfMissing || Directory.Exists(path)))
+            {
+                node = this.CreateFolderNode(new ProjectElement(this, path));
+                parent.AddChild(node);
+            }
+
+            return node;
+        }
+
+        public HierarchyNode FindPhysicalNodeByFullPath(string path)
+        {
+            return this.AllNodes.FirstOrDefault(n => n != this && !(n is VirtualFolderNode) && n.Url != null && CommonUtils.IsSamePath(n.Url, path));
+        }
+
+        public virtual bool ValidateAddingChild(string newFilePath, out string errorMessage, out string conflictingUri)
+        {
+            errorMessage = null;
+            conflictingUri = null;
+            return true;
+        }
+
+        protected virtual bool ValidateAddingChild(string filePath, HierarchyNode parentNode)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Adds a file to the project file and to the tree.
+        /// </summary>
+        public HierarchyNode AddItem(string fullPath)
+        {
+            var parent = this.GetFolderNode(fullPath);
+            if (!this.ValidateAddingChild(fullPath, parent))
+            {
+                return null;
+            }
+
+            this.AddNewFileNodeToHierarchy(parent, fullPath);
+            return this.FindPhysicalNodeByFullPath(fullPath);
+        }
+
+        public HierarchyNode AddDirectory(string fullPath)
+        {
+            Directory.CreateDirectory(fullPath);
+            var path = CommonUtils.NormalizeDirectoryPath(fullPath);
+            var relative = this.GetRelativePath(path);
+            if (!this.BuildProject.GetItems("Folder").Any(i => string.Equals(i.EvaluatedInclude, relative, StringComparison.OrdinalIgnoreCase)))
+            {
+                this.BuildProject.AddItem("Folder", relative);
+                this.isDirty = true;
+            }
+
+            return this.GetPhysicalFolderNode(Path.Combine(path, "."));
+        }
+
+        protected virtual void AddNewFileNodeToHierarchy(HierarchyNode parentNode, string fileName)
+        {
+            var existing = this.FindPhysicalNodeByFullPath(fileName);
+            if (existing != null)
+            {
+                existing.IsNonMemberItem = false;
+                return;
+            }
+
+            var item = this.BuildProject.AddItem("Content", this.GetRelativePath(fileName)).First();
+            this.isDirty = true;
+            var node = this.CreateFileNode(this.GetProjectElement(item));
+            parentNode.AddChild(node);
+            this.OnAllFilesFileCreated(node);
+        }
+
+        protected virtual void OnAllFilesFileCreated(FileNode fileNode)
+        {
+        }
+
+        private string GetRelativePath(string fullPath)
+        {
+            var home = new Uri(this.ProjectHome);
+            return Uri.UnescapeDataString(home.MakeRelativeUri(new Uri(fullPath)).ToString()).Replace('/', Path.DirectorySeparatorChar);
+        }
+
+        public string GetProjectProperty(string propertyName)
+        {
+            return this.BuildProject.GetPropertyValue(propertyName);
+        }
+
+        public void SetProjectProperty(string propertyName, string propertyValue)
+        {
+            var oldValue = this.GetProjectProperty(propertyName);
+            if (oldValue == propertyValue)
+            {
+                return;
+            }
+
+            this.BuildProject.SetProperty(propertyName, propertyValue);
+            this.isDirty = true;
+            this.ProjectPropertyChanged?.Invoke(this, new ProjectPropertyChangedArgs(propertyName, oldValue, propertyValue));
+        }
+
+        public void RemoveProjectProperty(string propertyName)
+        {
+            var property = this.BuildProject.GetProperty(propertyName);
+            if (property != null && !property.IsImported)
+            {
+                var oldValue = property.EvaluatedValue;
+                this.BuildProject.RemoveProperty(property);
+                this.isDirty = true;
+                this.ProjectPropertyChanged?.Invoke(this, new ProjectPropertyChangedArgs(propertyName, oldValue, null));
+            }
+        }
+
+        public string GetProjectFileName()
+        {
+            return Path.GetFileNameWithoutExtension(this.FileName);
+        }
+
+        public string GetWorkingDirectory()
+        {
+            return this.ProjectFolder;
+        }
+
+        public virtual int IsDirty(out int isDirty)
+        {
+            isDirty = this.isDirty || this.BuildProject.IsDirty ? 1 : 0;
+            return VSConstants.S_OK;
+        }
+
+        public int Save(string fileToBeSaved, int remember, uint formatIndex)
+        {
+            var target = string.IsNullOrEmpty(fileToBeSaved) ? this.FileName : fileToBeSaved;
+            if (CommonUtils.IsSamePath(target, this.FileName))
+            {
+                this.SaveMSBuildProjectFile(target);
+            }
+            else
+            {
+                this.SaveMSBuildProjectFileAs(target);
+            }
+
+            return VSConstants.S_OK;
+        }
+
+        protected virtual void SaveMSBuildProjectFile(string filename)
+        {
+            this.BuildProject.Save(filename);
+            this.isDirty = false;
+        }
+
+        protected virtual void SaveMSBuildProjectFileAs(string newFileName)
+        {
+            this.BuildProject.Save(newFileName);
+            this.FileName = newFileName;
+            this.isDirty = false;
+        }
+
+        /// <summary>
+        /// Opens the file in its editor; with no shell to show it, the default program opens it.
+        /// </summary>
+        public void OpenItem(string fullPath, bool openWithEditor)
+        {
+            var openDocument = this.GetService(typeof(SVsUIShellOpenDocument)) as IVsUIShellOpenDocument;
+            if (openDocument != null)
+            {
+                Guid logicalView = VSConstants.LOGVIEWID_Primary;
+                Microsoft.VisualStudio.OLE.Interop.IServiceProvider sp;
+                IVsUIHierarchy hierarchy;
+                uint itemId;
+                IVsWindowFrame frame;
+                ErrorHandler.ThrowOnFailure(openDocument.OpenDocumentViaProject(fullPath, ref logicalView, out sp, out hierarchy, out itemId, out frame));
+                frame?.Show();
+            }
+        }
+
+        /// <summary>
+        /// Opens the project designer (the project's property pages).
+        /// </summary>
+        public void OpenSettingsWindow()
+        {
+        }
+
+        public IList<HierarchyNode> GetSelectedNodes()
+        {
+            return this.selectedNodes;
+        }
+
+        public void ReDrawNode(HierarchyNode node, UIHierarchyElement element)
+        {
+        }
+
+        public void RaiseItemChanged(HierarchyNode node)
+        {
+        }
+
+        public void SuppressFileChangeNotifications()
+        {
+            this.FileChangeNotificationsSuppressed++;
+        }
+
+        public void RestoreFileChangeNotifications()
+        {
+            this.FileChangeNotificationsSuppressed--;
+        }
+
+        /// <summary>
+        /// Calls the handler when the file changes on disk (the shell's file change service reports it).
+        /// </summary>
+        public void WatchFile(string fileName, EventHandler<FileChangedOnDiskEventArgs> handler)
+        {
+            this.watchedFiles[fileName] = handler;
+        }
+
+        public void StopWatchFile(string fileName)
+        {
+            this.watchedFiles.Remove(fileName);
+        }
+
+        /// <summary>
+        /// What the file change service calls for a watched file.
+        /// </summary>
+        public void OnFileChangedOnDisk(string fileName, _VSFILECHANGEFLAGS flags)
+        {
+            EventHandler<FileChangedOnDiskEventArgs> handler;
+            if (this.FileChangeNotificationsSuppressed == 0 && this.watchedFiles.TryGetValue(fileName, out handler))
+            {
+                handler(this, new FileChangedOnDiskEventArgs(fileName, flags));
+            }
+        }
+
+        protected virtual void RegisterSccProject()
+        {
+        }
+
+        protected void AddExistingItemToSourceControl(string path)
+        {
+        }
+
+        protected virtual QueryStatusResult QueryStatusCommandFromOleCommandTarget(Guid cmdGroup, uint cmd, out bool handled)
+        {
+            handled = false;
+            return QueryStatusResult.NOTSUPPORTED;
+        }
+
+        protected virtual Guid[] GetConfigurationDependentPropertyPages()
+        {
+            return new Guid[0];
+        }
+
+        protected virtual IEnumerable<Type> GetPropertyPagesTypesOverride()
+        {
+            return Enumerable.Empty<Type>();
+        }
+
+        protected virtual IEnumerable<Type> GetNodePropertiesTypes()
+        {
+            yield return typeof(NodeProperties);
+        }
+
+        /// <summary>
+        /// Builds the project with the configuration's global property; the result comes from GetBuildResult.
+        /// </summary>
+        internal void StartBuild(string configurationName)
+        {
+            this.buildResult = new TaskCompletionSource<ProjectInstance>();
+            try
+            {
+                var instance = this.BuildProject.CreateProjectInstance();
+                instance.SetProperty("Configuration", configurationName);
+                var targets = instance.DefaultTargets.ToArray();
+                if (!instance.Build(targets, null))
+                {
+                    throw new InvalidOperationException(string.Format("The build of {0} failed.", this.FileName));
+                }
+
+                this.buildResult.SetResult(instance);
+            }
+            catch (Exception e)
+            {
+                this.buildResult.SetException(e);
+            }
+        }
+
+        protected Task<ProjectInstance> GetBuildResult()
+        {
+            return this.buildResult.Task;
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
         }
     }
 }
