@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Common.Helpers;
@@ -167,7 +168,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
         {
             try
             {
-                this.connection = await this.debuggable.BeginDebuggingAsync();
+                this.connection = await this.debuggable.BeginDebuggingAsync(DebuggerType.Integrated);
                 this.connection.Closed += this.OnConnectionClosed;
                 this.connection.Faulted += this.OnConnectionFaulted;
 

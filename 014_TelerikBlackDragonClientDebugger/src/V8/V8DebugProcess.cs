@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 
@@ -232,7 +233,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.V8 {
     /// </summary>
     private IEvaluationResult CreateResult(string expression, ContentDescriptor content) {
       string id = Convert.ToString(content.Handle);
-      ObjectType objectType = ObjectType.Unknown;
+      ObjectType objectType = ObjectType.Undefined;
       string typeName = string.Empty;
       string stringValue = string.Empty;
       bool isExpandable = false;
@@ -338,7 +339,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.V8 {
       this.provider.ExceptionBreak += this.OnExceptionBreak;
       // Fire-and-forget; failures are only logged, so a failed listing leaves existing scripts
       // without modules.
-      this.LoadModulesAsync().LogExceptions(this.Logger, Category.Protocol, Priority.Medium);
+      this.LoadModulesAsync().LogExceptions(this.Logger, Category.Debug, Priority.Medium);
     }
 
     protected override IThread CreateThread(string name) {

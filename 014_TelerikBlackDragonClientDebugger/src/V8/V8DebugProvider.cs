@@ -1,11 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.DebuggerEngine.V8.Commands;
-using Telerik.BlackDragon.Client.DebuggerEngine.V8.Events;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
-using Telerik.BlackDragon.Client.Core.Notifications;
-using Telerik.BlackDragon.Client.Project.Core.Projects;
-using Telerik.BlackDragon.Client.Core.DebugProviders.Queuing;
 using Telerik.BlackDragon.Common.Helpers;
 using Newtonsoft.Json;
 using System.Runtime.Serialization.Json;

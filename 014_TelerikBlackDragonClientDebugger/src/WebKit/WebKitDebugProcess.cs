@@ -6,6 +6,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.WebKit
     using System.Linq;
     using System.Threading.Tasks;
     using Logging;
+    using Telerik.BlackDragon.Client.Core;
     using Mobile.WebInspector;
 
     internal class WebKitDebugProcess : DebugProcessBase, IBridgeProcess
@@ -270,7 +271,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.WebKit
         private IEvaluationResult CreateResult(string expression,
             ObjectDescriptor descriptor, bool wasThrown = false)
         {
-            var type = ObjectType.None;
+            var type = ObjectType.Undefined;
             string id = null;
             string className = null;
             string text = null;
