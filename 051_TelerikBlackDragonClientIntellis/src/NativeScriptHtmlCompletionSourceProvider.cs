@@ -67,6 +67,15 @@ namespace Telerik.BlackDragon.Client.Intellisense
             return new NativeScriptHtmlCompletionSource(textBuffer, HtmlDocumentNavigatorService, schemaManager);
         }
 
+        /// <summary>
+        /// The project node behind the active automation project, when it is a mobile project.
+        /// </summary>
+        private IWelmelinProject GetActiveProject()
+        {
+            var project = this.GetActiveProjectAutomationObject();
+            return project != null ? project.Object as IWelmelinProject : null;
+        }
+
         private EnvDTE.Project GetActiveProjectAutomationObject()
         {
             var activeProjects = this.GetActiveProjectsSafe();
