@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.DebuggerEngine;
+using Telerik.BlackDragon.Client.DebuggerEngine.V8;
+using Telerik.BlackDragon.Client.Logging;
+using Telerik.BlackDragon.Client.Mobile.WebInspector;
+using Telerik.BlackDragon.Client.Project;
+using Telerik.BlackDragon.Common.Data.MobileService;
+using Telerik.BlackDragon.Common.Helpers;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Debugger
+{
+    /// <summary>
+    /// A debug session with a NativeScript app on Android, over the V8 debug protocol: the app's
+    /// scripts become modules of the project's files, a breakpoint binds once its script is loaded,
+    /// and a break on it stops the session.
+    /// </summary>
+    public class V8DebugSessionTests : IDisposable
+    {
+        private const int Timeout = 10000;
+        private readonly string projectFolder;
+        private readonly string hostProgram;
+
+        public V8DebugSessionTests()
+        {
+            this.projectFolder = Path.Combine(Path.GetTempPath(), "v8session-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(this.projectFolder, "app"));
+            File.WriteAllText(Path.Combine(this.projectFolder, "app", "main.js"), "var a = 1;\nvar b = 2;\nvar c = a + b;\n");
+
+            // The session's host process: it only has to live until the session ends.
+            this.hostProgram = Path.Combine(this.projectFolder, "host.sh");
+            File.WriteAllText(this.hostProgram, "#!/bin/sh\nsleep 60\n");
+            Process.Start("chmod", "+x " + this.hostProgram).WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(this.projectFolder, true);
+        }
+
+        [Fact]
+        public async Task BreakpointBindsOnceItsScriptLoadsAndStops()
+        {
+            var connection = new V8Connection();
+            var process = new V8DebugProcess(new Debuggable(connection))
+            {
+                FileSystemHelper = new FileSystemHelper(),
+                Logger = new Logger(),
+                SourceMapRegistry = new SourceMapRegistry { FileSystemHelper = new FileSystemHelper(), Logger = new Logger() },
+            };
+
+            var moduleLoaded = new TaskCompletionSource<IModule>();
+            var bindFailed = new TaskCompletionSource<IBreakpoint>();
+            var bound = new TaskCompletionSource<IBreakpointBinding>();
+            var hit = new TaskCompletionSource<IBreakpointBinding>();
+            process.ModuleLoaded += (s, e) => moduleLoaded.TrySetResult(e.Value);
+            process.BreakpointBindFailure += (s, e) => bindFailed.TrySetResult(e.Value);
+            process.BreakpointBound += (s, e) => bound.TrySetResult(e.Value);
+            process.BreakpointHit += (s, e) => hit.TrySetResult(e.Value);
+
+            Assert.True(process.Start(this.hostProgram, this.projectFolder));
+            try
+            {
+                var fileName = Path.Combine(this.projectFolder, "app", "main.js");
+                // The breakpoint as IProcess.AddBreakpoint makes it, less the IDE's check of the line.
+                var breakpoint = new DebugBreakpoint(process)
+                {
+                    FileName = fileName,
+                    Location = new SourceSpan(2, 2, 0, 9, SourcePositionType.ZeroBased),
+                    BreakOn = new BreakOn(BreakOnKind.Always, 0),
+                    IsEnabled = true,
+                };
+                await breakpoint.BindAsync();
+                Assert.Same(breakpoint, await Within(bindFailed.Task));
+
+                // The device reports its script only now; its URL names the project file below
+                // the app's folder on the device.
+                connection.ReleaseScripts();
+                var module = await Within(moduleLoaded.Task);
+                Assert.Equal(fileName, module.FullName);
+                Assert.Equal("17", module.Id);
+                await breakpoint.BindAsync();
+
+                var binding = await Within(bound.Task);
+                Assert.Same(breakpoint, binding.Breakpoint);
+                Assert.Equal("3", binding.Id);
+                JObject request;
+                Assert.True(connection.Requests.TryGetValue("setbreakpoint", out request));
+                Assert.Equal(17, (int)request["arguments"]["target"]);
+                Assert.Equal(2, (int)request["arguments"]["line"]);
+
+                connection.Push("{\"seq\":90,\"type\":\"event\",\"event\":\"break\",\"body\":{\"sourceLine\":2,\"sourceColumn\":0,\"breakpoints\":[3]}}");
+                Assert.Same(binding, await Within(hit.Task));
+                Assert.Equal(1, binding.HitCount);
+            }
+            finally
+            {
+                process.Terminate(true);
+            }
+
+            Assert.True(process.HasExited);
+        }
+
+        private static async Task<T> Within<T>(Task<T> task)
+        {
+            Assert.Same(task, await Task.WhenAny(task, Task.Delay(Timeout)));
+            return await task;
+        }
+
+        /// <summary>
+        /// The app's end of the V8 debug protocol: answers each request as V8 does, holding back
+        /// the script list until the test releases it.
+        /// </summary>
+        private class V8Connection : IConnection
+        {
+            private readonly TaskCompletionSource<bool> scriptsReleased = new TaskCompletionSource<bool>();
+
+            public event EventHandler Closed;
+
+            public event EventHandler<EventArgs<Exception>> Faulted;
+
+            public event EventHandler<EventArgs<string>> MessageReceived;
+
+            public ConcurrentDictionary<string, JObject> Requests { get; } = new ConcurrentDictionary<string, JObject>();
+
+            public void ReleaseScripts()
+            {
+                this.scriptsReleased.TrySetResult(true);
+            }
+
+            public void Push(string message)
+            {
+                Task.Run(() => this.MessageReceived?.Invoke(this, new EventArgs<string>(message)));
+            }
+
+            public Task SendAsync(string message)
+            {
+                var request = JObject.Parse(message);
+                var command = (string)request["command"];
+                this.Requests[command] = request;
+                var seq = (int)request["seq"];
+                var head = "{\"seq\":" + (seq + 1000) + ",\"type\":\"response\",\"request_seq\":" + seq + ",\"command\":\"" + command + "\",\"success\":true,\"running\":true";
+                switch (command)
+                {
+                    case "scripts":
+                        this.scriptsReleased.Task.ContinueWith(t => this.Push(head +
+                            ",\"body\":[{\"handle\":5,\"type\":\"script\",\"id\":17,\"name\":\"file:///data/data/org.example.app/files/app/main.js\",\"lineCount\":3}],\"refs\":[]}"));
+                        break;
+                    case "setbreakpoint":
+                        this.Push(head + ",\"body\":{\"type\":\"scriptId\",\"breakpoint\":3,\"line\":2,\"column\":0}}");
+                        break;
+                    default:
+                        this.Push(head + "}");
+                        break;
+                }
+
+                return Task.FromResult(0);
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private class Debuggable : IRemoteDebuggable
+        {
+            private readonly IConnection connection;
+
+            public Debuggable(IConnection connection)
+            {
+                this.connection = connection;
+            }
+
+            public event PropertyChangedEventHandler PropertyChanged;
+
+            public string ApplicationIdentifier => "org.example.app";
+
+            public string Title => "app";
+
+            public Uri Location => null;
+
+            public string PageIdentifier => "1";
+
+            public DevicePlatform Platform => DevicePlatform.Android;
+
+            public ProjectFramework Framework => ProjectFramework.NativeScript;
+
+            public string LocationPrefix => null;
+
+            public string FrontendStartupAddress => null;
+
+            public string ResourcesRelativePath => null;
+
+            public string AdditionalFilesRelativePath => null;
+
+            public Task<IConnection> BeginDebuggingAsync(DebuggerType debuggerType)
+            {
+                Assert.Equal(DebuggerType.Integrated, debuggerType);
+                return Task.FromResult(this.connection);
+            }
+
+            public bool Equals(IRemoteDebuggable other)
+            {
+                return ReferenceEquals(this, other);
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        private class Logger : ILogger
+        {
+            public bool IsVerboseLoggingEnabled => false;
+
+            public void Log(string message, Category category, Priority priority)
+            {
+            }
+        }
+    }
+}
