@@ -73,7 +73,7 @@ namespace Telerik.BlackDragon.Client.Intellisense.HtmlNavigation
                 // name a completion inserts.
                 end = node.StreamPosition + node.OriginalName.Length + 1;
             }
-            else if (position >= node.InnerStartIndex && position <= node.InnerStartIndex + node.InnerLength)
+            else if (position >= node.GetInnerStartIndex() && position <= node.GetInnerStartIndex() + node.GetInnerLength())
             {
                 positionType = HtmlPositionType.InContent;
             }
@@ -119,11 +119,11 @@ namespace Telerik.BlackDragon.Client.Intellisense.HtmlNavigation
                 start = attribute.StreamPosition + openingStyle.Length;
                 end = start + trimmedAttributeName.Length;
             }
-            else if (position >= attribute.ValueStartIndex && position <= attribute.ValueStartIndex + attribute.ValueLength)
+            else if (position >= attribute.GetValueStartIndex() && position <= attribute.GetValueStartIndex() + attribute.GetValueLength())
             {
                 positionType = HtmlPositionType.InAttributeValue;
-                start = attribute.ValueStartIndex;
-                end = attribute.ValueStartIndex + attribute.ValueLength;
+                start = attribute.GetValueStartIndex();
+                end = attribute.GetValueStartIndex() + attribute.GetValueLength();
             }
 
             return new HtmlContext(node, attribute, positionType, Span.FromBounds(start, end));
@@ -133,14 +133,14 @@ namespace Telerik.BlackDragon.Client.Intellisense.HtmlNavigation
         {
             if (node.Closed)
             {
-                int end = node.StreamPosition + node.OuterLength;
+                int end = node.StreamPosition + node.GetOuterLength();
                 int start = end - "/>".Length;
                 // For an element with a separate end tag the closing region is that end tag;
                 // otherwise it is the trailing "/>" of a self-closed tag.
-                if (node.EndNode != node)
+                if (node.GetEndNode() != node)
                 {
-                    start = node.EndNode.StreamPosition;
-                    end = node.StreamPosition + node.OuterLength;
+                    start = node.GetEndNode().StreamPosition;
+                    end = node.StreamPosition + node.GetOuterLength();
                 }
 
                 if (position > start && position < end)
@@ -156,7 +156,7 @@ namespace Telerik.BlackDragon.Client.Intellisense.HtmlNavigation
         {
             var rootNode = document.DocumentNode;
             // If the HTML is empty or the position is on the boundary of the content we don't need to parse it
-            if (position == 0 || position == rootNode.OuterLength)
+            if (position == 0 || position == rootNode.GetOuterLength())
             {
                 return rootNode;
             }
@@ -183,7 +183,7 @@ namespace Telerik.BlackDragon.Client.Intellisense.HtmlNavigation
                 // returned.
                 if (currentAttribute.StreamPosition < position)
                 {
-                    var attributeEnd = currentAttribute.ValueStartIndex + currentAttribute.ValueLength;
+                    var attributeEnd = currentAttribute.GetValueStartIndex() + currentAttribute.GetValueLength();
                     // A value start plus length of zero means no value was parsed, so the
                     // attribute ends with its name.
                     var hasValue = attributeEnd > 0;
@@ -223,7 +223,7 @@ namespace Telerik.BlackDragon.Client.Intellisense.HtmlNavigation
             // Strictly inside on both ends: a caret exactly at a node's start or end belongs to
             // the enclosing node.
             var isStartInside = node.StreamPosition < position;
-            var isEndInside = node.StreamPosition + node.OuterLength > position;
+            var isEndInside = node.StreamPosition + node.GetOuterLength() > position;
             return isStartInside && isEndInside;
         }
 
