@@ -213,12 +213,15 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
 
                 if (killProcess)
                 {
+                    // Kill only starts the ending; the exit code can be read once it is done.
                     this.process.Kill();
+                    this.process.WaitForExit();
                 }
 
-                // Save flags, to avoid ObjectDisposedException
+                // Save flags, to avoid ObjectDisposedException; a process only detached from
+                // still runs and has no exit code yet.
                 this.HasExited = this.process.HasExited;
-                this.ExitCode = this.process.ExitCode;
+                this.ExitCode = this.HasExited ? this.process.ExitCode : 0;
 
                 this.process.Close();
                 this.process = null;

@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.DebuggerEngine;
 using Telerik.BlackDragon.Client.DebuggerEngine.V8;
+using Telerik.BlackDragon.Client.DebuggerEngine.WebKit;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
@@ -18,17 +19,17 @@ using Xunit;
 namespace Telerik.BlackDragon.Tests.Debugger
 {
     /// <summary>
-    /// A debug session with a NativeScript app on Android, over the V8 debug protocol: the app's
-    /// scripts become modules of the project's files, a breakpoint binds once its script is loaded,
-    /// and a break on it stops the session.
+    /// A debug session with an app on a device: the app's scripts become modules of the project's
+    /// files, a breakpoint binds once its script is loaded, and a break on it stops the session.
+    /// A NativeScript app on Android speaks the V8 debug protocol, a web view the WebKit one.
     /// </summary>
-    public class V8DebugSessionTests : IDisposable
+    public class DeviceDebugSessionTests : IDisposable
     {
         private const int Timeout = 10000;
         private readonly string projectFolder;
         private readonly string hostProgram;
 
-        public V8DebugSessionTests()
+        public DeviceDebugSessionTests()
         {
             this.projectFolder = Path.Combine(Path.GetTempPath(), "v8session-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(this.projectFolder, "app"));
@@ -49,7 +50,7 @@ namespace Telerik.BlackDragon.Tests.Debugger
         public async Task BreakpointBindsOnceItsScriptLoadsAndStops()
         {
             var connection = new V8Connection();
-            var process = new V8DebugProcess(new Debuggable(connection))
+            var process = new V8DebugProcess(new Debuggable(connection, DevicePlatform.Android, ProjectFramework.NativeScript))
             {
                 FileSystemHelper = new FileSystemHelper(),
                 Logger = new Logger(),
@@ -106,6 +107,59 @@ namespace Telerik.BlackDragon.Tests.Debugger
             }
 
             Assert.True(process.HasExited);
+        }
+
+        [Fact]
+        public async Task WebViewBreakpointBindsAndStops()
+        {
+            var connection = new WebKitConnection();
+            var process = new WebKitDebugProcess(new Debuggable(connection, DevicePlatform.iOS, ProjectFramework.Cordova))
+            {
+                FileSystemHelper = new FileSystemHelper(),
+                Logger = new Logger(),
+                SourceMapRegistry = new SourceMapRegistry { FileSystemHelper = new FileSystemHelper(), Logger = new Logger() },
+            };
+
+            var moduleLoaded = new TaskCompletionSource<IModule>();
+            var bound = new TaskCompletionSource<IBreakpointBinding>();
+            var hit = new TaskCompletionSource<IBreakpointBinding>();
+            process.ModuleLoaded += (s, e) => moduleLoaded.TrySetResult(e.Value);
+            process.BreakpointBound += (s, e) => bound.TrySetResult(e.Value);
+            process.BreakpointHit += (s, e) => hit.TrySetResult(e.Value);
+
+            Assert.True(process.Start(this.hostProgram, this.projectFolder));
+            try
+            {
+                // Breakpoints are switched on once the debugger is enabled.
+                var active = await Within(connection.Received("Debugger.setBreakpointsActive"));
+                Assert.True((bool)active["params"]["active"]);
+
+                connection.Push("{\"method\":\"Debugger.scriptParsed\",\"params\":{\"scriptId\":\"41\",\"url\":\"http://localhost:8080/app/main.js\"}}");
+                var fileName = Path.Combine(this.projectFolder, "app", "main.js");
+                var module = await Within(moduleLoaded.Task);
+                Assert.Equal(fileName, module.FullName);
+
+                var breakpoint = new DebugBreakpoint(process)
+                {
+                    FileName = fileName,
+                    Location = new SourceSpan(1, 1, 0, 9, SourcePositionType.ZeroBased),
+                    BreakOn = new BreakOn(BreakOnKind.Always, 0),
+                    IsEnabled = true,
+                };
+                await breakpoint.BindAsync();
+                var binding = await Within(bound.Task);
+                Assert.Equal("41:1:0", binding.Id);
+                var request = await Within(connection.Received("Debugger.setBreakpoint"));
+                Assert.Equal("41", (string)request["params"]["location"]["scriptId"]);
+                Assert.Equal(1, (int)request["params"]["location"]["lineNumber"]);
+
+                connection.Push("{\"method\":\"Debugger.paused\",\"params\":{\"callFrames\":[],\"reason\":\"other\",\"hitBreakpoints\":[\"41:1:0\"]}}");
+                Assert.Same(binding, await Within(hit.Task));
+            }
+            finally
+            {
+                process.Terminate(true);
+            }
         }
 
         private static async Task<T> Within<T>(Task<T> task)
@@ -169,58 +223,47 @@ namespace Telerik.BlackDragon.Tests.Debugger
             }
         }
 
-        private class Debuggable : IRemoteDebuggable
+        /// <summary>
+        /// A web view's end of the WebKit remote protocol: answers every request, giving a
+        /// breakpoint an id made of its script and line.
+        /// </summary>
+        private class WebKitConnection : IConnection
         {
-            private readonly IConnection connection;
+            private readonly ConcurrentDictionary<string, TaskCompletionSource<JObject>> requests = new ConcurrentDictionary<string, TaskCompletionSource<JObject>>();
 
-            public Debuggable(IConnection connection)
+            public event EventHandler Closed;
+
+            public event EventHandler<EventArgs<Exception>> Faulted;
+
+            public event EventHandler<EventArgs<string>> MessageReceived;
+
+            public Task<JObject> Received(string method)
             {
-                this.connection = connection;
+                return this.requests.GetOrAdd(method, key => new TaskCompletionSource<JObject>()).Task;
             }
 
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public string ApplicationIdentifier => "org.example.app";
-
-            public string Title => "app";
-
-            public Uri Location => null;
-
-            public string PageIdentifier => "1";
-
-            public DevicePlatform Platform => DevicePlatform.Android;
-
-            public ProjectFramework Framework => ProjectFramework.NativeScript;
-
-            public string LocationPrefix => null;
-
-            public string FrontendStartupAddress => null;
-
-            public string ResourcesRelativePath => null;
-
-            public string AdditionalFilesRelativePath => null;
-
-            public Task<IConnection> BeginDebuggingAsync(DebuggerType debuggerType)
+            public void Push(string message)
             {
-                Assert.Equal(DebuggerType.Integrated, debuggerType);
-                return Task.FromResult(this.connection);
+                Task.Run(() => this.MessageReceived?.Invoke(this, new EventArgs<string>(message)));
             }
 
-            public bool Equals(IRemoteDebuggable other)
+            public Task SendAsync(string message)
             {
-                return ReferenceEquals(this, other);
+                var request = JObject.Parse(message);
+                var method = (string)request["method"];
+                var result = "{}";
+                if (method == "Debugger.setBreakpoint")
+                {
+                    var location = request["params"]["location"];
+                    result = "{\"breakpointId\":\"" + location["scriptId"] + ":" + location["lineNumber"] + ":" + location["columnNumber"] + "\"}";
+                }
+
+                this.Push("{\"id\":" + request["id"] + ",\"result\":" + result + "}");
+                this.requests.GetOrAdd(method, key => new TaskCompletionSource<JObject>()).TrySetResult(request);
+                return Task.FromResult(0);
             }
 
             public void Dispose()
-            {
-            }
-        }
-
-        private class Logger : ILogger
-        {
-            public bool IsVerboseLoggingEnabled => false;
-
-            public void Log(string message, Category category, Priority priority)
             {
             }
         }

@@ -1,0 +1,72 @@
+using System;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Logging;
+using Telerik.BlackDragon.Client.Mobile.WebInspector;
+using Telerik.BlackDragon.Client.Project;
+using Telerik.BlackDragon.Common.Data.MobileService;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Debugger
+{
+    /// <summary>
+    /// An app view on a device that hands out the given connection for an integrated debug session.
+    /// </summary>
+    internal class Debuggable : IRemoteDebuggable
+    {
+        private readonly IConnection connection;
+
+        public Debuggable(IConnection connection, DevicePlatform platform, ProjectFramework framework)
+        {
+            this.connection = connection;
+            this.Platform = platform;
+            this.Framework = framework;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public string ApplicationIdentifier => "org.example.app";
+
+        public string Title => "app";
+
+        public Uri Location => null;
+
+        public string PageIdentifier => "1";
+
+        public DevicePlatform Platform { get; }
+
+        public ProjectFramework Framework { get; }
+
+        public string LocationPrefix => null;
+
+        public string FrontendStartupAddress => null;
+
+        public string ResourcesRelativePath => null;
+
+        public string AdditionalFilesRelativePath => null;
+
+        public Task<IConnection> BeginDebuggingAsync(DebuggerType debuggerType)
+        {
+            Assert.Equal(DebuggerType.Integrated, debuggerType);
+            return Task.FromResult(this.connection);
+        }
+
+        public bool Equals(IRemoteDebuggable other)
+        {
+            return ReferenceEquals(this, other);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    internal class Logger : ILogger
+    {
+        public bool IsVerboseLoggingEnabled => false;
+
+        public void Log(string message, Category category, Priority priority)
+        {
+        }
+    }
+}
