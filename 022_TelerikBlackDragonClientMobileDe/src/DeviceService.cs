@@ -190,7 +190,7 @@ namespace Telerik.BlackDragon.Client.Mobile.DeviceManagement
 
             // Logger is filled in by composition, so a device reported before imports are
             // satisfied throws here on a null Logger.
-            this.Logger.Log("Found device " + device.DisplayName, Logging.Category.Information, Logging.Priority.Medium);
+            this.Logger.Log("Found device " + device.DisplayName, Logging.Category.Info, Logging.Priority.Medium);
             // Added before DeviceFound is raised, so listeners already see the device in Devices;
             // a device reported twice appears twice.
             this.devices.Add(device);
@@ -206,7 +206,7 @@ namespace Telerik.BlackDragon.Client.Mobile.DeviceManagement
         {
             IMobileDevice device = eventArgs.Value;
 
-            this.Logger.Log("Lost device " + device.DisplayName, Logging.Category.Information, Logging.Priority.Medium);
+            this.Logger.Log("Lost device " + device.DisplayName, Logging.Category.Info, Logging.Priority.Medium);
             // Remove matches by equality; a lost device never added is not in the list, yet it is
             // still reported through DeviceLost and disposed.
             this.devices.Remove(device);
