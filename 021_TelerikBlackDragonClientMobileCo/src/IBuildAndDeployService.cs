@@ -7,16 +7,16 @@ using Telerik.BlackDragon.Common.Data.MobileService;
 namespace Telerik.BlackDragon.Client.Mobile.Core.UI
 {
     /// <summary>
-    /// Builds the project and runs it on the given devices for the given platforms.
+    /// Builds the current project in the cloud and installs the result on devices.
     /// </summary>
     public interface IBuildAndDeployService
     {
-        Task BuildAndRunAsync(IEnumerable<IMobileDevice> devices, IEnumerable<DevicePlatform> platforms, BuildRequestData buildRequestData);
-
         event EventHandler BuildAndDeployStarted;
 
         event EventHandler BuildAndDeployCompleted;
 
         event EventHandler BuildAndDeployFailed;
+
+        Task BuildAndRunAsync(IEnumerable<IMobileDevice> devices, IEnumerable<DevicePlatform> platforms, BuildRequestData buildRequestData);
     }
 }

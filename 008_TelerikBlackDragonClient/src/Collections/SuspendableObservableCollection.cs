@@ -39,6 +39,15 @@ namespace Telerik.BlackDragon.Client.Collections
             this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
+        /// <summary>
+        /// Raises a Reset without changing the items, so bound views read them again.
+        /// </summary>
+        public void Reset()
+        {
+            this.OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+            this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+        }
+
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             if (this.NotificationsSuspended)

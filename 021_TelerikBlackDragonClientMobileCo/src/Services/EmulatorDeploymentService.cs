@@ -6,7 +6,6 @@ using Telerik.BlackDragon.Client.Core.Services;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
 using Telerik.BlackDragon.Client.Mobile.Extensions;
 using Telerik.BlackDragon.Common.Collections;
-using Telerik.BlackDragon.Common.ComponentModel;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.MobileService;
 

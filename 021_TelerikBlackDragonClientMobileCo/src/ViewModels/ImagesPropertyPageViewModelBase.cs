@@ -9,13 +9,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
   using System.Windows.Input;
   using Telerik.BlackDragon.Client;
   using Telerik.BlackDragon.Client.Collections;
+  using Telerik.BlackDragon.Client.Core;
   using Telerik.BlackDragon.Client.IO;
   using Telerik.BlackDragon.Client.Logging;
   using Telerik.BlackDragon.Client.Mobile.Core.UI.Services;
-  using Telerik.BlackDragon.Client.Mobile.Resources;
   using Telerik.BlackDragon.Client.Mobile.Services;
   using Telerik.BlackDragon.Client.Project;
-  using Telerik.BlackDragon.Client.Project.Sources;
   using Telerik.BlackDragon.Client.Services;
   using Telerik.BlackDragon.Client.UI.Commands;
   using Telerik.BlackDragon.Common.Data;
@@ -131,7 +130,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 
     protected override void LoadProjectProperties()
     {
-      this.InitializeImagesAsync().LogExceptions(Logger, Category.Build);
+      this.InitializeImagesAsync().LogExceptions(Logger, Category.Exception);
 
       var migrationObservable = Observable
         .FromEventPattern<EventArgs<MigrationResult>>(

@@ -6,6 +6,7 @@ using Telerik.BlackDragon.Common.IO;
 using Telerik.BlackDragon.Client.Project;
 using System;
 using System.Windows;
+using Size = System.Windows.Size;
 
 namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 {
@@ -62,7 +63,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 			this.SubCategory = imageDefinition.MetaData.SubCategory.ToUpper();
 			this.Required = imageDefinition.MetaData.Required;
 			this.Type = type;
-			this.IsNinePatch = type == ImageType.Nine;
+			this.IsNinePatch = type == ImageType.NinePatch;
 			this.Radius = 0;
 			this.ImageSize = new Size(imageDefinition.Width, imageDefinition.Height);
 
@@ -112,7 +113,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 			var minHeight = double.MinValue;
 
 			// Hardcode icons minimal width and height
-			if (this.Type != ImageType.Nine)
+			if (this.Type != ImageType.NinePatch)
 			{
 				var minSize = width < height ? portraitPlaceholderMinSize : landscapePlaceholderMinSize;
 				minWidth = minSize.Width;

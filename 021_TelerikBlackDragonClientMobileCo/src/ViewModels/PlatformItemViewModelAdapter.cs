@@ -59,7 +59,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         {
             get 
             {
-                return PlaceholderHelper.ReplacePlaceholders<string>(this.Metadata.Name, this.placeholderValues);
+                return PlaceholderHelper.ReplacePlaceholders(this.Metadata.Name, this.placeholderValues);
             }
         }
 
@@ -67,7 +67,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         {
             get 
             {
-                return PlaceholderHelper.ReplacePlaceholders<string>(this.GetHintsTitle(), this.placeholderValues);
+                return PlaceholderHelper.ReplacePlaceholders(this.GetHintsTitle(), this.placeholderValues);
             }
         }
 
@@ -83,7 +83,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         {
             get
             {
-                return PlaceholderHelper.ReplacePlaceholders<string>(this.Metadata.Description, this.placeholderValues);
+                return PlaceholderHelper.ReplacePlaceholders(this.Metadata.Description, this.placeholderValues);
             }
         }
 
@@ -99,7 +99,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         {
             get
             {
-                return PlaceholderHelper.ReplacePlaceholders<string>(this.GetHints(), this.placeholderValues);
+                return PlaceholderHelper.ReplacePlaceholders(this.GetHints(), this.placeholderValues);
             }
         }
 

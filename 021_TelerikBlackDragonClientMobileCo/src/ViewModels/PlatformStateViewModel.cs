@@ -3,7 +3,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Input;
-    using Project.Model;
     using Telerik.BlackDragon.Client.Mobile.Core.WeakEvents;
     using Telerik.BlackDragon.Client.UI.Commands;
     using Telerik.BlackDragon.Client.UI.ViewModels;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Services;
-using Telerik.BlackDragon.Client.Services.Messaging.Events;
 using Telerik.BlackDragon.Client.UI.Services;
 using Telerik.Ice.Client.Configuration;
 

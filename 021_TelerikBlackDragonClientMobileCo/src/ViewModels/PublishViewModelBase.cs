@@ -48,7 +48,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         }
 
         [Import]
-        public IContextProvider<Deployment.IDeploymentContext> DeploymentContextProvider
+        public IContextProvider<Client.Mobile.Deployment.IDeploymentContext> DeploymentContextProvider
         {
             get;
             set;

@@ -69,7 +69,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
             , new AppStoreInfo
             {
                 BadgeUrl = WindowsStoreBadgeUrl
-                , Platform = DevicePlatform.WindowsPhone
+                , Platform = DevicePlatform.WP8
             }
         };
 
@@ -166,7 +166,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
                 , DownloadUrl = WindowsStoreCordovaAppUrl
                 , Platforms =
                 {
-                    DevicePlatform.WindowsPhone
+                    DevicePlatform.WP8
                 }
                 , Frameworks =
                 {
@@ -250,7 +250,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
                 , ImageUrl = AppBuilderAppImageUrl
                 , Platforms =
                 {
-                    DevicePlatform.WindowsPhone
+                    DevicePlatform.WP8
                 }
                 , Frameworks =
                 {

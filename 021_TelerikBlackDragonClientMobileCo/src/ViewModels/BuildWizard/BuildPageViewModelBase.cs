@@ -2,7 +2,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
 {
     using System;
     using System.ComponentModel.Composition;
-    using StringExtensions = global::StringExtensions;
+    using StringExtensions = global::Telerik.BlackDragon.StringExtensions;
     using System.Threading.Tasks;
     using System.Windows.Input;
 
@@ -208,7 +208,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
         {
             // A Windows Phone 8 package whose path is already in URL form is used directly,
             // without the server address, configuration or token.
-            if (this.Platform == DevicePlatform.WindowsPhone8 && package.IsUrlPathFormat())
+            if (this.Platform == DevicePlatform.WP8 && package.IsUrlPathFormat())
             {
                 return package.PackagePath;
             }

@@ -49,7 +49,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
 		public new void OnImportsSatisfied()
 		{
 			base.OnImportsSatisfied();
-			this.WP8PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WindowsPhone);
+			this.WP8PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WP8);
 		}
 	}
 }

@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Mobile.Core.Services;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Logging;
-using Telerik.BlackDragon.Client.Mobile.Core.Callbacks.Handlers;
 using Telerik.BlackDragon.Client.Mobile.Core.Services;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Properties;
 using Telerik.BlackDragon.Client.Mobile.Deployment;

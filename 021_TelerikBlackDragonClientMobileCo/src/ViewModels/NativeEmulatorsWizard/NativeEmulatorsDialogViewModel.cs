@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
-using Telerik.BlackDragon.Client.UI.Messaging.MessageHandlers;
 using Telerik.BlackDragon.Client.UI.ViewModels;
 using Telerik.BlackDragon.Client.UI.Wizard;
 

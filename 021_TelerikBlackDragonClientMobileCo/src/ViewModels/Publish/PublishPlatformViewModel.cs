@@ -5,24 +5,18 @@ using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Configuration.Metadata;
-using Telerik.BlackDragon.Client.Helpers;
-using Telerik.BlackDragon.Client.Mobile.Core.Configuration.Metadata;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Mobile.Core.Services;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard;
-using Telerik.BlackDragon.Client.Mobile.Core.Validation;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
 using Telerik.BlackDragon.Client.Mobile.Extensions;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
-using Telerik.BlackDragon.Client.UI.Framework.Wizard;
 using Telerik.BlackDragon.Client.UI.ViewModels;
 using Telerik.BlackDragon.Client.UI.Wizard;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Helpers;
-using Telerik.BlackDragon.Common.Logging;
-using Telerik.BlackDragon.Common.Services;
 using Telerik.Ice.Client.Configuration;
 
 namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish
