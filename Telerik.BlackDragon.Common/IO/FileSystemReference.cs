@@ -180,9 +180,22 @@ namespace Telerik.BlackDragon.Common.IO
             return this.Path.Substring(root.Path.Length).TrimStart(Separator);
         }
 
+        /// <summary>
+        /// Two references are equal when their paths are, ignoring case, as Equals tells.
+        /// </summary>
+        public static bool operator ==(FileSystemReference left, FileSystemReference right)
+        {
+            return ReferenceEquals(left, right) || (!ReferenceEquals(left, null) && left.Equals(right));
+        }
+
+        public static bool operator !=(FileSystemReference left, FileSystemReference right)
+        {
+            return !(left == right);
+        }
+
         public bool Equals(FileSystemReference other)
         {
-            return other != null && string.Equals(this.Path, other.Path, StringComparison.OrdinalIgnoreCase);
+            return !ReferenceEquals(other, null) && string.Equals(this.Path, other.Path, StringComparison.OrdinalIgnoreCase);
         }
 
         public override bool Equals(object obj)

@@ -12,7 +12,7 @@ namespace Telerik.BlackDragon.Tests.Client
         /// <summary>
         /// Project properties kept per build configuration, a null configuration being the base one.
         /// </summary>
-        private class Metadata : IProjectMetadata
+        internal class Metadata : IProjectMetadata
         {
             private readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
