@@ -71,7 +71,7 @@ namespace Telerik.BlackDragon.Tests.Mobile
 
             public override Version Version => new Version(1, 0);
 
-            public override ILogReceiver LogReceiver { get; } = new EmptyLogReceiver();
+            public override ILogReceiver LogReceiver { get; } = new LogLines();
 
             public override bool HasWebInspector => false;
 
@@ -114,6 +114,61 @@ namespace Telerik.BlackDragon.Tests.Mobile
             {
                 this.Disposed = true;
                 base.Dispose(disposing);
+            }
+
+            public void Logs(string tag, string message) => ((LogLines)this.LogReceiver).Receive(new MobileLogEventArgs(this, message, tag));
+
+            public void Pairs(Phone watch) => this.RaisePairedDeviceFound(watch);
+        }
+
+        internal class LogLines : LogReceiverBase
+        {
+            public void Receive(MobileLogEventArgs log) => this.RaiseLogReceived(log);
+        }
+
+        /// <summary>
+        /// The IDE's output window: one pane a writer, holding its lines.
+        /// </summary>
+        private class OutputWindow : IOutputService
+        {
+            public readonly List<Pane> Panes = new List<Pane>();
+
+            public event EventHandler<EventArgs<IOutputWriter>> OutputAdded;
+
+            public event EventHandler<EventArgs<IOutputWriter>> OutputRemoved;
+
+            public IOutputWriter AddOutput(OutputInfo outputInfo)
+            {
+                var pane = new Pane { Name = outputInfo.Name, Title = outputInfo.Title, CanClose = outputInfo.CanClose };
+                this.Panes.Add(pane);
+                return pane;
+            }
+
+            public void AddOutput(IOutputWriter outputWriter)
+            {
+            }
+
+            public void RemoveOutput(IOutputWriter outputWriter)
+            {
+            }
+        }
+
+        private class Pane : IOutputWriter
+        {
+            public readonly StringWriter Text = new StringWriter();
+
+            public string Name { get; set; }
+
+            public string Title { get; set; }
+
+            public bool CanClose { get; set; }
+
+            public object Content => this.Text.ToString();
+
+            public void Write(string text) => this.Text.Write(text);
+
+            public void Clear()
+            {
             }
         }
 
@@ -239,12 +294,14 @@ namespace Telerik.BlackDragon.Tests.Mobile
                 Internal(typeof(IBuildAndDeployService), "Telerik.BralaRio.Client.Mobile.Core.UI.BuildAndDeployService"),
                 Internal(typeof(DeviceBase), "Telerik.BlackDragon.Client.Mobile.DeploymentContextProvider"),
                 Internal(typeof(IProgressMonitor), "Telerik.BlackDragon.Client.Implementation.ProgressService"),
-                typeof(UsbDiscovery));
+                typeof(UsbDiscovery),
+                typeof(DeviceLoggingController));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue<SynchronizationContext>(new InlineContext());
             container.ComposeExportedValue<ILogger>(new Logger());
             container.ComposeExportedValue<IAnalyticsService>(new Analytics());
             container.ComposeExportedValue<IBuildManager>(new CloudBuild());
+            container.ComposeExportedValue<IOutputService>(new OutputWindow());
             container.GetExportedValue<IContextProvider<IDeploymentContext>>().Context = new OpenProject();
 
             // The device service controller takes the device service at start, before any device is plugged in.
@@ -319,6 +376,32 @@ namespace Telerik.BlackDragon.Tests.Mobile
             Assert.Equal(new[] { "failed" }, events);
             Assert.Equal(new[] { "A1: no space left" }, failures);
             Assert.Equal(new[] { "install package for Android", "start com.example.app Cordova" }, second.Log);
+        }
+
+        [Fact]
+        public void EachDeviceLogsToItsOwnPaneThatOutlivesTheConnection()
+        {
+            var container = Compose();
+            container.GetExportedValues<IController>();
+            var discovery = container.GetExportedValue<UsbDiscovery>();
+            var output = (OutputWindow)container.GetExportedValue<IOutputService>();
+            var phone = new Phone("A1", DevicePlatform.iOS);
+
+            discovery.Plug(phone);
+            phone.Logs("console", "ready");
+            phone.Logs(null, "plain");
+            phone.Pairs(new Phone("W9", DevicePlatform.iOS));
+            discovery.Unplug("A1");
+            discovery.Plug(phone);
+
+            var pane = Assert.Single(output.Panes);
+            Assert.Equal("A1", pane.Name);
+            Assert.False(pane.CanClose);
+            var lines = pane.Content.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal("[console] ready", lines[0]);
+            Assert.Equal("plain", lines[1]);
+            Assert.Contains("W9", lines[2]);
+            Assert.Equal("===== Disconnected =====", lines[3]);
         }
     }
 }
