@@ -13,12 +13,14 @@ using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Core.UI;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
 using Telerik.BlackDragon.Client.Mobile.DeviceManagement;
+using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Telerik.BlackDragon.Common.IO;
+using Telerik.Ice.Client.Configuration;
 using Telerik.BlackDragon.Tests.Client;
 using Xunit;
 
@@ -179,9 +181,15 @@ namespace Telerik.BlackDragon.Tests.Mobile
             {
             }
 
-            public override Task<ILiveSyncSettings> GetLiveSyncSettingsAsync() => Task.FromResult<ILiveSyncSettings>(null);
+            public override Task<ILiveSyncSettings> GetLiveSyncSettingsAsync()
+            {
+                return Task.FromResult<ILiveSyncSettings>(new LiveSyncSettings { ProtocolVersion = LiveSyncSettings.DefaultVersion, Configuration = "Debug" });
+            }
 
-            public override Task<IRemoteStorage> GetStorageAsync(ILiveSyncContext liveSyncContext, ILiveSyncSettings liveSyncSettings) => Task.FromResult<IRemoteStorage>(null);
+            public override Task<IRemoteStorage> GetStorageAsync(ILiveSyncContext liveSyncContext, ILiveSyncSettings liveSyncSettings)
+            {
+                return Task.FromResult<IRemoteStorage>(new LiveSyncTests.DeviceStorage(liveSyncContext, liveSyncSettings.Configuration, ((Phone)this.Device).Platform));
+            }
 
             public override Task StartApplicationAsync()
             {
@@ -278,6 +286,63 @@ namespace Telerik.BlackDragon.Tests.Mobile
             }
         }
 
+        /// <summary>
+        /// LiveSync switched on for the project on every device and off for the companion app.
+        /// </summary>
+        private class LiveSyncSwitches : ILiveSyncSettingsService
+        {
+            public event EventHandler<EventArgs<IMobileDevice>> ProjectLiveSyncDisabled;
+
+            public event EventHandler<EventArgs<IMobileDevice>> ProjectLiveSyncEnabled;
+
+            public event EventHandler<EventArgs<IMobileDevice>> IonLiveSyncDisabled;
+
+            public event EventHandler<EventArgs<IMobileDevice>> IonLiveSyncEnabled;
+
+            public void ResetProjectLiveSyncSettings()
+            {
+            }
+
+            public Task<bool> IsProjectLiveSyncEnabledAsync(IMobileDevice mobileDevice) => Task.FromResult(true);
+
+            public Task<bool> IsIonLiveSyncEnabledAsync(IMobileDevice mobileDevice) => Task.FromResult(false);
+
+            public Task DisableProjectLiveSyncAsync(IMobileDevice mobileDevice) => Task.FromResult(0);
+
+            public Task DisableIonLiveSyncAsync(IMobileDevice mobileDevice) => Task.FromResult(0);
+
+            public Task EnableProjectLiveSyncAsync(IMobileDevice mobileDevice) => Task.FromResult(0);
+
+            public Task EnableIonLiveSyncAsync(IMobileDevice mobileDevice) => Task.FromResult(0);
+        }
+
+        private class ProjectConfigurations : IProjectConfigurationService
+        {
+            public event EventHandler ActiveConfigurationChanged;
+
+            public string ActiveConfiguration => "Debug";
+
+            public IEnumerable<string> Configurations => new[] { "Debug", "Release" };
+
+            public bool HasCustomConfigurations => false;
+        }
+
+        private class Configuration : IConfigurationService
+        {
+            public IGeneralSection GeneralSection => null;
+
+            public Task<IRemoteSections> GetRemoteSectionsAsync() => Task.FromResult<IRemoteSections>(null);
+
+            public IDisposable SubscribeForSectionsLoaded(Func<Task> action) => null;
+        }
+
+        private class LiveSyncTokens : ILiveSyncService
+        {
+            public Task<string> GetLiveSyncToken(ApplicationProjectInfo projectInfo) => Task.FromResult<string>(null);
+
+            public Task<string> GetLiveSyncUrl(string longUrl) => Task.FromResult(longUrl);
+        }
+
         private static Type Internal(Type publicTypeBeside, string fullName)
         {
             return publicTypeBeside.Assembly.GetType(fullName, true);
@@ -295,13 +360,22 @@ namespace Telerik.BlackDragon.Tests.Mobile
                 Internal(typeof(DeviceBase), "Telerik.BlackDragon.Client.Mobile.DeploymentContextProvider"),
                 Internal(typeof(IProgressMonitor), "Telerik.BlackDragon.Client.Implementation.ProgressService"),
                 typeof(UsbDiscovery),
-                typeof(DeviceLoggingController));
+                typeof(DeviceLoggingController),
+                Internal(typeof(DeviceBase), "Telerik.BlackDragon.Client.Mobile.Controllers.MobileDevicesStorageController"),
+                Internal(typeof(DeviceBase), "Telerik.BlackDragon.Client.Mobile.MobileDevicesStorageService"),
+                Internal(typeof(DeviceBase), "Telerik.BlackDragon.Client.Mobile.LiveSyncRegistry"),
+                Internal(typeof(IProgressMonitor), "Telerik.BlackDragon.Client.Services.Implementation.RemoteStorageRegistry"));
             var container = new CompositionContainer(catalog);
             container.ComposeExportedValue<SynchronizationContext>(new InlineContext());
             container.ComposeExportedValue<ILogger>(new Logger());
             container.ComposeExportedValue<IAnalyticsService>(new Analytics());
             container.ComposeExportedValue<IBuildManager>(new CloudBuild());
             container.ComposeExportedValue<IOutputService>(new OutputWindow());
+            container.ComposeExportedValue<ILiveSyncSettingsService>(new LiveSyncSwitches());
+            container.ComposeExportedValue<ILiveSyncService>(new LiveSyncTokens());
+            container.ComposeExportedValue<IConfigurationService>(new Configuration());
+            container.ComposeExportedValue<IProjectConfigurationService>(new ProjectConfigurations());
+            container.ComposeExportedValue<IFileContentsProvider>(null);
             container.GetExportedValue<IContextProvider<IDeploymentContext>>().Context = new OpenProject();
 
             // The device service controller takes the device service at start, before any device is plugged in.
@@ -402,6 +476,34 @@ namespace Telerik.BlackDragon.Tests.Mobile
             Assert.Equal("plain", lines[1]);
             Assert.Contains("W9", lines[2]);
             Assert.Equal("===== Disconnected =====", lines[3]);
+        }
+
+        [Fact]
+        public async Task ADeviceWithTheProjectsAppGetsALiveSyncStorageUntilItIsLost()
+        {
+            var container = Compose();
+            container.GetExportedValues<IController>();
+            var storages = container.GetExportedValue<IMobileDevicesStorageService>();
+            var registered = new TaskCompletionSource<IMobileApplication>();
+            var events = new List<string>();
+            storages.StorageRegistered += (sender, e) => events.Add("registered " + e.MobileApplication.Device.Identifier);
+            storages.StorageUnregistered += (sender, e) => events.Add("unregistered " + e.MobileApplication.Device.Identifier);
+            storages.SynchronizeRequested += (sender, e) => { events.Add("synchronize " + e.MobileApplication.Identifier); registered.TrySetResult(e.MobileApplication); };
+            var metadata = new ProjectMetadataTests.Metadata();
+            metadata.SetProperty("AppIdentifier", "com.example.app");
+            metadata.SetProperty("Framework", "Cordova");
+            container.GetExportedValue<ILiveSyncRegistry>().Register(new LiveSyncContext(new ApplicationProjectInfo(), metadata, FileSystemReference.CreateDirectory(Path.GetTempPath())));
+            var discovery = container.GetExportedValue<UsbDiscovery>();
+
+            discovery.Plug(new Phone("B2", DevicePlatform.iOS));
+            discovery.Plug(new Phone("A1", DevicePlatform.Android, "com.example.app"));
+            Assert.Same(registered.Task, await Task.WhenAny(registered.Task, Task.Delay(10000)));
+            var storage = Assert.Single(container.GetExportedValue<IRemoteStorageRegistry>().Items);
+            discovery.Unplug("A1");
+
+            Assert.Equal(new[] { "registered A1", "synchronize com.example.app", "unregistered A1" }, events);
+            Assert.IsType<LiveSyncTests.DeviceStorage>(storage);
+            Assert.Empty(container.GetExportedValue<IRemoteStorageRegistry>().Items);
         }
     }
 }

@@ -46,7 +46,7 @@ namespace Telerik.BlackDragon.Tests.Mobile
         /// <summary>
         /// A device storage that records what reaches the device.
         /// </summary>
-        private class DeviceStorage : RemoteStorageBase
+        internal class DeviceStorage : RemoteStorageBase
         {
             public readonly List<string> Calls = new List<string>();
 
