@@ -25,7 +25,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.Android; }
+            get { return DeviceType.AndroidPhone; }
         }
 
         public override string FrameImage

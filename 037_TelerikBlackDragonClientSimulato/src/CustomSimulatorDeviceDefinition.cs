@@ -53,7 +53,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.User; }
+            get { return DeviceType.Custom; }
         }
 
         public override DevicePlatform DevicePlatform
@@ -83,9 +83,9 @@ namespace Telerik.BlackDragon.Client.Simulator
                 {
                     case DevicePlatform.Android:
                         return "android.png";
-                    case DevicePlatform.IOS:
+                    case DevicePlatform.iOS:
                         return "iphone.png";
-                    case DevicePlatform.Wp8:
+                    case DevicePlatform.WP8:
                         return "WP8.png";
                     default:
                         return string.Empty;

@@ -14,12 +14,12 @@ namespace Telerik.BlackDragon.Client.Simulator
             var devicePlatform = deviceDefinition.DevicePlatform;
 
             // iOS before Cordova 2.3 reports the device type name instead of "IOS".
-            if (devicePlatform == DevicePlatform.IOS && cordovaVersion < VersionConstants.Cordova23)
+            if (devicePlatform == DevicePlatform.iOS && cordovaVersion < VersionConstants.Cordova23)
             {
                 return deviceDefinition.DeviceType.ToString();
             }
 
-            if (devicePlatform == DevicePlatform.Wp8)
+            if (devicePlatform == DevicePlatform.WP8)
             {
                 // Windows Phone reports "Win32NT".
                 return PlatformID.Win32NT.ToString();

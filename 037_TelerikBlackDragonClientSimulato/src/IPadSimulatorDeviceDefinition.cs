@@ -44,7 +44,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.IPad; }
+            get { return DeviceType.iPad; }
         }
 
         public override string FrameImage

@@ -13,7 +13,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.IPhone5; }
+            get { return DeviceType.iPhone5; }
         }
 
         public override SimulatorDeviceSize Size

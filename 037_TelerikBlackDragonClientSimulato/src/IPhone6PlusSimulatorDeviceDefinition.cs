@@ -44,7 +44,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.IPhone6Plus; }
+            get { return DeviceType.iPhone6Plus; }
         }
 
         public override string FrameImage

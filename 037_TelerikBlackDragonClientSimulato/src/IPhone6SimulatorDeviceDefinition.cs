@@ -42,7 +42,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.IPhone6; }
+            get { return DeviceType.iPhone6; }
         }
 
         public override string FrameImage

@@ -12,7 +12,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.IPhone; }
+            get { return DeviceType.iPhone; }
         }
 
         public override string FrameImage

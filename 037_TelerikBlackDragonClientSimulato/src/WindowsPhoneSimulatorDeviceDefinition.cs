@@ -25,7 +25,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 
         public override DeviceType DeviceType
         {
-            get { return DeviceType.Wp8; }
+            get { return DeviceType.WindowsPhone; }
         }
 
         public override string FrameImage

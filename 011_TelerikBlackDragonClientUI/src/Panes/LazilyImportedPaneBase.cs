@@ -13,7 +13,7 @@ namespace Telerik.BlackDragon.Client.UI.Panes
     /// </summary>
     [DebuggerDisplay("Identifier = {Identifier}")]
     public abstract class LazilyImportedPaneBase<TPane, TMetadata> 
-        : NotificationObject, IPane
+        : NotificationObject, IPane, IInteractable
         where TPane : IPane
         where TMetadata : IInteractable
     {

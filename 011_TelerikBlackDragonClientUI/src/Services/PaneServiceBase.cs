@@ -28,6 +28,21 @@ namespace Telerik.BlackDragon.Client.UI.Services
         /// <summary>
         /// Occurs when the current pane changes.
         /// </summary>
+        /// <summary>
+        /// Imported panes become items only while the interaction context supports their metadata;
+        /// a change of its condition re-checks them.
+        /// </summary>
+        protected PaneServiceBase(IInteractionContext interactionContext)
+        {
+            this.importedPanes = new ObservableCollection<IInteractable>();
+            this.interactionContext = interactionContext;
+            this.interactionContext.ConditionChanged += this.OnInteractionContextConditionChanged;
+            this.importAdapter = new ImportCollectionAdapter<TPane, IInteractable, IInteractable>(
+                this.importedPanes,
+                this.ImportPane,
+                this.interactionContext.IsSupported);
+        }
+
         public event EventHandler CurrentPaneChanged;
 
         /// <summary>

@@ -5,7 +5,6 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.Timers;
-    using Telerik.BlackDragon.Client.Core.UI;
     using Telerik.BlackDragon.Client.Simulator.ViewModels;
     using Newtonsoft.Json.Linq;
 

@@ -7,7 +7,6 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
     using Telerik.BlackDragon.Client.Services;
     using Telerik.BlackDragon.Client.Simulator.Analytics;
     using Telerik.BlackDragon.Client.Simulator.Services;
-    using Telerik.BlackDragon.Client.Utilities;
 
     /// <summary>
     /// Answers getConnectionInfo and keeps that invocator so later network type changes are pushed

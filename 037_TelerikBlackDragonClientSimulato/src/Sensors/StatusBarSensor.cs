@@ -135,12 +135,12 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
         private void SetDefaultStyle(CallbackInvocator invocator, string argument)
         {
-            TaskFactories.SynchronizationContextFactory.StartNew(() => this.StatusBarService.SetContentStyle(isLightContentEnabled: false));
+            TaskFactories.SynchronizationContextFactory.StartNew(() => this.StatusBarService.SetContentStyle(isLightContent: false));
         }
 
         private void SetLightContentStyle(CallbackInvocator invocator, string argument)
         {
-            TaskFactories.SynchronizationContextFactory.StartNew(() => this.StatusBarService.SetContentStyle(isLightContentEnabled: true));
+            TaskFactories.SynchronizationContextFactory.StartNew(() => this.StatusBarService.SetContentStyle(isLightContent: true));
         }
 
         private void ReadyEventHandler(CallbackInvocator invocator, string argument)
@@ -148,7 +148,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             // If cordova enables and hides the status bar, the webview doesn't update its layout
             // so we need to set this to false to make things like 100% height work and prevent elements under the status bar to be inaccessible.
             // It seems that this happens with every cordova app, on every platform (try it on device).
-            this.StatusBarService.ChangeOverlay(overlaysWebView: false);
+            this.StatusBarService.ChangeOverlay(doOverlay: false);
         }
     }
 }

@@ -9,7 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Telerik.BlackDragon.Client;
-using Telerik.BlackDragon.Client.Analytics.Kpi;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.Simulator;

@@ -23,7 +23,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Services
 		{
 			// Script files are rebuilt for all three platforms on each call, whatever device is
 			// being simulated.
-			var devicePlatforms = new[] { DevicePlatform.iOS, DevicePlatform.Android, DevicePlatform.WindowsPhone };
+			var devicePlatforms = new[] { DevicePlatform.iOS, DevicePlatform.Android, DevicePlatform.WP8 };
 			foreach (var devicePlatform in devicePlatforms)
 			{
 				var currentFramework = this.SimulatorConfiguration.FrameworkVersion;

@@ -10,7 +10,6 @@ using System.Timers;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.Simulator.Analytics;
-using Telerik.BlackDragon.Client.Simulator.DevTools;
 using Telerik.BlackDragon.Client.Simulator.Properties;
 using Telerik.BlackDragon.Client.Simulator.Services;
 using Telerik.BlackDragon.Client.UI;
@@ -495,8 +494,8 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
                 isCustomSimulatorDeviceDefinitionsContainerAlreadyProcessed = false;
             }
 
-            IEnumerable<ISimulatorDeviceDefinition> normalSimulatorDeviceDefinitions = this.supportedDeviceDefinitions.Where(x => x.DeviceType != DeviceType.CustomDevice);
-            IEnumerable<ISimulatorDeviceDefinition> customSimulatorDeviceDefinitions = this.supportedDeviceDefinitions.Where(x => x.DeviceType == DeviceType.CustomDevice);
+            IEnumerable<ISimulatorDeviceDefinition> normalSimulatorDeviceDefinitions = this.supportedDeviceDefinitions.Where(x => x.DeviceType != DeviceType.Custom);
+            IEnumerable<ISimulatorDeviceDefinition> customSimulatorDeviceDefinitions = this.supportedDeviceDefinitions.Where(x => x.DeviceType == DeviceType.Custom);
 
             // The container is set apart so that only plain device definitions are compared with
             // the filtered list; custom devices are kept only as the container's children.

@@ -124,7 +124,7 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
         /// </summary>
         /// <value>The notification service.</value>
         [Import]
-        public INotificationService NotificationService { get; set; }
+        public Services.INotificationService NotificationService { get; set; }
 
         /// <summary>
         /// Gets or sets the synchronization context.
@@ -684,7 +684,7 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
         {
             get
             {
-                return this.CurrentDeviceDefinition != null && this.CurrentDeviceDefinition.DeviceType == DeviceType.CustomDevice;
+                return this.CurrentDeviceDefinition != null && this.CurrentDeviceDefinition.DeviceType == DeviceType.Custom;
             }
         }
 
@@ -724,7 +724,7 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
                 // We need to provide read-only access prior to the simulator being fully loaded
                 if (this.currentDeviceInfo != null)
                 {
-                    if (this.currentDeviceInfo.DeviceType != DeviceType.CustomDevice)
+                    if (this.currentDeviceInfo.DeviceType != DeviceType.Custom)
                     {
                         deviceIdentifier = this.currentDeviceInfo.Identifier;
                     }
@@ -1050,8 +1050,8 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
             var screenRotationAngle = 0;
             // Portrait and upside-down portrait are checked against the project's Portrait flag.
             // Every other orientation, including LandscapeRight, is checked against the
-            // LandscapeLeft flag.
-            if (orientation == Orientation.PortraitUnknown || orientation == Orientation.PortraitUpsideDown)
+            // Landscape flag.
+            if (orientation == Orientation.Portrait || orientation == Orientation.PortraitUpsideDown)
             {
                 // A project with no orientation flags behaves as if every orientation were
                 // supported, so the screen simply follows the device.
@@ -1067,12 +1067,12 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
                     // device rotation.
                     this.ScreenWidth = this.currentDeviceInfo.Size.ScreenHeight;
                     this.ScreenHeight = this.currentDeviceInfo.Size.ScreenWidth;
-                    screenRotationAngle = this.GetScreenRotationAngle(orientation, MobileInterfaceOrientations.LandscapeLeft);
+                    screenRotationAngle = this.GetScreenRotationAngle(orientation, MobileInterfaceOrientations.Landscape);
                 }
             }
             else
             {
-                if (currentOrientation.HasFlag(MobileInterfaceOrientations.LandscapeLeft) || currentOrientation == MobileInterfaceOrientations.None)
+                if (currentOrientation.HasFlag(MobileInterfaceOrientations.Landscape) || currentOrientation == MobileInterfaceOrientations.None)
                 {
                     this.ScreenWidth = this.currentDeviceInfo.Size.ScreenHeight;
                     this.ScreenHeight = this.currentDeviceInfo.Size.ScreenWidth;
@@ -1095,13 +1095,13 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
             // This returns 90 or -90 only when the content is docked in an orientation other than
             // the one the device is in. In every other case it returns 0.
             if ((dockedOrientation == MobileInterfaceOrientations.Portrait && orientation == Orientation.LandscapeLeft) ||
-                (dockedOrientation == MobileInterfaceOrientations.LandscapeLeft && orientation == Orientation.PortraitUnknown))
+                (dockedOrientation == MobileInterfaceOrientations.Landscape && orientation == Orientation.Portrait))
             {
                 return 90;
             }
 
             if ((dockedOrientation == MobileInterfaceOrientations.Portrait && orientation == Orientation.LandscapeRight) ||
-                (dockedOrientation == MobileInterfaceOrientations.LandscapeLeft && orientation == Orientation.PortraitUpsideDown))
+                (dockedOrientation == MobileInterfaceOrientations.Landscape && orientation == Orientation.PortraitUpsideDown))
             {
                 return -90;
             }
@@ -1123,7 +1123,7 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
 
             // The image choice follows the same docking rules as SetCurrentScreenSize, so the
             // status bar image matches the dimensions of the content.
-            if (orientation == Orientation.PortraitUnknown || orientation == Orientation.PortraitUpsideDown)
+            if (orientation == Orientation.Portrait || orientation == Orientation.PortraitUpsideDown)
             {
                 if (currentOrientation.HasFlag(MobileInterfaceOrientations.Portrait) || currentOrientation == MobileInterfaceOrientations.None)
                 {
@@ -1135,7 +1135,7 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
                 }
             }
 
-            if (currentOrientation.HasFlag(MobileInterfaceOrientations.LandscapeLeft) || currentOrientation == MobileInterfaceOrientations.None)
+            if (currentOrientation.HasFlag(MobileInterfaceOrientations.Landscape) || currentOrientation == MobileInterfaceOrientations.None)
             {
                 return GetImageSource(statusBar.HorizontalImage);
             }

@@ -81,6 +81,7 @@ namespace Telerik.BlackDragon.Common.Data.MobileService
     [Flags]
     public enum MobileInterfaceOrientations
     {
+        None = 0,
         Portrait = 1,
         Landscape
     }

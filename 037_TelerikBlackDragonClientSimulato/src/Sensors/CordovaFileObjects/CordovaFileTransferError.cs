@@ -11,10 +11,10 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
 		/// <summary>
 		/// Error codes 1 to 4 are the values placed in Code.
 		/// </summary>
-		public const int FileNotFoundErr = 1;
-		public const int InvalidUrlErr = 2;
-		public const int ConnectionErr = 3;
-		public const int AbortErr = 4;
+		public const int FileNotFoundError = 1;
+		public const int InvalidUrlError = 2;
+		public const int ConnectionError = 3;
+		public const int AbortError = 4;
 		
 		[JsonProperty("code")]
 		public int Code;

@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Client.Simulator.Sensors
+namespace Telerik.BlackDragon.Client.Simulator.Sensors
 {
     using System;
     using System.Collections.Concurrent;
@@ -13,6 +13,7 @@ namespace Telerik.BralaRio.Client.Simulator.Sensors
     using System.Threading.Tasks;
     using Logging;
     using Newtonsoft.Json;
+    using Telerik.BlackDragon.Client.Core;
     using Newtonsoft.Json.Linq;
     using Services;
     using Services.ExecuteProcessors;

@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Client.Simulator.Sensors
+namespace Telerik.BlackDragon.Client.Simulator.Sensors
 {
     using Newtonsoft.Json;
 

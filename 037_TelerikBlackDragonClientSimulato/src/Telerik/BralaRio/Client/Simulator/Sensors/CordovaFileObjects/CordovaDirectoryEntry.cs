@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Client.Simulator.Sensors.CordovaFileObjects
+namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
 {
     /// <summary>
     /// The parameterless constructor leaves every field at its default.

@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Client.Simulator.Sensors.CordovaFileObjects
+namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
 {
     using System;
     using System.ComponentModel.Composition;
@@ -6,7 +6,7 @@ namespace Telerik.BralaRio.Client.Simulator.Sensors.CordovaFileObjects
 
     using Newtonsoft.Json.Linq;
 
-    using Telerik.BralaRio.Client.Simulator.Sensors;
+    using Telerik.BlackDragon.Client.Simulator.Sensors;
     using Telerik.BlackDragon.Common.Helpers;
 
     internal class CordovaDirectoryEntryHandler : CordovaEntryHandlersBase, ICordovaFileObjectsHandler

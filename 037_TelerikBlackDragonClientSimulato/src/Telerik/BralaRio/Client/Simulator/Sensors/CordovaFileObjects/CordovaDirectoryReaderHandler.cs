@@ -1,11 +1,11 @@
-namespace Telerik.BralaRio.Client.Simulator.Sensors.CordovaFileObjects
+namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
 {
     using System;
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.IO;
 
-    using Telerik.BralaRio.Client.Simulator.Sensors;
+    using Telerik.BlackDragon.Client.Simulator.Sensors;
 
     /// <summary>
     /// Lists one directory level, with subdirectories first and then files, each given both its

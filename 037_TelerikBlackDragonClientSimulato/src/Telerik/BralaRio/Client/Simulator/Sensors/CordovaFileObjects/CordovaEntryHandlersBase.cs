@@ -1,10 +1,10 @@
-namespace Telerik.BralaRio.Client.Simulator.Sensors.CordovaFileObjects
+namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
 {
     using System;
     using System.ComponentModel.Composition;
     using System.IO;
 
-    using Telerik.BralaRio.Client.Simulator.Sensors;
+    using Telerik.BlackDragon.Client.Simulator.Sensors;
 
     internal abstract class CordovaEntryHandlersBase
     {
