@@ -1,6 +1,5 @@
 using Telerik.BlackDragon.Client.Simulator;
 using System.ComponentModel.Composition;
-using Telerik.BlackDragon.Client.Mobile.Utilities;
 using Telerik.BlackDragon.Common.IO;
 
 namespace Telerik.BlackDragon.Client.Simulator

@@ -35,7 +35,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Converters
 
             // Only Windows Phone splash screens are nine-patch scaled to the real device size;
             // other platforms show the image as is.
-            if (deviceDefinition.DevicePlatform != DevicePlatform.WindowsPhone)
+            if (deviceDefinition.DevicePlatform != DevicePlatform.WP8)
             {
                 return LoadImage(imagePath);
             }
