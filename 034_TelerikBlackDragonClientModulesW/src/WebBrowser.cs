@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
-using Telerik.BlackDragon.Common.Utilities.ErrorHandling;
-using Telerik.BlackDragon.Common.Utilities.Extensions;
 using Xilium.CefGlue;
 
 namespace Telerik.BlackDragon.Client.Modules.WebBrowser
