@@ -9,7 +9,7 @@ namespace Telerik.BlackDragon.Client.Build
     /// Routes ILogger messages to MSBuild: warnings and errors map to their own calls, everything
     /// else becomes a message whose importance comes from the priority.
     /// </summary>
-    public class LogAdapter : ILogger
+    public class LogAdapter : Logging.ILogger
     {
         private readonly TaskLoggingHelper log;
 
