@@ -5,7 +5,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement
     /// <summary>
     /// Base for package tabs; the view model always comes from DataContext.
     /// </summary>
-    public abstract class PackagesTabView : UserControl
+    public abstract class PackagesTabView : UserControl, Mobile.IPackagesTabView
     {
         protected PackagesTabView()
         {

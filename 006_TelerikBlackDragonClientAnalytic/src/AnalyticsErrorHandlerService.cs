@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.ErrorHanding;
 using Telerik.BlackDragon.Client.Services;
 

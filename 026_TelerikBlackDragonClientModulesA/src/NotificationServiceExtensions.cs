@@ -19,7 +19,7 @@ namespace Telerik.BlackDragon.Client.Modules.AuthenticationModule
         {
             // Every subscription expiration notice has the same localized title and the Info
             // image; only the message text and action URL differ between calls.
-            notificationService.Push(Resources.SubscriptionExpirationNotificationMessageTitle, notificationMessage, NotificationImage.Info, notificationActionUri);
+            notificationService.Push(Resources.SubscriptionExpirationNotificationMessageTitle, notificationMessage, NotificationImage.Information, notificationActionUri);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace Telerik.BlackDragon.Client.Modules.AuthenticationModule.Controllers
                 // session do not stack more message boxes; the handler is attached again on the
                 // next sign-in.
                 this.HttpServiceContext.RequestError -= this.OnRequestError;
-                this.MessageDisplayService.ShowMessage(Resources.SessionExpiredMessage, Resources.SessionExpiredCaption, MessageBoxButton.Ok, NotificationImage.Warning);
+                this.MessageDisplayService.ShowMessage(Resources.SessionExpiredMessage, Resources.SessionExpiredCaption, MessageBoxButton.OK, NotificationImage.Warning);
             }
         }
     }

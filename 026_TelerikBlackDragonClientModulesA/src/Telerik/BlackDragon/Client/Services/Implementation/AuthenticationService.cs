@@ -7,7 +7,6 @@ using Telerik.BlackDragon.Client.ServerClient;
 using Telerik.Ice.Client.Configuration;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Client.Core;
-using Telerik.BlackDragon.Client.Core.ExtensionMethods;
 using System.Windows;
 using Telerik.BlackDragon.Client.Logging;
 
@@ -317,7 +316,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
             }
             else
             {
-                MessageDisplayService.ShowMessage("You are not authorized", caption: "Not Authorized", messageBoxButtons: MessageBoxButton.OK);
+                MessageDisplayService.ShowMessage("You are not authorized", "Not Authorized", MessageBoxButton.OK, NotificationImage.None);
             }
         }
 
