@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Telerik.BlackDragon.Common.Data.MobileService;
-using Telerik.BlackDragon.Common.Data.SolutionManagement.Build;
 
 namespace Telerik.BlackDragon.Client.Build
 {

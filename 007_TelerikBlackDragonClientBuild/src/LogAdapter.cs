@@ -28,10 +28,10 @@ namespace Telerik.BlackDragon.Client.Build
         {
             switch (category)
             {
-                case global::Telerik.BlackDragon.Client.Logging.Category.Warning:
+                case global::Telerik.BlackDragon.Client.Logging.Category.Warn:
                     this.log.LogWarning(message);
                     break;
-                case global::Telerik.BlackDragon.Client.Logging.Category.Error:
+                case global::Telerik.BlackDragon.Client.Logging.Category.Exception:
                     this.log.LogError(message);
                     break;
                 default:
@@ -45,7 +45,7 @@ namespace Telerik.BlackDragon.Client.Build
             switch (priority)
             {
                 case Priority.High: return MessageImportance.High;
-                case Priority.Normal: return MessageImportance.Normal;
+                case Priority.Medium: return MessageImportance.Normal;
                 // Any priority other than High or Normal is logged at Low importance.
                 default: return MessageImportance.Low;
             }

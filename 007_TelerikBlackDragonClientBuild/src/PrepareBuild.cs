@@ -10,6 +10,7 @@ using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Filtering;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.IO;
+using ServerProjectService = Telerik.BlackDragon.Common.Data.ServerProjectService;
 
 namespace Telerik.BlackDragon.Client.Build
 {

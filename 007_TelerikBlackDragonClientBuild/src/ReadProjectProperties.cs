@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Microsoft.Build.Framework;
+using Telerik.BlackDragon.Client.Build.Tasks;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Projects;

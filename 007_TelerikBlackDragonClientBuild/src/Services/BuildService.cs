@@ -5,15 +5,12 @@ namespace Telerik.BlackDragon.Client.Build.Services
     using System.IO;
     using System.Linq;
     using System.Threading.Tasks;
-    using Telerik.BlackDragon.Client.Core.Doctor;
     using Telerik.BlackDragon.Client.Logging;
     using Telerik.BlackDragon.Client.Mobile;
     using Telerik.BlackDragon.Client.ServerClient;
     using Telerik.BlackDragon.Common.Data;
-    using Telerik.BlackDragon.Common.Data.DoctorService;
     using Telerik.BlackDragon.Common.Data.MobileService;
     using Telerik.BlackDragon.Common.Data.ServerProjectService;
-    using Telerik.BlackDragon.Common.Data.Wizard;
     using Telerik.BlackDragon.Common.Helpers;
 
     /// <summary>
@@ -79,7 +76,7 @@ namespace Telerik.BlackDragon.Client.Build.Services
         private void LogBuildStatus(BuildResultData buildResultData)
         {
             var buildStatus = buildResultData.GetBuildResult();
-            if (buildStatus.Status == TargetResultStatus.Succeeded)
+            if (buildStatus.Status == TargetResultStatus.Success)
             {
                 this.logger.LogMessage("Server build succeeded.");
                 return;
