@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.Composition;
 using System.Threading;
 
@@ -39,6 +40,14 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Commands
             // The default rule for the debug commands: enabled only while the application's API
             // key has an active session.
             return this.CloudCodeDebugService.HasActiveSession(applicationNode.ApiKey);
+        }
+
+        /// <summary>
+        /// Sessions change on background threads; CanExecuteChanged is raised on the UI context.
+        /// </summary>
+        private void OnSessionsChanged(object sender, EventArgs e)
+        {
+            this.SynchronizationContext.Post(_ => this.RaiseCanExecuteChanged(), null);
         }
     }
 }

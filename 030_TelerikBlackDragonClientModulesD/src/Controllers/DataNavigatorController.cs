@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Services;
-using Telerik.BlackDragon.Client.Modules.DataNavigator.View;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.ViewModels;
 using Telerik.BlackDragon.Client.Services;
 

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Services;
-using Telerik.BlackDragon.Client.Modules.DataNavigator.View;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.ViewModels;
 
 namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Controllers

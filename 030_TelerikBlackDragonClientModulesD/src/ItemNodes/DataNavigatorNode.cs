@@ -293,6 +293,7 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.ItemNodes
         }
 
         protected TService GetService<TService>()
+            where TService : class
         {
             return this.serviceProvider.GetService<TService>();
         }

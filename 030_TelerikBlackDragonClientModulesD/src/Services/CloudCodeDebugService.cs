@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using System.Threading;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Documents.Core.Services.CloudCodeDebugging;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services;
 using Telerik.Everlive.Sdk.Core.Facades;
 using Telerik.Everlive.Sdk.Core.Handlers.Metadata;

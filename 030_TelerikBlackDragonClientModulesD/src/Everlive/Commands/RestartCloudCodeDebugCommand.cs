@@ -9,11 +9,11 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Commands
     /// </summary>
     [CommandExport(
         Identifier,
-        "DataNavigator.Everlive.DebugCloudCode",
+        new[] { "DataNavigator.Everlive.DebugCloudCode" },
         Text = RestartCloudCodeDebugCommand.TitleText,
         ToolTip = RestartCloudCodeDebugCommand.ToolTip,
         ImageUri = RestartCloudCodeDebugCommand.ImageUri,
-        VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleIfCanExecute,
+        VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled,
         TrackCategory = "CloudCode",
         TrackUsage = true)]
     public class RestartCloudCodeDebugCommand : CloudCodeDebugCommandBase

@@ -9,11 +9,11 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Commands
     /// </summary>
     [CommandExport(
         Identifier,
-        "DataNavigator.Everlive.DebugCloudCode",
+        new[] { "DataNavigator.Everlive.DebugCloudCode" },
         Text = StartCloudCodeDebugCommand.TitleText,
         ToolTip = StartCloudCodeDebugCommand.ToolTip,
         ImageUri = StartCloudCodeDebugCommand.ImageUri,
-        VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleIfCanExecute,
+        VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled,
         TrackCategory = "CloudCode",
         TrackUsage = true)]
     public class StartCloudCodeDebugCommand : CloudCodeDebugCommandBase

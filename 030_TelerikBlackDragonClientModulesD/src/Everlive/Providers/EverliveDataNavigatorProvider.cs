@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.ItemNodes;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.ItemNodes;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services;
-using Telerik.BlackDragon.Client.Modules.DataNavigator.Priorities;
 using Telerik.BlackDragon.Client.Modules.DataNavigator.Providers;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Data;

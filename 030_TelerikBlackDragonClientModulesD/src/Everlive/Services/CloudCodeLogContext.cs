@@ -67,6 +67,7 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
         }
 
         private TService GetService<TService>()
+            where TService : class
         {
             return this.serviceProvider.GetService<TService>();
         }
