@@ -948,7 +948,7 @@ namespace Telerik.Windows.Data
     }
 
     /// <summary>A view whose items are loaded on demand by index.</summary>
-    public class VirtualQueryableCollectionView : QueryableCollectionView
+    public partial class VirtualQueryableCollectionView : QueryableCollectionView
     {
         public VirtualQueryableCollectionView(IEnumerable source) : base(source)
         {

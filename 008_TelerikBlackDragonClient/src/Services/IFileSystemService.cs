@@ -46,6 +46,11 @@ namespace Telerik.BlackDragon.Client.Services
         void Delete(FileSystemReference reference);
 
         /// <summary>
+        /// True when the file or folder is there.
+        /// </summary>
+        bool Exists(FileSystemReference reference);
+
+        /// <summary>
         /// Moves a path to another destination and update all references accordingly
         /// </summary>
         /// <param name="source">Original path to be moved.</param>

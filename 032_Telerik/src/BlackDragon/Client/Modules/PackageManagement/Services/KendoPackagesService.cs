@@ -6,7 +6,6 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 	using Telerik.BlackDragon.Client.ServerClient;
 	using Telerik.BlackDragon.Common.Data;
 	using Telerik.BlackDragon.Common.Data.KendoService;
-	using Telerik.BlackDragon.Common.Http.Headers;
 
 	/// <summary>
 	/// Exposed through MEF as IKendoPackagesService; each call asks the HTTP context for a fresh

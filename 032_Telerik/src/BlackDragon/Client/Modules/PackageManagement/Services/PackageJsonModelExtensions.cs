@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Mobile.Core.Extensions;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Common.Data.DependencyVariables;
 

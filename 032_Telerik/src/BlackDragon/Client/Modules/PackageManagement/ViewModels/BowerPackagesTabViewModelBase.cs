@@ -9,6 +9,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
     using System.Threading.Tasks;
     using BlackDragon.Common.Data;
     using Client.ComponentModel;
+    using Client.Core;
     using Client.Logging;
     using Services;
 

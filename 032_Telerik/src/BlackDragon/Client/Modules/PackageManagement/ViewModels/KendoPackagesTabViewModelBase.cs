@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Core.ComponentModel;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data.KendoService;

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.NpmService;
 using Telerik.BlackDragon.Common.PackageManagement;
+using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
 
 namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
 {

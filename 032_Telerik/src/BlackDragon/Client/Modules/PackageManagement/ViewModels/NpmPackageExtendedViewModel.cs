@@ -3,14 +3,10 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels {
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Core.Logging;
     using Logging;
     using Mobile.Core.UI.ViewModels;
-    using Models;
     using Services;
     using UI.ViewModels;
-    using Utils;
-    using Common.Converters;
     using Common.Data.NpmService;
     using Common.Extensions;
     using Common.PackageManagement;

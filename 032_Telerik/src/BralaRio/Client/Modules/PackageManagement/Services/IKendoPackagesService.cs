@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.KendoService;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
     /// <summary>
     /// Contract for listing the downloadable Kendo UI packages and switching a project's current

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
-using Telerik.BralaRio.Client.Mobile;
+using Telerik.BlackDragon.Client.Mobile;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
 	/// <summary>
 	/// Creates, refreshes and discards the package.json model kept for a project.

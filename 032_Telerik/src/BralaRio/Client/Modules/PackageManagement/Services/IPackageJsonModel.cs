@@ -3,7 +3,7 @@ using Telerik.BlackDragon.Common.Data.DependencyVariables;
 using Telerik.BlackDragon.Common.Data.NpmService;
 using Telerik.BlackDragon.Common.IO;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
 	/// <summary>
 	/// The package.json of one project. Edit methods return a model so calls can be chained.

@@ -1,8 +1,8 @@
 using System.Threading.Tasks;
-using Telerik.BralaRio.Client.Mobile;
+using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Common.Data.NpmService;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
 	/// <summary>
 	/// Builds a model from contents already read, or asynchronously for a project.

@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using Telerik.BralaRio.Client.Mobile;
+using Telerik.BlackDragon.Client.Mobile;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
 	/// <summary>
 	/// Hands out project models and raises DependenciesChanged when dependencies change.

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common.Data;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
     public interface IPluginMarketplaceService
     {

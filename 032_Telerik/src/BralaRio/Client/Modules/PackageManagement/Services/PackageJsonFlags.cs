@@ -1,6 +1,6 @@
 using System;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.Services
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 {
     /// <summary>
     /// Values are single bits, so one result can carry several changes at once.

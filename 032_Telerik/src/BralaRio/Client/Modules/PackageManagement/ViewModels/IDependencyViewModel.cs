@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
 {
     /// <summary>
     /// One project dependency as shown in the UI, with its version, update state and variables.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telerik.BralaRio.Client.Mobile;
-using Telerik.BralaRio.Client.Modules.PackageManagement.Services;
+using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
 {
 	public interface INpmPackageExtendedViewModelProvider
 	{

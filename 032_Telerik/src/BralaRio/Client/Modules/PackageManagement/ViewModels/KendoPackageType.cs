@@ -1,6 +1,6 @@
 using Telerik.BlackDragon.Common.Data.KendoService;
 
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
 {
     /// <summary>
     /// Kind of Kendo UI package.

@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
 {
     /// <summary>
     /// Marks who publishes a marketplace plugin.

@@ -1,4 +1,4 @@
-namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
+namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
 {
     using System.Collections;
     using System.Collections.Generic;
@@ -8,10 +8,10 @@ namespace Telerik.BralaRio.Client.Modules.PackageManagement.ViewModels
     using System.Threading.Tasks;
     using Telerik.BlackDragon.Client.ComponentModel;
     using Telerik.BlackDragon.Client.Logging;
-    using Telerik.BralaRio.Client.Mobile;
+    using Telerik.BlackDragon.Client.Mobile;
     using Telerik.BlackDragon.Client.Services;
-    using Telerik.BralaRio.Client.UI.Commands;
-    using Telerik.BralaRio.Client.UI.ViewModels;
+    using Telerik.BlackDragon.Client.UI.Commands;
+    using Telerik.BlackDragon.Client.UI.ViewModels;
     using Telerik.BlackDragon.Common.Data;
 
     public abstract class PackagesViewModelBase<T> : ItemSelectionViewModelBase<T>, IPackagesTabViewModel, IPartImportsSatisfiedNotification
