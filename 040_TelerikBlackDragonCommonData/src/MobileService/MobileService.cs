@@ -82,6 +82,7 @@ namespace Telerik.BlackDragon.Common.Data.MobileService
     public enum MobileInterfaceOrientations
     {
         None = 0,
+
         Portrait = 1,
         Landscape
     }
