@@ -5,12 +5,9 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using Telerik.BlackDragon.Client.Common;
 using Telerik.BlackDragon.Client.Simulator.ViewModels;
-using Telerik.BlackDragon.Client.TaskFactories;
 using Telerik.BlackDragon.Client.UI;
 using Telerik.BlackDragon.Common.Windows;
-using Telerik.Windows.Media.Imaging;
 using Size = System.Windows.Size;
 
 namespace Telerik.BlackDragon.Client.Simulator.Screenshot
@@ -50,7 +47,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Screenshot
                 SimulatorDeviceSize screenSize = this.SimulatorViewModel.CurrentDeviceDefinition.Size;
 
                 if (this.SimulatorViewModel.CurrentOrientation == Orientation.Portrait ||
-                    this.SimulatorViewModel.CurrentOrientation == Orientation.ReversePortrait)
+                    this.SimulatorViewModel.CurrentOrientation == Orientation.PortraitUpsideDown)
                 {
                     return new Telerik.BlackDragon.Common.Data.ImageService.Size { Width = screenSize.ScreenRealWidth, Height = screenSize.ScreenRealHeight };
                 }

@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Telerik.BlackDragon.Client.Simulator.Services;
-using Telerik.BlackDragon.Client.TaskFactories;
 using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Simulator.Sensors
