@@ -48,9 +48,9 @@ namespace Telerik.BlackDragon.Tests.Simulator
             Assert.Equal("index.html", configuration.IndexFileName);
             Assert.Equal(new Version(3, 5, 0), configuration.FrameworkVersion);
             Assert.Equal(MobileInterfaceOrientations.Portrait | MobileInterfaceOrientations.Landscape, configuration.Orientations);
-            Assert.Equal(new[] { DevicePlatform.iOS, DevicePlatform.Android }, configuration.SupportedPlatforms);
+            Assert.Equal(new[] { DevicePlatform.iOS, DevicePlatform.Android }, configuration.SupportedPlatforms.ToArray());
             Assert.Equal(new[] { "org.apache.cordova.camera", "com.example.plugin" }, configuration.Plugins);
-            Assert.Equal(iOSStatusBarStyle.BlackOpaque, configuration.StatusBarStyle);
+            Assert.Equal("BlackOpaque", configuration.StatusBarStyle.ToString());
             Assert.Equal(CommandLineArguments.DefaultFramework, configuration.Framework);
             Assert.True(configuration.IsFeatureTrackingEnabled);
             Assert.False(configuration.IsExceptionTrackingEnabled);
