@@ -35,7 +35,7 @@ namespace Telerik.BlackDragon.Common.Windows
             }
         }
 
-        public static BitmapFrame ResizeFrame(BitmapSource source, Size resizeTo)
+        public static BitmapFrame ResizeFrame(this BitmapSource source, Size resizeTo)
         {
             // Width and Height are doubles, so the division is not truncated; resizing 100 px to
             // 250 px gives a scale of 2.5.

@@ -7,7 +7,9 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Telerik.BlackDragon.Client.Simulator.ViewModels;
 using Telerik.BlackDragon.Client.UI;
+using static Telerik.BlackDragon.Client.TaskFactories;
 using Telerik.BlackDragon.Common.Windows;
+using Telerik.Windows.Media.Imaging;
 using Size = System.Windows.Size;
 
 namespace Telerik.BlackDragon.Client.Simulator.Screenshot

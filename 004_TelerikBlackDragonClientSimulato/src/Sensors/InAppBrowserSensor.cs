@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Telerik.BlackDragon.Client.Simulator.Services;
+using static Telerik.BlackDragon.Client.TaskFactories;
 using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Simulator.Sensors
