@@ -3,10 +3,11 @@ namespace Telerik.BlackDragon.Client.Simulator
     using System.ComponentModel.Composition;
     using System.Windows;
     using Telerik.BlackDragon.Client.Simulator.ViewModels;
+    using Telerik.BlackDragon.Client.Simulator.Views;
 
     /// <summary>
-    /// The simulator window: the tool bar of the dialog's view model over the simulated device. It
-    /// keeps its place and size in the settings.
+    /// The simulator window: the tool bar of the dialog's view model over the simulated device, with
+    /// the bar of side panes and the open pane beside it. It keeps its place and size in the settings.
     /// </summary>
     [Export]
     public partial class SimulatorDialog : Window
@@ -15,13 +16,15 @@ namespace Telerik.BlackDragon.Client.Simulator
         private readonly ISimulatorSettings settings;
 
         [ImportingConstructor]
-        public SimulatorDialog(SimulatorDialogViewModel viewModel, SimulatorView simulatorView, ISimulatorSettings settings)
+        public SimulatorDialog(SimulatorDialogViewModel viewModel, SimulatorView simulatorView, SimulatorPaneBarView paneBarView, SimulatorPaneContentView paneContentView, ISimulatorSettings settings)
         {
             this.InitializeComponent();
             this.viewModel = viewModel;
             this.settings = settings;
             this.DataContext = viewModel;
             this.SimulatorViewHost.Content = simulatorView;
+            this.PaneBarHost.Content = paneBarView;
+            this.PaneContentHost.Content = paneContentView;
             this.Closing += (sender, e) => this.SavePlacement();
         }
 

@@ -48,6 +48,15 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             });
         }
 
+        /// <summary>
+        /// Runs toExecute like the untyped form; a failure without a code of its own reports errorCode,
+        /// 0 (unknown error) when none is given.
+        /// </summary>
+        public void Execute<T>(Func<T> toExecute, int errorCode = 0, bool keepCallback = false)
+        {
+            this.Execute(() => (object)toExecute(), errorCode, keepCallback);
+        }
+
         public void Success(object data)
         {
             Success(data, false);
