@@ -6,12 +6,15 @@ using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI;
 using Telerik.BlackDragon.Common.Bootstrapping;
+using Telerik.BlackDragon.Common.CordovaPlugins;
+using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Simulator.Bootstrapping
 {
     /// <summary>
     /// Composes the simulator program: the parts of the simulator and of the client layers below it,
-    /// the configuration given on the command line, and the shell that shows the simulator window.
+    /// the configuration given on the command line, the plugin script builder, and the shell that
+    /// shows the simulator window.
     /// Once Run has finished, the exported <see cref="IApplicationService"/> starts the simulator.
     /// </summary>
     public abstract class SimulatorShellBootstrapper : CompositionBootstrapper
@@ -40,6 +43,8 @@ namespace Telerik.BlackDragon.Client.Simulator.Bootstrapping
             base.RegisterBootstrapperProvidedTypes();
 
             this.Container.ComposeExportedValue(this.configuration);
+            var fileSystemHelper = this.Container.GetExportedValue<IFileSystemHelper>();
+            this.Container.ComposeExportedValue<ICordovaPluginsHelper>(new CordovaPluginsHelper(fileSystemHelper));
             var applicationService = new SimulatorApplicationService(this.Container, this.CreateShell(), this.configuration);
             this.Container.ComposeExportedValue<IApplicationService>(applicationService);
         }
