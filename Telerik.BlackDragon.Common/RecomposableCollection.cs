@@ -10,7 +10,7 @@ namespace Telerik.BlackDragon.Common
     /// OnImportsSatisfied, which raises one Remove event per item that left and one Add event per item that came, as
     /// the comparer sees them, so items already present keep their place and raise nothing.
     /// </summary>
-    public class RecomposableCollection<T> : IList<T>, INotifyCollectionChanged
+    public class RecomposableCollection<T> : IList<T>, Collections.IObservableEnumerable<T>
     {
         private readonly IEqualityComparer<T> comparer;
 

@@ -82,6 +82,20 @@ namespace Telerik.BlackDragon.Client.Services
         }
 
         /// <summary>
+        /// Shows a messagebox without an image, with OK unless other buttons are given, and listens for the user's response.
+        /// </summary>
+        /// <param name="service"> The service to process. </param>
+        /// <param name="message"> The message to display. </param>
+        /// <param name="caption"> The caption of the dialog. </param>
+        /// <param name="messageBoxButtons"> The buttons of the dialog. </param>
+        /// <returns> A task that gets the user's response afterwards. </returns>
+        public static Task<MessageBoxResult> ShowMessage(
+            this IMessageDisplayService service, string message, string caption, MessageBoxButton messageBoxButtons = MessageBoxButton.OK)
+        {
+            return service.ShowMessage(message, caption, messageBoxButtons, NotificationImage.None);
+        }
+
+        /// <summary>
         /// Shows an error messagebox with the provided message and caption and listens for the user's response.
         /// </summary>
         /// <param name="service"> The service to process. </param>

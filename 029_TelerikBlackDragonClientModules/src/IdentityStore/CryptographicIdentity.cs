@@ -49,7 +49,7 @@ namespace Telerik.BlackDragon.Client.Modules.IdentityStore
         /// The certificate may come out null when the stored text is empty or does not decode as a
         /// PEM certificate.
         /// </summary>
-        internal static CryptographicIdentity FromIdentityData(CryptographicIdentityData identity, SettingsScope scope = SettingsScope.Local)
+        internal static CryptographicIdentity FromIdentityData(CryptographicIdentityData identity, SettingsScope scope = SettingsScope.User)
         {
             return new CryptographicIdentity
             {
@@ -60,7 +60,7 @@ namespace Telerik.BlackDragon.Client.Modules.IdentityStore
             };
         }
 
-        internal static IEnumerable<CryptographicIdentity> FromIdentityData(IEnumerable<CryptographicIdentityData> identities, SettingsScope scope = SettingsScope.Local)
+        internal static IEnumerable<CryptographicIdentity> FromIdentityData(IEnumerable<CryptographicIdentityData> identities, SettingsScope scope = SettingsScope.User)
         {
             // Materialized with ToArray so each identity is converted once, not on every
             // enumeration.

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Core;
 using System.Windows.Input;
 
 using Telerik.BlackDragon.Client.Modules.IdentityStore.CertificationManagement;

@@ -3,6 +3,7 @@ namespace Telerik.BlackDragon.Client.Modules.CryptographicIdentityStore.Certific
     using System;
     using System.ComponentModel;
     using System.ComponentModel.Composition;
+    using Telerik.BlackDragon.Client.Core;
     using System.ComponentModel.DataAnnotations;
     using System.Linq;
     using System.Threading.Tasks;
@@ -202,7 +203,7 @@ namespace Telerik.BlackDragon.Client.Modules.CryptographicIdentityStore.Certific
         /// <summary>
         /// Re-queries the command whenever this model's own validation errors change.
         /// </summary>
-        protected override void OnErrorsChanged(DataErrorsChangedEventArgs e)
+        protected override void OnErrorsChanged(Client.DataErrorsChangedEventArgs e)
         {
             base.OnErrorsChanged(e);
 

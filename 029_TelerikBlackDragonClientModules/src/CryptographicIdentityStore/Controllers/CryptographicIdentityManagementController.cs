@@ -2,6 +2,7 @@ namespace Telerik.BlackDragon.Client.Modules.CryptographicIdentityStore.Controll
 {
     using System;
     using System.ComponentModel.Composition;
+    using Telerik.BlackDragon.Client.Core;
     using Telerik.BlackDragon.Client.Logging;
     using Telerik.BlackDragon.Client.Services;
 

@@ -178,12 +178,12 @@ namespace Telerik.BlackDragon.Client.Modules.IdentityStore.CertificationManageme
         }
 
         /// <summary>
-        /// Base rule: only machine-scoped identities are listed. Platform subclasses add an issuer
+        /// Base rule: only user-scoped identities are listed. Platform subclasses add an issuer
         /// check on top of it.
         /// </summary>
         protected virtual bool IsSupportedCryptographicIdentity(ICryptographicIdentity identity)
         {
-            return identity.SettingsScope == SettingsScope.Machine;
+            return identity.SettingsScope == SettingsScope.User;
         }
 
         protected override void OnSelectedItemChanged(EventArgs eventArgs)
@@ -201,7 +201,7 @@ namespace Telerik.BlackDragon.Client.Modules.IdentityStore.CertificationManageme
             // The continuation runs on whatever scheduler ContinueWith uses by default.
             // RemoveIdentityAsync is started without waiting, and the list updates through the
             // collection-changed event.
-            this.MessageDisplayService.ShowMessage(message, "Delete Cryptographic Identity", MessageBoxButton.YesNo, NotificationImage.Alert)
+            this.MessageDisplayService.ShowMessage(message, "Delete Cryptographic Identity", MessageBoxButton.YesNo, NotificationImage.Warning)
                                 .ContinueWith((task) => 
                                                {
                                                    if (task.Result == MessageBoxResult.Yes) 
@@ -273,7 +273,7 @@ namespace Telerik.BlackDragon.Client.Modules.IdentityStore.CertificationManageme
                                                             // stream.
                                                             using (Stream downloadStream = tDownload.Result) 
                                                             {
-                                                                Stream fileStream = this.FileDialogService.OpenWrite(selectedIdentity.Alias.ReplaceInvalidChars(' ') + ".p12", new FileTypeFilter("Personal Information Exchange", "p12"));
+                                                                Stream fileStream = this.FileDialogService.OpenWrite(PathEx.ReplaceInvalidChars(selectedIdentity.Alias, ' ') + ".p12", new FileTypeFilter("Personal Information Exchange", "p12"));
                                                             
                                                                 // A null stream means the user cancelled the save
                                                                 // dialog.

@@ -316,7 +316,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
             }
             else
             {
-                MessageDisplayService.ShowMessage("You are not authorized", "Not Authorized", MessageBoxButton.OK, NotificationImage.None);
+                MessageDisplayService.ShowMessage("You are not authorized", caption: "Not Authorized", messageBoxButtons: MessageBoxButton.OK);
             }
         }
 

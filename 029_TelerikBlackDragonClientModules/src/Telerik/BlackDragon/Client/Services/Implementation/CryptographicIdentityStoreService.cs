@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Org.BouncyCastle.X509;
 using Telerik.BlackDragon.Client.Core;
-using Telerik.BlackDragon.Client.Core.UI;
 using Telerik.BlackDragon.Client.Modules;
 using Telerik.BlackDragon.Client.Modules.CryptographicIdentityStore;
 using Telerik.BlackDragon.Client.Modules.IdentityStore;
@@ -78,7 +77,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
                 {
                     // The password crosses to the executor as a plain string, so it lives
                     // unprotected in managed memory for the duration of the call.
-                    return o.ImportIdentity(ImportType.P12, unsecurePassword, storeStream);
+                    return o.ImportIdentity(ImportType.Pkcs12, unsecurePassword, storeStream);
                 })
                 .ContinueOnSynchronizationContextWith(t =>
                 {
@@ -96,7 +95,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
             return this.HttpServiceContext.GetExecutor<ICryptographicIdentityStoreServiceContract>()
                 .ExecuteAsync(o =>
                 {
-                    return o.ImportIdentity(ImportType.CER, string.Empty, identityStream);
+                    return o.ImportIdentity(ImportType.X509Certificate, string.Empty, identityStream);
                 })
                 .ContinueOnSynchronizationContextWith(t =>
                 {
