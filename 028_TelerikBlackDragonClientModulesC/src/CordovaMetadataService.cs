@@ -10,7 +10,7 @@ using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Modules.Cordova
 {
-    [TargetFramework(ProjectFramework.CordovaApp)]
+    [TargetFramework(ProjectFramework.Cordova)]
     [Export(typeof(ICordovaMetadataService))]
     [Export(typeof(IFrameworkMetadataService))]
     [Export(typeof(IFrameworkMetadataService<ICordovaVersionsMetadata>))]

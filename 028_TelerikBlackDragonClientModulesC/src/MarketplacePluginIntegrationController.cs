@@ -95,7 +95,7 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova
 
         private async Task<string> GetPluginName(string identifier, string version)
         {
-            var plugins = await this.PluginMarketplaceService.GetPluginsAsync(ProjectFramework.CordovaApp);
+            var plugins = await this.PluginMarketplaceService.GetPluginsAsync(ProjectFramework.Cordova);
             // Identifier and version match by ordinal string equality, so "1.0" and "1.0.0" are
             // different versions.
             var plugin = plugins.FirstOrDefault(p => p.Identifier == identifier);

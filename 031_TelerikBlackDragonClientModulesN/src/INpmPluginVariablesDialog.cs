@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Core;
-using Telerik.BlackDragon.Client.Core.Adapters.UI;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels;
 
 namespace Telerik.BlackDragon.Client.Modules.NativeScript

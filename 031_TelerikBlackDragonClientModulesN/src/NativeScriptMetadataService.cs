@@ -14,7 +14,7 @@ namespace Telerik.BlackDragon.Client.Modules.NativeScript
     /// Registered under three contracts so consumers of the generic, the NativeScript-specific and
     /// the untyped metadata service all resolve to this one class.
     /// </summary>
-    [TargetFrameworkAttribute(ProjectFramework.NativeScriptVanilla)]
+    [TargetFrameworkAttribute(ProjectFramework.NativeScript)]
     [Export(typeof(IFrameworkMetadataService<INativeScriptVersionsMetadata>))]
     [Export(typeof(INativeScriptMetadataService))]
     [Export(typeof(IFrameworkMetadataService))]
