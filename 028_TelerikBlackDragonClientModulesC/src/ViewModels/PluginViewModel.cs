@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels;
-using Telerik.BlackDragon.Client.Modules.Cordova.MetadataFormatter;
 using Telerik.BlackDragon.Common.Data;
 
 namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels

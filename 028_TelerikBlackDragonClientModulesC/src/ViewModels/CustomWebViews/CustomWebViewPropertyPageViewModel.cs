@@ -7,7 +7,6 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels.CustomWebViews
     using System.Reactive.Linq;
     using System.Threading.Tasks;
 
-    using Telerik.BlackDragon.Client.Core.Windows;
     using Telerik.BlackDragon.Client.Modules.Cordova.Properties;
     using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
