@@ -35,7 +35,7 @@ namespace Telerik.BlackDragon.Tests.Client
             Task Rename(string id, [FromBody] string name);
         }
 
-        private class ClientFactory : HttpClientFactoryBase
+        internal class ClientFactory : HttpClientFactoryBase
         {
             protected override HttpClientHandler CreateHttpClientHandler()
             {
@@ -47,7 +47,7 @@ namespace Telerik.BlackDragon.Tests.Client
         /// Reads the client configuration from a file whose Ice/general section points the server
         /// address at the listener this test starts.
         /// </summary>
-        private class FileConfigurationService : ConfigurationServiceBase
+        internal class FileConfigurationService : ConfigurationServiceBase
         {
             private readonly string path;
 
@@ -63,7 +63,7 @@ namespace Telerik.BlackDragon.Tests.Client
             }
         }
 
-        private class ApplicationService : IApplicationService
+        internal class ApplicationService : IApplicationService
         {
             public event EventHandler Startup;
             public event EventHandler<ApplicationExitingEventArgs> Exiting;

@@ -18,6 +18,7 @@ namespace Telerik.BlackDragon.Tests.Package
     /// The package's Initialized and Disposing start and end the application lifetime that the
     /// controllers wait for.
     /// </summary>
+    [Collection("ServiceLocator")]
     public class PackageLifetimeTests
     {
         /// <summary>
