@@ -14,6 +14,8 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
     using Github.Api.Core.Search;
     using Github.Api.Framework;
     using Github.Api.Models;
+    using Authorization = Github.Api.Models.Authorization;
+    using Telerik.BlackDragon.Client.Core;
     using Telerik.BlackDragon.Client.Services;
     using Telerik.BlackDragon.Common;
     using Telerik.BlackDragon.Common.ServiceModel.Http;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Github.Api.Models;
 using Telerik.BlackDragon.Client.Core;
-using Telerik.BlackDragon.Client.Core.UI.Xaml;
 using Telerik.BlackDragon.Client.UI.ViewModels;
 using Telerik.BlackDragon.Client.Modules.VersionControl.Helpers;
 
