@@ -1,10 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Telerik.BlackDragon.Client
 {
     public static class EnumerableExtensions
     {
+        /// <summary>
+        /// The items that are not null, in order.
+        /// </summary>
+        public static IEnumerable<T> WithValues<T>(this IEnumerable<T> source)
+            where T : class
+        {
+            return source.Where(item => item != null);
+        }
+
         /// <summary>
         /// Runs the action on each item in order; the sequence is enumerated once.
         /// </summary>

@@ -5,11 +5,10 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels
 	using System.ComponentModel.Composition;
 	using System.Linq;
 	using System.Threading.Tasks;
-	using Data;
 	using Modules.PackageManagement.ViewModels;
 	using Project;
-	using Repositories;
 	using Services;
+	using Telerik.BlackDragon.Common;
 	using UI.ViewModels;
 
 	public abstract class CordovaPluginMarketplaceTabViewModelBase : PluginMarketplaceTabViewModelBase

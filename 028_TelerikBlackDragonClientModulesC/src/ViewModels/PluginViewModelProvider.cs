@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 
+using Telerik.BlackDragon.Client.Core;
+using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;

@@ -34,8 +34,8 @@ namespace Telerik.BlackDragon.Client.Modules.NativeScript.ViewModels
 		{
 			get
 			{
-				// The NativeScript platform entry is left out of the platforms this tab offers.
-				return base.DevicePlatforms.Where(platform => platform != DevicePlatform.NativeScript);
+				// Windows Phone, which NativeScript apps do not target, is left out of the platforms this tab offers.
+				return base.DevicePlatforms.Where(platform => platform != DevicePlatform.WP8);
 			}
 		}
 

@@ -102,7 +102,7 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.PluginIntegration.ViewModel
         {
             var tapApplication = new TapApplication
                                      {
-                                         Type = ApplicationType.Mobile,
+                                         Type = ApplicationType.Hybrid,
                                          Name = this.ProjectName,
                                          AccountId = this.AuthenticationService.GetTenant().Id,
                                          Description = this.Description
