@@ -111,9 +111,9 @@ namespace Telerik.BlackDragon.Tests.Account
         [Fact]
         public async Task TheLoginPageCookiesSignInAndSigningOutDropsThem()
         {
-            var eulaRequired = false;
+            var eulaRequired = new TaskCompletionSource<bool>();
             var loggedOut = new TaskCompletionSource<bool>();
-            this.Authentication.EulaAgreementRequired += (sender, e) => eulaRequired = true;
+            this.Authentication.EulaAgreementRequired += (sender, e) => eulaRequired.TrySetResult(true);
             this.Authentication.LoggedOut += (sender, e) => loggedOut.TrySetResult(true);
             var login = this.server.Container.GetExportedValue<LoginViewModel>();
 
@@ -122,7 +122,8 @@ namespace Telerik.BlackDragon.Tests.Account
 
             Assert.Equal(this.server.Address + "/Mist/ClientLogin?client=Desktop&client_name=VS", login.NavigationUrl);
             Assert.Equal("dev@example.com", this.Authentication.User.Email);
-            Assert.True(eulaRequired);
+            // The agreement is asked for after the sign-in is announced.
+            await LocalServer.Within(eulaRequired.Task);
 
             this.Authentication.Logout();
             await LocalServer.Within(loggedOut.Task);
