@@ -19,5 +19,13 @@ namespace Telerik.BlackDragon
         {
             return value.StartsWith(prefix, comparisonType) ? value.Substring(prefix.Length) : value;
         }
+
+        /// <summary>
+        /// Removes the suffix once when the value ends with it; for example "org.app-debug" with "-debug" gives "org.app".
+        /// </summary>
+        public static string TrimEnd(this string value, string suffix, StringComparison comparisonType)
+        {
+            return value.EndsWith(suffix, comparisonType) ? value.Substring(0, value.Length - suffix.Length) : value;
+        }
     }
 }

@@ -4,6 +4,7 @@ using Telerik.BlackDragon.Client.Mobile.MadBee;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     internal static class AdbHelperExtensions
     {
         /// <summary>

@@ -7,6 +7,7 @@ using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     /// <summary>
     /// Prepares the on-device live-sync folder, fixes its permissions and tells the app to apply
     /// the synced files.

@@ -10,7 +10,6 @@ using Telerik.BlackDragon.Client.Mobile.MadBee;
 using Telerik.BlackDragon.Client.Mobile.Android.Properties;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
-using Telerik.BlackDragon.Client.TaskFactories;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {

@@ -13,12 +13,12 @@ using Telerik.BlackDragon.Client.Mobile.MadBee;
 using Telerik.BlackDragon.Client.Mobile.Android.Properties;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
-using Telerik.BlackDragon.Client.TaskFactories;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Telerik.BlackDragon.Client.Extensions;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     public partial class AndroidDevice : DeviceBase
     {
         #region Constants

@@ -8,7 +8,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
     using Telerik.BlackDragon.Client.Mobile.MadBee;
     using Telerik.BlackDragon.Client.Multithreading;
     using Telerik.BlackDragon.Client.Services;
-    using Telerik.BlackDragon.Client.TaskFactories;
 
     /// <summary>
     /// Shared policy gives one discovery per container, so one bridge and one count increment per

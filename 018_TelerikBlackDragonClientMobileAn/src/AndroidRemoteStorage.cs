@@ -12,6 +12,7 @@ using NullSyncProgressMonitor = Telerik.BlackDragon.Client.Mobile.MadBee.NullSyn
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     /// <summary>
     /// Mirrors project file changes onto a connected Android device under a fixed remote root
     /// folder. Each operation runs on a background task and resolves paths against RootReference.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Reactive.Linq;
 using Telerik.BlackDragon.Client.Collections;
 using Telerik.BlackDragon.Client.Mobile.MadBee;

@@ -12,6 +12,7 @@ using Telerik.BlackDragon.Common.ServiceLocation;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     using System.Diagnostics;
     using System.Management;
     using DebugOnDevice;

@@ -4,6 +4,7 @@ using System;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     internal class SocketsProvider : ISocketsProvider
     {
         /// <summary>
