@@ -7,7 +7,6 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
   using System.Net;
   using System.Threading;
   using System.Threading.Tasks;
-  using telerik.device.connectivity.RemoteApplication;
   using Connectivity;
   using Project;
   using IO;
@@ -51,7 +50,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
     {
       get
       {
-        return DevicePlatform.WindowsPhone;
+        return DevicePlatform.WP8;
       }
     }
 

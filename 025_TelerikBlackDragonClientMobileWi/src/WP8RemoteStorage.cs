@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Mobile.Core.Remote;
 using Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data;
@@ -27,7 +26,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
         private readonly IRemoteIsolatedStorage remoteIsolatedStorage;
 
         internal WP8RemoteStorage(ILiveSyncContext liveSyncContext, string targetConfiguration, IRemoteIsolatedStorage remoteIsolatedStorage)
-            : base(liveSyncContext, targetConfiguration, DevicePlatform.Windows)
+            : base(liveSyncContext, targetConfiguration, DevicePlatform.WP8)
         {
             this.remoteIsolatedStorage = remoteIsolatedStorage;
         }

@@ -6,7 +6,6 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
     using System.Linq;
 
     using Telerik.BlackDragon.Common;
-    using Telerik.BlackDragon.Client.Mobile.WindowsPhone.Utils;
 
     using Microsoft.VisualStudio.DeviceConnectivity.Interop;
 

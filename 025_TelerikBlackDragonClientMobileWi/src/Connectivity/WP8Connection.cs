@@ -7,7 +7,6 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
     using System.Runtime.InteropServices;
     using ComTypes = System.Runtime.InteropServices.ComTypes;
 
-    using Telerik.BlackDragon.Client.Mobile.WindowsPhone.Utils;
 
     using Microsoft.VisualStudio.DeviceConnectivity.Interop;
 

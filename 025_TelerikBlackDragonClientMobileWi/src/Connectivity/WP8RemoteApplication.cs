@@ -3,7 +3,6 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
     using System;
     using System.Runtime.InteropServices;
 
-    using Telerik.BlackDragon.Client.Mobile.WindowsPhone.Utils;
 
     using Microsoft.VisualStudio.DeviceConnectivity.Interop;
 

@@ -42,7 +42,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.DeviceLog
         /// </returns>
         public async Task<bool> ConnectAsync(EndPoint endPoint)
         {
-            await this.socket.ConnectAsync(endPoint);
+            await SocketExtensions.ConnectAsync(this.socket, endPoint);
             var response = await this.ReceiveAsync();
             // The handshake succeeds only when the first message is exactly this text.
             var isSuccessful = response.Status == WP8SocketStatus.Received && response.Value == ConnectionSuccessfulResponse;
@@ -90,7 +90,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.DeviceLog
             {
             }
 
-            return WP8SocketMessage.FromSocketStatus(isClosed ? WP8SocketStatus.ConnectionClosed : WP8SocketStatus.Failed);
+            return WP8SocketMessage.FromSocketStatus(isClosed ? WP8SocketStatus.ConnectionClosed : WP8SocketStatus.Error);
         }
 
         public void Dispose()

@@ -55,7 +55,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
         {
             // The warning is formatted once at construction; it is exposed for the view alongside
             // the platform state.
-            this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.WindowsPhone.GetDisplayName());
+            this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.WP8.GetDisplayName());
         }
 
         public override void OnImportsSatisfied()
@@ -64,7 +64,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
             // state is created.
             base.OnImportsSatisfied();
 
-            this.PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WindowsPhone);
+            this.PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WP8);
         }
 
         public override void SaveProjectProperties()

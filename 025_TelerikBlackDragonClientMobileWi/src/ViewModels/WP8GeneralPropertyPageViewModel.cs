@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using System.Reactive.Linq;
 using Telerik.BlackDragon.Client.Mobile.WindowsPhone.Extensions;
 using Telerik.BlackDragon.Common.Data.MobileService;
-using Telerik.BlackDragon.Client.Mobile.Core.ProjectConfigurations;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Common.Data;
 using Version = System.Version;
@@ -221,7 +220,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
         {
             if (this.SelectedSdkVersion != null)
             {
-                this.ProjectContext.SetTargetSdkVersion(DevicePlatform.Windows, this.SelectedSdkVersion.Version);
+                this.ProjectContext.SetTargetSdkVersion(DevicePlatform.WP8, this.SelectedSdkVersion.Version);
             }
         }
 
@@ -234,7 +233,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
             var previousSelection = this.SelectedSdkVersion;
             var frameworkVersion = this.ProjectContext.TargetFrameworkVersion;
 
-            var supportedSdkVersions = this.ProjectContext.Project.GetSupportedSdkVersions(DevicePlatform.Windows, frameworkVersion);
+            var supportedSdkVersions = this.ProjectContext.Project.GetSupportedSdkVersions(DevicePlatform.WP8, frameworkVersion);
 
             // The same ObservableCollection is cleared and refilled, so views bound to SdkVersions
             // see the new items.
@@ -246,14 +245,14 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
             if (previousSelection == null)
             {
                 var sdkVerison = this.ProjectMetadata.GetSdkVersion();
-                previousSelection = this.ProjectContext.Project.GetPlatformSdkVersion(DevicePlatform.Windows, sdkVerison);
+                previousSelection = this.ProjectContext.Project.GetPlatformSdkVersion(DevicePlatform.WP8, sdkVerison);
             }
 
             // Example: if the selection needs framework 4.0 but the project targets 3.5, it falls
             // back to the version supported for 3.5.
             if (previousSelection.RequiredFrameworkVersion > frameworkVersion)
             {
-                previousSelection = this.ProjectContext.Project.GetSupportedSdkVersion(DevicePlatform.Windows, frameworkVersion);
+                previousSelection = this.ProjectContext.Project.GetSupportedSdkVersion(DevicePlatform.WP8, frameworkVersion);
             }
 
             // The setter does nothing when the value is unchanged, so a reload that keeps the same

@@ -89,7 +89,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
 
         public WP8PropertyPageViewModel()
         {
-            this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.WindowsPhone.GetDisplayName());
+            this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.WP8.GetDisplayName());
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
             this.GeneralViewModel.ProjectPropertyChanged += OnViewModelProjectPropertyChanged;
             this.SupportedResolutionsViewModel.ProjectPropertyChanged += OnViewModelProjectPropertyChanged;
 
-            this.PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WindowsPhone);
+            this.PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WP8);
         }
 
         public virtual void SaveProjectProperties()

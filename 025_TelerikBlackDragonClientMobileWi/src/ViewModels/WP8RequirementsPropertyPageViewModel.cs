@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Telerik.BlackDragon.Client.Mobile.Core;
-using Telerik.BlackDragon.Client.Mobile.Core.ProjectConfigurations;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Client.Mobile.WindowsPhone.Extensions;
 using Telerik.BlackDragon.Common.Data.MobileService;
@@ -51,7 +50,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
         public WP8RequirementsPropertyPageViewModel()
         {
             // The warning is fixed at construction and always names the Windows platform.
-            this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.Windows.GetDisplayName());
+            this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.WP8.GetDisplayName());
         }
 
         public override void OnImportsSatisfied()
@@ -60,7 +59,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
 
             // The factory is an import, so it is only set once imports are satisfied. The
             // constructor could not call it.
-            this.PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.Windows);
+            this.PlatformStateViewModel = this.PlatformStateViewModelFactory.Create(DevicePlatform.WP8);
         }
 
         public override void SaveProjectProperties()
