@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Core.Files;
-using Telerik.BlackDragon.Client.Core.Projects;
 using Telerik.BlackDragon.Client.Mobile.MadBee;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data.MobileService;

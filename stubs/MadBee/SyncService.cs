@@ -29,18 +29,25 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
         }
     }
 
+    public enum SyncResultCode
+    {
+        Success = 0,
+        ConnectionClosed,
+        TransferFailed,
+    }
+
     /// <summary>
-    /// Code 0 is success; otherwise Message holds the device's reason.
+    /// Unless the code is Success, Message holds the reason.
     /// </summary>
     public class SyncResult
     {
-        public SyncResult(int code, string message)
+        public SyncResult(SyncResultCode code, string message)
         {
             this.Code = code;
             this.Message = message;
         }
 
-        public int Code { get; private set; }
+        public SyncResultCode Code { get; private set; }
 
         public string Message { get; private set; }
     }
@@ -95,12 +102,12 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
                 var answer = AdbHelper.ReadExactly(socket, 8);
                 if (answer == null)
                 {
-                    return new SyncResult(-1, "The device closed the connection.");
+                    return new SyncResult(SyncResultCode.ConnectionClosed, "The device closed the connection.");
                 }
 
                 var result = Encoding.ASCII.GetString(answer, 0, 4) == "OKAY"
-                    ? new SyncResult(0, string.Empty)
-                    : new SyncResult(1, Encoding.UTF8.GetString(AdbHelper.ReadExactly(socket, BitConverter.ToInt32(answer, 4)) ?? new byte[0]));
+                    ? new SyncResult(SyncResultCode.Success, string.Empty)
+                    : new SyncResult(SyncResultCode.TransferFailed, Encoding.UTF8.GetString(AdbHelper.ReadExactly(socket, BitConverter.ToInt32(answer, 4)) ?? new byte[0]));
                 adb.Write(socket, Header("QUIT", 0));
                 return result;
             }

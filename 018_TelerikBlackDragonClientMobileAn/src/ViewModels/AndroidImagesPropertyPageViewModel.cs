@@ -50,7 +50,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels {
         protected override void AddImage(MobilePropertiesImageViewModel image, IFileContents contents) {
             // Fire-and-forget; failures are logged as user-facing instead of propagating to the
             // caller.
-            this.AddImageAsync(image, contents).LogExceptions(this.Logger, Category.UserFacing);
+            this.AddImageAsync(image, contents).LogExceptions(this.Logger, Category.Exception);
         }
 
         private async Task AddImageAsync(MobilePropertiesImageViewModel image, IFileContents contents) {
@@ -112,7 +112,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels {
                 return contents;
             }
             else {
-                return contents.Resize(image.ImageSize);
+                return ImageHelper.Resize(contents, image.ImageSize);
             }
         }
 
@@ -122,10 +122,10 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels {
         /// </summary>
         private IEnumerable<MobilePropertiesImageViewModel> GetDuplicateImages(ImageType imageType) {
             switch (imageType) {
-                case ImageType.IconLauncher:
+                case ImageType.Icon:
                     return this.GetImagesOfType(ImageType.SplashScreen);
                 case ImageType.SplashScreen:
-                    return this.GetImagesOfType(ImageType.IconLauncher);
+                    return this.GetImagesOfType(ImageType.Icon);
                 default:
                     return Enumerable.Empty<MobilePropertiesImageViewModel>();
             }

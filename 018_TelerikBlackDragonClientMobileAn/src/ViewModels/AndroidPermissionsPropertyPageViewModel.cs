@@ -3,7 +3,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.Linq;
-    using Telerik.BlackDragon.Client.Mobile.Core.Project;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 
     [Export]

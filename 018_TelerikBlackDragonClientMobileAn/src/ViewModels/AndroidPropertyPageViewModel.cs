@@ -2,7 +2,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels
 {
     using System;
     using System.ComponentModel.Composition;
-    using Telerik.BlackDragon.Client.Mobile.Core.Project;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
     using Telerik.BlackDragon.Client.UI.ViewModels;
 

@@ -2,7 +2,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels
 {
     using System.ComponentModel.Composition;
     using System.Threading.Tasks;
-    using Telerik.BlackDragon.Client.Mobile.Core.AppHarness;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
     using Telerik.BlackDragon.Client.Security;
