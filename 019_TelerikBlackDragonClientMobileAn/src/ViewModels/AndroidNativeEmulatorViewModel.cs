@@ -20,9 +20,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator.ViewModels
     /// </summary>
     [PartCreationPolicy(CreationPolicy.NonShared)]
     [WizardPlatformViewModelExport(
-        groupName: "NativeEmulatorsWizardAndroidSubItem",
-        platformViewModelName: "AndroidNativeEmulatorSubItem",
-        hintsData: new string[] { "Run your app in the emulator provided in the Android SDK. The Android Emulator lets you test your app on customized virtual mobile device instead of a physical one." },
+        contract: "NativeEmulatorsWizardAndroidSubItem",
+        identifier: "AndroidNativeEmulatorSubItem",
+        hints: new string[] { "Run your app in the emulator provided in the Android SDK. The Android Emulator lets you test your app on customized virtual mobile device instead of a physical one." },
         DevicePlatform = DevicePlatform.Android,
         Before = "VsAndroidNativeEmulatorSubItem",
         Name = "Android SDK",

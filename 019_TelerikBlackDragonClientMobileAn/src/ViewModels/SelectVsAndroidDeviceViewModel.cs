@@ -165,6 +165,15 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator.ViewModels
             this.LoadItems(visualStudioAndroidDevices);
         }
 
+        /// <summary>
+        /// Opens the emulator manager; its output is not used, and once the user closes it the
+        /// device list is read again, since images may have been added or removed there.
+        /// </summary>
+        void LaunchEmulatorManager()
+        {
+            this.vsAndroidEmulatorService.RunEmulatorManager().Subscribe(HandleOutput, this.OnSelectedChanged);
+        }
+
         static void HandleOutput(string output)
         {
         }

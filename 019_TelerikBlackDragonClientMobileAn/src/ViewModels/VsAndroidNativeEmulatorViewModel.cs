@@ -18,9 +18,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator.ViewModels
     /// </summary>
     [ProjectType(new string[] { "070bcb52-5a75-4f8c-a973-144af0eafcc9", "f0a65104-d4f4-4012-b799-f612d75820f6" })]
     [WizardPlatformViewModelExport(
-        groupName: "NativeEmulatorsWizardAndroidSubItem",
-        platformViewModelName: "VsAndroidNativeEmulatorSubItem",
-        hintsData: new string[] { "Run your app in the emulator provided from Visual Studio. The Visual Studio Android Emulator lets you test your app on virtual mobile device instead of a physical one." },
+        contract: "NativeEmulatorsWizardAndroidSubItem",
+        identifier: "VsAndroidNativeEmulatorSubItem",
+        hints: new string[] { "Run your app in the emulator provided from Visual Studio. The Visual Studio Android Emulator lets you test your app on virtual mobile device instead of a physical one." },
         DevicePlatform = DevicePlatform.Android,
         Name = "Visual Studio",
         HintsTitle = "Run your Application on the Visual Studio Android Emulator",
