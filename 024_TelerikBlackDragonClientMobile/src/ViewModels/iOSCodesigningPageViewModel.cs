@@ -6,7 +6,6 @@ using Telerik.BlackDragon.Client.Extensions;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
 using Telerik.BlackDragon.Client.Mobile.Extensions;
 using Telerik.BlackDragon.Client.Mobile.iOS;
-using Telerik.BlackDragon.Client.Settings;
 using Telerik.BlackDragon.Client.UI;
 using Telerik.BlackDragon.Client.UI.Commands;
 using Telerik.BlackDragon.Client.UI.ViewModels;

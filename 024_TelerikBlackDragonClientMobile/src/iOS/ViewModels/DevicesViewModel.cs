@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Telerik.BlackDragon.Client.UI.ViewModels;
-using Telerik.BlackDragon.IPhone;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
 {

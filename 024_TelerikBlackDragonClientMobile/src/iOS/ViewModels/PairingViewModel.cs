@@ -9,7 +9,6 @@ using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Commands;
 using Telerik.BlackDragon.Client.UI.Settings;
-using Telerik.BlackDragon.Common.Settings.Values;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
 {

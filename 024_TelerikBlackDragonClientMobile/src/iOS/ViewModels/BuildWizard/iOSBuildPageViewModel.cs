@@ -27,7 +27,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.BuildWizard
 		{
 			get
 			{
-				return DevicePlatform.Ios;
+				return DevicePlatform.iOS;
 			}
 		}
 

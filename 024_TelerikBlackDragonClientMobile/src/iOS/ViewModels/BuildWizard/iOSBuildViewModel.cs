@@ -14,7 +14,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.BuildWizard
 	[PartCreationPolicy(CreationPolicy.NonShared)]
 	[WizardPlatformViewModelExport("BuildWizardPageItem", "BuildWizardiOSItem",
 	new[] { "Build your project for testing on devices." },
-	DevicePlatform = DevicePlatform.Ios,
+	DevicePlatform = DevicePlatform.iOS,
 	Name = "iOS",
 	Description = "Build your project for testing on iOS devices.",
 	ImageName = "ios-icon")]
@@ -44,7 +44,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.BuildWizard
 		{
 			// The state view model is created once, for iOS, and reused for the life of this
 			// instance.
-			this.platformStateViewModel = platformStateViewModelFactory.Create(DevicePlatform.Ios);
+			this.platformStateViewModel = platformStateViewModelFactory.Create(DevicePlatform.iOS);
 		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Security.Cryptography.X509Certificates;
 using System.ComponentModel.Composition;
 using System.Linq;
-using Telerik.BlackDragon.Client.Settings;
 using Telerik.BlackDragon.Common.Extensions;
 using System.Text.RegularExpressions;
 using Telerik.BlackDragon.Common.Data.MobileService;

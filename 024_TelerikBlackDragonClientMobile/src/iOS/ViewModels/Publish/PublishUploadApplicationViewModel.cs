@@ -8,7 +8,6 @@ using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
 using Telerik.BlackDragon.Client.Mobile.iOS.Properties;
 using Telerik.BlackDragon.Client.Mobile.iOS.Services;
-using Telerik.BlackDragon.Client.Mobile.Mobile;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Commands;
