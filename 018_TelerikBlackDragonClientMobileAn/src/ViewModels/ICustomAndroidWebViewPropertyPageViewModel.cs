@@ -1,8 +1,8 @@
 namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels
 {
     /// <summary>
-    /// The part of the Android properties page that picks the web view the app runs in; the Android general page
-    /// saves it and passes on its changes.
+    /// The optional page that picks the web view an Android app uses; a framework module exports
+    /// it, and the general page shows and saves it with its own properties.
     /// </summary>
     public interface ICustomAndroidWebViewPropertyPageViewModel : IMobilePropertyPageViewModel
     {
