@@ -23,6 +23,14 @@ namespace Telerik.BlackDragon
         }
 
         /// <summary>
+        /// Removes the suffix once when the value ends with it; for example "org.app-debug" with "-debug" gives "org.app".
+        /// </summary>
+        public static string TrimEnd(this string value, string suffix, StringComparison comparisonType)
+        {
+            return value.EndsWith(suffix, comparisonType) ? value.Substring(0, value.Length - suffix.Length) : value;
+        }
+
+        /// <summary>
         /// Gets a readable stream over the UTF-8 bytes of the value.
         /// </summary>
         public static Stream AsStream(this string value)
