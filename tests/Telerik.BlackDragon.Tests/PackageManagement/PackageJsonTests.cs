@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.Logging;
+using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
+using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Common.Data.DependencyVariables;
+using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Tests.Fakes;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.PackageManagement
+{
+    /// <summary>
+    /// The package.json of a project as the package service composes it: read through the project, edited and
+    /// compared with the last read to tell what changed.
+    /// </summary>
+    public class PackageJsonTests
+    {
+        private string packageJson;
+
+        private readonly IWelmelinProject project;
+
+        private readonly CompositionContainer container = new CompositionContainer(new TypeCatalog(typeof(PackageJsonService), typeof(PackageJsonModelFactory)));
+
+        public PackageJsonTests()
+        {
+            var folder = FileSystemReference.CreateDirectory("/projects/shop");
+            this.project = Answers<IWelmelinProject>.With(call =>
+            {
+                switch (call.MethodName)
+                {
+                    case "get_FileSystemReference":
+                        return folder;
+                    case "ReadFileAsync":
+                        return Task.FromResult<IFileContents>(new MemoryFileContents(this.packageJson));
+                    case "WriteFileAsync":
+                        this.packageJson = ((IFileContents)call.GetArg(1)).AsString();
+                        return Task.FromResult(0);
+                    default:
+                        return null;
+                }
+            });
+            this.container.ComposeExportedValue<ICompositionService>(this.container);
+            this.container.ComposeExportedValue(Answers<ILogger>.Nothing());
+            this.container.ComposeExportedValue(Answers<IFileSystemService>.With(call => call.MethodName == "Exists" ? (object)(this.packageJson != null) : null));
+        }
+
+        [Fact]
+        public async Task EachReadTellsWhichDependenciesChanged()
+        {
+            var lifecycle = this.container.GetExportedValue<IPackageJsonLifecycleService>();
+            var flags = new List<PackageJsonFlags>();
+            this.container.GetExportedValue<IPackageJsonService>().DependenciesChanged += (sender, e) => flags.Add(e.Flags);
+
+            this.packageJson = "{ \"dependencies\": { \"tns-core-modules\": \"2.0.0\", \"lodash\": \"4.0.0\" } }";
+            await lifecycle.CreatePackageJsonModelAsync(this.project);
+            this.packageJson = "{ \"dependencies\": { \"tns-core-modules\": \"2.1.0\", \"lodash\": \"4.0.0\" }, \"devDependencies\": { \"typescript\": \"2.0.0\" } }";
+            await lifecycle.UpdatePackageJsonModelAsync(this.project);
+            await lifecycle.UpdatePackageJsonModelAsync(this.project);
+            this.packageJson = "{ \"dependencies\": { \"tns-core-modules\": \"2.1.0\" }, \"devDependencies\": { \"typescript\": \"2.0.0\" } }";
+            await lifecycle.UpdatePackageJsonModelAsync(this.project);
+
+            var all = PackageJsonFlags.DependenciesAdded | PackageJsonFlags.DependenciesRemoved | PackageJsonFlags.DependenciesVersionChanged;
+            Assert.Equal(new[] { all, PackageJsonFlags.DependenciesVersionChanged | PackageJsonFlags.DependenciesAdded, PackageJsonFlags.DependenciesRemoved }, flags.ToArray());
+        }
+
+        [Fact]
+        public async Task ABrokenFileIsInvalidAndAFixedOneCountsAsAllChanged()
+        {
+            var lifecycle = this.container.GetExportedValue<IPackageJsonLifecycleService>();
+            var flags = new List<PackageJsonFlags>();
+            this.container.GetExportedValue<IPackageJsonService>().DependenciesChanged += (sender, e) => flags.Add(e.Flags);
+
+            var all = PackageJsonFlags.DependenciesAdded | PackageJsonFlags.DependenciesRemoved | PackageJsonFlags.DependenciesVersionChanged;
+            this.packageJson = "{ \"dependencies\": { \"lodash\": \"4.0.0\" } }";
+            await lifecycle.CreatePackageJsonModelAsync(this.project);
+            this.packageJson = "{ \"dependencies\": ";
+            var broken = await lifecycle.UpdatePackageJsonModelAsync(this.project);
+            this.packageJson = "{ \"dependencies\": { \"lodash\": \"4.0.0\" } }";
+            await lifecycle.UpdatePackageJsonModelAsync(this.project);
+
+            Assert.False(broken.IsValid);
+            Assert.StartsWith("Error parsing /projects/shop/package.json", broken.ErrorMessage.Replace('\\', '/'));
+            Assert.Equal(new[] { all, PackageJsonFlags.Invalid, all }, flags.ToArray());
+        }
+
+        [Fact]
+        public async Task AnAddedPluginKeepsItsSetVariablesAndTakesTheDefaultsOfTheOthers()
+        {
+            this.packageJson = "{ \"dependencies\": { }, \"nativescript\": { \"nativescript-push-variables\": { \"API_KEY\": \"\", \"SENDER\": \"mine\", \"OLD\": \"x\" } } }";
+            var model = await this.container.GetExportedValue<IPackageJsonService>().GetPackageJsonModelAsync(this.project);
+
+            var defaults = new DependencyVariables(new Dictionary<string, string> { { "API_KEY", "abc" }, { "SENDER", "default" }, { "CHANNEL", "" } });
+            await model.AddDependency("nativescript-push", "1.0.0", defaults).SaveAsync();
+
+            var saved = JObject.Parse(this.packageJson);
+            Assert.Equal("1.0.0", (string)saved["dependencies"]["nativescript-push"]);
+            Assert.True(JToken.DeepEquals(
+                JObject.Parse("{ \"API_KEY\": \"abc\", \"SENDER\": \"mine\", \"CHANNEL\": \"\" }"),
+                saved["nativescript"]["nativescript-push-variables"]));
+        }
+    }
+}
