@@ -1,0 +1,106 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.Modules.VersionControl.Services;
+using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Client.UI.Services;
+using Telerik.BlackDragon.Common.Data;
+using Telerik.BlackDragon.Tests.Fakes;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.VersionControl
+{
+    /// <summary>
+    /// Cloning a cloud app's repository into a local folder, as the clone dialog asks the local version control
+    /// service to, over the git program.
+    /// </summary>
+    public class LocalCloneTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "lc-" + Guid.NewGuid().ToString("N"));
+        private readonly CompositionContainer container;
+        private bool signedIn = true;
+
+        public LocalCloneTests()
+        {
+            // Windows always sets these; the provider reads them once per process.
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HOMEDRIVE")))
+            {
+                Environment.SetEnvironmentVariable("HOMEDRIVE", string.Empty + Path.DirectorySeparatorChar);
+            }
+
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HOMEPATH")))
+            {
+                Environment.SetEnvironmentVariable("HOMEPATH", Path.GetTempPath());
+            }
+
+            Directory.CreateDirectory(this.root);
+            var module = typeof(ILocalVersionControlService).Assembly;
+            this.container = new CompositionContainer(new TypeCatalog(
+                module.GetType("Telerik.BlackDragon.Client.Modules.VersionControl.Services.LocalVersionControlService", true),
+                module.GetType("Telerik.BlackDragon.Client.Modules.VersionControl.Services.VersionControlProviderFactory", true),
+                typeof(ClientCallback)));
+            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? (object)true : call.MethodName == "get_UserName" ? "Tester" : "tester@example.test");
+            this.container.ComposeExportedValue(Answers<IAuthenticationService>.With(call => this.signedIn ? user : null));
+            this.container.ComposeExportedValue(Answers<ICredentialStoreService>.Nothing());
+            this.container.ComposeExportedValue(Answers<IMessageDisplayService>.Nothing());
+            this.container.ComposeExportedValue(Answers<IProgressDialogService>.Nothing());
+            var task = Answers<IInteractiveTaskDescriptor>.With(call => call.MethodName == "BeginSubtask" ? Answers<IInteractiveTaskDescriptor>.Nothing() : null);
+            this.container.ComposeExportedValue(Answers<IProgressMonitor>.With(call => task));
+        }
+
+        public void Dispose()
+        {
+            this.container.Dispose();
+            foreach (var file in Directory.GetFiles(this.root, "*", SearchOption.AllDirectories))
+            {
+                File.SetAttributes(file, FileAttributes.Normal);
+            }
+
+            Directory.Delete(this.root, true);
+        }
+
+        private static void Git(string folder, string arguments)
+        {
+            var info = new ProcessStartInfo("git", arguments) { WorkingDirectory = folder, UseShellExecute = false };
+            info.EnvironmentVariables["GIT_AUTHOR_NAME"] = info.EnvironmentVariables["GIT_COMMITTER_NAME"] = "Source";
+            info.EnvironmentVariables["GIT_AUTHOR_EMAIL"] = info.EnvironmentVariables["GIT_COMMITTER_EMAIL"] = "source@example.test";
+            using (var process = Process.Start(info))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+
+        [Fact]
+        public async Task TheAppsRepositoryIsClonedIntoTheProjectFolderAndItsRemoteRead()
+        {
+            var remote = Path.Combine(this.root, "remote");
+            Directory.CreateDirectory(remote);
+            Git(remote, "init -q");
+            File.WriteAllText(Path.Combine(remote, "index.html"), "<html></html>");
+            Git(remote, "add index.html");
+            Git(remote, "commit -q -m first");
+            var local = Path.Combine(this.root, "Shop");
+            Directory.CreateDirectory(local);
+            var service = this.container.GetExportedValue<ILocalVersionControlService>();
+
+            await service.CloneAsync(local, remote);
+
+            Assert.Equal("<html></html>", File.ReadAllText(Path.Combine(local, "index.html")));
+            Assert.Equal(remote, await service.GetRemoteAsync(local));
+        }
+
+        [Fact]
+        public async Task SignedOutThereIsNoProviderToCloneWith()
+        {
+            this.signedIn = false;
+            var service = this.container.GetExportedValue<ILocalVersionControlService>();
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => service.CloneAsync(Path.Combine(this.root, "Shop"), Path.Combine(this.root, "remote")));
+        }
+    }
+}
