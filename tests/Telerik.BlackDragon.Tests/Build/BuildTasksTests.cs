@@ -3,11 +3,24 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Build.Framework;
+using TaskItem = Microsoft.Build.Utilities.TaskItem;
 using Telerik.BlackDragon.Client.Build;
+using Telerik.BlackDragon.Client.Build.Services;
+using ILogger = Telerik.BlackDragon.Client.Logging.ILogger;
+using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Client.Services.Implementation;
+using Telerik.BlackDragon.Common.Data;
+using Telerik.BlackDragon.Common.Helpers;
+using Telerik.BlackDragon.Common.IO;
 using Telerik.BlackDragon.Common.Projects;
 using Telerik.BlackDragon.Common.ServiceLocation;
+using Telerik.BlackDragon.Tests.Fakes;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Build
@@ -70,6 +83,50 @@ namespace Telerik.BlackDragon.Tests.Build
 
             Assert.False(task.Execute());
             Assert.Equal(new[] { "Initialize failed. ServiceLocator should be initialized" }, engine.Warnings);
+        }
+
+        [Fact]
+        public void PrepareBuildPacksTheProjectFilesThatAbIgnoreLeavesIn()
+        {
+            File.WriteAllText(Path.Combine(this.projectDirectory, ".abignore"), "*.log\n");
+            File.WriteAllText(Path.Combine(this.projectDirectory, ".release.abignore"), "debug.js\n");
+            foreach (var name in new[] { "index.html", "app.js", "debug.js", "build.log" })
+            {
+                File.WriteAllText(Path.Combine(this.projectDirectory, name), name);
+            }
+
+            var container = new CompositionContainer(new TypeCatalog(Type.GetType("Telerik.BlackDragon.Client.SelnoRex.Core.BuildPackageFilesFilterFactory, Telerik.BlackDragon.Client.SelnoRex.Core", true), typeof(FileSystemHelper), typeof(PatchUploadService)));
+            container.ComposeExportedValue<ICompositionService>(container);
+            container.ComposeExportedValue(Answers<IFileContentsProvider>.With(call => Task.FromResult<IFileContents>(new LocalFileContents(((FileSystemReference)call.GetArg(0)).Path))));
+            container.ComposeExportedValue(Answers<ILogger>.Nothing());
+            container.ComposeExportedValue(Answers<Telerik.BlackDragon.Client.ServerClient.IHttpServiceContext>.Nothing());
+            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? (object)true : "Tester");
+            // The tasks import the signed-in service by its class (exported as itself too), not by its interface.
+            var authentication = Answers<IAuthenticationService>.With(call => user);
+            var contract = AttributedModelServices.GetContractName(typeof(AuthenticationService));
+            var batch = new CompositionBatch();
+            batch.AddExport(new Export(new ExportDefinition(contract, new Dictionary<string, object> { { CompositionConstants.ExportTypeIdentityMetadataName, contract } }), () => authentication));
+            container.Compose(batch);
+            ServiceLocator.Current = new CompositionServiceLocator(container);
+
+            var task = new PrepareBuild
+            {
+                BuildEngine = new RecordingBuildEngine(),
+                InputFiles = new[] { "index.html", "app.js", "debug.js", "build.log" }.Select(name => (ITaskItem)new TaskItem(name)).ToArray(),
+                ProjectDir = this.projectDirectory,
+                ProjectName = "Shop",
+                OutputPath = "bin",
+                CompressionType = "DeflateLevel5",
+                ProjectConfiguration = "Release",
+                ProjectGuid = "5c1e"
+            };
+
+            Assert.True(task.Execute());
+            Assert.Equal(Path.Combine(this.projectDirectory, "bin", "Shop.zip"), task.OutputFile);
+            using (var package = ZipFile.OpenRead(task.OutputFile))
+            {
+                Assert.Equal(new[] { "app.js", "index.html" }, package.Entries.Select(entry => entry.FullName).OrderBy(name => name).ToArray());
+            }
         }
 
         private class RecordingBuildEngine : IBuildEngine
