@@ -14,6 +14,7 @@ using Telerik.BlackDragon.Common.Settings;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS
 {
+    using IDevice = iMobileDeviceSharp.Discovery.IDevice;
     /// <summary>
     /// A single shared instance caches the pairing settings across calls.
     /// </summary>

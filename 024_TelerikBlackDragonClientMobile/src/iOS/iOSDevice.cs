@@ -25,6 +25,7 @@ using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS
 {
+    using IDevice = iMobileDeviceSharp.Discovery.IDevice;
     internal class iOSDevice : DeviceBase, IWebInspectorCapable, IServiceConnectionFactory
     {
         internal const string BundleIdentifier = "CFBundleIdentifier";
@@ -35,7 +36,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
         private const int MillisecondsTimeout = 15000;
         private static readonly IDictionary<ProjectFramework, string> ionApplicationIdentifiers = new Dictionary<ProjectFramework, string>()
         {
-            { ProjectFramework.CordovaIon, CordovaIonIdentifier },
+            { ProjectFramework.Cordova, CordovaIonIdentifier },
             { ProjectFramework.NativeScript, "com.telerik.NativeScript" }
         };
         private static readonly Version appSandboxAccessRestrictedVersion = new Version(8, 3);

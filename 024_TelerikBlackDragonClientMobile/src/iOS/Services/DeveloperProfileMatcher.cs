@@ -57,12 +57,12 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Services
 
         public IEnumerable<DeveloperProfile> Match(string appIdentifier)
         {
-            return this.Match(appIdentifier, this.MobileProvisionStoreService.Provisions, this.CryptographicIdentityStoreService.Identities);
+            return Match(appIdentifier, this.MobileProvisionStoreService.Provisions, this.CryptographicIdentityStoreService.Identities);
         }
 
         private IEnumerable<DeveloperProfile> Match(string appIdentifier, Func<Provision, bool> provisionsfilter)
         {
-            return this.Match(appIdentifier, this.MobileProvisionStoreService.Provisions.Where(provisionsfilter), this.CryptographicIdentityStoreService.Identities);
+            return Match(appIdentifier, this.MobileProvisionStoreService.Provisions.Where(provisionsfilter), this.CryptographicIdentityStoreService.Identities);
         }
 
         private static IEnumerable<DeveloperProfile> Match(string appIdentifier, IEnumerable<Provision> provisionCandidates, IEnumerable<ICryptographicIdentity> identityCandidates)

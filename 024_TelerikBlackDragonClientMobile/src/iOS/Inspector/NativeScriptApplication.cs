@@ -1,0 +1,45 @@
+namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
+{
+    using System.Collections.ObjectModel;
+    using iMobileDeviceSharp.NotificationProxy;
+    using Telerik.BlackDragon.Client.Mobile.WebInspector;
+    using Telerik.BlackDragon.Common.Collections;
+
+    /// <summary>
+    /// A NativeScript app found through device notifications. It has no list of pages: its one
+    /// view is the app's script runtime, reached through the same notifications.
+    /// </summary>
+    internal class NativeScriptApplication : IInspectableApplication
+    {
+        private const string DisplayNameFormat = "{0} (NativeScript)";
+
+        private readonly NativeScriptWebView view;
+
+        public NativeScriptApplication(string applicationIdentifier, NotificationProxyClient notificationClient, iOSDevice device)
+        {
+            this.ApplicationIdentifier = applicationIdentifier;
+            this.DisplayName = string.Format(DisplayNameFormat, applicationIdentifier);
+            this.view = new NativeScriptWebView(applicationIdentifier, notificationClient, device);
+            this.Views = new ObservableCollection<IRemoteDebuggable> { this.view }.ToObservableEnumerable();
+        }
+
+        /// <summary>
+        /// The bundle identifier, so one app is listed once.
+        /// </summary>
+        public string Identifier
+        {
+            get { return this.ApplicationIdentifier; }
+        }
+
+        public string ApplicationIdentifier { get; private set; }
+
+        public string DisplayName { get; private set; }
+
+        public IObservableEnumerable<IRemoteDebuggable> Views { get; private set; }
+
+        public void Dispose()
+        {
+            this.view.Dispose();
+        }
+    }
+}
