@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using iMobileDeviceSharp.Transport;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS

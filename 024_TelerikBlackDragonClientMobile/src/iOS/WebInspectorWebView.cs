@@ -1,6 +1,7 @@
 using iMobileDeviceSharp.WebInspectorRemote;
 using System;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common.Data.MobileService;
@@ -38,7 +39,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
         {
             get
             {
-                return this.view.Location;
+                return new Uri(this.view.Location);
             }
         }
 
@@ -94,7 +95,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
         {
             get
             {
-                return ProjectFramework.Default;
+                return ProjectFramework.Cordova;
             }
         }
 
