@@ -1,5 +1,6 @@
 namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
 {
+    using System;
     using System.Collections.ObjectModel;
     using iMobileDeviceSharp.NotificationProxy;
     using Telerik.BlackDragon.Client.Mobile.WebInspector;
@@ -21,6 +22,15 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
             this.DisplayName = string.Format(DisplayNameFormat, applicationIdentifier);
             this.view = new NativeScriptWebView(applicationIdentifier, notificationClient, device);
             this.Views = new ObservableCollection<IRemoteDebuggable> { this.view }.ToObservableEnumerable();
+        }
+
+        /// <summary>
+        /// Raised when the runtime's connection fails, so the inspector drops the app.
+        /// </summary>
+        public event EventHandler Faulted
+        {
+            add { this.view.Faulted += value; }
+            remove { this.view.Faulted -= value; }
         }
 
         /// <summary>
