@@ -24,4 +24,28 @@ public static class TaskExtensions
     {
         return task.ConfigureAwait(false);
     }
+
+    /// <summary>
+    /// When the task ends, the completion source ends the same way: with its result, its exceptions, or cancelled.
+    /// </summary>
+    public static void CopyResultToCompletionSource<T>(this Task<T> task, TaskCompletionSource<T> completionSource)
+    {
+        task.ContinueWith(
+            finished =>
+            {
+                if (finished.IsFaulted)
+                {
+                    completionSource.TrySetException(finished.Exception.InnerExceptions);
+                }
+                else if (finished.IsCanceled)
+                {
+                    completionSource.TrySetCanceled();
+                }
+                else
+                {
+                    completionSource.TrySetResult(finished.Result);
+                }
+            },
+            TaskContinuationOptions.ExecuteSynchronously);
+    }
 }

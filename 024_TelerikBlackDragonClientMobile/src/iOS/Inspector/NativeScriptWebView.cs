@@ -106,7 +106,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
         { 
             get 
             { 
-                return ProjectFramework.NativeScriptWithAngular2; 
+                return ProjectFramework.NativeScript; 
             }
         }
         
