@@ -17,7 +17,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS {
         private static readonly IDictionary<string, BackgroundMode> map = EnumValueViewModel.FromType<BackgroundMode>().Where(backgroundMode => backgroundMode.Value != BackgroundMode.None).ToDictionary(o => o.ShortName, o => o.Value);
 
         public static BackgroundMode GetBackgroundModes(this IProjectMetadata projectMetadata) {
-            var value = projectMetadata.GetProperty<string>(BackgroundModeProperty, null);
+            var value = projectMetadata.GetProperty(BackgroundModeProperty, null);
 
             if (!string.IsNullOrEmpty(value)) {
                 // Stored as short names joined by ';', e.g. "a;b" yields a | b; empty pieces such

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.iOS.Services;
 using Telerik.BlackDragon.Client.Services;
