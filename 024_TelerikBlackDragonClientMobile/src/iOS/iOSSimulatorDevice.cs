@@ -18,7 +18,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS {
         }
 
         public override Common.Data.MobileService.DevicePlatform Platform {
-            get { return Common.Data.MobileService.DevicePlatform.iOSSimulator; }
+            get { return Common.Data.MobileService.DevicePlatform.iOS; }
         }
 
         public override string DisplayName {
