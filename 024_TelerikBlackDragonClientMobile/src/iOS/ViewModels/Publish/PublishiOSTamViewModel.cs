@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
 using Telerik.BlackDragon.Client.Mobile.Publish.ViewModels;
 using Telerik.BlackDragon.Client.UI.Wizard;
