@@ -7,8 +7,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Mobile.iOS.ViewModels;
-using Telerik.BlackDragon.Client.Mobile.Core.UI.PropertyTemplates.Imports;
-using Telerik.BlackDragon.Client.Mobile.iOS.UI.PropertyTemplates;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Commands;
 using Telerik.BlackDragon.Client.UI.ViewModels;
