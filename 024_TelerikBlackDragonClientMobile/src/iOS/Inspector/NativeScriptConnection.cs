@@ -1,27 +1,24 @@
 namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
 {
     using System;
-    using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
     using iMobileDeviceSharp.Transport;
     using Telerik.BlackDragon.Client.Mobile.WebInspector;
 
     /// <summary>
-    /// The debugger connection to a NativeScript app's runtime on the device. Each message is its
-    /// length in bytes (four bytes, most significant first) followed by the UTF-16 text.
+    /// The debugger connection to a NativeScript app's runtime on the device, over 023's
+    /// <see cref="RemoteDebuggingConnection"/> (length-prefixed UTF-16 messages).
     /// </summary>
     internal class NativeScriptConnection : IConnection
     {
-        private static readonly Encoding encoding = Encoding.Unicode;
-
-        private readonly IStreamConnection stream;
+        private readonly RemoteDebuggingConnection connection;
         private int disposed;
 
         public NativeScriptConnection(IStreamConnection stream)
         {
-            this.stream = stream;
-            this.stream.Closed += this.OnStreamClosed;
+            this.connection = new RemoteDebuggingConnection(stream);
+            this.connection.Closed += this.OnConnectionClosed;
             // The receive loop is not awaited; a failure in it is reported through Faulted.
             Task.Run(this.ReceiveAsync);
         }
@@ -34,11 +31,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
 
         public Task SendAsync(string message)
         {
-            var text = encoding.GetBytes(message);
-            var packet = new byte[4 + text.Length];
-            WriteLength(packet, text.Length);
-            text.CopyTo(packet, 4);
-            return this.stream.SendAsync(packet, 0, packet.Length);
+            return this.connection.SendAsync(message);
         }
 
         /// <summary>
@@ -48,35 +41,25 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
         {
             if (Interlocked.Exchange(ref this.disposed, 1) == 0)
             {
-                this.stream.Closed -= this.OnStreamClosed;
-                this.stream.Dispose();
+                this.connection.Closed -= this.OnConnectionClosed;
+                this.connection.Dispose();
                 this.Closed?.Invoke(this, EventArgs.Empty);
             }
-        }
-
-        private static void WriteLength(byte[] packet, int length)
-        {
-            packet[0] = (byte)(length >> 24);
-            packet[1] = (byte)(length >> 16);
-            packet[2] = (byte)(length >> 8);
-            packet[3] = (byte)length;
         }
 
         private async Task ReceiveAsync()
         {
             try
             {
-                var header = new byte[4];
-                while (this.disposed == 0 && await this.stream.ReceiveAsync(header, header.Length) == header.Length)
+                while (this.disposed == 0 && this.connection.IsConnected)
                 {
-                    int length = (header[0] << 24) | (header[1] << 16) | (header[2] << 8) | header[3];
-                    var text = new byte[length];
-                    if (await this.stream.ReceiveAsync(text, length) < length)
+                    var message = await this.connection.ReceiveAsync();
+                    if (!this.connection.IsConnected)
                     {
                         break;
                     }
 
-                    this.MessageReceived?.Invoke(this, new EventArgs<string>(encoding.GetString(text)));
+                    this.MessageReceived?.Invoke(this, new EventArgs<string>(message));
                 }
             }
             catch (ObjectDisposedException)
@@ -91,7 +74,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Inspector
             this.Dispose();
         }
 
-        private void OnStreamClosed(object sender, EventArgs e)
+        private void OnConnectionClosed(object sender, EventArgs e)
         {
             this.Dispose();
         }
