@@ -12,7 +12,7 @@ namespace Telerik.BlackDragon.Client.Mobile.LivePatch
     [MenuCommand(326, RequiresAuthentication = true, RequiresActiveSubscription = true,
         Identifier = "ShowLivePatchDialog",
         TrackCategory = "LivePatch", TrackUsage = true,
-        VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleDisabled)]
+        VisibilityBehavior = InteractionItemVisibilityBehavior.Visible)]
     [ProjectType(new[] { "070bcb52-5a75-4f8c-a973-144af0eafcc9", "f0a65104-d4f4-4012-b799-f612d75820f6" })]
     [TenantFeature(ServiceType = "appbuilder", UserQuota = "AppManagerLiveSync")]
     public class LivePatchMenuCommand : PublishingCommandBase

@@ -19,7 +19,7 @@ namespace Telerik.BlackDragon.Client.Mobile.PackageManager
         RequiresActiveSubscription = true,
         Identifier = AnalyticsIdentifier,
         TrackUsage = true,
-        VisibilityBehavior = InteractionItemVisibilityBehavior.List,
+        VisibilityBehavior = InteractionItemVisibilityBehavior.Visible,
         TrackCategory = "PackageManagement")]
     public class ShowManagePackagesMenuCommandOnProject : ShowManagePackagesMenuCommandBase
     {

@@ -39,7 +39,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands
         }
     }
 
-    [MenuCommand(294, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.Enabled)]
+    [MenuCommand(294, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.Visible)]
     public class BuildMenuCommandOnProject : BuildMenuCommandBase
     { }
 }

@@ -12,7 +12,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands {
     /// HideWhenDisabled means the item disappears entirely when a build runs, or when the project
     /// is linked with the cloud.
     /// </summary>
-    [Telerik.BlackDragon.Client.Commands.MenuCommand(341, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideWhenDisabled)]
+    [Telerik.BlackDragon.Client.Commands.MenuCommand(341, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     public class RemoveProjectDataMenuCommand : LinkWithCloudCommandBase {
         [Import]
         public IHttpServiceContext HttpServiceContext { get; set; }

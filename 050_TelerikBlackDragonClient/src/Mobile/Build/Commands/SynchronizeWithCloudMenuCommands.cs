@@ -28,7 +28,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands
         }
     }
 
-    [Telerik.BlackDragon.Client.Commands.MenuCommand(339, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideWhenDisabled)]
+    [Telerik.BlackDragon.Client.Commands.MenuCommand(339, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     public class SynchronizeMenuCommand : SynchronizeMenuCommandBase
     {
         protected override string GetCaptionForProject(WelmelinProjectNode project)
@@ -37,6 +37,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands
         }
     }
 
-    [Telerik.BlackDragon.Client.Commands.MenuCommand(340, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideWhenDisabled)]
+    [Telerik.BlackDragon.Client.Commands.MenuCommand(340, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     public class SynchronizeMenuCommandOnProject : SynchronizeMenuCommandBase { }
 }
