@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using System.IO;
-using Telerik.BlackDragon.Client.Settings;
 
 namespace Telerik.BlackDragon.Client.Mobile
 {

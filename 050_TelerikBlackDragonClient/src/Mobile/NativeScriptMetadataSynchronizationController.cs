@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Telerik.BlackDragon.Client.Mobile.NodeEnvironment;
 using Telerik.BlackDragon.Common.Data;
-using Telerik.BlackDragon.Common.Logging;
 using Telerik.BlackDragon.Common.Settings;
-using Telerik.BlackDragon.Common.Utils;
 using System.Text.RegularExpressions;
 
 namespace Telerik.BlackDragon.Client.Mobile

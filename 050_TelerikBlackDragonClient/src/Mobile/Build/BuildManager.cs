@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.WelmelinProject;
-using Telerik.BlackDragon.Client.Mobile.Core.Build;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI;
 using Telerik.BlackDragon.Common.Data;

@@ -10,7 +10,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Commands
     using Client.Project;
     using Client.Services;
     using Common.IO;
-    using WelmelinProject.PackageManager;
     using PackageManager;
     using Properties;
     using SharpCompress.Archives;

@@ -10,7 +10,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers {
     using Microsoft.VisualStudioTools.Project;
     using Common.IO;
     using Telerik.BlackDragon.Client.CloudProjects;
-    using Telerik.BlackDragon.Common.SyncLayer;
 
     /// <summary>
     /// Collects item add, delete and change events per file and flushes them in batches once edits

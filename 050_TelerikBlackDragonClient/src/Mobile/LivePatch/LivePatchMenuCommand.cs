@@ -1,4 +1,3 @@
-using Telerik.BlackDragon.Client.Analytics.Services;
 using Telerik.BlackDragon.Client.Commands;
 using Telerik.BlackDragon.Client.CommandModel;
 using Telerik.BlackDragon.Client.ComponentModel;

@@ -1,4 +1,3 @@
-using Telerik.BlackDragon.Client.Mobile.UI.ViewModels;
 using Telerik.BlackDragon.Client.Mobile.ViewModels;
 using Telerik.BlackDragon.Client.UI.Wizard;
 using Telerik.BlackDragon.Client.Commands;

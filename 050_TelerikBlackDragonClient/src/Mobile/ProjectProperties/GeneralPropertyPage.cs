@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Services;
 using Telerik.BlackDragon.Client.Mobile.ProjectProperties.Views;
 using Telerik.BlackDragon.Client.ComponentModel;
+using Telerik.BlackDragon.Common.ServiceLocation;
 
 namespace Telerik.BlackDragon.Client.Mobile.ProjectProperties
 {
@@ -17,6 +18,11 @@ namespace Telerik.BlackDragon.Client.Mobile.ProjectProperties
         public const string Guid = "3F1011CD-F5C3-4950-A894-6C4E945798B3"; 
 
         private readonly Lazy<IProjectPropertiesSaveHandlerFactory> projectPropertiesSaveHandlerFactory;
+
+        public GeneralPropertyPage()
+        {
+            this.projectPropertiesSaveHandlerFactory = new Lazy<IProjectPropertiesSaveHandlerFactory>(() => ServiceLocator.Current.GetInstance<IProjectPropertiesSaveHandlerFactory>());
+        }
 
         public override string Name
         {

@@ -15,6 +15,12 @@ namespace Telerik.BlackDragon.Client.Mobile.ProjectProperties
     {
         private readonly Lazy<TView> propertyPage;
 
+        protected MobileProjectPropertyPageBase()
+        {
+            // The view is an exported part, created on first use.
+            this.propertyPage = new Lazy<TView>(() => ServiceLocator.Current.GetInstance<TView>());
+        }
+
         protected ProjectPropertiesContextFactory ProjectPropertiesContextFactory
             => ServiceLocator.Current.GetInstance<ProjectPropertiesContextFactory>();
 

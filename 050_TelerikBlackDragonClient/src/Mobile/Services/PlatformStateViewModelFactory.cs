@@ -3,9 +3,6 @@ using System.Threading;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Services;
-using Telerik.BlackDragon.Common.Data.BuildServerService;
-using Telerik.BlackDragon.Common.Data.BuildServerService.Signing;
-using Telerik.BlackDragon.BlackDragon;
 using Telerik.BlackDragon.Common.Data.MobileService;
 
 namespace Telerik.BlackDragon.Client.Mobile.Services

@@ -5,7 +5,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands {
     using Telerik.BlackDragon.Client.Analytics;
     using Telerik.BlackDragon.Client.CloudProjects.Commands;
     using Telerik.BlackDragon.Client.CommandModel;
-    using Telerik.BlackDragon.Client.WelmelinProject.Services;
     using Telerik.BlackDragon.Client.ServerClient;
 
     /// <summary>

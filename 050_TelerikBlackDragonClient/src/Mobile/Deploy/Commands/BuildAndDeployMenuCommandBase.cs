@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.VisualStudioTools.Project;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.Mobile.Core.UI;
-using Telerik.BlackDragon.Client.ProfessionalTools.Services;
 using Telerik.BlackDragon.Client.Services;
 
 namespace Telerik.BlackDragon.Client.Mobile.Deploy.Commands

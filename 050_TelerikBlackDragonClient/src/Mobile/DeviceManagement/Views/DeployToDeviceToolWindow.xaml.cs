@@ -2,7 +2,6 @@ using System.Reactive.Disposables;
 using System.Runtime.InteropServices;
 
 using Telerik.BlackDragon.Client.DevTools;
-using Telerik.BlackDragon.Client.Mobile.DeviceManagement.ViewModels;
 
 namespace Telerik.BlackDragon.Client.Mobile.DeviceManagement.Views
 {

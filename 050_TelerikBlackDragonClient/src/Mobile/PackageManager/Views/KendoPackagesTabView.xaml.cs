@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Modules.PackageManagement;
-using Telerik.BlackDragon.Client.Modules.PackageManagement.UI;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.UI.Tabs;
 

@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 
-using Telerik.BlackDragon.Client.Mobile.Core.UI.Attributes;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Views;
 
 namespace Telerik.BlackDragon.Client.Mobile.ProjectProperties.Views

@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
-using Telerik.BlackDragon.MobileExtension;
 
 namespace Telerik.BlackDragon.Client.Mobile.Publish.ViewModels
 {

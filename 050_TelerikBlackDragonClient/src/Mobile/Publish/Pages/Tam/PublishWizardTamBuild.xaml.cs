@@ -2,16 +2,9 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
-using Telerik.BlackDragon.Client.Mobile.Iceni.Commands;
-using Telerik.BlackDragon.Client.Mobile.Iceni.Commands.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Publish.ViewModels;
-using Telerik.BlackDragon.Client.Mobile.Services.Android;
-using Telerik.BlackDragon.Client.Mobile.Services.Mobile;
 using Telerik.BlackDragon.Client.UI.Wizard;
-using Telerik.BlackDragon.Common.Iceni;
 using Telerik.BlackDragon.Common.IO;
-using Telerik.BlackDragon.Common.Tam;
-using Telerik.BlackDragon.MVVM;
 
 namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
 {
