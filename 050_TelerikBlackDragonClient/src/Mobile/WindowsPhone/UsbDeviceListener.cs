@@ -53,7 +53,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
 			var eventType = (UsbDeviceEvent)eventTypeHandle.ToInt32();
 			if (message == UsbDeviceListener.DevicesChangedEventNumber)
 			{
-				if (eventType == UsbDeviceEvent.ArrivalOrRemoval || eventType == UsbDeviceEvent.DeviceRemoveComplete)
+				if (eventType == UsbDeviceEvent.Arrived || eventType == UsbDeviceEvent.Removed)
 				{
 					try
 					{

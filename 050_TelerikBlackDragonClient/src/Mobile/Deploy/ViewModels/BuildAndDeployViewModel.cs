@@ -22,9 +22,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Deploy.ViewModels
         {
             { DeviceType.AndroidPhone, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-android-phone.png" },
             { DeviceType.AndroidTablet, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-android-tablet.png" },
-            { DeviceType.iOSTablet, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-ios-tablet.png" },
-            { DeviceType.iOSPhone, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-ios-phone.png" },
-            { DeviceType.WpPhone, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-wp-phone.png" },
+            { DeviceType.iPad, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-ios-tablet.png" },
+            { DeviceType.iPhone, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-ios-phone.png" },
+            { DeviceType.WindowsPhone, "/Telerik.BlackDragon.SelnoRex;component/Styles/Images/Devices/device-wp-phone.png" },
         };
 
         [Import]

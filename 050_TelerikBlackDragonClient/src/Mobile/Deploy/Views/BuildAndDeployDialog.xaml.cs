@@ -6,6 +6,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Deploy.Views
     using System.Windows.Threading;
     using Telerik.BlackDragon.Common.Helpers;
     using Telerik.BlackDragon.Client.UI;
+    using Telerik.BlackDragon.Client.Mobile.Deploy.ViewModels;
 
     [Export]
     [PartCreationPolicy(CreationPolicy.NonShared)]
@@ -18,6 +19,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Deploy.Views
         public BuildAndDeployDialog()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public BuildAndDeployViewModel ViewModel
+        {
+            get { return (BuildAndDeployViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using System.Windows;
-using Telerik.BlackDragon.Client.UI.Windows;
 
 namespace Telerik.BlackDragon.Client.Mobile.Views.BuildWizard
 {

@@ -10,15 +10,15 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Common
     {
         /// <summary>
         /// Registered as object, so the getter's cast throws unless DataContext holds a
-        /// PublishWizardWP8ViewModel or null.
+        /// WP8PublishViewModel or null.
         /// </summary>
         public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof(object), typeof(PublishWizardWP8BuildControl));
 
-        public PublishWizardWP8ViewModel ViewModel
+        public WP8PublishViewModel ViewModel
         {
             get
             { 
-                return (PublishWizardWP8ViewModel)this.GetValue(ViewModelProperty); 
+                return (WP8PublishViewModel)this.GetValue(ViewModelProperty); 
             }
 
             set 
