@@ -1,3 +1,5 @@
+using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.LivePatch;
 using Telerik.BlackDragon.Client.Mobile.LivePatch.ViewModels;
 using Telerik.BlackDragon.Client.UI;
 
@@ -6,6 +8,8 @@ namespace Telerik.BlackDragon.Client.Mobile.LivePatch
     /// <summary>
     /// Interaction logic for LivePatchDialog.xaml
     /// </summary>
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class LivePatchDialog : Dialog
     {
         /// <summary>
@@ -15,6 +19,16 @@ namespace Telerik.BlackDragon.Client.Mobile.LivePatch
         public LivePatchDialog()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The wizard whose current page the dialog shows.
+        /// </summary>
+        [Import]
+        public LivePatchWizardViewModel ViewModel
+        {
+            get { return (LivePatchWizardViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

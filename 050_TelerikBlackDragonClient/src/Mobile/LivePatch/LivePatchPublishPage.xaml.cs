@@ -1,3 +1,5 @@
+using Telerik.BlackDragon.Client.Mobile.LivePatch.ViewModels;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI.Wizard;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
  
@@ -17,6 +19,13 @@ namespace Telerik.BlackDragon.Client.Mobile.LivePatch
         public LivePatchPublishPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public VsLivePatchPublishViewModel ViewModel
+        {
+            get { return (VsLivePatchPublishViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

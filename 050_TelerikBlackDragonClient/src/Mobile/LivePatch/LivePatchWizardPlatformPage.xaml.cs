@@ -1,3 +1,5 @@
+using Telerik.BlackDragon.Client.Mobile.LivePatch.ViewModels;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI.Wizard;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
  
@@ -19,6 +21,13 @@ namespace Telerik.BlackDragon.Client.Mobile.LivePatch
         public LivePatchWizardPlatformPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public VsLivePatchPlatformViewModel ViewModel
+        {
+            get { return (VsLivePatchPlatformViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,3 +1,4 @@
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.NativeEmulatorsWizard;
 using Telerik.BlackDragon.Client.UI;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI.Wizard;
@@ -15,6 +16,16 @@ namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
         public RunInNativeEmulatorDialog()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The wizard whose current page the dialog shows.
+        /// </summary>
+        [Import]
+        public NativeEmulatorsDialogViewModel ViewModel
+        {
+            get { return (NativeEmulatorsDialogViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,3 +1,4 @@
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI;
 
@@ -13,6 +14,16 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish
         public PublishDialog()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The wizard whose current page the dialog shows.
+        /// </summary>
+        [Import]
+        public PublishWizardViewModel ViewModel
+        {
+            get { return (PublishWizardViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

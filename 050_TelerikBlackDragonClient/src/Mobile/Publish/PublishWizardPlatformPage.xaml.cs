@@ -1,3 +1,4 @@
+using Telerik.BlackDragon.Client.Mobile.Publish.ViewModels;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
@@ -17,6 +18,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish
         public PublishWizardPlatformPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public VsPublishPlatformViewModel ViewModel
+        {
+            get { return (VsPublishPlatformViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

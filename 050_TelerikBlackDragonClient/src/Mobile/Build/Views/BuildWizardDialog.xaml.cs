@@ -1,3 +1,4 @@
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI;
 
@@ -16,6 +17,16 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public BuildWizardDialog()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The wizard whose current page the dialog shows.
+        /// </summary>
+        [Import]
+        public BuildWizardDialogViewModel ViewModel
+        {
+            get { return (BuildWizardDialogViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }
