@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using Microsoft.VisualStudioTools.Project;
-using Telerik.BlackDragon.Client.WelmelinProject.DebugTarget;
 using Telerik.SelnoRex.DebugTarget;
-using Telerik.SelnoRex.Common.DebugTarget;
 
 namespace Telerik.BlackDragon.Client
 {

@@ -12,8 +12,6 @@ namespace Telerik.BlackDragon.Client
     /// package's container before the shell gets it.
     /// </summary>
     [ProvideProjectFactory(typeof(DefaultWelmelinProjectFactory), null, "AppBuilder project files (*.iceproj;*.abproject);*.iceproj;*.abproject", "iceproj", "iceproj;abproject", null)]
-    [ProvideProjectFactory(typeof(CordovaProjectFactory), null, null, null, null, null)]
-    [ProvideProjectFactory(typeof(NativeScriptProjectFactory), null, null, null, null, null)]
     public sealed partial class SelnoRex
     {
         [Import]
@@ -30,9 +28,13 @@ namespace Telerik.BlackDragon.Client
         partial void RegisterProjectFactories()
         {
             this.RegisterProjectFactory(this.Compose(new DefaultWelmelinProjectFactory(this)));
-            this.RegisterProjectFactory(this.Compose(new CordovaProjectFactory(this)));
-            this.RegisterProjectFactory(this.Compose(new NativeScriptProjectFactory(this)));
+            this.RegisterFrameworkProjectFactories();
         }
+
+        /// <summary>
+        /// The frameworks' project types are registered from their own file.
+        /// </summary>
+        partial void RegisterFrameworkProjectFactories();
 
         private ProjectFactory Compose(ProjectFactory factory)
         {

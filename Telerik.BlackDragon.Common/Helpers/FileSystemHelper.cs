@@ -220,6 +220,16 @@ namespace Telerik.BlackDragon.Common.Helpers
             }
         }
 
+        public void DeleteEmptyParents(string path)
+        {
+            var parent = Path.GetDirectoryName(path.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+            while (!string.IsNullOrEmpty(parent) && Directory.Exists(parent) && !Directory.EnumerateFileSystemEntries(parent).Any())
+            {
+                Directory.Delete(parent);
+                parent = Path.GetDirectoryName(parent);
+            }
+        }
+
         public IEnumerable<string> EnumerateDirectories(string path)
         {
             return Directory.EnumerateDirectories(path);

@@ -47,6 +47,11 @@ namespace Telerik.BlackDragon.Common.Helpers
 
         void Delete(string path);
 
+        /// <summary>
+        /// Deletes the folders above the path, nearest first, while they are empty.
+        /// </summary>
+        void DeleteEmptyParents(string path);
+
         IEnumerable<string> EnumerateDirectories(string path);
 
         IEnumerable<string> EnumerateDirectories(string path, string searchPattern, SearchOption searchOption);

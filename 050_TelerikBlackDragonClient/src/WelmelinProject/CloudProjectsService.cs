@@ -5,13 +5,13 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
     using System.IO;
+    using SharpCompress.Archives;
     using System.Linq;
     using System.Threading.Tasks;
     using Telerik.BlackDragon.Client.CloudProjects;
     using Telerik.BlackDragon.Client.CloudProjects.Services;
     using Telerik.BlackDragon.Client.Logging;
     using Telerik.BlackDragon.Client.Services;
-    using Telerik.BlackDragon.Client.Services.IServiceExtensions;
     using Telerik.BlackDragon.Client.ServerClient;
     using Telerik.BlackDragon.Common;
     using Telerik.BlackDragon.Common.Data;
@@ -73,7 +73,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
             IEnumerable<TapApplication> applicationList = await this.TapService.GetApplications(tenant.Id);
             // Only Mobile and NativeScript applications are listed; other application types of the
             // tenant are dropped.
-            var filteredApplications = applicationList.Where(a => a.Type == ApplicationType.Mobile || a.Type == ApplicationType.NativeScript);
+            var filteredApplications = applicationList.Where(a => a.Type == ApplicationType.Hybrid || a.Type == ApplicationType.Native);
             return filteredApplications;
         }
 
@@ -267,7 +267,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
 
             // The archive is built from the whole directory and then pruned, so only entries the
             // sync filter matches are kept; an entry is removed when IsMatch is false.
-            using (var sevenZipArchive = SharpCompress.Archive.Zip.ZipArchive.Create())
+            using (var sevenZipArchive = SharpCompress.Archives.Zip.ZipArchive.Create())
             {
                 sevenZipArchive.AddAllFromDirectory(projectLocation);
 

@@ -57,7 +57,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
         protected override int ExcludeFromProjectOverride()
         {
             // Excluding this node is reported as unsupported instead of being carried out.
-            return VSConstants.OLECMDERR_E_NOTSUPPORTED;
+            return OleConstants.OLECMDERR_E_NOTSUPPORTED;
         }
 
         public override Guid ItemTypeGuid

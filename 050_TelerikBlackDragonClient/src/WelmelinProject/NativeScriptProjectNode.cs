@@ -6,6 +6,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.VisualStudio.OLE.Interop;
+using IServiceProvider = System.IServiceProvider;
 using Microsoft.VisualStudioTools;
 using Microsoft.VisualStudioTools.Project;
 using SharpCompress.Archives;

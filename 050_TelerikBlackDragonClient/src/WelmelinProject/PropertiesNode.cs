@@ -8,7 +8,6 @@ using System.ComponentModel.Design;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.InteropServices;
 using ErrorHandler = Microsoft.VisualStudio.ErrorHandler;
-using OleConstants = Microsoft.VisualStudio.OLE.Interop.OleConstants;
 using VSConstants = Microsoft.VisualStudio.VSConstants;
 using Telerik.BlackDragon.Client.Identifiers;
 using Telerik.BlackDragon.Client.Properties;

@@ -13,6 +13,8 @@ using Telerik.BlackDragon.Common.Validation;
 
 namespace Telerik.BlackDragon.Client.WelmelinProject
 {
+    using Project = Microsoft.Build.Evaluation.Project;
+
     [Export(typeof(IProjectUpgrader))]
     public class SolutionToJsonUpgrader : WelmelinProjectUpgraderBase
     {

@@ -6,12 +6,14 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using EnvDTE;
 using Microsoft.Build.Construction;
+using ProjectElement = Microsoft.VisualStudioTools.Project.ProjectElement;
 using Microsoft.Build.Execution;
 using Microsoft.Build.Utilities;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using Microsoft.VisualStudioTools;
+using Microsoft.VisualStudioTools.Navigation;
 using Microsoft.VisualStudioTools.Project;
 using Newtonsoft.Json;
 using PropertyDescriptor = System.ComponentModel.PropertyDescriptor;
@@ -37,6 +39,7 @@ using Telerik.BlackDragon.Common.Projects;
 using Telerik.BlackDragon.Common.Settings;
 using Telerik.BlackDragon.Common.Tasks;
 using Telerik.BlackDragon.Common.Templating;
+using Telerik.SelnoRex.DebugTarget;
 using Task = System.Threading.Tasks.Task;
 using VsMenus = Microsoft.VisualStudioTools.Project.VsMenus;
 
@@ -530,7 +533,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
 
         protected void AddMigrationPropertyUpdate(MigrationResult result, string propertyName)
         {
-            result.AddMigratedProperty(MigrationType.NewValue, propertyName, this.Metadata.GetProperty(propertyName), null);
+            result.AddMigratedProperty(MigrationType.Update, propertyName, this.Metadata.GetProperty(propertyName), null);
         }
 
         private void RaiseMigrating()

@@ -73,7 +73,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
             if (!canEdit)
             {
                 Logger.LogMessage("Can not apply {0} to {1}.", this.Name, projectFileName);
-                Logger.Log(errorMessage, Category.Error, Priority.High);
+                Logger.Log(errorMessage, Category.Exception, Priority.High);
                 return false;
             }
 

@@ -15,11 +15,11 @@ namespace Microsoft.VisualStudioTools.Project
 
         protected CommonProjectNode(CommonProjectPackage package, System.Windows.Forms.ImageList imageList)
         {
-            this.Package = package;
+            this.ProjectPackage = package;
             this.ImageList = imageList;
         }
 
-        public CommonProjectPackage Package { get; private set; }
+        public CommonProjectPackage ProjectPackage { get; private set; }
 
         public System.Windows.Forms.ImageList ImageList { get; private set; }
 

@@ -131,6 +131,25 @@ namespace Microsoft.VisualStudioTools.Project
     public static class Utilities
     {
         /// <summary>
+        /// Parses "{guid1};{guid2}"; empty parts are skipped.
+        /// </summary>
+        public static Guid[] GuidsArrayFromSemicolonDelimitedStringOfGuids(string guidList)
+        {
+            if (guidList == null)
+            {
+                return new Guid[0];
+            }
+
+            var guids = new List<Guid>();
+            foreach (var part in guidList.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                guids.Add(new Guid(part.Trim()));
+            }
+
+            return guids.ToArray();
+        }
+
+        /// <summary>
         /// Splits a bitmap strip of 16x16 images into an image list.
         /// </summary>
         public static System.Windows.Forms.ImageList GetImageList(System.IO.Stream imageStream)

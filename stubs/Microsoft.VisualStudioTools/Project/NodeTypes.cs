@@ -248,3 +248,14 @@ namespace Microsoft.VisualStudioTools.Project
         Caption = 4,
     }
 }
+
+namespace Microsoft.VisualStudioTools.Project
+{
+    /// <summary>
+    /// OLE command status codes that the nodes return.
+    /// </summary>
+    public static class OleConstants
+    {
+        public const int OLECMDERR_E_NOTSUPPORTED = unchecked((int)0x80040100);
+    }
+}

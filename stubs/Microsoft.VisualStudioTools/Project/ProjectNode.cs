@@ -14,7 +14,7 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Microsoft.VisualStudioTools.Project
 {
-    public abstract class ProjectNode : HierarchyNode, IDisposable
+    public abstract class ProjectNode : HierarchyNode, IVsHierarchy, IDisposable
     {
         private readonly Dictionary<string, EventHandler<FileChangedOnDiskEventArgs>> watchedFiles = new Dictionary<string, EventHandler<FileChangedOnDiskEventArgs>>(StringComparer.OrdinalIgnoreCase);
         private readonly List<HierarchyNode> selectedNodes = new List<HierarchyNode>();
@@ -72,6 +72,18 @@ namespace Microsoft.VisualStudioTools.Project
         }
 
         public ConfigProvider ConfigProvider { get; private set; }
+
+        /// <summary>
+        /// The project's ProjectGuid property.
+        /// </summary>
+        public Guid ProjectGuid
+        {
+            get
+            {
+                Guid guid;
+                return Guid.TryParse(this.GetProjectProperty("ProjectGuid"), out guid) ? guid : Guid.Empty;
+            }
+        }
 
         public bool SupportsProjectDesigner { get; set; }
 
@@ -301,6 +313,22 @@ namespace Microsoft.VisualStudioTools.Project
             this.OnAllFilesFileCreated(node);
         }
 
+        /// <summary>
+        /// Takes the file's or folder's item out of the project file and its node out of the tree.
+        /// </summary>
+        public void RemoveItem(string fullPath)
+        {
+            var relative = this.GetRelativePath(fullPath).TrimEnd(Path.DirectorySeparatorChar);
+            foreach (var item in this.BuildProject.Items.Where(i => string.Equals(i.EvaluatedInclude.TrimEnd(Path.DirectorySeparatorChar), relative, StringComparison.OrdinalIgnoreCase)).ToArray())
+            {
+                this.BuildProject.RemoveItem(item);
+                this.isDirty = true;
+            }
+
+            var node = this.FindPhysicalNodeByFullPath(fullPath);
+            node?.Parent?.RemoveChild(node);
+        }
+
         protected virtual void OnAllFilesFileCreated(FileNode fileNode)
         {
         }
@@ -515,6 +543,119 @@ namespace Microsoft.VisualStudioTools.Project
         {
             return this.buildResult.Task;
         }
+
+        #region IVsHierarchy
+
+        public int GetSite(out Microsoft.VisualStudio.OLE.Interop.IServiceProvider ppSP)
+        {
+            ppSP = this.Site != null ? (Microsoft.VisualStudio.OLE.Interop.IServiceProvider)this.Site.GetService(typeof(Microsoft.VisualStudio.OLE.Interop.IServiceProvider)) : null;
+            return VSConstants.S_OK;
+        }
+
+        public int QueryClose(out int pfCanClose)
+        {
+            pfCanClose = 1;
+            return VSConstants.S_OK;
+        }
+
+        public int Close()
+        {
+            this.Dispose();
+            return VSConstants.S_OK;
+        }
+
+        public int GetGuidProperty(uint itemid, int propid, out Guid pguid)
+        {
+            pguid = propid == (int)__VSHPROPID.VSHPROPID_ProjectIDGuid ? this.ProjectGuid : Guid.Empty;
+            return pguid == Guid.Empty ? VSConstants.DISP_E_MEMBERNOTFOUND : VSConstants.S_OK;
+        }
+
+        public int SetGuidProperty(uint itemid, int propid, ref Guid rguid)
+        {
+            return VSConstants.DISP_E_MEMBERNOTFOUND;
+        }
+
+        public int GetProperty(uint itemid, int propid, out object pvar)
+        {
+            switch ((__VSHPROPID)propid)
+            {
+                case __VSHPROPID.VSHPROPID_Name:
+                case __VSHPROPID.VSHPROPID_Caption:
+                    pvar = this.Caption;
+                    return VSConstants.S_OK;
+                case __VSHPROPID.VSHPROPID_ProjectDir:
+                    pvar = this.ProjectFolder;
+                    return VSConstants.S_OK;
+                case __VSHPROPID.VSHPROPID_ExtObject:
+                    pvar = this;
+                    return VSConstants.S_OK;
+                default:
+                    pvar = null;
+                    return VSConstants.DISP_E_MEMBERNOTFOUND;
+            }
+        }
+
+        public int SetProperty(uint itemid, int propid, object var)
+        {
+            return VSConstants.DISP_E_MEMBERNOTFOUND;
+        }
+
+        public int GetNestedHierarchy(uint itemid, ref Guid iidHierarchyNested, out IntPtr ppHierarchyNested, out uint pitemidNested)
+        {
+            ppHierarchyNested = IntPtr.Zero;
+            pitemidNested = 0;
+            return VSConstants.E_FAIL;
+        }
+
+        public int GetCanonicalName(uint itemid, out string pbstrName)
+        {
+            pbstrName = this.FileName;
+            return VSConstants.S_OK;
+        }
+
+        public int ParseCanonicalName(string pszName, out uint pitemid)
+        {
+            pitemid = VSConstants.VSITEMID_ROOT;
+            return VSConstants.S_OK;
+        }
+
+        public int Unused0()
+        {
+            return VSConstants.E_NOTIMPL;
+        }
+
+        public int Unused1()
+        {
+            return VSConstants.E_NOTIMPL;
+        }
+
+        public int Unused2()
+        {
+            return VSConstants.E_NOTIMPL;
+        }
+
+        public int Unused3()
+        {
+            return VSConstants.E_NOTIMPL;
+        }
+
+        public int Unused4()
+        {
+            return VSConstants.E_NOTIMPL;
+        }
+
+        public int AdviseHierarchyEvents(IVsHierarchyEvents pEventSink, out uint pdwCookie)
+        {
+            pdwCookie = 0;
+            return VSConstants.S_OK;
+        }
+
+        public int UnadviseHierarchyEvents(uint dwCookie)
+        {
+            return VSConstants.S_OK;
+        }
+
+        #endregion
 
         public void Dispose()
         {

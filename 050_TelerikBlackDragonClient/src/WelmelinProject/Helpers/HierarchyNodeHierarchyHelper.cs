@@ -56,7 +56,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject.Helpers
 			string errorMessage;
 			// Validation is delegated to the owning project, not this node; on failure its error
 			// id and message are returned unchanged.
-			var success = this.innerHierarchy.ProjectMgr.ValidateAddingChild(newUri, out errorId, out errorMessage);
+			var success = this.innerHierarchy.ProjectMgr.ValidateAddingChild(newUri, out errorMessage, out errorId);
 
 			if (!success)
 			{

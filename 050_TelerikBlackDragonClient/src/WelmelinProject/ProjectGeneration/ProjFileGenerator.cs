@@ -13,6 +13,8 @@ using Telerik.BlackDragon.Common.Projects;
 
 namespace Telerik.BlackDragon.Client.WelmelinProject.ProjectGeneration
 {
+    using Project = Microsoft.Build.Evaluation.Project;
+
     /// <summary>
     /// Shared MEF part that writes an .iceproj MSBuild file from the JSON project description found
     /// in a project folder.
