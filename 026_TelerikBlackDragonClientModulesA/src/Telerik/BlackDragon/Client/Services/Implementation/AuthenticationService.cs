@@ -7,7 +7,6 @@ using Telerik.BlackDragon.Client.ServerClient;
 using Telerik.Ice.Client.Configuration;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Client.Core;
-using Telerik.BlackDragon.Client.Core.ExtensionMethods;
 using System.Windows;
 using Telerik.BlackDragon.Client.Logging;
 
