@@ -11,7 +11,7 @@ namespace Telerik.BlackDragon.Client.Mobile
     /// <summary>
     /// Migrating precedes Migrated on success or MigrationFailed on failure.
     /// </summary>
-    public interface IWelmelinProject : IMetadataObject, IProjectFilesContainer, IFileSystemObject
+    public interface IWelmelinProject : IMetadataObject, IProjectFilesContainer, IFileSystemObject, IIdentityProvider<string>
     {
         event EventHandler Migrating;
 

@@ -26,6 +26,14 @@ namespace Telerik.BlackDragon.Client.Extensions
         /// <summary>
         /// The files (not folders) under the directory; all files when it is null or empty.
         /// </summary>
+        /// <summary>
+        /// Whether the archive holds a file of that name in any of its folders.
+        /// </summary>
+        public static bool HasFileEntry(this IArchive archive, string fileName)
+        {
+            return archive.GetFileEntry(fileName) != null;
+        }
+
         public static IEnumerable<IArchiveEntry> GetFileEntries(this IArchive archive, string directory = null)
         {
             var files = archive.Entries.Where(entry => !entry.IsDirectory);

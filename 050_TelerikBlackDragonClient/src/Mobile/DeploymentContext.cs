@@ -14,7 +14,7 @@ namespace Telerik.BlackDragon.Client.Mobile
     /// Ties one project node to live sync. The project info is built once here and reused by every
     /// live sync token request.
     /// </summary>
-    public class DeploymentContext : IDeploymentContext
+    public class DeploymentContext : IDeploymentContext, ICloudSyncContext
     {
         readonly WelmelinProjectNode projectNode;
         private readonly ILiveSyncService liveSyncService;

@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Helpers;
@@ -99,7 +100,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 				// Skipped when any download throws unhandled, so waiters stay pending.
 				this.SynchronizationTask.SetResult();
 			}
-			Task.Run(updateResourcesAsync).LogExceptions(this.Logger, Category.General);
+			Task.Run(updateResourcesAsync).LogExceptions(this.Logger, Category.Exception);
 		}
 
 		private Task DownloadFileAsync(string filePath)

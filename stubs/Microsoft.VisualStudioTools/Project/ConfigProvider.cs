@@ -165,5 +165,17 @@ namespace Microsoft.VisualStudioTools.Project
             imageList.Images.AddStrip(bitmap);
             return imageList;
         }
+
+        /// <summary>
+        /// Saves every open document that has unsaved changes, through the shell's running document table.
+        /// </summary>
+        public static void SaveDirtyFiles()
+        {
+            var documentTable = Microsoft.VisualStudio.Shell.ServiceProvider.GlobalProvider.GetService(typeof(SVsRunningDocumentTable)) as IVsRunningDocumentTable;
+            if (documentTable != null)
+            {
+                ErrorHandler.ThrowOnFailure(documentTable.SaveDocuments((uint)__VSRDTSAVEOPTIONS.RDTSAVEOPT_SaveIfDirty, null, VSConstants.VSITEMID_NIL, 0));
+            }
+        }
     }
 }

@@ -115,11 +115,15 @@ namespace Microsoft.VisualStudioTools.Project
         {
             node.Parent = this;
             this.children.Add(node);
+            (this as ProjectNode ?? this.ProjectMgr)?.OnItemAdded(node);
         }
 
         public void RemoveChild(HierarchyNode node)
         {
-            this.children.Remove(node);
+            if (this.children.Remove(node))
+            {
+                (this as ProjectNode ?? this.ProjectMgr)?.OnItemDeleted(node);
+            }
         }
 
         public virtual string GetMkDocument()

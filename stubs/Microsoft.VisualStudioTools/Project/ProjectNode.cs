@@ -30,6 +30,15 @@ namespace Microsoft.VisualStudioTools.Project
         public event EventHandler<ProjectPropertyChangedArgs> ProjectPropertyChanged;
 
         /// <summary>
+        /// Raised when a node is added to, removed from or changed in the project's tree.
+        /// </summary>
+        public event EventHandler<HierarchyNodeEventArgs> ItemAdded;
+
+        public event EventHandler<HierarchyNodeEventArgs> ItemDeleted;
+
+        public event EventHandler<HierarchyNodeEventArgs> ItemChanged;
+
+        /// <summary>
         /// The shell's services, as set by SetSite.
         /// </summary>
         public ServiceProvider Site { get; private set; }
@@ -251,6 +260,14 @@ namespace Microsoft.VisualStudioTools.Project
             return node;
         }
 
+        /// <summary>
+        /// Whether the project's tree holds a file or folder node at the full path.
+        /// </summary>
+        public bool ItemExists(string fullPath)
+        {
+            return this.FindPhysicalNodeByFullPath(fullPath) != null;
+        }
+
         public HierarchyNode FindPhysicalNodeByFullPath(string path)
         {
             return this.AllNodes.FirstOrDefault(n => n != this && !(n is VirtualFolderNode) && n.Url != null && CommonUtils.IsSamePath(n.Url, path));
@@ -449,6 +466,17 @@ namespace Microsoft.VisualStudioTools.Project
 
         public void RaiseItemChanged(HierarchyNode node)
         {
+            this.ItemChanged?.Invoke(this, new HierarchyNodeEventArgs(node));
+        }
+
+        internal void OnItemAdded(HierarchyNode node)
+        {
+            this.ItemAdded?.Invoke(this, new HierarchyNodeEventArgs(node));
+        }
+
+        internal void OnItemDeleted(HierarchyNode node)
+        {
+            this.ItemDeleted?.Invoke(this, new HierarchyNodeEventArgs(node));
         }
 
         public void SuppressFileChangeNotifications()

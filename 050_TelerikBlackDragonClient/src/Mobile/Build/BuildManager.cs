@@ -43,11 +43,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Build
 
             try
             {
-                // Both Android and iOS binaries are accepted whatever platforms were passed in.
+                // Packages are accepted both downloaded to a local path and as a URL, whatever platforms
+                // were passed in.
                 buildRequestData.SetAcceptResults(new[]
                 {
-                    AcceptResultsEnum.BinaryAndroid,
-                    AcceptResultsEnum.BinaryIOS
+                    AcceptResultsEnum.LocalPath,
+                    AcceptResultsEnum.Url
                 });
                 BuildSummary summary = await this.BuildAndDownloadAsync(buildRequestData, devicePlatforms);
 
@@ -55,15 +56,15 @@ namespace Telerik.BlackDragon.Client.Mobile.Build
                 // still returned.
                 switch (summary.Status)
                 {
-                    case TargetResultStatus.Failed:
+                    case TargetResultStatus.Failure:
                         this.RaiseBuildFailed();
                         break;
 
-                    case TargetResultStatus.Cancelled:
+                    case TargetResultStatus.Skipped:
                         this.RaiseBuildCanceled();
                         break;
 
-                    case TargetResultStatus.Succeeded:
+                    case TargetResultStatus.Success:
                         this.RaiseBuildCompleted();
                         break;
                 }
@@ -83,7 +84,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Build
         {
             // Short names are sorted so the same platform set gives the same analytics label in
             // any order. An empty array gives an empty label.
-            string buildPlatforms = string.Join(", ", EnumerableExtensions.Sort<string>(devicePlatforms.Select(x=>x.GetDisplayShortName())).ToArray<string>());
+            string buildPlatforms = string.Join(", ", Telerik.BlackDragon.EnumerableExtensions.Sort<string>(devicePlatforms.Select(x=>x.GetDisplayShortName())).ToArray<string>());
             // Not awaited, so tracking neither delays nor fails the build.
             this.AnalyticsService.TrackFeatureUsageAsync("Build", buildPlatforms);
             WelmelinProjectNode currentProject = this.SolutionService.CurrentProject<WelmelinProjectNode>();

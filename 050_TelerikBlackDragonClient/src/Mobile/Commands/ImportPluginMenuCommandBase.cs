@@ -11,7 +11,8 @@ namespace Telerik.BlackDragon.Client.Mobile.Commands
     using Client.Services;
     using Common.IO;
     using PackageManager;
-    using Properties;
+    using Client.Core;
+    using Client.Properties;
     using SharpCompress.Archives;
 
     /// <summary>
@@ -138,12 +139,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Commands
 
         private Task<MessageBoxResult> ShowOverwriteWarningAsync()
         {
-            return this.MessageDisplayService.ShowMessage(Resources.PluginOverwriteWarning, Resources.PluginImportCaption, MessageBoxButton.OkCancel, NotificationImage.Warning);
+            return this.MessageDisplayService.ShowMessage(Resources.PluginOverwriteWarning, Resources.PluginImportCaption, MessageBoxButton.OKCancel, NotificationImage.Warning);
         }
 
         private Task<MessageBoxResult> ShowConfigurationWarningAsync()
         {
-            return this.MessageDisplayService.ShowMessage(Resources.PluginConfigurationWarning, Resources.PluginImportCaption, MessageBoxButton.OkCancel, NotificationImage.Warning);
+            return this.MessageDisplayService.ShowMessage(Resources.PluginConfigurationWarning, Resources.PluginImportCaption, MessageBoxButton.OKCancel, NotificationImage.Warning);
         }
     }
 }

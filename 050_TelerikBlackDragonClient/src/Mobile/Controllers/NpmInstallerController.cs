@@ -15,16 +15,16 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers {
         }
 
         /// <summary>
-        /// Order matters here. An Updated flag suppresses everything, even when added or removed
-        /// flags are also set. A removal prunes only when no dev dependency was removed. Every
-        /// other combination reinstalls all dependencies.
+        /// Order matters here. An Invalid flag suppresses everything, even when added or removed
+        /// flags are also set. A removal prunes only when no version changed. Every other
+        /// combination reinstalls all dependencies.
         /// </summary>
         private void OnDependenciesChanged(object sender, DependenciesChangedEventArgs e) {
-            if (e.Flags.HasFlag(PackageJsonFlags.Updated)) {
+            if (e.Flags.HasFlag(PackageJsonFlags.Invalid)) {
                 return;
-            } else if (e.Flags.HasFlag(PackageJsonFlags.DependencyAdded)) {
+            } else if (e.Flags.HasFlag(PackageJsonFlags.DependenciesAdded)) {
                 this.npmInstaller.ScheduleInstallAllDependencies(e.PackageJsonModel, e.Project);
-            } else if (e.Flags.HasFlag(PackageJsonFlags.DependencyRemoved) && !e.Flags.HasFlag(PackageJsonFlags.DevDependencyRemoved)) {
+            } else if (e.Flags.HasFlag(PackageJsonFlags.DependenciesRemoved) && !e.Flags.HasFlag(PackageJsonFlags.DependenciesVersionChanged)) {
                 this.npmInstaller.SchedulePruneNotNeededModules(e.Project);
             } else {
                 this.npmInstaller.ScheduleInstallAllDependencies(e.PackageJsonModel, e.Project);

@@ -42,6 +42,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Deploy.Commands
             this.PostCanExecuteChanged();
         }
 
+        private void OnDeployCompleted(object sender, EventArgs eventArgs)
+        {
+            this.PostCanExecuteChanged();
+        }
+
         #region Command
 
         public override bool CanExecute()

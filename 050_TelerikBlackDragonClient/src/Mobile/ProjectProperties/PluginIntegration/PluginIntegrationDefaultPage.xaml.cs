@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using Telerik.BlackDragon.Client.WelmelinProject;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Modules.Cordova.PluginIntegration;
 using Telerik.BlackDragon.Client.Modules.Cordova.PluginIntegration.ViewModels;

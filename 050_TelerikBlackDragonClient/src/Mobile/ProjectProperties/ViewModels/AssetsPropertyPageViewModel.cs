@@ -27,9 +27,9 @@ namespace Telerik.BlackDragon.Client.Mobile.ProjectProperties.ViewModels
         {
             Stream zipStream = await this.ImageService.GenerateArchive(fileContents.OpenRead(), imageType);
             // SharpCompress archives need a seekable stream, so the generated archive is copied
-            // into memory. KeepStreamsOpen leaves disposal of that copy to the outer using.
+            // into memory. LeaveStreamOpen leaves disposal of that copy to the outer using.
             using (var stream = zipStream.ToMemoryStream())
-            using (var archive = ArchiveFactory.Open(stream, Options.KeepStreamsOpen))
+            using (var archive = ArchiveFactory.Open(stream, new SharpCompress.Readers.ReaderOptions { LeaveStreamOpen = true }))
             {
                 var projectContext = this.ProjectPropertiesContextProvider.Context;
                 var project = projectContext.GetProject<WelmelinProjectNode>();
