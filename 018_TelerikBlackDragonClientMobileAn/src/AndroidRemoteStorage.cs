@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Core.Files;
-using Telerik.BlackDragon.Client.Core.Projects;
 using Telerik.BlackDragon.Client.Mobile.MadBee;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data.MobileService;
@@ -12,6 +10,7 @@ using NullSyncProgressMonitor = Telerik.BlackDragon.Client.Mobile.MadBee.NullSyn
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {
+    using IDevice = Telerik.BlackDragon.Client.Mobile.MadBee.IDevice;
     /// <summary>
     /// Mirrors project file changes onto a connected Android device under a fixed remote root
     /// folder. Each operation runs on a background task and resolves paths against RootReference.

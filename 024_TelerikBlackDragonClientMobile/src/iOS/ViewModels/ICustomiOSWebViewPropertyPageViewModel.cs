@@ -1,8 +1,8 @@
 namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
 {
     /// <summary>
-    /// The part of the iOS properties page that picks the web view the app runs in; the iOS page saves it and
-    /// passes on its changes.
+    /// The optional page that picks the web view an iOS app uses; a framework module exports it,
+    /// and the iOS page shows and saves it with its own properties.
     /// </summary>
     public interface ICustomiOSWebViewPropertyPageViewModel : IMobilePropertyPageViewModel
     {
