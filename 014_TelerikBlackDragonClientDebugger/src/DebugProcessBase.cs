@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Common.Helpers;
@@ -167,7 +168,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
         {
             try
             {
-                this.connection = await this.debuggable.BeginDebuggingAsync();
+                this.connection = await this.debuggable.BeginDebuggingAsync(DebuggerType.Integrated);
                 this.connection.Closed += this.OnConnectionClosed;
                 this.connection.Faulted += this.OnConnectionFaulted;
 
@@ -212,12 +213,15 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
 
                 if (killProcess)
                 {
+                    // Kill only starts the ending; the exit code can be read once it is done.
                     this.process.Kill();
+                    this.process.WaitForExit();
                 }
 
-                // Save flags, to avoid ObjectDisposedException
+                // Save flags, to avoid ObjectDisposedException; a process only detached from
+                // still runs and has no exit code yet.
                 this.HasExited = this.process.HasExited;
-                this.ExitCode = this.process.ExitCode;
+                this.ExitCode = this.HasExited ? this.process.ExitCode : 0;
 
                 this.process.Close();
                 this.process = null;
