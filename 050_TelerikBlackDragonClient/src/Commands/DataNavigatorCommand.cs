@@ -11,7 +11,7 @@ namespace Telerik.BlackDragon.Client.Commands
     /// user to be signed in.
     /// </summary>
     [MenuCommand(308,
-        VisibilityBehavior = InteractionItemVisibilityBehavior.AlwaysVisble,
+        VisibilityBehavior = InteractionItemVisibilityBehavior.Visible,
         RequiresAuthentication = true)]
     [Feature(FeatureId = "DataNavigator")]
     internal class DataNavigatorCommand : MenuCommandBase

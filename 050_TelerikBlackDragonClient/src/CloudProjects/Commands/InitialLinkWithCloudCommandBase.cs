@@ -38,7 +38,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Commands
         }
     }
 
-    [MenuCommand(296, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.Enabled)]
+    [MenuCommand(296, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.Visible)]
     public class InitialLinkWithCloudCommandOnProject : InitialLinkWithCloudCommandBase
     { }
 }

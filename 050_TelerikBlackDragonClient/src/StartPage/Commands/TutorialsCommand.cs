@@ -7,7 +7,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Commands
     using Telerik.BlackDragon.Client.Services;
     using Telerik.BlackDragon.Client.Tutorials.Views;
 
-    [MenuCommand(342, VisibilityBehavior = InteractionItemVisibilityBehavior.Collapse)]
+    [MenuCommand(342, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     [Feature(FeatureId = "Tutorials")]
     public class TutorialsCommand : MenuCommandBase
     {
