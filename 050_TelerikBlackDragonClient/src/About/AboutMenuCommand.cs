@@ -9,7 +9,7 @@ namespace Telerik.BlackDragon.Client.About
 	/// <summary>
 	/// Shown even when no project is loaded.
 	/// </summary>
-	[MenuCommand(291, VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleWhenNoProjectIsLoaded)]
+	[MenuCommand(291, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
 	public class AboutMenuCommand : MenuCommandBase
 	{
 		[Import]

@@ -10,7 +10,7 @@ namespace Telerik.BlackDragon.Client.VersionControl
     /// <summary>
     /// Shown only while a solution is open.
     /// </summary>
-    [MenuCommand(325, VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleWhenSolutionIsOpen)]
+    [MenuCommand(325, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     [Feature(FeatureId = "GetSample")]
     public class ShowSamplesDialogCommand : MenuCommandBase
     {

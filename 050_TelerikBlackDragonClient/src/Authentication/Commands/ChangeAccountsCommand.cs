@@ -9,7 +9,7 @@ namespace Telerik.BlackDragon.Client.Authentication.Commands
 	/// <summary>
 	/// Shown only when active; enabled only while a user is authenticated.
 	/// </summary>
-	[MenuCommand(320, VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleWhenActive)]
+	[MenuCommand(320, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
 	internal class ChangeAccountsCommand : MenuCommandBase, IPartImportsSatisfiedNotification
 	{
 		[Import]

@@ -4,7 +4,7 @@ namespace Telerik.BlackDragon.Client.Authentication.Commands
 	using Telerik.BlackDragon.Client.CommandModel;
 	using Telerik.BlackDragon.Client.Services;
 
-	[MenuCommand(264, VisibilityBehavior = InteractionItemVisibilityBehavior.VisibleWhenActive)]
+	[MenuCommand(264, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
 	internal class LogoutMenuCommand : AuthenticationCommandBase
 	{
 		public override void Execute()

@@ -16,7 +16,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Commands
     /// Shown only to signed-in users with an active subscription, and hidden rather than disabled
     /// when it cannot run.
     /// </summary>
-    [MenuCommand(292, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideItem)]
+    [MenuCommand(292, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     public class RemoveLinkWithCloudCommand : LinkWithCloudCommandBase
     {
         [Import]

@@ -3,7 +3,7 @@ using Telerik.BlackDragon.Client.Project;
 
 namespace Telerik.BlackDragon.Client.Configuration.Commands
 {
-    [MenuCommand(281, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Disable)]
+    [MenuCommand(281, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Visible)]
     public class AndroidManifestXmlCommand : ConfigurationCommandBase
     {
         public override string DestinationFolder

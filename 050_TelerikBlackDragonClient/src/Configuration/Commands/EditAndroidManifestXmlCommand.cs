@@ -3,7 +3,7 @@ using Telerik.BlackDragon.Client.Project;
 
 namespace Telerik.BlackDragon.Client.Configuration.Commands
 {
-    [MenuCommand(276, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Disable)]
+    [MenuCommand(276, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Visible)]
     public class EditAndroidManifestXmlCommand : EditConfigurationBaseCommand
     {
         /// <summary>

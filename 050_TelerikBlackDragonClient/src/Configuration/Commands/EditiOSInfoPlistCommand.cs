@@ -3,7 +3,7 @@ using Telerik.BlackDragon.Client.Project;
 
 namespace Telerik.BlackDragon.Client.Configuration.Commands
 {
-    [MenuCommand(278, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Disable)]
+    [MenuCommand(278, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Visible)]
     public class EditiOSInfoPlistCommand : EditConfigurationBaseCommand
     {
         /// <summary>

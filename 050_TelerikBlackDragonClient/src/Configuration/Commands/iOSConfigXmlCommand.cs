@@ -4,7 +4,7 @@ using Telerik.BlackDragon.Client.Project;
 namespace Telerik.BlackDragon.Client.Configuration.Commands
 {
     [ProjectType("070bcb52-5a75-4f8c-a973-144af0eafcc9")]
-    [MenuCommand(290, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Disable)]
+    [MenuCommand(290, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Visible)]
     public class iOSConfigXmlCommand : ConfigurationCommandBase
     {
         public override string DestinationFolder

@@ -3,7 +3,7 @@ using Telerik.BlackDragon.Client.Project;
 
 namespace Telerik.BlackDragon.Client.Configuration.Commands
 {
-    [MenuCommand(289, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Disable)]
+    [MenuCommand(289, VisibilityBehavior = CommandModel.InteractionItemVisibilityBehavior.Visible)]
     public class iOSInfoPListCommand : ConfigurationCommandBase
     {
         public override string DestinationFolder

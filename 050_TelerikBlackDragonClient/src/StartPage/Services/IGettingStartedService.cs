@@ -9,6 +9,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Services
     {
         /// <summary>
         /// Returns the links as raw JSON text, or an empty string when it cannot be loaded.
+        /// Documentation links come back as raw JSON that the caller must parse.
         /// </summary>
         Task<string> GetDocumentationLinksJson();
     }

@@ -8,6 +8,9 @@ namespace Telerik.BlackDragon.Client.StartPage.Services
 
         event EventHandler BeforeHide;
 
+        /// <summary>
+        /// Whether the start page opens on its own at startup.
+        /// </summary>
         bool ShowOnStartup { get; set; }
 
         void Show();
