@@ -13,7 +13,6 @@ using Telerik.BlackDragon.Client.Properties;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.IO;
-using Telerik.BlackDragon.Client.Common.Extensions;
 using Microsoft.VisualStudioTools.Project;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.IO;

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using Telerik.Windows.Controls.VisualStudio2013Palette;
+using static Telerik.Windows.Controls.VisualStudio2013Palette;
 
 namespace Telerik.BlackDragon.Client.Controllers
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using Newtonsoft.Json;
-using Telerik.BlackDragon.Client.Mobile.Android.Services;
 
 namespace Telerik.BlackDragon.Client.Services
 {

@@ -2,7 +2,6 @@ using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 using System.Windows;
 using Telerik.BlackDragon.Client.Logging;
-using Telerik.BlackDragon.Client.UI.Controls;
 
 namespace Telerik.BlackDragon.Client.Services
 {

@@ -5,9 +5,7 @@ using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.IO;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.IO;
-using Telerik.BlackDragon.Common.Logging;
 using Microsoft.VisualStudioTools.Project;
-using Telerik.BlackDragon.Client.SelnoRex.ErrorList;
 
 namespace Telerik.BlackDragon.Client.CloudProjects.Services
 {

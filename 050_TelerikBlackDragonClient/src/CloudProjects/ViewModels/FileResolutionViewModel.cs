@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Core;
-using Telerik.BlackDragon.Client.Core.Logging;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Commands;
 using Telerik.BlackDragon.Client.UI.ViewModels;

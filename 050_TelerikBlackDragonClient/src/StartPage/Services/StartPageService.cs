@@ -5,7 +5,6 @@ using Telerik.BlackDragon.Client.Extensions;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.StartPage.Views;
 using Telerik.BlackDragon.Common.Helpers;
-using Telerik.BlackDragon.Common.UI.Extensions;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using Telerik.BlackDragon.Client.Progress;
 
 namespace Telerik.BlackDragon.Client.UI.Progress
 {

@@ -4,11 +4,9 @@ using System.Threading;
 using Telerik.BlackDragon.Client.Authentication.Views;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.Logging;
-using Telerik.BlackDragon.Client.Projects;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.Services.Implementation;
 using Telerik.BlackDragon.Client.UI.ViewModels;
-using Telerik.BlackDragon.Client.Updates;
 using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Modules.AuthenticationModule.Controllers
