@@ -10,7 +10,7 @@ namespace Telerik.BlackDragon.Client.Services
     /// metadata limits this part to the VS2012 target.
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
-    [PartMetadata("VisualStudioTargetVersion", VisualStudioVersions.VS2012)]
+    [PartMetadata("VisualStudioTargetVersion", VisualStudioVersions.VS11)]
     [Export(typeof(IColorProvider))]
     internal sealed class ColorProvider : IColorProvider
     {
