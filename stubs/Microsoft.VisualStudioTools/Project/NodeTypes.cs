@@ -56,6 +56,14 @@ namespace Microsoft.VisualStudioTools.Project
 
         public bool IsReadOnly { get; set; }
 
+        /// <summary>
+        /// The file's name with its extension.
+        /// </summary>
+        public string FileName
+        {
+            get { return System.IO.Path.GetFileName(this.Url); }
+        }
+
         public virtual bool RenameDocument(string oldName, string newName)
         {
             return true;

@@ -134,21 +134,15 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
 
         private async Task UpdateFileFilterAsync(FileSystemReference fileReference)
         {
-            // The associated file name is everything before the last ".filter."; a name such as
-            // "app.filter.json" gives "app". It is computed but not used further.
-            var associatedIndex = fileReference.FileName.LastIndexOf(".filter.");
-            var associatedFile = new FileSystemReference(fileReference.FileName.Remove(associatedIndex), FileSystemReferenceKind.File);
+            var context = this.LiveSyncRegistry.GetContext(fileReference);
 
-            var context = this.LiveSyncRegistry.GetContext(fileReference) as IRemoteLiveSync;
-
-            // Only live-sync contexts that implement IRemoteLiveSync get a new filter; other paths
-            // are skipped.
+            // Only paths inside a live-sync context get a new filter; other paths are skipped.
             if (context != null)
             {
-                // The filter is built for the platform the context currently targets.
-                var filter = await this.FilterFactory.CreateFilterAsync(context.CurrentPlatform);
+                // The filter is built again from the ignore files under the context's root.
+                var filter = await this.FilterFactory.Create(context.RootReference);
 
-                context.UpdateAssociationsWithFilesFilter(filter);
+                context.FileFilter = filter.IsMatch;
             }
         }
     }
