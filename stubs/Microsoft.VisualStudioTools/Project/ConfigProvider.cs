@@ -131,6 +131,25 @@ namespace Microsoft.VisualStudioTools.Project
     public static class Utilities
     {
         /// <summary>
+        /// Parses "{guid1};{guid2}"; empty parts are skipped.
+        /// </summary>
+        public static Guid[] GuidsArrayFromSemicolonDelimitedStringOfGuids(string guidList)
+        {
+            if (guidList == null)
+            {
+                return new Guid[0];
+            }
+
+            var guids = new List<Guid>();
+            foreach (var part in guidList.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                guids.Add(new Guid(part.Trim()));
+            }
+
+            return guids.ToArray();
+        }
+
+        /// <summary>
         /// Splits a bitmap strip of 16x16 images into an image list.
         /// </summary>
         public static System.Windows.Forms.ImageList GetImageList(System.IO.Stream imageStream)
@@ -145,6 +164,18 @@ namespace Microsoft.VisualStudioTools.Project
             imageList.ImageSize = new System.Drawing.Size(16, 16);
             imageList.Images.AddStrip(bitmap);
             return imageList;
+        }
+
+        /// <summary>
+        /// Saves every open document that has unsaved changes, through the shell's running document table.
+        /// </summary>
+        public static void SaveDirtyFiles()
+        {
+            var documentTable = Microsoft.VisualStudio.Shell.ServiceProvider.GlobalProvider.GetService(typeof(SVsRunningDocumentTable)) as IVsRunningDocumentTable;
+            if (documentTable != null)
+            {
+                ErrorHandler.ThrowOnFailure(documentTable.SaveDocuments((uint)__VSRDTSAVEOPTIONS.RDTSAVEOPT_SaveIfDirty, null, VSConstants.VSITEMID_NIL, 0));
+            }
         }
     }
 }

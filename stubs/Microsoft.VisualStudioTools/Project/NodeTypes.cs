@@ -56,6 +56,14 @@ namespace Microsoft.VisualStudioTools.Project
 
         public bool IsReadOnly { get; set; }
 
+        /// <summary>
+        /// The file's name with its extension.
+        /// </summary>
+        public string FileName
+        {
+            get { return System.IO.Path.GetFileName(this.Url); }
+        }
+
         public virtual bool RenameDocument(string oldName, string newName)
         {
             return true;
@@ -246,5 +254,16 @@ namespace Microsoft.VisualStudioTools.Project
         Icon = 1,
         SccState = 2,
         Caption = 4,
+    }
+}
+
+namespace Microsoft.VisualStudioTools.Project
+{
+    /// <summary>
+    /// OLE command status codes that the nodes return.
+    /// </summary>
+    public static class OleConstants
+    {
+        public const int OLECMDERR_E_NOTSUPPORTED = unchecked((int)0x80040100);
     }
 }

@@ -10,9 +10,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Commands
     using Client.Project;
     using Client.Services;
     using Common.IO;
-    using WelmelinProject.PackageManager;
     using PackageManager;
-    using Properties;
+    using Client.Core;
+    using Client.Properties;
     using SharpCompress.Archives;
 
     /// <summary>
@@ -139,12 +139,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Commands
 
         private Task<MessageBoxResult> ShowOverwriteWarningAsync()
         {
-            return this.MessageDisplayService.ShowMessage(Resources.PluginOverwriteWarning, Resources.PluginImportCaption, MessageBoxButton.OkCancel, NotificationImage.Warning);
+            return this.MessageDisplayService.ShowMessage(Resources.PluginOverwriteWarning, Resources.PluginImportCaption, MessageBoxButton.OKCancel, NotificationImage.Warning);
         }
 
         private Task<MessageBoxResult> ShowConfigurationWarningAsync()
         {
-            return this.MessageDisplayService.ShowMessage(Resources.PluginConfigurationWarning, Resources.PluginImportCaption, MessageBoxButton.OkCancel, NotificationImage.Warning);
+            return this.MessageDisplayService.ShowMessage(Resources.PluginConfigurationWarning, Resources.PluginImportCaption, MessageBoxButton.OKCancel, NotificationImage.Warning);
         }
     }
 }

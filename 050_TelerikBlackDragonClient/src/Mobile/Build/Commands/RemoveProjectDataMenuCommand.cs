@@ -5,14 +5,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands {
     using Telerik.BlackDragon.Client.Analytics;
     using Telerik.BlackDragon.Client.CloudProjects.Commands;
     using Telerik.BlackDragon.Client.CommandModel;
-    using Telerik.BlackDragon.Client.WelmelinProject.Services;
     using Telerik.BlackDragon.Client.ServerClient;
 
     /// <summary>
     /// HideWhenDisabled means the item disappears entirely when a build runs, or when the project
     /// is linked with the cloud.
     /// </summary>
-    [Telerik.BlackDragon.Client.Commands.MenuCommand(341, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideWhenDisabled)]
+    [Telerik.BlackDragon.Client.Commands.MenuCommand(341, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]
     public class RemoveProjectDataMenuCommand : LinkWithCloudCommandBase {
         [Import]
         public IHttpServiceContext HttpServiceContext { get; set; }

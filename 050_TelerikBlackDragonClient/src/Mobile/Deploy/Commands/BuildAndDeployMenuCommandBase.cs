@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.VisualStudioTools.Project;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.Mobile.Core.UI;
-using Telerik.BlackDragon.Client.ProfessionalTools.Services;
 using Telerik.BlackDragon.Client.Services;
 
 namespace Telerik.BlackDragon.Client.Mobile.Deploy.Commands
@@ -39,6 +38,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Deploy.Commands
         }
 
         private void OnDevicesChanged(object sender, EventArgs eventArgs)
+        {
+            this.PostCanExecuteChanged();
+        }
+
+        private void OnDeployCompleted(object sender, EventArgs eventArgs)
         {
             this.PostCanExecuteChanged();
         }
