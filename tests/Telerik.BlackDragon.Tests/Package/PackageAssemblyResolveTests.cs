@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Runtime.Serialization;
 using Telerik.BlackDragon.Client.Composition;
 using Xunit;
@@ -36,18 +37,17 @@ namespace Telerik.BlackDragon.Tests.Package
             var resolve = ResolveHandler();
             var packageFolder = (string)PackageType.GetProperty("ExtensionRootFolder").GetValue(FormatterServices.GetUninitializedObject(PackageType));
 
-            // The package's folder holds the other parts (the test runner may have copied the
-            // package's assembly alone into a folder of its own).
-            var partFile = Path.Combine(packageFolder, "Telerik.BlackDragon.Client.Core.dll");
-            if (!File.Exists(partFile))
-            {
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Telerik.BlackDragon.Client.Core.dll"), partFile);
-            }
+            // An assembly of the package's folder that nothing has loaded yet.
+            var name = "PackageProbe" + Guid.NewGuid().ToString("N");
+            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Save, packageFolder);
+            builder.DefineDynamicModule(name, name + ".dll");
+            builder.Save(name + ".dll");
 
-            var resolved = resolve(null, new ResolveEventArgs("Telerik.BlackDragon.Client.Core, Version=99.0.0.0, Culture=neutral, PublicKeyToken=null"));
+            var resolved = resolve(null, new ResolveEventArgs(name + ", Version=99.0.0.0, Culture=neutral, PublicKeyToken=null"));
 
             Assert.NotNull(resolved);
-            Assert.Equal("Telerik.BlackDragon.Client.Core", resolved.GetName().Name);
+            Assert.Equal(name, resolved.GetName().Name);
+            Assert.Equal(Path.Combine(packageFolder, name + ".dll"), resolved.Location, StringComparer.OrdinalIgnoreCase);
         }
 
         [Fact]
