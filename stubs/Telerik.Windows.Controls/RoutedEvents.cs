@@ -74,9 +74,9 @@ namespace Telerik.Windows.Controls
             this.RemovedItems = removedItems != null ? new System.Collections.Generic.List<object>(removedItems) : new System.Collections.Generic.List<object>();
         }
 
-        public System.Collections.IList AddedItems { get; private set; }
+        public System.Collections.Generic.IList<object> AddedItems { get; private set; }
 
-        public System.Collections.IList RemovedItems { get; private set; }
+        public System.Collections.Generic.IList<object> RemovedItems { get; private set; }
     }
 
     /// <summary>Handler of a selection change.</summary>

@@ -827,7 +827,51 @@ namespace Telerik.Windows.Data
 
         private void OnSourceCollectionChangedHandler(object sender, NotifyCollectionChangedEventArgs e)
         {
-            this.OnSourceCollectionChanged(e);
+            this.OnSourceCollectionChanged(sender, e);
+        }
+
+        /// <summary>Called with the sender when the source collection changes; a view that projects its items overrides it.</summary>
+        internal virtual void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs args)
+        {
+            this.OnSourceCollectionChanged(args);
+        }
+
+        /// <summary>The page count is computed from TotalItemCount on each read; there is no cached count to drop.</summary>
+        internal void InvalidatePagingDeterminativeItemCount()
+        {
+        }
+
+        /// <summary>The change with its new and old items as the view shows them (through the select descriptors).</summary>
+        internal NotifyCollectionChangedEventArgs GetProjectedArguments(NotifyCollectionChangedEventArgs args)
+        {
+            Func<IList, IList> project = items => this.ApplySelectDescriptors(items.Cast<object>().ToList().AsQueryable()).Cast<object>().ToList();
+            switch (args.Action)
+            {
+                case NotifyCollectionChangedAction.Add:
+                    return new NotifyCollectionChangedEventArgs(args.Action, project(args.NewItems), args.NewStartingIndex);
+                case NotifyCollectionChangedAction.Remove:
+                    return new NotifyCollectionChangedEventArgs(args.Action, project(args.OldItems), args.OldStartingIndex);
+                case NotifyCollectionChangedAction.Replace:
+                    return new NotifyCollectionChangedEventArgs(args.Action, project(args.NewItems), project(args.OldItems), args.NewStartingIndex);
+                default:
+                    return args;
+            }
+        }
+
+        /// <summary>Counts the added and removed items into TotalItemCount; a reset counts the source again.</summary>
+        internal void UpdateTotalItemCount(NotifyCollectionChangedEventArgs args)
+        {
+            int added = args.NewItems != null ? args.NewItems.Count : 0;
+            int removed = args.OldItems != null ? args.OldItems.Count : 0;
+            this.TotalItemCount = args.Action == NotifyCollectionChangedAction.Reset
+                ? this.sourceCollection.Cast<object>().Count()
+                : Math.Max(0, this.TotalItemCount + added - removed);
+        }
+
+        /// <summary>Brings the view up to date with a source change and tells the listeners.</summary>
+        internal void ProcessCollectionChanged(NotifyCollectionChangedEventArgs args)
+        {
+            this.Refresh();
         }
 
         private void SetCurrent(object item, int position)

@@ -401,6 +401,40 @@ namespace Telerik.Windows.Data
     /// <summary>Queries over sequences whose element type is known only at run time.</summary>
     public static class QueryableExtensions
     {
+        /// <summary>
+        /// The items projected to new instances of the collection's ProjectedType, each descriptor setting one member.
+        /// </summary>
+        public static IQueryable Select(this IQueryable source, SelectDescriptorCollection selectDescriptors)
+        {
+            var item = System.Linq.Expressions.Expression.Parameter(source.ElementType, "item");
+            var bindings = selectDescriptors.Select(d =>
+            {
+                var member = selectDescriptors.ProjectedType.GetMember(d.ProjectedMemberName)[0];
+                Type memberType = member is PropertyInfo ? ((PropertyInfo)member).PropertyType : ((FieldInfo)member).FieldType;
+                var value = d.CreateSelectExpression(item);
+                return (System.Linq.Expressions.MemberBinding)System.Linq.Expressions.Expression.Bind(
+                    member, value.Type == memberType ? value : System.Linq.Expressions.Expression.Convert(value, memberType));
+            });
+            var body = System.Linq.Expressions.Expression.MemberInit(System.Linq.Expressions.Expression.New(selectDescriptors.ProjectedType), bindings);
+            var selector = System.Linq.Expressions.Expression.Lambda(body, item);
+            return source.Provider.CreateQuery(System.Linq.Expressions.Expression.Call(
+                typeof(Queryable), "Select", new[] { source.ElementType, selectDescriptors.ProjectedType }, source.Expression, System.Linq.Expressions.Expression.Quote(selector)));
+        }
+
+        /// <summary>
+        /// The items as a sequence of the run-time type of the first item (the sequence as it is when it is empty).
+        /// </summary>
+        public static IEnumerable CastToFirstElementType(this IEnumerable source)
+        {
+            object first = source.Cast<object>().FirstOrDefault();
+            if (first == null)
+            {
+                return source;
+            }
+
+            return (IEnumerable)typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(first.GetType()).Invoke(null, new object[] { source });
+        }
+
         public static IList ToIList(this IQueryable source)
         {
             var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(source.ElementType));

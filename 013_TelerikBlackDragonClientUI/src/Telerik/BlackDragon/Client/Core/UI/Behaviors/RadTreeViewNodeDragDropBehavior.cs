@@ -272,5 +272,13 @@ namespace Telerik.BlackDragon.Client.Core.UI.Behaviors
                 i.Drop(dropTarget);
             }
         }
+
+        /// <summary>
+        /// The tree node that the item under the drop position shows.
+        /// </summary>
+        private static T DetermineDropTarget(RadTreeViewItem destination)
+        {
+            return destination.Item as T;
+        }
     }
 }
