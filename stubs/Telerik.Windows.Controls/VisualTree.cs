@@ -155,7 +155,11 @@ namespace Telerik.Windows.Controls
         {
             return element.GetChildren().OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
         }
+    }
 
+    /// <summary>Items control helpers.</summary>
+    public static class ItemsControlExtensions
+    {
         /// <summary>The panel that hosts the items of the control, or null.</summary>
         public static Panel GetItemsPanel(this ItemsControl itemsControl)
         {

@@ -139,6 +139,17 @@ namespace Telerik.Windows.Data
 
                 return this.selectDescriptors;
             }
+
+            set
+            {
+                this.selectDescriptors = value;
+                if (value != null)
+                {
+                    value.CollectionChanged += (s, e) => this.RefreshOrDefer();
+                }
+
+                this.RefreshOrDefer();
+            }
         }
 
         /// <summary>Gets the source as a query.</summary>

@@ -62,9 +62,10 @@ namespace Telerik.Windows.Data
         /// <summary>Gets the depth of the group (0 for the top groups).</summary>
         public int Level { get; private set; }
 
-        public ReadOnlyCollection<object> Items
+        /// <summary>The items, or the subgroups when the group has subgroups; a view rebuilds its groups on refresh, so a group's items don't change.</summary>
+        public ReadOnlyObservableCollection<object> Items
         {
-            get { return this.HasSubgroups ? this.subgroups.Cast<object>().ToList().AsReadOnly() : this.items.AsReadOnly(); }
+            get { return new ReadOnlyObservableCollection<object>(new ObservableCollection<object>(this.HasSubgroups ? this.subgroups.Cast<object>() : this.items)); }
         }
 
         public bool HasSubgroups
@@ -81,6 +82,11 @@ namespace Telerik.Windows.Data
         public ReadOnlyCollection<QueryableCollectionViewGroup> Subgroups
         {
             get { return this.subgroups.AsReadOnly(); }
+        }
+
+        ReadOnlyCollection<object> IGroup.Items
+        {
+            get { return this.Items; }
         }
 
         ReadOnlyCollection<IGroup> IGroup.Subgroups
