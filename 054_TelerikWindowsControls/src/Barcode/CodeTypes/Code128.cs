@@ -84,6 +84,16 @@ namespace Telerik.Windows.Controls.Barcode
     /// </summary>
     internal class Code128A : Code128
     {
+        private static readonly List<string> Characters = Enumerable.Range(0, 107).Select(v => v < 64 ? ((char)(v + 32)).ToString() : v < 96 ? ((char)(v - 64)).ToString() : string.Empty).ToList();
+
+        /// <summary>
+        /// The character of each value (empty for the function and code set values).
+        /// </summary>
+        public List<string> Charset
+        {
+            get { return Characters; }
+        }
+
         internal static List<int> Values(string value)
         {
             var values = new List<int> { 103 };
@@ -102,6 +112,16 @@ namespace Telerik.Windows.Controls.Barcode
     /// </summary>
     internal class Code128B : Code128
     {
+        private static readonly List<string> Characters = Enumerable.Range(0, 107).Select(v => v < 96 ? ((char)(v + 32)).ToString() : string.Empty).ToList();
+
+        /// <summary>
+        /// The character of each value (empty for the function and code set values).
+        /// </summary>
+        public List<string> Charset
+        {
+            get { return Characters; }
+        }
+
         internal static List<int> Values(string value)
         {
             var values = new List<int> { 104 };
@@ -120,6 +140,16 @@ namespace Telerik.Windows.Controls.Barcode
     /// </summary>
     internal class Code128C : Code128
     {
+        private static readonly List<string> Pairs = Enumerable.Range(0, 107).Select(v => v < 100 ? v.ToString("00") : string.Empty).ToList();
+
+        /// <summary>
+        /// The digit pair of each value (empty for the function and code set values).
+        /// </summary>
+        public List<string> CodeSet
+        {
+            get { return Pairs; }
+        }
+
         internal static List<int> Values(string value)
         {
             string digits = new string(value.Where(char.IsDigit).ToArray());

@@ -37,15 +37,15 @@ namespace Telerik.Windows.Controls.Barcode
             return new string((value ?? string.Empty).ToUpperInvariant().Where(c => Characters.IndexOf(c) >= 0).ToArray());
         }
 
-        public string GetChecksum(string value)
+        public char GetChecksum(string value)
         {
-            return Characters[value.Sum(c => Characters.IndexOf(c)) % 43].ToString();
+            return Characters[value.Sum(c => Characters.IndexOf(c)) % 43];
         }
 
         public string GetEncoding(string value)
         {
             string symbols = this.ToSymbols(value);
-            this.CheckSum = this.CalculateCheckSum ? this.GetChecksum(symbols) : string.Empty;
+            this.CheckSum = this.CalculateCheckSum ? this.GetChecksum(symbols).ToString() : string.Empty;
             return string.Join(GapChar, ("*" + symbols + this.CheckSum + "*").Select(c => Patterns[c]));
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
@@ -9,7 +10,19 @@ namespace Telerik.Windows.Controls.Barcode
     /// </summary>
     internal class CodeMSI : Symbology1D
     {
+        private static readonly Dictionary<char, string> Patterns = Enumerable.Range(0, 10).ToDictionary(
+            d => (char)('0' + d),
+            d => string.Concat(Enumerable.Range(0, 4).Select(i => ((d >> (3 - i)) & 1) == 1 ? "110" : "100")));
+
         public CheckMSI Algorithm { get; set; }
+
+        /// <summary>
+        /// The twelve modules of each digit.
+        /// </summary>
+        public Dictionary<char, string> EncodingTable
+        {
+            get { return Patterns; }
+        }
 
         /// <summary>
         /// The digits of the value.
@@ -43,11 +56,7 @@ namespace Telerik.Windows.Controls.Barcode
             var result = new StringBuilder("110");
             foreach (char digit in digits + this.CheckSum)
             {
-                int number = digit - '0';
-                for (int bit = 3; bit >= 0; bit--)
-                {
-                    result.Append(((number >> bit) & 1) == 1 ? "110" : "100");
-                }
+                result.Append(Patterns[digit]);
             }
 
             return result.Append("1001").ToString();

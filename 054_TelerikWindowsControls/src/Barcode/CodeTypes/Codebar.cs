@@ -26,11 +26,11 @@ namespace Telerik.Windows.Controls.Barcode
         }
 
         /// <summary>
-        /// The start/stop pattern of A, the one used when the value brings none.
+        /// The start/stop character used when the value brings none.
         /// </summary>
-        public string Prefix
+        public char Prefix
         {
-            get { return Patterns['A']; }
+            get { return 'A'; }
         }
 
         public string GetEncoding(string value)

@@ -23,6 +23,18 @@ namespace Telerik.Windows.Controls.Barcode
 
         internal static readonly string[] GCodes = RCodes.Select(r => new string(r.Reverse().ToArray())).ToArray();
 
+        /// <summary>
+        /// The seven modules of each digit form, keyed by the form ("0" L, "1" G, "2" R) and the digit.
+        /// </summary>
+        internal static readonly Dictionary<string, string> Forms = Enumerable.Range(0, 30).ToDictionary(
+            i => (i / 10).ToString() + (i % 10),
+            i => (i < 10 ? LCodes : i < 20 ? GCodes : RCodes)[i % 10]);
+
+        public Dictionary<string, string> Encoding
+        {
+            get { return Forms; }
+        }
+
         public string LeadingTextboxText { get; protected set; }
 
         public string LeftTextboxText { get; protected set; }
@@ -180,6 +192,18 @@ namespace Telerik.Windows.Controls.Barcode
     /// </summary>
     internal abstract class UPCSupplement : Symbology1D
     {
+        private static readonly Dictionary<string, string> Table = EANBase.Forms.Where(f => f.Key[0] != '2')
+            .Concat(new[] { new KeyValuePair<string, string>(string.Empty, "1011") })
+            .ToDictionary(f => f.Key, f => f.Value);
+
+        /// <summary>
+        /// The L and G forms of the digits (keyed as for EAN), and the start guard under the empty key.
+        /// </summary>
+        public Dictionary<string, string> Encoding
+        {
+            get { return Table; }
+        }
+
         protected abstract int Length { get; }
 
         /// <summary>
@@ -197,7 +221,7 @@ namespace Telerik.Windows.Controls.Barcode
             string digits = this.ValidateValue(value);
             string parity = this.GetParity(digits);
             var parts = digits.Select((d, i) => (parity[i] == 'L' ? EANBase.LCodes : EANBase.GCodes)[d - '0']);
-            return "1011" + string.Join("01", parts);
+            return Table[string.Empty] + string.Join("01", parts);
         }
     }
 
