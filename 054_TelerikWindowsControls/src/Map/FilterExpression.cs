@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System.Linq;
-using Telerik.Windows.Controls.Map.WPFBingSpatialDataService;
 
 namespace Telerik.Windows.Controls.Map
 {
