@@ -6,8 +6,6 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -18,6 +16,7 @@ using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.ServiceLocation;
 using Xunit;
+using Telerik.BlackDragon.Tests.Fakes;
 
 namespace Telerik.BlackDragon.Tests.Devices
 {
@@ -30,28 +29,6 @@ namespace Telerik.BlackDragon.Tests.Devices
         private const string Serial = "emulator-5554";
 
         private static readonly TimeSpan wait = TimeSpan.FromSeconds(15);
-
-        /// <summary>
-        /// Answers every interface call with the default value.
-        /// </summary>
-        private class Nothing<T> : RealProxy
-        {
-            private Nothing()
-                : base(typeof(T))
-            {
-            }
-
-            public static T Instance => (T)new Nothing<T>().GetTransparentProxy();
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
-                var value = type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         /// <summary>
         /// An adb server: "host:track-devices" lists the emulator until LoseDevice; shell commands
         /// on the emulator get the answer the function gives; logcat prints its lines once released.
@@ -216,8 +193,8 @@ namespace Telerik.BlackDragon.Tests.Devices
         {
             Environment.SetEnvironmentVariable("ANDROID_ADB_SERVER_PORT", server.Port.ToString());
             var container = new CompositionContainer(new TypeCatalog(typeof(AndroidDeviceDiscovery)));
-            container.ComposeExportedValue(Nothing<IApplicationService>.Instance);
-            container.ComposeExportedValue(Nothing<ILogger>.Instance);
+            container.ComposeExportedValue(Answers<IApplicationService>.Nothing());
+            container.ComposeExportedValue(Answers<ILogger>.Nothing());
             container.ComposeExportedValue(new SynchronizationContext());
             container.ComposeExportedValue(TaskScheduler.Default);
             ServiceLocator.Current = new CompositionServiceLocator(container);

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Generators;
@@ -21,6 +19,7 @@ using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Xunit;
+using Telerik.BlackDragon.Tests.Fakes;
 
 namespace Telerik.BlackDragon.Tests.Devices
 {
@@ -31,30 +30,6 @@ namespace Telerik.BlackDragon.Tests.Devices
     public class DeveloperProfileMatcherTests
     {
         private static readonly AsymmetricCipherKeyPair keys = CreateKeys();
-
-        /// <summary>
-        /// Answers an interface's property getters from the given values by property name.
-        /// </summary>
-        private class Holding<T> : RealProxy
-        {
-            private readonly IDictionary<string, object> values;
-
-            private Holding(IDictionary<string, object> values)
-                : base(typeof(T))
-            {
-                this.values = values;
-            }
-
-            public static T With(string property, object value) => (T)new Holding<T>(new Dictionary<string, object> { { "get_" + property, value } }).GetTransparentProxy();
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                this.values.TryGetValue(call.MethodName, out var value);
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         private static AsymmetricCipherKeyPair CreateKeys()
         {
             var generator = new RsaKeyPairGenerator();
@@ -108,14 +83,14 @@ namespace Telerik.BlackDragon.Tests.Devices
                 Provision("dev, expired", ProvisionType.Development, "*", -1, signing),
             };
             var identities = new ObservableCollection<ICryptographicIdentity>(
-                new[] { signing, distribution, expired }.Select(c => Holding<ICryptographicIdentity>.With("Certificate", new X509Certificate2(Convert.FromBase64String(c)))));
+                new[] { signing, distribution, expired }.Select(c => new X509Certificate2(Convert.FromBase64String(c))).Select(certificate => Answers<ICryptographicIdentity>.With(call => call.MethodName == "get_Certificate" ? certificate : null)));
 
             var parts = typeof(IDeveloperProfileMatcher).Assembly;
             var catalog = new TypeCatalog(parts.GetType("Telerik.BlackDragon.Client.Mobile.iOS.Services.DeveloperProfileMatcher", true));
             using (var container = new CompositionContainer(catalog))
             {
-                container.ComposeExportedValue(Holding<IMobileProvisionStoreService>.With("Provisions", provisions.ToObservableEnumerable()));
-                container.ComposeExportedValue(Holding<ICryptographicIdentityStoreService>.With("Identities", identities.ToObservableEnumerable()));
+                container.ComposeExportedValue(Answers<IMobileProvisionStoreService>.With(call => call.MethodName == "get_Provisions" ? provisions.ToObservableEnumerable() : null));
+                container.ComposeExportedValue(Answers<ICryptographicIdentityStoreService>.With(call => call.MethodName == "get_Identities" ? identities.ToObservableEnumerable() : null));
                 var matcher = container.GetExportedValue<IDeveloperProfileMatcher>();
 
                 Assert.Equal(new[] { "dev", "dev, no identity", "store" }, matcher.Match("com.example.app").Select(p => p.Provision.Name).OrderBy(n => n));

@@ -1,45 +1,59 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.Reflection;
+using Castle.DynamicProxy;
 
 namespace Telerik.BlackDragon.Tests.Fakes
 {
     /// <summary>
-    /// Answers every call of an interface with the value the function gives for the call (method name and arguments).
+    /// A call made on a fake: the method and its arguments.
     /// </summary>
-    internal class Answers<T> : RealProxy
+    internal class Call
     {
-        private readonly Func<IMethodCallMessage, object> answer;
+        private readonly IInvocation invocation;
 
-        private Answers(Func<IMethodCallMessage, object> answer)
-            : base(typeof(T))
+        public Call(IInvocation invocation)
         {
-            this.answer = answer;
+            this.invocation = invocation;
         }
 
-        public static T With(Func<IMethodCallMessage, object> answer) => (T)new Answers<T>(answer).GetTransparentProxy();
+        public string MethodName => this.invocation.Method.Name;
+
+        public MethodBase MethodBase => this.invocation.Method;
+
+        public object GetArg(int index) => this.invocation.Arguments[index];
+    }
+
+    internal static class Answers
+    {
+        public static readonly ProxyGenerator Generator = new ProxyGenerator();
+    }
+
+    /// <summary>
+    /// Answers every call of an interface with the value the function gives for the call (method name and arguments);
+    /// where it gives null for a value type, the type's default.
+    /// </summary>
+    internal static class Answers<T>
+        where T : class
+    {
+        public static T With(Func<Call, object> answer) => (T)Answers.Generator.CreateInterfaceProxyWithoutTarget(typeof(T), new Interceptor(answer));
 
         public static T Nothing() => With(call => null);
 
-        public override IMessage Invoke(IMessage message)
+        private class Interceptor : IInterceptor
         {
-            var call = (IMethodCallMessage)message;
-            object value;
-            switch (call.MethodName)
+            private readonly Func<Call, object> answer;
+
+            public Interceptor(Func<Call, object> answer)
             {
-                case "Equals":
-                    value = ReferenceEquals(this.GetTransparentProxy(), call.GetArg(0));
-                    break;
-                case "GetHashCode":
-                    value = RuntimeHelpers.GetHashCode(this);
-                    break;
-                default:
-                    value = this.answer(call);
-                    break;
+                this.answer = answer;
             }
 
-            return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
+            public void Intercept(IInvocation invocation)
+            {
+                var type = invocation.Method.ReturnType;
+                var value = this.answer(new Call(invocation));
+                invocation.ReturnValue = value == null && type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : value;
+            }
         }
     }
 }

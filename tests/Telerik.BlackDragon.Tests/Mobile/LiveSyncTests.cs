@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -155,9 +156,19 @@ namespace Telerik.BlackDragon.Tests.Mobile
         {
             var storage = CreateStorage(DevicePlatform.iOS, "Debug");
             var completed = new List<string>();
-            storage.RemoteStorageOperationCompleted += (sender, e) => completed.Add(e.Operation.Type.ToString());
+            var dequeued = new TaskCompletionSource<bool>();
+            storage.RemoteStorageOperationCompleted += (sender, e) =>
+            {
+                completed.Add(e.Operation.Type.ToString());
+                if (completed.Last() == "DequeueBatch")
+                {
+                    dequeued.TrySetResult(true);
+                }
+            };
 
             await RunBatchAsync(storage, () => storage.Save(File("index.debug.ios.js"), new MemoryFileContents("x")));
+            // The batch's own completion may be raised before its dequeue operation is reported.
+            Assert.Same(dequeued.Task, await Task.WhenAny(dequeued.Task, Task.Delay(10000)));
 
             Assert.Equal(new[] { "save index.js", "complete False" }, storage.Calls);
             Assert.Equal(new[] { "EnqueueBatch", "Save", "DequeueBatch" }, completed);

@@ -4,12 +4,11 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Filtering;
 using Xunit;
+using Telerik.BlackDragon.Tests.Fakes;
 
 namespace Telerik.BlackDragon.Tests.Package
 {
@@ -39,31 +38,9 @@ namespace Telerik.BlackDragon.Tests.Package
         public class Vs10And12Part : IPart
         {
         }
-
-        /// <summary>
-        /// The IDE as the package sees it: only the DTE's version and edition are read.
-        /// </summary>
-        private class Dte : RealProxy
-        {
-            private readonly string version;
-
-            public Dte(string version)
-                : base(typeof(EnvDTE.DTE))
-            {
-                this.version = version;
-            }
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                var value = call.MethodName == "get_Version" ? this.version : "Community";
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         private static string[] PartsFor(string ideVersion)
         {
-            var dte = new Dte(ideVersion).GetTransparentProxy();
+            var dte = Answers<EnvDTE.DTE>.With(call => call.MethodName == "get_Version" ? ideVersion : "Community");
             typeof(VSEnvironment).GetMethod("Initialize", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { dte });
 
             var parts = new TypeCatalog(typeof(AnyVersionPart), typeof(Vs11Part), typeof(Vs10And12Part));

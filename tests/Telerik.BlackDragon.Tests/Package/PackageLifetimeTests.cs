@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.ServiceLocation;
+using Telerik.BlackDragon.Tests.Fakes;
 using Telerik.Ice.Client.Configuration;
 using Xunit;
 
@@ -21,28 +20,6 @@ namespace Telerik.BlackDragon.Tests.Package
     [Collection("ServiceLocator")]
     public class PackageLifetimeTests
     {
-        /// <summary>
-        /// Answers every call of an interface with the value the function gives for the method's name.
-        /// </summary>
-        private class Answers<T> : RealProxy
-        {
-            private readonly Func<string, object> answer;
-
-            public Answers(Func<string, object> answer)
-                : base(typeof(T))
-            {
-                this.answer = answer;
-            }
-
-            public static T With(Func<string, object> answer) => (T)new Answers<T>(answer).GetTransparentProxy();
-
-            public override IMessage Invoke(IMessage message)
-            {
-                var call = (IMethodCallMessage)message;
-                return new ReturnMessage(this.answer(call.MethodName), null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         [Fact]
         public void ThePackageStartsAndEndsTheApplication()
         {

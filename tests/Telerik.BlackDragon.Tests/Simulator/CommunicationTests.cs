@@ -24,6 +24,9 @@ namespace Telerik.BlackDragon.Tests.Simulator
         [Fact]
         public void MessagesReachTheSimulatorOnItsPrefixedChannelOnly()
         {
+            // With no synchronization context the listener raises messages in order on its own thread, as the
+            // simulator's dispatcher does.
+            SynchronizationContext.SetSynchronizationContext(null);
             var prefix = Guid.NewGuid().ToString("N");
             var simulator = new CommunicationService { ChannelPrefix = prefix };
             var otherSimulator = new CommunicationService { ChannelPrefix = prefix + "x" };
@@ -48,6 +51,9 @@ namespace Telerik.BlackDragon.Tests.Simulator
         [Fact]
         public void ChannelsFollowAPrefixChangeAndStopWhenNoLongerListened()
         {
+            // With no synchronization context the listener raises messages in order on its own thread, as the
+            // simulator's dispatcher does.
+            SynchronizationContext.SetSynchronizationContext(null);
             var prefix = Guid.NewGuid().ToString("N");
             var simulator = new CommunicationService { ChannelPrefix = "old" + prefix };
             var visualStudio = new CommunicationService { ChannelPrefix = prefix };
