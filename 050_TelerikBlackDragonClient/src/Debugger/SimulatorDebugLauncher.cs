@@ -4,6 +4,7 @@ using Telerik.BlackDragon.Client.Identifiers;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.ServiceLocation;
+using Telerik.SelnoRex.DebugTarget;
 
 namespace Telerik.BlackDragon.Client.Debugger
 {
