@@ -37,6 +37,22 @@ namespace Microsoft.VisualStudioTools.Project
 
         public HierarchyNode Parent { get; set; }
 
+        /// <summary>
+        /// What a drop does with the dragged nodes.
+        /// </summary>
+        public enum DropEffect
+        {
+            None = 0,
+            Copy = 1,
+            Move = 2,
+            Link = 4
+        }
+
+        public HierarchyNode FirstChild
+        {
+            get { return this.children.Count > 0 ? this.children[0] : null; }
+        }
+
         public IEnumerable<HierarchyNode> AllChildren
         {
             get { return this.children.ToArray(); }

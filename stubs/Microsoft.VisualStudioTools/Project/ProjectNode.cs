@@ -346,6 +346,88 @@ namespace Microsoft.VisualStudioTools.Project
             node?.Parent?.RemoveChild(node);
         }
 
+        /// <summary>
+        /// Packs the nodes for a paste or drop; the cut flag is kept for a move.
+        /// </summary>
+        public DataObject PackageSelectionDataObject(IEnumerable<HierarchyNode> nodes, bool cutHighlightItems)
+        {
+            return new DataObject(nodes.ToArray(), cutHighlightItems);
+        }
+
+        /// <summary>
+        /// Copies or moves the packed files and folders, on disk and in the project, into the target folder node.
+        /// </summary>
+        public void ProcessSelectionDataObject(DataObject dataObject, HierarchyNode targetNode, bool mouseDropping, DropEffect dropEffect)
+        {
+            var targetFolder = targetNode.Url.TrimEnd(Path.DirectorySeparatorChar);
+            foreach (var node in dataObject.Nodes)
+            {
+                var sourcePath = node.Url.TrimEnd(Path.DirectorySeparatorChar);
+                var destinationPath = Path.Combine(targetFolder, Path.GetFileName(sourcePath));
+                var isFolder = Directory.Exists(sourcePath);
+                var files = isFolder ? Directory.GetFiles(sourcePath, "*", SearchOption.AllDirectories) : new[] { sourcePath };
+                var memberFiles = files.Where(file => this.FindPhysicalNodeByFullPath(file) != null).ToArray();
+                if (dropEffect == DropEffect.Move)
+                {
+                    this.RemoveItem(node.Url);
+                    foreach (var file in memberFiles)
+                    {
+                        this.RemoveItem(file);
+                    }
+
+                    if (isFolder)
+                    {
+                        Directory.Move(sourcePath, destinationPath);
+                    }
+                    else
+                    {
+                        File.Move(sourcePath, destinationPath);
+                    }
+                }
+                else if (isFolder)
+                {
+                    foreach (var file in files)
+                    {
+                        var copy = destinationPath + file.Substring(sourcePath.Length);
+                        Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                        File.Copy(file, copy);
+                    }
+                }
+                else
+                {
+                    File.Copy(sourcePath, destinationPath);
+                }
+
+                if (isFolder)
+                {
+                    this.AddDirectory(destinationPath);
+                }
+
+                foreach (var file in memberFiles)
+                {
+                    var newPath = isFolder ? destinationPath + file.Substring(sourcePath.Length) : destinationPath;
+                    this.AddDirectory(Path.GetDirectoryName(newPath));
+                    this.AddItem(newPath);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The nodes of a copy, cut or drag.
+        /// </summary>
+        public sealed class DataObject
+        {
+            internal DataObject(HierarchyNode[] nodes, bool isCut)
+            {
+                this.Nodes = nodes;
+                this.IsCut = isCut;
+            }
+
+            public IReadOnlyList<HierarchyNode> Nodes { get; private set; }
+
+            public bool IsCut { get; private set; }
+        }
+
         protected virtual void OnAllFilesFileCreated(FileNode fileNode)
         {
         }
