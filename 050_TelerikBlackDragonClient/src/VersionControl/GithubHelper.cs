@@ -57,7 +57,7 @@ namespace Telerik.BlackDragon.Client.VersionControl
             // when creation throws.
             using (var stream = await this.GetArchiveAsync(repositoryFullName))
             {
-                this.VsSolutionHelper.DownloadAppBuilderArchiveAndCreateSolution(stream, location, projectName, recentlyCreated: true);
+                this.VsSolutionHelper.DownloadAppBuilderArchiveAndCreateSolution(stream, location, projectName, renameProject: true);
             }
         }
 

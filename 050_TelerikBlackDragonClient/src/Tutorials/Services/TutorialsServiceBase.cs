@@ -53,7 +53,9 @@ namespace Telerik.BlackDragon.Client.Tutorials.Services
         {
             this.pendingScriptsToExecute = new List<string>();
             this.webBrowserBootstraperAndFactoryComposition = new TaskCompletionSource();
+#pragma warning disable VSTHRD011 // the browser is created once, on the first call
             this.webViewTask = new Lazy<Task<IWebBrowser>>(() => this.CreateWebViewAsync());
+#pragma warning restore VSTHRD011
         }
 
         public void OnImportsSatisfied()

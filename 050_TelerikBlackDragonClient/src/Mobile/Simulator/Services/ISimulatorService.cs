@@ -19,9 +19,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Simulator.Services
         bool IsSimulatorRunning { get; }
 
         /// <summary>
-        /// Gets the id of the running simulator process (its channels are prefixed with it).
+        /// Gets the id of the running simulator process (its channels are prefixed with it), or null.
         /// </summary>
-        int RunningSimulatorProcessId { get; }
+        int? RunningSimulatorProcessId { get; }
 
         /// <summary>
         /// Runs the simulator with the given configuration.

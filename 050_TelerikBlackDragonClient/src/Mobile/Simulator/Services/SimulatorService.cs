@@ -32,9 +32,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Simulator.Services
         }
 
         /// <inheritdoc/>
-        public int RunningSimulatorProcessId
+        public int? RunningSimulatorProcessId
         {
-            get { return this.IsSimulatorRunning ? this.simulatorProcess.Id : 0; }
+            get { return this.IsSimulatorRunning ? this.simulatorProcess.Id : (int?)null; }
         }
 
         /// <inheritdoc/>
