@@ -6,7 +6,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.ViewModels
 	using System.Linq;
 	using System.Threading.Tasks;
     using Mobile.Deployment;
-	using Telerik.BlackDragon.Client.Deployment;
 	using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 	using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish;
 	using Telerik.BlackDragon.Client.Mobile.Extensions;

@@ -7,7 +7,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.ViewModels;
-using Telerik.BlackDragon.Client.Utils.TrustedSignature;
 using Telerik.BlackDragon.Common.Extensions;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
 using Telerik.BlackDragon.Common.Data.MobileService;
