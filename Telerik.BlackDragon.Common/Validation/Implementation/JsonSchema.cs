@@ -48,5 +48,15 @@ namespace Telerik.BlackDragon.Common.Validation.Implementation
             var property = this.properties[propertyName] as JObject;
             return property != null ? property["default"] : null;
         }
+
+        /// <summary>
+        /// The values the schema's "enum" allows for the property, in schema order; none when it lists no enum.
+        /// </summary>
+        public IEnumerable<string> GetAllowedValues(string propertyName)
+        {
+            var property = this.properties[propertyName] as JObject;
+            var values = property != null ? property["enum"] as JArray : null;
+            return values != null ? values.Select(value => (string)value).ToArray() : new string[0];
+        }
     }
 }
