@@ -62,6 +62,11 @@ namespace Telerik.BlackDragon.Common.Data.MobileService
 
     public enum ProvisionType
     {
+        /// <summary>
+        /// No provision type known or chosen; lists of real types leave it out.
+        /// </summary>
+        Unknown = -1,
+
         [Display(Name = "Development")]
         Development = 0,
 

@@ -53,7 +53,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.Publish
             // restarts only when the returned sequence is enumerated again from a fresh call.
             int index = 1;
             return EnumHelper.GetValues<ProvisionType>()
-                .Where(p => p != ProvisionType.NoSelection).Select(p => new ProvisionViewModel(p, index++));
+                .Where(p => p != ProvisionType.Unknown).Select(p => new ProvisionViewModel(p, index++));
         }
     }
 }
