@@ -7,12 +7,10 @@ namespace Telerik.BlackDragon.Client.Services
     using System.Net.Http;
     using System.Threading.Tasks;
     using Telerik.BlackDragon.Client.Core;
-    using Telerik.BlackDragon.Client.Helpers;
     using Telerik.BlackDragon.Client.Properties;
     using Telerik.BlackDragon.Common.ServiceModel.Http;
     using Core = Telerik.Ice.Client.Configuration;
     using Logging;
-    using VSEnvironment;
     using UI.Services;
 
     [Export(typeof(IUpdateService))]

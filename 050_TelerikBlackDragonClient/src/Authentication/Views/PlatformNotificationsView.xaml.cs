@@ -3,8 +3,6 @@ namespace Telerik.BlackDragon.Client.Authentication.Views
     using System.Windows;
     using System.Windows.Controls;
 
-    using Telerik.BlackDragon.Client.Authentication.ViewModels;
-    using Telerik.BlackDragon.Client.UI.Authentication.Controls;
 
     public partial class PlatformNotificationsView : UserControl
     {
