@@ -13,6 +13,9 @@ namespace Telerik.BlackDragon.Client.Core
         None,
         Question,
         Stop,
-        Warning
+        Warning,
+        Cancel,
+        BlackDragon,
+        Extensions
     }
 }

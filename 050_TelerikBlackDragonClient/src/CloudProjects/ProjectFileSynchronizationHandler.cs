@@ -132,7 +132,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
                     RemoteFileReference = fileReference,
                     LocalFileReference = FileSystemReference.FromPath(localPath),
                     CachedRemoteFileReference = temporaryReference,
-                    DifferenceType = DifferenceType.Conflict
+                    DifferenceType = DifferenceType.Modified
                 };
             }
             else
@@ -142,7 +142,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
                     RemoteFileReference = fileReference,
                     LocalFileReference = FileSystemReference.FromPath(localPath),
                     CachedRemoteFileReference = temporaryReference,
-                    DifferenceType = DifferenceType.MissingInClient,
+                    DifferenceType = DifferenceType.RemoteVersioOnly,
                 };
             }
             
@@ -158,7 +158,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
             {
                 RemoteFileReference = fileReference,
                 LocalFileReference = FileSystemReference.FromPath(this.projectNode.ResolveLocalFile(fileReference)),
-                DifferenceType = DifferenceType.MissingInServer
+                DifferenceType = DifferenceType.LocalVersionOnly
             };
             this.AddFileDifference(fileDifference);
         }
@@ -220,7 +220,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
 
         private async Task ShowWarning()
         {
-            var result = await this.MessageDisplayService.ShowMessage(Resources.UnresolvedConflictsMessage, Resources.UnresolvedConflictsCaption, MessageBoxButton.YesNo, NotificationImage.ExclamationMark);
+            var result = await this.MessageDisplayService.ShowMessage(Resources.UnresolvedConflictsMessage, Resources.UnresolvedConflictsCaption, MessageBoxButton.YesNo, NotificationImage.Exclamation);
             if(result == MessageBoxResult.Yes)
             {
                 this.fileResolutionDialog.Close();

@@ -26,7 +26,7 @@ using Microsoft.Build.Execution;
 using Microsoft.Build.Construction;
 using EnvDTE80;
 using Microsoft.Build.Evaluation;
-using StringExtensions = Telerik.BlackDragon.Client.Project.StringExtensions;
+using StringExtensions = Telerik.BlackDragon.StringExtensions;
 using System.Security;
 using Microsoft.VisualStudio.Shell;
 using System.Reactive.Threading.Tasks;
@@ -184,7 +184,7 @@ namespace Telerik.BlackDragon.Client.Controllers
                 // solution without being loaded.
                 if (actualVersion < minVersion)
                 {
-                    NotificationService.Push(Resources.AppBuilder, string.Format(Resources.UnsupportedCordovaVersionFormat, cordovaProjectNode.Caption, actualVersion), NotificationImage.TriangleWithExclamationMark);
+                    NotificationService.Push(Resources.AppBuilder, string.Format(Resources.UnsupportedCordovaVersionFormat, cordovaProjectNode.Caption, actualVersion), NotificationImage.Warning);
             
                     var solutionService = SelnoRex.GetService<IVsSolution4, SVsSolution>();
                     // Guid.Parse throws if the ProjectGuid property is missing or malformed.
@@ -234,7 +234,7 @@ namespace Telerik.BlackDragon.Client.Controllers
             
             // The upgrade runs only if the user accepts the notification. It uses whatever
             // projects are pending at that moment.
-            this.NotificationService.Push("Upgrade Projects", messageStringBuilder.ToString(), NotificationImage.QuestionMark, this.UpgradeSolution);
+            this.NotificationService.Push("Upgrade Projects", messageStringBuilder.ToString(), NotificationImage.Question, this.UpgradeSolution);
         }
 
         private void UpgradeSolution()
@@ -286,7 +286,7 @@ namespace Telerik.BlackDragon.Client.Controllers
             // the close-and-reload pass.
             var upgradedProjectNames = projectInfos.Select(projectInfo => projectInfo.ProjectName);
             var projectsList = string.Join(Environment.NewLine, upgradedProjectNames);
-            this.NotificationService.Push(Resources.AppBuilder, string.Format(Resources.ProjectsUpgradedFormat, projectsList), NotificationImage.TriangleWithExclamationMark);
+            this.NotificationService.Push(Resources.AppBuilder, string.Format(Resources.ProjectsUpgradedFormat, projectsList), NotificationImage.Warning);
         }
 
         private IEnumerable<IProjectUpgrader> GetUpgraders(ProjectInfo projectInfo)

@@ -119,7 +119,7 @@ namespace Telerik.BlackDragon.Client.Services
                     string responseContent = await updateCheckClient.GetStringAsync(this.updateCheckUri);
                     string isUpdateAvailable = responseContent;
                     this.UpdateCheckStatus = bool.Parse(isUpdateAvailable) ?
-                        UpdateCheckStatus.UpdateAvailable :
+                        UpdateCheckStatus.UpdatesAvailable :
                         UpdateCheckStatus.UpToDate;
                 }
             }

@@ -433,7 +433,7 @@ namespace Microsoft.VisualStudioTools.Project
         /// <summary>
         /// Opens the file in its editor; with no shell to show it, the default program opens it.
         /// </summary>
-        public void OpenItem(string fullPath, bool openWithEditor)
+        public EnvDTE.Window OpenItem(string fullPath, bool openWithEditor)
         {
             var openDocument = this.GetService(typeof(SVsUIShellOpenDocument)) as IVsUIShellOpenDocument;
             if (openDocument != null)
@@ -444,8 +444,14 @@ namespace Microsoft.VisualStudioTools.Project
                 uint itemId;
                 IVsWindowFrame frame;
                 ErrorHandler.ThrowOnFailure(openDocument.OpenDocumentViaProject(fullPath, ref logicalView, out sp, out hierarchy, out itemId, out frame));
-                frame?.Show();
+                if (frame != null)
+                {
+                    frame.Show();
+                    return VsShellUtilities.GetWindowObject(frame);
+                }
             }
+
+            return null;
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects.ViewModels
                     "Your version of Visual Studio does not support diffs.",
                     "Cannot show diff",
                     MessageBoxButton.OK,
-                    NotificationImage.Info);
+                    NotificationImage.Information);
             }
         }
 

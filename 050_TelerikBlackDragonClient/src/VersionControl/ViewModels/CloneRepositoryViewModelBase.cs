@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using Telerik.BlackDragon.Client.WelmelinProject.ViewModels;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Modules.VersionControl;

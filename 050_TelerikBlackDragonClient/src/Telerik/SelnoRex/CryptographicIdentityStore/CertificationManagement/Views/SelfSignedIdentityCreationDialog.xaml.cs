@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.Core;
 using System.Windows;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Modules.CryptographicIdentityStore.CertificationManagement;
