@@ -152,6 +152,14 @@ namespace Telerik.BlackDragon.Common.IO
         }
 
         /// <summary>
+        /// True when the other item is this one or lies below it.
+        /// </summary>
+        public bool IsAncestorOrSelf(FileSystemReference other)
+        {
+            return this == other || this.IsAncestorOf(other);
+        }
+
+        /// <summary>
         /// True when the other item lies below this directory, at any depth; an empty path is above every other path.
         /// </summary>
         public bool IsAncestorOf(FileSystemReference other)

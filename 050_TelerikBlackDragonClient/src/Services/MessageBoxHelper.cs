@@ -7,6 +7,7 @@ namespace Telerik.BlackDragon.Client.Services
     using System.Threading.Tasks;
     using System.Windows.Forms;
     using Telerik.BlackDragon.Client.Core;
+    using Telerik.BlackDragon.Client.WindowInterop;
 
     [Export(typeof(IMessageBoxHelper))]
     internal sealed class MessageBoxHelper : IMessageBoxHelper

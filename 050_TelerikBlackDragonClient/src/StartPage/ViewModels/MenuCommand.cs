@@ -1,4 +1,4 @@
-namespace Telerik.BlackDragon.Client.StartPage
+namespace Telerik.BlackDragon.Client.StartPage.ViewModels
 {
     /// <summary>
     /// Ids of the menu commands that the start page reads or runs through IMenuCommandSource.
