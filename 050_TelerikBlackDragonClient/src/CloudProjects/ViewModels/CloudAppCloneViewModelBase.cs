@@ -162,7 +162,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects.ViewModels
                 {
                     UpdateDialogResult(false);
                 }
-                catch (VersionControlService.NotAuthorizedException)
+                catch (global::Telerik.BlackDragon.Common.Data.VersionControlService.NotAuthorizedException)
                 {
                     retry = true;
                 }

@@ -8,6 +8,7 @@ using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.UI.Validators;
 using Telerik.BlackDragon.Client.Properties;
+using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.ViewModels;
 using Telerik.BlackDragon.Common.Data;
 
