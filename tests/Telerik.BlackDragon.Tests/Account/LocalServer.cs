@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -40,10 +39,7 @@ namespace Telerik.BlackDragon.Tests.Account
         public LocalServer(Func<HttpListenerRequest, Tuple<int, string>> answer, params Type[] parts)
         {
             this.answer = answer;
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
+            var port = ServerClientTests.FreePort();
 
             this.Address = "http://127.0.0.1:" + port;
             this.listener.Prefixes.Add(this.Address + "/");

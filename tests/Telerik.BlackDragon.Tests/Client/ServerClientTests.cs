@@ -88,12 +88,21 @@ namespace Telerik.BlackDragon.Tests.Client
         private readonly string configurationPath = Path.GetTempFileName();
         private readonly IHttpServiceContext context;
 
+        /// <summary>
+        /// A port of 127.0.0.1 that nothing listens on.
+        /// </summary>
+        internal static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         public ServerClientTests()
         {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
+            var port = FreePort();
 
             var address = "http://127.0.0.1:" + port + "/";
             this.listener.Prefixes.Add(address);

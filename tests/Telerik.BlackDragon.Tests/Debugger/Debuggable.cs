@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common.Data.MobileService;
@@ -57,15 +56,6 @@ namespace Telerik.BlackDragon.Tests.Debugger
         }
 
         public void Dispose()
-        {
-        }
-    }
-
-    internal class Logger : ILogger
-    {
-        public bool IsVerboseLoggingEnabled => false;
-
-        public void Log(string message, Category category, Priority priority)
         {
         }
     }

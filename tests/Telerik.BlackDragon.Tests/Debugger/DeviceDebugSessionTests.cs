@@ -53,8 +53,8 @@ namespace Telerik.BlackDragon.Tests.Debugger
             var process = new V8DebugProcess(new Debuggable(connection, DevicePlatform.Android, ProjectFramework.NativeScript))
             {
                 FileSystemHelper = new FileSystemHelper(),
-                Logger = new Logger(),
-                SourceMapRegistry = new SourceMapRegistry { FileSystemHelper = new FileSystemHelper(), Logger = new Logger() },
+                Logger = new EmptyLogger(),
+                SourceMapRegistry = new SourceMapRegistry { FileSystemHelper = new FileSystemHelper(), Logger = new EmptyLogger() },
             };
 
             var moduleLoaded = new TaskCompletionSource<IModule>();
@@ -116,8 +116,8 @@ namespace Telerik.BlackDragon.Tests.Debugger
             var process = new WebKitDebugProcess(new Debuggable(connection, DevicePlatform.iOS, ProjectFramework.Cordova))
             {
                 FileSystemHelper = new FileSystemHelper(),
-                Logger = new Logger(),
-                SourceMapRegistry = new SourceMapRegistry { FileSystemHelper = new FileSystemHelper(), Logger = new Logger() },
+                Logger = new EmptyLogger(),
+                SourceMapRegistry = new SourceMapRegistry { FileSystemHelper = new FileSystemHelper(), Logger = new EmptyLogger() },
             };
 
             var moduleLoaded = new TaskCompletionSource<IModule>();

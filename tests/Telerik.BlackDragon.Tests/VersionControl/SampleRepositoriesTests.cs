@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Modules.VersionControl;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Tests.Fakes;
+using Telerik.BlackDragon.Tests.Client;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.VersionControl
@@ -22,7 +22,7 @@ namespace Telerik.BlackDragon.Tests.VersionControl
         [Fact]
         public async Task AnOrganizationsMatchingRepositoriesAreSearchedByNameAndListedInOrder()
         {
-            var port = FreePort();
+            var port = ServerClientTests.FreePort();
             var queries = new List<string>();
             using (var listener = new HttpListener())
             {
@@ -50,15 +50,6 @@ namespace Telerik.BlackDragon.Tests.VersionControl
                 Assert.Equal(new[] { "/search/repositories sample- in:name org:Welmelin 100" }, queries);
                 Assert.Equal(new[] { "Welmelin/Sample-Accelerometer", "Welmelin/sample-camera" }, repositories.Select(repository => repository.FullName).ToArray());
             }
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
         }
     }
 }
