@@ -30,22 +30,24 @@ public static class TaskExtensions
     /// </summary>
     public static void CopyResultToCompletionSource<T>(this Task<T> task, TaskCompletionSource<T> completionSource)
     {
-        task.ContinueWith(
-            finished =>
-            {
-                if (finished.IsFaulted)
-                {
-                    completionSource.TrySetException(finished.Exception.InnerExceptions);
-                }
-                else if (finished.IsCanceled)
-                {
-                    completionSource.TrySetCanceled();
-                }
-                else
-                {
-                    completionSource.TrySetResult(finished.Result);
-                }
-            },
-            TaskContinuationOptions.ExecuteSynchronously);
+        task.ContinueWith(finished => completionSource.TrySetFromTask(finished), TaskContinuationOptions.ExecuteSynchronously);
+    }
+
+    /// <summary>
+    /// Completes the source the way the finished task completed: with its result, its errors, or cancelled.
+    /// </summary>
+    public static bool TrySetFromTask<TResult>(this TaskCompletionSource<TResult> completionSource, Task<TResult> task)
+    {
+        switch (task.Status)
+        {
+            case TaskStatus.RanToCompletion:
+                return completionSource.TrySetResult(task.Result);
+            case TaskStatus.Faulted:
+                return completionSource.TrySetException(task.Exception.InnerExceptions);
+            case TaskStatus.Canceled:
+                return completionSource.TrySetCanceled();
+            default:
+                throw new System.InvalidOperationException("The task has not finished.");
+        }
     }
 }

@@ -380,23 +380,5 @@ namespace Telerik.BlackDragon.Client.Core
             // Reading Exception marks a faulted task's exception as observed.
             var exception = t.Exception;
         }
-
-        /// <summary>
-        /// Completes the source the way the finished task completed: with its result, its errors, or cancelled.
-        /// </summary>
-        public static bool TrySetFromTask<TResult>(this TaskCompletionSource<TResult> completionSource, Task<TResult> task)
-        {
-            switch (task.Status)
-            {
-                case TaskStatus.RanToCompletion:
-                    return completionSource.TrySetResult(task.Result);
-                case TaskStatus.Faulted:
-                    return completionSource.TrySetException(task.Exception.InnerExceptions);
-                case TaskStatus.Canceled:
-                    return completionSource.TrySetCanceled();
-                default:
-                    throw new InvalidOperationException("The task has not finished.");
-            }
-        }
     }
 }
