@@ -10,6 +10,7 @@ using Telerik.BlackDragon.Client.Mobile.MadBee;
 using Telerik.BlackDragon.Client.Mobile.Android.Properties;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android
 {

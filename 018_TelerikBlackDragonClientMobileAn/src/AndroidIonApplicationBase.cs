@@ -5,6 +5,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
     using Client.Project;
     using Common.Data.MobileService;
     using MadBee;
+    using Telerik.BlackDragon.Common.Tasks;
 
     internal abstract class AndroidIonApplicationBase : AndroidApplicationBase, IIonApplication
     {

@@ -173,7 +173,7 @@ namespace Telerik.BlackDragon.Client.Modules.WebBrowser
         /// </summary>
         private void OnDialog(Welmelin.CefGlue.WPF.JSDialogEventArgs e, UI.JSDialogEventArgs localDialogArgs)
         {
-            System.Threading.Tasks.TaskHelpers.WaitIgnoreCanceledException(localDialogArgs.WaitAllAsync(-1));
+            Common.Tasks.TaskHelpers.WaitIgnoreCanceledException(localDialogArgs.WaitAllAsync(-1));
             // These copies must come after the wait, otherwise the browser would read the values
             // before asynchronous handlers had set them.
             e.Handled = localDialogArgs.Handled;

@@ -11,7 +11,7 @@ namespace Telerik.BlackDragon.Client
     /// The package's project types: one factory per project type id, each composed from the
     /// package's container before the shell gets it.
     /// </summary>
-    [ProvideProjectFactory(typeof(DefaultWelmelinProjectFactory), null, "AppBuilder project files (*.iceproj;*.abproject);*.iceproj;*.abproject", "iceproj", "iceproj;abproject", null)]
+    [ProvideProjectFactory(typeof(DefaultWelmelinProjectFactory), null, "BlackDragon project files (*.iceproj;*.abproject);*.iceproj;*.abproject", "iceproj", "iceproj;abproject", null)]
     public sealed partial class SelnoRex
     {
         [Import]

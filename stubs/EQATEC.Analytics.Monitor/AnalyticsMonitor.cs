@@ -1,6 +1,8 @@
 // Stand-in for the EQATEC analytics monitor (an outside analytics service). It keeps the started state that
-// its callers read and sends no data anywhere.
+// its callers read, and queues each tracked feature and exception as a monitor queues them to send; it sends
+// nothing anywhere.
 using System;
+using System.Collections.Concurrent;
 
 namespace EQATEC.Analytics.Monitor
 {
@@ -60,9 +62,14 @@ namespace EQATEC.Analytics.Monitor
             public bool UseSSL { get; set; }
         }
 
-        private class AnalyticsMonitor : IAnalyticsMonitor, IStatus
+        public class AnalyticsMonitor : IAnalyticsMonitor, IStatus
         {
             private bool isDisposed;
+
+            /// <summary>
+            /// What the monitor would send: "feature:Name" or "exception:Type:context", in tracking order.
+            /// </summary>
+            public ConcurrentQueue<string> Queued { get; } = new ConcurrentQueue<string>();
 
             public IStatus Status
             {
@@ -88,10 +95,12 @@ namespace EQATEC.Analytics.Monitor
 
             public void TrackFeature(string featureName)
             {
+                this.Queued.Enqueue("feature:" + featureName);
             }
 
             public void TrackException(Exception exception, string contextMessage)
             {
+                this.Queued.Enqueue("exception:" + exception.GetType().Name + ":" + contextMessage);
             }
 
             public void SetInstallationInfo(string installationId)

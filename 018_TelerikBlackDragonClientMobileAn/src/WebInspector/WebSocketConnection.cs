@@ -2,6 +2,7 @@ using System;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
 {

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Common.Filtering;
 using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.Services
 {

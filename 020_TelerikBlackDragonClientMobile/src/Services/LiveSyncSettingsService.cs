@@ -4,6 +4,7 @@ using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.Services
 {

@@ -11,6 +11,7 @@ using Telerik.BlackDragon.Client.UI.Wizard;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.MobileService;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 {

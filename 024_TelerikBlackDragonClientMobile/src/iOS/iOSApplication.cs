@@ -10,6 +10,7 @@ using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.IO;
 using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS
 {

@@ -22,6 +22,7 @@ using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Telerik.BlackDragon.Common.Helpers;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS
 {
@@ -365,7 +366,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
                 if (this.getInstalledApplicationsTask == null || this.getInstalledApplicationsTask.IsFaulted)
                 {
                     // Each new fetch is attempted up to 3 times before the task is left faulted.
-                    this.getInstalledApplicationsTask = TaskHelpers.Retry(() => this.GetInstalledApplicationsAsyncCore(), 3);
+                    this.getInstalledApplicationsTask = Telerik.BlackDragon.Common.Tasks.TaskHelpers.Retry(() => this.GetInstalledApplicationsAsyncCore(), 3);
                 }
             }
             return this.getInstalledApplicationsTask;

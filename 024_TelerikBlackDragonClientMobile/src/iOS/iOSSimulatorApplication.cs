@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Common;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Mobile.iOS {
     internal partial class iOSSimulatorApplication : MobileApplicationBase {

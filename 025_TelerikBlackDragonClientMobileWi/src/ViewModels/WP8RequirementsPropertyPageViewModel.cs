@@ -49,7 +49,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
 
         public WP8RequirementsPropertyPageViewModel()
         {
-            // The warning is fixed at construction and always names the Windows platform.
+            // The warning is fixed at construction and always names the WP8 platform.
             this.WarningMessage = string.Format(WarningMessages.UnsupportedPlatform, DevicePlatform.WP8.GetDisplayName());
         }
 

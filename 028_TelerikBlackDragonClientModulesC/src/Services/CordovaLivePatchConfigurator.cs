@@ -4,6 +4,7 @@ using Telerik.BlackDragon.Client.ComponentModel;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Core.Services;
 using Telerik.BlackDragon.Client.Project;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Modules.Cordova.Services
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Telerik.BlackDragon.Common.Extensions;
 using Telerik.BlackDragon.Client.Simulator.Sensors;
 using Telerik.BlackDragon.Common.Helpers;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Simulator.Services
 {

@@ -7,7 +7,7 @@ using Telerik.Ice.Client.Configuration;
 namespace Telerik.BlackDragon.Client.Analytics
 {
 	[Export(typeof(IAnalyticsConfigurationProvider))]
-	internal class AnalyticsConfigurationProvider : IAnalyticsConfigurationProvider
+	internal class AnalyticsConfigurationProvider : IAnalyticsConfigurationProvider, IPartImportsSatisfiedNotification
 	{
 		[Import(AllowDefault = true, AllowRecomposition = true)]
 		public IUserSettingsService UserSettingsService { get; set; }

@@ -18,6 +18,7 @@ using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.IO;
 using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Data;
+using Telerik.BlackDragon.Common.Tasks;
 using EnvDTE;
 
 namespace Telerik.BlackDragon.Client.CloudProjects

@@ -408,7 +408,7 @@ namespace Telerik.BlackDragon.Client.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Proxy {0} in realm &quot;{1}&quot; requires authentication..
+        ///   Looks up a localized string similar to Proxy {0}:{1} in realm &quot;{2}&quot; requires authentication..
         /// </summary>
         public static string ProxyInRealmRequiresAuthentication {
             get {
@@ -417,7 +417,7 @@ namespace Telerik.BlackDragon.Client.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Proxy {0} requires authentication.
+        ///   Looks up a localized string similar to Proxy {0}:{1} requires authentication.
         /// </summary>
         public static string ProxyRequiresAuthentication {
             get {

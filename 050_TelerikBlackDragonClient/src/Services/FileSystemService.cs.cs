@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.IO;
 using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Services
 {

@@ -12,6 +12,7 @@ using Telerik.BlackDragon.Client.Services.SolutionListener;
 using Telerik.BlackDragon.Common.Extensions;
 using Telerik.BlackDragon.Common.Settings;
 using Telerik.BlackDragon.Common.Settings.Implementations;
+using Telerik.BlackDragon.Common.Tasks;
 using TaskCompletionSource = System.Threading.Tasks.TaskCompletionSource;
 
 namespace Telerik.BlackDragon.Client.Services

@@ -71,7 +71,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
         {
             Tenant tenant = this.AuthenticationService.GetTenant();
             IEnumerable<TapApplication> applicationList = await this.TapService.GetApplications(tenant.Id);
-            // Only Mobile and NativeScript applications are listed; other application types of the
+            // Only Hybrid and Native applications are listed; other application types of the
             // tenant are dropped.
             var filteredApplications = applicationList.Where(a => a.Type == ApplicationType.Hybrid || a.Type == ApplicationType.Native);
             return filteredApplications;

@@ -43,8 +43,10 @@ namespace Telerik.BlackDragon.Client.Services
                 rightLabel = rightLabel ?? System.IO.Path.GetFileName(rightFilePath);
                 var views = string.Format("{0} <-> {1}", leftLabel, rightLabel);
 
-                // The right file is marked temporary.
-                var vsDiffOption = __VSDIFFSERVICEOPTIONS.VSDIFFOPT_RightFileIsTemporary;
+                // The right file is marked temporary, and a single combined view is preferred over
+                // two side-by-side panes (VSDIFFOPT_PreferSingleView, 0x40, which the served SDK's enum does not name).
+                var vsDiffOption = __VSDIFFSERVICEOPTIONS.VSDIFFOPT_RightFileIsTemporary 
+                    | (__VSDIFFSERVICEOPTIONS)0x40;
 
                 var vsDifferenceView = vsDifferenceService.OpenComparisonWindow2(
                     leftFilePath,

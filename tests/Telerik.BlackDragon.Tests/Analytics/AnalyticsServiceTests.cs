@@ -1,81 +1,60 @@
 using System;
-using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using EQATEC.Analytics.Monitor;
 using Telerik.BlackDragon.Client.Analytics;
+using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Common.Settings;
+using Telerik.BlackDragon.Tests.Fakes;
+using Telerik.Ice.Client.Configuration;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Analytics
 {
     /// <summary>
-    /// Usage tracking starts a monitor only when the user allows it and an account code is configured; the
-    /// installation keeps one id across sessions.
+    /// Usage tracking hands a feature to the monitor only when the user's settings allow it and an account code is
+    /// configured; the installation keeps one id.
     /// </summary>
     public class AnalyticsServiceTests
     {
-        private class Settings : ILocalSettingsService, IAnalyticsConfigurationProvider
+        private static async Task<string[]> TrackAsync(bool? trackFeatureUsage, string accountCode, Action<object> saved)
         {
-            public readonly List<object> Saved = new List<object>();
-
-            public event EventHandler SettingsChanged
+            var userSettings = Answers<ISettings>.With(call => new AnalyticsSettings { TrackFeatureUsage = trackFeatureUsage });
+            var remote = Answers<IRemoteSections>.With(call => Answers<IRemoteGeneralSection>.With(get => accountCode));
+            var catalog = new TypeCatalog(
+                typeof(AnalyticsService),
+                typeof(FilteringDirectoryCatalog).Assembly.GetType("Telerik.BlackDragon.Client.Analytics.AnalyticsConfigurationProvider", true));
+            using (var container = new CompositionContainer(catalog))
             {
-                add { }
-                remove { }
+                container.ComposeExportedValue(Answers<IUserSettingsService>.With(call => call.MethodName == "GetSettings" ? Task.FromResult(userSettings) : null));
+                container.ComposeExportedValue(Answers<IConfigurationService>.With(call => call.MethodName == "GetRemoteSectionsAsync" ? Task.FromResult(remote) : null));
+                container.ComposeExportedValue(Answers<ILocalSettingsService>.With(call => { if (call.MethodName == "SaveSetting") saved(call.GetArg(0)); return null; }));
+                container.ComposeExportedValue(Answers<ILogger>.Nothing());
+                var service = (AnalyticsService)container.GetExportedValue<IAnalyticsService>();
+
+                await service.TrackFeatureUsageAsync("Build", "Cloud");
+
+                var monitor = (AnalyticsMonitorFactory.AnalyticsMonitor)typeof(AnalyticsService)
+                    .GetField("analyticsMonitor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(service);
+                return monitor == null ? new string[0] : monitor.Queued.ToArray();
             }
-
-            public bool Enabled { get; set; }
-
-            public string AccountCode { get; set; }
-
-            public T GetSetting<T>()
-            {
-                return this.Saved.Count == 0 ? default(T) : (T)this.Saved[this.Saved.Count - 1];
-            }
-
-            public void SaveSetting(object setting)
-            {
-                this.Saved.Add(setting);
-            }
-
-            public Task<string> GetAnalyticsProjectAccountCodeAsync() => Task.FromResult(this.AccountCode);
-
-            public Task<bool> GetIsFeatureTrackingEnabledAsync() => Task.FromResult(this.Enabled);
-
-            public Task<bool> GetIsExceptionTrackingEnabledAsync() => Task.FromResult(this.Enabled);
-        }
-
-        private static AnalyticsService Create(Settings settings)
-        {
-            return new AnalyticsService { LocalSettingsService = settings, AnalyticsPropertiesProvider = settings, Logger = new EmptyLogger() };
         }
 
         [Fact]
-        public async Task AnInstallationGetsOneIdOnceTrackingIsAllowed()
+        public async Task AFeatureIsHandedToTheMonitorOnlyWhenTheUserOptedIn()
         {
-            var settings = new Settings { AccountCode = "code" };
-            var service = Create(settings);
+            int savedIds = 0;
+            Assert.Empty(await TrackAsync(false, "code", setting => savedIds++));
+            Assert.Empty(await TrackAsync(true, string.Empty, setting => savedIds++));
+            Assert.Equal(0, savedIds);
 
-            await service.TrackFeatureUsageAsync("Build");
-            Assert.Empty(settings.Saved);
-
-            settings.Enabled = true;
-            await service.TrackFeatureUsageAsync("Build");
-            await service.TrackExceptionAsync(new InvalidOperationException(), "context");
-            service.CloseSession();
-            await Create(settings).TrackFeatureUsageAsync("Deploy");
-
-            Assert.Single(settings.Saved);
-        }
-
-        [Fact]
-        public async Task WithoutAnAccountCodeNothingIsTracked()
-        {
-            var settings = new Settings { Enabled = true };
-
-            await Create(settings).TrackFeatureUsageAsync("Build");
-
-            Assert.Empty(settings.Saved);
+            Assert.Equal(new[] { "feature:Build.Cloud" }, await TrackAsync(true, "code", setting => savedIds++));
+            Assert.Equal(1, savedIds);
         }
     }
 }

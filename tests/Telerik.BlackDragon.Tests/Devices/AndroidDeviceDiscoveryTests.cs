@@ -162,6 +162,10 @@ namespace Telerik.BlackDragon.Tests.Devices
             }
         }
 
+        // The Cordova companion app's identifier, as the (internal) companion class holds it.
+        private static readonly string CordovaCompanionId = (string)typeof(AndroidDevice).Assembly
+            .GetType("Telerik.BlackDragon.Client.Mobile.Android.AndroidCordovaIonApplication").GetField("ApplicationIdentifier").GetRawConstantValue();
+
         private static string Device(string command)
         {
             switch (command)
@@ -169,7 +173,7 @@ namespace Telerik.BlackDragon.Tests.Devices
                 case "getprop":
                     return "[ro.product.manufacturer]: [Acme]\n[ro.product.model]: [Tab 7]\n[ro.build.version.release]: [4.4.2]\n[ro.build.characteristics]: [tablet,nosdcard]\n";
                 case "pm list packages -f":
-                    return "package:/data/app/com.telerik.AppBuilder-1.apk=com.telerik.AppBuilder\npackage:/data/app/com.example.old-1.apk=com.example.old\npackage:/data/app/com.example.app-1.apk=com.example.app\n";
+                    return "package:/data/app/" + CordovaCompanionId + "-1.apk=" + CordovaCompanionId + "\npackage:/data/app/com.example.old-1.apk=com.example.old\npackage:/data/app/com.example.app-1.apk=com.example.app\n";
                 default:
                     if (command.Contains("com.telerik.IsLiveSyncSupported") && command.Contains("com.example.old"))
                     {

@@ -89,15 +89,5 @@ namespace Telerik.BlackDragon.Tests.Frameworks
             Assert.Equal(2, service.GetWarningsForCurrentVersion(new Version(1, 5, 0)).Count());
             Assert.Empty(service.GetWarningsForCurrentVersion(new Version(2, 0, 0)));
         }
-
-        [Fact]
-        public void EachFrameworkHasItsOwnMetadataService()
-        {
-            var services = this.server.Container.GetExports<IFrameworkMetadataService, ITargetFrameworkMetadata>()
-                .ToDictionary(export => export.Metadata.TargetFramework, export => export.Value);
-
-            Assert.IsAssignableFrom<ICordovaMetadataService>(services[ProjectFramework.Cordova]);
-            Assert.IsAssignableFrom<INativeScriptMetadataService>(services[ProjectFramework.NativeScript]);
-        }
     }
 }

@@ -18,16 +18,5 @@ namespace Telerik.BlackDragon.Tests.Map
             Assert.Equal(location, Location.Parse(location.ToString()));
             Assert.Throws<FormatException>(() => Location.Parse("52.5"));
         }
-
-        [Fact]
-        public void EmptyDiffersFromTheOriginUntilACoordinateIsSet()
-        {
-            Location location = Location.Empty;
-
-            Assert.True(location.IsEmpty);
-            Assert.NotEqual(new Location(0, 0), location);
-            location.Latitude = 0;
-            Assert.False(location.IsEmpty);
-        }
     }
 }

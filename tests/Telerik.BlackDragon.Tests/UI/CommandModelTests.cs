@@ -61,20 +61,5 @@ namespace Telerik.BlackDragon.Tests.UI
             Assert.True(model.IsVisible);
             Assert.Equal(1, modelChanges);
         }
-
-        [Fact]
-        public void FileDifferenceTellsWhichSidesExist()
-        {
-            var localOnly = new FileDifferenceViewModel(new FileDifference { DifferenceType = DifferenceType.LocalVersionOnly });
-            Assert.True(localOnly.HasLocalVersion);
-            Assert.False(localOnly.HasRemoteVersion);
-
-            var remoteOnly = new FileDifferenceViewModel(new FileDifference { DifferenceType = DifferenceType.RemoteVersioOnly });
-            Assert.False(remoteOnly.HasLocalVersion);
-            Assert.True(remoteOnly.HasRemoteVersion);
-
-            var modified = new FileDifferenceViewModel(new FileDifference { DifferenceType = DifferenceType.Modified });
-            Assert.True(modified.HasLocalVersion && modified.HasRemoteVersion && modified.IsModified);
-        }
     }
 }

@@ -6,6 +6,7 @@ using Telerik.BlackDragon.Common;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.IO;
 using Telerik.BlackDragon.Common.Settings;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Services.Implementation
 {

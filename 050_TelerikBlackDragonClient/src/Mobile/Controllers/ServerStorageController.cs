@@ -7,6 +7,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
     using Telerik.BlackDragon.Client.WelmelinProject;
     using Telerik.BlackDragon.Common.Helpers;
     using Telerik.BlackDragon.Common.IO;
+    using Telerik.BlackDragon.Common.Tasks;
     using Telerik.BlackDragon.Client.IO;
     using Microsoft.VisualStudioTools.Project;
 

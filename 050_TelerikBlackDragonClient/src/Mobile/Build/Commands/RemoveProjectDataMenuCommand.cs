@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Commands {
     using Telerik.BlackDragon.Client.ServerClient;
 
     /// <summary>
-    /// HideWhenDisabled means the item disappears entirely when a build runs, or when the project
+    /// HideDisabled means the item disappears entirely when a build runs, or when the project
     /// is linked with the cloud.
     /// </summary>
     [Telerik.BlackDragon.Client.Commands.MenuCommand(341, RequiresAuthentication = true, RequiresActiveSubscription = true, VisibilityBehavior = InteractionItemVisibilityBehavior.HideDisabled)]

@@ -51,7 +51,7 @@ namespace Telerik.SelnoRex.Services
         /// </summary>
         public System.Threading.Tasks.Task EnsureLoaded()
         {
-			return System.Threading.Tasks.TaskHelpers.Completed();
+			return Telerik.BlackDragon.Common.Tasks.TaskHelpers.Completed();
         }
 
         private void RaiseStartup()

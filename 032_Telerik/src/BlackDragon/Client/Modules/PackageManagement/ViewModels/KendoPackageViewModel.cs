@@ -59,7 +59,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
         {
             this.package = package;
             // Any name containing "Professional" in any casing counts as Professional; all others
-            // are Standard.
+            // are Core.
             this.PackageType = this.package.Name.Contains("Professional", System.StringComparison.OrdinalIgnoreCase) ? KendoPackageType.Professional : KendoPackageType.Core;
             // Upper-cased lazily on each enumeration; a null tag list becomes empty.
             this.VersionTags = (package.VersionTags != null) ? package.VersionTags.Select(t => t.ToUpper()) : Enumerable.Empty<string>();

@@ -14,6 +14,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
     using Telerik.BlackDragon.Client.UI.Commands;
     using Telerik.BlackDragon.Client.UI.ViewModels;
     using Telerik.BlackDragon.Common.PackageManagement;
+    using Telerik.BlackDragon.Common.Tasks;
     using Telerik.Windows.Data;
 
     public abstract class NpmPackagesTabViewModelBase : ItemSelectionViewModelBase<NpmPackageExtendedViewModel>, IPackagesTabViewModel, IPartImportsSatisfiedNotification

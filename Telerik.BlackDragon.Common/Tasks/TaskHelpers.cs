@@ -1,6 +1,9 @@
-namespace System.Threading.Tasks
+namespace Telerik.BlackDragon.Common.Tasks
 {
+    using System;
     using System.Linq;
+    using System.Threading;
+    using System.Threading.Tasks;
 
     /// <summary>
     /// Finished tasks, and ways of running tasks around other work.
