@@ -123,24 +123,31 @@ namespace Telerik.BlackDragon.Client.Mobile.ViewModels
 			this.navigateToBuildPageCommand = new DelegateCommand(() => this.NavigateToBuildPage(), () => IsCodeSigningValid);
 		}
 
-		public void OnImportsSatisfied()
+		public async void OnImportsSatisfied()
 		{
 			var context = DeploymentContextProvider.Context;
 			ApplicationIdentifier = context.GetApplicationIdentifier(Platform);
 			iOSDeploymentHelper.Initialize(context);
 			CodesigningView = iOSDeploymentHelper.CodesigningOptionsView;
 
-			// The first validation starts before the handler is attached; its task is not awaited,
-			// so the command stays disabled until the result arrives.
-			ValidateCodeSigning();
+			// The first validation starts before the handler is attached; the command stays
+			// disabled until the result arrives.
+			var firstValidation = ValidateCodeSigning();
 
 			// Validation reruns whenever the helper reports a change in deployability, so the
 			// build command's enabled state follows the current profile and certificate.
-			iOSDeploymentHelper.CanDeployChanged += (s, _) => ValidateCodeSigning();
+			iOSDeploymentHelper.CanDeployChanged += async (s, _) => await ValidateCodeSigning();
+
+			await firstValidation;
 		}
 
+		/// <summary>
+		/// The page counts as invalid until the validation succeeds, so a failed validation does
+		/// not leave an earlier valid state behind; the failure reaches the awaiting caller.
+		/// </summary>
 		private async Task ValidateCodeSigning()
 		{
+			IsCodeSigningValid = false;
 			var validationResult = await this.iOSDeploymentHelper.ValidateDeployment();
 			IsCodeSigningValid = validationResult.IsSuccessful;
 			IsAppIdentifierMismatch = validationResult.IsAppIdentifierMismatch();

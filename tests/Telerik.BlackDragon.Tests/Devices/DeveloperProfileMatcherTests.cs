@@ -14,6 +14,7 @@ using Org.BouncyCastle.X509;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.iOS;
 using Telerik.BlackDragon.Client.Mobile.iOS.Services;
+using Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.Deployment;
 using Telerik.BlackDragon.Client.Security;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Data;
@@ -104,6 +105,18 @@ namespace Telerik.BlackDragon.Tests.Devices
 
                 Assert.Null(matcher.GetBestMatchedDeveloperProfile("org.unknown", Enumerable.Empty<IMobileDevice>(), p => true));
             }
+        }
+
+        [Fact]
+        public void AProvisionForOtherAppsFailsTheCodesigningCheckWithTheMismatchMessage()
+        {
+            var provision = Provision("dev, other apps", ProvisionType.Development, "com.other.*", 30, Certificate(5, DateTime.UtcNow.AddDays(300)));
+
+            var result = new iOSDeploymentValidator().ValidateCodeSigningProfile(provision, null, "com.example.app");
+
+            Assert.True(result.IsAppIdentifierMismatch());
+            Assert.False(result.IsSuccessful);
+            Assert.StartsWith("The selected provisioning profile has a mismatched application identifier.", result.Error);
         }
     }
 }
