@@ -1,3 +1,5 @@
+using Telerik.BlackDragon.Client.Mobile.Android.ViewModels.Build;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -12,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public AndroidIonPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public AndroidIonPageViewModel ViewModel
+        {
+            get { return (AndroidIonPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

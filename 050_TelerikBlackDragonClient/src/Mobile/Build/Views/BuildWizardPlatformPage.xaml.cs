@@ -1,3 +1,4 @@
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.UI.Wizard;
@@ -19,6 +20,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public BuildWizardPlatformPage()
         {
             InitializeComponent();
+        }
+
+        [Import]
+        public BuildWizardPlatformViewModel ViewModel
+        {
+            get { return (BuildWizardPlatformViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

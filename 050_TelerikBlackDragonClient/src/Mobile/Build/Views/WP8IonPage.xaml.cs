@@ -1,3 +1,5 @@
+using Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -12,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public WP8IonPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public WP8IonPageViewModel ViewModel
+        {
+            get { return (WP8IonPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -15,9 +15,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         /// Throws InvalidCastException if the DataContext is not this view model, and returns null
         /// when none is set.
         /// </summary>
+        [Import]
         public WindowsPhoneBuildPageViewModel ViewModel
         {
             get { return (WindowsPhoneBuildPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
 
         public WindowsPhoneBuildPage()

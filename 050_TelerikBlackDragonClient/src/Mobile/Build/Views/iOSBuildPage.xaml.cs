@@ -1,3 +1,5 @@
+using Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.BuildWizard;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -12,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public iOSBuildPage()
         {
             InitializeComponent();
+        }
+
+        [Import]
+        public iOSBuildPageViewModel ViewModel
+        {
+            get { return (iOSBuildPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

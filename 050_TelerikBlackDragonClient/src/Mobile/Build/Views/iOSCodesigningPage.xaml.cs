@@ -1,3 +1,4 @@
+using Telerik.BlackDragon.Client.Mobile.ViewModels;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.UI.Wizard;
@@ -14,6 +15,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public iOSCodesigningPage()
         {
             InitializeComponent();
+        }
+
+        [Import]
+        public iOSCodesigningPageViewModel ViewModel
+        {
+            get { return (iOSCodesigningPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,3 +1,5 @@
+using Telerik.BlackDragon.Client.Mobile.iOS.BuildWizard;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -12,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         public iOSIonPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public iOSIonPageViewModel ViewModel
+        {
+            get { return (iOSIonPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }
