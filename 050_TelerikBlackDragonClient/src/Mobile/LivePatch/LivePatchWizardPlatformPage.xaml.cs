@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Windows.Controls;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
 using Telerik.BlackDragon.Client.Mobile.LivePatch.ViewModels;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI.Wizard;
@@ -28,6 +31,24 @@ namespace Telerik.BlackDragon.Client.Mobile.LivePatch
         {
             get { return (VsLivePatchPlatformViewModel)this.DataContext; }
             set { this.DataContext = value; }
+        }
+
+        /// <summary>
+        /// The platforms checked in the list are the view model's selection, which the patch is
+        /// published to.
+        /// </summary>
+        private void OnPlatformsSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var selectedItems = (ICollection<PlatformItemViewModelAdapter>)this.ViewModel.SelectedItems;
+            foreach (PlatformItemViewModelAdapter item in e.RemovedItems)
+            {
+                selectedItems.Remove(item);
+            }
+
+            foreach (PlatformItemViewModelAdapter item in e.AddedItems)
+            {
+                selectedItems.Add(item);
+            }
         }
     }
 }

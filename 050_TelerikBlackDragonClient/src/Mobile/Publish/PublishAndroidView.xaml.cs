@@ -1,5 +1,7 @@
 namespace Telerik.BlackDragon.Client.Mobile.Publish
 {
+    using Telerik.BlackDragon.Client.Mobile.Android.ViewModels;
+    using System.ComponentModel.Composition;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
     using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -15,6 +17,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish
         public PublishWizardAndroid()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishGooglePlayViewModel ViewModel
+        {
+            get { return (PublishGooglePlayViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

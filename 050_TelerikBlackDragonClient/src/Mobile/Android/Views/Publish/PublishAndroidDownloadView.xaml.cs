@@ -1,5 +1,7 @@
 namespace Telerik.BlackDragon.Client.Mobile.Android.Views.Publish
 {
+    using Telerik.BlackDragon.Client.Mobile.Android.ViewModels.Publish;
+    using System.ComponentModel.Composition;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
     using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -15,6 +17,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Views.Publish
         public PublishAndroidDownloadView()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishAndroidDownloadViewModel ViewModel
+        {
+            get { return (PublishAndroidDownloadViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,3 +1,7 @@
+using Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.Publish;
+using Telerik.BlackDragon.Client.Mobile.Android.ViewModels;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels;
+using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Media.Animation;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
@@ -19,6 +23,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
         {
             this.InitializeComponent();
         }
+
+        [Import]
+        public PublishTamDownloadViewModel ViewModel
+        {
+            get { return (PublishTamDownloadViewModel)this.DataContext; }
+            set { this.DataContext = value; }
+        }
     }
     [PublishPageExport("PublishWizardAndroidTamBuildPage")]
     public partial class PublishWizardAndroidTamBuildPage : WizardPage
@@ -30,6 +41,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
         {
             this.InitializeComponent();
         }
+
+        [Import]
+        public PublishAndroidTamViewModel ViewModel
+        {
+            get { return (PublishAndroidTamViewModel)this.DataContext; }
+            set { this.DataContext = value; }
+        }
     }
     [PublishPageExport("PublishWizardiOSTamBuildPage")]
     public partial class PublishWizardiOSTamBuildPage : WizardPage
@@ -40,6 +58,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
         public PublishWizardiOSTamBuildPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishiOSTamViewModel ViewModel
+        {
+            get { return (PublishiOSTamViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

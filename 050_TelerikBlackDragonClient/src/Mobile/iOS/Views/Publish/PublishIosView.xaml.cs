@@ -1,5 +1,7 @@
 namespace Telerik.BlackDragon.Client.Mobile.iOS.Views.Publish
 {
+    using Telerik.BlackDragon.Client.Mobile.Publish.ViewModels;
+    using System.ComponentModel.Composition;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
     using Telerik.BlackDragon.Client.UI.Wizard;
 
@@ -15,6 +17,13 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Views.Publish
         public PublishWizardAppStoreBuild()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishAppStoreViewModel ViewModel
+        {
+            get { return (PublishAppStoreViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,5 +1,6 @@
 namespace Telerik.BlackDragon.Client.Mobile.iOS.Views.Publish
 {
+    using System.ComponentModel.Composition;
     using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
     using Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.Publish;
     using Telerik.BlackDragon.Client.UI.Wizard;
@@ -13,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Views.Publish
         public PublishWizardUploadApplication()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishUploadApplicationViewModel ViewModel
+        {
+            get { return (PublishUploadApplicationViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
 
         /// <summary>
