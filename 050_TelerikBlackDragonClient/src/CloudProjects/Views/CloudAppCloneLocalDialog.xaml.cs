@@ -12,7 +12,12 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Views
         /// Throws InvalidCastException if the DataContext is set to anything other than a
         /// CloudAppCloneLocalViewModel; returns null while it is unset.
         /// </summary>
-        public CloudAppCloneLocalViewModel ViewModel => (CloudAppCloneLocalViewModel)this.DataContext;
+        [Import]
+        public CloudAppCloneLocalViewModel ViewModel
+        {
+            get { return (CloudAppCloneLocalViewModel)this.DataContext; }
+            set { this.DataContext = value; }
+        }
 
         public CloudAppCloneLocalDialog()
         {

@@ -12,7 +12,12 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Views
         /// Throws InvalidCastException if the DataContext is set to anything other than a
         /// CloudAppCloneRemoteViewModel; returns null while it is unset.
         /// </summary>
-        public CloudAppCloneRemoteViewModel ViewModel => (CloudAppCloneRemoteViewModel)this.DataContext;
+        [Import]
+        public CloudAppCloneRemoteViewModel ViewModel
+        {
+            get { return (CloudAppCloneRemoteViewModel)this.DataContext; }
+            set { this.DataContext = value; }
+        }
 
         public CloudAppCloneRemoteDialog()
         {

@@ -1,5 +1,6 @@
 using Telerik.BlackDragon.Client.UI.Tabs;
 using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.CloudProjects.ViewModels;
 
 namespace Telerik.BlackDragon.Client.CloudProjects.Views 
 {
@@ -17,6 +18,13 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Views
         public CloudAppCreationTabView() 
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public CloudAppCreationViewModel ViewModel
+        {
+            get { return (CloudAppCreationViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,8 +1,11 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI.Tabs;
+using Telerik.BlackDragon.Client.CloudProjects.ViewModels;
 
 namespace Telerik.BlackDragon.Client.CloudProjects.Views
 {
+    [PartCreationPolicy(CreationPolicy.NonShared)]
+    [TabExport(typeof(ICloudAppsTabView), Identifier, Text = Text)]
     public partial class CloudAppsSelectionTabView : ICloudAppsTabView
     {
         /// <summary>
@@ -14,6 +17,13 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Views
         public CloudAppsSelectionTabView() 
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public CloudAppsSelectionViewModel ViewModel
+        {
+            get { return (CloudAppsSelectionViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

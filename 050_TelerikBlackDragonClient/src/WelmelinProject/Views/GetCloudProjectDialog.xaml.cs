@@ -1,5 +1,6 @@
 namespace Telerik.BlackDragon.Client.WelmelinProject.Views
 {
+    using System.ComponentModel.Composition;
     using System.ComponentModel.DataAnnotations;
     using System.Windows;
     using System.Windows.Controls;
@@ -12,6 +13,8 @@ namespace Telerik.BlackDragon.Client.WelmelinProject.Views
     /// <summary>
     /// Interaction logic for GetCloudProjectDialog.xaml
     /// </summary>
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class GetCloudProjectDialog : Dialog
     {
         /// <summary>
@@ -20,6 +23,13 @@ namespace Telerik.BlackDragon.Client.WelmelinProject.Views
         public GetCloudProjectDialog()
         {
             InitializeComponent();
+        }
+
+        [Import]
+        public GetCloudProjectViewModel ViewModel
+        {
+            get { return (GetCloudProjectViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }
