@@ -64,6 +64,8 @@ namespace Telerik.Windows.Data
         private readonly SortDescriptorCollection sortDescriptors = new SortDescriptorCollection();
         private readonly GroupDescriptorCollection groupDescriptors = new GroupDescriptorCollection();
         private readonly ObservableCollection<object> groups = new ObservableCollection<object>();
+        private readonly SortDescriptionCollection sortDescriptions = new SortDescriptionCollection();
+        private readonly ObservableCollection<GroupDescription> groupDescriptions = new ObservableCollection<GroupDescription>();
         private IEnumerable sourceCollection;
         private SelectDescriptorCollection selectDescriptors;
         private bool? createsOwnView;
@@ -90,6 +92,13 @@ namespace Telerik.Windows.Data
             EventHandler<ItemChangedEventArgs<IGroupDescriptor>> groupChanged = (s, e) => this.RefreshOrDefer();
             this.filterDescriptors.CollectionChanged += refresh;
             this.filterDescriptors.ItemChanged += filterChanged;
+            ((INotifyPropertyChanged)this.filterDescriptors).PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "LogicalOperator")
+                {
+                    this.RefreshOrDefer();
+                }
+            };
             this.sortDescriptors.CollectionChanged += refresh;
             this.sortDescriptors.ItemChanged += sortChanged;
             this.groupDescriptors.CollectionChanged += refresh;
@@ -278,9 +287,10 @@ namespace Telerik.Windows.Data
             return true;
         }
 
+        /// <summary>Gets the number of items on all pages.</summary>
         public int ItemCount
         {
-            get { return this.view.Count; }
+            get { return this.TotalItemCount; }
         }
 
         /// <summary>Gets the items of the view, in order.</summary>
@@ -346,12 +356,12 @@ namespace Telerik.Windows.Data
 
         SortDescriptionCollection ICollectionView.SortDescriptions
         {
-            get { return new SortDescriptionCollection(); }
+            get { return this.sortDescriptions; }
         }
 
         ObservableCollection<GroupDescription> ICollectionView.GroupDescriptions
         {
-            get { return new ObservableCollection<GroupDescription>(); }
+            get { return this.groupDescriptions; }
         }
 
         ReadOnlyObservableCollection<object> ICollectionView.Groups

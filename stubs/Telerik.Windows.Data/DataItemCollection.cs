@@ -13,7 +13,7 @@ using System.Windows.Data;
 namespace Telerik.Windows.Data
 {
     /// <summary>The items of a data control: its own items, or a view over its items source.</summary>
-    public class DataItemCollection : IList, ICollectionView, IEditableCollectionView, INotifyPropertyChanged
+    public class DataItemCollection : IList, ICollectionView, IEditableCollectionView, IPagedCollectionView, INotifyPropertyChanged
     {
         private readonly ObservableCollection<object> ownItems = new ObservableCollection<object>();
         private QueryableCollectionView view;
@@ -105,6 +105,55 @@ namespace Telerik.Windows.Data
         public int ItemCount
         {
             get { return this.view.ItemCount; }
+        }
+
+        /// <summary>Raised when the view shows another page.</summary>
+        public event EventHandler<EventArgs> PageChanged;
+
+        public bool CanChangePage
+        {
+            get { return this.view.CanChangePage; }
+        }
+
+        public int PageIndex
+        {
+            get { return this.view.PageIndex; }
+        }
+
+        public int PageSize
+        {
+            get { return this.view.PageSize; }
+            set { this.view.PageSize = value; }
+        }
+
+        public int TotalItemCount
+        {
+            get { return this.view.TotalItemCount; }
+        }
+
+        public bool MoveToFirstPage()
+        {
+            return this.view.MoveToFirstPage();
+        }
+
+        public bool MoveToLastPage()
+        {
+            return this.view.MoveToLastPage();
+        }
+
+        public bool MoveToNextPage()
+        {
+            return this.view.MoveToNextPage();
+        }
+
+        public bool MoveToPreviousPage()
+        {
+            return this.view.MoveToPreviousPage();
+        }
+
+        public bool MoveToPage(int pageIndex)
+        {
+            return this.view.MoveToPage(pageIndex);
         }
 
         public bool IsEmpty
@@ -489,6 +538,7 @@ namespace Telerik.Windows.Data
                 this.view.CurrentChanged -= this.OnViewCurrentChanged;
                 this.view.CurrentChanging -= this.OnViewCurrentChanging;
                 this.view.PropertyChanged -= this.OnViewPropertyChanged;
+                this.view.PageChanged -= this.OnViewPageChanged;
             }
 
             this.view = newView;
@@ -496,6 +546,7 @@ namespace Telerik.Windows.Data
             this.view.CurrentChanged += this.OnViewCurrentChanged;
             this.view.CurrentChanging += this.OnViewCurrentChanging;
             this.view.PropertyChanged += this.OnViewPropertyChanged;
+            this.view.PageChanged += this.OnViewPageChanged;
 
             this.OnViewCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             this.OnViewPropertyChanged(this, new PropertyChangedEventArgs("CollectionView"));
@@ -513,6 +564,15 @@ namespace Telerik.Windows.Data
         private void OnViewPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var handler = this.PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        private void OnViewPageChanged(object sender, EventArgs e)
+        {
+            var handler = this.PageChanged;
             if (handler != null)
             {
                 handler(this, e);

@@ -138,7 +138,7 @@ namespace v8
 		{
 			IsolateState state = IsolateState.Of<IsolateState>(isolate->state);
 			Context* context = (Context*)Native.New((uint)sizeof(Context));
-			context->engine = GCHandle.ToIntPtr(GCHandle.Alloc(new Engine(options => options.Constraint(state))));
+			context->engine = GCHandle.ToIntPtr(GCHandle.Alloc(new Engine(options => options.Constraint(state).CatchClrExceptions())));
 			return context;
 		}
 

@@ -86,6 +86,7 @@ namespace Telerik.Windows.Controls
 
         public RadCodeEditor()
         {
+            TelerikLicense.Verify(this);
             this.document = new TextDocument();
             this.Properties = new CodeEditorProperties();
             this.Properties.PropertyChanged += (s, e) => this.RaiseLayoutPropertiesChanged();
