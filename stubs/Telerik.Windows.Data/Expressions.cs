@@ -104,7 +104,7 @@ namespace Telerik.Windows.Data.Expressions
 
             // Unknown at compile time (object or dynamic items): read it through the binder at run time.
             return System.Linq.Expressions.Expression.Call(
-                typeof(ObjectDataBinder).GetMethod("GetValue", new[] { typeof(object), typeof(string) }),
+                new Func<object, string, object>(ObjectDataBinder.GetValue).Method,
                 System.Linq.Expressions.Expression.Convert(instance, typeof(object)),
                 System.Linq.Expressions.Expression.Constant(name));
         }

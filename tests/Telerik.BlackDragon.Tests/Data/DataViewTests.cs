@@ -1,0 +1,64 @@
+using System.Data;
+using System.Linq;
+using Telerik.Windows.Controls.Data.DataFilter;
+using Telerik.Windows.Controls.Data.DataPager;
+using Telerik.Windows.Data;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Data
+{
+    /// <summary>The data controls' view models over the items collection of a grid (the data core stand-in).</summary>
+    public class DataViewTests
+    {
+        [Fact]
+        public void PagerOverTheItemsCollectionCountsEveryPageAndShowsTheLast()
+        {
+            var items = new DataItemCollection();
+            items.SetItemsSource(Enumerable.Range(1, 25).Select(i => new Row { Age = i }).ToList());
+
+            var pager = new DataPagerViewModel(items, 10);
+
+            Assert.Equal(3, pager.PageCount);
+            Assert.True(pager.CanMoveToLastPage);
+            Assert.True(pager.MoveToLastPage());
+            Assert.Equal(new[] { 21, 22, 23, 24, 25 }, items.Cast<Row>().Select(r => r.Age));
+        }
+
+        [Fact]
+        public void SwitchingTheRootFilterToOrFiltersAgain()
+        {
+            var items = new DataItemCollection();
+            items.SetItemsSource(Enumerable.Range(1, 10).Select(i => new Row { Age = i }).ToList());
+            var root = new CompositeFilterViewModel(items.FilterDescriptors, new ItemPropertyDefinition[0], true, null);
+            items.FilterDescriptors.Add(new FilterDescriptor("Age", FilterOperator.IsLessThan, 3));
+            items.FilterDescriptors.Add(new FilterDescriptor("Age", FilterOperator.IsGreaterThan, 8));
+            Assert.Equal(0, items.Count);
+
+            root.LogicalOperator = FilterCompositionLogicalOperator.Or;
+
+            Assert.Equal(new[] { 1, 2, 9, 10 }, items.Cast<Row>().Select(r => r.Age));
+        }
+
+        [Fact]
+        public void ADataTableSourceSortsByItsColumn()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Name", typeof(string));
+            foreach (var name in new[] { "pear", "apple", "fig" })
+            {
+                table.Rows.Add(name);
+            }
+
+            var items = new DataItemCollection();
+            items.SetItemsSource(table.DefaultView);
+            items.SortDescriptors.Add(new SortDescriptor { Member = "Name" });
+
+            Assert.Equal(new[] { "apple", "fig", "pear" }, items.Cast<DataRowView>().Select(r => (string)r["Name"]));
+        }
+
+        public class Row
+        {
+            public int Age { get; set; }
+        }
+    }
+}
