@@ -17,13 +17,18 @@ namespace Telerik.Windows.Controls.Map
 		private string applicationId;
 
 		/// <summary>
+		/// The deepest zoom level of the Bing imagery.
+		/// </summary>
+		internal new const int MaxZoomLevel = 20;
+
+		/// <summary>
 		/// Initializes a new instance of the <see cref="BingBaseMapSource"/> class.
 		/// </summary>
 		/// <param name="mode">The mode.</param>
 		/// <param name="labelVisible">if set to <c>true</c> [label visible].</param>
 		/// <param name="applicationId">The application id.</param>
 		protected BingBaseMapSource( MapMode mode, bool labelVisible, string applicationId )
-			: base( 1, 20, 256, 256 )
+			: base( 1, MaxZoomLevel, 256, 256 )
 		{
 			this.applicationId = applicationId;
 			this.Mode = mode;
