@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Telerik.BlackDragon.Client.Commands;
+using Telerik.BlackDragon.Client.Identifiers;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Package
+{
+    /// <summary>
+    /// Visual Studio shows a [MenuCommand] only where the package's command table (050 src/SelnoRex.vsct) has a
+    /// button of that id in the command set of WelmelinMenuIdentifiers.
+    /// </summary>
+    public class CommandTableTests
+    {
+        private static readonly XNamespace Vsct = "http://schemas.microsoft.com/VisualStudio/2005-10-18/CommandTable";
+
+        [Fact]
+        public void EveryMenuCommandOfThePackageHasItsButtonAndEveryButtonIsNamedByTheCode()
+        {
+            var table = XDocument.Load(Path.Combine(RepositoryRoot(), "050_TelerikBlackDragonClient", "src", "SelnoRex.vsct"));
+            var symbols = table.Descendants(Vsct + "GuidSymbol").ToDictionary(symbol => (string)symbol.Attribute("name"));
+            Assert.Equal(new Guid(SelnoRexIdentifiers.SelnoRexGuid), new Guid((string)symbols["guidSelnoRexPkg"].Attribute("value")));
+            Assert.Equal(WelmelinMenuIdentifiers.SelnoRexCommandSet, new Guid((string)symbols["guidSelnoRexCmdSet"].Attribute("value")));
+
+            var ids = symbols["guidSelnoRexCmdSet"].Elements(Vsct + "IDSymbol")
+                .ToDictionary(symbol => (string)symbol.Attribute("name"), symbol => Convert.ToInt32((string)symbol.Attribute("value"), 16));
+            var buttons = table.Descendants(Vsct + "Button")
+                .Where(button => (string)button.Attribute("guid") == "guidSelnoRexCmdSet")
+                .Select(button => ids[(string)button.Attribute("id")])
+                .ToArray();
+
+            var menuCommands = TypesOf(typeof(MenuCommandAttribute).Assembly)
+                .SelectMany(type => type.GetCustomAttributes<MenuCommandAttribute>(false))
+                .Select(command => command.CommandId)
+                .ToArray();
+            Assert.NotEmpty(menuCommands);
+            Assert.Empty(menuCommands.Except(buttons));
+
+            // A symbol named after an identifier of the code has its value; a button that no built command has is
+            // one of those identifiers (the config-file, node and debug-target commands).
+            var named = typeof(WelmelinMenuIdentifiers).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)
+                .Where(field => field.IsLiteral)
+                .ToDictionary(field => field.Name, field => (int)field.GetRawConstantValue());
+            Assert.All(ids.Where(id => named.ContainsKey(id.Key)), id => Assert.Equal(named[id.Key], id.Value));
+            Assert.Empty(buttons.Except(menuCommands).Except(named.Values));
+        }
+
+        private static Type[] TypesOf(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException x)
+            {
+                return x.Types.Where(type => type != null).ToArray();
+            }
+        }
+
+        private static string RepositoryRoot()
+        {
+            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (!File.Exists(Path.Combine(folder.FullName, "BlackDragon.sln")))
+            {
+                folder = folder.Parent;
+            }
+
+            return folder.FullName;
+        }
+    }
+}
