@@ -18,6 +18,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
     /// the process-wide service locator.
     /// </summary>
     [ComVisible(true)]
+    [Guid(EngineConstants.EngineClassId)]
     public class AD7Engine : IDebugEngine2, IDebugEngineLaunch2, IDebugProgram3, IDebugProgramNode2
     {
         private readonly ConcurrentDictionary<IThread, AD7Thread> threads = new ConcurrentDictionary<IThread, AD7Thread>();

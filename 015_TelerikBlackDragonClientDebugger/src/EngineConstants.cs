@@ -23,7 +23,11 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
         public static Guid GuidFilterAllLocals = new Guid("196db21f-5f22-45a9-b5a3-32cddb30db06");
 
         public const string EngineName = "AppBuilderDebuggingEngine";
-        public const string EngineIdentifier = "{4CC6DF14-0AB5-4A91-8BB4-EB0BF233D0FE}";
+        /// <summary>
+        /// The engine's id is also the COM class id of <see cref="AD7Engine"/>, which the package registers.
+        /// </summary>
+        public const string EngineClassId = "4CC6DF14-0AB5-4A91-8BB4-EB0BF233D0FE";
+        public const string EngineIdentifier = "{" + EngineClassId + "}";
 
         public const string ScriptDebugLanguageString = "{F7FA31DA-C32A-11D0-B442-00A0244A1DD2}";
         public const string JavaScriptLanguageString = "{3A12D0B6-C26C-11D0-B442-00A0244A1DD2}";
