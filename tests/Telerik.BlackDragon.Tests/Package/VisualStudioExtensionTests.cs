@@ -10,12 +10,13 @@ using Xunit;
 namespace Telerik.BlackDragon.Tests.Package
 {
     /// <summary>
-    /// Visual Studio shows a [MenuCommand] only where the package's command table (050 src/SelnoRex.vsct) has a
-    /// button of that id in the command set of WelmelinMenuIdentifiers.
+    /// What joins the package to Visual Studio: its command table (050 src/SelnoRex.vsct), where a [MenuCommand]
+    /// shows only if a button has its id in the command set of WelmelinMenuIdentifiers, and its extension manifest.
     /// </summary>
-    public class CommandTableTests
+    public class VisualStudioExtensionTests
     {
         private static readonly XNamespace Vsct = "http://schemas.microsoft.com/VisualStudio/2005-10-18/CommandTable";
+        private static readonly XNamespace Vsix = "http://schemas.microsoft.com/developer/vsx-schema/2011";
 
         [Fact]
         public void EveryMenuCommandOfThePackageHasItsButtonAndEveryButtonIsNamedByTheCode()
@@ -46,6 +47,27 @@ namespace Telerik.BlackDragon.Tests.Package
                 .ToDictionary(field => field.Name, field => (int)field.GetRawConstantValue());
             Assert.All(ids.Where(id => named.ContainsKey(id.Key)), id => Assert.Equal(named[id.Key], id.Value));
             Assert.Empty(buttons.Except(menuCommands).Except(named.Values));
+        }
+
+        [Fact]
+        public void TheManifestNamesEveryAssemblyThatTheSolutionBuildsIntoThePackageFolder()
+        {
+            var root = RepositoryRoot();
+            var output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var packageFolder = Path.Combine(root, "050_TelerikBlackDragonClient", "bin", output.Parent.Name, output.Name);
+
+            // The projects of the parts and of the stand-ins, each named by its AssemblyName and OutputType.
+            var built = Directory.GetDirectories(root).Concat(Directory.GetDirectories(Path.Combine(root, "stubs")))
+                .SelectMany(folder => Directory.GetFiles(folder, "*.csproj"))
+                .Select(project => XDocument.Load(project).Descendants().ToLookup(property => property.Name.LocalName, property => property.Value))
+                .Select(properties => properties["AssemblyName"].First() + (properties["OutputType"].Any(type => type.Contains("Exe")) ? ".exe" : ".dll"))
+                .Where(file => File.Exists(Path.Combine(packageFolder, file)));
+
+            var manifest = XDocument.Load(Path.Combine(root, "050_TelerikBlackDragonClient", "source.extension.vsixmanifest"));
+            var named = manifest.Descendants(Vsix + "Asset")
+                .Where(asset => (string)asset.Attribute("Type") == "Microsoft.VisualStudio.Assembly")
+                .Select(asset => (string)asset.Attribute("Path"));
+            Assert.Equal(built.OrderBy(file => file), named.OrderBy(file => file));
         }
 
         private static Type[] TypesOf(Assembly assembly)
