@@ -4,9 +4,11 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.Collections;
 using Telerik.BlackDragon.Client.IO;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile;
@@ -482,7 +484,7 @@ namespace Telerik.BlackDragon.Tests.Mobile
         public async Task ADeviceWithTheProjectsAppGetsALiveSyncStorageUntilItIsLost()
         {
             var container = Compose();
-            container.GetExportedValues<IController>();
+            var controllers = container.GetExportedValues<IController>();
             var storages = container.GetExportedValue<IMobileDevicesStorageService>();
             var registered = new TaskCompletionSource<IMobileApplication>();
             var events = new List<string>();
@@ -498,6 +500,14 @@ namespace Telerik.BlackDragon.Tests.Mobile
             discovery.Plug(new Phone("B2", DevicePlatform.iOS));
             discovery.Plug(new Phone("A1", DevicePlatform.Android, "com.example.app"));
             Assert.Same(registered.Task, await Task.WhenAny(registered.Task, Task.Delay(10000)));
+            // The device's own registration, queued behind the project's, has run too before the device is lost.
+            var controller = controllers.Single(c => c.GetType().Name == "MobileDevicesStorageController");
+            var queue = (WorkQueue)controller.GetType().GetField("workQueue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(controller);
+            for (int wait = 0; queue.IsProcessing && wait < 100; wait++)
+            {
+                await Task.Delay(100);
+            }
+
             var storage = Assert.Single(container.GetExportedValue<IRemoteStorageRegistry>().Items);
             discovery.Unplug("A1");
 
