@@ -6,7 +6,12 @@ namespace Telerik.BlackDragon.Client.UI.Services
 {
 	using Telerik.BlackDragon.Client.Services;
 
+	/// <summary>
+	/// The simulator's message box. Tagged for no Visual Studio version, so the package's version filter leaves it
+	/// out and the package's own helper is the one it gets.
+	/// </summary>
 	[Export(typeof(IMessageBoxHelper))]
+	[PartMetadata("VisualStudioTargetVersion", 0)]
 	internal sealed class MessageBoxHelper : IMessageBoxHelper
 	{
 		/// <summary>

@@ -28,6 +28,7 @@ namespace Telerik.BlackDragon.Client.Services
             { NotificationImage.Information, MessageBoxIcon.Information },
             { NotificationImage.Error, MessageBoxIcon.Error },
             { NotificationImage.Warning, MessageBoxIcon.Warning },
+            { NotificationImage.Exclamation, MessageBoxIcon.Exclamation },
             { NotificationImage.Stop, MessageBoxIcon.Stop },
             { NotificationImage.Asterisk, MessageBoxIcon.Asterisk },
             { NotificationImage.None, MessageBoxIcon.None },
