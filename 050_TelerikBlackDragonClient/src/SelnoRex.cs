@@ -22,7 +22,8 @@ namespace Telerik.BlackDragon.Client
     /// The Visual Studio package. Initialize composes the extension's parts from the package's
     /// folder (the package itself is composed too, so its imports start the controllers and the
     /// command routing), registers the project factories and raises Initialized. VsInitialized follows once the
-    /// shell has left its zombie state, that is when the DTE can be used.
+    /// shell has left its zombie state, that is when the DTE can be used. The container holds this one sited
+    /// instance only: the class is not a catalog part, its exports come from composing it.
     /// </summary>
     [PackageRegistration(UseManagedResourcesOnly = true)]
     [Guid(SelnoRexIdentifiers.SelnoRexGuid)]
@@ -34,6 +35,7 @@ namespace Telerik.BlackDragon.Client
     [ProvideToolWindow(typeof(PlatformNotificationsToolWindow))]
     [ProvideToolWindow(typeof(CloudCodeDebugToolWindow))]
     [ProvideFrameControl(SelnoRexIdentifiers.PlatformNotificationsFactoryGuid, SelnoRexIdentifiers.PlatformNotificationsFactoryName, SelnoRexIdentifiers.SelnoRexGuid, SelnoRexIdentifiers.PlatformNotificationsElementId)]
+    [PartNotDiscoverable]
     [Export(typeof(ISelnoRex))]
     [Export(typeof(IToolWindowContainer))]
     public sealed partial class SelnoRex : CommonProjectPackage, ISelnoRex, IToolWindowContainer, IVsShellPropertyEvents
@@ -96,6 +98,8 @@ namespace Telerik.BlackDragon.Client
         {
             base.Initialize();
 
+            // The package's cache folder, which the parts' cache paths are under, is set before they are composed.
+            PackageCacheHelper.Initialize(PackageCacheHelper.VseCache);
             this.bootstrapper = new PackageBootstrapper(this);
             this.bootstrapper.Run();
             this.RegisterProjectFactories();
