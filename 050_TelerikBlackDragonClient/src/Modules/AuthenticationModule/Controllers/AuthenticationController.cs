@@ -69,9 +69,8 @@ namespace Telerik.BlackDragon.Client.Modules.AuthenticationModule.Controllers
             if (this.UpdateService.IsUpToDate())
             {
                 this.Logger.LogMessage("Update check completed. The extension is up-to-date. Authenticating with Telerik Platform...");
-                // Update checking is skipped because this handler already runs after a completed
-                // check.
-                this.AuthenticationService.Authenticate(checkForUpdates: false);
+                // Signs in a user the server already knows; the login dialog is not asked for.
+                this.AuthenticationService.Authenticate(requestAuthentication: false);
 
                 // now that update check process has completed, there is no 
                 // need to handle UpdateService.CheckForUpdatesCompleted event
@@ -88,7 +87,7 @@ namespace Telerik.BlackDragon.Client.Modules.AuthenticationModule.Controllers
             if (this.UpdateService.IsUpToDate())
             {
                 this.Logger.LogMessage("Authenticating with Telerik Platform...");
-                this.AuthenticationService.Authenticate(checkForUpdates: false);
+                this.AuthenticationService.Authenticate(requestAuthentication: false);
             }
             else
             {
