@@ -15,5 +15,10 @@ namespace Telerik.BlackDragon.Common.Data
         public string RelativePath { get; set; }
 
         public IEnumerable<ProjectItemInfo> Items { get; set; }
+
+        /// <summary>
+        /// The project's properties as the server keeps them, e.g. "ProjectGuid".
+        /// </summary>
+        public IDictionary<string, string> Properties { get; set; }
     }
 }
