@@ -2,12 +2,13 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
 {
     using System.Collections.Generic;
     using System.ComponentModel.Composition;
+    using Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Descriptors;
     using Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.ViewModels;
     using Telerik.BlackDragon.Client.Services;
 
     /// <summary>
-    /// Keeps one cloud code log output per application name in the output manager; opening an output makes it the
-    /// current one.
+    /// Keeps one cloud code log output per application name, each with its own pane of the output service, where the
+    /// log it loads is written.
     /// </summary>
     [Export(typeof(ICloudCodeLogService))]
     internal class CloudCodeLogService : ICloudCodeLogService
@@ -15,7 +16,7 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
         private readonly IDictionary<string, ICloudCodeLogOutput> outputs = new Dictionary<string, ICloudCodeLogOutput>();
 
         [Import]
-        public IOutputManager OutputManager { get; set; }
+        public IOutputService OutputService { get; set; }
 
         [Import]
         public ExportFactory<CloudCodeLogViewModel> ViewModelFactory { get; set; }
@@ -28,7 +29,7 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
             ICloudCodeLogOutput output;
             if (!this.outputs.TryGetValue(outputInfo.Name, out output))
             {
-                output = new CloudCodeLogOutput(this.ViewModelFactory.CreateExport().Value)
+                output = new CloudCodeLogOutput(this.ViewModelFactory.CreateExport().Value, this.OutputService.AddOutput(outputInfo))
                 {
                     Name = outputInfo.Name,
                     Title = outputInfo.Title,
@@ -45,31 +46,34 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
             if (!this.outputs.ContainsKey(cloudCodeLog.Name))
             {
                 this.outputs.Add(cloudCodeLog.Name, cloudCodeLog);
-                this.OutputManager.AddOutput(cloudCodeLog);
             }
-
-            this.OutputManager.CurrentOutput = cloudCodeLog;
         }
 
         public void CloseOutput(ICloudCodeLogOutput cloudCodeLog)
         {
-            if (this.outputs.Remove(cloudCodeLog.Name))
+            var output = cloudCodeLog as CloudCodeLogOutput;
+            if (this.outputs.Remove(cloudCodeLog.Name) && output != null)
             {
-                this.OutputManager.RemoveOutput(cloudCodeLog);
+                this.OutputService.RemoveOutput(output.Writer);
             }
         }
 
         /// <summary>
-        /// An output whose content is the log view model; the context and the load and clear requests go to it.
+        /// An output whose content is the log view model; the context and the load and clear requests go to it, and
+        /// the entries it holds are written to the pane each time they change.
         /// </summary>
         private class CloudCodeLogOutput : ICloudCodeLogOutput
         {
             private readonly CloudCodeLogViewModel viewModel;
 
-            public CloudCodeLogOutput(CloudCodeLogViewModel viewModel)
+            public CloudCodeLogOutput(CloudCodeLogViewModel viewModel, IOutputWriter writer)
             {
                 this.viewModel = viewModel;
+                this.Writer = writer;
+                this.viewModel.ItemsChanged += (sender, e) => this.WriteLog();
             }
+
+            public IOutputWriter Writer { get; }
 
             public string Name { get; set; }
 
@@ -96,6 +100,15 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
             public void ClearCloudCodeLog()
             {
                 this.viewModel.ClearCloudCodeLog();
+            }
+
+            private void WriteLog()
+            {
+                this.Writer.Clear();
+                foreach (CloudCodeLogDescriptor log in this.viewModel.Items)
+                {
+                    this.Writer.WriteLine("{0} {1} {2}: {3}", log.RequestDate, log.EventType, log.ResultType, log.ConsoleOutput);
+                }
             }
         }
     }
