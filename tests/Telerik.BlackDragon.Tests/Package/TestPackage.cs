@@ -15,7 +15,7 @@ namespace Telerik.BlackDragon.Tests.Package
         public event EventHandler Disposing;
 
         public DTE DTE => null;
-        public string ExtensionRootFolder => null;
+        public string ExtensionRootFolder { get; set; }
         public bool IsVsInitialized => false;
 
         public object GetService(Type serviceType) => this.TryGetValue(serviceType, out var service) ? service : null;

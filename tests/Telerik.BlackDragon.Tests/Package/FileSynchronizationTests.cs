@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Common.Data;
+using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Tests.Account;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.Package
+{
+    /// <summary>
+    /// A linked project is brought in step with its cloud copy: each listed file is downloaded, and only what differs
+    /// from the local copy, or what the server lacks, reaches the handler that resolves it.
+    /// </summary>
+    [Collection("ServiceLocator")]
+    public class FileSynchronizationTests
+    {
+        private class Handler : IFileSynchronizationHandler
+        {
+            public readonly List<string> Calls = new List<string>();
+
+            public void OnFileContentsReceived(FileSystemReference fileReference, Stream contentStream) =>
+                this.Calls.Add("changed " + fileReference.Path + ": " + new StreamReader(contentStream).ReadToEnd());
+
+            public void OnRemoteFileNotFound(FileSystemReference fileReference) => this.Calls.Add("local only " + fileReference.Path);
+
+            public bool TryGetContents(FileSystemReference reference, out IFileContents contents)
+            {
+                contents = new MemoryFileContents(reference.Path.EndsWith("index.html") ? "<p>local</p>" : "body {}");
+                return true;
+            }
+
+            public Task OnSynchronizeFilesAsync()
+            {
+                this.Calls.Add("resolve");
+                return Task.FromResult(0);
+            }
+        }
+
+        [Fact]
+        public async Task OnlyTheFilesThatDifferFromTheCloudCopyAreHandedOn()
+        {
+            var files = new Dictionary<string, string> { { "index.html", "<p>cloud</p>" }, { "style.css", "body {}" } };
+            using (var server = new LocalServer(
+                request => files.TryGetValue(request.Url.Segments.Last(), out var body) ? Tuple.Create(200, body) : Tuple.Create(404, (string)null),
+                Type.GetType("Telerik.BlackDragon.Client.Services.FileSynchronizationService, Telerik.BlackDragon.Client.Services", true)))
+            {
+                var service = server.Container.GetExportedValue<IFileSynchronizationService>();
+                var handler = new Handler();
+                var synchronized = new List<string>();
+                service.FilesSynchronized += (sender, e) => synchronized.AddRange(e.Value);
+
+                var paths = new[] { Path.Combine("app", "index.html"), Path.Combine("app", "style.css"), Path.Combine("app", "app.js") };
+                await LocalServer.Within(service.SynchronizeFilesAsync(new ApplicationInfo { AppId = "shop" }, paths, Telerik.BlackDragon.Client.Progress<Percentage>.None, handler));
+
+                Assert.Equal(new[] { "changed " + paths[0] + ": <p>cloud</p>", "local only " + paths[2], "resolve" }, handler.Calls);
+                Assert.Equal(paths, synchronized);
+                Assert.False(service.IsSynchronizing);
+            }
+        }
+    }
+}
