@@ -24,6 +24,7 @@ namespace PackageHost
         [STAThread]
         public static int Main(string[] args)
         {
+            // By default the version whose parts the repository holds (README, "Visual Studio version").
             var ideVersion = args.Length > 0 ? args[0] : "14.0";
             SynchronizationContext.SetSynchronizationContext(new DispatcherSynchronizationContext());
 
