@@ -18,5 +18,12 @@ namespace Telerik.BlackDragon.Client.Mobile.PackageManager.Views
         {
             this.InitializeComponent();
         }
+
+        [Import]
+        public KendoPackagesTabViewModel TabViewModel
+        {
+            get { return (KendoPackagesTabViewModel)this.DataContext; }
+            set { this.DataContext = value; }
+        }
     }
 }

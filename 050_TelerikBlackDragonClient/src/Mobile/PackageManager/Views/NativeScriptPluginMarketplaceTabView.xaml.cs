@@ -17,5 +17,12 @@ namespace Telerik.BlackDragon.Client.Mobile.PackageManager.Views
         {
 			this.InitializeComponent();
         }
+
+		[Import]
+		public NativeScriptPluginMarketplaceTabViewModel TabViewModel
+		{
+			get { return (NativeScriptPluginMarketplaceTabViewModel)this.DataContext; }
+			set { this.DataContext = value; }
+		}
     }
 }

@@ -16,6 +16,16 @@ namespace Telerik.BlackDragon.Client.Mobile.PackageManager.Views
         /// </summary>
         private PackageManagerViewModel ViewModel => (PackageManagerViewModel) this.DataContext;
 
+        /// <summary>
+        /// The tab strip (one tab per exported package tab view) and its search text.
+        /// </summary>
+        [Import]
+        public PackageManagerViewModel PackageManagerViewModel
+        {
+            get { return this.ViewModel; }
+            set { this.DataContext = value; }
+        }
+
         public PackageManagerDialog()
         {
             this.InitializeComponent();

@@ -17,5 +17,12 @@ namespace Telerik.BlackDragon.Client.Mobile.PackageManager.Views
 		{
 			this.InitializeComponent();
 		}
+
+		[Import]
+		public NpmPackagesTabViewModel TabViewModel
+		{
+			get { return (NpmPackagesTabViewModel)this.DataContext; }
+			set { this.DataContext = value; }
+		}
 	}
 }

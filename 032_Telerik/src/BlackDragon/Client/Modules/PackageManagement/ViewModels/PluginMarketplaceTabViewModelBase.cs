@@ -81,6 +81,23 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
                 .Select(plugin => new MarketplaceVersionsViewModel(plugin));
         }
 
+        /// <summary>
+        /// A plugin shows when every search word is part of its identifier or of a keyword of its selected
+        /// version (author, name), that version supports every selected platform, and, with tags selected, its
+        /// publisher tag is one of them.
+        /// </summary>
+        protected override bool ItemsFilter(MarketplaceVersionsViewModel plugin)
+        {
+            var version = plugin.SelectedItem;
+            var platforms = version.Platforms ?? Enumerable.Empty<DevicePlatform>();
+
+            return this.SearchWords.All(word =>
+                    plugin.Identifier.Contains(word, StringComparison.OrdinalIgnoreCase) ||
+                    version.Keywords.Any(keyword => keyword.Contains(word, StringComparison.OrdinalIgnoreCase)))
+                && this.SelectedPlatforms.All(platforms.Contains)
+                && (this.SelectedTags.Count == 0 || this.SelectedTags.Contains(version.PluginTag));
+        }
+
         protected override bool CanExecuteInstallPackage()
         {
             // Installed plugins stay installable only when their version can change.
