@@ -1,8 +1,12 @@
+using System.ComponentModel.Composition;
 using System.Windows.Controls;
 using Telerik.BlackDragon.Client.UI;
+using Telerik.BlackDragon.Client.VersionControl.ViewModels;
 
 namespace Telerik.BlackDragon.Client.VersionControl.Views
 {
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class CloneSampleProjectView : Dialog
     {
         /// <summary>
@@ -12,6 +16,16 @@ namespace Telerik.BlackDragon.Client.VersionControl.Views
         public CloneSampleProjectView()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// The sample lists and the project to create; a new one for every dialog.
+        /// </summary>
+        [Import]
+        public CloneSampleProjectViewModel ViewModel
+        {
+            get { return (CloneSampleProjectViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }
