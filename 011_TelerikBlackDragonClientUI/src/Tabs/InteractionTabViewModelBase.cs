@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 
+using Telerik.BlackDragon.Client.Collections;
 using Telerik.BlackDragon.Client.ComponentModel;
 
 namespace Telerik.BlackDragon.Client.UI.Tabs
@@ -11,5 +12,15 @@ namespace Telerik.BlackDragon.Client.UI.Tabs
     {
         [Import]
         public IInteractionContext InteractionContext { get; set; }
+
+        /// <summary>
+        /// An imported tab becomes a tab only when the interaction context supports its metadata (for
+        /// example the project type it is exported for). The context is read when the imports arrive,
+        /// after MEF has set it.
+        /// </summary>
+        protected override ImportCollectionAdapter<TTab, IInteractable, ITab> CreateItemsAdapter()
+        {
+            return new ImportCollectionAdapter<TTab, IInteractable, ITab>(this.ProtectedItems, this.CreateTab, metadata => this.InteractionContext.IsSupported(metadata));
+        }
     }
 }
