@@ -1,15 +1,23 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Diagnostics;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Client.Mobile.PackageManager;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
+using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.DependencyVariables;
+using Telerik.BlackDragon.Common.Data.NativeScript;
+using Telerik.BlackDragon.Common.Data.NpmService;
 using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Common.PackageManagement;
 using Telerik.BlackDragon.Tests.Fakes;
 using Xunit;
 
@@ -30,10 +38,15 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
         public PackageJsonTests()
         {
             var folder = FileSystemReference.CreateDirectory("/projects/shop");
+            var metadata = Answers<IProjectMetadata>.With(call => call.MethodName == "GetProperty"
+                ? ((string)call.GetArg(0) == "Framework" ? "NativeScript" : (string)call.GetArg(0) == "FrameworkVersion" ? "2.0.0" : null)
+                : null);
             this.project = Answers<IWelmelinProject>.With(call =>
             {
                 switch (call.MethodName)
                 {
+                    case "get_Metadata":
+                        return metadata;
                     case "get_FileSystemReference":
                         return folder;
                     case "ReadFileAsync":
@@ -103,6 +116,75 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
             Assert.True(JToken.DeepEquals(
                 JObject.Parse("{ \"API_KEY\": \"abc\", \"SENDER\": \"mine\", \"CHANNEL\": \"\" }"),
                 saved["nativescript"]["nativescript-push-variables"]));
+        }
+
+        /// <summary>
+        /// The NativeScript plugin marketplace tab of the package manager: the plugins package.json lists show as
+        /// installed, and uninstalling one takes it out of the file.
+        /// </summary>
+        [Fact]
+        public async Task UninstallingAMarketplacePluginRemovesItsDependency()
+        {
+            this.packageJson = "{ \"dependencies\": { \"nativescript-toast\": \"1.0.0\", \"lodash\": \"4.0.0\" } }";
+            var tab = this.ComposeMarketplaceTab(new NativeScriptMarketplacePluginVersionsData
+            {
+                Identifier = "nativescript-toast",
+                DefaultVersion = "1.2.0",
+                Versions = new[]
+                {
+                    new NativeScriptMarketplacePluginData { Identifier = "nativescript-toast", Name = "Toast", Version = "1.2.0", Authors = new string[0], Variables = new string[0] },
+                    new NativeScriptMarketplacePluginData { Identifier = "nativescript-toast", Name = "Toast", Version = "1.0.0", Authors = new string[0], Variables = new string[0] },
+                },
+            });
+            await tab.SelectItemAsync("nativescript-toast");
+            var plugin = tab.SelectedItem;
+            Assert.Equal("1.0.0", plugin.InstalledVersion);
+            await WhileBusy(tab);
+
+            tab.UninstallPackageCommand.Execute();
+            await WhileBusy(tab);
+
+            Assert.False(tab.PackageUpdateFailed);
+            Assert.Null(plugin.InstalledVersion);
+            Assert.DoesNotContain("nativescript-toast", this.packageJson);
+            Assert.Contains("lodash", this.packageJson);
+        }
+
+        private static async Task WhileBusy(NativeScriptPluginMarketplaceTabViewModel tab)
+        {
+            var watch = Stopwatch.StartNew();
+            while (tab.IsBusy && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                await Task.Delay(10);
+            }
+        }
+
+        private NativeScriptPluginMarketplaceTabViewModel ComposeMarketplaceTab(params MarketplacePluginVersionsDataBase[] plugins)
+        {
+            this.container.ComposeExportedValue(Answers<IAnalyticsService>.Nothing());
+            this.container.ComposeExportedValue(Answers<IMessageDisplayService>.Nothing());
+            this.container.ComposeExportedValue(Answers<ISolutionExplorerSelectionService>.Nothing());
+            this.container.ComposeExportedValue(Answers<INpmRegistryService>.With(call => Task.FromResult<NpmPackage>(null)));
+            this.container.ComposeExportedValue(Answers<IPluginMarketplaceService>.With(call => Task.FromResult<IEnumerable<MarketplacePluginVersionsDataBase>>(plugins)));
+
+            var tab = new ProjectMarketplaceTab(this.project);
+            this.container.SatisfyImportsOnce(tab);
+            return tab;
+        }
+
+        /// <summary>
+        /// The tab on a given project in place of the one selected in Solution Explorer.
+        /// </summary>
+        private class ProjectMarketplaceTab : NativeScriptPluginMarketplaceTabViewModel
+        {
+            private readonly IWelmelinProject project;
+
+            public ProjectMarketplaceTab(IWelmelinProject project)
+            {
+                this.project = project;
+            }
+
+            protected override IWelmelinProject ProjectNode => this.project;
         }
     }
 }
