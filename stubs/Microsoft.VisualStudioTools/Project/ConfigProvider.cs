@@ -167,6 +167,39 @@ namespace Microsoft.VisualStudioTools.Project
         }
 
         /// <summary>
+        /// True when both references reach one object: the same managed object, or COM objects with one IUnknown.
+        /// </summary>
+        public static bool IsSameComObject(object obj1, object obj2)
+        {
+            if (obj1 == null || obj2 == null)
+            {
+                return false;
+            }
+
+            if (ReferenceEquals(obj1, obj2))
+            {
+                return true;
+            }
+
+            if (!System.Runtime.InteropServices.Marshal.IsComObject(obj1) || !System.Runtime.InteropServices.Marshal.IsComObject(obj2))
+            {
+                return false;
+            }
+
+            var unknown1 = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(obj1);
+            var unknown2 = System.Runtime.InteropServices.Marshal.GetIUnknownForObject(obj2);
+            try
+            {
+                return unknown1 == unknown2;
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.Release(unknown1);
+                System.Runtime.InteropServices.Marshal.Release(unknown2);
+            }
+        }
+
+        /// <summary>
         /// Saves every open document that has unsaved changes, through the shell's running document table.
         /// </summary>
         public static void SaveDirtyFiles()

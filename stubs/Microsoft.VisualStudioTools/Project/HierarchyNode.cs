@@ -33,6 +33,11 @@ namespace Microsoft.VisualStudioTools.Project
 
         public ProjectNode ProjectMgr { get; set; }
 
+        /// <summary>
+        /// The item id the shell knows the node by; the project gives it when the node joins its tree.
+        /// </summary>
+        public uint ID { get; internal set; }
+
         public ProjectElement ItemNode { get; protected set; }
 
         public HierarchyNode Parent { get; set; }
@@ -100,7 +105,7 @@ namespace Microsoft.VisualStudioTools.Project
             get { return Guid.Empty; }
         }
 
-        protected virtual int ImageIndex
+        protected internal virtual int ImageIndex
         {
             get { return -1; }
         }
@@ -130,6 +135,11 @@ namespace Microsoft.VisualStudioTools.Project
         public void AddChild(HierarchyNode node)
         {
             node.Parent = this;
+            if (node.ID == 0)
+            {
+                node.ID = (this as ProjectNode ?? this.ProjectMgr).NextItemId();
+            }
+
             this.children.Add(node);
             (this as ProjectNode ?? this.ProjectMgr)?.OnItemAdded(node);
         }
@@ -163,8 +173,33 @@ namespace Microsoft.VisualStudioTools.Project
             return VSConstants.S_OK;
         }
 
-        protected virtual void DoDefaultAction()
+        /// <summary>
+        /// What a double-click or Enter on the node does.
+        /// </summary>
+        protected internal virtual void DoDefaultAction()
         {
+        }
+
+        /// <summary>
+        /// Shows the shell's Add Item dialog for this node's folder, with the given category expanded and template selected;
+        /// the dialog adds what the user picks through the project's IVsProject.AddItem.
+        /// </summary>
+        public int AddItemToHierarchy(HierarchyAddType addType, string expandedFolder, string selectedTemplate)
+        {
+            var dialog = this.ProjectMgr.GetService(typeof(SVsAddProjectItemDlg)) as IVsAddProjectItemDlg;
+            if (dialog == null)
+            {
+                return VSConstants.E_FAIL;
+            }
+
+            var flags = addType == HierarchyAddType.AddNewItem
+                ? (uint)(__VSADDITEMFLAGS.VSADDITEM_AddNewItems | __VSADDITEMFLAGS.VSADDITEM_SuggestTemplateName | __VSADDITEMFLAGS.VSADDITEM_AllowHiddenTreeView)
+                : (uint)(__VSADDITEMFLAGS.VSADDITEM_AddExistingItems | __VSADDITEMFLAGS.VSADDITEM_AllowMultiSelect | __VSADDITEMFLAGS.VSADDITEM_AllowStickyFilter);
+            var projectGuid = this.ProjectMgr.ProjectTypeGuid;
+            var location = this.ProjectMgr.ProjectHome;
+            var filter = string.Empty;
+            int dontShowAgain;
+            return dialog.AddProjectItemDlg(this.ID, ref projectGuid, this.ProjectMgr, flags, expandedFolder, selectedTemplate, ref location, ref filter, out dontShowAgain);
         }
 
         protected virtual NodeProperties CreatePropertiesObject()
@@ -182,5 +217,17 @@ namespace Microsoft.VisualStudioTools.Project
             this.IsNonMemberItem = true;
             return VSConstants.S_OK;
         }
+    }
+}
+
+namespace Microsoft.VisualStudioTools.Project
+{
+    /// <summary>
+    /// Which Add Item dialog a node shows.
+    /// </summary>
+    public enum HierarchyAddType
+    {
+        AddNewItem,
+        AddExistingItem
     }
 }

@@ -1,10 +1,12 @@
 // Stand-in for the project-system base's node kinds (Microsoft.VisualStudioTools.Project): files, folders,
 // virtual folders, the references container, the item element behind a node, and the nodes' property objects.
+// A file node reaches its open editor through the shell's running document table.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell.Interop;
+using Microsoft.VisualStudio.TextManager.Interop;
 
 namespace Microsoft.VisualStudioTools.Project
 {
@@ -86,26 +88,104 @@ namespace Microsoft.VisualStudioTools.Project
         }
 
         /// <summary>
-        /// With no editor host, no file is open in an editor.
+        /// Whether the shell has the file open in an editor.
         /// </summary>
         public bool IsOpenedInEditor()
         {
-            return false;
+            IVsUIHierarchy hierarchy;
+            uint itemId;
+            IVsWindowFrame frame;
+            return this.ProjectMgr.Site != null && Microsoft.VisualStudio.Shell.VsShellUtilities.IsDocumentOpen(this.ProjectMgr.Site, this.Url, Guid.Empty, out hierarchy, out itemId, out frame);
         }
 
+        /// <summary>
+        /// The text of the file's open editor buffer, unsaved edits included; null when no text buffer holds it.
+        /// </summary>
         public string GetContentFromTextEditor()
         {
-            return null;
+            var lines = this.GetTextLines();
+            int lastLine, lastIndex;
+            string text;
+            if (lines == null || ErrorHandler.Failed(lines.GetLastLineIndex(out lastLine, out lastIndex)) || ErrorHandler.Failed(lines.GetLineText(0, 0, lastLine, lastIndex, out text)))
+            {
+                return null;
+            }
+
+            return text;
         }
 
+        /// <summary>
+        /// Puts the content in place of the whole text of the file's open editor buffer.
+        /// </summary>
         public bool ReplaceContentInTextEditor(string content)
         {
-            return false;
+            var lines = this.GetTextLines();
+            int lastLine, lastIndex;
+            if (lines == null || ErrorHandler.Failed(lines.GetLastLineIndex(out lastLine, out lastIndex)))
+            {
+                return false;
+            }
+
+            var text = Marshal.StringToCoTaskMemUni(content);
+            try
+            {
+                return ErrorHandler.Succeeded(lines.ReplaceLines(0, 0, lastLine, lastIndex, text, content.Length, null));
+            }
+            finally
+            {
+                Marshal.FreeCoTaskMem(text);
+            }
         }
 
+        /// <summary>
+        /// Saves the file's open document the way the flags say.
+        /// </summary>
         public int Save(VSSAVEFLAGS flags)
         {
-            return VSConstants.S_OK;
+            var document = this.GetDocData() as IVsPersistDocData;
+            if (document == null)
+            {
+                return VSConstants.S_OK;
+            }
+
+            string newName;
+            int canceled;
+            return document.SaveDocData(flags, out newName, out canceled);
+        }
+
+        /// <summary>
+        /// The text buffer of the file's open document: the document data itself, or the buffer it provides.
+        /// </summary>
+        private IVsTextLines GetTextLines()
+        {
+            var data = this.GetDocData();
+            var provider = data as IVsTextBufferProvider;
+            IVsTextLines lines;
+            return data as IVsTextLines ?? (provider != null && ErrorHandler.Succeeded(provider.GetTextBuffer(out lines)) ? lines : null);
+        }
+
+        /// <summary>
+        /// The document data the running document table holds for the file, or null when it is not open.
+        /// </summary>
+        private object GetDocData()
+        {
+            var table = this.ProjectMgr.GetService(typeof(SVsRunningDocumentTable)) as IVsRunningDocumentTable;
+            IVsHierarchy hierarchy;
+            uint itemId, cookie;
+            IntPtr docData;
+            if (table == null || ErrorHandler.Failed(table.FindAndLockDocument((uint)_VSRDTFLAGS.RDT_NoLock, this.Url, out hierarchy, out itemId, out docData, out cookie)) || docData == IntPtr.Zero)
+            {
+                return null;
+            }
+
+            try
+            {
+                return Marshal.GetObjectForIUnknown(docData);
+            }
+            finally
+            {
+                Marshal.Release(docData);
+            }
         }
     }
 

@@ -1,8 +1,10 @@
 // Stand-in for the project-system base's project factory (Microsoft.VisualStudioTools.Project.ProjectFactory):
 // the IVsProjectFactory that the shell calls to open or create a project of the package's type.
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Build.Evaluation;
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Flavor;
 using Microsoft.VisualStudio.Shell.Interop;
@@ -16,14 +18,34 @@ namespace Microsoft.VisualStudioTools.Project
         /// </summary>
         protected Package package;
 
+        private ProjectCollection buildEngine;
+
         protected ProjectFactory(Package package)
         {
             this.package = package;
         }
 
         /// <summary>
-        /// Creates the project node, loads the file into it, and hands the node to the shell.
-        /// A new project's name is validated first.
+        /// The project collection that project files of this factory are loaded into, prepared once.
+        /// </summary>
+        protected ProjectCollection BuildEngine
+        {
+            get { return this.buildEngine ?? (this.buildEngine = this.PrepareBuildEngine()); }
+        }
+
+        /// <summary>
+        /// The shell sites the factory when it registers it: the build engine is prepared then, before any project opens.
+        /// </summary>
+        protected override void Initialize()
+        {
+            base.Initialize();
+            this.buildEngine = this.buildEngine ?? this.PrepareBuildEngine();
+        }
+
+        /// <summary>
+        /// Creates the project node, loads the file into it, and hands the node to the shell. The node is made by the
+        /// factory of the project's own type, the innermost of the file's ProjectTypeGuids: this factory, or the one
+        /// the solution has registered for that type. A new project's name is validated first.
         /// </summary>
         protected override void CreateProject(string fileName, string location, string name, uint flags, ref Guid projectGuid, out IntPtr project, out int canceled)
         {
@@ -36,8 +58,7 @@ namespace Microsoft.VisualStudioTools.Project
                 throw new InvalidOperationException(errorMessage);
             }
 
-            var node = this.CreateProjectCore();
-            node.BuildEngine = this.PrepareBuildEngine();
+            var node = (ProjectNode)this.GetProjectTypeFactory(fileName).PreCreateForOuter(IntPtr.Zero);
             node.Load(fileName, location, name, flags, ref projectGuid, out canceled);
             if (canceled != 1)
             {
@@ -45,15 +66,38 @@ namespace Microsoft.VisualStudioTools.Project
             }
         }
 
+        private ProjectFactory GetProjectTypeFactory(string fileName)
+        {
+            var projectType = Utilities.GuidsArrayFromSemicolonDelimitedStringOfGuids(this.ProjectTypeGuids(fileName)).Last();
+            if (projectType == this.GetType().GUID)
+            {
+                return this;
+            }
+
+            var solution = (IVsSolution)((System.IServiceProvider)this.package).GetService(typeof(SVsSolution));
+            IVsProjectFactory factory;
+            ErrorHandler.ThrowOnFailure(solution.GetProjectFactory(0, new[] { projectType }, fileName, out factory));
+            return (ProjectFactory)factory;
+        }
+
+        /// <summary>
+        /// The file's ProjectTypeGuids, outermost first; this factory's own type when the file names none.
+        /// </summary>
+        protected override string ProjectTypeGuids(string file)
+        {
+            var guids = this.BuildEngine.LoadProject(file).GetPropertyValue("ProjectTypeGuids");
+            return string.IsNullOrEmpty(guids) ? this.GetType().GUID.ToString("B") : guids;
+        }
+
         protected abstract ProjectNode CreateProjectCore();
 
         /// <summary>
-        /// The node that an outer (flavoring) project aggregates.
+        /// The node, ready to load, that the factory of the project's type makes.
         /// </summary>
         protected override object PreCreateForOuter(IntPtr outerProjectIUnknown)
         {
             var node = this.CreateProjectCore();
-            node.BuildEngine = this.PrepareBuildEngine();
+            node.BuildEngine = this.BuildEngine;
             return node;
         }
 
@@ -64,11 +108,12 @@ namespace Microsoft.VisualStudioTools.Project
         }
 
         /// <summary>
-        /// The project collection that project files of this factory are loaded into.
+        /// The project collection that project files of this factory are loaded into: the shell's global one, where
+        /// every project of the solution is evaluated.
         /// </summary>
         protected virtual ProjectCollection PrepareBuildEngine()
         {
-            return new ProjectCollection();
+            return ProjectCollection.GlobalProjectCollection;
         }
     }
 }

@@ -14,16 +14,16 @@ using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Microsoft.VisualStudioTools.Project
 {
-    public abstract class ProjectNode : HierarchyNode, IVsHierarchy, IDisposable
+    public abstract partial class ProjectNode : HierarchyNode, IVsUIHierarchy, IDisposable
     {
         private readonly Dictionary<string, EventHandler<FileChangedOnDiskEventArgs>> watchedFiles = new Dictionary<string, EventHandler<FileChangedOnDiskEventArgs>>(StringComparer.OrdinalIgnoreCase);
-        private readonly List<HierarchyNode> selectedNodes = new List<HierarchyNode>();
         private TaskCompletionSource<ProjectInstance> buildResult = new TaskCompletionSource<ProjectInstance>();
         private bool isDirty;
 
         protected ProjectNode()
         {
             this.ProjectMgr = this;
+            this.ID = VSConstants.VSITEMID_ROOT;
             this.ConfigProvider = new ConfigProvider(this);
         }
 
@@ -94,6 +94,20 @@ namespace Microsoft.VisualStudioTools.Project
             }
         }
 
+        /// <summary>
+        /// The project's instance id in the solution (VSHPROPID_ProjectIDGuid), kept as the ProjectGuid property.
+        /// </summary>
+        public Guid ProjectIDGuid
+        {
+            get { return this.ProjectGuid; }
+            set { this.SetProjectProperty("ProjectGuid", value.ToString("B")); }
+        }
+
+        /// <summary>
+        /// True once the shell has closed the project.
+        /// </summary>
+        public bool IsClosed { get; private set; }
+
         public bool SupportsProjectDesigner { get; set; }
 
         /// <summary>
@@ -113,8 +127,9 @@ namespace Microsoft.VisualStudioTools.Project
         }
 
         /// <summary>
-        /// Loads the project file. When the project is created from a template (CPF_CLONEFILE),
-        /// the template is first copied to location\name with the template's extension.
+        /// Loads the project file. When the project is created from a template (CPF_CLONEFILE), the template's
+        /// project file is first copied to location\name with the template's extension and a new ProjectGuid,
+        /// together with the files its items name.
         /// </summary>
         public virtual void Load(string fileName, string location, string name, uint flags, ref Guid iidProject, out int canceled)
         {
@@ -123,8 +138,7 @@ namespace Microsoft.VisualStudioTools.Project
             if ((flags & (uint)__VSCREATEPROJFLAGS.CPF_CLONEFILE) != 0)
             {
                 projectFile = Path.Combine(location, name + Path.GetExtension(fileName));
-                Directory.CreateDirectory(location);
-                File.Copy(fileName, projectFile, true);
+                this.CloneTemplate(fileName, location, projectFile);
                 this.FileName = projectFile;
                 this.InitializeProjectProperties();
             }
@@ -132,6 +146,31 @@ namespace Microsoft.VisualStudioTools.Project
             this.FileName = projectFile;
             this.SetBuildProject((this.BuildEngine ?? ProjectCollection.GlobalProjectCollection).LoadProject(projectFile));
             this.Reload();
+        }
+
+        private void CloneTemplate(string templateFile, string location, string projectFile)
+        {
+            Directory.CreateDirectory(location);
+            var template = Microsoft.Build.Construction.ProjectRootElement.Open(templateFile, this.BuildEngine ?? ProjectCollection.GlobalProjectCollection);
+            var templateFolder = Path.GetDirectoryName(templateFile);
+            foreach (var item in template.Items.Where(i => this.IsItemTypeFileType(i.ItemType)))
+            {
+                var source = Path.Combine(templateFolder, item.Include);
+                var target = Path.Combine(location, item.Include);
+                if (File.Exists(source) && !CommonUtils.IsSamePath(source, target))
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(source, target, true);
+                }
+            }
+
+            var guid = template.Properties.FirstOrDefault(p => p.Name == "ProjectGuid");
+            if (guid != null)
+            {
+                guid.Value = Guid.NewGuid().ToString("B");
+            }
+
+            template.Save(projectFile);
         }
 
         private void SetBuildProject(Microsoft.Build.Evaluation.Project project)
@@ -536,22 +575,6 @@ namespace Microsoft.VisualStudioTools.Project
             return null;
         }
 
-        /// <summary>
-        /// Opens the project designer (the project's property pages).
-        /// </summary>
-        public void OpenSettingsWindow()
-        {
-        }
-
-        public IList<HierarchyNode> GetSelectedNodes()
-        {
-            return this.selectedNodes;
-        }
-
-        public void ReDrawNode(HierarchyNode node, UIHierarchyElement element)
-        {
-        }
-
         public void RaiseItemChanged(HierarchyNode node)
         {
             this.ItemChanged?.Invoke(this, new HierarchyNodeEventArgs(node));
@@ -676,39 +699,69 @@ namespace Microsoft.VisualStudioTools.Project
 
         public int Close()
         {
+            this.IsClosed = true;
             this.Dispose();
             return VSConstants.S_OK;
         }
 
         public int GetGuidProperty(uint itemid, int propid, out Guid pguid)
         {
-            pguid = propid == (int)__VSHPROPID.VSHPROPID_ProjectIDGuid ? this.ProjectGuid : Guid.Empty;
+            pguid = propid == (int)__VSHPROPID.VSHPROPID_ProjectIDGuid ? this.ProjectIDGuid : Guid.Empty;
             return pguid == Guid.Empty ? VSConstants.DISP_E_MEMBERNOTFOUND : VSConstants.S_OK;
         }
 
         public int SetGuidProperty(uint itemid, int propid, ref Guid rguid)
         {
-            return VSConstants.DISP_E_MEMBERNOTFOUND;
+            if (propid != (int)__VSHPROPID.VSHPROPID_ProjectIDGuid)
+            {
+                return VSConstants.DISP_E_MEMBERNOTFOUND;
+            }
+
+            this.ProjectIDGuid = rguid;
+            return VSConstants.S_OK;
         }
 
         public int GetProperty(uint itemid, int propid, out object pvar)
         {
+            pvar = null;
+            var node = this.NodeFromItemId(itemid);
+            if (node == null)
+            {
+                return VSConstants.E_INVALIDARG;
+            }
+
             switch ((__VSHPROPID)propid)
             {
                 case __VSHPROPID.VSHPROPID_Name:
                 case __VSHPROPID.VSHPROPID_Caption:
-                    pvar = this.Caption;
-                    return VSConstants.S_OK;
+                    pvar = node.Caption;
+                    break;
+                case __VSHPROPID.VSHPROPID_IconIndex:
+                    pvar = node.ImageIndex;
+                    break;
                 case __VSHPROPID.VSHPROPID_ProjectDir:
                     pvar = this.ProjectFolder;
-                    return VSConstants.S_OK;
+                    break;
                 case __VSHPROPID.VSHPROPID_ExtObject:
-                    pvar = this;
-                    return VSConstants.S_OK;
-                default:
-                    pvar = null;
-                    return VSConstants.DISP_E_MEMBERNOTFOUND;
+                    pvar = node == this ? this.GetAutomationObject() : null;
+                    break;
+                case (__VSHPROPID)__VSHPROPID2.VSHPROPID_SupportsProjectDesigner:
+                    pvar = this.SupportsProjectDesigner;
+                    break;
+                case (__VSHPROPID)__VSHPROPID2.VSHPROPID_PropertyPagesCLSIDList:
+                    pvar = GuidList(this.GetPropertyPagesTypesOverride().Select(type => type.GUID));
+                    break;
+                case (__VSHPROPID)__VSHPROPID2.VSHPROPID_CfgPropertyPagesCLSIDList:
+                    pvar = GuidList(this.GetConfigurationDependentPropertyPages());
+                    break;
             }
+
+            return pvar != null ? VSConstants.S_OK : VSConstants.DISP_E_MEMBERNOTFOUND;
+        }
+
+        private static string GuidList(IEnumerable<Guid> guids)
+        {
+            return string.Join(";", guids.Select(guid => guid.ToString("B")));
         }
 
         public int SetProperty(uint itemid, int propid, object var)
@@ -762,12 +815,14 @@ namespace Microsoft.VisualStudioTools.Project
 
         public int AdviseHierarchyEvents(IVsHierarchyEvents pEventSink, out uint pdwCookie)
         {
-            pdwCookie = 0;
+            pdwCookie = ++this.lastEventCookie;
+            this.hierarchyEventSinks.Add(pdwCookie, pEventSink);
             return VSConstants.S_OK;
         }
 
         public int UnadviseHierarchyEvents(uint dwCookie)
         {
+            this.hierarchyEventSinks.Remove(dwCookie);
             return VSConstants.S_OK;
         }
 
