@@ -1528,6 +1528,26 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
             this.Save(this.FileName, 1, 0);
         }
 
+        /// <summary>
+        /// Adds the package's zipped item template (under its ItemTemplates folder) to the folder as fileName and
+        /// opens the file.
+        /// </summary>
+        public void AddItemFromTemplate(string templateZipFileName, string directory, string fileName)
+        {
+            var templatesFolder = Path.Combine(this.selnoRex.ExtensionRootFolder, "ItemTemplates");
+            var template = Directory.EnumerateFiles(templatesFolder, templateZipFileName, SearchOption.AllDirectories).First();
+            this.AddFromTemplate(template, directory, fileName);
+            this.OpenItem(Path.Combine(directory, fileName), false);
+        }
+
+        /// <summary>
+        /// The solution the project is open in.
+        /// </summary>
+        public Solution GetSolution()
+        {
+            return ((DTE)this.GetService(typeof(DTE))).Solution;
+        }
+
         protected override void SaveMSBuildProjectFile(string filename)
         {
             // The JSON file is saved before the MSBuild file, so a failure there stops the MSBuild
