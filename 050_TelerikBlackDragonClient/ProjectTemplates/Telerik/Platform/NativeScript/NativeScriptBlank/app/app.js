@@ -1,0 +1,2 @@
+var application = require("application");
+application.start({ moduleName: "main-page" });
