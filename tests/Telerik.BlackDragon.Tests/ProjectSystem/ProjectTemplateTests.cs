@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
+using Microsoft.VisualStudio.Shell.Interop;
+using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Client.Mobile.iOS;
+using Telerik.BlackDragon.Client.Project;
+using Telerik.BlackDragon.Client.WelmelinProject;
+using Telerik.BlackDragon.Client.WelmelinProject.CustomNodes;
+using Telerik.BlackDragon.Common.Projects;
+using Telerik.BlackDragon.Common.Validation.Implementation;
+using Telerik.BlackDragon.Tests.Fakes;
+using Xunit;
+
+namespace Telerik.BlackDragon.Tests.ProjectSystem
+{
+    /// <summary>
+    /// A new project is made from the package's shipped project template: the project node clones the template into
+    /// the new folder, fills the template's placeholders and reads the project's properties from its .abproject through
+    /// the shipped schema of the project's framework version. (The node is made the way its factory makes it; the
+    /// factories themselves need MSBuild's ProjectCollection.SetGlobalProperty, which Mono's MSBuild lacks, and Mono's
+    /// evaluation reads no property or item of the project file and cannot add one, so the node's tree and the
+    /// commands that add files, such as the native config-file commands, are not run here.)
+    /// </summary>
+    [Collection("Process-wide state")]
+    public class ProjectTemplateTests : IDisposable
+    {
+        /// <summary>
+        /// The build output of the package, where its templates and schemas ship.
+        /// </summary>
+        private static readonly string PackageFolder = AppDomain.CurrentDomain.BaseDirectory;
+
+        private static readonly DefaultJsonSchemaResolver Schemas = new DefaultJsonSchemaResolver(new JsonSchemasLoader(Path.Combine(PackageFolder, @"Resources\ProjectFile\Schemas")));
+
+        private readonly string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public void Dispose()
+        {
+            Directory.Delete(this.folder, true);
+        }
+
+        [Theory]
+        [InlineData(typeof(CordovaProjectNode), @"Cordova\CordovaBlank.zip", ProjectFramework.Cordova, "3.7.0")]
+        [InlineData(typeof(NativeScriptProjectNode), @"NativeScript\NativeScriptBlank.zip", ProjectFramework.NativeScript, "2.0.0")]
+        public void ANewProjectFromTheShippedTemplateReadsItsPropertiesThroughTheSchema(Type nodeType, string template, ProjectFramework framework, string version)
+        {
+            var project = this.CreateFromTemplate(nodeType, template);
+
+            var metadata = project.Metadata;
+            Assert.Equal(framework, metadata.GetFramework());
+            Assert.Equal(new Version(version), metadata.GetFrameworkVersion());
+            Assert.Equal("My_App", metadata.GetProperty("ProjectName"));
+            Assert.Equal("com.example.MyApp", metadata.GetProperty("AppIdentifier"));
+            Assert.Equal("My_App", metadata.GetProperty("DisplayName"));
+            Assert.NotEqual(Guid.Empty, Guid.Parse(XDocument.Load(project.FileName).Descendants().Single(e => e.Name.LocalName == "ProjectGuid").Value));
+
+            // The iOS page's deployment targets come from the framework's iOS schema.
+            Assert.NotEmpty(Schemas.GetSchema("IOS." + framework).GetDeploymentTargets());
+        }
+
+        private WelmelinProjectNode CreateFromTemplate(Type nodeType, string template)
+        {
+            var templateFolder = Path.Combine(this.folder, "template");
+            ZipFile.ExtractToDirectory(Path.Combine(PackageFolder, @"ProjectTemplates\Telerik\Platform", template), templateFolder);
+            var services = new Dictionary<Type, object>
+            {
+                { typeof(IVirtualNodeProviderService), Answers<IVirtualNodeProviderService>.With(call => new IVirtualNodeProvider[0]) },
+                { typeof(IJsonProjectFileFactory), new JsonProjectFileFactory(Schemas) },
+            };
+            var package = FormatterServices.GetUninitializedObject(typeof(WelmelinProjectNode).Assembly.GetType("Telerik.BlackDragon.Client.SelnoRex", true));
+            var project = (WelmelinProjectNode)Activator.CreateInstance(nodeType, package, new ServiceProvider(services));
+
+            var guid = Guid.Empty;
+            int canceled;
+            project.Load(Path.Combine(templateFolder, "App.iceproj"), Path.Combine(this.folder, "My App"), "My App", (uint)__VSCREATEPROJFLAGS.CPF_CLONEFILE, ref guid, out canceled);
+            return project;
+        }
+
+        private class ServiceProvider : IServiceProvider
+        {
+            private readonly IDictionary<Type, object> services;
+
+            public ServiceProvider(IDictionary<Type, object> services)
+            {
+                this.services = services;
+            }
+
+            public object GetService(Type serviceType) => this.services.TryGetValue(serviceType, out var service) ? service : null;
+        }
+    }
+}
