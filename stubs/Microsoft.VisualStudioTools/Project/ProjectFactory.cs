@@ -81,12 +81,16 @@ namespace Microsoft.VisualStudioTools.Project
         }
 
         /// <summary>
-        /// The file's ProjectTypeGuids, outermost first; this factory's own type when the file names none.
+        /// The file's ProjectTypeGuids, outermost first; this factory's own type when the file names none. The file
+        /// is evaluated with the build engine's global properties in a collection of its own, which it leaves again.
         /// </summary>
         protected override string ProjectTypeGuids(string file)
         {
-            var guids = this.BuildEngine.LoadProject(file).GetPropertyValue("ProjectTypeGuids");
-            return string.IsNullOrEmpty(guids) ? this.GetType().GUID.ToString("B") : guids;
+            using (var collection = new ProjectCollection(this.BuildEngine.GlobalProperties))
+            {
+                var guids = collection.LoadProject(file).GetPropertyValue("ProjectTypeGuids");
+                return string.IsNullOrEmpty(guids) ? this.GetType().GUID.ToString("B") : guids;
+            }
         }
 
         protected abstract ProjectNode CreateProjectCore();
