@@ -78,15 +78,15 @@ namespace Telerik.BlackDragon.Tests.Package
                 var nativeScript = server.Container.GetExportedValue<INativeScriptMetadataService>().GetFrameworkMetadata();
                 var plugins = server.Container.GetExportedValue<ICordovaPluginsService>();
 
-                // What a Cordova project moving from 4.0.0 to 5.2.0 does with its plugins, and what a NativeScript
-                // project moving to 2.1.0 takes as its modules version.
+                // What a Cordova project moving from 4.0.0 to 5.0.0 does with its plugins, and what a NativeScript
+                // project moving to 2.0.0 takes as its modules version.
                 var from = new Version(4, 0, 0);
-                var to = new Version(5, 2, 0);
+                var to = new Version(5, 0, 0);
                 var migrated = cordova.MigrateProjectPlugins(new[] { "org.apache.cordova.camera" }, from, to, plugins.GetPlugins(from), plugins.GetPlugins(to));
 
                 Assert.Equal(new[] { "cordova-plugin-camera" }, migrated);
                 Assert.Equal(new[] { "iOS", "Android", "WP8" }, cordova.GetSupportedPlatforms(to).Select(platform => platform.ToString()));
-                Assert.Equal(new Version(2, 1, 0), nativeScript.GetVersionModulesVersion(new Version(2, 1, 0)));
+                Assert.Equal(new Version(2, 0, 0), nativeScript.GetVersionModulesVersion(new Version(2, 0, 0)));
             }
         }
     }
