@@ -100,6 +100,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Simulator.Services
             Add(arguments, "plugins", Join(configuration.Plugins));
             Add(arguments, "assemblyPaths", configuration.AssemblyPaths);
             Add(arguments, "statusBar", configuration.StatusBarStyle.ToString());
+
+            // The simulator keeps its cache beside the package's, in "<cache folder>-sim".
+            Add(arguments, "cacheFolder", PackageCacheHelper.CacheFolderName);
             if (configuration.IsFeatureTrackingEnabled)
             {
                 arguments.Add("--featureTracking");
