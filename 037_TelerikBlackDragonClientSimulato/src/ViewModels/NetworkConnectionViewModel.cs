@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Simulator.Services;
+using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Simulator.ViewModels
 {
@@ -8,6 +10,14 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
     {
         [Import]
         internal INetworkConnectionService NetworkConnectionService { get; set; }
+
+        /// <summary>
+        /// Every connection type the simulated device can have, to choose from.
+        /// </summary>
+        public IEnumerable<NetworkConnectionType> NetworkConnections
+        {
+            get { return EnumHelper.GetValues<NetworkConnectionType>(); }
+        }
 
         public NetworkConnectionType SelectedNetworkConnection
         {

@@ -17,7 +17,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
     {
         private readonly SimulatorConfiguration configuration = new SimulatorConfiguration { FrameworkVersion = new Version(3, 5, 0) };
 
-        private List<ISimulatorDeviceDefinition> Read(string json)
+        internal List<ISimulatorDeviceDefinition> Read(string json)
         {
             var factory = new SimulatorDeviceDefinitionFactory { Configuration = this.configuration };
             return JsonConvert.DeserializeObject<IEnumerable<ISimulatorDeviceDefinition>>(json, new DeviceDefinitionJsonConverter(factory)).ToList();
@@ -32,7 +32,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
             property.SetValue(this.configuration, Enum.Parse(property.PropertyType, name));
         }
 
-        private static string ReadShipped(string fileName)
+        internal static string ReadShipped(string fileName)
         {
             var assembly = typeof(SimulatorDeviceDefinitionFactory).Assembly;
             using (var reader = new StreamReader(assembly.GetManifestResourceStream("Content/" + fileName)))

@@ -28,19 +28,19 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                         var fileInfo = new FileInfo(fullPath.LocalPath);
                         return fileInfo.LastWriteTime;
                     }
-                }, useSimulatedPath: false);
+                });
         }
 
         [CordovaMethod("moveTo")]
         public void MoveTo(CallbackInvocator invocator, string arguments)
         {
-            invocator.ExecuteWithDefaultErrorCode(() => this.MoveOrCopyEntry(arguments, true), useSimulatedPath: false);
+            invocator.ExecuteWithDefaultErrorCode(() => this.MoveOrCopyEntry(arguments, true));
         }
 
         [CordovaMethod("copyTo")]
         public void CopyTo(CallbackInvocator invocator, string arguments)
         {
-            invocator.ExecuteWithDefaultErrorCode(() => this.MoveOrCopyEntry(arguments, false), useSimulatedPath: false);
+            invocator.ExecuteWithDefaultErrorCode(() => this.MoveOrCopyEntry(arguments, false));
         }
 
         [CordovaMethod("remove")]
@@ -66,7 +66,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                 }
 
                 return null;
-            }, useSimulatedPath: false);
+            });
         }
 
         [CordovaMethod("getParent")]
@@ -76,7 +76,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
             {
                 var path = SensorArgumentsHelper.GetArgument<string>(arguments, 0);
                 return this.GetParentDirectory(path);
-            }, useSimulatedPath: false);
+            });
         }
 
         private CordovaEntry MoveOrCopyEntry(string arguments, bool move)

@@ -27,7 +27,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                     return new CordovaFile(fileInfo.Name, fileName, mimeType, fileInfo.LastWriteTime, fileInfo.Length);
                 }
                 throw new CordovaErrorException(CordovaFileError.NotFound);
-            }, useSimulatedPath: false);
+            });
         }
     }
 }

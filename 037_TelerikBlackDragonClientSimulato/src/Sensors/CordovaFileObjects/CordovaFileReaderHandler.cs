@@ -27,7 +27,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
 
                 var fileBuffer = this.ReadFileContent(fileName, startPosition, endPosition);
                 return CordovaFileReaderHandler.ConvertToDataUrl(fileBuffer, fileName);
-            }, useSimulatedPath: false);
+            });
         }
 
         [CordovaMethod("readAsText")]
@@ -45,7 +45,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                 var result = enconding.GetString(fileBuffer);
 
                 return result;
-            }, useSimulatedPath: false);
+            });
         }
 
         [CordovaMethod("readAsBinaryString")]
@@ -60,7 +60,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                 var fileBuffer = this.ReadFileContent(fileName, startPosition, endPosition);
                 var result = Encoding.UTF7.GetString(fileBuffer);
                 return result;
-            }, useSimulatedPath: false);
+            });
         }
 
         [CordovaMethod("readAsArrayBuffer")]
@@ -77,7 +77,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                 // {'0': 'some value', '1': 'some other value2',...}
                 // and we want an array when serializing the data i.e. ['34', '2wrw', ...]
                 return fileBuffer.ToList();
-            }, useSimulatedPath: false);
+            });
         }
 
         private byte[] ReadFileContent(string fileName, int startPosition, int endPosition)

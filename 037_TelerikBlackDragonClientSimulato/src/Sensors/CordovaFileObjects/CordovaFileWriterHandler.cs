@@ -30,7 +30,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                     stream.SetLength(size);
                     return stream.Length;
                 }
-            }, useSimulatedPath: false);
+            });
         }
 
         [CordovaMethod("write")]
@@ -54,7 +54,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                 }
 
                 return binaryContent.Length;
-            }, useSimulatedPath: false);
+            });
         }
 
         private static byte[] GetContentToWrite(bool isBinary, JToken contentToWrite)
