@@ -7,7 +7,8 @@ namespace Telerik.BlackDragon.Client.Simulator
 
     /// <summary>
     /// The simulator window: the tool bar of the dialog's view model over the simulated device, with
-    /// the bar of side panes and the open pane beside it. It keeps its place and size in the settings.
+    /// the bar of side panes, the open pane and, while they are open, the developer tools beside it.
+    /// It keeps its place and size in the settings.
     /// </summary>
     [Export]
     public partial class SimulatorDialog : Window
@@ -16,7 +17,7 @@ namespace Telerik.BlackDragon.Client.Simulator
         private readonly ISimulatorSettings settings;
 
         [ImportingConstructor]
-        public SimulatorDialog(SimulatorDialogViewModel viewModel, SimulatorView simulatorView, SimulatorPaneBarView paneBarView, SimulatorPaneContentView paneContentView, ISimulatorSettings settings)
+        public SimulatorDialog(SimulatorDialogViewModel viewModel, SimulatorView simulatorView, SimulatorPaneBarView paneBarView, SimulatorPaneContentView paneContentView, DevToolsView devToolsView, ISimulatorSettings settings)
         {
             this.InitializeComponent();
             this.viewModel = viewModel;
@@ -25,6 +26,7 @@ namespace Telerik.BlackDragon.Client.Simulator
             this.SimulatorViewHost.Content = simulatorView;
             this.PaneBarHost.Content = paneBarView;
             this.PaneContentHost.Content = paneContentView;
+            this.DevToolsHost.Content = devToolsView;
             this.Closing += (sender, e) => this.SavePlacement();
         }
 
