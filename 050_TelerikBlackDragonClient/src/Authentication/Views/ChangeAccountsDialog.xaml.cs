@@ -1,7 +1,11 @@
+using System.ComponentModel.Composition;
+using Telerik.BlackDragon.Client.Modules.AuthenticationModule.ViewModels;
 using Telerik.BlackDragon.Client.UI;
 
 namespace Telerik.BlackDragon.Client.Authentication.Views
 {
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class ChangeAccountsDialog : OkCancelDialog
     {
         /// <summary>
@@ -10,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Authentication.Views
         public ChangeAccountsDialog()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public ChangeAccountsViewModel ViewModel
+        {
+            get { return (ChangeAccountsViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -12,11 +12,16 @@ namespace Telerik.BlackDragon.Client.Authentication.Views
         /// <summary>
         /// Null until a LoginViewModel is set as DataContext, or when another type is set.
         /// </summary>
+        [Import]
         public LoginViewModel ViewModel
         {
             get
             {
                 return this.DataContext as LoginViewModel;
+            }
+            set
+            {
+                this.DataContext = value;
             }
         }
 
