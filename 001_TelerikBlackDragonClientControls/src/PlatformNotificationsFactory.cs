@@ -10,6 +10,7 @@ namespace Telerik.BlackDragon.Client.Controls
         }
 	}
 
+	[Export]
 	public class PlatformNotificationsFactory : FrameControlFactory<PlatformNotificationsElement>
 	{
 		/// <summary>

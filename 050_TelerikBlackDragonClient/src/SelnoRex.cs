@@ -11,6 +11,7 @@ using Microsoft.VisualStudioTools.Project;
 using Telerik.BlackDragon.Client.Attributes;
 using Telerik.BlackDragon.Client.Authentication.Views;
 using Telerik.BlackDragon.Client.Bootstrapping;
+using Telerik.BlackDragon.Client.Controls;
 using Telerik.BlackDragon.Client.Identifiers;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.StartPage.Views;
@@ -73,6 +74,14 @@ namespace Telerik.BlackDragon.Client
         /// </summary>
         [ImportMany]
         internal IEnumerable<IController> Controllers { get; set; }
+
+        /// <summary>
+        /// Importing the frame-control factory creates it, and creating it registers it with the
+        /// shell's UI factories, so the shell can make the notifications badge this package
+        /// provides.
+        /// </summary>
+        [Import]
+        internal PlatformNotificationsFactory PlatformNotificationsFactory { get; set; }
 
         public TToolWindow FindToolWindow<TToolWindow>(int id)
             where TToolWindow : ToolWindowPane

@@ -4,6 +4,7 @@ namespace Telerik.BlackDragon.Client.Authentication.Views
     using System.Windows;
     using System.Windows.Controls;
 
+    using Telerik.BlackDragon.Client.Modules.AuthenticationModule.ViewModels;
     using Telerik.BlackDragon.Client.Services;
 
     [Export(typeof(IPlatformNotifications))]
@@ -17,6 +18,13 @@ namespace Telerik.BlackDragon.Client.Authentication.Views
 
         [Import]
         public IToolWindowService ToolWindowService { get; set; }
+
+        [Import]
+        public PlatformNotificationsViewModel ViewModel
+        {
+            get { return this.DataContext as PlatformNotificationsViewModel; }
+            set { this.DataContext = value; }
+        }
 
         /// <summary>
         /// Toggles the notifications window, hiding it if it is visible and showing it otherwise.
