@@ -1,15 +1,25 @@
 using System;
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI;
 
 namespace Telerik.BlackDragon.Client.About
 {
 	using Dialog = Telerik.BlackDragon.Client.UI.Dialog;
 
+	[Export]
+	[PartCreationPolicy(CreationPolicy.NonShared)]
 	public partial class AboutDialog : Dialog
 	{
 		public AboutDialog()
 		{
 			this.InitializeComponent();
+		}
+
+		[Import]
+		public AboutViewModel ViewModel
+		{
+			get { return this.DataContext as AboutViewModel; }
+			set { this.DataContext = value; }
 		}
 
 		/// <summary>
