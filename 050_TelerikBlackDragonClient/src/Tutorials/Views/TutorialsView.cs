@@ -1,6 +1,8 @@
+using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
+using Telerik.BlackDragon.Client.Tutorials.ViewModels;
 using Telerik.BlackDragon.Client.UI;
 
 namespace Telerik.BlackDragon.Client.Tutorials.Views
@@ -16,6 +18,16 @@ namespace Telerik.BlackDragon.Client.Tutorials.Views
         public TutorialsView()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Set when the tool window satisfies the imports of its content.
+        /// </summary>
+        [Import]
+        public TutorialsViewModel ViewModel
+        {
+            get { return this.DataContext as TutorialsViewModel; }
+            set { this.DataContext = value; }
         }
     }
 }
