@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.UI.Windows
     /// object, so edits land there immediately.
     /// </summary>
     [Export]
-    public class TypeScriptSettingsViewModel : ConfigurationPageViewModelBase<TypeScriptSettings>
+    public class TypeScriptSettingsViewModel : ConfigurationPageViewModelBase<TypeScriptEngineSettings>
     {
         public bool EnableTypeScriptEngine
         {
