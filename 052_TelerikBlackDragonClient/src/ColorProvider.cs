@@ -4,12 +4,18 @@ using System.Windows.Media;
 using Microsoft.VisualStudio.PlatformUI;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
+using Telerik.BlackDragon.Client.Filtering;
 using Telerik.BlackDragon.Client.Logging;
 
 namespace Telerik.BlackDragon.Client
 {
+    /// <summary>
+    /// The themed provider of Visual Studio 2013 and later; 050's ColorProvider is the one of Visual Studio 2012,
+    /// so one provider is composed per version.
+    /// </summary>
     [Export(typeof(IColorProvider))]
     [PartCreationPolicy(CreationPolicy.Shared)]
+    [PartMetadata(VSVersionCompositionConstants.MetadataName, VisualStudioVersions.VS12)]
     internal sealed partial class ColorProvider : IColorProvider
     {
         private readonly IVsUIShell5 shell;
