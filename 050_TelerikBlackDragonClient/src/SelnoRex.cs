@@ -75,14 +75,6 @@ namespace Telerik.BlackDragon.Client
         [ImportMany]
         internal IEnumerable<IController> Controllers { get; set; }
 
-        /// <summary>
-        /// Importing the frame-control factory creates it, and creating it registers it with the
-        /// shell's UI factories, so the shell can make the notifications badge this package
-        /// provides.
-        /// </summary>
-        [Import]
-        internal PlatformNotificationsFactory PlatformNotificationsFactory { get; set; }
-
         public TToolWindow FindToolWindow<TToolWindow>(int id)
             where TToolWindow : ToolWindowPane
         {
@@ -107,6 +99,9 @@ namespace Telerik.BlackDragon.Client
 
             this.bootstrapper = new PackageBootstrapper(this);
             this.bootstrapper.Run();
+            // Creating the frame-control factory registers it with the shell's UI factories, so
+            // the shell can make the notifications badge this package provides.
+            this.bootstrapper.Container.GetExportedValue<PlatformNotificationsFactory>();
             this.RegisterProjectFactories();
 
             this.Initialized?.Invoke(this, EventArgs.Empty);
