@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Views
     public partial class LoginView : UserControl
     {
         /// <summary>
-        /// Code-behind only; the XAML holds an empty named grid for login content.
+        /// Code-behind only; the XAML shows the signed-in account or a sign-in link.
         /// </summary>
         public LoginView()
         {

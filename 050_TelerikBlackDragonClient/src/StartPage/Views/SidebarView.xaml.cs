@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Views
     public partial class SidebarView : UserControl
     {
         /// <summary>
-        /// Code-behind only; the XAML holds a single named grid for sidebar content.
+        /// Code-behind only; the XAML stacks the start, recent apps and tutorials sections.
         /// </summary>
         public SidebarView()
         {

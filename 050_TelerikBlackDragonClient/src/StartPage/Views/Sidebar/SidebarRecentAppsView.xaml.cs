@@ -9,7 +9,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Views.Sidebar
     public partial class SidebarRecentAppsView
     {
         /// <summary>
-        /// Exported through MEF so the host can compose this view; the XAML declares no content.
+        /// Exported through MEF so the host can compose this view; the sidebar places it with its view model.
         /// </summary>
         public SidebarRecentAppsView()
         {

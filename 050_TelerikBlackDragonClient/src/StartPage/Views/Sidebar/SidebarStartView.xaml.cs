@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Views.Sidebar
     public partial class SidebarStartView : UserControl
     {
         /// <summary>
-        /// Code-behind only; the XAML declares no content for the start section yet.
+        /// Code-behind only; the XAML lists the create and open links of the start section.
         /// </summary>
         public SidebarStartView()
         {

@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.StartPage.Views.Sidebar
     public partial class SidebarTutorialsView : UserControl
     {
         /// <summary>
-        /// Code-behind only; the XAML declares no content for the tutorials section.
+        /// Code-behind only; the XAML lists the tutorial links.
         /// </summary>
         public SidebarTutorialsView()
         {
