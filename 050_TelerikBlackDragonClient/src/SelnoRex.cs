@@ -11,6 +11,7 @@ using Microsoft.VisualStudioTools.Project;
 using Telerik.BlackDragon.Client.Attributes;
 using Telerik.BlackDragon.Client.Authentication.Views;
 using Telerik.BlackDragon.Client.Bootstrapping;
+using Telerik.BlackDragon.Client.Controls;
 using Telerik.BlackDragon.Client.Identifiers;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.StartPage.Views;
@@ -102,6 +103,9 @@ namespace Telerik.BlackDragon.Client
             PackageCacheHelper.Initialize(PackageCacheHelper.VseCache);
             this.bootstrapper = new PackageBootstrapper(this);
             this.bootstrapper.Run();
+            // Creating the frame-control factory registers it with the shell's UI factories, so
+            // the shell can make the notifications badge this package provides.
+            this.bootstrapper.Container.GetExportedValue<PlatformNotificationsFactory>();
             this.RegisterProjectFactories();
 
             this.Initialized?.Invoke(this, EventArgs.Empty);
