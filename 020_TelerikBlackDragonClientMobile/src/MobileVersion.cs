@@ -17,8 +17,12 @@ namespace Telerik.BlackDragon.Client.Mobile
 			var match = Regex.Match(versionString, VersionRegex);
 			if (match.Success)
 			{
-				// A lone number such as "7" makes Version.Parse throw, since it needs at least two
-				// parts.
+				// A lone number such as "10" reads as that major version.
+				if (!match.Groups[1].Success)
+				{
+					return new System.Version(int.Parse(match.Value), 0);
+				}
+
 				var extractedVersion = System.Version.Parse(match.Value);
 				return extractedVersion;
 			}

@@ -249,6 +249,19 @@ namespace Telerik.BlackDragon.Tests.Devices
         }
 
         [Fact]
+        public async Task ADeviceGivingItsReleaseAsABareNumberIsReportedWithThatMajorVersion()
+        {
+            var events = new BlockingCollection<string>();
+            var found = new TaskCompletionSource<IMobileDevice>();
+            using (var server = new FakeAdbServer(command => command == "getprop" ? "[ro.build.version.release]: [10]\n" : Device(command)))
+            using (Compose(server, events, found))
+            {
+                Assert.Same(found.Task, await Task.WhenAny(found.Task, Task.Delay(wait)));
+                Assert.Equal(new Version(10, 0), found.Task.Result.Version);
+            }
+        }
+
+        [Fact]
         public async Task LiveSyncSettingsComeFromTheAppsBroadcastAnswerOrItsBareResultCode()
         {
             var events = new BlockingCollection<string>();

@@ -126,20 +126,20 @@ namespace Telerik.BlackDragon.Server.Services.MobileProvisionStoreService
                 provisionedDevicesArray = provisionedDevicesElement as PListArray;
             }
 
-            // A device list keeps the type from the entitlements; without one, the profile is
-            // Enterprise or AdHoc.
+            // A distribution profile with a device list is AdHoc; without one it is Enterprise or
+            // keeps AppStore. A development profile keeps its type.
             if (provisionedDevicesArray != null)
             {
                 provision.ProvisionedDevices =
                     provisionedDevicesArray.Cast<PListString>().Select(s => s.Value).ToArray();
+                if (provision.ProvisionType == ProvisionType.AppStore)
+                {
+                    provision.ProvisionType = ProvisionType.AdHoc;
+                }
             }
             else if (IsEnterpriseProvision(rootDict))
             {
                 provision.ProvisionType = ProvisionType.Enterprise;
-            }
-            else
-            {
-                provision.ProvisionType = ProvisionType.AdHoc;
             }
         }
 
