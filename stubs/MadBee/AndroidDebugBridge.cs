@@ -82,10 +82,16 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
 
         /// <summary>
         /// Starts the adb server with the given program (restarting a running one when asked).
-        /// Where the program is not there, a server already running on this machine is used.
+        /// Where the program is not there, the adb of the Android SDK's platform-tools on PATH is
+        /// used; with neither, a server already running on this machine.
         /// </summary>
         public static AndroidDebugBridge CreateBridge(string adbPath, bool restart)
         {
+            if (!File.Exists(adbPath))
+            {
+                adbPath = FindOnPath(Path.GetFileName(adbPath)) ?? adbPath;
+            }
+
             if (File.Exists(adbPath))
             {
                 if (restart)
@@ -124,6 +130,23 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
             }
         }
 
+        private static string FindOnPath(string fileName)
+        {
+            foreach (var folder in (Environment.GetEnvironmentVariable("PATH") ?? string.Empty).Split(Path.PathSeparator))
+            {
+                foreach (var name in new[] { fileName, Path.GetFileNameWithoutExtension(fileName) })
+                {
+                    var candidate = Path.Combine(folder.Trim('"'), name);
+                    if (folder.Length > 0 && File.Exists(candidate))
+                    {
+                        return candidate;
+                    }
+                }
+            }
+
+            return null;
+        }
+
         private static void RunAdb(string adbPath, string arguments)
         {
             var startInfo = new ProcessStartInfo(adbPath, arguments) { UseShellExecute = false, CreateNoWindow = true };
@@ -136,10 +159,12 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
         /// <summary>
         /// Keeps one track-devices connection open; each message is the whole list of
         /// "serial\tstate" lines. When the server goes away, every device is lost and the
-        /// connection is tried again each second.
+        /// connection is tried again each second; a server that cannot be reached is reported
+        /// once until it is reached again.
         /// </summary>
         private void MonitorDevices()
         {
+            bool unreachableReported = false;
             while (!this.stopped)
             {
                 try
@@ -147,6 +172,7 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
                     using (var socket = AdbHelper.Instance.OpenAdbConnection())
                     {
                         this.monitorSocket = socket;
+                        unreachableReported = false;
                         AdbHelper.Instance.Request(socket, "host:track-devices");
                         string list;
                         while (!this.stopped && (list = AdbHelper.ReadHexLengthString(socket)) != null)
@@ -155,9 +181,21 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
                         }
                     }
                 }
+                catch (SocketException e) when (this.monitorSocket == null && !this.stopped)
+                {
+                    if (!unreachableReported)
+                    {
+                        unreachableReported = true;
+                        Log.e("AndroidDebugBridge", string.Format("No adb server answers at {0} and no adb program was found at {1} or on PATH: no Android device is found until one runs ({2}).", SocketAddress, this.adbPath, e.Message));
+                    }
+                }
                 catch (Exception e) when (e is SocketException || e is IOException || e is ObjectDisposedException)
                 {
                     Log.w("AndroidDebugBridge", e);
+                }
+                finally
+                {
+                    this.monitorSocket = null;
                 }
 
                 this.UpdateDevices(string.Empty);

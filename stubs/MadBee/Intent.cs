@@ -8,7 +8,8 @@ using System.Threading.Tasks;
 namespace Telerik.BlackDragon.Client.Mobile.MadBee
 {
     /// <summary>
-    /// The result code and data a receiver set, or -1 and the error am printed.
+    /// The result code and data a receiver set, or -1 and what am printed when a broadcast got no
+    /// result.
     /// </summary>
     public class IntentResult
     {
@@ -68,7 +69,8 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
 
         /// <summary>
         /// Starts the activity of the component's package; a relative name (".Name") is taken
-        /// within the package. am reports a failure on a line starting with "Error".
+        /// within the package. am reports a failure on a line starting with "Error", which fails
+        /// the task with an AdbException.
         /// </summary>
         public Task<IntentResult> StartActivityAsync(string activity)
         {
@@ -76,7 +78,12 @@ namespace Telerik.BlackDragon.Client.Mobile.MadBee
             {
                 var output = this.Run(string.Format("am start -n {0}/{1}", this.Component, activity) + this.Arguments());
                 var error = output.Split('\n').FirstOrDefault(line => line.StartsWith("Error"));
-                return error != null ? new IntentResult(-1, error.Trim()) : new IntentResult(0, null);
+                if (error != null)
+                {
+                    throw new AdbException(error.Trim());
+                }
+
+                return new IntentResult(0, null);
             });
         }
 
