@@ -1,9 +1,12 @@
+using System.ComponentModel.Composition;
 using System.Linq;
 using System.Windows.Controls;
 using Telerik.BlackDragon.Client.Modules.Dialogs;
 
 namespace Telerik.SelnoRex.Configuration.Views
 {
+    [Export]
+    [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class OptionsDialog
     {
         private ConfigurationDialogViewModelBase ViewModel
@@ -11,6 +14,20 @@ namespace Telerik.SelnoRex.Configuration.Views
             // Null until DataContext holds a ConfigurationDialogViewModelBase. NavigateTo and the
             // selection handler dereference it directly.
             get { return DataContext as ConfigurationDialogViewModelBase; }
+        }
+
+        /// <summary>
+        /// The dialog's view model; saving or cancelling in it closes the dialog.
+        /// </summary>
+        [Import]
+        public UserConfigurationDialogViewModel ConfigurationViewModel
+        {
+            get { return this.DataContext as UserConfigurationDialogViewModel; }
+            set
+            {
+                this.DataContext = value;
+                value.Closed += (sender, e) => this.Close();
+            }
         }
 
         public OptionsDialog()

@@ -14,6 +14,7 @@ namespace Telerik.SelnoRex.CryptographicIdentityStore.CertificationManagement.Vi
     [PartCreationPolicy(CreationPolicy.NonShared)]
     public partial class SelfSignedIdentityCreationDialog : Dialog, ISelfSignedIdentityCreationDialog
     {
+        [Import]
         public SelfSignedIdentityCreationViewModel ViewModel
         {
             get { return DataContext as SelfSignedIdentityCreationViewModel; }
