@@ -1,6 +1,7 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Views;
 using Telerik.BlackDragon.Client.UI.Wizard;
+using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.NativeEmulatorsWizard;
 
 namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
 {
@@ -20,6 +21,13 @@ namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
         public NativeEmulatorsWizardMainPage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public NativeEmulatorsWizardMainPageViewModel ViewModel
+        {
+            get { return (NativeEmulatorsWizardMainPageViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -7,6 +7,7 @@ using Telerik.BlackDragon.Common.Settings;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Views;
+using Telerik.BlackDragon.Client.Mobile.Android.Emulator.ViewModels;
  
 
 namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
@@ -26,6 +27,13 @@ namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
         public SelectAndroidVirtualDevicePage()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public SelectAndroidVirtualDeviceViewModel ViewModel
+        {
+            get { return (SelectAndroidVirtualDeviceViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

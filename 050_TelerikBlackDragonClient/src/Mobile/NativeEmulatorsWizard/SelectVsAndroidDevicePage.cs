@@ -3,6 +3,7 @@ namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard {
     using System.Windows;
     using Microsoft.VisualStudio.Shell.Interop;
     using UI.Wizard;
+    using Telerik.BlackDragon.Client.Mobile.Android.Emulator.ViewModels;
 
     /// <summary>
     /// Interaction logic for SelectVsAndroidDevicePage.xaml
@@ -12,6 +13,13 @@ namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard {
     public partial class SelectVsAndroidDevicePage : WizardPage {
         public SelectVsAndroidDevicePage() {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public SelectVsAndroidDeviceViewModel ViewModel
+        {
+            get { return (SelectVsAndroidDeviceViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.UI.Wizard;
+using Telerik.BlackDragon.Client.Mobile.ViewModels;
 
 namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
 {
@@ -16,6 +17,13 @@ namespace Telerik.BlackDragon.Client.Mobile.NativeEmulatorsWizard
         public iOSNativeSimulatorConfigurationView()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public NativeSimulatorConfigurationViewModel ViewModel
+        {
+            get { return (NativeSimulatorConfigurationViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }
