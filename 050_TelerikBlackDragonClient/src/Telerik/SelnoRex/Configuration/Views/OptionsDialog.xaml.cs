@@ -17,17 +17,13 @@ namespace Telerik.SelnoRex.Configuration.Views
         }
 
         /// <summary>
-        /// The dialog's view model; saving or cancelling in it closes the dialog.
+        /// The dialog's view model; OK saves the settings through it, Cancel cancels them.
         /// </summary>
         [Import]
         public UserConfigurationDialogViewModel ConfigurationViewModel
         {
             get { return this.DataContext as UserConfigurationDialogViewModel; }
-            set
-            {
-                this.DataContext = value;
-                value.Closed += (sender, e) => this.Close();
-            }
+            set { this.DataContext = value; }
         }
 
         public OptionsDialog()
