@@ -10,15 +10,15 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Common
     {
         /// <summary>
         /// Registered as object, so the getter's cast throws unless DataContext holds a
-        /// WP8PublishViewModel or null.
+        /// PublishWizardWP8ViewModel or null.
         /// </summary>
         public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel", typeof(object), typeof(PublishWizardWP8BuildControl));
 
-        public WP8PublishViewModel ViewModel
+        public PublishWizardWP8ViewModel ViewModel
         {
             get
             { 
-                return (WP8PublishViewModel)this.GetValue(ViewModelProperty); 
+                return (PublishWizardWP8ViewModel)this.GetValue(ViewModelProperty); 
             }
 
             set 

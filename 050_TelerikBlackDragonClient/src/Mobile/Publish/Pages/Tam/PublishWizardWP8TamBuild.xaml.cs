@@ -1,4 +1,6 @@
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
+using Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels.Publish;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
 namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
@@ -7,12 +9,18 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.Tam
     public partial class PublishWizardWP8TamBuild : WizardPage
     {
         /// <summary>
-        /// The page has no logic of its own. Its content comes entirely from the XAML that
-        /// InitializeComponent loads, and the attribute exports it under its key string.
+        /// The page has no logic of its own. The attribute exports it under its key string.
         /// </summary>
         public PublishWizardWP8TamBuild()
         {        
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishWP8TamViewModel ViewModel
+        {
+            get { return (PublishWP8TamViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
+using Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels.Publish;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
 namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.WP8
@@ -8,11 +10,18 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.WP8
     {
         /// <summary>
         /// Exported as PublishWizardWindowsStoreBuildPage, although the class is named
-        /// PublishWizardWP8. The content comes entirely from the XAML.
+        /// PublishWizardWP8.
         /// </summary>
         public PublishWizardWP8()
         {        
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishWizardWP8ViewModel ViewModel
+        {
+            get { return (PublishWizardWP8ViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.ComponentModel.Composition;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.Publish;
+using Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels.Publish;
 using Telerik.BlackDragon.Client.UI.Wizard;
 
 namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.WP8
@@ -12,6 +14,13 @@ namespace Telerik.BlackDragon.Client.Mobile.Publish.Pages.WP8
         public PublishWizardWP8DownloadView()
         {
             this.InitializeComponent();
+        }
+
+        [Import]
+        public PublishWP8DownloadViewModel ViewModel
+        {
+            get { return (PublishWP8DownloadViewModel)this.DataContext; }
+            set { this.DataContext = value; }
         }
     }
 }
