@@ -9,7 +9,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
     /// A value shown in the locals and watch windows; its children are read from the device when
     /// it is expanded.
     /// </summary>
-    public class AD7Property : IDebugProperty2
+    public class AD7Property : AD7PropertyBase
     {
         private readonly AD7StackFrame frame;
         private readonly IEvaluationResult result;
@@ -87,69 +87,17 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             return propertyInfo;
         }
 
-        public int GetPropertyInfo(enum_DEBUGPROP_INFO_FLAGS dwFields, uint dwRadix, uint dwTimeout, IDebugReference2[] rgpArgs, uint dwArgCount, DEBUG_PROPERTY_INFO[] pPropertyInfo)
+        public override int GetPropertyInfo(enum_DEBUGPROP_INFO_FLAGS dwFields, uint dwRadix, uint dwTimeout, IDebugReference2[] rgpArgs, uint dwArgCount, DEBUG_PROPERTY_INFO[] pPropertyInfo)
         {
             pPropertyInfo[0] = this.ConstructDebugPropertyInfo(dwRadix, dwFields);
             return VSConstants.S_OK;
         }
 
-        public int EnumChildren(enum_DEBUGPROP_INFO_FLAGS dwFields, uint dwRadix, ref Guid guidFilter, enum_DBG_ATTRIB_FLAGS dwAttribFilter, string pszNameFilter, uint dwTimeout, out IEnumDebugPropertyInfo2 ppEnum)
+        public override int EnumChildren(enum_DEBUGPROP_INFO_FLAGS dwFields, uint dwRadix, ref Guid guidFilter, enum_DBG_ATTRIB_FLAGS dwAttribFilter, string pszNameFilter, uint dwTimeout, out IEnumDebugPropertyInfo2 ppEnum)
         {
             var children = this.frame.Engine.DeadlocksMitigationService.Get(() => this.result.GetChildrenAsync());
             ppEnum = new AD7PropertyInfoEnum(children.Select(child => new AD7Property(this.frame, child).ConstructDebugPropertyInfo(dwRadix, dwFields)).ToArray());
             return VSConstants.S_OK;
-        }
-
-        public int SetValueAsString(string pszValue, uint dwRadix, uint dwTimeout)
-        {
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int SetValueAsReference(IDebugReference2[] rgpArgs, uint dwArgCount, IDebugReference2 pValue, uint dwTimeout)
-        {
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetParent(out IDebugProperty2 ppParent)
-        {
-            ppParent = null;
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetDerivedMostProperty(out IDebugProperty2 ppDerivedMost)
-        {
-            ppDerivedMost = null;
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetMemoryBytes(out IDebugMemoryBytes2 ppMemoryBytes)
-        {
-            ppMemoryBytes = null;
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetMemoryContext(out IDebugMemoryContext2 ppMemory)
-        {
-            ppMemory = null;
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetSize(out uint pdwSize)
-        {
-            pdwSize = 0;
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetReference(out IDebugReference2 ppReference)
-        {
-            ppReference = null;
-            return VSConstants.E_NOTIMPL;
-        }
-
-        public int GetExtendedInfo(ref Guid guidExtendedInfo, out object pExtendedInfo)
-        {
-            pExtendedInfo = null;
-            return VSConstants.E_NOTIMPL;
         }
     }
 }
