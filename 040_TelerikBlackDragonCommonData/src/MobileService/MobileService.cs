@@ -32,7 +32,10 @@ namespace Telerik.BlackDragon.Common.Data.MobileService
         /// ShortName gives the compact label used where the full display name is too long.
         /// </summary>
         [Display(Name = "Windows Phone", ShortName = "WP8")]
-        WP8 = 3
+        WP8 = 3,
+
+        [Display(Name = "BlackBerry")]
+        BlackBerry = 4
     }
 
     public enum DeviceType

@@ -85,7 +85,7 @@ namespace Telerik.BlackDragon.Tests.Package
                 var migrated = cordova.MigrateProjectPlugins(new[] { "org.apache.cordova.camera" }, from, to, plugins.GetPlugins(from), plugins.GetPlugins(to));
 
                 Assert.Equal(new[] { "cordova-plugin-camera" }, migrated);
-                Assert.Equal(new[] { "iOS", "Android", "WP8" }, cordova.GetSupportedPlatforms(to).Select(platform => platform.ToString()));
+                Assert.Equal(new[] { "iOS", "Android", "WP8", "BlackBerry" }, cordova.GetSupportedPlatforms(to).Select(platform => platform.ToString()));
                 Assert.Equal(new Version(2, 0, 0), nativeScript.GetVersionModulesVersion(new Version(2, 0, 0)));
             }
         }

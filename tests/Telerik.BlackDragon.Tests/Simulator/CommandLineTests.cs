@@ -40,7 +40,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
 
             var configuration = Start(
                 "--basePath", this.projectFolder, "--baseUrl", "http://127.0.0.1/app", "--indexFileName", "index.html",
-                "--frameworkVersion", "3.5.0", "--orientations", "Portrait;Landscape", "--supportedPlatforms", "ios;Android;BlackBerry",
+                "--frameworkVersion", "3.5.0", "--orientations", "Portrait;Landscape", "--supportedPlatforms", "ios;Android;Tizen",
                 "--plugins", "org.apache.cordova.camera; com.example.plugin", "--statusBar", "blackopaque", "--featureTracking", "--unknown", "x");
 
             Assert.Equal(this.projectFolder, configuration.BasePath);

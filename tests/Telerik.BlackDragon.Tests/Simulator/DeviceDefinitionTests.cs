@@ -85,7 +85,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         [Fact]
         public void AnUnknownDeviceIsCustomAndAnUnknownPlatformIsAndroid()
         {
-            var devices = this.Read("[{ \"Identifier\": \"Mine\", \"DevicePlatform\": \"BlackBerry\", \"DeviceSize\": { \"ScreenWidth\": 200 } }, { \"Identifier\": \"Other\", \"DevicePlatform\": \"ios\" }]");
+            var devices = this.Read("[{ \"Identifier\": \"Mine\", \"DevicePlatform\": \"Tizen\", \"DeviceSize\": { \"ScreenWidth\": 200 } }, { \"Identifier\": \"Other\", \"DevicePlatform\": \"ios\" }]");
 
             Assert.All(devices, device => Assert.IsType<CustomSimulatorDeviceDefinition>(device));
             Assert.Equal(DevicePlatform.Android, devices[0].DevicePlatform);

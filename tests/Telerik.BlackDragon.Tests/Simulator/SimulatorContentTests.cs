@@ -85,6 +85,22 @@ namespace Telerik.BlackDragon.Tests.Simulator
         }
 
         [Fact]
+        public void OnABlackBerryKendosMobileStylesAreServedWithTheLightThemeFix()
+        {
+            Directory.CreateDirectory(Path.Combine(this.root, "app", "styles"));
+            File.WriteAllText(Path.Combine(this.root, "app", "styles", "kendo.mobile.all.min.css"), ".km-root{}");
+            var device = new DeviceDefinitionTests().Read("[{ \"Identifier\": \"Mine\", \"DevicePlatform\": \"BlackBerry\" }]").Single();
+            var loadService = Answers<ISimulatorLoadService>.With(call => call.MethodName == "get_DeviceDefinition" ? device : null);
+            var container = this.Compose(
+                new TypeCatalog(typeof(RequestResourceService), typeof(LocalUrlRequestProcessor), typeof(KendoStyleSourceProcessor), typeof(LocalResourcesProcessor), typeof(CordovaCorePluginsService), typeof(SimulatorDataService), typeof(SimulatorLogSender)),
+                loadService);
+            var request = new Request("local://simulator/styles/kendo.mobile.all.min.css");
+            container.GetExportedValue<IRequestResourceService>().ProcessRequest(request);
+
+            Assert.StartsWith(".km-root{}html .km-wp-light .km-content,", request.Content);
+        }
+
+        [Fact]
         public void AFileApiCallIsAnsweredThroughTheExecutionProcessor()
         {
             var storage = Path.Combine(this.root, "storage");
