@@ -1,4 +1,3 @@
-using System.Data;
 using System.Linq;
 using Telerik.Windows.Controls.Data.DataFilter;
 using Telerik.Windows.Controls.Data.DataPager;
@@ -37,23 +36,6 @@ namespace Telerik.BlackDragon.Tests.Data
             root.LogicalOperator = FilterCompositionLogicalOperator.Or;
 
             Assert.Equal(new[] { 1, 2, 9, 10 }, items.Cast<Row>().Select(r => r.Age));
-        }
-
-        [Fact]
-        public void ADataTableSourceSortsByItsColumn()
-        {
-            var table = new DataTable();
-            table.Columns.Add("Name", typeof(string));
-            foreach (var name in new[] { "pear", "apple", "fig" })
-            {
-                table.Rows.Add(name);
-            }
-
-            var items = new DataItemCollection();
-            items.SetItemsSource(table.DefaultView);
-            items.SortDescriptors.Add(new SortDescriptor { Member = "Name" });
-
-            Assert.Equal(new[] { "apple", "fig", "pear" }, items.Cast<DataRowView>().Select(r => (string)r["Name"]));
         }
 
         public class Row

@@ -1,22 +1,27 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using Telerik.Windows.Controls.Map;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Map
 {
+    /// <summary>
+    /// The map's locations as its KML reader and its XAML strings give them: KML coordinates are longitude first,
+    /// often with an altitude; the map's own strings are latitude first.
+    /// </summary>
     public class LocationTests
     {
         [Fact]
-        public void LocationsReadLatitudeFirstAndWriteKmlLongitudeFirst()
+        public void KmlCoordinatesReadLongitudeFirstWithoutTheirAltitude()
         {
-            Location location = Location.Parse(" 52.5, 13.25");
+            var locations = LocationCollection.Parse("13.25,52.5,34\n -0.125 , 51.5,0", true);
 
-            Assert.Equal(52.5, location.Latitude);
-            Assert.Equal(13.25, location.Longitude);
-            Assert.Equal("13.25,52.5", location.ToKmlString(CultureInfo.InvariantCulture));
-            Assert.Equal(location, Location.Parse(location.ToString()));
-            Assert.Throws<FormatException>(() => Location.Parse("52.5"));
+            Assert.Equal(new[] { new Location(52.5, 13.25), new Location(51.5, -0.125) }, locations.ToArray());
+            Assert.Equal("13.25,52.5 -0.125,51.5", locations.ToString(CultureInfo.InvariantCulture, true));
+            Assert.Equal(locations, LocationCollection.Parse(locations.ToString(CultureInfo.InvariantCulture)));
+            Assert.Equal(new Location(52.5, 13.25), new LocationConverter().ConvertFrom(" 52.5, 13.25"));
+            Assert.Throws<FormatException>(() => LocationCollection.Parse("13.25,52.5 1"));
         }
     }
 }

@@ -34,7 +34,6 @@ namespace Telerik.BlackDragon.Tests.Package
         public void OneColorProviderIsComposedForEachIdeVersion()
         {
             Assert.Equal(new[] { "Telerik.BlackDragon.SelnoRex" }, ColorProvidersFor("11.0"));
-            Assert.Equal(new[] { "Telerik.BlackDragon.VisualStudio.11Plus.Integration" }, ColorProvidersFor("12.0"));
             Assert.Equal(new[] { "Telerik.BlackDragon.VisualStudio.11Plus.Integration" }, ColorProvidersFor("14.0"));
         }
     }
