@@ -2,8 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Configuration;
 using System.IO;
 using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,36 +15,32 @@ using Telerik.BlackDragon.Client.ServerClient;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.ServiceLocation;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
-using Telerik.BlackDragon.Tests.Client;
 using Telerik.Ice.Client.Configuration;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Account
 {
     /// <summary>
-    /// A server on 127.0.0.1 that answers each request with the status and JSON body the test gives, and a
-    /// container that composes the given parts with the server client pointed at it, as the host composes them.
+    /// A server on 127.0.0.1 that answers each request with the status and JSON body the test gives (or as the test
+    /// answers the call itself), and a container that composes the given parts with the server client pointed at it,
+    /// as the host composes them.
     /// </summary>
     internal sealed class LocalServer : IDisposable
     {
-        /// <summary>
-        /// Runs posted work at once, so the lists the parts fill are filled when their tasks end.
-        /// </summary>
-        private class InlineContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback callback, object state) => callback(state);
-        }
-
         private readonly HttpListener listener = new HttpListener();
         private readonly string configurationPath = Path.GetTempFileName();
-        private readonly Func<HttpListenerRequest, Tuple<int, string>> answer;
+        private readonly Func<HttpListenerContext, Task> respond;
 
         public LocalServer(Func<HttpListenerRequest, Tuple<int, string>> answer, params Type[] parts)
+            : this(call => Reply(call.Response, answer(call.Request)), parts)
         {
-            this.answer = answer;
-            var port = ServerClientTests.FreePort();
+        }
 
-            this.Address = "http://127.0.0.1:" + port;
+        /// <summary>The test writes each response itself; the server closes it.</summary>
+        public LocalServer(Func<HttpListenerContext, Task> respond, params Type[] parts)
+        {
+            this.respond = respond;
+            this.Address = "http://127.0.0.1:" + FreePort();
             this.listener.Prefixes.Add(this.Address + "/");
             this.listener.Start();
             Task.Run(() => this.Serve());
@@ -53,9 +52,9 @@ namespace Telerik.BlackDragon.Tests.Account
 
             this.Container = new CompositionContainer(new AggregateCatalog(
                 new AssemblyCatalog(typeof(IHttpServiceContext).Assembly), new TypeCatalog(parts)));
-            this.Container.ComposeExportedValue<IHttpClientFactory>(new ServerClientTests.ClientFactory());
-            this.Container.ComposeExportedValue<IConfigurationService>(new ServerClientTests.FileConfigurationService(this.configurationPath));
-            this.Container.ComposeExportedValue<IApplicationService>(new ServerClientTests.ApplicationService());
+            this.Container.ComposeExportedValue<IHttpClientFactory>(new ClientFactory());
+            this.Container.ComposeExportedValue<IConfigurationService>(new FileConfigurationService(this.configurationPath));
+            this.Container.ComposeExportedValue<IApplicationService>(new ApplicationService());
             this.Container.ComposeExportedValue<ICompositionService>(this.Container);
             this.Container.ComposeExportedValue<ILogger>(new EmptyLogger());
             this.Container.ComposeExportedValue<SynchronizationContext>(new InlineContext());
@@ -69,6 +68,18 @@ namespace Telerik.BlackDragon.Tests.Account
 
         public ConcurrentQueue<string> Received { get; } = new ConcurrentQueue<string>();
 
+        /// <summary>
+        /// A port of 127.0.0.1 that nothing listens on.
+        /// </summary>
+        public static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
         public static async Task Within(Task task)
         {
             Assert.Same(task, await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(20))));
@@ -80,6 +91,20 @@ namespace Telerik.BlackDragon.Tests.Account
             this.listener.Close();
             this.Container.Dispose();
             File.Delete(this.configurationPath);
+        }
+
+        private static Task Reply(HttpListenerResponse response, Tuple<int, string> answer)
+        {
+            response.StatusCode = answer.Item1;
+            if (answer.Item2 != null)
+            {
+                // The client reads typed answers in its own JSON media type.
+                var bytes = Encoding.UTF8.GetBytes(answer.Item2);
+                response.ContentType = "application/vnd.welmelin+json";
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }
+
+            return Task.FromResult(0);
         }
 
         private async Task Serve()
@@ -97,18 +122,65 @@ namespace Telerik.BlackDragon.Tests.Account
                 }
 
                 this.Received.Enqueue(call.Request.HttpMethod + " " + call.Request.Url.PathAndQuery);
-                var response = this.answer(call.Request);
-                call.Response.StatusCode = response.Item1;
-                if (response.Item2 != null)
-                {
-                    // The client reads typed answers in its own JSON media type.
-                    var bytes = Encoding.UTF8.GetBytes(response.Item2);
-                    call.Response.ContentType = "application/vnd.welmelin+json";
-                    call.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                }
-
+                await this.respond(call);
                 call.Response.Close();
             }
+        }
+
+        internal class ClientFactory : HttpClientFactoryBase
+        {
+            protected override HttpClientHandler CreateHttpClientHandler()
+            {
+                return new HttpClientHandler();
+            }
+        }
+
+        /// <summary>
+        /// Reads the client configuration from a file whose Ice/general section points the server address at the
+        /// listener.
+        /// </summary>
+        internal class FileConfigurationService : ConfigurationServiceBase
+        {
+            private readonly string path;
+
+            public FileConfigurationService(string path)
+            {
+                this.path = path;
+            }
+
+            protected override System.Configuration.Configuration GetClientConfiguration()
+            {
+                var map = new ExeConfigurationFileMap { ExeConfigFilename = this.path };
+                return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            }
+        }
+
+        internal class ApplicationService : IApplicationService
+        {
+            public event EventHandler Startup;
+            public event EventHandler<ApplicationExitingEventArgs> Exiting;
+            public event EventHandler<ApplicationExitedEventArgs> Exited;
+
+            public Task EnsureLoaded()
+            {
+                return Task.FromResult(0);
+            }
+
+            public void Start()
+            {
+            }
+
+            public void Exit()
+            {
+            }
+        }
+
+        /// <summary>
+        /// Runs posted work at once, so the lists the parts fill are filled when their tasks end.
+        /// </summary>
+        private class InlineContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback callback, object state) => callback(state);
         }
     }
 }

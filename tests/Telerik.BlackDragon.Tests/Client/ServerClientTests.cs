@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Concurrent;
-using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.ServerClient;
-using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Common.ServiceModel.Http.Routing;
-using Telerik.Ice.Client.Configuration;
+using Telerik.BlackDragon.Tests.Account;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Client
@@ -35,137 +30,42 @@ namespace Telerik.BlackDragon.Tests.Client
             Task Rename(string id, [FromBody] string name);
         }
 
-        internal class ClientFactory : HttpClientFactoryBase
-        {
-            protected override HttpClientHandler CreateHttpClientHandler()
-            {
-                return new HttpClientHandler();
-            }
-        }
-
-        /// <summary>
-        /// Reads the client configuration from a file whose Ice/general section points the server
-        /// address at the listener this test starts.
-        /// </summary>
-        internal class FileConfigurationService : ConfigurationServiceBase
-        {
-            private readonly string path;
-
-            public FileConfigurationService(string path)
-            {
-                this.path = path;
-            }
-
-            protected override System.Configuration.Configuration GetClientConfiguration()
-            {
-                var map = new ExeConfigurationFileMap { ExeConfigFilename = this.path };
-                return ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-            }
-        }
-
-        internal class ApplicationService : IApplicationService
-        {
-            public event EventHandler Startup;
-            public event EventHandler<ApplicationExitingEventArgs> Exiting;
-            public event EventHandler<ApplicationExitedEventArgs> Exited;
-
-            public Task EnsureLoaded()
-            {
-                return Task.FromResult(0);
-            }
-
-            public void Start()
-            {
-            }
-
-            public void Exit()
-            {
-            }
-        }
-
-        private readonly HttpListener listener = new HttpListener();
         private readonly ConcurrentQueue<string> received = new ConcurrentQueue<string>();
-        private readonly string configurationPath = Path.GetTempFileName();
+        private readonly LocalServer server;
         private readonly IHttpServiceContext context;
-
-        /// <summary>
-        /// A port of 127.0.0.1 that nothing listens on.
-        /// </summary>
-        internal static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         public ServerClientTests()
         {
-            var port = FreePort();
-
-            var address = "http://127.0.0.1:" + port + "/";
-            this.listener.Prefixes.Add(address);
-            this.listener.Start();
-            Task.Run(() => this.Serve());
-
-            File.WriteAllText(this.configurationPath,
-                "<configuration><configSections><sectionGroup name=\"Ice\"><section name=\"general\" type=\"" +
-                typeof(GeneralSection).AssemblyQualifiedName + "\"/></sectionGroup></configSections>" +
-                "<Ice><general serverAddress=\"" + address.TrimEnd('/') + "\"/></Ice></configuration>");
-
-            // The service context is composed as the program composes it: from the part's own
-            // exports, with the host's factory, configuration and application services handed in.
-            var container = new CompositionContainer(new AssemblyCatalog(typeof(IHttpServiceContext).Assembly));
-            container.ComposeExportedValue<IHttpClientFactory>(new ClientFactory());
-            container.ComposeExportedValue<IConfigurationService>(new FileConfigurationService(this.configurationPath));
-            container.ComposeExportedValue<IApplicationService>(new ApplicationService());
-            container.ComposeExportedValue<ICompositionService>(container);
-            this.context = container.GetExportedValue<IHttpServiceContext>();
+            this.server = new LocalServer(this.Respond);
+            this.context = this.server.Container.GetExportedValue<IHttpServiceContext>();
         }
 
         public void Dispose()
         {
-            this.listener.Close();
-            File.Delete(this.configurationPath);
+            this.server.Dispose();
         }
 
-        private async Task Serve()
+        private async Task Respond(HttpListenerContext call)
         {
-            while (this.listener.IsListening)
+            var request = new HttpRequestMessage(new System.Net.Http.HttpMethod(call.Request.HttpMethod), call.Request.Url);
+            var body = new MemoryStream();
+            call.Request.InputStream.CopyTo(body);
+            request.Content = new ByteArrayContent(body.ToArray());
+            if (call.Request.ContentType != null)
             {
-                HttpListenerContext call;
-                try
-                {
-                    call = await this.listener.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
+                request.Content.Headers.TryAddWithoutValidation("Content-Type", call.Request.ContentType);
+            }
 
-                var request = new HttpRequestMessage(new System.Net.Http.HttpMethod(call.Request.HttpMethod), call.Request.Url);
-                var body = new MemoryStream();
-                call.Request.InputStream.CopyTo(body);
-                request.Content = new ByteArrayContent(body.ToArray());
-                if (call.Request.ContentType != null)
-                {
-                    request.Content.Headers.TryAddWithoutValidation("Content-Type", call.Request.ContentType);
-                }
+            var response = request.RequestUri.AbsolutePath == "/api/batch"
+                ? await this.AnswerBatch(request, call.Request.Headers["X-Sequential-Batch"])
+                : await this.Answer(request);
 
-                var response = request.RequestUri.AbsolutePath == "/api/batch"
-                    ? await this.AnswerBatch(request, call.Request.Headers["X-Sequential-Batch"])
-                    : await this.Answer(request);
-
-                call.Response.StatusCode = (int)response.StatusCode;
-                if (response.Content != null)
-                {
-                    call.Response.ContentType = response.Content.Headers.ContentType.ToString();
-                    var bytes = await response.Content.ReadAsByteArrayAsync();
-                    call.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                }
-
-                call.Response.Close();
+            call.Response.StatusCode = (int)response.StatusCode;
+            if (response.Content != null)
+            {
+                call.Response.ContentType = response.Content.Headers.ContentType.ToString();
+                var bytes = await response.Content.ReadAsByteArrayAsync();
+                call.Response.OutputStream.Write(bytes, 0, bytes.Length);
             }
         }
 

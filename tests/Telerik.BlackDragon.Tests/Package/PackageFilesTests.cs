@@ -15,7 +15,6 @@ using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Tests.Account;
-using Telerik.BlackDragon.Tests.Client;
 using Telerik.Ice.Client.Configuration;
 using Xunit;
 
@@ -55,8 +54,8 @@ namespace Telerik.BlackDragon.Tests.Package
             using (var container = new CompositionContainer(catalog))
             {
                 container.ComposeExportedValue<IRemoteConfigurationService>(null);
-                container.ComposeExportedValue<IHttpClientFactory>(new ServerClientTests.ClientFactory());
-                container.ComposeExportedValue<IApplicationService>(new ServerClientTests.ApplicationService());
+                container.ComposeExportedValue<IHttpClientFactory>(new LocalServer.ClientFactory());
+                container.ComposeExportedValue<IApplicationService>(new LocalServer.ApplicationService());
                 container.ComposeExportedValue<ICompositionService>(container);
 
                 var address = container.GetExportedValue<IConfigurationService>().GeneralSection.ServerAddress;

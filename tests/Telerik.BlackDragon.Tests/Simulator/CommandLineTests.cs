@@ -50,7 +50,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
             Assert.Equal(MobileInterfaceOrientations.Portrait | MobileInterfaceOrientations.Landscape, configuration.Orientations);
             Assert.Equal(new[] { DevicePlatform.iOS, DevicePlatform.Android }, configuration.SupportedPlatforms.ToArray());
             Assert.Equal(new[] { "org.apache.cordova.camera", "com.example.plugin" }, configuration.Plugins);
-            Assert.Equal("BlackOpaque", configuration.StatusBarStyle.ToString());
+            Assert.Equal(iOSStatusBarStyle.BlackOpaque, configuration.StatusBarStyle);
             Assert.Equal(CommandLineArguments.DefaultFramework, configuration.Framework);
             Assert.True(configuration.IsFeatureTrackingEnabled);
             Assert.False(configuration.IsExceptionTrackingEnabled);

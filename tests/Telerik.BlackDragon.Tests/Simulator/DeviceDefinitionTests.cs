@@ -23,15 +23,6 @@ namespace Telerik.BlackDragon.Tests.Simulator
             return JsonConvert.DeserializeObject<IEnumerable<ISimulatorDeviceDefinition>>(json, new DeviceDefinitionJsonConverter(factory)).ToList();
         }
 
-        /// <summary>
-        /// The style enum stands in two assemblies that the tests both reference, so it is set by name.
-        /// </summary>
-        private void SetStatusBarStyle(string name)
-        {
-            var property = typeof(SimulatorConfiguration).GetProperty("StatusBarStyle");
-            property.SetValue(this.configuration, Enum.Parse(property.PropertyType, name));
-        }
-
         internal static string ReadShipped(string fileName)
         {
             var assembly = typeof(SimulatorDeviceDefinitionFactory).Assembly;
@@ -62,13 +53,13 @@ namespace Telerik.BlackDragon.Tests.Simulator
             var iPhone = this.Read(ReadShipped("DefaultDeviceDefinitions.json")).Single(x => x.Identifier == "IPhoneSimulator");
 
             iPhone.OsInfo.Version = new Version(7, 0);
-            this.SetStatusBarStyle("BlackOpaque");
+            this.configuration.StatusBarStyle = iOSStatusBarStyle.BlackOpaque;
             Assert.Equal("TitleBarHorizontal_ios7.png", iPhone.StatusBar.HorizontalImage);
 
             iPhone.OsInfo.Version = new Version(6, 0);
             Assert.Equal("TitleBarHorizontal_black.png", iPhone.StatusBar.HorizontalImage);
 
-            this.SetStatusBarStyle("Default");
+            this.configuration.StatusBarStyle = iOSStatusBarStyle.Default;
             Assert.Equal("TitleBarHorizontal.png", iPhone.StatusBar.HorizontalImage);
         }
 

@@ -100,7 +100,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
             Assert.Equal(new[] { "org.apache.cordova.camera", "org.apache.cordova.file" }, received.Plugins);
             Assert.Equal(new[] { DevicePlatform.iOS, DevicePlatform.Android }, received.SupportedPlatforms.ToArray());
             Assert.Equal(MobileInterfaceOrientations.Portrait, received.Orientations);
-            Assert.Equal("BlackOpaque", received.StatusBarStyle.ToString());
+            Assert.Equal(iOSStatusBarStyle.BlackOpaque, received.StatusBarStyle);
             Assert.Equal("a1b2", received.AnalyticsAccountCode);
             Assert.True(received.IsFeatureTrackingEnabled && received.IsExceptionTrackingEnabled);
             Assert.Equal("vse", arguments.CacheFolder);

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
@@ -20,24 +19,12 @@ namespace Telerik.BlackDragon.Tests.VersionControl
     /// </summary>
     public class LocalCloneTests : IDisposable
     {
-        private readonly string root = Path.Combine(Path.GetTempPath(), "lc-" + Guid.NewGuid().ToString("N"));
+        private readonly GitFolder folder = new GitFolder();
         private readonly CompositionContainer container;
         private bool signedIn = true;
 
         public LocalCloneTests()
         {
-            // Windows always sets these; the provider reads them once per process.
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HOMEDRIVE")))
-            {
-                Environment.SetEnvironmentVariable("HOMEDRIVE", string.Empty + Path.DirectorySeparatorChar);
-            }
-
-            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HOMEPATH")))
-            {
-                Environment.SetEnvironmentVariable("HOMEPATH", Path.GetTempPath());
-            }
-
-            Directory.CreateDirectory(this.root);
             var module = typeof(ILocalVersionControlService).Assembly;
             this.container = new CompositionContainer(new TypeCatalog(
                 module.GetType("Telerik.BlackDragon.Client.Modules.VersionControl.Services.LocalVersionControlService", true),
@@ -55,36 +42,14 @@ namespace Telerik.BlackDragon.Tests.VersionControl
         public void Dispose()
         {
             this.container.Dispose();
-            foreach (var file in Directory.GetFiles(this.root, "*", SearchOption.AllDirectories))
-            {
-                File.SetAttributes(file, FileAttributes.Normal);
-            }
-
-            Directory.Delete(this.root, true);
-        }
-
-        private static void Git(string folder, string arguments)
-        {
-            var info = new ProcessStartInfo("git", arguments) { WorkingDirectory = folder, UseShellExecute = false };
-            info.EnvironmentVariables["GIT_AUTHOR_NAME"] = info.EnvironmentVariables["GIT_COMMITTER_NAME"] = "Source";
-            info.EnvironmentVariables["GIT_AUTHOR_EMAIL"] = info.EnvironmentVariables["GIT_COMMITTER_EMAIL"] = "source@example.test";
-            using (var process = Process.Start(info))
-            {
-                process.WaitForExit();
-                Assert.Equal(0, process.ExitCode);
-            }
+            this.folder.Dispose();
         }
 
         [Fact]
         public async Task TheAppsRepositoryIsClonedIntoTheProjectFolderAndItsRemoteRead()
         {
-            var remote = Path.Combine(this.root, "remote");
-            Directory.CreateDirectory(remote);
-            Git(remote, "init -q");
-            File.WriteAllText(Path.Combine(remote, "index.html"), "<html></html>");
-            Git(remote, "add index.html");
-            Git(remote, "commit -q -m first");
-            var local = Path.Combine(this.root, "Shop");
+            var remote = this.folder.Repository("remote", "index.html", "<html></html>");
+            var local = Path.Combine(this.folder.Root, "Shop");
             Directory.CreateDirectory(local);
             var service = this.container.GetExportedValue<ILocalVersionControlService>();
 
@@ -100,7 +65,7 @@ namespace Telerik.BlackDragon.Tests.VersionControl
             this.signedIn = false;
             var service = this.container.GetExportedValue<ILocalVersionControlService>();
 
-            await Assert.ThrowsAsync<InvalidOperationException>(() => service.CloneAsync(Path.Combine(this.root, "Shop"), Path.Combine(this.root, "remote")));
+            await Assert.ThrowsAsync<InvalidOperationException>(() => service.CloneAsync(Path.Combine(this.folder.Root, "Shop"), Path.Combine(this.folder.Root, "remote")));
         }
     }
 }

@@ -7,8 +7,8 @@ using System.Text;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Modules.VersionControl;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
+using Telerik.BlackDragon.Tests.Account;
 using Telerik.BlackDragon.Tests.Fakes;
-using Telerik.BlackDragon.Tests.Client;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.VersionControl
@@ -22,7 +22,7 @@ namespace Telerik.BlackDragon.Tests.VersionControl
         [Fact]
         public async Task AnOrganizationsMatchingRepositoriesAreSearchedByNameAndListedInOrder()
         {
-            var port = ServerClientTests.FreePort();
+            var port = LocalServer.FreePort();
             var queries = new List<string>();
             using (var listener = new HttpListener())
             {
