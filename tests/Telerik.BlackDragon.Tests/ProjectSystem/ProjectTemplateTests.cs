@@ -8,9 +8,12 @@ using System.Xml.Linq;
 using Microsoft.VisualStudio.Shell.Interop;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.iOS;
+using Telerik.BlackDragon.Client.Modules.Cordova;
+using Telerik.BlackDragon.Client.Modules.Cordova.Services;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Client.WelmelinProject.CustomNodes;
+using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.Projects;
 using Telerik.BlackDragon.Common.Validation.Implementation;
 using Telerik.BlackDragon.Tests.Fakes;
@@ -62,6 +65,17 @@ namespace Telerik.BlackDragon.Tests.ProjectSystem
             Assert.NotEmpty(Schemas.GetSchema("IOS." + framework).GetDeploymentTargets());
         }
 
+        [Fact]
+        public void MovingACordovaProjectBelowTheOldestVersionThatMigratesWarns()
+        {
+            var project = this.CreateFromTemplate(typeof(CordovaProjectNode), @"Cordova\CordovaBlank.zip");
+
+            var warning = Assert.Single(project.GetWarnings(new Version(2, 9, 0)));
+
+            Assert.StartsWith("The version of your project is lower than the minumum version", warning);
+            Assert.Empty(project.GetWarnings(new Version(4, 0, 0)));
+        }
+
         private WelmelinProjectNode CreateFromTemplate(Type nodeType, string template)
         {
             var templateFolder = Path.Combine(this.folder, "template");
@@ -70,6 +84,16 @@ namespace Telerik.BlackDragon.Tests.ProjectSystem
             {
                 { typeof(IVirtualNodeProviderService), Answers<IVirtualNodeProviderService>.With(call => new IVirtualNodeProvider[0]) },
                 { typeof(IJsonProjectFileFactory), new JsonProjectFileFactory(Schemas) },
+                { typeof(ICordovaDevicePlatformsHelper), new CordovaDevicePlatformsHelper() },
+                {
+                    // The framework data the package ships (its copy of the server's, which is not fetched here).
+                    typeof(ICordovaMetadataService), new CordovaMetadataService
+                    {
+                        FileSystemHelper = new FileSystemHelper(),
+                        FrameworkConfigurationComposition = Answers<IFrameworkConfiguration>.With(call =>
+                            call.MethodName == "get_JsonLocalPath" ? Path.Combine(PackageFolder, @"Resources\Cordova\Cordova.json") : null),
+                    }
+                },
             };
             var package = FormatterServices.GetUninitializedObject(typeof(WelmelinProjectNode).Assembly.GetType("Telerik.BlackDragon.Client.SelnoRex", true));
             var project = (WelmelinProjectNode)Activator.CreateInstance(nodeType, package, new ServiceProvider(services));
