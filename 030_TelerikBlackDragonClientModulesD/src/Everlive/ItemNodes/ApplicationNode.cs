@@ -121,7 +121,7 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.ItemNodes
 
         public void NavigateToRolesPage()
         {
-            this.NavigateToAsync(AppPortalPageType.Roles, this.PortalService.NavigateToFilesPageAsync);
+            this.NavigateToAsync(AppPortalPageType.Roles, this.PortalService.NavigateToRolesPageAsync);
         }
 
         public void NavigateToFilesPage()
