@@ -128,13 +128,52 @@ namespace Telerik.Windows.Data
         }
     }
 
-    /// <summary>Base of the filters.</summary>
-    public abstract class FilterDescriptorBase : DescriptorBase, IFilterDescriptor
+    /// <summary>Base of the filters; their change notifications can be held back and sent once.</summary>
+    public abstract class FilterDescriptorBase : DescriptorBase, IFilterDescriptor, ISuspendNotifications
     {
+        private readonly List<string> changedWhileSuspended = new List<string>();
+        private int suspendCount;
+
+        public bool NotificationsSuspended
+        {
+            get { return this.suspendCount > 0; }
+        }
+
+        public void SuspendNotifications()
+        {
+            this.suspendCount++;
+        }
+
+        /// <summary>On the last resume, tells each property changed meanwhile once, in the order they first changed.</summary>
+        public void ResumeNotifications()
+        {
+            if (this.suspendCount > 0 && --this.suspendCount == 0)
+            {
+                var changed = this.changedWhileSuspended.ToList();
+                this.changedWhileSuspended.Clear();
+                foreach (var propertyName in changed)
+                {
+                    this.OnPropertyChanged(propertyName);
+                }
+            }
+        }
+
         public virtual Expression CreateFilterExpression(Expression instance)
         {
             var parameter = instance as ParameterExpression ?? Expression.Parameter(instance.Type, "item");
             return this.CreateFilterExpression(parameter);
+        }
+
+        protected override void OnPropertyChanged(PropertyChangedEventArgs args)
+        {
+            if (!this.NotificationsSuspended)
+            {
+                base.OnPropertyChanged(args);
+            }
+            else if (!this.changedWhileSuspended.Contains(args.PropertyName))
+            {
+                this.changedWhileSuspended.Add(args.PropertyName);
+            }
         }
 
         protected virtual Expression CreateFilterExpression(ParameterExpression parameterExpression)

@@ -40,6 +40,24 @@ namespace Telerik.BlackDragon.Tests.Data
         }
 
         [Fact]
+        public void AFilterAddedInTheDataFilterFiltersByItsMember()
+        {
+            var items = new DataItemCollection();
+            items.SetItemsSource(Enumerable.Range(1, 10).Select(i => new Row { Age = i }).ToList());
+            var root = new RootFilterViewModel(items.FilterDescriptors, new[] { new ItemPropertyDefinition("Age", typeof(int)) }, true, null);
+
+            // The new filter takes the first member. (Picking another one compares the definitions, dependency objects
+            // whose Equals Mono's WindowsBase does not implement.)
+            root.AddFilter.Execute(null);
+            var filter = root.CompositeFilter.Filters.Single().SimpleFilter;
+            Assert.Equal("Age", filter.SelectedMember.PropertyName);
+            filter.Operator = FilterOperator.IsLessThan;
+            filter.Value = 4;
+
+            Assert.Equal(new[] { 1, 2, 3 }, items.Cast<Row>().Select(r => r.Age));
+        }
+
+        [Fact]
         public void ADataTableSourceSortsByItsColumn()
         {
             var table = new DataTable();
