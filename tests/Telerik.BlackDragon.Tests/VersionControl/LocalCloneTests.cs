@@ -3,8 +3,11 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.CloudProjects.ViewModels;
+using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Modules.VersionControl.Services;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Services;
@@ -101,6 +104,32 @@ namespace Telerik.BlackDragon.Tests.VersionControl
             var service = this.container.GetExportedValue<ILocalVersionControlService>();
 
             await Assert.ThrowsAsync<InvalidOperationException>(() => service.CloneAsync(Path.Combine(this.root, "Shop"), Path.Combine(this.root, "remote")));
+        }
+
+        [Fact]
+        public async Task TheCloneDialogShowsWhyACloneFailed()
+        {
+            this.signedIn = false;
+            string shown = null;
+            var dialog = new CloudAppCloneLocalViewModel
+            {
+                SynchronizationContext = new SynchronizationContext(),
+                Logger = Answers<ILogger>.Nothing(),
+                MessageDisplayService = Answers<IMessageDisplayService>.With(call => { shown = ((MessageBoxData)call.GetArg(0)).Message; return null; }),
+                VersionControlService = this.container.GetExportedValue<ILocalVersionControlService>(),
+                FilePath = Path.Combine(this.root, "Shop"),
+                RemoteUrl = "https://example.test/shop.git",
+                ShouldClone = true,
+            };
+            var failure = await Record.ExceptionAsync(() => dialog.VersionControlService.CloneAsync(dialog.FilePath, dialog.RemoteUrl));
+
+            dialog.CloneCommand.Execute(null);
+            for (int wait = 0; shown == null && wait < 100; wait++)
+            {
+                await Task.Delay(50);
+            }
+
+            Assert.EndsWith("More details: " + failure.Message + ".", shown);
         }
     }
 }

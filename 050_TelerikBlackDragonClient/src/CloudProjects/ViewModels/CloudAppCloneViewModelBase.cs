@@ -190,7 +190,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects.ViewModels
         {
             this.Logger.LogException(exception);
 
-            this.MessageDisplayService.ShowErrorMessage(Resources.CloneErrorMessage, Resources.CloneErrorCaption);
+            this.MessageDisplayService.ShowErrorMessage(string.Format(Resources.CloneErrorMessage, exception.Message), Resources.CloneErrorCaption);
         }
     }
 }
