@@ -82,7 +82,7 @@ namespace Telerik.BlackDragon.Tests.VersionControl
                 Logger = Answers<ILogger>.Nothing(),
                 MessageDisplayService = Answers<IMessageDisplayService>.With(call => { shown = ((MessageBoxData)call.GetArg(0)).Message; return null; }),
                 VersionControlService = this.container.GetExportedValue<ILocalVersionControlService>(),
-                FilePath = Path.Combine(this.root, "Shop"),
+                FilePath = Path.Combine(this.folder.Root, "Shop"),
                 RemoteUrl = "https://example.test/shop.git",
                 ShouldClone = true,
             };
