@@ -1,18 +1,20 @@
-// Stand-in for the Github.Api client: GitHub and its API groups, each call one REST request; credentials are a
-// token ("token" scheme) or a user name and password (basic); a failed call throws GitHubRequestException.
+// Stand-in for the Github.Api client: GitHub and its API groups as the version control module calls them, each call
+// handed on to the Octokit package and sent through the HttpClient it is given (its BaseAddress, when set, replaces
+// https://api.github.com/); credentials are a token or a user name and password; a failed call throws
+// GitHubRequestException with the answer's status.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Github.Api.Core;
 using Github.Api.Core.Search;
 using Github.Api.Framework;
 using Github.Api.Models;
-using Newtonsoft.Json;
+using Octokit;
+using Octokit.Internal;
 
 namespace Github.Api.Core
 {
@@ -64,14 +66,21 @@ namespace Github.Api.Core
             this.github = github;
         }
 
-        public Task<IEnumerable<Authorization>> GetAuthorizationsAsync()
+        /// <summary>
+        /// The user's authorizations; GitHub gives an existing authorization's token only when it is created.
+        /// </summary>
+        public Task<IEnumerable<Models.Authorization>> GetAuthorizationsAsync()
         {
-            return this.github.SendAsync<IEnumerable<Authorization>>(HttpMethod.Get, "authorizations");
+            return this.github.Call(async client => (await client.Authorization.GetAll().ConfigureAwait(false)).Select(authorization => new Models.Authorization { Note = authorization.Note }));
         }
 
-        public Task<Authorization> CreateAuthorizationAsync(IEnumerable<string> scopes, string note)
+        public Task<Models.Authorization> CreateAuthorizationAsync(IEnumerable<string> scopes, string note)
         {
-            return this.github.SendAsync<Authorization>(HttpMethod.Post, "authorizations", new { scopes = scopes.ToArray(), note = note });
+            return this.github.Call(async client =>
+            {
+                var authorization = await client.Authorization.Create(new NewAuthorization(note, scopes)).ConfigureAwait(false);
+                return new Models.Authorization { Note = authorization.Note, Token = authorization.Token };
+            });
         }
     }
 
@@ -84,20 +93,19 @@ namespace Github.Api.Core
             this.github = github;
         }
 
-        public Task<User> GetAuthenticatedUser()
+        public Task<Models.User> GetAuthenticatedUser()
         {
-            return this.github.SendAsync<User>(HttpMethod.Get, "user");
+            return this.github.Call(async client => GitHub.ToUser(await client.User.Current().ConfigureAwait(false)));
         }
 
-        public Task<User> GetUser(string login)
+        public Task<Models.User> GetUser(string login)
         {
-            return this.github.SendAsync<User>(HttpMethod.Get, "users/" + Uri.EscapeDataString(login));
+            return this.github.Call(async client => GitHub.ToUser(await client.User.Get(login).ConfigureAwait(false)));
         }
 
-        public async Task<IEnumerable<User>> SearchUser(string userName)
+        public Task<IEnumerable<Models.User>> SearchUser(string userName)
         {
-            var result = await this.github.SendAsync<SearchResult<User>>(HttpMethod.Get, "search/users?q=" + Uri.EscapeDataString(userName)).ConfigureAwait(false);
-            return result.Items;
+            return this.github.Call(async client => (await client.Search.SearchUsers(new SearchUsersRequest(userName)).ConfigureAwait(false)).Items.Select(GitHub.ToUser));
         }
     }
 
@@ -110,9 +118,9 @@ namespace Github.Api.Core
             this.github = github;
         }
 
-        public Task<IEnumerable<Organization>> GetOrganizationsAsync()
+        public Task<IEnumerable<Models.Organization>> GetOrganizationsAsync()
         {
-            return this.github.SendAsync<IEnumerable<Organization>>(HttpMethod.Get, "user/orgs");
+            return this.github.Call(async client => (await client.Organization.GetAllForCurrent().ConfigureAwait(false)).Select(organization => new Models.Organization { Login = organization.Login }));
         }
     }
 
@@ -125,59 +133,58 @@ namespace Github.Api.Core
             this.github = github;
         }
 
-        public Task<IEnumerable<Repository>> GetRepositoriesAsync()
+        public Task<IEnumerable<Models.Repository>> GetRepositoriesAsync()
         {
-            return this.github.SendAsync<IEnumerable<Repository>>(HttpMethod.Get, "user/repos");
+            return this.github.Call(async client => (await client.Repository.GetAllForCurrent().ConfigureAwait(false)).Select(GitHub.ToRepository));
         }
 
-        public Task<IEnumerable<Repository>> GetOrganizationRepositoriesAsync(string organizationName, int perPage)
+        /// <summary>
+        /// The first page, of <paramref name="perPage"/> repositories, of the organization's.
+        /// </summary>
+        public Task<IEnumerable<Models.Repository>> GetOrganizationRepositoriesAsync(string organizationName, int perPage)
         {
-            return this.github.SendAsync<IEnumerable<Repository>>(HttpMethod.Get, string.Format("orgs/{0}/repos?per_page={1}", Uri.EscapeDataString(organizationName), perPage));
+            var options = new ApiOptions { PageSize = perPage, PageCount = 1 };
+            return this.github.Call(async client => (await client.Repository.GetAllForOrg(organizationName, options).ConfigureAwait(false)).Select(GitHub.ToRepository));
         }
 
-        public Task<Repository> CreateOrganizationRepository(string organizationName, CreateRepositoryInfo repositoryInfo)
+        public Task<Models.Repository> CreateOrganizationRepository(string organizationName, CreateRepositoryInfo repositoryInfo)
         {
-            return this.github.SendAsync<Repository>(HttpMethod.Post, string.Format("orgs/{0}/repos", Uri.EscapeDataString(organizationName)), repositoryInfo);
+            return this.github.Call(async client => GitHub.ToRepository(await client.Repository.Create(organizationName, ToNewRepository(repositoryInfo)).ConfigureAwait(false)));
         }
 
-        public Task<Repository> CreateUserRepository(CreateRepositoryInfo repositoryInfo)
+        public Task<Models.Repository> CreateUserRepository(CreateRepositoryInfo repositoryInfo)
         {
-            return this.github.SendAsync<Repository>(HttpMethod.Post, "user/repos", repositoryInfo);
+            return this.github.Call(async client => GitHub.ToRepository(await client.Repository.Create(ToNewRepository(repositoryInfo)).ConfigureAwait(false)));
         }
 
-        public Task<IEnumerable<User>> GetCollaborators(string owner, string repositoryName)
+        public Task<IEnumerable<Models.User>> GetCollaborators(string owner, string repositoryName)
         {
-            return this.github.SendAsync<IEnumerable<User>>(HttpMethod.Get, CollaboratorsPath(owner, repositoryName, null));
+            return this.github.Call(async client => (await client.Repository.Collaborator.GetAll(owner, repositoryName).ConfigureAwait(false)).Select(collaborator => new Models.User { Login = collaborator.Login }));
         }
 
         public Task AddCollaborator(string owner, string repositoryName, string userName)
         {
-            return this.github.SendAsync<object>(HttpMethod.Put, CollaboratorsPath(owner, repositoryName, userName));
+            return this.github.Call(client => client.Repository.Collaborator.Add(owner, repositoryName, userName));
         }
 
         public Task RemoveCollaborator(string owner, string repositoryName, string userName)
         {
-            return this.github.SendAsync<object>(HttpMethod.Delete, CollaboratorsPath(owner, repositoryName, userName));
+            return this.github.Call(client => client.Repository.Collaborator.Delete(owner, repositoryName, userName));
         }
 
         /// <summary>
         /// The repository's default branch as a zip or tar archive.
         /// </summary>
-        public async Task<Stream> GetRepositoryArchiveAsync(string repositoryFullName, RepositoryArchiveType archiveType)
+        public Task<Stream> GetRepositoryArchiveAsync(string repositoryFullName, RepositoryArchiveType archiveType)
         {
-            var path = string.Format("repos/{0}/{1}", repositoryFullName, archiveType == RepositoryArchiveType.Zip ? "zipball" : "tarball");
-            var response = await this.github.SendRawAsync(HttpMethod.Get, path, null).ConfigureAwait(false);
-            var archive = new MemoryStream();
-            await response.Content.CopyToAsync(archive).ConfigureAwait(false);
-            response.Dispose();
-            archive.Position = 0;
-            return archive;
+            var names = repositoryFullName.Split('/');
+            var format = archiveType == RepositoryArchiveType.Zip ? ArchiveFormat.Zipball : ArchiveFormat.Tarball;
+            return this.github.Call<Stream>(async client => new MemoryStream(await client.Repository.Content.GetArchive(names[0], names[1], format).ConfigureAwait(false)));
         }
 
-        private static string CollaboratorsPath(string owner, string repositoryName, string userName)
+        private static NewRepository ToNewRepository(CreateRepositoryInfo repositoryInfo)
         {
-            var path = string.Format("repos/{0}/{1}/collaborators", Uri.EscapeDataString(owner), Uri.EscapeDataString(repositoryName));
-            return userName == null ? path : path + "/" + Uri.EscapeDataString(userName);
+            return new NewRepository(repositoryInfo.Name) { Description = repositoryInfo.Description, Private = repositoryInfo.Private };
         }
     }
 
@@ -202,15 +209,21 @@ namespace Github.Api.Core
                 this.github = github;
             }
 
-            public Task<SearchResult<Repository>> FindRepositories(string query, string organizationName, SearchTargetType target, int perPage)
+            /// <summary>
+            /// The first page, of <paramref name="perPage"/> repositories, that have the query in their target,
+            /// within the organization when one is named.
+            /// </summary>
+            public Task<Models.SearchResult<Models.Repository>> FindRepositories(string query, string organizationName, SearchTargetType target, int perPage)
             {
-                var q = string.Format("{0} in:{1}", query, target.ToString().ToLowerInvariant());
+                var term = string.Format("{0} in:{1}", query, target.ToString().ToLowerInvariant());
                 if (!string.IsNullOrEmpty(organizationName))
                 {
-                    q += " org:" + organizationName;
+                    term += " org:" + organizationName;
                 }
 
-                return this.github.SendAsync<SearchResult<Repository>>(HttpMethod.Get, string.Format("search/repositories?q={0}&per_page={1}", Uri.EscapeDataString(q), perPage));
+                var request = new SearchRepositoriesRequest(term) { PerPage = perPage };
+
+                return this.github.Call(async client => new Models.SearchResult<Models.Repository> { Items = (await client.Search.SearchRepo(request).ConfigureAwait(false)).Items.Select(GitHub.ToRepository) });
             }
         }
     }
@@ -234,10 +247,7 @@ namespace Github.Api
 {
     public class GitHub
     {
-        private static readonly Uri DefaultAddress = new Uri("https://api.github.com/");
-
-        private readonly HttpClient client;
-        private IGitHubApiCredentials credentials;
+        private readonly GitHubClient client;
 
         public GitHub(HttpClient client)
             : this(client, null)
@@ -246,8 +256,9 @@ namespace Github.Api
 
         public GitHub(HttpClient client, IGitHubApiCredentials credentials)
         {
-            this.client = client;
-            this.credentials = credentials;
+            var connection = new Connection(new ProductHeaderValue("Github.Api"), client.BaseAddress ?? GitHubClient.GitHubApiUrl, new InMemoryCredentialStore(Credentials.Anonymous), new GivenHttpClient(client), new SimpleJsonSerializer());
+            this.client = new GitHubClient(connection);
+            this.UpdateCrentials(credentials);
             this.Users = new UsersApi(this);
             this.Organizations = new OrganizationsApi(this);
             this.Repositories = new RepositoriesApi(this);
@@ -265,47 +276,69 @@ namespace Github.Api
 
         public AuthorizationApi Authorization { get; private set; }
 
+        /// <summary>
+        /// Later calls go with the token, else with the user name and password, else anonymously.
+        /// </summary>
         public void UpdateCrentials(IGitHubApiCredentials credentials)
         {
-            this.credentials = credentials;
+            this.client.Credentials = credentials == null ? Credentials.Anonymous
+                : !string.IsNullOrEmpty(credentials.Token) ? new Credentials(credentials.Token)
+                : !string.IsNullOrEmpty(credentials.Username) ? new Credentials(credentials.Username, credentials.Password)
+                : Credentials.Anonymous;
         }
 
-        internal async Task<T> SendAsync<T>(HttpMethod method, string path, object body = null)
+        internal static Models.User ToUser(Octokit.User user)
         {
-            using (var response = await this.SendRawAsync(method, path, body).ConfigureAwait(false))
+            return new Models.User { Login = user.Login };
+        }
+
+        internal static Models.Repository ToRepository(Octokit.Repository repository)
+        {
+            return new Models.Repository { Name = repository.Name, FullName = repository.FullName, Description = repository.Description, CloneUrl = repository.CloneUrl };
+        }
+
+        internal Task Call(Func<GitHubClient, Task> call)
+        {
+            return this.Call(async client =>
             {
-                var text = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-                return string.IsNullOrWhiteSpace(text) ? default(T) : JsonConvert.DeserializeObject<T>(text);
+                await call(client).ConfigureAwait(false);
+                return true;
+            });
+        }
+
+        internal async Task<T> Call<T>(Func<GitHubClient, Task<T>> call)
+        {
+            try
+            {
+                return await call(this.client).ConfigureAwait(false);
+            }
+            catch (ApiException exception)
+            {
+                throw new GitHubRequestException(new HttpResponseMessage(exception.StatusCode), exception.Message);
             }
         }
 
-        internal async Task<HttpResponseMessage> SendRawAsync(HttpMethod method, string path, object body)
+        /// <summary>
+        /// Octokit's requests, sent through the HttpClient the caller made (its handlers, proxy and headers).
+        /// </summary>
+        private sealed class GivenHttpClient : HttpClientAdapter, IHttpClient
         {
-            var request = new HttpRequestMessage(method, new Uri(this.client.BaseAddress ?? DefaultAddress, path));
-            request.Headers.UserAgent.Add(new ProductInfoHeaderValue("Github.Api", "1.0"));
-            request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/vnd.github.v3+json"));
-            if (this.credentials != null && !string.IsNullOrEmpty(this.credentials.Token))
+            private readonly HttpClient client;
+
+            public GivenHttpClient(HttpClient client)
+                : base(() => new HttpClientHandler())
             {
-                request.Headers.Authorization = new AuthenticationHeaderValue("token", this.credentials.Token);
-            }
-            else if (this.credentials != null && !string.IsNullOrEmpty(this.credentials.Username))
-            {
-                var pair = Encoding.UTF8.GetBytes(this.credentials.Username + ":" + this.credentials.Password);
-                request.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(pair));
+                this.client = client;
             }
 
-            if (body != null)
+            async Task<IResponse> IHttpClient.Send(IRequest request, CancellationToken cancellationToken, Func<object, object> preprocessResponseBody)
             {
-                request.Content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+                using (var message = this.BuildRequestMessage(request))
+                using (var response = await this.client.SendAsync(message, cancellationToken).ConfigureAwait(false))
+                {
+                    return await this.BuildResponse(response, preprocessResponseBody).ConfigureAwait(false);
+                }
             }
-
-            var response = await this.client.SendAsync(request).ConfigureAwait(false);
-            if (!response.IsSuccessStatusCode)
-            {
-                throw new GitHubRequestException(response, string.Format("GitHub answered {0} {1} to {2} {3}", (int)response.StatusCode, response.ReasonPhrase, method, path));
-            }
-
-            return response;
         }
     }
 }

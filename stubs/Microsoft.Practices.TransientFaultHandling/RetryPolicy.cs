@@ -1,7 +1,9 @@
 // Stand-in for Microsoft.Practices.TransientFaultHandling: ITransientErrorDetectionStrategy, ExponentialBackoff and
-// RetryPolicy<T>.ExecuteAsync, the members the MSBuild tasks' upload service calls.
+// RetryPolicy<T>.ExecuteAsync, the members the MSBuild tasks' upload service calls; the retrying is the Polly
+// package's.
 using System;
 using System.Threading.Tasks;
+using Polly;
 
 namespace Microsoft.Practices.TransientFaultHandling
 {
@@ -18,33 +20,27 @@ namespace Microsoft.Practices.TransientFaultHandling
     /// </summary>
     public class ExponentialBackoff
     {
-        private readonly int retryCount;
         private readonly TimeSpan minBackoff;
         private readonly TimeSpan maxBackoff;
         private readonly TimeSpan deltaBackoff;
 
         public ExponentialBackoff(int retryCount, TimeSpan minBackoff, TimeSpan maxBackoff, TimeSpan deltaBackoff)
         {
-            this.retryCount = retryCount;
+            this.RetryCount = retryCount;
             this.minBackoff = minBackoff;
             this.maxBackoff = maxBackoff;
             this.deltaBackoff = deltaBackoff;
         }
 
-        /// <summary>
-        /// The delay before retry number <paramref name="retry"/> (0 based), or false when no retry is left.
-        /// </summary>
-        public bool ShouldRetry(int retry, out TimeSpan delay)
-        {
-            delay = TimeSpan.Zero;
-            if (retry >= this.retryCount)
-            {
-                return false;
-            }
+        internal int RetryCount { get; private set; }
 
+        /// <summary>
+        /// The delay before retry number <paramref name="retry"/> (0 based).
+        /// </summary>
+        internal TimeSpan Delay(int retry)
+        {
             double ticks = this.minBackoff.Ticks + (Math.Pow(2, retry) - 1) * this.deltaBackoff.Ticks;
-            delay = TimeSpan.FromTicks((long)Math.Min(ticks, this.maxBackoff.Ticks));
-            return true;
+            return TimeSpan.FromTicks((long)Math.Min(ticks, this.maxBackoff.Ticks));
         }
     }
 
@@ -53,34 +49,18 @@ namespace Microsoft.Practices.TransientFaultHandling
     /// </summary>
     public class RetryPolicy<T> where T : ITransientErrorDetectionStrategy, new()
     {
-        private readonly ExponentialBackoff retryStrategy;
-        private readonly T errorDetectionStrategy = new T();
+        private readonly IAsyncPolicy policy;
 
         public RetryPolicy(ExponentialBackoff retryStrategy)
         {
-            this.retryStrategy = retryStrategy;
+            var errorDetectionStrategy = new T();
+            this.policy = Policy.Handle<Exception>(errorDetectionStrategy.IsTransient)
+                .WaitAndRetryAsync(retryStrategy.RetryCount, attempt => retryStrategy.Delay(attempt - 1));
         }
 
-        public async Task ExecuteAsync(Func<Task> taskAction)
+        public Task ExecuteAsync(Func<Task> taskAction)
         {
-            for (int retry = 0; ; retry++)
-            {
-                TimeSpan delay;
-                try
-                {
-                    await taskAction().ConfigureAwait(false);
-                    return;
-                }
-                catch (Exception ex)
-                {
-                    if (!this.errorDetectionStrategy.IsTransient(ex) || !this.retryStrategy.ShouldRetry(retry, out delay))
-                    {
-                        throw;
-                    }
-                }
-
-                await Task.Delay(delay).ConfigureAwait(false);
-            }
+            return this.policy.ExecuteAsync(taskAction);
         }
     }
 }
