@@ -580,19 +580,8 @@ namespace Telerik.Windows.Data
         public void CommitNew()
         {
             var item = this.CurrentAddItem;
-            if (item == null)
-            {
-                return;
-            }
-
             this.CurrentAddItem = null;
-            var editable = item as IEditableObject;
-            if (editable != null)
-            {
-                editable.EndEdit();
-            }
-
-            this.Refresh();
+            this.EndEdit(item);
         }
 
         public void CancelNew()
@@ -633,12 +622,20 @@ namespace Telerik.Windows.Data
         public void CommitEdit()
         {
             var item = this.CurrentEditItem;
+            this.CurrentEditItem = null;
+            this.EndEdit(item);
+        }
+
+        /// <summary>
+        /// Ends the edit of an added or edited item, if any, and shows it where the view's filter and sorting put it.
+        /// </summary>
+        private void EndEdit(object item)
+        {
             if (item == null)
             {
                 return;
             }
 
-            this.CurrentEditItem = null;
             var editable = item as IEditableObject;
             if (editable != null)
             {

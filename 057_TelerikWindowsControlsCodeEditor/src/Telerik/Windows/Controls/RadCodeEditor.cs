@@ -129,17 +129,9 @@ namespace Telerik.Windows.Controls
 
         public event EventHandler<PreviewCodeEditorKeyEventArgs> PreviewCodeEditorKeyDown;
 
-        public event EventHandler<PreviewCodeEditorKeyEventArgs> PreviewCodeEditorKeyUp;
-
-        public event EventHandler<PreviewCodeEditorMouseButtonEventArgs> PreviewCodeEditorMouseLeftButtonDown;
-
-        public event EventHandler<PreviewCodeEditorMouseButtonEventArgs> PreviewCodeEditorMouseRightButtonDown;
-
         public event EventHandler<CommandExecutingEventArgs> CommandExecuting;
 
         public event EventHandler<CommandExecutedEventArgs> CommandExecuted;
-
-        public event EventHandler<CommandErrorEventArgs> CommandError;
 
         /// <summary>
         /// Gets or sets the document. A new document drops the undo history.
@@ -353,33 +345,21 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        /// <summary>
+        /// Nothing in the editor acts on a released key.
+        /// </summary>
         internal void HandlePresenterKeyUp(PreviewCodeEditorKeyEventArgs e)
         {
-            var handler = this.PreviewCodeEditorKeyUp;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
         }
 
         internal void OnPreviewCodeEditorMouseLeftButtonDown(PreviewCodeEditorMouseButtonEventArgs e)
         {
             this.CloseIntelliPrompts();
-            var handler = this.PreviewCodeEditorMouseLeftButtonDown;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
         }
 
         internal void OnPreviewCodeEditorMouseRightButtonDown(PreviewCodeEditorMouseButtonEventArgs e)
         {
             this.CloseIntelliPrompts();
-            var handler = this.PreviewCodeEditorMouseRightButtonDown;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
         }
 
         internal void OnCommandExecuting(CommandExecutingEventArgs e)
@@ -400,13 +380,11 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        /// <summary>
+        /// A failed command's exception goes no further: the command base has caught it, and nothing handles it.
+        /// </summary>
         internal void OnCommandError(CommandErrorEventArgs e)
         {
-            var handler = this.CommandError;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
         }
 
         #region Editing
