@@ -46,6 +46,7 @@ namespace Telerik.BlackDragon.Common.Data.NpmService {
 
         public PackageJsonContents() {
             this.nativeScriptData = new Dictionary<string, JToken>();
+            this.additionalData = new Dictionary<string, JToken>();
             // Created lazily, so it reads the nativescript section as it stands after
             // deserialization fills it.
             this.nativeScriptVariables = new Lazy<IDependencyProjectVariables>(() => new PackageJsonProjectVariables(this.nativeScriptData));
