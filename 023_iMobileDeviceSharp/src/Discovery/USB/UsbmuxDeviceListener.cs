@@ -61,8 +61,8 @@ namespace iMobileDeviceSharp.Discovery.USB
             await this.listenCommunicator.SendAsync(dictionary).ConfigureAwait(continueOnCapturedContext: false);
 
             CE.iPhone.PList.PListDict response;
-            // Messages other than a Result are skipped until the Listen request is answered; any
-            // Status other than Success ends with an exception.
+            // Messages other than a Result are skipped until the Listen request is answered; a
+            // Result whose Number is not 0 ends with an exception.
             while (true)
             {
                 var message = await this.listenCommunicator.ReceiveAsync().ConfigureAwait(continueOnCapturedContext: false);
@@ -74,9 +74,7 @@ namespace iMobileDeviceSharp.Discovery.USB
 
                 if (messageType == "Result")
                 {
-                    var status = PListDictExtensions.GetValue<string>(response, "Status");
-
-                    if (status == "Success")
+                    if (PListDictExtensions.ContainsKey(response, "Number", 0L))
                     {
                         break;
                     }

@@ -44,7 +44,10 @@ namespace iMobileDeviceSharp.Discovery.USB.Helpers
             }
             else
             {
-                return SocketExtensions.ConnectAsync(this.Socket, new Mono.Unix.UnixEndPoint("/var/run/usbmuxd"));
+                // As libusbmuxd, USBMUXD_SOCKET_ADDRESS of the form UNIX:<path> names another socket.
+                var address = Environment.GetEnvironmentVariable("USBMUXD_SOCKET_ADDRESS");
+                var path = address != null && address.StartsWith("UNIX:") ? address.Substring(5) : "/var/run/usbmuxd";
+                return SocketExtensions.ConnectAsync(this.Socket, new Mono.Unix.UnixEndPoint(path));
             }
         }
 
