@@ -9,7 +9,7 @@ namespace Telerik.BlackDragon.Client.Collections
     /// <see cref="ObservableCollection{T}"/> wrapper that dispatches modifications to its items through
     /// <see cref="SynchronizedObservableCollectionContext.DispatcherSynchronizationContext"/> when it is set.
     /// </summary>
-    public class SynchronizedObservableCollection<T> : ObservableCollection<T>
+    public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ICollection<T>
     {
         public SynchronizedObservableCollection()
             : this(Enumerable.Empty<T>())
@@ -23,6 +23,17 @@ namespace Telerik.BlackDragon.Client.Collections
         public SynchronizedObservableCollection(IEnumerable<T> items)
             : base(new SynchronizedCollection<T>(items))
         {
+        }
+
+        /// <summary>
+        /// The item's index is taken where it is removed, on the dispatcher, so removals from several threads do not
+        /// shift each other's index. Callers through ICollection{T} reach it too (the class names that interface).
+        /// </summary>
+        public new bool Remove(T item)
+        {
+            var removed = false;
+            this.Dispatch(() => removed = base.Remove(item));
+            return removed;
         }
 
         protected override void InsertItem(int index, T item)
