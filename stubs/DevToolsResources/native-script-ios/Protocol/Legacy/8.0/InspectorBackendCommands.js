@@ -1,0 +1,4 @@
+// Stand-in for the WebKit Web Inspector front end (see main.html): the backend commands of the 8.0 protocol
+// (the NativeScript runtime on an iOS device, iOS 8.0 up to the next version that has its own file),
+// which the page loads when its host names this file. The stand-in registers the domains it enables.
+InspectorBackend.registerProtocol('8.0', ['Inspector', 'Runtime', 'Console', 'Debugger']);
