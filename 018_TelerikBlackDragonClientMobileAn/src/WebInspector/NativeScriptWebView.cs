@@ -191,11 +191,24 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
             this.nodeProcess.Exited += this.OnNodeExited;
             this.nodeProcess.Start();
 
-            // Create WebSocket connection to node-js process
-            var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            // Connect runs right after Start with no wait or retry, so it can fail if
-            // node-inspector is not listening yet.
-            socket.Connect(IPAddress.Loopback, this.localWebInspectorPort);
+            // Create WebSocket connection to node-js process: node-inspector listens a moment after it
+            // starts, so the connection is tried again (on a new socket) until it listens or has ended.
+            Socket socket = null;
+            for (var attempt = 1; socket == null; attempt++)
+            {
+                var candidate = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                try
+                {
+                    candidate.Connect(IPAddress.Loopback, this.localWebInspectorPort);
+                    socket = candidate;
+                }
+                catch (SocketException) when (attempt < 100 && !this.nodeProcess.HasExited)
+                {
+                    candidate.Close();
+                    System.Threading.Thread.Sleep(100);
+                }
+            }
+
             // The debug port goes in the query string so node-inspector knows which forwarded V8
             // port to attach to.
             WebViewBase.UpgradeWebSocket(socket, "/ws?port=" + this.localV8Port);
