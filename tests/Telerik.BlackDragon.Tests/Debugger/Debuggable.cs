@@ -9,7 +9,8 @@ using Xunit;
 namespace Telerik.BlackDragon.Tests.Debugger
 {
     /// <summary>
-    /// An app view on a device that hands out the given connection for an integrated debug session.
+    /// An app view on a device that hands out the given connection for a debug session of the given type
+    /// (integrated unless set), with the front end's locations that a platform gives it.
     /// </summary>
     internal class Debuggable : IRemoteDebuggable
     {
@@ -36,17 +37,19 @@ namespace Telerik.BlackDragon.Tests.Debugger
 
         public ProjectFramework Framework { get; }
 
-        public string LocationPrefix => null;
+        public string LocationPrefix { get; set; }
 
-        public string FrontendStartupAddress => null;
+        public string FrontendStartupAddress { get; set; }
 
-        public string ResourcesRelativePath => null;
+        public string ResourcesRelativePath { get; set; }
 
-        public string AdditionalFilesRelativePath => null;
+        public string AdditionalFilesRelativePath { get; set; }
+
+        public DebuggerType DebuggerType { get; set; } = DebuggerType.Integrated;
 
         public Task<IConnection> BeginDebuggingAsync(DebuggerType debuggerType)
         {
-            Assert.Equal(DebuggerType.Integrated, debuggerType);
+            Assert.Equal(this.DebuggerType, debuggerType);
             return Task.FromResult(this.connection);
         }
 
