@@ -21,7 +21,8 @@ namespace Telerik.BlackDragon.Client.Services
         internal SynchronizationContext SynchronizationContext { get; set; }
 
         /// <summary>
-        /// Several images map to the same icon: Cancel shares Error and Hand shares Warning.
+        /// Several images map to the same icon: Cancel shares Error, Hand shares Warning, and the
+        /// product's own notices (BlackDragon, Extensions) share Information.
         /// </summary>
         private static readonly IDictionary<NotificationImage, MessageBoxIcon> dialogImages = new Dictionary<NotificationImage, MessageBoxIcon>
         {
@@ -35,6 +36,8 @@ namespace Telerik.BlackDragon.Client.Services
             { NotificationImage.Question, MessageBoxIcon.Question },
             { NotificationImage.Cancel, MessageBoxIcon.Error },
             { NotificationImage.Hand, MessageBoxIcon.Warning  },
+            { NotificationImage.BlackDragon, MessageBoxIcon.Information },
+            { NotificationImage.Extensions, MessageBoxIcon.Information },
         };
 
         /// <summary>
