@@ -1,8 +1,7 @@
 namespace Telerik.BlackDragon.Client.CommandModel
 {
     /// <summary>
-    /// Visible always shows the item, Hidden never does, and HideDisabled hides it while it is
-    /// disabled.
+    /// Visible always shows the item; Hidden and HideDisabled show it only while it can execute.
     /// </summary>
     public enum InteractionItemVisibilityBehavior
     {

@@ -115,15 +115,13 @@ namespace Telerik.BlackDragon.Client.Services
 
 		private void UpdateStatus()
 		{
-			// Hidden hides the command regardless of CanExecute.
+			// Hidden and HideDisabled both show the command only while it can execute.
 			switch (this.commandMetadata.VisibilityBehavior)
 			{
 				case InteractionItemVisibilityBehavior.Visible:
 					base.Enabled = this.CanExecute();
 					break;
 				case InteractionItemVisibilityBehavior.Hidden:
-					base.Visible = false;
-					break;
 				case InteractionItemVisibilityBehavior.HideDisabled:
 					base.Visible = this.CanExecute();
 					break;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.ComponentModel;
 using Telerik.BlackDragon.Client.Modules.AuthenticationModule.Handlers;
 using Telerik.BlackDragon.Client.Modules.AuthenticationModule.Models;
 using Telerik.BlackDragon.Client.Modules.AuthenticationModule.ViewModels;
@@ -13,6 +14,7 @@ using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.Services.Implementation;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
+using Telerik.BlackDragon.Tests.Package;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Account
@@ -55,7 +57,10 @@ namespace Telerik.BlackDragon.Tests.Account
                 typeof(AuthenticationService),
                 typeof(AuthenticationCookieHandler),
                 typeof(LoginViewModel),
-                module.GetType("Telerik.BlackDragon.Client.Modules.AuthenticationModule.Controllers.SessionExpirationController", true));
+                module.GetType("Telerik.BlackDragon.Client.Modules.AuthenticationModule.Controllers.SessionExpirationController", true),
+                typeof(MenuCommandService),
+                typeof(IInteractionContext).Assembly.GetType("Telerik.BlackDragon.Client.ComponentModel.InteractionContext", true),
+                typeof(MenuCommandService).Assembly.GetType("Telerik.BlackDragon.Client.Authentication.Commands.LoginMenuCommand", true));
             var information = new ClientInformation();
             this.server.Container.ComposeExportedValue<IMessageDisplayService>(this.messages);
             this.server.Container.ComposeExportedValue<IClientInformation>(information);
@@ -131,6 +136,26 @@ namespace Telerik.BlackDragon.Tests.Account
             Assert.Null(this.Authentication.User);
             Assert.Equal(0, this.Cookies.GetCookies(new Uri(this.server.Address)).Count);
             Assert.Contains("LOGOUT /api/authentication", this.server.Received);
+        }
+
+        [Fact]
+        public async Task TheLogInMenuEntryShowsOnlyWhileNoUserIsSignedIn()
+        {
+            var menu = new MenuCommandRoutingTests.MenuService();
+            this.server.Container.ComposeExportedValue<ISelnoRex>(new TestPackage { { typeof(System.ComponentModel.Design.IMenuCommandService), menu } });
+            this.server.Container.ComposeExportedValue<IUpdateService>(new UpdateCheck());
+            this.server.Container.GetExportedValue<IMenuCommandSource>();
+            var logIn = menu.Commands.Single(command => command.CommandID.ID == 263);
+            var loggedOut = new TaskCompletionSource<bool>();
+            this.Authentication.LoggedOut += (sender, e) => loggedOut.TrySetResult(true);
+
+            Assert.True(logIn.Visible);
+            await this.SignInThroughTheLoginPage();
+            Assert.False(logIn.Visible);
+
+            this.Authentication.Logout();
+            await LocalServer.Within(loggedOut.Task);
+            Assert.True(logIn.Visible);
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace Telerik.BlackDragon.Tests.Package
             public bool IsSupported(IDictionary<string, object> metadata) => !(bool)metadata["RequiresAuthentication"];
         }
 
-        private class MenuService : IMenuCommandService
+        internal class MenuService : IMenuCommandService
         {
             public List<MenuCommand> Commands { get; } = new List<MenuCommand>();
 
