@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.ServerClient;
 using Telerik.BlackDragon.Client.Services;
@@ -37,9 +38,51 @@ namespace Telerik.BlackDragon.Tests.Client
 
         internal class ClientFactory : HttpClientFactoryBase
         {
+            public bool TwoConnections { get; set; }
+
             protected override HttpClientHandler CreateHttpClientHandler()
             {
-                return new HttpClientHandler();
+                return this.TwoConnections ? new TwoConnectionsHandler() : new HttpClientHandler();
+            }
+        }
+
+        /// <summary>
+        /// The framework's two connections per server as they are held on Windows: a response keeps its connection
+        /// until its body is disposed, and a third request waits for a connection.
+        /// </summary>
+        private class TwoConnectionsHandler : HttpClientHandler
+        {
+            private readonly SemaphoreSlim connections = new SemaphoreSlim(2);
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                await this.connections.WaitAsync(cancellationToken);
+                var response = await base.SendAsync(request, cancellationToken);
+                var content = new StreamContent(new ConnectionStream(await response.Content.ReadAsByteArrayAsync(), this.connections));
+                foreach (var header in response.Content.Headers)
+                {
+                    content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+
+                response.Content = content;
+                return response;
+            }
+        }
+
+        private class ConnectionStream : MemoryStream
+        {
+            private SemaphoreSlim connections;
+
+            public ConnectionStream(byte[] body, SemaphoreSlim connections)
+                : base(body)
+            {
+                this.connections = connections;
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Interlocked.Exchange(ref this.connections, null)?.Release();
+                base.Dispose(disposing);
             }
         }
 
@@ -117,7 +160,7 @@ namespace Telerik.BlackDragon.Tests.Client
             // The service context is composed as the program composes it: from the part's own
             // exports, with the host's factory, configuration and application services handed in.
             var container = new CompositionContainer(new AssemblyCatalog(typeof(IHttpServiceContext).Assembly));
-            container.ComposeExportedValue<IHttpClientFactory>(new ClientFactory());
+            container.ComposeExportedValue<IHttpClientFactory>(new ClientFactory { TwoConnections = true });
             container.ComposeExportedValue<IConfigurationService>(new FileConfigurationService(this.configurationPath));
             container.ComposeExportedValue<IApplicationService>(new ApplicationService());
             container.ComposeExportedValue<ICompositionService>(container);
@@ -225,6 +268,18 @@ namespace Telerik.BlackDragon.Tests.Client
 
             await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
             Assert.NotNull(error);
+        }
+
+        [Fact]
+        public async Task ErrorAnswersGiveBackTheirConnections()
+        {
+            var executor = this.context.GetExecutor<IItemServiceContract>();
+
+            await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
+            await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
+            var item = executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(5, null));
+
+            await Account.LocalServer.Within(item);
         }
 
         [Fact]

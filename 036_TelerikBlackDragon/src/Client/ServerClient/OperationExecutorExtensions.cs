@@ -75,10 +75,13 @@ namespace Telerik.BlackDragon.Client.ServerClient
         {
             var response = await executor.RequestAsync(serviceSetup).OnDefaultScheduler();
             // Any non-success status becomes an exception, so callers of this method only ever
-            // receive successful responses.
+            // receive successful responses; the failed response is disposed, freeing its connection.
             if (!response.IsSuccessStatusCode)
             {
-                throw await response.AsExceptionAsync().OnDefaultScheduler();
+                using (response)
+                {
+                    throw await response.AsExceptionAsync().OnDefaultScheduler();
+                }
             }
 
             return response;
