@@ -10,6 +10,8 @@ using Telerik.BlackDragon.Client.Modules.NativeScript;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
 using Telerik.BlackDragon.Client.ServerClient;
 using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Client.StartPage.ViewModels.Sidebar;
+using Telerik.BlackDragon.Client.Tutorials.Services;
 using Telerik.BlackDragon.Common.CordovaPlugins;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Helpers;
@@ -87,6 +89,21 @@ namespace Telerik.BlackDragon.Tests.Package
                 Assert.Equal(new[] { "cordova-plugin-camera" }, migrated);
                 Assert.Equal(new[] { "iOS", "Android", "WP8", "BlackBerry" }, cordova.GetSupportedPlatforms(to).Select(platform => platform.ToString()));
                 Assert.Equal(new Version(2, 0, 0), nativeScript.GetVersionModulesVersion(new Version(2, 0, 0)));
+            }
+        }
+
+        [Fact]
+        public void TheShippedTutorialsAreListedOnTheStartPage()
+        {
+            var catalog = new TypeCatalog(typeof(TutorialsService), typeof(SidebarTutorialsViewModel), typeof(FileSystemHelper));
+            using (var container = new CompositionContainer(catalog))
+            {
+                container.ComposeExportedValue<ISelnoRex>(new TestPackage { ExtensionRootFolder = PackageFolder });
+                container.ComposeExportedValue<IMenuCommandSource>(null);
+
+                var sidebar = container.GetExportedValue<SidebarTutorialsViewModel>();
+
+                Assert.Equal(new[] { "Your first Cordova app" }, sidebar.Links.Select(link => link.Name));
             }
         }
     }
