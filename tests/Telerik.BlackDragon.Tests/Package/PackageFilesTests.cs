@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Composition;
+using Telerik.BlackDragon.Client.Documentation;
 using Telerik.BlackDragon.Client.Modules.Cordova;
 using Telerik.BlackDragon.Client.Modules.NativeScript;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
@@ -62,8 +63,11 @@ namespace Telerik.BlackDragon.Tests.Package
                 container.ComposeExportedValue<ICompositionService>(container);
 
                 var address = container.GetExportedValue<IConfigurationService>().GeneralSection.ServerAddress;
+                // The documentation link that Documentation (309) opens.
+                var documentation = new DocumentationLinks(container.GetExportedValue<IConfigurationService>()).GetLink(DocumentationLinks.AppBuilder);
 
                 Assert.True(new Uri(address).IsLoopback);
+                Assert.True(new Uri(documentation).IsLoopback);
                 Assert.NotNull(container.GetExportedValue<IHttpServiceContext>());
             }
         }
