@@ -131,7 +131,47 @@ namespace Telerik.BlackDragon.Tests.Account
         {
             protected override HttpClientHandler CreateHttpClientHandler()
             {
-                return new HttpClientHandler();
+                return new TwoConnectionsHandler();
+            }
+        }
+
+        /// <summary>
+        /// The framework's two connections per server as they are held on Windows: a response keeps its connection
+        /// until its body is disposed, and a third request waits for a connection.
+        /// </summary>
+        private class TwoConnectionsHandler : HttpClientHandler
+        {
+            private readonly SemaphoreSlim connections = new SemaphoreSlim(2);
+
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                await this.connections.WaitAsync(cancellationToken);
+                var response = await base.SendAsync(request, cancellationToken);
+                var content = new StreamContent(new ConnectionStream(await response.Content.ReadAsByteArrayAsync(), this.connections));
+                foreach (var header in response.Content.Headers)
+                {
+                    content.Headers.TryAddWithoutValidation(header.Key, header.Value);
+                }
+
+                response.Content = content;
+                return response;
+            }
+        }
+
+        private class ConnectionStream : MemoryStream
+        {
+            private SemaphoreSlim connections;
+
+            public ConnectionStream(byte[] body, SemaphoreSlim connections)
+                : base(body)
+            {
+                this.connections = connections;
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                Interlocked.Exchange(ref this.connections, null)?.Release();
+                base.Dispose(disposing);
             }
         }
 

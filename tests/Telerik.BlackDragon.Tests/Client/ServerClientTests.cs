@@ -128,6 +128,18 @@ namespace Telerik.BlackDragon.Tests.Client
         }
 
         [Fact]
+        public async Task ErrorAnswersGiveBackTheirConnections()
+        {
+            var executor = this.context.GetExecutor<IItemServiceContract>();
+
+            await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
+            await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
+            var item = executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(5, null));
+
+            await Account.LocalServer.Within(item);
+        }
+
+        [Fact]
         public async Task BatchedOperationsTravelInOneRequestAndAnswerEachCaller()
         {
             var batch = this.context.CreateBatchContext();
