@@ -1,7 +1,8 @@
 namespace Telerik.BlackDragon.Client.CommandModel
 {
     /// <summary>
-    /// Visible always shows the item; Hidden and HideDisabled show it only while it can execute.
+    /// Visible always shows the item, and HideDisabled hides it while it is disabled. Hidden does so in the package's
+    /// menus (the commands tagged Hidden show only while they can execute) and keeps the item out of 013's command models.
     /// </summary>
     public enum InteractionItemVisibilityBehavior
     {
