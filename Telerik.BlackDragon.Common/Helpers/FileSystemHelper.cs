@@ -88,10 +88,14 @@ namespace Telerik.BlackDragon.Common.Helpers
             return new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
         }
 
+        /// <summary>
+        /// Opens the file, made when missing, without truncating it: writing at a position or setting the length
+        /// keeps the rest.
+        /// </summary>
         public Stream OpenFileForWriting(string path)
         {
             this.EnsureDirectoryExists(Path.GetDirectoryName(path));
-            return new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read);
+            return new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read);
         }
 
         /// <summary>
@@ -165,6 +169,7 @@ namespace Telerik.BlackDragon.Common.Helpers
             using (var destination = this.OpenFileForWriting(path))
             {
                 stream.CopyTo(destination);
+                destination.SetLength(destination.Position);
             }
         }
 
