@@ -7,8 +7,10 @@ using Newtonsoft.Json;
 namespace Telerik.BlackDragon.Client.Simulator
 {
     /// <summary>
-    /// Sends each log entry to the app as JSON under the "IceLogs" message name.
+    /// Sends each log entry to the app as JSON under the "IceLogs" message name. The simulator's controller: tagged for
+    /// no Visual Studio version, so the package's version filter leaves it out of the package.
     /// </summary>
+    [PartMetadata("VisualStudioTargetVersion", 0)]
     public class LogToCommunicationController : LogToControllerBase
     {
         [Import]
