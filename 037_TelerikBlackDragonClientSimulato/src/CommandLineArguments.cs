@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using CommandLine;
 using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Common.CordovaPlugins;
 using Telerik.BlackDragon.Common.Data.MobileService;
+using Telerik.BlackDragon.Common.Helpers;
 
 namespace Telerik.BlackDragon.Client.Simulator
 {
@@ -83,7 +85,17 @@ namespace Telerik.BlackDragon.Client.Simulator
         }
 
         /// <summary>
-        /// A relative path is taken from the program's folder.
+        /// The framework version a project runs on when the command line names none (or a malformed one): the oldest
+        /// Cordova version the client supports.
+        /// </summary>
+        public Version ActualFrameworkVersion
+        {
+            get { return this.ParsedFrameworkVersion ?? CordovaVersionsMetadataExtensions.MinimumSupportedVersion; }
+        }
+
+        /// <summary>
+        /// A relative path is taken from the program's folder. When the command line names none, the core plugins
+        /// folder is the simulator's own plugin cache (the cache must be initialized first).
         /// </summary>
         public string ActualCorePluginsPath
         {
@@ -91,7 +103,7 @@ namespace Telerik.BlackDragon.Client.Simulator
             {
                 if (string.IsNullOrEmpty(this.CorePluginsPath))
                 {
-                    return this.CorePluginsPath;
+                    return PackageCacheHelper.GetCachePath("Plugins");
                 }
 
                 return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, this.CorePluginsPath));
@@ -128,11 +140,17 @@ namespace Telerik.BlackDragon.Client.Simulator
         }
 
         /// <summary>
-        /// Platform names are matched ignoring case; unknown names are skipped.
+        /// Platform names are matched ignoring case; unknown names are skipped. A command line that names no
+        /// platforms (a start without a project) supports every platform, so every device is offered.
         /// </summary>
         public IEnumerable<DevicePlatform> ParsedSupportedPlatforms
         {
-            get { return ParseEnums<DevicePlatform>(this.SupportedPlatforms); }
+            get
+            {
+                return string.IsNullOrEmpty(this.SupportedPlatforms)
+                    ? EnumHelper.GetValues<DevicePlatform>()
+                    : ParseEnums<DevicePlatform>(this.SupportedPlatforms);
+            }
         }
 
         public IEnumerable<string> ParsedAssemblyPaths

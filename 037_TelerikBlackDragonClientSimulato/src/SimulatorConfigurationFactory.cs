@@ -17,7 +17,7 @@ namespace Telerik.BlackDragon.Client.Simulator
                 Orientations = commandLineArguments.ParsedOrientations,
                 StatusBarStyle = commandLineArguments.StatusBar,
                 Framework = commandLineArguments.ActualFramework,
-                FrameworkVersion = commandLineArguments.ParsedFrameworkVersion,
+                FrameworkVersion = commandLineArguments.ActualFrameworkVersion,
                 ApplicationIdentifier = commandLineArguments.ApplicationIdentifier,
                 ApplicationVersion = commandLineArguments.ApplicationVersion,
                 IsFeatureTrackingEnabled = commandLineArguments.IsFeatureTrackingEnabled,

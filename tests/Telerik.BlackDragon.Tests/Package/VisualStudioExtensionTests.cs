@@ -70,7 +70,7 @@ namespace Telerik.BlackDragon.Tests.Package
             Assert.Equal(built.OrderBy(file => file), named.OrderBy(file => file));
         }
 
-        private static Type[] TypesOf(Assembly assembly)
+        internal static Type[] TypesOf(Assembly assembly)
         {
             try
             {
@@ -82,7 +82,7 @@ namespace Telerik.BlackDragon.Tests.Package
             }
         }
 
-        private static string RepositoryRoot()
+        internal static string RepositoryRoot()
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(folder.FullName, "BlackDragon.sln")))

@@ -11,6 +11,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
     /// <summary>
     /// The simulator program's start: its command line becomes the simulator configuration.
     /// </summary>
+    [Collection("Process-wide state")]
     public class CommandLineTests : IDisposable
     {
         private readonly string projectFolder = Path.Combine(Path.GetTempPath(), "sim-cmd-" + Guid.NewGuid().ToString("N"));
@@ -18,6 +19,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         public CommandLineTests()
         {
             Directory.CreateDirectory(this.projectFolder);
+            Telerik.BlackDragon.Client.PackageCacheHelper.Initialize(this.projectFolder, "-sim", true);
         }
 
         public void Dispose()
@@ -71,7 +73,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
             Assert.Null(neither.BaseUrl);
             Assert.False(neither.HasValidStartupInfo());
             Assert.Equal(MobileInterfaceOrientations.None, neither.Orientations);
-            Assert.Null(neither.FrameworkVersion);
+            Assert.Equal(Telerik.BlackDragon.Common.CordovaPlugins.CordovaVersionsMetadataExtensions.MinimumSupportedVersion, neither.FrameworkVersion);
         }
 
         [Fact]
