@@ -16,11 +16,13 @@ namespace Telerik.BlackDragon.Common.Projects
         public ISchemaResolver<ISchema> SchemaResolver { get; private set; }
 
         /// <summary>
-        /// Reads the project files of the folder without schemas.
+        /// Reads the project files of the folder without schemas; a folder without them (the simulator's working folder
+        /// of plain pages) reads as a project with no properties and no configurations.
         /// </summary>
         public static IJsonProjectFile Load(string projectDirectory)
         {
-            return new JsonProjectFileFactory(null).Load(projectDirectory, null);
+            var factory = new JsonProjectFileFactory(null);
+            return factory.Exists(projectDirectory) ? factory.Load(projectDirectory, null) : factory.Create(projectDirectory);
         }
 
         public bool Exists(string projectDirectory)

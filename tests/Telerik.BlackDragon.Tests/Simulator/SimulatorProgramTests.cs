@@ -53,7 +53,6 @@ namespace Telerik.BlackDragon.Tests.Simulator
         public SimulatorProgramTests()
         {
             Directory.CreateDirectory(Path.Combine(this.root, "app"));
-            File.WriteAllText(Path.Combine(this.root, "app", ".abproject"), "{}");
             File.WriteAllText(Path.Combine(this.root, "app", "start.html"), "<html></html>");
         }
 
