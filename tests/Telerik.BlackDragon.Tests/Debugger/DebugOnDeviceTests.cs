@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Net;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
@@ -43,6 +44,16 @@ namespace Telerik.BlackDragon.Tests.Debugger
             // The bootstrapper keeps the folders of the first package cache it saw, as a process has one cache:
             // the cache is set back to that one.
             PackageCacheHelper.Initialize(this.cacheRoot, "vse", true);
+            UseTheBootstrappersCache();
+        }
+
+        /// <summary>
+        /// Apart from the constructor: Mono runs the bootstrapper's static initializer when it compiles a method that
+        /// reads its fields, which must come after the cache is initialized.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void UseTheBootstrappersCache()
+        {
             var cacheFolder = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(DebugOnDevicesBootstrapper.DebuggingResourcesFolderPath)));
             PackageCacheHelper.Initialize(Path.GetDirectoryName(cacheFolder), Path.GetFileName(cacheFolder), false);
         }
@@ -99,7 +110,7 @@ namespace Telerik.BlackDragon.Tests.Debugger
             // The front end opens its socket; the bridge's connection opens it.
             this.page.Raise("Initialized", EventArgs.Empty);
             this.page.Run("var received = []; var socket = new WebSocket('ws://localhost:9222'); socket.onmessage = function (e) { received.push(e.data); };");
-            Assert.True(SpinWait.SpinUntil(() => 1d.Equals(this.page.Run("socket.readyState")), 10000));
+            Assert.True(SpinWait.SpinUntil(() => 1d.Equals(this.page.Run("socket.readyState")) && connection.Relayed, 10000));
 
             connection.Push("{\"method\":\"Runtime.executionContextCreated\",\"params\":{\"context\":{\"id\":1}}}");
             Assert.Equal("{\"method\":\"Runtime.executionContextCreated\",\"params\":{\"context\":{\"id\":1}}}", this.page.Run("received[0]"));
@@ -326,6 +337,9 @@ namespace Telerik.BlackDragon.Tests.Debugger
                 Assert.True(this.Sent.TryTake(out var message, 10000), "Nothing was sent to the device.");
                 return message;
             }
+
+            /// <summary>The bridge relays the device's messages (it subscribes just after the page sees the socket open).</summary>
+            public bool Relayed => this.MessageReceived != null;
 
             public void Push(string message) => this.MessageReceived?.Invoke(this, new EventArgs<string>(message));
 
