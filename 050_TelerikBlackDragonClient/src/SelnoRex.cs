@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
 using EnvDTE;
 using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
@@ -24,13 +26,14 @@ namespace Telerik.BlackDragon.Client
     /// folder (the package itself is composed too, so its imports start the controllers and the
     /// command routing), registers the project factories and raises Initialized. VsInitialized follows once the
     /// shell has left its zombie state, that is when the DTE can be used. The container holds this one sited
-    /// instance only: the class is not a catalog part, its exports come from composing it.
+    /// instance only: the class is not a catalog part, its exports come from composing it. Visual Studio loads it in the
+    /// background (auto-load), and InitializeAsync runs Initialize on the main thread.
     /// </summary>
-    [PackageRegistration(UseManagedResourcesOnly = true)]
+    [PackageRegistration(UseManagedResourcesOnly = true, AllowsBackgroundLoading = true)]
     [Guid(SelnoRexIdentifiers.SelnoRexGuid)]
     [ProvideMenuResource("Menus.ctmenu", 1)]
-    [ProvideAutoLoad(UIContextGuids80.NoSolution)]
-    [ProvideAutoLoad(UIContextGuids80.SolutionExists)]
+    [ProvideAutoLoad(UIContextGuids80.NoSolution, PackageAutoLoadFlags.BackgroundLoad)]
+    [ProvideAutoLoad(UIContextGuids80.SolutionExists, PackageAutoLoadFlags.BackgroundLoad)]
     [ProvideToolWindow(typeof(StartPageToolWindow))]
     [SetToolWindowDockingOptions(typeof(StartPageToolWindow))]
     [ProvideToolWindow(typeof(PlatformNotificationsToolWindow))]
@@ -93,6 +96,12 @@ namespace Telerik.BlackDragon.Client
             {
                 this.bootstrapper.Container.SatisfyImportsOnce(toolWindow.Content);
             }
+        }
+
+        protected override async Task InitializeAsync(CancellationToken cancellationToken, IProgress<ServiceProgressData> progress)
+        {
+            await this.JoinableTaskFactory.SwitchToMainThreadAsync(cancellationToken);
+            this.Initialize();
         }
 
         protected override void Initialize()

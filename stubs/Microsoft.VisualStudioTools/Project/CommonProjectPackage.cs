@@ -8,7 +8,14 @@ namespace Microsoft.VisualStudioTools.Project
     /// Base of a package that brings its own project types. The derived package creates its
     /// project factories and registers them with the shell.
     /// </summary>
-    public abstract class CommonProjectPackage : Package
+    public abstract class CommonProjectPackage : AsyncPackage
     {
+        /// <summary>
+        /// The derived package's own start, which it runs from InitializeAsync on the main thread; the shell's part of
+        /// the start (the sealed Initialize of AsyncPackage) has run when the package was sited.
+        /// </summary>
+        protected new virtual void Initialize()
+        {
+        }
     }
 }

@@ -3,7 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using Microsoft.VisualStudio.Shell;
+using Microsoft.VisualStudio.Shell.Interop;
 using Telerik.BlackDragon.Client.Commands;
+using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Identifiers;
 using Xunit;
 
@@ -11,7 +14,8 @@ namespace Telerik.BlackDragon.Tests.Package
 {
     /// <summary>
     /// What joins the package to Visual Studio: its command table (050 src/SelnoRex.vsct), where a [MenuCommand]
-    /// shows only if a button has its id in the command set of WelmelinMenuIdentifiers, and its extension manifest.
+    /// shows only if a button has its id in the command set of WelmelinMenuIdentifiers, its extension manifest and its
+    /// registration.
     /// </summary>
     public class VisualStudioExtensionTests
     {
@@ -68,6 +72,24 @@ namespace Telerik.BlackDragon.Tests.Package
                 .Where(asset => (string)asset.Attribute("Type") == "Microsoft.VisualStudio.Assembly")
                 .Select(asset => (string)asset.Attribute("Path"));
             Assert.Equal(built.OrderBy(file => file), named.OrderBy(file => file));
+        }
+
+        /// <summary>
+        /// Visual Studio 2019 and later auto-load a package only in the background: the registration (the pkgdef that
+        /// the package's attributes write) says it allows that, both auto-load contexts ask for it, and the package is
+        /// one that Visual Studio initializes asynchronously.
+        /// </summary>
+        [Fact]
+        public void ThePackageIsRegisteredToAutoLoadInTheBackgroundWithAndWithoutASolution()
+        {
+            var package = typeof(FilteringDirectoryCatalog).Assembly.GetType("Telerik.BlackDragon.Client.SelnoRex", true);
+
+            Assert.True(package.GetCustomAttribute<PackageRegistrationAttribute>().AllowsBackgroundLoading);
+            var autoLoads = package.GetCustomAttributes<ProvideAutoLoadAttribute>().ToDictionary(autoLoad => autoLoad.LoadGuid, autoLoad => autoLoad.Flags);
+            Assert.Equal(
+                new[] { new Guid(UIContextGuids80.NoSolution), new Guid(UIContextGuids80.SolutionExists) }.ToDictionary(context => context, context => PackageAutoLoadFlags.BackgroundLoad),
+                autoLoads);
+            Assert.True(typeof(IAsyncLoadablePackageInitialize).IsAssignableFrom(package));
         }
 
         private static Type[] TypesOf(Assembly assembly)
