@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -60,6 +61,42 @@ namespace Telerik.BlackDragon.Tests.ProjectSystem
 
             // The iOS page's deployment targets come from the framework's iOS schema.
             Assert.NotEmpty(Schemas.GetSchema("IOS." + framework).GetDeploymentTargets());
+        }
+
+        /// <summary>
+        /// The IDE compiles a project's TypeScript by building it with CompileIfTypeScript set (CompileTypeScriptAsync):
+        /// the cloud targets then call CompileTypeScript, which the TypeScript build files installed with the IDE hold and
+        /// the project file imports. MSBuild builds the new project as the IDE does, with those files standing in the
+        /// extensions folder: they record the module kind that the project gives them.
+        /// </summary>
+        [Theory]
+        [InlineData(typeof(CordovaProjectNode), @"Cordova\CordovaBlank.zip", "AMD")]
+        [InlineData(typeof(NativeScriptProjectNode), @"NativeScript\NativeScriptBlank.zip", "CommonJS")]
+        public void ANewProjectFromTheShippedTemplateCompilesItsTypeScriptThroughItsTargets(Type nodeType, string template, string moduleKind)
+        {
+            var project = this.CreateFromTemplate(nodeType, template);
+            var extensions = Path.Combine(this.folder, "MSBuild");
+            var typeScript = Path.Combine(extensions, "Microsoft", "VisualStudio", "v14.0", "TypeScript");
+            Directory.CreateDirectory(typeScript);
+            File.WriteAllText(Path.Combine(typeScript, "Microsoft.TypeScript.targets"), @"<Project xmlns=""http://schemas.microsoft.com/developer/msbuild/2003"">
+  <Target Name=""CompileTypeScript""><WriteLinesToFile File=""$(MSBuildProjectDirectory)\compiled.txt"" Lines=""$(TypeScriptModuleKind)"" /></Target>
+</Project>");
+
+            var start = new ProcessStartInfo("dotnet", $"msbuild \"{project.FileName}\" -nologo -nodeReuse:false -p:CompileIfTypeScript=True -p:ShouldCompileTypeScript=True -p:ProjectConfiguration=Debug -p:VisualStudioVersion=14.0 \"-p:MSBuildExtensionsPath32={extensions}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            // The package's targets folder, as the project factory sets it (with its trailing separator).
+            start.EnvironmentVariables["WelmelinTargets"] = Path.Combine(PackageFolder, "Targets") + Path.DirectorySeparatorChar;
+            using (var msbuild = Process.Start(start))
+            {
+                var output = msbuild.StandardOutput.ReadToEnd();
+                msbuild.WaitForExit();
+                Assert.True(msbuild.ExitCode == 0, output);
+            }
+
+            Assert.Equal(moduleKind, File.ReadAllText(Path.Combine(Path.GetDirectoryName(project.FileName), "compiled.txt")).Trim());
         }
 
         private WelmelinProjectNode CreateFromTemplate(Type nodeType, string template)
