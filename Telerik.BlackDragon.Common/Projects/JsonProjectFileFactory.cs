@@ -17,12 +17,13 @@ namespace Telerik.BlackDragon.Common.Projects
 
         /// <summary>
         /// Reads the project files of the folder without schemas; a folder without them (the simulator's working folder
-        /// of plain pages) reads as a project with no properties and no configurations.
+        /// of plain pages) or no folder (an app served from an address) reads as a project with no properties and no
+        /// configurations.
         /// </summary>
         public static IJsonProjectFile Load(string projectDirectory)
         {
             var factory = new JsonProjectFileFactory(null);
-            return factory.Exists(projectDirectory) ? factory.Load(projectDirectory, null) : factory.Create(projectDirectory);
+            return projectDirectory != null && factory.Exists(projectDirectory) ? factory.Load(projectDirectory, null) : factory.Create(projectDirectory);
         }
 
         public bool Exists(string projectDirectory)

@@ -35,11 +35,11 @@ using SimulatorSettings = Telerik.BlackDragon.Client.Simulator.Properties.Settin
 namespace Telerik.BlackDragon.Tests.Simulator
 {
     /// <summary>
-    /// The simulator program started with no arguments, as App starts it: its configuration from the empty command line,
-    /// composed on SimulatorShellBootstrapper over the assemblies the program catalogs (their types that load without
-    /// WPF, with the values WindowsSimulatorShellBootstrapper adds and stand-ins for the WPF services: file dialog,
-    /// browser, dialogs, credentials, screenshots); then the shell's steps: the start-page prompt, the simulator
-    /// window's view model, the device list that loads the app.
+    /// The simulator program started as App starts it, with no arguments or on an address: its configuration from the
+    /// command line, composed on SimulatorShellBootstrapper over the assemblies the program catalogs (their types that
+    /// load without WPF, with the values WindowsSimulatorShellBootstrapper adds and stand-ins for the WPF services: file
+    /// dialog, browser, dialogs, credentials, screenshots); then the shell's steps: the start-page prompt (without a
+    /// project), the simulator window's view model, the device list that loads the app.
     /// </summary>
     [Collection("Process-wide state")]
     public class SimulatorProgramTests : IDisposable
@@ -62,26 +62,29 @@ namespace Telerik.BlackDragon.Tests.Simulator
             Directory.Delete(this.root, true);
         }
 
-        private SimulatorDialogViewModel StartWithoutAProject()
+        private SimulatorDialogViewModel Start(params string[] commandLine)
         {
-            // App: the cache "<cache folder>-sim", then the configuration of the (empty) command line.
+            // App: the cache "<cache folder>-sim", then the configuration of the command line (empty: no project).
             PackageCacheHelper.Initialize(this.root, "-sim", true);
             var arguments = new CommandLineArguments();
             string errorMessage;
-            Assert.True(CommandLineArgumentsHelper.TryParseArguments(new[] { "Welmelin.Simulator.exe" }, arguments, out errorMessage), errorMessage);
+            Assert.True(CommandLineArgumentsHelper.TryParseArguments(new[] { "Welmelin.Simulator.exe" }.Concat(commandLine).ToArray(), arguments, out errorMessage), errorMessage);
             var configuration = SimulatorConfigurationFactory.CreateConfiguration(arguments);
-            Assert.False(configuration.HasValidStartupInfo());
+            Assert.Equal(commandLine.Length > 0, configuration.HasValidStartupInfo());
 
             var bootstrapper = new Bootstrapper(configuration, this);
             bootstrapper.Run();
             this.container = bootstrapper.Container;
 
-            // The prompt: the tester browses to the start page.
-            var prompt = this.container.GetExportedValue<SelectWorkingFolderViewModel>();
-            var chosen = false;
-            prompt.CloseDoalog += (sender, e) => chosen = e.Value;
-            prompt.BrowseForFolderCommand.Execute();
-            Assert.True(chosen);
+            // The prompt, when no project was given: the tester browses to the start page.
+            if (!configuration.HasValidStartupInfo())
+            {
+                var prompt = this.container.GetExportedValue<SelectWorkingFolderViewModel>();
+                var chosen = false;
+                prompt.CloseDoalog += (sender, e) => chosen = e.Value;
+                prompt.BrowseForFolderCommand.Execute();
+                Assert.True(chosen);
+            }
 
             // The simulator window: its view model, then (ShowSimulator) the content and the device list.
             var dialog = this.container.GetExportedValue<SimulatorDialogViewModel>();
@@ -93,7 +96,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         [Fact]
         public void StartedWithoutAProjectTheSimulatorOpensOnThePageChosenInThePrompt()
         {
-            var dialog = this.StartWithoutAProject();
+            var dialog = this.Start();
 
             Assert.Equal(new[] { "local://simulator/start.html" }, this.browsedTo);
             Assert.Contains(dialog.SimulatorInfos, device => device.DevicePlatform == DevicePlatform.Android);
@@ -103,9 +106,22 @@ namespace Telerik.BlackDragon.Tests.Simulator
         }
 
         [Fact]
+        public void StartedOnAnAddressTheSimulatorOpensOnItsIndexPageWithNoConfigurations()
+        {
+            using (var server = new Account.LocalServer(request => Tuple.Create(200, "<html></html>")))
+            {
+                var dialog = this.Start("--baseUrl", server.Address, "--indexFileName", "index.html");
+
+                Assert.Equal(new[] { server.Address + "/index.html" }, this.browsedTo);
+                Assert.Equal("<html></html>", new System.Net.WebClient().DownloadString(this.browsedTo.Single()));
+                Assert.Empty(dialog.Configurations);
+            }
+        }
+
+        [Fact]
         public void TheAppsStatusBarCallsRaiseTheChangesTheDeviceViewApplies()
         {
-            var dialog = this.StartWithoutAProject();
+            var dialog = this.Start();
             dialog.SelectedSimulatorInfo = dialog.SimulatorInfos.Single(device => device.Identifier == "IPhone6Simulator");
             var statusBar = this.container.GetExportedValue<Telerik.BlackDragon.Client.Simulator.Services.IStatusBarService>();
             var changes = new BlockingCollection<string>();
@@ -122,7 +138,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         [Fact]
         public void AVibrateCallMakesTheSimulatedDeviceVibrate()
         {
-            var dialog = this.StartWithoutAProject();
+            var dialog = this.Start();
             var vibrations = new BlockingCollection<string>();
             dialog.SimulatorViewModel.Vibrating += (sender, e) => vibrations.Add("vibrating");
 
@@ -134,7 +150,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         [Fact]
         public void AFileWriteAtAPositionKeepsTheHeadAndATruncateKeepsTheStart()
         {
-            this.StartWithoutAProject();
+            this.Start();
             var file = Path.Combine(this.root, "note.txt");
             File.WriteAllText(file, "hello world");
             var processor = this.container.GetExportedValue<CordovaExecutionProcessor>();
