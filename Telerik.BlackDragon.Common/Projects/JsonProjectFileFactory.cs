@@ -23,7 +23,9 @@ namespace Telerik.BlackDragon.Common.Projects
         public static IJsonProjectFile Load(string projectDirectory)
         {
             var factory = new JsonProjectFileFactory(null);
-            return projectDirectory != null && factory.Exists(projectDirectory) ? factory.Load(projectDirectory, null) : factory.Create(projectDirectory);
+            return projectDirectory != null && factory.Exists(projectDirectory)
+                ? factory.Load(projectDirectory, null)
+                : factory.Create(projectDirectory);
         }
 
         public bool Exists(string projectDirectory)
