@@ -174,8 +174,9 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice
         private void OnInitialized(object sender, EventArgs e)
         {
             // The legacy-support script runs on every platform, before the platform-specific
-            // scripts.
+            // scripts, with the regeneratorRuntime that transpiled async functions and generators call.
             this.ExecuteFile("devtools-legacy-support.js");
+            this.ExecuteFile("regenerator-runtime.js");
 
             switch (this.RemoteDebuggable.Platform)
             {

@@ -12,6 +12,7 @@ using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.DebugOnDevice;
 using Telerik.BlackDragon.Client.Mobile.DebugOnDevice.ResourcesCache;
+using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Mobile.WebInspector;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
@@ -131,6 +132,22 @@ namespace Telerik.BlackDragon.Tests.Debugger
         }
 
         [Fact]
+        public async Task ATranspiledAsyncFunctionAndGeneratorRunInTheAndroidPageAfterTheLegacySupport()
+        {
+            var app = new Debuggable(new Connection(), DevicePlatform.Android, ProjectFramework.Cordova) { DebuggerType = DebuggerType.WebInspector, FrontendStartupAddress = "chrome-devtools://devtools/inspector.html?ws=localhost:9222" };
+            var container = this.Compose();
+            await container.GetExportedValue<IDebugOnDeviceService>().ShowAsync("emulator-5554", new Version(5, 1), app);
+            this.page.Raise("Initialized", EventArgs.Empty);
+
+            var es5 = container.GetExportedValue<ITranspilerService>().TranspileJs("function* count(n) { for (let i = 1; i <= n; i++) yield i; } async function total(n) { let sum = 0; for (const i of count(n)) sum += await Promise.resolve(i); return sum; } var result; total(4).then(sum => { result = sum; });");
+
+            Assert.Contains("regeneratorRuntime", es5);
+            this.page.Run(es5);
+            Assert.Equal(10d, this.page.Run("result"));
+            Assert.Empty(this.page.Errors);
+        }
+
+        [Fact]
         public async Task AnIosAppsPageIsServedFromTheUnpackedFrontEndAndReachesTheDeviceThroughItsHost()
         {
             var connection = new Connection();
@@ -167,7 +184,7 @@ namespace Telerik.BlackDragon.Tests.Debugger
 
         private CompositionContainer Compose()
         {
-            var container = new CompositionContainer(new TypeCatalog(typeof(DebugOnDeviceService), typeof(DebugOnDevicesBootstrapper), typeof(DebugOnDeviceViewModelFactory), typeof(View)));
+            var container = new CompositionContainer(new TypeCatalog(typeof(DebugOnDeviceService), typeof(DebugOnDevicesBootstrapper), typeof(DebugOnDeviceViewModelFactory), typeof(TranspilerService), typeof(View)));
             container.ComposeExportedValue<ICompositionService>(container);
             container.ComposeExportedValue<IFileSystemHelper>(new FileSystemHelper());
             container.ComposeExportedValue(Answers<IWebBrowserBootstrapper>.With(call => Task.FromResult(0)));
