@@ -93,9 +93,11 @@ namespace PackageHost
                 },
                 { "GetPane", a => { a[1] = panes.TryGetValue((Guid)a[0], out var pane) ? pane : null; return pane != null ? VSConstants.S_OK : VSConstants.E_FAIL; } },
             });
-            // The tool windows' frames: each keeps its properties and says when it is shown.
-            var uiShell = proxies.CreateInterfaceProxyWithoutTarget<IVsUIShell>(new Answers
+            // The tool windows' frames: each keeps its properties and says when it is shown. The themed colours are
+            // plain: black on white.
+            var uiShell = proxies.CreateInterfaceProxyWithoutTarget(typeof(IVsUIShell), new[] { typeof(IVsUIShell5) }, new Answers
             {
+                { "GetThemedColor", a => (uint)a[2] == (uint)__THEMEDCOLORTYPE.TCT_Foreground ? 0xFF000000u : 0xFFFFFFFFu },
                 {
                     "CreateToolWindow", a =>
                     {
@@ -151,6 +153,9 @@ namespace PackageHost
             ErrorHandler.ThrowOnFailure(((IVsPackage)package).SetSite(site));
             // A package that allows background loading is initialized through its asynchronous start.
             ((IAsyncLoadablePackageInitialize)package).Initialize(null, null, null).GetResult();
+            // VsInitialized is raised: the shell runs the work the package posted to its thread meanwhile (the start
+            // page's frame, the hook on the main window), as its message loop would, before it closes the package.
+            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
             ((IVsPackage)package).Close();
             return 0;
         }

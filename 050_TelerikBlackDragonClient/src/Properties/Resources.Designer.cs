@@ -653,7 +653,7 @@ namespace Telerik.BlackDragon.Client.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to The update {0} could not be downloaded..
+        ///   Looks up a localized string similar to The update could not be downloaded..
         /// </summary>
         public static string UpdateDownloadFailed {
             get {
