@@ -1,5 +1,6 @@
-// Stand-in for the control core (Telerik.Windows.Controls): themes, style keys, licence check, localization,
-// keyboard state, small math helpers and the scrolling/popup contracts that the control parts call.
+// Stand-in for the control core (Telerik.Windows.Controls): themes, style keys, licence check, localization (English
+// texts in Strings.resx), keyboard state, small math helpers and the scrolling/popup contracts that the control parts
+// call.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -247,13 +248,17 @@ namespace Telerik.Windows.Controls
     {
         private static LocalizationManager manager = new LocalizationManager();
 
+        /// <summary>The English texts (Strings.resx) read when no resource manager is set.</summary>
+        private static readonly ResourceSet EnglishTexts =
+            new ResourceSet(typeof(LocalizationManager).Assembly.GetManifestResourceStream("Telerik.Windows.Controls.Strings.resources"));
+
         public static LocalizationManager Manager
         {
             get { return manager; }
             set { manager = value ?? new LocalizationManager(); }
         }
 
-        /// <summary>Gets or sets the resource manager the strings come from.</summary>
+        /// <summary>Gets or sets the resource manager the strings come from; unset, the English texts answer.</summary>
         public ResourceManager ResourceManager { get; set; }
 
         public CultureInfo Culture { get; set; }
@@ -267,9 +272,11 @@ namespace Telerik.Windows.Controls
         public virtual string GetStringOverride(string key)
         {
             string value = null;
-            if (this.ResourceManager != null && key != null)
+            if (key != null)
             {
-                value = this.ResourceManager.GetString(key, this.Culture ?? CultureInfo.CurrentUICulture);
+                value = this.ResourceManager != null
+                    ? this.ResourceManager.GetString(key, this.Culture ?? CultureInfo.CurrentUICulture)
+                    : EnglishTexts.GetString(key);
             }
 
             return value ?? key;

@@ -23,5 +23,14 @@ namespace Telerik.BlackDragon.Tests.Map
             Assert.Equal(new Location(52.5, 13.25), new LocationConverter().ConvertFrom(" 52.5, 13.25"));
             Assert.Throws<FormatException>(() => LocationCollection.Parse("13.25,52.5 1"));
         }
+
+        [Fact]
+        public void DegreesNameTheirHemispheresByLetterNotByKey()
+        {
+            // The mouse location indicator shows this text; the letters come from the control core's English texts.
+            var degrees = new LocationDegrees(new Location(52.5, -0.125));
+
+            Assert.Equal("52° 30' 00.00\" N 00° 07' 30.00\" W ", degrees.ToString(CultureInfo.InvariantCulture));
+        }
     }
 }
