@@ -349,9 +349,26 @@ namespace Telerik.Windows.Data
         }
     }
 
-    /// <summary>Filters of a view.</summary>
+    /// <summary>Filters of a view. A filter is found by reference, as dependency objects compare (Mono's WindowsBase
+    /// throws from DependencyObject.Equals).</summary>
     public class FilterDescriptorCollection : ObservableItemCollection<IFilterDescriptor>
     {
+        public new bool Contains(IFilterDescriptor item)
+        {
+            return this.Any(d => ReferenceEquals(d, item));
+        }
+
+        public new bool Remove(IFilterDescriptor item)
+        {
+            int index = this.TakeWhile(d => !ReferenceEquals(d, item)).Count();
+            if (index == this.Count)
+            {
+                return false;
+            }
+
+            this.RemoveAt(index);
+            return true;
+        }
     }
 
     /// <summary>The filters of a view, combined with a logical operator (And by default).</summary>

@@ -39,7 +39,7 @@ namespace Telerik.BlackDragon.Tests.Data
         }
 
         [Fact]
-        public void AFilterAddedInTheDataFilterFiltersByItsMember()
+        public void FiltersAddedInTheDataFilterFilterByTheirMemberUntilRemoved()
         {
             var items = new DataItemCollection();
             items.SetItemsSource(Enumerable.Range(1, 10).Select(i => new Row { Age = i }).ToList());
@@ -52,6 +52,16 @@ namespace Telerik.BlackDragon.Tests.Data
             Assert.Equal("Age", filter.SelectedMember.PropertyName);
             filter.Operator = FilterOperator.IsLessThan;
             filter.Value = 4;
+
+            Assert.Equal(new[] { 1, 2, 3 }, items.Cast<Row>().Select(r => r.Age));
+
+            root.AddFilter.Execute(null);
+            var second = root.CompositeFilter.Filters[1];
+            second.SimpleFilter.Operator = FilterOperator.IsGreaterThan;
+            second.SimpleFilter.Value = 1;
+            Assert.Equal(new[] { 2, 3 }, items.Cast<Row>().Select(r => r.Age));
+
+            second.RemoveFilter.Execute(null);
 
             Assert.Equal(new[] { 1, 2, 3 }, items.Cast<Row>().Select(r => r.Age));
         }
