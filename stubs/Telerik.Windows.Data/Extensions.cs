@@ -552,7 +552,7 @@ namespace Telerik.Windows.Data
         public static int Count(this IEnumerable source)
         {
             var collection = source as ICollection;
-            return collection != null ? collection.Count : source.Cast<object>().Count();
+            return collection != null ? collection.Count : Enumerable.Count(source.Cast<object>());
         }
 
         /// <summary>The position of the item in the sequence, or -1.</summary>
