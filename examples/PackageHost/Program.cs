@@ -154,7 +154,8 @@ namespace PackageHost
             // A package that allows background loading is initialized through its asynchronous start.
             ((IAsyncLoadablePackageInitialize)package).Initialize(null, null, null).GetResult();
             // VsInitialized is raised: the shell runs the work the package posted to its thread meanwhile (the start
-            // page's frame, the hook on the main window), as its message loop would, before it closes the package.
+            // page's frame), as its message loop would, before it closes the package. The USB listener's hook on the
+            // main window waits in the package's joinable work, which closing the package joins.
             Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Background, new Action(() => { }));
             ((IVsPackage)package).Close();
             return 0;
