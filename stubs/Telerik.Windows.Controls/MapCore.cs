@@ -26,6 +26,11 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty BusyContentProperty = DependencyProperty.Register(
             "BusyContent", typeof(object), typeof(RadBusyIndicator), new PropertyMetadata(null));
 
+        static RadBusyIndicator()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadBusyIndicator), new FrameworkPropertyMetadata(typeof(RadBusyIndicator)));
+        }
+
         public bool IsBusy
         {
             get { return (bool)this.GetValue(IsBusyProperty); }

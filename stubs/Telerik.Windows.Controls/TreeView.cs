@@ -66,6 +66,11 @@ namespace Telerik.Windows.Controls
         private readonly ObservableCollection<object> selectedItems = new ObservableCollection<object>();
         private bool syncing;
 
+        static RadTreeView()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadTreeView), new FrameworkPropertyMetadata(typeof(RadTreeView)));
+        }
+
         public RadTreeView()
         {
             this.selectedItems.CollectionChanged += this.OnSelectedItemsChanged;
