@@ -142,9 +142,17 @@ namespace Telerik.Windows.Controls
             remove { this.RemoveHandler(SelectionChangedEvent, value); }
         }
 
+        static RadSlider()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RadSlider), new FrameworkPropertyMetadata(typeof(RadSlider)));
+        }
+
+        private bool hasSelection;
+
         public RadSlider()
         {
             this.AddHandler(Thumb.DragStartedEvent, new DragStartedEventHandler((s, e) => this.Raise(this.DragStarted, new RadDragStartedEventArgs())));
+            this.AddHandler(Thumb.DragDeltaEvent, new DragDeltaEventHandler(this.OnThumbDragDelta));
             this.AddHandler(Thumb.DragCompletedEvent, new DragCompletedEventHandler((s, e) => this.Raise(this.DragCompleted, new RadDragCompletedEventArgs())));
         }
 
@@ -190,6 +198,12 @@ namespace Telerik.Windows.Controls
             set { this.SetValue(MaximumRangeSpanProperty, value); }
         }
 
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            this.ShowThumbs();
+        }
+
         protected virtual void OnSelectionChanged()
         {
             this.RaiseEvent(new RadRoutedEventArgs(SelectionChangedEvent, this));
@@ -209,7 +223,51 @@ namespace Telerik.Windows.Controls
 
         private static void OnSelectionPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            ((RadSlider)d).ShowThumbs();
             ((RadSlider)d).OnSelectionChanged();
+        }
+
+        /// <summary>The template shows the selection thumbs once a selection has been given (the time bar's), else the value thumb (the map's zoom slider).</summary>
+        private void ShowThumbs()
+        {
+            this.hasSelection |= this.SelectionEnd > this.SelectionStart;
+            UIElement valueTrack = this.GetTemplateChild("PART_Track") as UIElement;
+            UIElement selectionTracks = this.GetTemplateChild("PART_SelectionTracks") as UIElement;
+            if (valueTrack != null && selectionTracks != null)
+            {
+                valueTrack.Visibility = this.hasSelection ? Visibility.Collapsed : Visibility.Visible;
+                selectionTracks.Visibility = this.hasSelection ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
+
+        /// <summary>A dragged thumb of the template moves what it shows: the value, or one end of the selection.</summary>
+        private void OnThumbDragDelta(object sender, DragDeltaEventArgs e)
+        {
+            Thumb thumb = e.OriginalSource as Thumb;
+            Track track = thumb == null ? null : VisualTreeHelper.GetParent(thumb) as Track;
+            if (track == null)
+            {
+                return;
+            }
+
+            double change = track.ValueFromDistance(e.HorizontalChange, e.VerticalChange);
+            if (double.IsNaN(change) || double.IsInfinity(change))
+            {
+                return;
+            }
+
+            switch (thumb.Name)
+            {
+                case "PART_Thumb":
+                    this.Value += change;
+                    break;
+                case "PART_SelectionStartThumb":
+                    this.SelectionStart = Math.Min(this.SelectionStart + change, this.SelectionEnd);
+                    break;
+                case "PART_SelectionEndThumb":
+                    this.SelectionEnd = Math.Max(this.SelectionEnd + change, this.SelectionStart);
+                    break;
+            }
         }
 
         private void Raise<TArgs>(EventHandler<TArgs> handler, TArgs args)
