@@ -45,7 +45,8 @@ namespace Telerik.BlackDragon.Client.Simulator.Bootstrapping
         {
             if (this.promptForStartupInfoCompletionSource != null)
             {
-                this.promptForStartupInfoCompletionSource.SetCanceled();
+                this.promptForStartupInfoCompletionSource.TrySetCanceled();
+                this.promptForStartupInfoWindow.Closing -= this.OnPromptForStartupInfoWindowClosing;
                 this.promptForStartupInfoWindow.Close();
             }
 
