@@ -3,6 +3,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Converters
     using System;
     using System.Drawing;
     using System.Globalization;
+    using System.Runtime.InteropServices;
     using System.Windows;
     using System.Windows.Data;
     using System.Windows.Interop;
@@ -14,6 +15,10 @@ namespace Telerik.BlackDragon.Client.Simulator.Converters
     internal class SplashScreenImageConverter : IMultiValueConverter
     {
         private const int ConvertorValuesCount = 3;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
         /// <summary>
         /// Expects the image path, the device definition and the orientation, in that order.
         /// </summary>
@@ -47,7 +52,16 @@ namespace Telerik.BlackDragon.Client.Simulator.Converters
             {
                 // Both the bitmap and the source are sized to the device size for the given
                 // orientation.
-                return Imaging.CreateBitmapSourceFromHBitmap(nInePatchImage.Image.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight((int)size.Width, (int)size.Height));
+                var hBitmap = nInePatchImage.Image.GetHbitmap();
+                try
+                {
+                    return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight((int)size.Width, (int)size.Height));
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                    nInePatchImage.Image.Dispose();
+                }
             }
 
             return DependencyProperty.UnsetValue;
