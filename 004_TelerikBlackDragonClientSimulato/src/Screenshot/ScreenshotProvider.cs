@@ -196,6 +196,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Screenshot
                 var resizedFrame = frame.ResizeFrame(newSize);
                 var resizedStream = new MemoryStream();
                 new PngBitmapEncoder { Frames = { resizedFrame } }.Save(resizedStream);
+                resizedStream.Position = 0;
                 return resizedStream;
             }
             else
