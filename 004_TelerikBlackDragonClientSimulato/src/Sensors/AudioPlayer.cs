@@ -10,7 +10,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
         private readonly MediaPlayer mediaPlayer;
         /// <summary>
         /// A single completion source serves the whole player lifetime, so it completes once on the
-        /// first MediaOpened; calling SetResult a second time throws.
+        /// first MediaOpened; later MediaOpened events leave it as it is.
         /// </summary>
         private readonly TaskCompletionSource taskCompletionSource = new TaskCompletionSource();
 
@@ -68,7 +68,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
         private void MediaPlayerMediaOpened(object sender, EventArgs e)
         {
-            this.taskCompletionSource.SetResult();
+            this.taskCompletionSource.TrySetResult();
         }
     }
 }
