@@ -70,5 +70,23 @@ namespace Telerik.BlackDragon.Tests.Simulator
             visualStudio.SendMessage(CommunicationConstants.SimulatorConfigChannel, "{ }");
             Assert.False(received.TryTake(out message, TimeSpan.FromMilliseconds(300)));
         }
+
+        [Fact]
+        public void MessagesReachAServiceWhosePrefixWasNeverSet()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            var channel = Guid.NewGuid().ToString("N");
+            var simulator = new CommunicationService();
+            var visualStudio = new CommunicationService();
+            var received = new BlockingCollection<CommunicationMessage>();
+            simulator.Messages.Subscribe(received.Add, error => received.CompleteAdding());
+            simulator.StartListening(channel);
+
+            visualStudio.SendMessage(channel, CommunicationConstants.LifetimeRefresh);
+
+            CommunicationMessage message;
+            Assert.True(received.TryTake(out message, Timeout));
+            Assert.Equal(channel, message.Channel);
+        }
     }
 }

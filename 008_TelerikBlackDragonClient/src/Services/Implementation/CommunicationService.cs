@@ -60,10 +60,10 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
             var messagesWithDataGram = fromEvent.Select(@event => new { @event, @event.EventArgs.DataGram });
             // The prefix is read when each message arrives, not when the query is built, so a
             // prefix change applies to later messages at once.
-            var messagesConditioned = messagesWithDataGram.Where(a => a.DataGram.Channel.StartsWith(this.ChannelPrefix));
+            var messagesConditioned = messagesWithDataGram.Where(a => a.DataGram.Channel.StartsWith(this.ChannelPrefix ?? string.Empty));
             // Strips the prefix, so subscribers see the bare channel name passed to
             // StartListening.
-            var messagesSplit = messagesConditioned.Select(a => new { a, DecodedChannel = a.DataGram.Channel.Substring(this.ChannelPrefix.Length) });
+            var messagesSplit = messagesConditioned.Select(a => new { a, DecodedChannel = a.DataGram.Channel.Substring((this.ChannelPrefix ?? string.Empty).Length) });
             this.Messages = messagesSplit.Select(a => new CommunicationMessage(a.DecodedChannel, a.a.DataGram.Message));
 
             this.currentChannels = new List<string>();
