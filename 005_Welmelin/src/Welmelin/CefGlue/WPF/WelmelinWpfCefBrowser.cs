@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
@@ -272,9 +273,16 @@ namespace Welmelin.CefGlue.WPF
                     }
 
                     this.screenshotsTimer = new Timer(WelmelinWpfCefBrowser.ScreenshotCaptureDelay) { AutoReset = false };
-                    // The closure keeps the buffer pointer from this paint; it is read only when
+                    // The closure keeps a copy of the pixels from this paint; it is read only when
                     // the timer fires.
-                    this.screenshotsTimer.Elapsed += (s, e) => this.DrawScreenshot(width, height, buffer);
+                    var pixels = new byte[width * height * 4];
+                    Marshal.Copy(buffer, pixels, 0, pixels.Length);
+                    this.screenshotsTimer.Elapsed += (s, e) =>
+                    {
+                        IntPtr pixelCopy = Marshal.AllocHGlobal(pixels.Length);
+                        Marshal.Copy(pixels, 0, pixelCopy, pixels.Length);
+                        this.DrawScreenshot(width, height, pixelCopy);
+                    };
                     this.screenshotsTimer.Start();
                 }
             }
@@ -509,6 +517,10 @@ namespace Welmelin.CefGlue.WPF
                            catch (Exception e)
                            {
                                this._logger.ErrorException("WelmelinWpfCefBrowser: Caught exception in HandleViewPaint()", e);
+                           }
+                           finally
+                           {
+                               Marshal.FreeHGlobal(buffer);
                            }
                        }));
         }
