@@ -14,6 +14,7 @@ namespace Telerik.BlackDragon.Tests.Browser
         {
             public int X;
             public string Name;
+            public static int Count;
         }
 
         [Fact]
@@ -35,6 +36,15 @@ namespace Telerik.BlackDragon.Tests.Browser
 
             Assert.Throws<Exception>(() => ConversionHelper.ConvertTo(DayOfWeek.Monday, typeof(DayOfWeek)));
             Assert.Throws<Exception>(() => ConversionHelper.ConvertTo(new object(), typeof(object)));
+        }
+
+        [Fact]
+        public void StructBecomesPlainObjectOfInstanceFields()
+        {
+            var position = ConversionHelper.ConvertTo(new Position { X = 3, Name = "a" }, typeof(Position));
+
+            Assert.False(position.IsArray);
+            Assert.Equal(new[] { "X", "Name" }, position.GetKeys());
         }
     }
 }

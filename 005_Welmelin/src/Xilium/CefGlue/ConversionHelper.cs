@@ -166,8 +166,8 @@ namespace Xilium.CefGlue
             // fields that GetFields returns.
             if (type.IsValueType && !type.IsPrimitive && !type.IsEnum)
             {
-                FieldInfo[] fields = type.GetFields();
-                CefV8Value value = CefV8Value.CreateArray(fields.Length);
+                FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
+                CefV8Value value = CefV8Value.CreateObject();
 
                 for (int i = 0; i < fields.Length; i++)
                 {
