@@ -59,8 +59,8 @@ namespace Telerik.BlackDragon.Client.Collections
         }
 
         /// <summary>
-        /// The IsProcessing check and the start of processing are not atomic, so two concurrent
-        /// callers can both start a loop.
+        /// The IsProcessing check and the start of processing happen under the write lock, so
+        /// only one caller starts a loop.
         /// </summary>
         public void Enqueue(T item)
         {
@@ -71,7 +71,12 @@ namespace Telerik.BlackDragon.Client.Collections
 
             this.queue.Enqueue(item);
 
-            if (!this.IsProcessing)
+            this.locker.EnterWriteLock();
+            var start = !this.isProcessing;
+            this.isProcessing = true;
+            this.locker.ExitWriteLock();
+
+            if (start)
             {
                 this.ProcessQueue();
             }
@@ -101,9 +106,17 @@ namespace Telerik.BlackDragon.Client.Collections
 
             // An empty queue ends the loop: IsProcessing is cleared and WorkComplete is raised
             // once per drain.
-            if (!this.queue.TryDequeue(out item))
+            this.locker.EnterWriteLock();
+            var dequeued = this.queue.TryDequeue(out item);
+            if (!dequeued)
             {
-                this.IsProcessing = false;
+                this.isProcessing = false;
+            }
+
+            this.locker.ExitWriteLock();
+
+            if (!dequeued)
+            {
                 this.RaiseWorkComplete();
 
                 return;
