@@ -119,6 +119,11 @@ namespace Telerik.BlackDragon.Client
         /// </summary>
         public override void Undo()
         {
+            if (this.ActiveDocument == null)
+            {
+                return;
+            }
+
             // Undo peeks the active document's top group and pushes that same list onto the redo
             // stack of every document holding one of its services, before any service is undone.
             // This order keeps the group for redo, because ForEachService pops it from the undo
@@ -128,6 +133,11 @@ namespace Telerik.BlackDragon.Client
                 if (this.servicesToUndoByDocument[this.ActiveDocument].Any())
                 {
                     IList<int> undoHashCodes = this.servicesToUndoByDocument[this.ActiveDocument].Peek();
+                    if (!this.IsOnTopOfEveryStack(undoHashCodes, this.servicesToUndoByDocument))
+                    {
+                        return;
+                    }
+
                     this.AddToServicesCollection(undoHashCodes, this.servicesToRedoByDocument);
                 }
             }
@@ -143,11 +153,21 @@ namespace Telerik.BlackDragon.Client
         /// </summary>
         public override void Redo()
         {
+            if (this.ActiveDocument == null)
+            {
+                return;
+            }
+
             if (this.servicesToRedoByDocument.ContainsKey(this.ActiveDocument))
             {
                 if (this.servicesToRedoByDocument[this.ActiveDocument].Any())
                 {
                     IList<int> redoHashCodes = this.servicesToRedoByDocument[this.ActiveDocument].Peek();
+                    if (!this.IsOnTopOfEveryStack(redoHashCodes, this.servicesToRedoByDocument))
+                    {
+                        return;
+                    }
+
                     this.AddToServicesCollection(redoHashCodes, this.servicesToUndoByDocument);
                 }
             }
@@ -174,6 +194,8 @@ namespace Telerik.BlackDragon.Client
         public override void ClearStacks()
         {
             this.undoServices.ForEach(s => s.ClearStacks());
+            this.servicesToUndoByDocument.Clear();
+            this.servicesToRedoByDocument.Clear();
             this.OnUndoStackChanged(UndoStackChangedAction.StackCleared);
             this.OnRedoStackChanged(UndoStackChangedAction.StackCleared);
         }
@@ -193,8 +215,7 @@ namespace Telerik.BlackDragon.Client
         public override IUndoTransaction CreateUndoTransaction()
         {
             CompositeUndoTransaction transaction = new CompositeUndoTransaction(this);
-            // This flag is single and not counted. Closing any transaction clears it, even while
-            // outer transactions are still open on the stack.
+            // This flag is single and not counted. Only closing the outermost transaction clears it.
             this.inCompositeTransaction = true;
             this.openedTransactions.Push(transaction);
 
@@ -209,8 +230,7 @@ namespace Telerik.BlackDragon.Client
         private void ForEachService(Action<IUndoService> action, IDictionary<IDocument, Stack<IList<int>>> servicesByDocumentAction)
         {
             // With no entry or an empty stack for the active document, this does nothing, even if
-            // other documents have changes. A null active document can't be used as a dictionary
-            // key, so that lookup throws.
+            // other documents have changes.
             if (servicesByDocumentAction.ContainsKey(this.ActiveDocument))
             {
                 if (servicesByDocumentAction[this.ActiveDocument].Any())
@@ -275,6 +295,23 @@ namespace Telerik.BlackDragon.Client
             }
         }
 
+        private bool IsOnTopOfEveryStack(IList<int> services, IDictionary<IDocument, Stack<IList<int>>> servicesByDocumentAction)
+        {
+            IUndoService undoService;
+            Stack<IList<int>> stack;
+
+            foreach (int hashCode in services)
+            {
+                if (this.servicesByHashCode.TryGetValue(hashCode, out undoService)
+                    && (!servicesByDocumentAction.TryGetValue(this.documentByService[undoService], out stack) || !stack.Any() || stack.Peek() != services))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
         private void TryAddServiceToLastOpenedTransaction(IUndoService undoService)
         {
             if (this.openedTransactions.Count > 0)
@@ -294,6 +331,11 @@ namespace Telerik.BlackDragon.Client
         private void OnTransactionClosed(CompositeUndoTransaction transaction)
         {
             this.openedTransactions.Pop();
+            if (this.openedTransactions.Count > 0)
+            {
+                return;
+            }
+
             // All services that added units during the transaction are pushed as one group onto
             // each of their documents' undo stacks. A service that added several units appears
             // that many times, and its document's stack gets the group once per entry. An empty
