@@ -30,8 +30,8 @@ namespace Telerik.BlackDragon.Client.Controllers
                         {
                             if ((certificate.Subject == certificate.Issuer) && (status.Status == X509ChainStatusFlags.UntrustedRoot))
                             {
-                                // Self-signed certificates with an untrusted root are valid. 
-                                continue;
+                                // Self-signed certificates with an untrusted root are not trusted.
+                                return false;
                             }
 
                             if (status.Status != X509ChainStatusFlags.NoError)
@@ -44,8 +44,8 @@ namespace Telerik.BlackDragon.Client.Controllers
                     }
                 }
 
-                // When processing reaches this line, the only errors in the certificate chain are 
-                // untrusted root errors for self-signed certificates, so return true.
+                // When processing reaches this line, no errors were reported in the certificate chain
+                // status, so return true.
                 return true;
             }
             else
