@@ -82,7 +82,7 @@ namespace Telerik.BlackDragon.Client.Controllers
             {
                 string directory = Path.GetDirectoryName(this.logFileName);
 
-                if (directory != null)
+                if (!string.IsNullOrEmpty(directory))
                 {
                     // Creates any missing directories so that opening the file in Append mode does
                     // not fail.
