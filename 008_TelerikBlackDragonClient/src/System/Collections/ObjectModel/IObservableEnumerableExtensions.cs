@@ -57,7 +57,7 @@ namespace System.Collections.ObjectModel
             private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
             {
                 List<WeakReference> toRemove = new List<WeakReference>();
-                collectionChangedHandlers.ForEach(reference =>
+                new List<WeakReference>(collectionChangedHandlers).ForEach(reference =>
                 {
                     if (reference.IsAlive == true)
                     {
