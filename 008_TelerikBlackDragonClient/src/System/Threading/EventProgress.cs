@@ -10,9 +10,9 @@ namespace System.Threading
 
         public EventProgress()
         {
-            // Captures the context of the constructing thread; handlers later run there via Post,
-            // asynchronously and not on the reporting thread.
-            this.synchronizationContext = SynchronizationContext.Current;
+            // Captures the context of the constructing thread, or the default context when there is none;
+            // handlers later run there via Post, asynchronously and not on the reporting thread.
+            this.synchronizationContext = SynchronizationContext.Current ?? new SynchronizationContext();
         }
 
         void IProgress<T>.Report(T value)
