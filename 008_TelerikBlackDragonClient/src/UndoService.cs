@@ -206,6 +206,7 @@ namespace Telerik.BlackDragon.Client
                 }
                 else
                 {
+                    this.ClearRedoStack();
                     this.PushToUndoStack(container);
                 }
             }
