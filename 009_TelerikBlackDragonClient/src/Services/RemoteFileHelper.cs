@@ -28,7 +28,7 @@ namespace Telerik.BlackDragon.Client.Services
                 client.Timeout = Timeouts.Infinite;
                 // Reading headers only lets the body stream to disk instead of being buffered in
                 // memory first.
-                var response = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead);
+                var response = await client.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
                 await response.EnsureSuccessStatusCode(string.Format("Unable to download resource {0}", uri));
                 var contentLength = response.Content.Headers.ContentLength;
 

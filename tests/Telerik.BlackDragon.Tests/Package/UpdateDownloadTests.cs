@@ -1,6 +1,10 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Commands;
@@ -8,6 +12,7 @@ using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Services;
+using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.ServiceLocation;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Tests.Fakes;
@@ -50,6 +55,29 @@ namespace Telerik.BlackDragon.Tests.Package
                 }
 
                 Assert.DoesNotContain("{", notice.Content);
+            }
+        }
+
+        [Fact]
+        public async Task ACancelledDownloadEndsThoughTheServerNeverAnswers()
+        {
+            // The listener takes the connection but never reads the request or answers it.
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            try
+            {
+                var uri = new Uri(string.Format("http://127.0.0.1:{0}/app.vsix", ((IPEndPoint)server.LocalEndpoint).Port));
+                var helper = new RemoteFileHelper { HttpClientFactory = Answers<IHttpClientFactory>.With(call => new HttpClient()), FileSystemHelper = Answers<IFileSystemHelper>.Nothing() };
+                using (var cancellation = new CancellationTokenSource(TimeSpan.FromMilliseconds(300)))
+                {
+                    var download = helper.DownloadFileAsync(uri, "app.vsix", Answers<IProgress<Percentage>>.Nothing(), cancellation.Token);
+                    Assert.Same(download, await Task.WhenAny(download, Task.Delay(TimeSpan.FromSeconds(10))));
+                    Assert.True(download.IsCanceled);
+                }
+            }
+            finally
+            {
+                server.Stop();
             }
         }
     }
