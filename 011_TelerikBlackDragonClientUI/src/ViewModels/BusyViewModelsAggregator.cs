@@ -32,9 +32,13 @@ namespace Telerik.BlackDragon.Client.UI.ViewModels
         /// <param name="items"> The items. </param>
         public BusyViewModelsAggregator(IEnumerable<BusyViewModel> items)
         {
-            // Copies the sequence; items passed here are not subscribed to, so their changes reach
-            // the aggregate only through Refresh.
+            // Copies the sequence and subscribes to each item, taking its current state into account.
             this.items = new List<BusyViewModel>(items);
+            foreach (var item in this.items)
+            {
+                item.IsBusyChanged += this.OnBusyViewModelIsBusyChanged;
+                this.OnBusyViewModelChanged(item);
+            }
         }
 
         /// <summary>
@@ -68,8 +72,12 @@ namespace Telerik.BlackDragon.Client.UI.ViewModels
         /// </summary>
         public void Clear()
         {
-            // Event handlers on the cleared items stay attached, so a later change in one of them
-            // still updates this aggregate.
+            // Event handlers on the cleared items are detached, so they no longer update this aggregate.
+            foreach (var item in this.items)
+            {
+                item.IsBusyChanged -= this.OnBusyViewModelIsBusyChanged;
+            }
+
             this.items.Clear();
             this.IsBusy = false;
         }
