@@ -89,17 +89,16 @@ namespace Telerik.BlackDragon.Client.UI
 
         private void OnTextChanged()
         {
-            this.RebuildInlines();
-            // Unregistering right after a rebuild can remove the key that the rebuild just
-            // registered, and currentAccessKeyText is never cleared here, so the next rebuild with
-            // the same key will not register it again.
+            // The old key is unregistered before the rebuild, so the rebuild can register the
+            // current key again.
             this.UnregisterAccessKeyIfNecessary();
+            this.RebuildInlines();
         }
 
         private void OnRecognizesAccessKeyChanged()
         {
-            this.RebuildInlines();
             this.UnregisterAccessKeyIfNecessary();
+            this.RebuildInlines();
         }
 
         /// <summary>
@@ -122,6 +121,7 @@ namespace Telerik.BlackDragon.Client.UI
             if (!string.IsNullOrEmpty(this.currentAccessKeyText))
             {
                 AccessKeyManager.Unregister(this.currentAccessKeyText, this);
+                this.currentAccessKeyText = null;
             }
         }
 
@@ -221,7 +221,7 @@ namespace Telerik.BlackDragon.Client.UI
             {
                 // Only the first underscore is treated as the marker; the character after it is
                 // underlined and any later underscores are shown as text.
-                if ((accessKeyIndex = text.IndexOf(AccessKeyChar)) > -1)
+                if ((accessKeyIndex = text.IndexOf(AccessKeyChar)) > -1 && accessKeyIndex < text.Length - 1)
                 {
                     var startText = text.Substring(0, accessKeyIndex);
                     var accessKey = text.Substring(accessKeyIndex + 1, 1);
