@@ -160,7 +160,7 @@ namespace Telerik.BlackDragon.Client.UI
                     // Prefix match on the binding path, so a change to "Name" also refreshes
                     // "Name.First", and also "NameSuffix". An empty PropertyName, which means the
                     // whole object, matches every path.
-                    if (bindingExpression.ParentBinding.Path.Path.StartsWith(validationArgs.PropertyName))
+                    if (bindingExpression.ParentBinding.Path.Path.StartsWith(validationArgs.PropertyName ?? string.Empty))
                     {
                         callValidateOnTargetUpdated(bindingExpression);
                     }
