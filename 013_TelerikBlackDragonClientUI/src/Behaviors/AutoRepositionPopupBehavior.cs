@@ -53,9 +53,11 @@ namespace Telerik.BlackDragon.Client.UI.Behaviors
                 // GetWindow can return null when the target is not in a window, and subscribing
                 // then would throw.
                 var ownerWindow = Window.GetWindow(placementTarget);
-                var ownerLocationChanged = Observable.FromEventPattern(
-                    ev => ownerWindow.LocationChanged += ev,
-                    ev => ownerWindow.LocationChanged -= ev);
+                var ownerLocationChanged = ownerWindow == null
+                    ? Observable.Empty<System.Reactive.EventPattern<object>>()
+                    : Observable.FromEventPattern(
+                        ev => ownerWindow.LocationChanged += ev,
+                        ev => ownerWindow.LocationChanged -= ev);
 
                 var merged = Observable.Merge(layoutUpdated, ownerLocationChanged);
 
