@@ -44,6 +44,11 @@ namespace Telerik.BlackDragon.Client.UI.Behaviors
         /// </summary>
         private void OnPopupLoaded(object sender, RoutedEventArgs e)
         {
+            if (this.popover != null && AssociatedObject.Child == this.popover)
+            {
+                return;
+            }
+
             var content = AssociatedObject.Child;
             AssociatedObject.Child = null;
 
