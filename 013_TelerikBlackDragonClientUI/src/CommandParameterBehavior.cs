@@ -33,10 +33,10 @@ namespace Telerik.BlackDragon.Client.UI
             DependencyPropertyChangedEventArgs e)
         {
             var behavior = dependencyObject as CommandParameterBehavior;
-            if (behavior != null)
+            if (behavior != null && behavior.AssociatedObject != null)
             {
-                // Requires the behavior to be attached to a button with a Command set before the
-                // parameter changes, or AssociatedObject is null.
+                // Does nothing until the behavior is attached; once attached, the button must
+                // have a Command set.
                 if (behavior.AssociatedObject.Command == null)
                 {
                     throw new System.ArgumentNullException("The associated object's command must be set!");
