@@ -87,7 +87,11 @@ namespace Telerik.BlackDragon.Client.UI
         {
             IServiceLocator serviceLoctor = ServiceLocator.Current;
             ICommandTargetRegister commandTargetRegister = serviceLoctor.GetInstance<ICommandTargetRegister>();
-            commandTargetRegister.RegisterCommandTarget((string)e.NewValue, d);
+            string newName = (string)e.NewValue;
+            if (newName != null)
+            {
+                commandTargetRegister.RegisterCommandTarget(newName, d);
+            }
         }
         
         private void RaiseCommandTargetRegistered(string name, object target)
