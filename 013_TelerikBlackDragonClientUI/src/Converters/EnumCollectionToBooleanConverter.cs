@@ -58,6 +58,10 @@ namespace Telerik.BlackDragon.Client.UI.Converters
             if (value is bool && parameter is Enum)
             {
                 Enum enumValue = (Enum)parameter;
+                if (storedValue == null)
+                {
+                    storedValue = new HashSet<Enum>();
+                }
                 if ((bool)value)
                 {
                     // HashSet ignores a duplicate add, and removing an absent member is a no-op,
