@@ -41,7 +41,7 @@ namespace Telerik.BlackDragon.Client.UI
         public static readonly DependencyProperty BusyContentProperty = DependencyProperty.Register("BusyContent", typeof(object), typeof(Dialog));
 
         /// <summary>
-        /// Setting a non-null DialogResult closes the dialog with a null result; setting null does
+        /// Setting a non-null DialogResult closes the dialog with that result; setting null does
         /// nothing.
         /// </summary>
         public static readonly DependencyProperty DialogResultProperty = DependencyProperty.Register("DialogResult", typeof(bool?), typeof(Dialog), new PropertyMetadata(new PropertyChangedCallback(OnDialogResultPropertyChanged)));
@@ -258,12 +258,12 @@ namespace Telerik.BlackDragon.Client.UI
 
         private static void OnDialogResultPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            // Always closes with null, not with the DialogResult value that triggered it.
+            // Closes with the DialogResult value that triggered it.
             var dialog = d as Dialog;
             if (dialog.DialogResult.HasValue)
             {
                 // We only want to close the dialog if the dialog result is something
-                dialog.Close();
+                dialog.Close(dialog.DialogResult);
             }
         }
 
