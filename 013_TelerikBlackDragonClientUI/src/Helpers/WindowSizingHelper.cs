@@ -57,7 +57,7 @@ namespace Telerik.BlackDragon.Client.UI.Helpers
         {
             List<MONITORINFO> availableMonitors = new List<MONITORINFO>();
             EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero,
-                delegate(IntPtr hMonitor, IntPtr hdcMonitor, Rect lprcMonitor, IntPtr dwData)
+                delegate(IntPtr hMonitor, IntPtr hdcMonitor, IntPtr lprcMonitor, IntPtr dwData)
                 {
                     MONITORINFO mi = new MONITORINFO();
                     mi.cbSize = Marshal.SizeOf(typeof(MONITORINFO));
@@ -228,7 +228,7 @@ namespace Telerik.BlackDragon.Client.UI.Helpers
         [DllImport("user32.dll")]
         private static extern bool EnumDisplayMonitors(IntPtr hdc, IntPtr lprcClip, EnumMonitorsDelegate lpfnEnum, IntPtr dwData);
 
-        private delegate bool EnumMonitorsDelegate(IntPtr hMonitor, IntPtr hdcMonitor, Rect lprcMonitor, IntPtr dwData);
+        private delegate bool EnumMonitorsDelegate(IntPtr hMonitor, IntPtr hdcMonitor, IntPtr lprcMonitor, IntPtr dwData);
 
         [StructLayout(LayoutKind.Sequential)]
         private struct RECT
