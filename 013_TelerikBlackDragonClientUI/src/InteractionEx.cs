@@ -57,7 +57,7 @@ namespace Telerik.BlackDragon.Client.UI
             var behaviors = Interaction.GetBehaviors(d);
             // A clone is added on each change of the value, and earlier clones stay attached.
             // Setting null adds nothing.
-            if (e.NewValue is Behavior behavior && behaviors.CanFreeze)
+            if (e.NewValue is Behavior behavior && !behaviors.IsFrozen)
             {
                 behaviors.Add((Behavior)behavior.Clone());
             }
@@ -86,7 +86,7 @@ namespace Telerik.BlackDragon.Client.UI
             var triggers = Interaction.GetTriggers(d);
             // Like the behavior case, the trigger is cloned so that a style-shared instance is
             // never attached twice.
-            if (e.NewValue is TriggerBase trigger && triggers.CanFreeze)
+            if (e.NewValue is TriggerBase trigger && !triggers.IsFrozen)
             {
                 TriggerBase clone = (TriggerBase)trigger.Clone();
                 triggers.Add(clone);
