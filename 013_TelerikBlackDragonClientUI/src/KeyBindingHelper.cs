@@ -55,7 +55,7 @@ namespace Telerik.BlackDragon.Client.UI
                 .Replace(Key.Oem6.ToString(), oemClosingBrackets)
                 .Replace(Key.Oem7.ToString(), oemQuotes)
                 .Replace(Key.OemPeriod.ToString(), oemPeriod)
-                .Replace(Key.OemComma.ToString(), oemComma);
+                .Replace("+" + Key.OemComma.ToString(), oemComma);
         }
     }
 }

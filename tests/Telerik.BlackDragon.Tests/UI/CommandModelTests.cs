@@ -61,5 +61,13 @@ namespace Telerik.BlackDragon.Tests.UI
             Assert.True(model.IsVisible);
             Assert.Equal(1, modelChanges);
         }
+
+        [Fact]
+        public void KeyBindingsInfoShowsAModifierPlusCommaWithOneSeparator()
+        {
+            var model = new CommandModel(new SwitchableCommand { KeyBindings = new[] { "Ctrl+OemComma" } });
+
+            Assert.Equal("Ctrl+,", model.KeyBindingsInfo);
+        }
     }
 }
