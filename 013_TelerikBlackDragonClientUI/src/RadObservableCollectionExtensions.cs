@@ -12,7 +12,7 @@ public static class RadObservableCollectionExtensions
     /// </summary>
     public static void ReplaceAll<TItem>(this RadObservableCollection<TItem> collection, IEnumerable<TItem> items)
     {
-        // Suspends a second time outside the using scope, so notifications stay suspended after
+        // Suspends a second time outside the using scope, so it is resumed explicitly after
         // the scope ends.
         collection.SuspendNotifications();
 
@@ -21,5 +21,7 @@ public static class RadObservableCollectionExtensions
             collection.Clear();
             collection.AddRange(items);
         }
+
+        collection.ResumeNotifications();
     }
 }
