@@ -75,17 +75,26 @@ namespace Telerik.BlackDragon.Client.UI.Services
 
         public Task<bool?> ShowDialogAsync(IDialog dialog, string ownerID)
         {
-            dialog.IsModal = true;
-
             var dialogWindow = GetDialogWindowCore(dialog);
             if (dialogWindow != null)
             {
                 dialogWindow.Activate();
 
-                // A repeated call for the same dialog shares the first caller's task rather than
+                // A repeated call for the same dialog shares the existing task, if any, rather than
                 // starting a new one.
-                return GetTaskCompletionSource(dialogWindow).Task;
+                var existingSource = GetTaskCompletionSource(dialogWindow);
+                if (existingSource == null)
+                {
+                    existingSource = new TaskCompletionSource<bool?>();
+                    SetTaskCompletionSource(dialogWindow, existingSource);
+                }
+
+                return existingSource.Task;
             }
+
+            // Set only for a new window: a window already shown by Show is not modal, and setting
+            // its DialogResult on close would throw.
+            dialog.IsModal = true;
 
             this.CreateAndPrepareWindow(dialog, ownerID);
 
