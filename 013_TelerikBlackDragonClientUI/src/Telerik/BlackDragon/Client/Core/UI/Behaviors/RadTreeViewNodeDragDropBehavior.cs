@@ -193,7 +193,7 @@ namespace Telerik.BlackDragon.Client.Core.UI.Behaviors
             if (destination.DropPosition == DropPosition.Inside)
             {
                 // do not drop item inside itself
-                result = draggedItems.All(dragItem => dragItem.Parent != destinationItem);
+                result = draggedItems.All(dragItem => dragItem.Parent != destinationItem && !dragItem.FlattenTree().Contains(destinationItem));
             }
             else
             {
