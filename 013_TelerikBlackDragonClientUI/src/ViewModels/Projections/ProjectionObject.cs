@@ -83,9 +83,8 @@ namespace Telerik.BlackDragon.Client.UI.ViewModels.Projections
 
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            // Returns no properties whenever attributes are passed, even an empty array; only the
-            // parameterless overload yields the projected columns.
-            return PropertyDescriptorCollection.Empty;
+            // Returns the same projected columns as the parameterless overload.
+            return this.propertyDescriptors;
         }
 
         public object GetPropertyOwner(PropertyDescriptor pd)
