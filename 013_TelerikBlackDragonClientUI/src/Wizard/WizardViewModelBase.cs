@@ -179,6 +179,10 @@ namespace Telerik.BlackDragon.Client.UI.Wizard
         public void GoBackTo(string pageIdentifier)
         {
             var page = this.GetPageByIdentifier(pageIdentifier);
+            if (page == null)
+            {
+                return;
+            }
 
             // Pops until the target is found, discarding newer entries; e.g. stack [A, B, C] with
             // target A leaves the stack empty and shows A.
@@ -226,6 +230,11 @@ namespace Telerik.BlackDragon.Client.UI.Wizard
         private void OnPageCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             // Reads only the first new item, so this assumes each change adds pages one at a time.
+            if (e.NewItems == null || e.NewItems.Count == 0)
+            {
+                return;
+            }
+
             var newPage = (Lazy<IWizardPage, IWizardPageMetadata>)e.NewItems[0];
             if (newPage.Metadata.IsDefault)
             {
