@@ -81,7 +81,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             }
             if ((enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_FULLNAME & dwFields) != 0)
             {
-                propertyData.bstrName = module.FullName;
+                propertyData.bstrFullName = module.FullName;
                 propertyData.dwFields |= enum_DEBUGPROP_INFO_FLAGS.DEBUGPROP_INFO_FULLNAME;
             }
 
