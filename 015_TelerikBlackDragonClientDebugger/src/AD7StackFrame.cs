@@ -198,7 +198,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
                     if (StackFrame.FileName == "<unknown>")
                         locationString = string.Format(CultureInfo.CurrentCulture, "{0} in unknown file", locationString);
                     else
-                        locationString = string.Format(CultureInfo.CurrentCulture, "{0} in {1}", locationString, Path.GetFileName(StackFrame.FileName));
+                        locationString = string.Format(CultureInfo.CurrentCulture, "{0} in {1}", locationString, StackFrame.FileName.IndexOfAny(Path.GetInvalidPathChars()) == -1 ? Path.GetFileName(StackFrame.FileName) : StackFrame.FileName);
                 }
                 else if (StackFrame.FileName.IndexOfAny(Path.GetInvalidPathChars()) == -1)
                     locationString = string.Format(CultureInfo.CurrentCulture, "{0} in {1}", locationString, Path.GetFileName(StackFrame.FileName));
