@@ -42,9 +42,9 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             {
                 p.ClearBreakpointBindingResults();
             }
-            // Every breakpoint becomes unbound only in result state; the map entries are kept so
-            // the set is refilled as bindings are re-added.
-            this.unboundBreakpoints.Clear();
+            // Every known breakpoint becomes unbound; the map entries are kept so the set
+            // shrinks again as bindings are re-added.
+            this.unboundBreakpoints = new HashSet<IBreakpoint>(this.breakpointMap.Keys);
         }
 
         public IDebugPendingBreakpoint2 CreatePendingBreakpoint(AD7Engine engine, IDebugBreakpointRequest2 breakpointRequest)
