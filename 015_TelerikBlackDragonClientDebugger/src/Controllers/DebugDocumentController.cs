@@ -105,7 +105,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.Controllers
                 textView = VsShellUtilities.GetTextView(windowFrame);
                 IVsTextLines vstextBuffer;
 
-                if (textView.GetBuffer(out vstextBuffer) == VSConstants.S_OK)
+                if (textView != null && textView.GetBuffer(out vstextBuffer) == VSConstants.S_OK)
                 {
                     IVsTextBuffer vsBuffer = vstextBuffer as IVsTextBuffer;
 
