@@ -103,8 +103,8 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
                                     var span = new TextSpan[1];
                                     hr = languageDebugInfo.ValidateBreakpointLocation(
                                         textLines,
-                                        sourcePosition.Line,
-                                        sourcePosition.Column,
+                                        sourcePosition.Type == SourcePositionType.ZeroBased ? sourcePosition.Line : sourcePosition.Line - 1,
+                                        sourcePosition.Type == SourcePositionType.ZeroBased ? sourcePosition.Column : sourcePosition.Column - 1,
                                         span
                                     );
                                     if (hr == VSConstants.S_OK)
