@@ -31,7 +31,7 @@ namespace Telerik.BlackDragon.Client.Documents
             this.documentTypesByExtension = new Dictionary<string, IDocumentType>(System.StringComparer.OrdinalIgnoreCase);
         }
 
-        public IEnumerable<IDocumentType> DocumentTypes => this.documentTypesByExtension.Values;
+        public IEnumerable<IDocumentType> DocumentTypes => this.documentTypesByExtension.Values.Distinct();
 
         /// <summary>
         /// Dictionary.Add throws on a duplicate extension, so two types claiming the same extension
