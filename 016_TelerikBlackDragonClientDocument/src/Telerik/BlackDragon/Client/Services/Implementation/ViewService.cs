@@ -104,8 +104,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
         }
 
         /// <summary>
-        /// Returns true without saving when validation fails, so a true result does not mean
-        /// anything was written.
+        /// Returns false without saving when validation fails.
         /// </summary>
         public Task<bool> SaveViews(IEnumerable<IView> views)
         {
@@ -114,7 +113,7 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
                 return this.SaveViewsCore(views);
             }
 
-            return TaskCompletionSource.New(true);
+            return TaskCompletionSource.New(false);
         }
 
         /// <summary>
