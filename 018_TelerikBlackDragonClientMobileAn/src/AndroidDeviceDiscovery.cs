@@ -37,6 +37,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
         private MemoryMappedFile memoryMappedFile;
         private Mutex memoryMappedMutex;
         private AndroidDebugBridge adb;
+        private volatile bool bridgeStartEnded;
 
         #endregion
 
@@ -60,7 +61,17 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
         {
             CreateMemoryMappedFile();
 
-            TaskFactories.DefaultFactory.StartNew(() => this.StartBridge());
+            TaskFactories.DefaultFactory.StartNew(() =>
+            {
+                try
+                {
+                    this.StartBridge();
+                }
+                finally
+                {
+                    this.bridgeStartEnded = true;
+                }
+            });
 
             this.ApplicationService.Exited += this.StopBridge;
         }
@@ -146,10 +157,17 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
         private void StopBridge(object sender, ApplicationExitedEventArgs e)
         {
             // Exit can arrive before the background start has created the bridge; this waits for
-            // it, since the count must be decremented exactly once per increment.
-            while (this.adb == null)
+            // it, or for the start to end without one, since the count must be decremented
+            // exactly once per increment.
+            while (this.adb == null && !this.bridgeStartEnded)
             {
                 Thread.Sleep(100);
+            }
+
+            if (this.adb == null)
+            {
+                this.CloseMemoryMappedFile();
+                return;
             }
 
             // Only the last process using adb, when the count falls to 0, kills the server; others
