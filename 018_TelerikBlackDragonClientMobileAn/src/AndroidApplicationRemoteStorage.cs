@@ -117,11 +117,14 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
                 {
                     // Any result other than Success becomes an IOException carrying the
                     // project-side path.
-                    var syncResult = this.SyncService.PushStream(contents.OpenRead(), remotePath, new NullSyncProgressMonitor());
-                    if (syncResult.Code != SyncResultCode.Success)
+                    using (var stream = contents.OpenRead())
                     {
-                        string message = string.Format("Unable to sync file '{0}': {1}", reference.Path, syncResult.Message);
-                        throw new IOException(message);
+                        var syncResult = this.SyncService.PushStream(stream, remotePath, new NullSyncProgressMonitor());
+                        if (syncResult.Code != SyncResultCode.Success)
+                        {
+                            string message = string.Format("Unable to sync file '{0}': {1}", reference.Path, syncResult.Message);
+                            throw new IOException(message);
+                        }
                     }
                 }
             });

@@ -65,14 +65,17 @@ namespace Telerik.BlackDragon.Client.Mobile.Android
                                                                  // successfully.
                                                                  if (syncService != null)
                                                                  {
-                                                                     var syncResult = syncService.PushStream(contents.OpenRead(), fullRemotePath, new NullSyncProgressMonitor());
-                                                                     // A nonzero result code is turned into an
-                                                                     // IOException, so the returned task faults and
-                                                                     // carries the device's message.
-                                                                     if (syncResult.Code != 0)
+                                                                     using (var stream = contents.OpenRead())
                                                                      {
-                                                                         string errorMessage = string.Format("Unable to sync file '{0}': {1}", reference.Path, syncResult.Message);
-                                                                         throw new IOException(errorMessage);
+                                                                         var syncResult = syncService.PushStream(stream, fullRemotePath, new NullSyncProgressMonitor());
+                                                                         // A nonzero result code is turned into an
+                                                                         // IOException, so the returned task faults and
+                                                                         // carries the device's message.
+                                                                         if (syncResult.Code != 0)
+                                                                         {
+                                                                             string errorMessage = string.Format("Unable to sync file '{0}': {1}", reference.Path, syncResult.Message);
+                                                                             throw new IOException(errorMessage);
+                                                                         }
                                                                      }
                                                                  }
                                                              });
