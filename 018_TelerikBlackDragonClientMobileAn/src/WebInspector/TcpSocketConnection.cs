@@ -126,7 +126,14 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
             while (this.IsConnected)
             {
                 var headerLine = reader.ReadLine();
-                // A blank line, or a null line at the end of the stream, ends the header block.
+                // A null line means the peer closed the stream, so the connection is closed.
+                if (headerLine == null)
+                {
+                    this.Dispose();
+                    break;
+                }
+
+                // A blank line ends the header block.
                 if (string.IsNullOrEmpty(headerLine))
                 {
                     break;

@@ -3,6 +3,10 @@ using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Telerik.BlackDragon.Client;
@@ -159,6 +163,56 @@ namespace Telerik.BlackDragon.Tests.Debugger
             finally
             {
                 process.Terminate(true);
+            }
+        }
+
+        [Fact]
+        public async Task TheAppsDebugSocketClosingClosesItsConnectionAfterItsLastMessage()
+        {
+            using (var app = new Sockets())
+            {
+                var connection = (IConnection)Activator.CreateInstance(AndroidType("TcpSocketConnection"), app.Ours);
+                var message = new TaskCompletionSource<string>();
+                var closed = new TaskCompletionSource<bool>();
+                connection.MessageReceived += (s, e) => message.TrySetResult(e.Value);
+                connection.Closed += (s, e) => closed.TrySetResult(true);
+
+                app.Theirs.Send(Encoding.UTF8.GetBytes("Content-Length:2\r\n\r\n{}"));
+                app.Theirs.Close();
+
+                Assert.Equal("{}", await Within(message.Task));
+                Assert.True(await Within(closed.Task));
+            }
+        }
+
+        private static Type AndroidType(string name)
+        {
+            return typeof(Telerik.BlackDragon.Client.Mobile.Android.AndroidDevice).Assembly.GetType("Telerik.BlackDragon.Client.Mobile.Android.WebInspector." + name, true);
+        }
+
+        /// <summary>
+        /// Two ends of a local TCP connection: ours, as the debugger opens it, and the app's.
+        /// </summary>
+        private class Sockets : IDisposable
+        {
+            public Sockets()
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                this.Theirs = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                this.Theirs.Connect(listener.LocalEndpoint);
+                this.Ours = listener.AcceptSocket();
+                listener.Stop();
+            }
+
+            public Socket Ours { get; }
+
+            public Socket Theirs { get; }
+
+            public void Dispose()
+            {
+                this.Theirs.Close();
+                this.Ours.Close();
             }
         }
 
