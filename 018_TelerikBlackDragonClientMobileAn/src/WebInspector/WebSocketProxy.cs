@@ -110,6 +110,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
 
                     var bytesLeft = messageLength;
                     var stringBuilder = new StringBuilder();
+                    var decoder = this.encoding.GetDecoder();
 
                     while (bytesLeft > 0)
                     {
@@ -121,9 +122,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.WebInspector
                             throw new Exception("Reading ended before the whole frame was read.");
                         }
 
-                        // Each chunk is decoded on its own, so a multi-byte UTF-8 character split
-                        // across reads decodes wrongly.
-                        stringBuilder.Append(this.encoding.GetString(buffer, 0, readBytes));
+                        // The decoder keeps a multi-byte UTF-8 character split across reads until
+                        // its remaining bytes arrive.
+                        var chars = new char[decoder.GetCharCount(buffer, 0, readBytes)];
+                        decoder.GetChars(buffer, 0, readBytes, chars, 0);
+                        stringBuilder.Append(chars);
                         bytesLeft -= readBytes;
                     }
 

@@ -185,6 +185,22 @@ namespace Telerik.BlackDragon.Tests.Debugger
             }
         }
 
+        [Fact]
+        public async Task AWebViewMessageWithACharacterAcrossTwoReadsArrivesWhole()
+        {
+            using (var page = new Sockets())
+            {
+                var text = "{\"value\":\"" + new string('a', 4085) + "\u00e9\"}";
+                var payload = Encoding.UTF8.GetBytes(text);
+                page.Theirs.Send(new byte[] { 0x81, 126, (byte)(payload.Length >> 8), (byte)payload.Length }.Concat(payload).ToArray());
+
+                var message = new TaskCompletionSource<string>();
+                Activator.CreateInstance(AndroidType("WebSocketProxy"), page.Ours, (Action)(() => { }), (Action<string>)(m => message.TrySetResult(m)));
+
+                Assert.Equal(text, await Within(message.Task));
+            }
+        }
+
         private static Type AndroidType(string name)
         {
             return typeof(Telerik.BlackDragon.Client.Mobile.Android.AndroidDevice).Assembly.GetType("Telerik.BlackDragon.Client.Mobile.Android.WebInspector." + name, true);
