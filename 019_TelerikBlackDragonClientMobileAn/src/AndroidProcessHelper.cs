@@ -163,15 +163,24 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator
             /// </summary>
             private Process GetChildProcess()
             {
-                string queryString = string.Format(QuerySearchStringFormat, this.parentProcess.Id);
-                ManagementObjectSearcher search = new ManagementObjectSearcher(queryString);
-                var processes = search.Get();
-                var process = processes.OfType<ManagementBaseObject>().FirstOrDefault();
-                if (process != null)
+                try
                 {
-                    var processId = (UInt32)process["ProcessId"];
-                    // This throws if the child process exits between the query and this call.
-                    return Process.GetProcessById((int)processId);
+                    string queryString = string.Format(QuerySearchStringFormat, this.parentProcess.Id);
+                    ManagementObjectSearcher search = new ManagementObjectSearcher(queryString);
+                    var processes = search.Get();
+                    var process = processes.OfType<ManagementBaseObject>().FirstOrDefault();
+                    if (process != null)
+                    {
+                        var processId = (UInt32)process["ProcessId"];
+                        // If the child process exits between the query and this call, the next tick tries again.
+                        return Process.GetProcessById((int)processId);
+                    }
+                }
+                catch (ArgumentException)
+                {
+                }
+                catch (ManagementException)
+                {
                 }
 
                 return null;
