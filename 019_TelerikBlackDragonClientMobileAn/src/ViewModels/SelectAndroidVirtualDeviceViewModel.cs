@@ -126,9 +126,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator.ViewModels
             }
             catch(Exception ex)
             {
-                // Only synchronous failures are logged here; busy indication set above stays on in
+                // Only synchronous failures are logged here; busy indication set above is cleared in
                 // that case.
                 this.logger.LogException(ex);
+                this.HasUnexpectedError = true;
+                this.ClearBusyIndication();
             }
         }
 
