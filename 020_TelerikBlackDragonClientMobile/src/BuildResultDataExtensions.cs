@@ -10,9 +10,9 @@ namespace Telerik.BlackDragon.Client.Mobile
 		public static TargetResultData GetBuildResult(this BuildResultData buildResultData)
 		{
 			const string BuildTargetName = "Build";
-			// Indexing throws when there is no "Build" key, so a result without that target never
-			// yields null here.
-			var buildTargetResults = buildResultData.ResultsByTarget[BuildTargetName];
+			// A result without the "Build" target yields null here.
+			TargetResultData buildTargetResults;
+			buildResultData.ResultsByTarget.TryGetValue(BuildTargetName, out buildTargetResults);
 
 			return buildTargetResults;
 		}
@@ -20,8 +20,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 		public static IEnumerable<TaskItemData> GetBuildResultItems(this BuildResultData buildResultData)
 		{
 			var buildTargetResults = GetBuildResult(buildResultData);
-			// The null check only helps when the dictionary holds a null value for the "Build"
-			// key.
+			// The null check covers a missing or null "Build" target.
 			if (buildTargetResults == null)
 			{
 				return Enumerable.Empty<TaskItemData>();

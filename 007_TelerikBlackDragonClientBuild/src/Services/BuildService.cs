@@ -76,13 +76,13 @@ namespace Telerik.BlackDragon.Client.Build.Services
         private void LogBuildStatus(BuildResultData buildResultData)
         {
             var buildStatus = buildResultData.GetBuildResult();
-            if (buildStatus.Status == TargetResultStatus.Success)
+            if (buildStatus != null && buildStatus.Status == TargetResultStatus.Success)
             {
                 this.logger.LogMessage("Server build succeeded.");
                 return;
             }
 
-            if (buildStatus.Status == TargetResultStatus.Skipped)
+            if (buildStatus != null && buildStatus.Status == TargetResultStatus.Skipped)
             {
                 this.logger.LogMessage("Server build skipped.");
                 return;

@@ -40,5 +40,14 @@ namespace Telerik.BlackDragon.Tests.Mobile
             Assert.False(failed.Validate(DevicePlatform.Android, out message));
             Assert.Contains("failed", message);
         }
+
+        [Fact]
+        public void AServerResultWithoutTheBuildTargetIsAFailedBuildWithNoItems()
+        {
+            var result = new BuildResultData();
+
+            Assert.False(result.IsBuildSuccessful());
+            Assert.Empty(result.GetBuildResultItems());
+        }
     }
 }
