@@ -310,11 +310,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
 
         private void RegisterIonStoragesForAllLiveSyncContexts()
         {
-            // Enqueues a separate work item for each context, so a failure for one context does
-            // not stop the others from being queued.
-            this.LiveSyncRegistry.Items.ForEach(liveSyncContext =>
-                this.workQueue.Enqueue(() => this.RegisterIonStoragesAsync(liveSyncContext, shouldSynchronize: true))
-            );
+            // The ion app serves one project, so only the first registered context is queued.
+            var liveSyncContext = this.LiveSyncRegistry.Items.FirstOrDefault();
+            if (liveSyncContext != null)
+            {
+                this.workQueue.Enqueue(() => this.RegisterIonStoragesAsync(liveSyncContext, shouldSynchronize: true));
+            }
         }
 
         /// <summary>
