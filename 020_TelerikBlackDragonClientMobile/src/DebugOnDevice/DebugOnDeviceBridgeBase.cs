@@ -58,6 +58,13 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice
                              return;
                          }
 
+                         // A connection that arrives after disposal is closed and not kept.
+                         if (this.IsDisposed)
+                         {
+                             t.Result.Dispose();
+                             return;
+                         }
+
                          // Handlers are attached before the open task completes, so waiters see a
                          // connected bridge.
                          this.OnOpen(t.Result);
