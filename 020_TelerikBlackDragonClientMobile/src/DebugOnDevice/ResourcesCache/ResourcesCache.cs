@@ -77,7 +77,7 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice.ResourcesCache
 			var devToolsUrlSegments = devToolsUri.Segments.Take(devToolsUri.Segments.Length - 1);
 
 			//<scheme>://<host>/DevToolsSharedResources/Client/0.0.1/<uiType>/Telerik.BlackDragon.Client.<uiType>_<version>_Release_<hash> 
-			this.devToolsVersionUrl = string.Format("{0}://{1}{2}", devToolsUri.Scheme, devToolsUri.Host, string.Concat(devToolsUrlSegments));
+			this.devToolsVersionUrl = string.Format("{0}://{1}{2}", devToolsUri.Scheme, devToolsUri.Authority, string.Concat(devToolsUrlSegments));
 
 			// Segments keep their trailing slash, so it is trimmed before the segment becomes a
 			// folder name.
