@@ -84,7 +84,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 
         public override int GetHashCode()
         {
-            return this.Identifier.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.Identifier);
         }
         #endregion Methods
 
