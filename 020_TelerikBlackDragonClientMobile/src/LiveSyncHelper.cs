@@ -103,6 +103,12 @@ namespace Telerik.BlackDragon.Client.Mobile
                     result = result.Remove(liveSyncParamsIndex);
                 }
 
+                const string redirectPath = "/Mist/MobilePackage/redirect";
+                if (result.EndsWith(redirectPath, StringComparison.Ordinal))
+                {
+                    return result.Remove(result.Length - redirectPath.Length);
+                }
+
                 var serviceUrlStartIndex = result.IndexOf("//");
 
                 if (serviceUrlStartIndex >= 0)

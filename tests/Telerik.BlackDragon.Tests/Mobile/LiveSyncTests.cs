@@ -7,6 +7,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Services;
+using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Telerik.BlackDragon.Common.IO;
@@ -135,6 +136,14 @@ namespace Telerik.BlackDragon.Tests.Mobile
             Assert.False(filter.IsMatch(File(Path.Combine("scripts", "app.map"))));
             Assert.False(filter.IsMatch(File(".abproject")));
             Assert.False(filter.IsMatch(File(".debug.abignore")));
+        }
+
+        [Fact]
+        public void AWindowsPhoneLiveSyncLinkGivesBackItsServiceAddress()
+        {
+            var link = LiveSyncHelper.GetLiveSyncUrl(DevicePlatform.WP8, ProjectFramework.Cordova, "https://platform.example.com", "token", "app", "Debug");
+
+            Assert.Equal("https://platform.example.com", LiveSyncHelper.GetServiceUrl(link));
         }
 
         [Fact]
