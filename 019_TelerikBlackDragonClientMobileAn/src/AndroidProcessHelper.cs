@@ -104,6 +104,8 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator
                 this.observableOutput = new ProcessOutputObservable(this.parentProcess, this.logger, false);
 
                 this.parentProcess.Start();
+                this.parentProcess.BeginOutputReadLine();
+                this.parentProcess.BeginErrorReadLine();
 
                 // Polling begins only after Start, because GetChildProcess needs the parent
                 // process Id.

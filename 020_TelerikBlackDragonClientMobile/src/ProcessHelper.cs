@@ -95,11 +95,18 @@ namespace Telerik.BlackDragon.Client.Mobile
 
 		private void HandleOutputDataReceived(object sender, DataReceivedEventArgs e)
 		{
-			OnNext(e.Data);
+			if (e.Data != null)
+			{
+				OnNext(e.Data);
+			}
 		}
 
 		private void OnProcessExited(object sender, EventArgs e)
 		{
+			// There could be remaining inputs in the process streams which haven't been read yet,
+			// because the process has exited, so they are awaited to ensure they are handled by the observable.
+			process.WaitForExit();
+
 			// On a non-zero exit, the message puts the tool name, arguments and exit code first,
 			// then stderr, then the rest of stdout.
 			if (process.ExitCode != 0)
@@ -108,7 +115,7 @@ namespace Telerik.BlackDragon.Client.Mobile
 				var errorMessage = string.Format(ProcessFailedExitCodeMessageFormat, Path.GetFileNameWithoutExtension(processStartInfo.FileName), processStartInfo.Arguments, process.ExitCode);
 				errorOutput.Insert(0, errorMessage);
 
-				var standardOutput = process.StandardOutput.ReadToEnd();
+				var standardOutput = string.Join(Environment.NewLine, input);
 				errorOutput.Add(standardOutput);
 
 				try
@@ -123,16 +130,8 @@ namespace Telerik.BlackDragon.Client.Mobile
 				}
 			}
 
-			// Handlers are removed before the remaining stdout is drained, so no line is pushed
-			// twice.
+			// Handlers are removed once all remaining stdout has been delivered.
 			UnsubscribeFromProcessEvents();
-
-			// There could be remainings inputs in the process stream, which haven't been read by the stream readers,
-			// because the process has exited, so its content needs to ensured that it is handled by the observable.
-			while (!process.StandardOutput.EndOfStream)
-			{
-				OnNext(process.StandardOutput.ReadLine());
-			}
 
 			// With completeOnExit false, the caller must call OnCompleted itself.
 			if (completeOnExit)
@@ -159,6 +158,8 @@ namespace Telerik.BlackDragon.Client.Mobile
 			var processOutputObservable = new ProcessOutputObservable(process, logger);
 
 			process.Start();
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
 
 			return processOutputObservable;
 		}
@@ -220,6 +221,10 @@ namespace Telerik.BlackDragon.Client.Mobile
 			catch (Win32Exception)
 			{
 				// This exception means that the process was already closed and we can safely accept it.
+			}
+			catch (InvalidOperationException)
+			{
+				// The process has already exited, so there is nothing to kill.
 			}
 		}
 	}

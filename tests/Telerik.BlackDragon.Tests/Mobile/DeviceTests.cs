@@ -515,5 +515,16 @@ namespace Telerik.BlackDragon.Tests.Mobile
             Assert.IsType<LiveSyncTests.DeviceStorage>(storage);
             Assert.Empty(container.GetExportedValue<IRemoteStorageRegistry>().Items);
         }
+
+        [Fact]
+        public async Task AnEmulatorToolThatFailsReportsWhatItWroteToStandardError()
+        {
+            var failed = new TaskCompletionSource<Exception>();
+            ProcessHelper.StartProcess("/bin/sh", "-c \"state=found; echo listing; echo no images $state >&2; exit 3\"", new Logger())
+                .Subscribe(line => { }, error => failed.TrySetResult(error), () => failed.TrySetResult(null));
+
+            Assert.Same(failed.Task, await Task.WhenAny(failed.Task, Task.Delay(10000)));
+            Assert.Contains("no images found", failed.Task.Result.Message);
+        }
     }
 }
