@@ -7,8 +7,8 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
 	public class ProcessService : IProcessService
 	{
 		/// <summary>
-		/// Returns the exit code; if the timeout passes first, ExitCode is read while the process
-		/// may still be running.
+		/// Returns the exit code; if the timeout passes first, the process is killed before
+		/// ExitCode is read.
 		/// </summary>
 		public int RunProcess(ProcessStartInfo processStartInfo, int timeOut,
 			DataReceivedEventHandler handleDataReceived = null, DataReceivedEventHandler handleErrorReceived = null)
@@ -25,6 +25,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
 				if (process.WaitForExit(timeOut))
 				{
 					//ensures our output is actually dumped before the process exits
+					process.WaitForExit();
+				}
+				else
+				{
+					ProcessHelper.KillProcess(process);
 					process.WaitForExit();
 				}
 

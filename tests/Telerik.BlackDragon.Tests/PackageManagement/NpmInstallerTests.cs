@@ -13,6 +13,7 @@ using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.PackageManager;
+using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.IO;
@@ -97,6 +98,15 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
                 Assert.Equal("1.0.0", (string)saved["version"]);
                 Assert.Equal("4.0.0", (string)saved["dependencies"]["lodash"]);
             }
+        }
+
+        [Fact]
+        public void AToolStillRunningAtItsTimeoutIsStoppedAndReportsAFailedExit()
+        {
+            Directory.CreateDirectory(this.folder);
+            var start = new ProcessStartInfo("sleep", "30") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+
+            Assert.NotEqual(0, new ProcessService().RunProcess(start, 200));
         }
     }
 }
