@@ -181,7 +181,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
 
         /// <summary>
         /// Each output line goes to ParseAndAddDevice. The list is handed over only on completion,
-        /// and no error handler is attached.
+        /// and an error faults the returned task.
         /// </summary>
         public Task<IEnumerable<TVirtualDevice>> GetDevicesAsync()
         {
@@ -190,7 +190,8 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
             var devices = new List<TVirtualDevice>();
             processObservable.Subscribe(
                 deviceData => this.ParseAndAddDevice(devices, deviceData),
-                () => vmListTaskCompletionSource.SetResult(devices));
+                error => vmListTaskCompletionSource.TrySetException(error),
+                () => vmListTaskCompletionSource.TrySetResult(devices));
 
             return vmListTaskCompletionSource.Task;
         }
