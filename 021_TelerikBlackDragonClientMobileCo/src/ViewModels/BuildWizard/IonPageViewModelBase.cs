@@ -168,13 +168,20 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
         }
 
         /// <summary>
-        /// An exception from SyncProjectAsync never reaches the completion source, so the awaiting
-        /// caller would keep waiting instead of failing.
+        /// An exception from SyncProjectAsync is passed to the completion source, so the awaiting
+        /// caller fails instead of waiting.
         /// </summary>
         private async Task SynchronizeProjectCoreAsync(ICloudSyncContext cloudSyncContext, TaskCompletionSource taskCompletionSource)
         {
-            await cloudSyncContext.SyncProjectAsync();
-            taskCompletionSource.SetResult();
+            try
+            {
+                await cloudSyncContext.SyncProjectAsync();
+                taskCompletionSource.SetResult();
+            }
+            catch (Exception ex)
+            {
+                taskCompletionSource.SetException(ex);
+            }
         }
 
         /// <summary>
@@ -192,19 +199,26 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard
 
         private async Task GetIonAppPackageAddressCoreAsync(IDeploymentContext deploymentContext, TaskCompletionSource<string> taskCompletionSource)
         {
-            var framework = deploymentContext.ProjectMetadata.GetFramework();
-            var serverAddress = this.ConfigurationService.GeneralSection.ServerAddress;
-            var liveSyncToken = await deploymentContext.GetLiveSyncToken();
-            var appId = deploymentContext.ProjectInfo.AppId;
-            var configuration = deploymentContext.Configuration;
-            // An empty selected configuration falls back to the context's build configuration, so
-            // the link always names one.
-            if (string.IsNullOrEmpty(configuration))
+            try
             {
-                configuration = deploymentContext.BuildConfiguration;
+                var framework = deploymentContext.ProjectMetadata.GetFramework();
+                var serverAddress = this.ConfigurationService.GeneralSection.ServerAddress;
+                var liveSyncToken = await deploymentContext.GetLiveSyncToken();
+                var appId = deploymentContext.ProjectInfo.AppId;
+                var configuration = deploymentContext.Configuration;
+                // An empty selected configuration falls back to the context's build configuration, so
+                // the link always names one.
+                if (string.IsNullOrEmpty(configuration))
+                {
+                    configuration = deploymentContext.BuildConfiguration;
+                }
+                var url = LiveSyncHelper.GetLiveSyncUrl(this.Platform, framework, serverAddress, liveSyncToken, appId, configuration);
+                taskCompletionSource.SetResult(url);
             }
-            var url = LiveSyncHelper.GetLiveSyncUrl(this.Platform, framework, serverAddress, liveSyncToken, appId, configuration);
-            taskCompletionSource.SetResult(url);
+            catch (Exception ex)
+            {
+                taskCompletionSource.SetException(ex);
+            }
         }
 
         #endregion
