@@ -184,7 +184,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 		}
 
 		/// <summary>
-		/// Every failure while saving, including a throwing dialog or write, is swallowed, so the
+		/// Every failure while saving, including a throwing dialog or write, is logged and not rethrown, so the
 		/// command never propagates an exception to the UI.
 		/// </summary>
 		private void DownloadPackage()
@@ -193,8 +193,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 			{
 				this.ProcessDownloadPackage();
 			}
-			catch
+			catch(Exception ex)
 			{
+				this.Logger.LogException(ex);
 			}
 		}
 
