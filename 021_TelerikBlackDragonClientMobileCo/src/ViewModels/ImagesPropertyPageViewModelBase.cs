@@ -141,7 +141,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
       // Each App_Resources migration re-runs initialization; the async lambda is fire-and-forget,
       // so its exceptions are not routed through LogExceptions as the first call's are.
       var migrationSubscription = migrationObservable
-        .Subscribe(async eventPattern => await this.InitializeImagesAsync());
+        .Subscribe(async eventPattern =>
+        {
+          this.Images = null;
+          await this.InitializeImagesAsync();
+        });
 
       // Registering the subscription with the base class ties its lifetime to the page, so the
       // Migrated handler is detached with the page's other subscriptions.
@@ -150,8 +154,8 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
 
     private async Task InitializeImagesAsync()
     {
-      // Images doubles as a loaded flag: once set, later calls (including those from the migration
-      // subscription) return without rebuilding, so the list is built at most once per view model.
+      // Images doubles as a loaded flag: once set, later calls return without rebuilding; the
+      // migration subscription clears it first so the list is rebuilt after a migration.
       if (this.Images != null)
       {
         return;
