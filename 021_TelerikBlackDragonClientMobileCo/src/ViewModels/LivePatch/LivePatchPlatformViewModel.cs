@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Core;
+using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.Core.Services;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.BuildWizard;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard;
@@ -160,6 +161,15 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.LivePatch
                                     Platforms = SelectedItems.Select(x => x.PlatformStateViewModel.Platform),
                                     IsMandatory = this.IsLivePatchMandatory
                                 });
+                        }
+                        else
+                        {
+                            if (task.IsFaulted)
+                            {
+                                this.Logger.LogException(task.Exception);
+                            }
+
+                            this.ClearBusyIndication();
                         }
                     },
                     TaskScheduler.FromCurrentSynchronizationContext());

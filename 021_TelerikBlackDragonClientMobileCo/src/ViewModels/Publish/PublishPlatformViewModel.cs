@@ -6,6 +6,7 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Core;
+using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile.Core.Services;
 using Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.BuildWizard;
 using Telerik.BlackDragon.Client.Mobile.Deployment;
@@ -149,6 +150,10 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels.Publish
                     if (task.HasCompletedSuccessfully())
                     {
                         this.NavigateToNextPage(this.SelectedItem.NextPageIdentifier);
+                    }
+                    else if (task.IsFaulted)
+                    {
+                        this.Logger.LogException(task.Exception);
                     }
                 },
                 TaskScheduler.FromCurrentSynchronizationContext());
