@@ -152,9 +152,11 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         {
             get
             {
-                // No fallback here: throws when there is no selected item, unlike the other Get
-                // helpers that fall back to this item.
-                return this.SelectedItem.PlatformItemViewModel.AdvancedConfigurationPageIdentifier;
+                // Falls back to this item when there is no selected item, like the other Get
+                // helpers.
+                return this.HasSelectedItem
+                    ? this.SelectedItem.PlatformItemViewModel.AdvancedConfigurationPageIdentifier
+                    : this.PlatformItemViewModel.AdvancedConfigurationPageIdentifier;
             }
         }
 
