@@ -107,7 +107,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
                 this.ProtectedItems.Add(itemNode);
             }
 
-            // Null when no page applies, which the persist path does not check for.
+            // Null when no page applies.
             this.SelectedItem = this.ProtectedItems.FirstOrDefault();
         }
 
@@ -116,6 +116,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         {
             // The selected identifier is written before the page's own state, and restore reads it
             // back in the same order.
+            if (this.SelectedItem == null)
+            {
+                viewState.Add(string.Empty);
+                return;
+            }
+
             viewState.Add(this.SelectedItem.Identifier);
 
             var persistableViewState = this.SelectedItem.ViewModel as IPersistableViewState;
