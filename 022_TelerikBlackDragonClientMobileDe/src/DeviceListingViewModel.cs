@@ -303,9 +303,9 @@ namespace Telerik.BlackDragon.Client.Mobile.DeviceManagement
 
         private async Task UpdateDeviceViewModelsAsync()
         {
-            // Updates run one device at a time, each awaited before the next. Adding or removing a
-            // device while this loop is suspended changes the collection being enumerated.
-            foreach (var deviceViewModel in this.ProtectedItems)
+            // Updates run one device at a time, each awaited before the next. The loop runs over a
+            // snapshot, so adding or removing a device while it is suspended does not disturb it.
+            foreach (var deviceViewModel in this.ProtectedItems.ToList())
             {
                 await this.UpdateDeviceViewModelAsync(deviceViewModel);
             }
