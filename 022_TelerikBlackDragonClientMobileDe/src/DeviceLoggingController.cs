@@ -110,9 +110,12 @@ namespace Telerik.BlackDragon.Client.Mobile.DeviceManagement
 
         private void OnLogReceived(object sender, MobileLogEventArgs log)
         {
-            // The indexer throws when the device has no writer, so a log arriving after its pane
-            // was removed raises an exception.
-            var outputWriter = this.outputWriters[log.Device.Identifier];
+            // A log arriving after its pane was removed finds no writer and is dropped.
+            IOutputWriter outputWriter;
+            if (!this.outputWriters.TryGetValue(log.Device.Identifier, out outputWriter))
+            {
+                return;
+            }
 
             if (string.IsNullOrEmpty(log.Tag))
             {
