@@ -146,12 +146,12 @@ namespace Telerik.BlackDragon.Client.Mobile.DeviceManagement
                     break;
 
                 case NotifyCollectionChangedAction.Reset:
-                // Reset and any other action attach to every current delegate without detaching
-                // first, so a delegate already attached gains a second subscription and reports
-                // each device twice.
+                // Reset and any other action attach to every current delegate, detaching first so
+                // a delegate already attached keeps a single subscription.
                 default:
                     foreach (IDeviceDiscovery discoveryDelegate in this.DiscoveryDelegates)
                     {
+                        this.DetachFromDiscoveryDelegateEvents(discoveryDelegate);
                         this.AttachToDiscoveryDelegateEvents(discoveryDelegate);
                     }
 
