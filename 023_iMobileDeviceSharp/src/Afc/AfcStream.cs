@@ -39,7 +39,7 @@ namespace iMobileDeviceSharp.Afc
             {
                 case SeekOrigin.Begin: this.Position = offset; break;
                 case SeekOrigin.Current: this.Position += offset; break;
-                case SeekOrigin.End: this.Position = this.Length - offset; break;
+                case SeekOrigin.End: this.Position = this.Length + offset; break;
             }
 
             return this.Position;
@@ -48,6 +48,7 @@ namespace iMobileDeviceSharp.Afc
         public override void SetLength(long value)
         {
             this.client.SetLengthAsync(this.handle, value).Wait();
+            this.length = value;
         }
 
         public override int Read(byte[] buffer, int offset, int count)
