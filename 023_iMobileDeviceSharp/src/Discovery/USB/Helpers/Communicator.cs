@@ -84,7 +84,7 @@ namespace iMobileDeviceSharp.Discovery.USB.Helpers
         {
             byte[] headerPayload = new byte[Header.ByteLength];
 
-            await this.Socket.ReceiveAsync(headerPayload).ConfigureAwait(continueOnCapturedContext: false);
+            await this.ReceiveExactlyAsync(headerPayload).ConfigureAwait(continueOnCapturedContext: false);
 
             Header header;
 
@@ -99,9 +99,24 @@ namespace iMobileDeviceSharp.Discovery.USB.Helpers
             var messageLength = header.Length - Header.ByteLength;
             byte[] messagePayload = new byte[messageLength];
 
-            await this.Socket.ReceiveAsync(messagePayload).ConfigureAwait(continueOnCapturedContext: false);
+            await this.ReceiveExactlyAsync(messagePayload).ConfigureAwait(continueOnCapturedContext: false);
 
             return new Message(header.MessageType, messagePayload);
+        }
+
+        private async Task ReceiveExactlyAsync(byte[] buffer)
+        {
+            int offset = 0;
+            while (offset < buffer.Length)
+            {
+                int received = await this.Socket.ReceiveAsync(new ArraySegment<byte>(buffer, offset, buffer.Length - offset), SocketFlags.None).ConfigureAwait(continueOnCapturedContext: false);
+                if (received == 0)
+                {
+                    throw new EndOfStreamException();
+                }
+
+                offset += received;
+            }
         }
 
         internal class Message
