@@ -110,13 +110,16 @@ namespace iMobileDeviceSharp.Discovery.USB
 
         /// <summary>
         /// Handles one message per call and calls itself again in finally, so a failed parse is
-        /// written to debug output and listening goes on while the communicator is set.
+        /// written to debug output and listening goes on while the communicator is set; a failed
+        /// receive ends it.
         /// </summary>
         private async void ListenForDevice()
         {
+            var received = false;
             try
             {
                 var message = await this.listenCommunicator.ReceiveAsync().ConfigureAwait(continueOnCapturedContext: false);
+                received = true;
 
                 var response = PListHelper.DeserializeDictionary(message.Data);
 
@@ -128,7 +131,7 @@ namespace iMobileDeviceSharp.Discovery.USB
             }
             finally
             {
-                if (this.listenCommunicator != null)
+                if (received && this.listenCommunicator != null)
                 {
                     this.ListenForDevice();
                 }
