@@ -29,15 +29,18 @@ namespace iMobileDeviceSharp.NotificationProxy
                 { "Name", notificationName },
             };
             var connection = await connectionFactory.ConnectAsync("com.apple.mobile.notification_proxy", true).ConfigureAwait(false);
-            var npConnection = new PListConnection(connection, PListFormat.Xml);
-            await npConnection.SendAsync(request).ConfigureAwait(false);
-            var response = await npConnection.ReceiveAsync().ConfigureAwait(false);
+            using (var npConnection = new PListConnection(connection, PListFormat.Xml))
+            {
+                await npConnection.SendAsync(request).ConfigureAwait(false);
+                var response = await npConnection.ReceiveAsync().ConfigureAwait(false);
+            }
         }
 
         public IObservable<string> ObserveNotifications(params string[] notifications)
         {
             var subject = new CountingSubject<string>();
-            ObserveNotificationsCoreAsync(subject, notifications);
+            ObserveNotificationsCoreAsync(subject, notifications)
+                .ContinueWith(t => subject.OnError(t.Exception.GetBaseException()), TaskContinuationOptions.OnlyOnFaulted);
             return subject;
         }
 
