@@ -108,6 +108,22 @@ namespace Telerik.BlackDragon.Tests.Devices
         }
 
         [Fact]
+        public void AnExplicitProvisionMatchesOnlyItsOwnAppAndNotALongerIdentifierItBegins()
+        {
+            var provisions = new ObservableCollection<Provision> { Provision("dev", ProvisionType.Development, "com.example.app", 30, Certificate(6, DateTime.UtcNow.AddDays(300))) };
+            var catalog = new TypeCatalog(typeof(IDeveloperProfileMatcher).Assembly.GetType("Telerik.BlackDragon.Client.Mobile.iOS.Services.DeveloperProfileMatcher", true));
+            using (var container = new CompositionContainer(catalog))
+            {
+                container.ComposeExportedValue(Answers<IMobileProvisionStoreService>.With(call => call.MethodName == "get_Provisions" ? provisions.ToObservableEnumerable() : null));
+                container.ComposeExportedValue(Answers<ICryptographicIdentityStoreService>.With(call => call.MethodName == "get_Identities" ? new ObservableCollection<ICryptographicIdentity>().ToObservableEnumerable() : null));
+                var matcher = container.GetExportedValue<IDeveloperProfileMatcher>();
+
+                Assert.Single(matcher.Match("com.example.app"));
+                Assert.Empty(matcher.Match("com.example.application"));
+            }
+        }
+
+        [Fact]
         public void AProvisionForOtherAppsFailsTheCodesigningCheckWithTheMismatchMessage()
         {
             var provision = Provision("dev, other apps", ProvisionType.Development, "com.other.*", 30, Certificate(5, DateTime.UtcNow.AddDays(300)));

@@ -108,7 +108,8 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Deployment
                 return Task.FromResult(new DeviceDeploymentValidationResult("Select a provisioning profile."));
             }
 
-            if (!this.GetApplicationIdentifier().StartsWith(provision.ApplicationIdentifier.TrimEnd('*')))
+            var applicationIdentifier = this.GetApplicationIdentifier();
+            if (provision.ApplicationIdentifier.EndsWith("*") ? !applicationIdentifier.StartsWith(provision.ApplicationIdentifier.TrimEnd('*')) : applicationIdentifier != provision.ApplicationIdentifier)
             {
                 return Task.FromResult<DeviceDeploymentValidationResult>(new AppIdentifierMismatchResult());
             }

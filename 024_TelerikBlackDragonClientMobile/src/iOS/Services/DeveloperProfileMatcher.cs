@@ -71,7 +71,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.Services
             // matches "com.a.app", and "*" alone becomes an empty prefix that matches every
             // identifier.
             return from p in provisionCandidates
-                   where appIdentifier.StartsWith(p.ApplicationIdentifier.TrimEnd('*'))
+                   where p.ApplicationIdentifier.EndsWith("*") ? appIdentifier.StartsWith(p.ApplicationIdentifier.TrimEnd('*')) : appIdentifier == p.ApplicationIdentifier
                    where p.ExpirationDate > DateTime.Today
                    from cert in p.Certificates
                    where cert.NotAfter > DateTime.Today
