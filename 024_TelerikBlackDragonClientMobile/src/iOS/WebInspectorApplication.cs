@@ -72,13 +72,16 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
 
         private void OnWebViewRemoved(object sender, WebViewEventArgs e)
         {
-            // The lookup reads the list off the main thread, so a view whose add is still queued
-            // is not found, and its removal is then skipped.
-            var view = this.views.Cast<WebInspectorWebView>().FirstOrDefault(v => v.Equals(e.WebView));
-            if (view != null)
+            // The lookup and removal are posted to the main thread, so they run after any add
+            // that was queued before them.
+            mainThreadContext.Value.Post(() =>
             {
-                mainThreadContext.Value.Post(() => this.views.Remove(view));
-            }
+                var view = this.views.Cast<WebInspectorWebView>().FirstOrDefault(v => v.Equals(e.WebView));
+                if (view != null)
+                {
+                    this.views.Remove(view);
+                }
+            });
         }
 
         public void Dispose()
