@@ -544,7 +544,18 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
             {
                 // Blocks - only one connection should be opened at a time
                 this.WaitOnSemaphore(5000);
-                var lockdown = await LockdownClient.CreateAndStartSessionAsync(this.Device, this.pairRecord);
+                LockdownClient lockdown;
+                try
+                {
+                    lockdown = await LockdownClient.CreateAndStartSessionAsync(this.Device, this.pairRecord);
+                }
+                catch
+                {
+                    // A session that never started gives its slot back, or every later wait
+                    // would time out.
+                    this.OnConnectionClosed(this, EventArgs.Empty);
+                    throw;
+                }
                 // Hooks for closing the semaphore when the session is stopped from remote end
                 EventHelper.HandleOnce(
                     this.OnConnectionClosed,
@@ -570,7 +581,10 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
             // and the caller goes on to open the session anyway.
             this.ExecuteSafeObjectDisposedAction(() =>
             {
-                this.lockdownSemaphore.Wait(millisecondsTimeout);
+                if (!this.lockdownSemaphore.Wait(millisecondsTimeout))
+                {
+                    throw new TimeoutException();
+                }
             });
         }
 
