@@ -18,18 +18,18 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
         private readonly Subject<string> syslogSubject;
         private StringConnection connection;
         private IDisposable observableSubscriptionToken;
+        private Task connectTask;
         private string lastFragment = string.Empty;
 
         internal IObservable<string> Syslog
         {
             get
             {
-                // The first read of Syslog starts the connection without awaiting it; the
-                // subscription token is set only after connecting, so reads before that call
-                // ConnectAsync again.
-                if (this.observableSubscriptionToken == null)
+                // The first read of Syslog starts the connection without awaiting it; later
+                // reads reuse the pending attempt unless it failed or the connection was torn down.
+                if (this.connectTask == null || this.connectTask.IsFaulted)
                 {
-                    ConnectAsync();
+                    this.connectTask = ConnectAsync();
                 }
 
                 return this.syslogSubject;
@@ -66,6 +66,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
             {
                 this.connection.Dispose();
                 this.connection = null;
+                this.connectTask = null;
 
                 if (this.observableSubscriptionToken != null)
                 {
