@@ -98,6 +98,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.ViewModels
                 if (this.publisher != value)
                 {
                     this.publisher = value;
+                    this.RaisePropertyChanged("Publisher");
                     this.RaiseProjectPropertyChanged();
                 }
             }
