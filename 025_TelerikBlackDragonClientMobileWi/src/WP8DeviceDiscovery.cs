@@ -162,11 +162,11 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
             // Only the error codes handled in ShouldRetryConnection lead to another attempt;
             // SDK-missing and unexpected exceptions leave errorCode at zero, which falls to the
             // default case and ends with null.
-            bool shouldRetry = await this.ShouldRetryConnection(errorCode);
+            bool shouldRetry = retries > 0 && await this.ShouldRetryConnection(errorCode);
             if (shouldRetry == true)
             {
                 // Try connecting again
-                return await this.GetConnectedWindowsPhoneDeviceAsync(retries--);
+                return await this.GetConnectedWindowsPhoneDeviceAsync(retries - 1);
             }
             else if (errorCode == NoConnectedDevicesErrorCode)
             {
