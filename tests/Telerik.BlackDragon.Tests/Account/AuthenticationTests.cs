@@ -48,12 +48,13 @@ namespace Telerik.BlackDragon.Tests.Account
 
         private readonly Messages messages = new Messages();
         private readonly LocalServer server;
+        private int userLookupsToFail;
 
         public AuthenticationTests()
         {
             var module = typeof(AuthenticationCookieHandler).Assembly;
             this.server = new LocalServer(
-                Answer,
+                this.Answer,
                 typeof(AuthenticationService),
                 typeof(AuthenticationCookieHandler),
                 typeof(LoginViewModel),
@@ -85,9 +86,15 @@ namespace Telerik.BlackDragon.Tests.Account
         /// The current user is the signed-in one only with the session cookie; any call on projects finds the session
         /// expired.
         /// </summary>
-        private static Tuple<int, string> Answer(HttpListenerRequest request)
+        private Tuple<int, string> Answer(HttpListenerRequest request)
         {
             var path = request.Url.AbsolutePath;
+            if (path == "/api/authentication/currentUser" && this.userLookupsToFail > 0)
+            {
+                this.userLookupsToFail--;
+                return Tuple.Create(503, (string)null);
+            }
+
             if (path == "/api/authentication/currentUser")
             {
                 var user = (request.Headers["Cookie"] ?? string.Empty).Contains(SessionCookie)
@@ -171,6 +178,19 @@ namespace Telerik.BlackDragon.Tests.Account
             Assert.True(requested);
             Assert.False(loggedIn);
             Assert.False(this.Authentication.User.IsAuthenticated);
+        }
+
+        [Fact]
+        public async Task ASignInThatFailedCanBeTriedAgain()
+        {
+            var requested = false;
+            this.Authentication.AuthenticationRequested += (sender, e) => requested = true;
+            this.userLookupsToFail = 1;
+
+            await Assert.ThrowsAnyAsync<System.Net.Http.HttpRequestException>(() => LocalServer.Within(this.Authentication.Authenticate(true)));
+            await LocalServer.Within(this.Authentication.Authenticate(true));
+
+            Assert.True(requested);
         }
 
         [Fact]

@@ -147,7 +147,17 @@ namespace Telerik.BlackDragon.Client.Services.Implementation
             }
 
             // The server call runs outside the lock because a lock cannot be held across an await.
-            await this.AuthenticateCore(requestAuthentication);
+            try
+            {
+                await this.AuthenticateCore(requestAuthentication);
+            }
+            finally
+            {
+                lock (this.authenticationLock)
+                {
+                    this.authenticating = false;
+                }
+            }
         }
 
         private async Task AuthenticateCore(bool requestAuthentication)
