@@ -55,11 +55,11 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.PluginIntegration.ViewModel
             get { return this.pluginIntegrationService.ConfigureTitle; }
         }
 
-        public void OnNavigating(object data)
+        public async void OnNavigating(object data)
         {
-            // The task is not awaited, so OnNavigating returns before the variables load and any
-            // exception from the load is not observed here.
-            InitializeVariablesAsync(data as string);
+            // OnNavigating returns before the variables load; an exception from the load is
+            // rethrown on the caller's context once the awaited task completes.
+            await this.InitializeVariablesAsync(data as string);
         }
 
         private async Task InitializeVariablesAsync(string projectKey)
@@ -83,6 +83,10 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.PluginIntegration.ViewModel
 
         private void ApplyVariables()
         {
+            if (this.pluginVariables == null)
+            {
+                return;
+            }
             // Row edits have already changed pluginVariables in place, so this passes the same
             // object again with those edits in it.
             this.SetVariables(this.pluginVariables);
