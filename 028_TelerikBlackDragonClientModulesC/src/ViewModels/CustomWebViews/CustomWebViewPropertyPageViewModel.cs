@@ -123,9 +123,9 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels.CustomWebViews
             get { return false; }
         }
 
-        public void SaveProjectProperties()
+        public async void SaveProjectProperties()
         {
-            this.SwitchWebView();
+            await this.SwitchWebView();
         }
 
         protected override void OnSelectedItemChanged(EventArgs eventArgs)
@@ -208,8 +208,8 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels.CustomWebViews
 
         /// <summary>
         /// Adds or removes the plugin so the installed state matches the selection, and does
-        /// nothing when they already agree. Callers do not await the returned task, so the metadata
-        /// writes happen after the marketplace lookup completes.
+        /// nothing when they already agree. Callers return before the returned task completes, so
+        /// the metadata writes happen after the marketplace lookup completes.
         /// </summary>
         private async Task SwitchWebView()
         {
