@@ -113,10 +113,10 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels
             {
                 foreach (var customConfiguration in customConfigurations)
                 {
-                    // Assumes every custom configuration defines each variable of the default one;
-                    // a missing variable comes back null and the Value access throws.
+                    // A custom configuration that lacks a variable of the default one counts as a
+                    // difference.
                     var customVariable = customConfiguration.GetPluginVariable(variable.Name);
-                    if (customVariable.Value != variable.Value)
+                    if (customVariable == null || customVariable.Value != variable.Value)
                     {
                         return true;
                     }
