@@ -70,9 +70,8 @@ namespace Telerik.BlackDragon.Client.Modules.CryptographicIdentityStore
 
         public override int GetHashCode()
         {
-            // This hash is case-sensitive while Equals ignores case, so names differing only in
-            // case can compare equal yet hash differently.
-            return this.UniqueName.GetHashCode();
+            // This hash ignores case like Equals, so names differing only in case hash alike.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(this.UniqueName);
         }
     }
 }
