@@ -29,6 +29,8 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Commands
         /// <inheritdoc/>
         public void OnImportsSatisfied()
         {
+            base.OnImportsSatisfied();
+
             // Each session change refreshes CanExecute through OnSessionsChanged, so the Start,
             // Stop, Restart and Show items update their visibility.
             this.CloudCodeDebugService.SessionsChanged += this.OnSessionsChanged;
