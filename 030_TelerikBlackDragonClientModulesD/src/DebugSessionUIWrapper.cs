@@ -27,6 +27,11 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator
         private IDevToolsView currentView;
 
         /// <summary>
+        /// 1 while a posted create is pending, so later Show calls do not start another one.
+        /// </summary>
+        private int isCreating;
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="DebugSessionUIWrapper" /> class.
         /// </summary>
         /// <param name="cloudCodeDebugViewFactory">The cloud code debug view factory.</param>
@@ -48,15 +53,26 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator
         /// </summary>
         public void Show()
         {
-            // This check runs before the posted work, so two quick Show calls while the view is
-            // still null each post a create and can build two views.
+            // This check runs before the posted work; the isCreating flag keeps two quick Show
+            // calls while the view is still null from posting two creates.
             if (this.currentView == null)
             {
+                if (Interlocked.CompareExchange(ref this.isCreating, 1, 0) != 0)
+                {
+                    return;
+                }
                 // Async lambda passed to Post: exceptions thrown by Create are not observed by
                 // Show's caller.
                 this.synchronizationContext.Post(async () =>
                 {
-                    await this.CreateAndInitialize();
+                    try
+                    {
+                        await this.CreateAndInitialize();
+                    }
+                    finally
+                    {
+                        Interlocked.Exchange(ref this.isCreating, 0);
+                    }
                     // Runs only after creation completes, so currentView is set here unless the
                     // view closed in the meantime.
                     this.currentView.Show();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Modules.DataNavigator;
@@ -33,6 +34,42 @@ namespace Telerik.BlackDragon.Tests.DataNavigator
         private class ViewFactory : CloudCodeDebugViewFactoryBase
         {
             protected override IDevToolsView CreateView() => Answers<IDevToolsView>.Nothing();
+        }
+
+        /// <summary>Runs what is posted to it only when the test says so.</summary>
+        private class QueuedContext : SynchronizationContext
+        {
+            private readonly Queue<Tuple<SendOrPostCallback, object>> posted = new Queue<Tuple<SendOrPostCallback, object>>();
+
+            public override void Post(SendOrPostCallback d, object state) => this.posted.Enqueue(Tuple.Create(d, state));
+
+            public void RunPosted()
+            {
+                while (this.posted.Count > 0)
+                {
+                    var next = this.posted.Dequeue();
+                    next.Item1(next.Item2);
+                }
+            }
+        }
+
+        [Fact]
+        public void ShowingASessionTwiceBeforeItsWindowIsMadeMakesOneWindow()
+        {
+            var context = new QueuedContext();
+            var created = 0;
+            var factory = Answers<ICloudCodeDebugViewFactory>.With(call =>
+            {
+                created++;
+                return Task.FromResult(Answers<IDevToolsView>.Nothing());
+            });
+            var session = new DebugSessionUIWrapper(factory, "ws=localhost:8080/debug", context);
+
+            session.Show();
+            session.Show();
+            context.RunPosted();
+
+            Assert.Equal(1, created);
         }
 
         [Fact]
