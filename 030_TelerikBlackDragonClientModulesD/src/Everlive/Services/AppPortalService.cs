@@ -15,6 +15,8 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
     {
         private IPortalElement portalSettings;
 
+        private Task settingsTask;
+
         [Import]
         public IConfigurationService ConfigurationService
         {
@@ -28,7 +30,8 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
         /// </summary>
         public void OnImportsSatisfied()
         {
-            this.InitializeSettingsAsync();
+            this.settingsTask = this.InitializeSettingsAsync();
+            this.settingsTask.ContinueWith(t => Trace.TraceError("Failed to load portal settings: {0}", t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -37,6 +40,12 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Everlive.Services
         /// </summary>
         public void NavigateTo(AppPortalPageType pageType, AppPortalPageRouteData routeData)
         {
+            if (this.portalSettings == null)
+            {
+                Exception loadError = this.settingsTask != null && this.settingsTask.IsFaulted ? this.settingsTask.Exception : null;
+                throw new InvalidOperationException(loadError != null ? "Portal settings could not be loaded." : "Portal settings are not loaded yet.", loadError);
+            }
+
             string relativeUrl = null;
 
             switch (pageType)
