@@ -59,11 +59,12 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator.Services
         public async Task ShowActiveSessionAsync(string apiKey)
         {
             var hasSession = await this.HasRemoteSession(apiKey);
-            if (hasSession)
+            DebugSessionUIWrapper session;
+            if (hasSession && this.activeSessions.TryGetValue(apiKey, out session))
             {
-                // The remote session may exist while no local wrapper does, so this indexer throws
-                // KeyNotFoundException when the key is absent locally.
-                this.activeSessions[apiKey].Show();
+                // The remote session may exist while no local wrapper does; that case starts a
+                // new session below.
+                session.Show();
             }
             else
             {
