@@ -41,7 +41,7 @@ namespace Telerik.BlackDragon.Client.Modules.NativeScript.ViewModels
 
         public string Url => this.versionData?.Url;
 
-        public bool HasVariables => this.Variables.Any();
+        public bool HasVariables => this.Variables?.Any() == true;
 
         public IEnumerable<VariableViewModel> Variables { get; set; }
 
