@@ -34,7 +34,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 		public ILogger Logger { get; set; }
 
 		/// <summary>
-		/// Valid until a read fails; only a successful save clears the error again.
+		/// Valid until a read or save fails; only a successful save clears the error again.
 		/// </summary>
 		public bool IsValid
 		{
@@ -182,6 +182,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 			catch(Exception ex)
 			{
 				this.Logger.LogSilently(ex);
+				this.ErrorMessage = string.Format("Error saving {0}: {1}.", this.FileReference.Path, ex.Message);
 			}
 		}
 		#endregion
