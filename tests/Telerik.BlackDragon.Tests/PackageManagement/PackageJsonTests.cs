@@ -3,12 +3,15 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
+using System.Linq;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Logging;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.PackageManager;
+using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
@@ -148,6 +151,27 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
             Assert.Null(plugin.InstalledVersion);
             Assert.DoesNotContain("nativescript-toast", this.packageJson);
             Assert.Contains("lodash", this.packageJson);
+        }
+
+        /// <summary>
+        /// The plugin marketplace asks the server again after a lookup that failed.
+        /// </summary>
+        [Fact]
+        public async Task AFailedMarketplaceLookupIsAskedAgain()
+        {
+            var lookups = 0;
+            var plugin = new NativeScriptMarketplacePluginVersionsData { Identifier = "nativescript-toast", Versions = new NativeScriptMarketplacePluginData[0] };
+            var marketplace = new PluginMarketplaceService
+            {
+                RemotePluginsService = Answers<IRemotePluginsService>.With(call => ++lookups == 1
+                    ? Task.FromException<IEnumerable<MarketplacePluginVersionsDataBase>>(new HttpRequestException("offline"))
+                    : Task.FromResult<IEnumerable<MarketplacePluginVersionsDataBase>>(new[] { plugin })),
+            };
+
+            await Assert.ThrowsAsync<HttpRequestException>(() => marketplace.GetPluginsAsync(ProjectFramework.NativeScript, null));
+            var plugins = await marketplace.GetPluginsAsync(ProjectFramework.NativeScript, null);
+
+            Assert.Equal(new[] { "nativescript-toast" }, plugins.Select(item => item.Identifier).ToArray());
         }
 
         private static async Task WhileBusy(NativeScriptPluginMarketplaceTabViewModel tab)

@@ -18,8 +18,8 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
     {
         /// <summary>
         /// There is one lazily started fetch per framework. Every caller shares the same task, so
-        /// the remote service is asked once per framework for the life of this service. Unlike the
-        /// Lazy, a failed task stays in the map.
+        /// the remote service is asked once per framework for the life of this service. A failed
+        /// task is removed from the map, so the next call asks again.
         /// </summary>
         private readonly ConcurrentDictionary<ProjectFramework, Lazy<Task<IEnumerable<MarketplacePluginVersionsDataBase>>>>
             frameworkGetMarketplacePluginsTasksMap;
@@ -39,7 +39,17 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
         {
             // The cached result is not filtered; each call filters it again for its own framework
             // version.
-            IEnumerable<MarketplacePluginVersionsDataBase> plugins = await this.frameworkGetMarketplacePluginsTasksMap.GetOrAddSafe(framework, this.GetPluginsInternal);
+            IEnumerable<MarketplacePluginVersionsDataBase> plugins;
+            try
+            {
+                plugins = await this.frameworkGetMarketplacePluginsTasksMap.GetOrAddSafe(framework, this.GetPluginsInternal);
+            }
+            catch
+            {
+                Lazy<Task<IEnumerable<MarketplacePluginVersionsDataBase>>> removed;
+                this.frameworkGetMarketplacePluginsTasksMap.TryRemove(framework, out removed);
+                throw;
+            }
 
             return this.FilterPluginsByFrameworkVersion(framework, frameworkVersion, plugins);
         }
