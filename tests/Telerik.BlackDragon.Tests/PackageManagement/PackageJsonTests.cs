@@ -13,6 +13,7 @@ using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.PackageManager;
 using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Client.Modules.PackageManagement.Services;
+using Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels;
 using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Common.Data;
@@ -151,6 +152,23 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
             Assert.Null(plugin.InstalledVersion);
             Assert.DoesNotContain("nativescript-toast", this.packageJson);
             Assert.Contains("lodash", this.packageJson);
+        }
+
+        /// <summary>
+        /// A package of the NPM tab: another version can be chosen while the registry cannot be reached. The test is
+        /// synchronous, so that an error in the update the choice starts in the background fails it.
+        /// </summary>
+        [Fact]
+        public void AVersionIsChosenWhileTheRegistryCannotBeReached()
+        {
+            this.packageJson = "{ \"dependencies\": { \"lodash\": \"4.0.0\" } }";
+            var model = this.container.GetExportedValue<IPackageJsonService>().GetPackageJsonModelAsync(this.project).GetAwaiter().GetResult();
+            var registry = Answers<INpmRegistryService>.With(call => Task.FromException<NpmPackage>(new HttpRequestException("offline")));
+            var package = new NpmPackageExtendedViewModel("lodash", "4.0.0", null, model, registry, Answers<INpmDownloadsService>.Nothing(), Answers<ILogger>.Nothing());
+
+            package.Version = "4.1.0";
+
+            Assert.Equal("4.1.0", package.Version);
         }
 
         /// <summary>

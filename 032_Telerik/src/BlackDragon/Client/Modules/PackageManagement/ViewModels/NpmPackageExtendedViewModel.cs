@@ -288,6 +288,9 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels {
             }
 
             var packageInfoFromRegistry = await GetPackageInfo(this.Name);
+            if (packageInfoFromRegistry == null) {
+                return;
+            }
 
             this.packageFromRegistry = new NpmPackageViewModel(packageInfoFromRegistry, this.Name, this.Version, null);
             // If the registry lists no versions, the selection still offers the current Version as
@@ -302,6 +305,9 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels {
 
         private async void SetVersionToPackageFromRegistry(string version) {
             await this.InitializePackageFromRegistry();
+            if (this.packageFromRegistry == null) {
+                return;
+            }
 
             this.packageFromRegistry.Version = version;
             // HomePage is taken from the view model's Url here. During the initial load it comes
