@@ -195,9 +195,23 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
             this.virtualQueryableCollectionView.ItemsLoading += this.ItemsLoading;
 
             // The returned task is not awaited. Failures during this first initialization
-            // therefore do not pass through the ItemsLoading catch block that sets
-            // PackagesLoadFailed.
-            this.InitializeItemsAsync();
+            // do not pass through the ItemsLoading catch block, so the helper handles them and
+            // sets PackagesLoadFailed.
+            this.InitializeItemsOnImportAsync();
+        }
+
+        private async Task InitializeItemsOnImportAsync()
+        {
+            try
+            {
+                await this.InitializeItemsAsync();
+            }
+            catch (Exception exc)
+            {
+                this.Logger.LogException(exc.Message);
+                this.PackagesLoadFailed = true;
+                this.IsInitialLoad = false;
+            }
         }
 
         public void ApplyItemsFilter(string filter)
@@ -280,6 +294,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.ViewModels
                 {
                     try
                     {
+                        this.PackagesLoadFailed = false;
                         var shouldSetSelectedItem = false;
 
                         // After a reload, isInitialized is false, so the first page request runs
