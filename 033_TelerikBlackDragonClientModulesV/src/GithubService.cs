@@ -49,11 +49,12 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
             if (this.githubApi == null)
             {
                 IGitHubApiCredentials credentialsProvider = await GetGithubCredentials(cancellationTokenSource);
-                this.githubApi = new GitHub(this.HttpClientFactory.CreateHttpClient(), credentialsProvider);
+                var githubApi = new GitHub(this.HttpClientFactory.CreateHttpClient(), credentialsProvider);
                 // The login is stored only after the authenticated-user call succeeds.
                 // IsAuthorized and the overloads without an account name depend on it.
-                User user = await this.githubApi.Users.GetAuthenticatedUser();
+                User user = await githubApi.Users.GetAuthenticatedUser();
                 this.githubUserName = user.Login;
+                this.githubApi = githubApi;
             }
 
             return this.githubApi;
