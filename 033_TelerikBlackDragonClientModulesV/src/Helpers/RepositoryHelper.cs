@@ -72,7 +72,7 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl.Helpers
                 var uriSegments = repositoryUri.Segments;
                 if (uriSegments.Length > 1)
                 {
-                    repositoryName = uriSegments[uriSegments.Length - 1];
+                    repositoryName = uriSegments[uriSegments.Length - 1].TrimEnd('/');
 
                     if (repositoryName.EndsWith(Constants.GitRepositorySuffix, StringComparison.OrdinalIgnoreCase))
                     {
