@@ -8,7 +8,7 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
     {
         /// <summary>
         /// Matches the word as a whole token separated by whitespace, ignoring case, so "demos" or
-        /// "demo," do not match. A null description throws.
+        /// "demo," do not match. A null description counts as empty.
         /// </summary>
         private static readonly Regex demoRepoRegex = new Regex(@"(?i)(^|\s)demo($|\s)");
         private static readonly Regex coreRepoRegex = new Regex(@"(?i)(^|\s)core($|\s)");
@@ -24,13 +24,13 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
             var demos = new RepositoriesCategory
             {
                 Title = "Demos",
-                Filter = r => demoRepoRegex.IsMatch(r.Description) && r.Name.StartsWithOrdinalIgnoreCase(Constants.CordovaSampleRepositoryPrefix)
+                Filter = r => demoRepoRegex.IsMatch(r.Description ?? string.Empty) && r.Name.StartsWithOrdinalIgnoreCase(Constants.CordovaSampleRepositoryPrefix)
             };
 
             var core = new RepositoriesCategory
             {
                 Title = "Core APIs",
-                Filter = r => coreRepoRegex.IsMatch(r.Description) && r.Name.StartsWithOrdinalIgnoreCase(Constants.CordovaSampleRepositoryPrefix)
+                Filter = r => coreRepoRegex.IsMatch(r.Description ?? string.Empty) && r.Name.StartsWithOrdinalIgnoreCase(Constants.CordovaSampleRepositoryPrefix)
             };
 
             // Everything with the prefix that is neither demo, core nor chrome; chrome-tagged
@@ -38,7 +38,7 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
             var advanced = new RepositoriesCategory
             {
                 Title = "Advanced APIs",
-                Filter = r => !demoRepoRegex.IsMatch(r.Description) && !coreRepoRegex.IsMatch(r.Description) && !chromeRepoRegex.IsMatch(r.Description)
+                Filter = r => !demoRepoRegex.IsMatch(r.Description ?? string.Empty) && !coreRepoRegex.IsMatch(r.Description ?? string.Empty) && !chromeRepoRegex.IsMatch(r.Description ?? string.Empty)
                                 && r.Name.StartsWithOrdinalIgnoreCase(Constants.CordovaSampleRepositoryPrefix)
             };
 
@@ -62,13 +62,13 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
             var demos = new RepositoriesCategory
             {
                 Title = "Demos",
-                Filter = r => demoRepoRegex.IsMatch(r.Description) && r.Name.StartsWithOrdinalIgnoreCase(Constants.NativeScriptSampleRepositoryPrefix)
+                Filter = r => demoRepoRegex.IsMatch(r.Description ?? string.Empty) && r.Name.StartsWithOrdinalIgnoreCase(Constants.NativeScriptSampleRepositoryPrefix)
             };
 
             var advanced = new RepositoriesCategory
             {
                 Title = "Advanced APIs",
-                Filter = r => !demoRepoRegex.IsMatch(r.Description) && r.Name.StartsWithOrdinalIgnoreCase(Constants.NativeScriptSampleRepositoryPrefix)
+                Filter = r => !demoRepoRegex.IsMatch(r.Description ?? string.Empty) && r.Name.StartsWithOrdinalIgnoreCase(Constants.NativeScriptSampleRepositoryPrefix)
             };
 
             var categories = new[] { demos, advanced };
@@ -85,7 +85,7 @@ namespace Telerik.BlackDragon.Client.Modules.VersionControl
             var demos = new RepositoriesCategory
             {
                 Title = "Demos",
-                Filter = r => demoRepoRegex.IsMatch(r.Description) && r.Name.StartsWithOrdinalIgnoreCase(Constants.MobileWebsiteSampleRepositoryPrefix)
+                Filter = r => demoRepoRegex.IsMatch(r.Description ?? string.Empty) && r.Name.StartsWithOrdinalIgnoreCase(Constants.MobileWebsiteSampleRepositoryPrefix)
             };
 
             // Only one category, so website samples without the demo word are loaded but not
