@@ -129,7 +129,7 @@ namespace Telerik.BlackDragon.Client.Modules.WebBrowser
                         LogSeverity = CefLogSeverity.Error,
                         LogFile = logFileName,
                         MultiThreadedMessageLoop = true,
-                        RemoteDebuggingPort = 20480,
+                        RemoteDebuggingPort = 0,
                         CachePath = WebBrowserResourcesHelper.DeploymentWebBrowserCacheDirectory
                     };
 
