@@ -240,7 +240,7 @@ namespace Telerik.BlackDragon.Client.ServerClient.Duplex
 
         public void OnResilientError(Exception error)
         {
-            this.OnError(error);
+            this.innerConneciton.OnError(error);
         }
     }
 }
