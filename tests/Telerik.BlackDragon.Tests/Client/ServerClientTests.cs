@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.ServerClient;
+using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
+using Telerik.BlackDragon.Common.ServiceModel.Http.Formatting;
 using Telerik.BlackDragon.Common.ServiceModel.Http.Routing;
 using Telerik.BlackDragon.Tests.Account;
 using Xunit;
@@ -75,6 +79,15 @@ namespace Telerik.BlackDragon.Tests.Client
             this.received.Enqueue(request.Method + " " + request.RequestUri.PathAndQuery + " " + text);
 
             var segments = request.RequestUri.AbsolutePath.Trim('/').Split('/');
+            if (request.RequestUri.AbsolutePath == "/api/items/13")
+            {
+                var error = new MemoryStream();
+                new BinaryFormatter().Serialize(error, new SolutionException("shop", "The solution has errors.", new Dictionary<string, string> { { "app", "index.html is missing" } }));
+                var content = new ByteArrayContent(error.ToArray());
+                content.Headers.ContentType = KnownMediaTypes.WelmelinException;
+                return new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = content };
+            }
+
             if (request.Method == System.Net.Http.HttpMethod.Get && segments.Length == 3 && segments[2] != "0")
             {
                 var name = "item " + segments[2] + " " + request.RequestUri.Query;
@@ -125,6 +138,16 @@ namespace Telerik.BlackDragon.Tests.Client
 
             await Assert.ThrowsAsync<HttpRequestExtendedException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(0, null)));
             Assert.NotNull(error);
+        }
+
+        [Fact]
+        public async Task AServerErrorComesBackAsTheExceptionTheServerThrew()
+        {
+            var executor = this.context.GetExecutor<IItemServiceContract>();
+
+            var error = await Assert.ThrowsAsync<SolutionException>(() => executor.ExecuteAsync<IItemServiceContract, Item>(service => service.GetItem(13, null)));
+
+            Assert.Equal("index.html is missing", error.GetError("app"));
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using System.Net.Http;
 using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading.Tasks;
@@ -53,6 +54,39 @@ namespace Telerik.BlackDragon.Client.ServerClient
             }
         }
 
+        private sealed class ExceptionSerializationBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = Type.GetType(string.Format("{0}, {1}", typeName, assemblyName), false);
+                if (type != null && IsAllowed(type))
+                {
+                    return type;
+                }
+
+                throw new SerializationException(string.Format(CultureInfo.InvariantCulture, "Type '{0}' is not allowed.", typeName));
+            }
+
+            /// <summary>
+            /// Exceptions, and the values they carry: their Data dictionary and collections of
+            /// plain values, such as the project errors of a SolutionException.
+            /// </summary>
+            private static bool IsAllowed(Type type)
+            {
+                while (type.IsArray)
+                {
+                    type = type.GetElementType();
+                }
+
+                if (typeof(Exception).IsAssignableFrom(type) || type.IsPrimitive || type == typeof(string))
+                {
+                    return true;
+                }
+
+                return type.Assembly == typeof(object).Assembly && (type.Namespace == "System.Collections" || type.Namespace == "System.Collections.Generic");
+            }
+        }
+
         private static readonly MediaTypeHeaderValue anyMediaType = new MediaTypeHeaderValue("*/*");
 
         public static async Task<Exception> AsExceptionAsync(this HttpResponseMessage response)
@@ -64,7 +98,7 @@ namespace Telerik.BlackDragon.Client.ServerClient
                 {
                     using (var stream = await response.Content.ReadAsStreamAsync().OnDefaultScheduler())
                     {
-                        var formatter = new BinaryFormatter();
+                        var formatter = new BinaryFormatter { Binder = new ExceptionSerializationBinder() };
                         exception = (Exception) formatter.Deserialize(stream);
                     }
                 }
