@@ -131,6 +131,28 @@ namespace Telerik.BlackDragon.Tests.Simulator
             Assert.Contains("cordova.callbackError('File2',{\"status\":9,\"message\":1,\"keepCallback\":false});", answers);
         }
 
+        [Fact]
+        public void ABinaryStringReadGivesOneCharacterPerByte()
+        {
+            var storage = Path.Combine(this.root, "storage");
+            Directory.CreateDirectory(storage);
+            File.WriteAllBytes(Path.Combine(storage, "data.bin"), new byte[] { 0x2B, 0x41, 0xE9 });
+            var scripts = new BlockingCollection<string>();
+            var browser = Answers<IWebBrowser>.With(call => { if (call.MethodName == "ExecuteScript") scripts.Add((string)call.GetArg(0)); return null; });
+            var loadService = Answers<ISimulatorLoadService>.With(call => call.MethodName == "get_Simulator" ? browser : null);
+            var handlers = typeof(FileSensor).Assembly.GetTypes().Where(type => type.Namespace == typeof(Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects.ICordovaFileObjectsHandler).Namespace);
+            var container = this.Compose(new TypeCatalog(handlers.Concat(new[] { typeof(CordovaExecutionProcessor), typeof(FileSensor) })), loadService);
+            container.ComposeExportedValue(Answers<ISimulatorSettings>.With(call =>
+                call.MethodName == "get_FileStoragePersistentRootFolder" ? storage : call.MethodName == "get_DevicePlatform" ? (object)DevicePlatform.WP8 : null));
+            ServiceLocator.Current = new CompositionServiceLocator(container);
+
+            container.GetExportedValue<CordovaExecutionProcessor>().Execute("File", "readAsBinaryString", "File1", JsonConvert.SerializeObject(new object[] { Path.Combine(storage, "data.bin"), 0, 3 }));
+
+            string script;
+            Assert.True(scripts.TryTake(out script, TimeSpan.FromSeconds(10)));
+            Assert.Equal("cordova.callbackSuccess('File1',{\"status\":1,\"message\":\"+A\u00e9\",\"keepCallback\":false});", script);
+        }
+
         private class Request : RequestResourceEventArgs
         {
             private readonly string url;

@@ -58,7 +58,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects
                 var endPosition = SensorArgumentsHelper.GetArgument<int>(arguments, 2);
 
                 var fileBuffer = this.ReadFileContent(fileName, startPosition, endPosition);
-                var result = Encoding.UTF7.GetString(fileBuffer);
+                var result = new string(fileBuffer.Select(b => (char)b).ToArray());
                 return result;
             });
         }
