@@ -178,7 +178,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
         }
 
         /// <summary>
-        /// Parses on the caller's thread but looks the player up before switching threads; a
+        /// Parses on the caller's thread and looks the player up on the synchronization context; a
         /// missing id means the action never runs and the caller gets no reply.
         /// </summary>
         private void Execute(string arguments, Action<JArray, IAudioPlayer> action)
@@ -186,11 +186,14 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             var argumentsArray = JArray.Parse(arguments);
             var mediaPlayerId = (string)argumentsArray[0];
 
-            IAudioPlayer mediaPlayer;
-            if (this.mediaPlayersById.TryGetValue(mediaPlayerId, out mediaPlayer))
+            TaskFactories.SynchronizationContextFactory.StartNew(() =>
             {
-                TaskFactories.SynchronizationContextFactory.StartNew(() => action(argumentsArray, mediaPlayer));
-            }
+                IAudioPlayer mediaPlayer;
+                if (this.mediaPlayersById.TryGetValue(mediaPlayerId, out mediaPlayer))
+                {
+                    action(argumentsArray, mediaPlayer);
+                }
+            });
         }
 
         /// <summary>
