@@ -340,6 +340,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Service
                     catch (Exception e)
                     {
                         Logger.LogException(e);
+                        throw CreateCordovaErrorException(ContactsErrorCode.IO);
                     }
                 }
                 else
