@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.IO;
@@ -60,6 +61,12 @@ namespace Telerik.BlackDragon.Client.Simulator.Services.ExecuteProcessors
         protected Stream GetLocalContent(string localResourceName)
         {
             var absolutePath = GetFileAbsolutePath(localResourceName);
+
+            var baseFullPath = Path.GetFullPath(SimulatorConfiguration.BasePath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (!Path.GetFullPath(absolutePath).StartsWith(baseFullPath, StringComparison.OrdinalIgnoreCase))
+            {
+                return Stream.Null;
+            }
 
             if (!FileSystemHelper.FileExists(absolutePath))
             {
