@@ -63,15 +63,17 @@ namespace Telerik.BlackDragon.Client.Simulator.Services
 
 		void UnloadDevelopmentToolsCore()
 		{
-			// Assumes devToolsWebView is set whenever the simulator is initialized; it is null
-			// until OnDevToolsShown has run.
+			// devToolsWebView is null until OnDevToolsShown has run, so it is only released when set.
 			if (simulatorWebView != null && simulatorWebView.IsInitialized)
 			{
 				simulatorWebView.DevToolsShown -= OnDevToolsShown;
 				simulatorWebView.CloseDevTools();
-				devToolsWebView.LoadStarted -= DevToolsLoadStarted;
-				devToolsWebView.Dispose();
-				devToolsWebView = null;
+				if (devToolsWebView != null)
+				{
+					devToolsWebView.LoadStarted -= DevToolsLoadStarted;
+					devToolsWebView.Dispose();
+					devToolsWebView = null;
+				}
 
 				RaiseDevToolsUnloaded();
 			}
@@ -81,6 +83,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Services
 		{
 			if (simulatorWebView != null && simulatorWebView.IsInitialized)
 			{
+				simulatorWebView.DevToolsShown -= OnDevToolsShown;
 				simulatorWebView.DevToolsShown += OnDevToolsShown;
 				simulatorWebView.ShowDevTools();
 			}

@@ -49,6 +49,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         private readonly List<string> browsedTo = new List<string>();
         private readonly BlockingCollection<string> scripts = new BlockingCollection<string>();
         private CompositionContainer container;
+        private bool browserInitialized;
 
         public SimulatorProgramTests()
         {
@@ -165,6 +166,20 @@ namespace Telerik.BlackDragon.Tests.Simulator
         }
 
         [Fact]
+        public void DevToolsClosedBeforeTheirWindowAppearedAreUnloaded()
+        {
+            var dialog = this.Start();
+            this.browserInitialized = true;
+            var unloaded = false;
+            dialog.SimulatorLoadService.DevToolsUnloaded += (sender, e) => unloaded = true;
+
+            dialog.OpenDevTools();
+            dialog.CloseDevTools();
+
+            Assert.True(unloaded);
+        }
+
+        [Fact]
         public void MessageBoxIconsComeFromTheSimulatorsApplicationResources()
         {
             // The application resources as App.xaml declares them, and the resources compiled into the program.
@@ -243,7 +258,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
                         this.test.scripts.Add((string)call.GetArg(0));
                     }
 
-                    return null;
+                    return call.MethodName == "get_IsInitialized" ? (object)this.test.browserInitialized : null;
                 });
                 this.Container.ComposeExportedValue(Answers<IWebBrowserFactory>.With(call =>
                 {
