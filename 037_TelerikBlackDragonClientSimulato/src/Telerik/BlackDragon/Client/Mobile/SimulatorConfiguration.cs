@@ -114,6 +114,7 @@ namespace Telerik.BlackDragon.Client.Mobile
             this.BasePath = configuration.BasePath;
             this.BaseUrl = configuration.BaseUrl;
             this.IndexFileName = configuration.IndexFileName;
+            this.Configuration = configuration.Configuration;
             this.ApplicationIdentifier = configuration.ApplicationIdentifier;
             this.ApplicationVersion = configuration.ApplicationVersion;
             this.CorePluginsPath = configuration.CorePluginsPath;
