@@ -180,6 +180,21 @@ namespace Telerik.BlackDragon.Tests.Simulator
         }
 
         [Fact]
+        public void AnUploadTheServerRefusesIsReportedAsAnError()
+        {
+            this.Start();
+            var file = Path.Combine(this.root, "photo.jpg");
+            File.WriteAllText(file, "jpeg");
+            using (var server = new Account.LocalServer(request => Tuple.Create(500, "{}")))
+            {
+                this.container.GetExportedValue<CordovaExecutionProcessor>().Execute("FileTransfer", "upload", "FileTransfer1",
+                    JsonConvert.SerializeObject(new object[] { file, server.Address + "/upload", "file", "photo.jpg", "image/jpeg", null, false, false, null, 1, "POST" }));
+
+                Assert.StartsWith("cordova.callbackError('FileTransfer1',", Take(this.scripts, 1).Single());
+            }
+        }
+
+        [Fact]
         public void MessageBoxIconsComeFromTheSimulatorsApplicationResources()
         {
             // The application resources as App.xaml declares them, and the resources compiled into the program.

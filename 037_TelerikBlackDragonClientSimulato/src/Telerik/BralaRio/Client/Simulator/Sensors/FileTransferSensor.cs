@@ -451,6 +451,12 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             {
                 using (var responseMessage = uploadTask.Result)
                 {
+                    if (!responseMessage.IsSuccessStatusCode)
+                    {
+                        ReportCordovaError(localFileName, address, invocator, (int)CordovaFileTransferError.ConnectionError, (int)responseMessage.StatusCode);
+                        return;
+                    }
+
                     var responseContent = await responseMessage.Content.ReadAsStringAsync();
                     var response = responseContent;
                     var fileInfo = new FileInfo(localFileName);
