@@ -60,8 +60,8 @@ namespace Telerik.BlackDragon.Common.Data
         public bool IsRealError { get; set; }
 
         /// <summary>
-        /// Equality ignores IsRealError. Equals is overridden without GetHashCode, so hash-based
-        /// collections may not group equal issues together.
+        /// Equality ignores IsRealError. GetHashCode uses the same members as Equals, so hash-based
+        /// collections group equal issues together.
         /// </summary>
         public bool Equals(BuildIssueData other)
         {
@@ -77,6 +77,24 @@ namespace Telerik.BlackDragon.Common.Data
                    Equals(ColumnNumber, other.ColumnNumber) &&
                    Equals(EndLineNumber, other.EndLineNumber) &&
                    Equals(EndColumnNumber, other.EndColumnNumber);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 23 + (File != null ? File.GetHashCode() : 0);
+                hash = hash * 23 + (Code != null ? Code.GetHashCode() : 0);
+                hash = hash * 23 + (ProjectFile != null ? ProjectFile.GetHashCode() : 0);
+                hash = hash * 23 + (Target != null ? Target.GetHashCode() : 0);
+                hash = hash * 23 + (Message != null ? Message.GetHashCode() : 0);
+                hash = hash * 23 + LineNumber;
+                hash = hash * 23 + ColumnNumber;
+                hash = hash * 23 + EndLineNumber;
+                hash = hash * 23 + EndColumnNumber;
+                return hash;
+            }
         }
     }
 }
