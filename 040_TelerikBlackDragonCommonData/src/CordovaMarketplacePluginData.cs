@@ -31,11 +31,13 @@ namespace Telerik.BlackDragon.Common.Data {
             }
 
             // Assets and permissions are already compared inside base.Equals, so the last two
-            // checks repeat that work. Authors order matters, and a null Authors on either side
-            // throws from SequenceEqual.
+            // checks repeat that work. Authors order matters, and a null Authors equals only
+            // another null Authors.
             return base.Equals(other)
                    && Equals(this.Publisher, other.Publisher)
-                   && Enumerable.SequenceEqual(this.Authors, other.Authors)
+                   && (ReferenceEquals(this.Authors, other.Authors)
+                       || (this.Authors != null && other.Authors != null
+                           && Enumerable.SequenceEqual(this.Authors, other.Authors)))
                    && this.DownloadsCount == other.DownloadsCount
                    && Equals(this.SupportedVersion, other.SupportedVersion)
                    && Equals(this.Assets, other.Assets)
@@ -48,9 +50,10 @@ namespace Telerik.BlackDragon.Common.Data {
                 var hash = 17;
                 hash = hash * 23 + base.GetHashCode();
                 hash = hash * 23 + (this.Publisher != null ? this.Publisher.GetHashCode() : 0);
-                // This hashes the Authors collection by reference, so content-equal instances can
-                // hash differently.
-                hash = hash * 23 + (this.Authors != null ? this.Authors.GetHashCode() : 0);
+                // This hashes the Authors names in order, so content-equal instances hash alike.
+                hash = hash * 23 + (this.Authors != null
+                    ? this.Authors.Aggregate(17, (h, a) => h * 23 + (a != null ? a.GetHashCode() : 0))
+                    : 0);
                 hash = hash * 23 + this.DownloadsCount.GetHashCode();
                 hash = hash * 23 + (this.SupportedVersion != null ? this.SupportedVersion.GetHashCode() : 0);
                 return hash;
