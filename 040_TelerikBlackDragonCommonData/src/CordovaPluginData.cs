@@ -26,8 +26,8 @@ namespace Telerik.BlackDragon.Common.Data {
 
         /// <inheritdoc />
         public override bool Equals(object other) {
-            // Goes through the base Equals, which compares only Identifier and Version.
-            return base.Equals(other as CordovaPluginData);
+            // Goes through the typed Equals, which also compares the assets and permissions.
+            return this.Equals(other as CordovaPluginData);
         }
 
         /// <inheritdoc />
