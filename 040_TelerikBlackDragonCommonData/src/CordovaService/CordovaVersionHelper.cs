@@ -36,9 +36,9 @@ namespace Telerik.BlackDragon.Common.Data.CordovaService
             Argument.Assert(versionString.StartsWith(Cordova), "Version string must begin with \"Cordova\".", "versionString");
 
             versionString = versionString.Substring(Cordova.Length);
-            // String.Join treats the string as a sequence of characters, so each character becomes
+            // The string is split into its characters, so each character becomes
             // one part: "350" gives "3.5.0". This only round-trips single-digit parts.
-            return new Version(String.Join(".", versionString));
+            return new Version(String.Join(".", versionString.Select(c => c.ToString()).ToArray()));
         }
     }
 }

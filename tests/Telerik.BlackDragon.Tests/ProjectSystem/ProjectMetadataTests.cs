@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Common.Projects;
 using Xunit;
@@ -56,6 +57,15 @@ namespace Telerik.BlackDragon.Tests.ProjectSystem
             Assert.Equal("4.0", reloaded.GetProperty("FrameworkVersion"));
             Assert.Equal("camera;file;geolocation", reloaded.GetProperty("CorePlugins"));
             Assert.Equal("com.example.test", reloaded.GetProperty("AppIdentifier", "Debug"));
+        }
+
+        [Fact]
+        public void ACordovaTemplateAppNameGivesTheFrameworkVersion()
+        {
+            File.WriteAllText(Path.Combine(this.folder, ".abproject"), "{ \"TemplateAppName\": \"Cordova350\" }");
+            var metadata = WelmelinProjectMetadata.FromJsonProject(JsonProjectFileFactory.Load(this.folder));
+
+            Assert.Equal(new Version(3, 5, 0), metadata.GetFrameworkVersion());
         }
     }
 }
