@@ -58,13 +58,12 @@ namespace Telerik.BlackDragon.Common.Data
         return true;
       }
 
-      return base.Equals(other) &&
-             Equals(this.Publisher, other.Publisher) &&
-             this.Authors.SequenceEqual(other.Authors) &&
+      return Equals(this.Publisher, other.Publisher) &&
+             (this.Authors == null ? other.Authors == null : other.Authors != null && this.Authors.SequenceEqual(other.Authors)) &&
              this.DownloadsCount == other.DownloadsCount &&
              Equals(this.SupportedVersion, other.SupportedVersion) &&
              Equals(this.Assets, other.Assets) &&
-             Equals(this.AndroidRequiredPermissions, this.AndroidRequiredPermissions);
+             Equals(this.AndroidRequiredPermissions, other.AndroidRequiredPermissions);
     }
 
     /// <summary>
@@ -74,9 +73,8 @@ namespace Telerik.BlackDragon.Common.Data
     public override int GetHashCode()
     {
       int hash = 17;
-      hash = hash * 23 + base.GetHashCode();
       hash = hash * 23 + (this.Publisher != null ? this.Publisher.GetHashCode() : 0);
-      hash = hash * 23 + (this.Authors != null ? this.Authors.GetHashCode() : 0);
+      hash = hash * 23 + (this.Authors != null ? this.Authors.Aggregate(0, (h, a) => h * 31 + (a != null ? a.GetHashCode() : 0)) : 0);
       hash = hash * 23 + this.DownloadsCount.GetHashCode();
       hash = hash * 23 + (this.SupportedVersion != null ? this.SupportedVersion.GetHashCode() : 0);
       return hash;
