@@ -52,8 +52,8 @@ namespace Telerik.BlackDragon.Common.Data
       hash = hash * 23 + (this.Identifier != null ? this.Identifier.GetHashCode() : 0);
       hash = hash * 23 + (this.DefaultVersion != null ? this.DefaultVersion.GetHashCode() : 0);
       hash = hash * 23 + (this.Framework != null ? this.Framework.GetHashCode() : 0);
-      // Hashes the Versions reference, not its elements.
-      hash = hash * 23 + (this.Versions != null ? this.Versions.GetHashCode() : 0);
+      // Hashes the Versions elements in order.
+      hash = hash * 23 + (this.Versions != null ? this.Versions.Aggregate(17, (h, v) => h * 23 + (v != null ? v.GetHashCode() : 0)) : 0);
       return hash;
     }
   }
