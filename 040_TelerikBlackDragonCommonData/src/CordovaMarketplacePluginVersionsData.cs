@@ -32,9 +32,12 @@ namespace Telerik.BlackDragon.Common.Data {
         public override int GetHashCode() {
             unchecked {
                 var hash = base.GetHashCode();
-                // This hashes the cast sequence object, not its contents, so equal instances may
-                // hash differently.
-                hash = hash * 29 + (this.Versions != null ? this.Versions.GetHashCode() : 0);
+                // This hashes each version in order, so the hash follows content as Equals does.
+                if (this.Versions != null) {
+                    foreach (var version in this.Versions) {
+                        hash = hash * 29 + (version != null ? version.GetHashCode() : 0);
+                    }
+                }
 
                 return hash;
             }

@@ -83,9 +83,12 @@ namespace Telerik.BlackDragon.Common.Data {
         public override int GetHashCode() {
             unchecked {
                 var hash = base.GetHashCode();
-                // This hashes the lazily cast sequence object, which differs on every get. So the
-                // hash follows identity rather than content.
-                hash = hash * 31 + (this.Versions != null ? this.Versions.GetHashCode() : 0);
+                // This hashes each version in order, so the hash follows content as Equals does.
+                if (this.Versions != null) {
+                    foreach (var version in this.Versions) {
+                        hash = hash * 31 + (version != null ? version.GetHashCode() : 0);
+                    }
+                }
 
                 return hash;
             }
