@@ -29,11 +29,11 @@ namespace Telerik.BlackDragon.Common.Data.NativeScript {
                 return true;
             }
 
-            // Authors are compared by sequence, so order matters, and a null Authors on either
-            // side throws from SequenceEqual.
+            // Authors are compared by sequence, so order matters, and a null Authors only
+            // equals another null Authors.
             return base.Equals(other)
                    && Equals(this.Publisher, other.Publisher)
-                   && Enumerable.SequenceEqual(this.Authors, other.Authors)
+                   && (this.Authors == null ? other.Authors == null : other.Authors != null && Enumerable.SequenceEqual(this.Authors, other.Authors))
                    && this.DownloadsCount == other.DownloadsCount
                    && Equals(this.SupportedVersion, other.SupportedVersion);
         }
@@ -43,9 +43,8 @@ namespace Telerik.BlackDragon.Common.Data.NativeScript {
                 var hash = 17;
                 hash = hash * 29 + base.GetHashCode();
                 hash = hash * 29 + (this.Publisher != null ? this.Publisher.GetHashCode() : 0);
-                // This hashes the Authors collection by reference. Two equal instances with
-                // distinct but identical author lists can therefore hash differently.
-                hash = hash * 29 + (this.Authors != null ? this.Authors.GetHashCode() : 0);
+                // This hashes the Authors collection by its contents, in order, matching Equals.
+                hash = hash * 29 + (this.Authors != null ? this.Authors.Aggregate(17, (h, a) => h * 31 + (a != null ? a.GetHashCode() : 0)) : 0);
                 hash = hash * 29 + this.DownloadsCount.GetHashCode();
                 hash = hash * 29 + (this.SupportedVersion != null ? this.SupportedVersion.GetHashCode() : 0);
                 return hash;
