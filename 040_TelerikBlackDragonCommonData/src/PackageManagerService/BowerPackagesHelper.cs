@@ -79,6 +79,11 @@ namespace Telerik.BlackDragon.Common.Data.PackageManagerService
 				return null;
 			}
 
+			if (packageInfo == null)
+			{
+				return null;
+			}
+
 			var packageData = new PackageData();
 			// The name is the component's folder name, not any name field inside the JSON.
 			packageData.Name = Path.GetFileName(Path.GetDirectoryName(packageInfoPath));
