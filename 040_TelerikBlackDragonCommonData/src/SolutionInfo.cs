@@ -179,12 +179,12 @@ namespace Telerik.BlackDragon.Common.Data
         }
 
         /// <summary>
-        /// base.ToString already ends with the project name, so the result repeats it, as in
-        /// "space/solution/project/project".
+        /// base.ToString already ends with the project name, so the result is the same path, as in
+        /// "space/solution/project".
         /// </summary>
         public override string ToString()
         {
-            return Path.Combine(base.ToString(), this.ProjectName);
+            return base.ToString();
         }
     }
 
