@@ -3,6 +3,7 @@ namespace Telerik.BlackDragon.Common.Data.TamService
     using System;
     using System.Runtime.Serialization;
     using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
 
     [Serializable]
     public class TamException : Exception
@@ -31,8 +32,13 @@ namespace Telerik.BlackDragon.Common.Data.TamService
             {
                 // Parse [{"responseStatus": {"message": "Account is not active", "errorCode": "InvalidOperationException" ...}] which is What TAM returns.
                 dynamic item = JsonConvert.DeserializeObject(json);
-                // Expects a single object with responseStatus.message. A missing member or a
-                // top-level array throws and leads to the fallback.
+                if (item is JArray)
+                {
+                    item = item[0];
+                }
+
+                // Reads responseStatus.message from a single object, or from the first element
+                // of the commented array form. A missing responseStatus leads to the fallback.
                 string message = item.responseStatus.message;
                 return new TamException(message);
             }

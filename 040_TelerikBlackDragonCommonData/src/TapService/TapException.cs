@@ -3,6 +3,7 @@ namespace Telerik.BlackDragon.Common.Data.TapService
     using System;
     using System.Runtime.Serialization;
     using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
 
     [Serializable]
     public class TapException : TapServiceException
@@ -31,8 +32,13 @@ namespace Telerik.BlackDragon.Common.Data.TapService
             {
                 // Parse [{"Message":"Account is not active","ErrorCode":"-30011"}] which is What TAP returns.
                 dynamic item = JsonConvert.DeserializeObject(json);
-                // Reads Message and ErrorCode from a single object. Given the commented array
-                // form, member access throws and the fallback is used.
+                if (item is JArray)
+                {
+                    item = item[0];
+                }
+
+                // Reads Message and ErrorCode from a single object, or from the first element
+                // of the commented array form.
                 string message = item.Message;
                 string errorCode = item.ErrorCode;
                 return new TapException(message, errorCode);
