@@ -40,7 +40,7 @@ namespace Telerik.BlackDragon.Common.Data
         return 0;
       }
 
-      return obj.Id.GetHashCode();
+      return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Id);
     }
   }
 }
