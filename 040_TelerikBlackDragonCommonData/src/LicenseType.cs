@@ -8,8 +8,10 @@ namespace Telerik.BlackDragon.Common.Data
         /// <summary>
         /// Numbering starts at 1, so a default zero matches no license type.
         /// </summary>
+        [EnumMember]
         Purchase = 1,
 
+        [EnumMember]
         Trial
     }
 }

@@ -8,9 +8,13 @@ namespace Telerik.BlackDragon.Common.Data
         /// <summary>
         /// Numbering starts at 1, so a default zero maps to no defined status.
         /// </summary>
+        [EnumMember]
         Active = 1,
+        [EnumMember]
         Suspended,
+        [EnumMember]
         Disabled,
+        [EnumMember]
         Incomplete
     }
 }
