@@ -29,8 +29,7 @@ namespace Telerik.BlackDragon.Common.Everlive.Configuration
         [ConfigurationProperty(PortalConstants.ProjectPath)]
         public string ProjectPath
         {
-            // Not used by ProjectUrl, which formats only PortalUrl plus MainPath with an empty
-            // relative path.
+            // Used by ProjectUrl as the relative path appended after PortalUrl and MainPath.
             get { return (string)this[PortalConstants.ProjectPath]; }
             set { this[PortalConstants.ProjectPath] = value; }
         }
@@ -296,9 +295,9 @@ namespace Telerik.BlackDragon.Common.Everlive.Configuration
         /// <returns>The URL string with the formatted parameters</returns>
         public static string ProjectUrl(this IPortalElement portalElement, string accountId, Guid applicationId)
         {
-            // An empty relative path yields PortalUrl + MainPath alone, so the project address is
-            // defined entirely by MainPath's placeholders.
-            return portalElement.FormatUrl(string.Empty, accountId, applicationId);
+            // ProjectPath is appended after PortalUrl + MainPath; an empty ProjectPath yields
+            // PortalUrl + MainPath alone.
+            return portalElement.FormatUrl(portalElement.ProjectPath, accountId, applicationId);
         }
 
         /// <summary>

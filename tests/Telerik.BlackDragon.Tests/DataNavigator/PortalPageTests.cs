@@ -53,5 +53,25 @@ namespace Telerik.BlackDragon.Tests.DataNavigator
             Assert.Contains("get_RolesPath", read);
             Assert.DoesNotContain("get_FilesPath", read);
         }
+
+        [Fact]
+        public void ShowApplicationOpensTheProjectPageOfTheApplication()
+        {
+            var read = new List<string>();
+            var portalUrl = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var portal = Answers<IPortalElement>.With(call =>
+            {
+                read.Add(call.MethodName);
+                return call.MethodName == "get_PortalUrl" ? portalUrl : "/" + call.MethodName.Substring("get_".Length);
+            });
+            var sections = Answers<IRemoteSections>.With(call => Answers<IEverliveSection>.With(get => portal));
+            var container = new CompositionContainer(new AssemblyCatalog(typeof(ApplicationNode).Assembly));
+            container.ComposeExportedValue(Answers<IConfigurationService>.With(call => call.MethodName == "GetRemoteSectionsAsync" ? Task.FromResult(sections) : null));
+            var node = new ApplicationNode(new ContainerServices(container), "acc", new Application { Id = Guid.NewGuid(), Name = "Shop" }, false);
+
+            node.NavigateToMainPage();
+
+            Assert.Contains("get_ProjectPath", read);
+        }
     }
 }
