@@ -29,7 +29,7 @@ namespace Telerik.BlackDragon.Common.PackageManagement
         /// </summary>
         private const int UnknownTotalResultsCount = -1;
 
-        private const string NpmRegistry = "http://registry.npmjs.org/{0}";
+        private const string NpmRegistry = "https://registry.npmjs.org/{0}";
         private const string SearchEndpoint = @"https://www.npmjs.com/search?q={0}&page={1}";
 
         private readonly Lazy<HttpClient> httpClient;
@@ -55,9 +55,9 @@ namespace Telerik.BlackDragon.Common.PackageManagement
         }
 
         /// <summary>
-        /// Takes the first run of digits in the results heading, so "1,234 packages" yields 1.
+        /// Takes the first number in the results heading, including comma group separators, so "1,234 packages" yields 1234.
         /// </summary>
-        private static readonly Regex resultsRegex = new Regex(@"(?<results>[0-9]+)");
+        private static readonly Regex resultsRegex = new Regex(@"(?<results>[0-9]+(?:,[0-9]{3})*)");
 
         public async Task<NpmSearchResult> QueryHtmlSearch(string query, int page)
         {
@@ -102,7 +102,7 @@ namespace Telerik.BlackDragon.Common.PackageManagement
                 var resultsNode = GetNode(contentNode, "h2", "centered ruled");
                 var packageResultsCountMatch = resultsRegex.Match(resultsNode.InnerText);
                 if (!packageResultsCountMatch.Success ||
-                    !int.TryParse(packageResultsCountMatch.Groups["results"].Value, out packageResultsCount))
+                    !int.TryParse(packageResultsCountMatch.Groups["results"].Value.Replace(",", ""), out packageResultsCount))
                 {
                     packageResultsCount = UnknownTotalResultsCount;
                 }
