@@ -39,7 +39,12 @@ namespace Telerik.BlackDragon.Common.ServiceModel.Http.Routing
 
         public override string ToString()
         {
-            // Throws if HttpMethod is null, which duplex routes leave unset.
+            // Duplex routes leave HttpMethod unset, so only the template is shown for them.
+            if (this.HttpMethod == null)
+            {
+                return this.CompleteTemplate;
+            }
+
             return String.Format("{0}: {1}", this.HttpMethod.Method.ToUpper(), this.CompleteTemplate);
         }
     }
