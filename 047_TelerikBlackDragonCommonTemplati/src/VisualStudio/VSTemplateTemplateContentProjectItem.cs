@@ -15,6 +15,11 @@ namespace Telerik.BlackDragon.Common.Templating.VisualStudio
         private string targetFileNameField;
         private string valueField;
 
+        public VSTemplateTemplateContentProjectItem()
+        {
+            this.OpenInEditor = true;
+        }
+
         [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.ComponentModel.DefaultValueAttribute(true)]
         public bool OpenInEditor
