@@ -1114,6 +1114,7 @@ namespace Telerik.BlackDragon.Common.VersionControl.Providers
         {
             // Get Refs Branches
             var cmd = Git.BranchList();
+            cmd.SetListMode(ListBranchCommand.ListMode.ALL);
             var refRemoteBranches = cmd.Call();
 
             // Extract Local and Remote Branches

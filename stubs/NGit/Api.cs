@@ -651,20 +651,33 @@ namespace NGit.Api
     }
 
     /// <summary>
-    /// The local branches and the remote-tracking branches.
+    /// The local branches, and with ListMode.ALL the remote-tracking branches too.
     /// </summary>
     public class ListBranchCommand
     {
         private readonly Repository repository;
+        private bool all;
 
         internal ListBranchCommand(Repository repository)
         {
             this.repository = repository;
         }
 
+        /// <summary>Without a mode only the local branches are listed.</summary>
+        public enum ListMode
+        {
+            ALL,
+        }
+
+        public ListBranchCommand SetListMode(ListMode mode)
+        {
+            this.all = mode == ListMode.ALL;
+            return this;
+        }
+
         public IList<Ref> Call()
         {
-            var lines = this.repository.Check("for-each-ref", "--format=%(objectname) %(symref) %(refname)", "refs/heads", "refs/remotes").Text.Split('\n');
+            var lines = this.repository.Check("for-each-ref", "--format=%(objectname) %(symref) %(refname)", "refs/heads", this.all ? "refs/remotes" : "refs/heads").Text.Split('\n');
             return lines.Select(l => l.Split(new[] { ' ' }, 3)).Where(f => f.Length == 3 && f[1].Length == 0)
                 .Select(f => new Ref(f[2], new ObjectId(f[0]))).ToList();
         }

@@ -60,7 +60,7 @@ namespace Telerik.BlackDragon.Tests.VersionControl
             }
         }
 
-        private static void Git(string folder, string arguments)
+        internal static void Git(string folder, string arguments)
         {
             var info = new ProcessStartInfo("git", arguments) { WorkingDirectory = folder, UseShellExecute = false };
             info.EnvironmentVariables["GIT_AUTHOR_NAME"] = info.EnvironmentVariables["GIT_COMMITTER_NAME"] = "Source";

@@ -35,6 +35,21 @@ namespace Telerik.BlackDragon.Tests.VersionControl
         }
 
         [Fact]
+        public void BranchesOfTheRemoteAreListedBesideTheLocalOnes()
+        {
+            var source = this.folder.Repository("source", "index.html", "<html/>");
+            GitFolder.Git(source, "branch feature");
+
+            using (var provider = this.Provider("clone"))
+            {
+                Assert.True(provider.Clone(source, new RecordingCallback()));
+
+                var feature = Assert.Single(provider.GetBranches(), b => b.BranchName == "feature");
+                Assert.Null(feature.LocalName);
+            }
+        }
+
+        [Fact]
         public void AMissingRemoteFailsTheCloneAndLeavesNoRepository()
         {
             using (var provider = this.Provider("clone"))
