@@ -272,8 +272,8 @@ namespace Telerik.BlackDragon.Common.Windows
                         // DrawHorizontalScalableRegion.
                         if (nonScalableVertRegionWidth > 0)
                         {
-                            // drawVertRegions is never set back to true, so the row walk happens
-                            // only for the first fixed column block.
+                            // drawVertRegions and vertIndex are reset for every column block, so the
+                            // row walk happens for each fixed column block.
                             while (drawVertRegions)
                             {
                                 // Getting horizontal region for the srcY with minimal X. Could be the same
@@ -331,6 +331,8 @@ namespace Telerik.BlackDragon.Common.Windows
                         destStartY = 0;
                         srcStartX = verticalRegion.Right;
                         srcStartY = 1;
+                        vertIndex = 0;
+                        drawVertRegions = true;
                         horiIndex++;
 
                         // One extra pass after the last region draws the trailing fixed columns,
