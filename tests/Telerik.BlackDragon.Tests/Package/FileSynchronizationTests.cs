@@ -2,12 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
+using Telerik.BlackDragon.Client.CloudProjects.Controllers;
+using Telerik.BlackDragon.Client.CloudProjects.Services;
 using Telerik.BlackDragon.Client.Services;
+using Telerik.BlackDragon.Client.WelmelinProject;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.IO;
 using Telerik.BlackDragon.Tests.Account;
+using Telerik.BlackDragon.Tests.Fakes;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Package
@@ -61,6 +66,42 @@ namespace Telerik.BlackDragon.Tests.Package
                 Assert.Equal(paths, synchronized);
                 Assert.False(service.IsSynchronizing);
             }
+        }
+
+        /// <summary>
+        /// A user who is signed in when the package starts and then opens a project gets that project brought in step.
+        /// </summary>
+        [Fact]
+        public void AProjectOpenedWhileTheUserIsSignedInIsSynchronized()
+        {
+            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? (object)true : null);
+            var registry = new List<EventHandler<EventArgs<WelmelinProjectNode>>>();
+            var synchronized = new List<object>();
+            var controller = new InitialSynchronizationController
+            {
+                AuthenticationService = Answers<IAuthenticationService>.With(call => call.MethodName == "get_User" ? user : null),
+                ProjectRegistry = Answers<IWelmelinProjectRegistry>.With(call =>
+                {
+                    if (call.MethodName == "add_Registered")
+                    {
+                        registry.Add((EventHandler<EventArgs<WelmelinProjectNode>>)call.GetArg(0));
+                    }
+
+                    return null;
+                }),
+                SelectionService = Answers<ISolutionExplorerSelectionService>.With(call => new Microsoft.VisualStudioTools.Project.CommonProjectNode[0]),
+                ProjectSynchronizationService = Answers<IProjectSynchronizationService>.With(call =>
+                {
+                    synchronized.Add(call.GetArg(0));
+                    return Task.FromResult(0);
+                }),
+            };
+            controller.OnImportsSatisfied();
+
+            var project = (WelmelinProjectNode)FormatterServices.GetUninitializedObject(typeof(CordovaProjectNode));
+            registry.ForEach(handler => handler(null, new EventArgs<WelmelinProjectNode>(project)));
+
+            Assert.Equal(new object[] { project }, synchronized);
         }
     }
 }

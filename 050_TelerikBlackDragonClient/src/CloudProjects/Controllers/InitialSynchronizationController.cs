@@ -32,10 +32,11 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Controllers
             if (this.AuthenticationService.IsUserAuthenticated())
             {
                 this.SynchronizeAll();
+                this.ProjectRegistry.Registered += this.OnProjectRegistered;
             }
 
-            // Registered is subscribed only inside OnLoggedIn, so projects opened later are synced
-            // per project only after a LoggedIn event.
+            // Registered is also subscribed inside OnLoggedIn, so projects opened after a later
+            // sign-in are synced per project.
             this.AuthenticationService.LoggedIn += this.OnLoggedIn;
             this.AuthenticationService.LoggedOut += this.OnLoggedOut;
         }
