@@ -210,8 +210,8 @@ namespace Telerik.BlackDragon.Client.CloudProjects
         private void OnResolveDialogClosing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // Closing is cancelled whenever differences remain; the warning is shown without
-            // awaiting, and a Yes answer calls Close again, which re-enters this handler and
-            // cancels again while any difference is still in the set.
+            // awaiting, and a Yes answer detaches this handler and calls Close again, so the
+            // dialog closes with the remaining differences.
             if (this.allFileDifferences.Any())
             {
                 this.ShowWarning();
@@ -224,6 +224,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
             var result = await this.MessageDisplayService.ShowMessage(Resources.UnresolvedConflictsMessage, Resources.UnresolvedConflictsCaption, MessageBoxButton.YesNo, NotificationImage.Exclamation);
             if(result == MessageBoxResult.Yes)
             {
+                this.fileResolutionDialog.Closing -= OnResolveDialogClosing;
                 this.fileResolutionDialog.Close();
             }
         }
