@@ -14,13 +14,12 @@ namespace Telerik.BlackDragon.Client.CloudProjects.Views
             DependencyProperty.Register("CloudAppsTabContent", typeof(object), typeof(CloudAppsTabControl));
 
         /// <summary>
-        /// Reads and writes ContentControl.ContentProperty, not CloudAppsTabContentProperty, so the
-        /// value goes into the control's Content.
+        /// Reads and writes CloudAppsTabContentProperty, so the wrapper and bound values stay the same.
         /// </summary>
         public object CloudAppsTabContent
         {
-            get { return this.GetValue(ContentControl.ContentProperty); }
-            set { this.SetValue(ContentControl.ContentProperty, value); }
+            get { return this.GetValue(CloudAppsTabContentProperty); }
+            set { this.SetValue(CloudAppsTabContentProperty, value); }
         }
         #endregion
     
