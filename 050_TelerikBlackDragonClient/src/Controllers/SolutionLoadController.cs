@@ -266,20 +266,20 @@ namespace Telerik.BlackDragon.Client.Controllers
 
             foreach (var projectInfo in projectInfos.Where(x => preUpgradedProjects.Contains(x.ProjectFileName)))
             {
-                var upgraders = this.GetUpgraders(projectInfo);
+                var upgraders = this.GetUpgraders(projectInfo).ToArray();
+                vsSolution.SaveSolutionElement(0, projectInfo.VSHierarchy, 0);
+                // The project is saved and closed before the post-close step, so the upgraders
+                // work on the project file while the IDE is not holding it. It is reloaded
+                // afterwards.
+                vsSolution.CloseSolutionElement(0x1001Eu, projectInfo.VSHierarchy, 0);
                 foreach (var upgrader in upgraders)
                 {
-                    vsSolution.SaveSolutionElement(0, projectInfo.VSHierarchy, 0);
-                    // The project is saved and closed before the post-close step, so the upgrader
-                    // works on the project file while the IDE is not holding it. It is reloaded
-                    // afterwards.
-                    vsSolution.CloseSolutionElement(0x1001Eu, projectInfo.VSHierarchy, 0);
                     upgrader.PostSolutionCloseUpgrade(projectInfo.ProjectFileName);
-                    var projectGuid = projectInfo.ProjectGuid;
-                    // ProjectGuid is the default all-zero value unless the hierarchy has an
-                    // WelmelinProjectNode.
-                    vsSolution4.ReloadProject(ref projectGuid);
                 }
+                var projectGuid = projectInfo.ProjectGuid;
+                // ProjectGuid is the default all-zero value unless the hierarchy has an
+                // WelmelinProjectNode.
+                vsSolution4.ReloadProject(ref projectGuid);
             }
 
             // The completion message lists every pending project, including projects that skipped
