@@ -10,6 +10,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers {
     using Microsoft.VisualStudioTools.Project;
     using Common.IO;
     using Telerik.BlackDragon.Client.CloudProjects;
+    using Telerik.BlackDragon.Client.Logging;
 
     /// <summary>
     /// Collects item add, delete and change events per file and flushes them in batches once edits
@@ -28,6 +29,9 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers {
 
         [Import]
         public IWelmelinProjectRegistry ProjectRegistry { get; set; }
+
+        [Import]
+        public ILogger Logger { get; set; }
 
 
         // Constructors
@@ -129,7 +133,14 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers {
                 this.pendingOperations = new Dictionary<FileSystemReference, Action>();
             }
 
-            await this.HandlePendingOperationsCoreAsync(operations);
+            try {
+                await this.HandlePendingOperationsCoreAsync(operations);
+            }
+            catch (Exception exception) {
+                // Nobody awaits this flush, so a failed batch is logged here instead of being lost
+                // unobserved.
+                this.Logger.LogException(exception);
+            }
         }
     }
 }
