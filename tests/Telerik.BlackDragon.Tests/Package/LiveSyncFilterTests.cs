@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using Telerik.BlackDragon.Client.IO;
 using Telerik.BlackDragon.Client.Mobile;
 using Telerik.BlackDragon.Client.Mobile.Controllers;
 using Telerik.BlackDragon.Client.Mobile.Services;
 using Telerik.BlackDragon.Common.IO;
+using Telerik.BlackDragon.Tests.Fakes;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Package
@@ -44,12 +47,38 @@ namespace Telerik.BlackDragon.Tests.Package
             Assert.False(context.FileFilter(File("index.html")));
         }
 
+        /// <summary>
+        /// A batch of changes is framed on the devices by a begin and an end, and the end comes even when one change
+        /// fails to reach them.
+        /// </summary>
+        [Fact]
+        public async Task AChangeThatFailsStillEndsTheBatchOnTheDevices()
+        {
+            var calls = new List<string>();
+            var device = Answers<IRemoteStorage>.With(call =>
+            {
+                calls.Add(call.MethodName);
+                return call.MethodName == "CanProcess" ? (object)true : null;
+            });
+            var controller = new Controller { StorageRegistry = Answers<IRemoteStorageRegistry>.With(call => new[] { device }) };
+            var operations = new Dictionary<FileSystemReference, Action>
+            {
+                { File("index.html"), () => throw new IOException("The device cannot be reached.") },
+                { File("style.css"), () => { } },
+            };
+
+            await Assert.ThrowsAsync<IOException>(() => controller.Run(operations));
+            Assert.Equal(new[] { "BeginBatchOperation", "EndBatchOperation" }, calls.Where(name => name != "CanProcess"));
+        }
+
         private static FileSystemReference File(string relativePath) => FileSystemReference.Create(Path.Combine(Root, relativePath));
 
         private class Controller : LiveSyncController
         {
             public Task Flush(FileSystemReference changed) =>
                 this.HandlePendingOperationsCoreAsync(new Dictionary<FileSystemReference, Action> { { changed, () => { } } });
+
+            public Task Run(IDictionary<FileSystemReference, Action> operations) => this.HandlePendingOperationsCoreAsync(operations);
         }
 
         private class Contexts : List<ILiveSyncContext>, ILiveSyncRegistry

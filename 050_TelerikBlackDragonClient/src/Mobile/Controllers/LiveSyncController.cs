@@ -121,14 +121,19 @@ namespace Telerik.BlackDragon.Client.Mobile.Controllers
                 this.StorageRegistry.BeginBatchOperation(filesAndFolders);
             }
 
-            // Issue remote operation - for file live sync an operation will perform the desired action on all registered remote storages exactly once.
-            pendingOperations.ForEach(remoteOperation => remoteOperation());
-
-            if (shouldBatchOperations)
+            try
             {
-                // Begin and end receive the same set of paths. If an operation throws, this call
-                // is skipped.
-                this.StorageRegistry.EndBatchOperation(filesAndFolders);
+                // Issue remote operation - for file live sync an operation will perform the desired action on all registered remote storages exactly once.
+                pendingOperations.ForEach(remoteOperation => remoteOperation());
+            }
+            finally
+            {
+                if (shouldBatchOperations)
+                {
+                    // Begin and end receive the same set of paths. If an operation throws, this call
+                    // still runs.
+                    this.StorageRegistry.EndBatchOperation(filesAndFolders);
+                }
             }
         }
 
