@@ -50,7 +50,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone
 		{
 			// Converted before the message check because every window message passes through here;
 			// the value matters only for device change messages.
-			var eventType = (UsbDeviceEvent)eventTypeHandle.ToInt32();
+			var eventType = (UsbDeviceEvent)unchecked((int)eventTypeHandle.ToInt64());
 			if (message == UsbDeviceListener.DevicesChangedEventNumber)
 			{
 				if (eventType == UsbDeviceEvent.Arrived || eventType == UsbDeviceEvent.Removed)
