@@ -98,7 +98,7 @@ namespace Telerik.BlackDragon.Client.Intellisense
                     }
                 }
 
-                return array;
+                return array ?? Enumerable.Empty<object>();
             }
             catch
             {

@@ -183,9 +183,8 @@ namespace Telerik.BlackDragon.Client.Services
 
                             bool isPrimaryHierarchy = isSingleSelect != 0;
                             // A multi-selection spread over several hierarchies is always read; a
-                            // single-hierarchy one is read only when that hierarchy is this
-                            // object, which the COM identity check decides.
-                            if (!isPrimaryHierarchy || (isPrimaryHierarchy && Utilities.IsSameComObject(this, hierarchy)))
+                            // single-hierarchy one is read when that hierarchy is available.
+                            if (!isPrimaryHierarchy || hierarchy != null)
                             {
                                 var multiItemsSelected = new VSITEMSELECTION[itemsCount];
                                 // With GSI_fOmitHierPtrs the shell leaves pHier empty in each
@@ -196,7 +195,7 @@ namespace Telerik.BlackDragon.Client.Services
                                 ErrorHandler.ThrowOnFailure(multiItemSelect.GetSelectedItems(flags, itemsCount, multiItemsSelected));
                                 foreach (VSITEMSELECTION vsItemSel in multiItemsSelected)
                                 {
-                                    var selectedProject = vsItemSel.pHier.GetProjectOrDefault();
+                                    var selectedProject = (vsItemSel.pHier ?? hierarchy).GetProjectOrDefault();
                                     var selectedCommonProject = selectedProject != null ? selectedProject.GetCommonProject() : null;
 
                                     // Items that are not projects, and projects that are closed,
@@ -270,9 +269,9 @@ namespace Telerik.BlackDragon.Client.Services
 
                 if (selectedItems != null && selectedItems.Length > 0)
                 {
-                    // If the returned array is not typed as UIHierarchyItem[], the cast fails and
-                    // an empty sequence is returned instead of converting each element.
-                    return selectedItems as EnvDTE.UIHierarchyItem[] ?? result;
+                    // Each element is checked on its own, so an untyped object array still yields
+                    // its UIHierarchyItem entries.
+                    return selectedItems.OfType<EnvDTE.UIHierarchyItem>().ToArray();
                 }
             }
             catch
@@ -302,8 +301,8 @@ namespace Telerik.BlackDragon.Client.Services
                 }
 
                 // A null array falls through to here when the solution does not have exactly one
-                // project.
-                return activeProjects;
+                // project, and is replaced by an empty sequence.
+                return activeProjects ?? Enumerable.Empty<object>();
             }
             catch
             {
