@@ -31,8 +31,15 @@ namespace Telerik.BlackDragon.Client.Services
             }
             set
             {
-                this.SetPaneName(value);
-                this.paneName = value;
+                lock (this.writeLocker)
+                {
+                    if (this.pane != null)
+                    {
+                        this.SetPaneName(value);
+                    }
+
+                    this.paneName = value;
+                }
             }
         }
 
