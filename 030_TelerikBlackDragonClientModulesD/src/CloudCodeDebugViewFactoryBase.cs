@@ -65,10 +65,9 @@ namespace Telerik.BlackDragon.Client.Modules.DataNavigator
             // In rare cases it can be composed with a short delay, that's why we actually need this hook.
             if (this.WebBrowserBootstrapper != null)
             {
-                // OnImportsSatisfied can run again on recomposition, and a second SetResult on an
-                // already completed source throws, so this path relies on the bootstrapper
-                // arriving once.
-                this.compositionCompletionSource.SetResult();
+                // OnImportsSatisfied can run again on recomposition, when the source is already
+                // completed; TrySetResult leaves it as it is.
+                this.compositionCompletionSource.TrySetResult();
             }
         }
 

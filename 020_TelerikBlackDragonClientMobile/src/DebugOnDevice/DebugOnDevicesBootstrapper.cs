@@ -50,9 +50,9 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice
 		{
 			if (this.WebBrowserBootstrapper != null)
 			{
-				// SetResult throws if called twice, so a second recomposition that also supplies a
-				// bootstrapper would throw here.
-				this.compositionCompletionSource.SetResult();
+				// A recomposition that supplies a bootstrapper again finds the source already
+				// completed, which TrySetResult leaves as it is.
+				this.compositionCompletionSource.TrySetResult();
 			}
 		}
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Telerik.BlackDragon.Client;
 using Telerik.BlackDragon.Client.Composition;
 using Telerik.BlackDragon.Client.Documentation;
@@ -13,11 +15,13 @@ using Telerik.BlackDragon.Client.ServerClient;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.StartPage.ViewModels.Sidebar;
 using Telerik.BlackDragon.Client.Tutorials.Services;
+using Telerik.BlackDragon.Client.UI;
 using Telerik.BlackDragon.Common.CordovaPlugins;
 using Telerik.BlackDragon.Common.Data;
 using Telerik.BlackDragon.Common.Helpers;
 using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Tests.Account;
+using Telerik.BlackDragon.Tests.Fakes;
 using Telerik.Ice.Client.Configuration;
 using Xunit;
 
@@ -107,6 +111,54 @@ namespace Telerik.BlackDragon.Tests.Package
                 var sidebar = container.GetExportedValue<SidebarTutorialsViewModel>();
 
                 Assert.Equal(new[] { "Your first Cordova app" }, sidebar.Links.Select(link => link.Name));
+            }
+        }
+
+        /// <summary>
+        /// The tutorials page runs in the web browser whose parts the container may compose again; a script sent before
+        /// the page has loaded runs once it loads, and the page may load again, after a reload or a navigation.
+        /// </summary>
+        [Fact]
+        public async Task TheTutorialsPageRunsItsScriptsAfterRecompositionAndReloads()
+        {
+            var scripts = new BlockingCollection<string>();
+            EventHandler<LoadEventArgs> loaded = null;
+            var browser = Answers<IWebBrowser>.With(call =>
+            {
+                if (call.MethodName == "add_LoadCompleted")
+                {
+                    loaded = (EventHandler<LoadEventArgs>)call.GetArg(0);
+                }
+                else if (call.MethodName == "ExecuteScript")
+                {
+                    scripts.Add((string)call.GetArg(0));
+                }
+
+                return null;
+            });
+            using (var container = new CompositionContainer(new TypeCatalog(typeof(TutorialsService), typeof(FileSystemHelper))))
+            {
+                var batch = new CompositionBatch();
+                batch.AddExportedValue<ISelnoRex>(new TestPackage { ExtensionRootFolder = PackageFolder });
+                batch.AddExportedValue(Answers<IWebBrowserBootstrapper>.With(call => Task.FromResult(0)));
+                var factory = batch.AddExportedValue(Answers<IWebBrowserFactory>.With(call => browser));
+                container.Compose(batch);
+                var tutorials = container.GetExportedValue<ITutorialsService>();
+
+                batch = new CompositionBatch();
+                batch.RemovePart(factory);
+                batch.AddExportedValue(Answers<IWebBrowserFactory>.With(call => browser));
+                container.Compose(batch);
+
+                await tutorials.ExecuteScript("app.start()");
+                loaded(browser, new LoadEventArgs(true, "http://tutorials/index.html"));
+                Assert.True(scripts.TryTake(out var script, TimeSpan.FromSeconds(10)));
+                Assert.Equal("app.start()", script);
+
+                loaded(browser, new LoadEventArgs(true, "http://tutorials/index.html"));
+                await tutorials.ExecuteScript("app.next()");
+                Assert.True(scripts.TryTake(out script, TimeSpan.FromSeconds(10)));
+                Assert.Equal("app.next()", script);
             }
         }
     }

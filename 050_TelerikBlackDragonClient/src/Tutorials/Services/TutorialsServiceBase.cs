@@ -70,7 +70,7 @@ namespace Telerik.BlackDragon.Client.Tutorials.Services
             // import is still missing.
             if (this.WebBrowserBootstrapper != null && this.WebBrowserFactory != null)
             {
-                this.webBrowserBootstraperAndFactoryComposition.SetResult();
+                this.webBrowserBootstraperAndFactoryComposition.TrySetResult();
             }
         }
 
@@ -124,7 +124,7 @@ namespace Telerik.BlackDragon.Client.Tutorials.Services
             IEnumerable<string> pendingScriptsToExecute;
             lock (this.locker)
             {
-                pendingScriptsToExecute = this.pendingScriptsToExecute.ToArray();
+                pendingScriptsToExecute = this.pendingScriptsToExecute?.ToArray() ?? Array.Empty<string>();
                 this.pendingScriptsToExecute = null;
             }
 
