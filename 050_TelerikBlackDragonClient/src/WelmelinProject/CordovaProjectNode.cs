@@ -336,6 +336,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
             {
                 var projectFolder = this.GetWorkingDirectory();
                 var outputFolder = IOPath.Combine(projectFolder, "App_Resources", devicePlatformName);
+                Directory.CreateDirectory(outputFolder);
 
                 var directories = Directory.EnumerateDirectories(appResourcesTargetDirectory, "*", SearchOption.AllDirectories);
                 foreach (var directory in directories)
