@@ -70,6 +70,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject.ProjectGeneration
 
             project.ReevaluateIfNecessary();
             project.Save(projFilePath);
+            ProjectCollection.GlobalProjectCollection.UnloadProject(project);
             return projFilePath;
         }
 
