@@ -50,7 +50,7 @@ namespace Telerik.BlackDragon.Client.Intellisense.Schema
         public SchemaModel GetSchemaModelOrDefault(string version)
         {
             SchemaModel schemaModel;
-            if (nsVersionToSchemaModelDictionary.TryGetValue(version, out schemaModel))
+            if (version != null && nsVersionToSchemaModelDictionary.TryGetValue(version, out schemaModel))
             {
                 return schemaModel;
             }

@@ -4,7 +4,10 @@ using HtmlAgilityPack;
 using Telerik.BlackDragon.Client.Intellisense;
 using Telerik.BlackDragon.Client.Intellisense.HtmlNavigation;
 using Telerik.BlackDragon.Client.Intellisense.Schema;
+using Telerik.BlackDragon.Client.Mobile;
+using Telerik.BlackDragon.Client.Project;
 using Telerik.BlackDragon.Common.Helpers;
+using Telerik.BlackDragon.Tests.Fakes;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Intellisense
@@ -45,6 +48,19 @@ namespace Telerik.BlackDragon.Tests.Intellisense
 
             // A boolean attribute offers True and False.
             Assert.Equal(new[] { "True", "False" }, schema.AllNodes["Label"].Attributes["textWrap"].EnumValues);
+        }
+
+        [Fact]
+        public void AProjectWithoutAFrameworkVersionGetsTheDefaultSchema()
+        {
+            var provider = new SchemaModelProvider { ResourcesService = new ResourcesService(), FileSystemHelper = new FileSystemHelper() };
+            provider.OnImportsSatisfied();
+            var metadata = Answers<IProjectMetadata>.Nothing();
+            var project = Answers<IWelmelinProject>.With(call => call.MethodName == "get_Metadata" ? metadata : null);
+
+            var schema = new SchemaManager(project, provider).GetSchema();
+
+            Assert.Same(provider.GetSchemaModelOrDefault("9.9.9"), schema);
         }
 
         [Fact]
