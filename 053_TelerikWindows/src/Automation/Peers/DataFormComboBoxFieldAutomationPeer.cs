@@ -38,8 +38,8 @@ namespace Telerik.Windows.Automation.Peers
         protected override string GetAutomationIdCore()
         {
 
-            // A cached id comes first; after that the combo box's selected value is used, so the
-            // id changes with the selection, for example "DataFormComboBoxField_3".
+            // A cached id comes first; after that the field's binding path is used, so the
+            // id stays the same across selections, for example "DataFormComboBoxField_Name".
             if (this.OwningComboBoxField != null && !string.IsNullOrEmpty(this.OwningComboBoxField.CachedAutomationId))
             {
                 return this.OwningComboBoxField.CachedAutomationId;
@@ -49,13 +49,6 @@ namespace Telerik.Windows.Automation.Peers
             DataFormComboBoxField comboBox = (this.Owner as DataFormComboBoxField);
             if (comboBox != null)
             {
-                RadComboBox combo = comboBox.ChildrenOfType<RadComboBox>().FirstOrDefault();
-                if (combo != null && combo.SelectedValue != null)
-                {
-                    return string.Format("{0}_{1}", this.GetClassNameCore(), combo.SelectedValue.ToString());
-                }
-                // Falls back to the binding path when there is no inner RadComboBox or nothing is
-                // selected.
                 return string.Format("{0}_{1}", this.GetClassNameCore(), str);
             }
             return "DataFormComboBoxField";
