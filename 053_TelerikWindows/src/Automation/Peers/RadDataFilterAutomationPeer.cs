@@ -395,24 +395,24 @@ namespace Telerik.Windows.Automation.Peers
         {
             // Both percentages are validated before any scrolling, so an invalid value on either
             // axis leaves the position unchanged on both.
-            if (horizontalPercent < 0 || horizontalPercent > 100)
+            if ((horizontalPercent < 0 || horizontalPercent > 100) && horizontalPercent != ScrollPatternIdentifiers.NoScroll)
             {
                 throw new InvalidOperationException("Invalid horizontal percent value. Horizontal percent should be between 0 and 100");
             }
 
-            if (verticalPercent < 0 || verticalPercent > 100)
+            if ((verticalPercent < 0 || verticalPercent > 100) && verticalPercent != ScrollPatternIdentifiers.NoScroll)
             {
                 throw new InvalidOperationException("Invalid vertical percent value. Vertical percent should be between 0 and 100");
             }
 
-            if (this.HorizontallyScrollable)
+            if (this.HorizontallyScrollable && horizontalPercent != ScrollPatternIdentifiers.NoScroll)
             {
                 // Maps the percentage onto the scrollable range. Example: extent 500, viewport 200
                 // and 50 percent give an offset of 150.
                 this.ItemsScrollViewer.ScrollToHorizontalOffset((this.ItemsScrollViewer.ExtentWidth - this.ItemsScrollViewer.ViewportWidth) * horizontalPercent * 0.01);
             }
 
-            if (this.VerticallyScrollable)
+            if (this.VerticallyScrollable && verticalPercent != ScrollPatternIdentifiers.NoScroll)
             {
                 this.ItemsScrollViewer.ScrollToVerticalOffset((this.ItemsScrollViewer.ExtentHeight - this.ItemsScrollViewer.ViewportHeight) * verticalPercent * 0.01);
             }
