@@ -247,9 +247,14 @@ namespace Telerik.Windows.Automation.Peers
         {
             get
             {
-                // Reads the ScrollViewer without a null check, so this throws if the template has
-                // no ScrollViewer.
-                return this.ItemsScrollViewer.ViewportWidth;
+                // The viewport as a percentage of the extent; 100 when there is no ScrollViewer or
+                // no extent.
+                if (this.ItemsScrollViewer == null || this.ItemsScrollViewer.ExtentWidth == 0)
+                {
+                    return 100;
+                }
+
+                return Math.Min(100, this.ItemsScrollViewer.ViewportWidth * 100 / this.ItemsScrollViewer.ExtentWidth);
             }
         }
 
@@ -318,8 +323,12 @@ namespace Telerik.Windows.Automation.Peers
         {
             get
             {
-                // Reads the ScrollViewer without a null check, as the horizontal view size does.
-                return this.ItemsScrollViewer.ViewportHeight;
+                if (this.ItemsScrollViewer == null || this.ItemsScrollViewer.ExtentHeight == 0)
+                {
+                    return 100;
+                }
+
+                return Math.Min(100, this.ItemsScrollViewer.ViewportHeight * 100 / this.ItemsScrollViewer.ExtentHeight);
             }
         }
 

@@ -192,9 +192,13 @@ namespace Telerik.Windows.Automation.Peers {
 
         public double HorizontalViewSize {
             get {
-                // This reads the scroll viewer without a null check, unlike the percent and
-                // scrollable members.
-                return this.ItemsScrollViewer.ViewportWidth;
+                // The viewport is reported as a percentage of the extent; 100 when there is no
+                // viewer or no extent.
+                if (this.ItemsScrollViewer == null || this.ItemsScrollViewer.ExtentWidth == 0) {
+                    return 100;
+                }
+
+                return Math.Min(100, this.ItemsScrollViewer.ViewportWidth * 100 / this.ItemsScrollViewer.ExtentWidth);
             }
         }
 
@@ -250,19 +254,19 @@ namespace Telerik.Windows.Automation.Peers {
         public void SetScrollPercent(double horizontalPercent, double verticalPercent) {
             // Both percents are checked before any scrolling, so an out-of-range value on either
             // axis moves neither axis.
-            if (horizontalPercent < 0 || horizontalPercent > 100) {
+            if ((horizontalPercent < 0 || horizontalPercent > 100) && horizontalPercent != ScrollPatternIdentifiers.NoScroll) {
                 throw new InvalidOperationException("Invalid horizontal percent value. Horizontal percent should be between 0 and 100");
             }
-            if (verticalPercent < 0 || verticalPercent > 100) {
+            if ((verticalPercent < 0 || verticalPercent > 100) && verticalPercent != ScrollPatternIdentifiers.NoScroll) {
                 throw new InvalidOperationException("Invalid vertical percent value. Vertical percent should be between 0 and 100");
             }
 
-            if (this.HorizontallyScrollable) {
+            if (this.HorizontallyScrollable && horizontalPercent != ScrollPatternIdentifiers.NoScroll) {
                 // The inverse of HorizontalScrollPercent; for example 50 percent with extent 500
                 // and viewport 200 scrolls to offset 150.
                 this.ItemsScrollViewer.ScrollToHorizontalOffset((ItemsScrollViewer.ExtentWidth - ItemsScrollViewer.ViewportWidth) * horizontalPercent * 0.01);
             }
-            if (this.VerticallyScrollable) {
+            if (this.VerticallyScrollable && verticalPercent != ScrollPatternIdentifiers.NoScroll) {
                 // The percent is scaled by 0.01 against the scrollable range, extent minus
                 // viewport, in the same way as the horizontal axis.
                 this.ItemsScrollViewer.ScrollToVerticalOffset((ItemsScrollViewer.ExtentHeight - ItemsScrollViewer.ViewportHeight) * verticalPercent * 0.01);
@@ -282,7 +286,13 @@ namespace Telerik.Windows.Automation.Peers {
         }
 
         public double VerticalViewSize {
-            get { return this.ItemsScrollViewer.ViewportHeight; }
+            get {
+                if (this.ItemsScrollViewer == null || this.ItemsScrollViewer.ExtentHeight == 0) {
+                    return 100;
+                }
+
+                return Math.Min(100, this.ItemsScrollViewer.ViewportHeight * 100 / this.ItemsScrollViewer.ExtentHeight);
+            }
         }
 
         public bool VerticallyScrollable {

@@ -152,9 +152,14 @@ namespace Telerik.Windows.Automation.Peers
         {
             get
             {
-                // The viewport width is returned as it stands, and there is no null check on the
-                // scroll viewer here.
-                return this.ItemsScrollViewer.ViewportWidth;
+                // The viewport as a percentage of the extent; 100 when there is no scroll viewer
+                // or no extent.
+                if (this.ItemsScrollViewer == null || this.ItemsScrollViewer.ExtentWidth == 0)
+                {
+                    return 100;
+                }
+
+                return Math.Min(100, this.ItemsScrollViewer.ViewportWidth * 100 / this.ItemsScrollViewer.ExtentWidth);
             }
         }
 
@@ -292,9 +297,12 @@ namespace Telerik.Windows.Automation.Peers
         {
             get
             {
-                // The viewport height is returned as it stands, and there is no null check on the
-                // scroll viewer here.
-                return this.ItemsScrollViewer.ViewportHeight;
+                if (this.ItemsScrollViewer == null || this.ItemsScrollViewer.ExtentHeight == 0)
+                {
+                    return 100;
+                }
+
+                return Math.Min(100, this.ItemsScrollViewer.ViewportHeight * 100 / this.ItemsScrollViewer.ExtentHeight);
             }
         }
 
