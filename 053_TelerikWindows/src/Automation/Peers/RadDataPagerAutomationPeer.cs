@@ -81,8 +81,9 @@ namespace Telerik.Windows.Automation.Peers
         /// <returns>Default Name.</returns>
         protected override string GetNameCore()
         {
-            // Uses the control's Name, so a pager without a Name reports an empty name.
-            return (this.Owner as RadDataPager).Name;
+            // Uses the automation name when set; otherwise falls back to the control's Name.
+            string name = base.GetNameCore();
+            return string.IsNullOrEmpty(name) ? (this.Owner as RadDataPager).Name : name;
         }
 
         /// <summary>
