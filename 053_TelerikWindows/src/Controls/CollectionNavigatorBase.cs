@@ -271,7 +271,7 @@ namespace Telerik.Windows.Controls
         /// <summary>
         /// Identifies the CanMoveToPreviousItem dependency property.
         /// </summary>
-        public static readonly DependencyProperty CanMoveToPreviousItemProperty = CanMoveToFirstItemPropertyKey.DependencyProperty;
+        public static readonly DependencyProperty CanMoveToPreviousItemProperty = CanMoveToPreviousItemPropertyKey.DependencyProperty;
 
         /// <summary>
         /// Identifies the CanMoveToLastItemPropertyKey dependency property.
@@ -299,7 +299,7 @@ namespace Telerik.Windows.Controls
         /// <summary>
         /// Identifies the CanMoveToNextItem dependency property.
         /// </summary>
-        public static readonly DependencyProperty CanMoveToNextItemProperty = CanMoveToLastItemPropertyKey.DependencyProperty;
+        public static readonly DependencyProperty CanMoveToNextItemProperty = CanMoveToNextItemPropertyKey.DependencyProperty;
 
         /// <summary>
         /// Identifies the ItemCountPropertyKey dependency property.
