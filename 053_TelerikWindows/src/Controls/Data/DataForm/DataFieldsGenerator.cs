@@ -244,7 +244,11 @@ namespace Telerik.Windows.Controls.Data.DataForm
 
                 if (TypeIsPrimitive(currentItemType))
                 {
-                    fields.Add(this.TryAutoGenerateField(new ItemPropertyInfo(string.Empty, currentItemType, null)));
+                    var primitiveField = this.TryAutoGenerateField(new ItemPropertyInfo(string.Empty, currentItemType, null));
+                    if (primitiveField != null)
+                    {
+                        fields.Add(primitiveField);
+                    }
                         
                     return fields;
                 }
