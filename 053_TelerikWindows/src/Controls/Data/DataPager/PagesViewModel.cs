@@ -105,7 +105,7 @@ namespace Telerik.Windows.Controls.Data.DataPager
             string ellipsisString = LocalizationManager.GetString("RadDataPagerEllipsisString");
 
             int leftEllipsisOffset = this.AddLeftEllipsisIfNeeded(startIndex, autoEllipsisMode, ellipsisString, numericButtonStyle);
-            this.AddRightEllipsisIfNeeded(numericElementsCountWithoutEllipsis, pageCount, startIndex + leftEllipsisOffset, autoEllipsisMode, ellipsisString, numericButtonStyle);
+            this.AddRightEllipsisIfNeeded(numericElementsCountWithoutEllipsis, pageCount, startIndex, autoEllipsisMode, ellipsisString, numericButtonStyle);
         }
 
         private void AddRightEllipsisIfNeeded(int numericButtonCount, int pageCount, int startIndex, AutoEllipsisModes autoEllipsisMode, string ellipsisString, Style numericButtonStyle)
