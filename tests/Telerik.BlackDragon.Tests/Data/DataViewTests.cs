@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using Telerik.Windows.Controls.Data.DataFilter;
 using Telerik.Windows.Controls.Data.DataPager;
+using Telerik.Windows.Controls.Data.PropertyGrid;
 using Telerik.Windows.Data;
 using Xunit;
 
@@ -64,6 +66,26 @@ namespace Telerik.BlackDragon.Tests.Data
             second.RemoveFilter.Execute(null);
 
             Assert.Equal(new[] { 1, 2, 3 }, items.Cast<Row>().Select(r => r.Age));
+        }
+
+        [Fact]
+        public void AFlagsEditorHoldingZeroOfAnEnumWithoutAZeroMemberSelectsNoMember()
+        {
+            var viewModel = new FlagEnumEditorViewModel();
+            viewModel.CreateEnumItemsSource(typeof(Access));
+            viewModel.Value = "Read";
+            viewModel.EnumValue = (Access)0;
+
+            viewModel.UpdateSelectedStateOfItems();
+
+            Assert.DoesNotContain(viewModel.EnumItemsSource, i => i.IsSelected);
+        }
+
+        [Flags]
+        public enum Access
+        {
+            Read = 1,
+            Write = 2
         }
 
         public class Row

@@ -288,7 +288,11 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             //check the selected value
             if (this.Value != null)
             {
-                this.EnumItemsSource.Where(i => Convert.ToInt64(i.FlagValue) == 0).FirstOrDefault().IsSelected = true;
+                FlagEnumValueViewModel selectNoneVal = this.EnumItemsSource.Where(i => Convert.ToInt64(i.FlagValue) == 0).FirstOrDefault();
+                if (selectNoneVal != null)
+                {
+                    selectNoneVal.IsSelected = true;
+                }
             }
         }
 
