@@ -214,8 +214,10 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         {
             if (disposing)
             {
-                this.viewModel.Dispose();
-                this.ViewModel.Dispose();
+                if (this.viewModel != null)
+                {
+                    this.viewModel.Dispose();
+                }
             }
         }
 
