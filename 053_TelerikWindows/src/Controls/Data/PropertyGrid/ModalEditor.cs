@@ -50,6 +50,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
                 // Blocks until the window closes; the Editor element is moved into this window as
                 // its content.
                 modalWindow.ShowDialog();
+                modalWindow.Content = null;
             }
         }
 
