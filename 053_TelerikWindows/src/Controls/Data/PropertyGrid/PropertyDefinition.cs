@@ -220,9 +220,9 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             }
 
             // Applied after CategoryAttribute, so a DisplayAttribute overrides the category; a
-            // null group name from it also clears a group the category set.
+            // null group name from it leaves a group the category set.
             var displayAttribute = propertyInfo.GetAttribute<DisplayAttribute>();
-            if (displayAttribute != null)
+            if (displayAttribute != null && displayAttribute.GetGroupName() != null)
             {
                 this.GroupName = displayAttribute.GetGroupName();
             }
