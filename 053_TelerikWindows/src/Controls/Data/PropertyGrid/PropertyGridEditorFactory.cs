@@ -538,6 +538,8 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
                 editor.SetBinding(
                     ComboBox.DisplayMemberPathProperty,
                     new Binding() { Source = lookupPropertyDefinition, Path = new PropertyPath("DisplayMemberPath") });
+
+                editor.SetBinding(Selector.SelectedValueProperty, editorBinding);
             }
             else if (lookupPropertyDefinition.ItemsSource != null)
             {
