@@ -332,7 +332,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
             {
                 if (this.IsGrouped)
                 {
-                    if (shouldUpdateGroups)
+                    if (shouldUpdateGroups && this.PropertyDefinitions != null)
                     {
                         // Groups are built from the definitions after sorting and filtering, so a
                         // group whose members are all filtered out is dropped.
