@@ -49,6 +49,15 @@ namespace Telerik.Windows.Controls
         /// Automation id taken when the peer is created, kept for the combo box field's peer.
         /// </summary>
         private string cachedAutomationId;
+        private bool isComboBoxTracked;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DataFormComboBoxField"/> class.
+        /// </summary>
+        public DataFormComboBoxField()
+        {
+            this.Loaded += this.OnComboBoxFieldLoaded;
+        }
 
         private static void OnSelectedIndexPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -168,8 +177,9 @@ namespace Telerik.Windows.Controls
             content.SelectedValuePath = this.SelectedValuePath;
             content.IsEditable = this.IsComboboxEditable;
             // Keeps SelectedIndex in step with the user's selection. OnUnloaded removes this
-            // handler.
+            // handler and OnComboBoxFieldLoaded attaches it again.
             content.SelectionChanged += new SelectionChangedEventHandler(this.ComboBoxSelectionChanged);
+            this.isComboBoxTracked = true;
             content.SetBinding(RadComboBox.IsEnabledProperty, new Binding("IsReadOnly") { Source = this, Converter = new InvertedBooleanConverter() });
             // This reads the combo box's ItemsSource right after the binding is set. The handler
             // is attached only to the collection found at that moment, not to one assigned later.
@@ -190,6 +200,24 @@ namespace Telerik.Windows.Controls
             if (this.DataMemberBinding != null && this.Content is RadComboBox)
             {
                 (this.Content as RadComboBox).SetBinding(RadComboBox.SelectedValueProperty, this.DataMemberBinding);
+            }
+        }
+
+        private void OnComboBoxFieldLoaded(object sender, RoutedEventArgs e)
+        {
+            // Re-attaches the handlers that OnUnloaded removes, so a field that is unloaded and
+            // loaded again, such as one in a tab, keeps following the selection and the items.
+            RadComboBox combo = this.Content as RadComboBox;
+            if (combo != null && this.isComboBoxTracked)
+            {
+                combo.SelectionChanged -= this.ComboBoxSelectionChanged;
+                combo.SelectionChanged += this.ComboBoxSelectionChanged;
+                INotifyCollectionChanged notify = combo.ItemsSource as INotifyCollectionChanged;
+                if (notify != null)
+                {
+                    notify.CollectionChanged -= this.ContentDataFormItemsSourceCollectionChanged;
+                    notify.CollectionChanged += this.ContentDataFormItemsSourceCollectionChanged;
+                }
             }
         }
 

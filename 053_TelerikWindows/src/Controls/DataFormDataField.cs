@@ -94,6 +94,7 @@ namespace Telerik.Windows.Controls
         /// </summary>
         private bool isReadOnlyExplicitlySet;
         private bool isReadOnlyInternallySet;
+        private bool isTextChangedTracked;
 
         private Binding dataMemberBinding;
         private Control control;
@@ -391,6 +392,13 @@ namespace Telerik.Windows.Controls
         private void DataFormDataField_Loaded(object sender, RoutedEventArgs e)
         {
             this.SetStyleFromParentForm();
+            TextBox content = this.Content as TextBox;
+
+            if (content != null && this.isTextChangedTracked)
+            {
+                content.TextChanged -= this.OnTextBoxTextChanged;
+                content.TextChanged += this.OnTextBoxTextChanged;
+            }
         }
 
         static DataFormDataField()
@@ -491,6 +499,7 @@ namespace Telerik.Windows.Controls
                     if (currentMemberInfo != null && currentMemberInfo.PropertyType.IsIEquatable())
                     {
                         textBox.TextChanged += this.OnTextBoxTextChanged;
+                        this.isTextChangedTracked = true;
                     }
                 }
             }
