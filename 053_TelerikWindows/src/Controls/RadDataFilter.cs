@@ -353,9 +353,9 @@ namespace Telerik.Windows.Controls
 
                 if (fd != null)
                 {
-                    // SingleOrDefault throws if two definitions share the same name and type, so
-                    // duplicate definitions make this call fail.
-                    if (itemPropertyDefinitions.SingleOrDefault(ipd => ipd.PropertyName == fd.Member && ipd.PropertyType == fd.MemberType) == null)
+                    // FirstOrDefault accepts several definitions that share the same name and type,
+                    // so duplicate definitions keep the matching descriptor.
+                    if (itemPropertyDefinitions.FirstOrDefault(ipd => ipd.PropertyName == fd.Member && ipd.PropertyType == fd.MemberType) == null)
                     {
                         filterDescriptors.Remove(fd);
                     }
