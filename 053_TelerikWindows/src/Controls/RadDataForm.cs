@@ -1729,13 +1729,22 @@ namespace Telerik.Windows.Controls
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs" /> instance containing the event data.</param>
         public virtual void OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Re-attaches the CurrentChanged handler that OnUnloaded removes, so that a form which
-            // is unloaded and loaded again, such as one in a tab, keeps following the collection.
+            // Re-attaches the handlers that OnUnloaded removes, so that a form which is unloaded
+            // and loaded again, such as one in a tab, keeps following the collection and the item.
             RadDataForm dataForm = sender as RadDataForm;
 
             if (dataForm != null && dataForm.ItemsSource != null)
             {
+                dataForm.FormViewModel.Items.CurrentChanged -= dataForm.OnItemsCurrentChanged;
                 dataForm.FormViewModel.Items.CurrentChanged += new EventHandler(dataForm.OnItemsCurrentChanged);
+                dataForm.FormViewModel.Items.CollectionChanged -= dataForm.OnItemsCollectionChanged;
+                dataForm.FormViewModel.Items.CollectionChanged += new NotifyCollectionChangedEventHandler(dataForm.OnItemsCollectionChanged);
+            }
+
+            if (dataForm != null && dataForm.CurrentItem is INotifyPropertyChanged)
+            {
+                (dataForm.CurrentItem as INotifyPropertyChanged).PropertyChanged -= dataForm.OnCurrentItemPropertyChanged;
+                (dataForm.CurrentItem as INotifyPropertyChanged).PropertyChanged += dataForm.OnCurrentItemPropertyChanged;
             }
         }
 
@@ -2607,7 +2616,7 @@ namespace Telerik.Windows.Controls
         {
             // Evaluated per command parameter by CanMoveCurrentToPositionExecute just before it
             // reads the result. The stored flag reflects only the most recently queried position.
-            this.CanMoveCurrentToPosition = this.FormViewModel.Items != null && this.FormViewModel.Items.Count > parameter && parameter > 0 && !this.IsAddingNew;
+            this.CanMoveCurrentToPosition = this.FormViewModel.Items != null && this.FormViewModel.Items.Count > parameter && parameter >= 0 && !this.IsAddingNew;
         }
 
         private void SetCanDeleteItems()
