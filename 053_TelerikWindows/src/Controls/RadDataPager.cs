@@ -282,6 +282,10 @@ namespace Telerik.Windows.Controls
                 {
                     self.SetValueNoCallback(PageIndexProperty, oldPageIndex);
                 }
+                else
+                {
+                    self.OnPageIndexChanged(oldPageIndex, newPageIndex);
+                }
             }
         }
 
@@ -1071,8 +1075,9 @@ namespace Telerik.Windows.Controls
             }
 
             // The view model may still refuse the move, for example for an index past the last
-            // page. PageIndexChanged is raised later from UpdatePageIndex, and only if the view
-            // model's index actually changed.
+            // page. PageIndexChanged is raised later from UpdatePageIndex, or from
+            // OnPageIndexPropertyChanged when PageIndex was set directly, and only if the page
+            // actually changed.
             return pageMoveOperation(pageIndex);
         }
 
