@@ -1972,7 +1972,7 @@ namespace Telerik.Windows.Controls
                 // In property set mode the properties come from the merged current property set,
                 // not from the collection object itself. This branch relies on
                 // RebindPropertyDefinitions having built PropertySetViewModel beforehand.
-                if (this.Item is IEnumerable && this.PropertySetMode != PropertySetOperation.None && this.itemProperties == null)
+                if (this.Item is IEnumerable<object> && this.PropertySetMode != PropertySetOperation.None && this.itemProperties == null)
                 {
                     this.itemProperties = RetrieveItemPropertiesFromPropertyDescriptors(this.PropertySetViewModel.CurrentPropertySet, this.PropertySetViewModel);
                 }
@@ -2124,6 +2124,7 @@ namespace Telerik.Windows.Controls
                     {
                         this.UnsubscribeFromNestedPropertiesItemsChanged(pd);
                         this.UnsubscribeFromNestedPropertiesCollectionChanged(pd);
+                        pd.IsSelected = false;
                         this.UpdateSelectedState(pd);
                     });
             }
