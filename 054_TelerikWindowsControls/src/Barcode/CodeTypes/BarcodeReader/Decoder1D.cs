@@ -297,9 +297,8 @@ namespace Telerik.Windows.Controls.Barcode.CodeTypes.BarcodeReader
                 }
                 else
                 {
-                    // Same start but a longer segment is treated as no overlap, so such a segment
-                    // opens its own group.
-                    result = (int)InterceptionType.NoInterception;
+                    // Same start but a longer segment means the reference lies inside the segment.
+                    result = (int)InterceptionType.ContainedInSegment;
                 }
             }
             else if (startLocal > startSegment)
