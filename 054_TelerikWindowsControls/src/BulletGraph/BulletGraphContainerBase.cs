@@ -84,6 +84,11 @@ namespace Telerik.Windows.Controls.BulletGraph
             this.AttachCollectionChanged(newValue as INotifyCollectionChanged);
             this.AttachItemPropertyChanged(newValue);
 
+            if (this.Range != null)
+            {
+                this.SetRange(newValue);
+            }
+
             // ItemsSource is set last, after the handlers are attached, so the generated items
             // come from the source now being watched.
             this.ItemsSource = this.ChildrenSource;
