@@ -101,10 +101,9 @@ namespace Telerik.Windows.Controls.BulletGraph
             {
                 child.Measure(availableSize);
 
-                // Under an infinite width each child overwrites the result, so the last child's
-                // width is used rather than the widest.
-                finalSize.Width = double.IsInfinity(availableSize.Width) ? child.DesiredSize.Width : Math.Max(finalSize.Width, child.DesiredSize.Width);
-                finalSize.Height = double.IsInfinity(availableSize.Height) ? child.DesiredSize.Height : Math.Max(finalSize.Height, child.DesiredSize.Height);
+                // The result keeps the widest and tallest of the children's desired sizes.
+                finalSize.Width = Math.Max(finalSize.Width, child.DesiredSize.Width);
+                finalSize.Height = Math.Max(finalSize.Height, child.DesiredSize.Height);
             }
 
             // With a finite size the panel asks for all of it, whatever the children want.
