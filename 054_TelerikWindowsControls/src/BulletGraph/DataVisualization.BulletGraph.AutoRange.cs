@@ -679,6 +679,9 @@ namespace Telerik.Windows.Controls.BulletGraph
                 return;
             }
 
+            this.ActualMinValue = this.DataMinValue;
+            this.ActualMaxValue = this.DataMaxValue;
+
             this.CreateManualRange();
             this.CreateAutoRange();
         }
