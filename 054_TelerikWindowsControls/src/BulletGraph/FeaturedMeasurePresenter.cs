@@ -53,7 +53,7 @@ namespace Telerik.Windows.Controls.BulletGraph
             var parent = this.GetVisualParent<RadBulletGraphBase>();
             // A presenter whose content equals the graph's projected measure gets a projected
             // peer; all others, and those outside a graph, get a featured peer.
-            if (parent != null && this.Content.Equals(parent.ProjectedMeasureInternal))
+            if (parent != null && this.Content != null && this.Content.Equals(parent.ProjectedMeasureInternal))
             {
                 return new ProjectedMeasureAutomationPeer(this);
             }
