@@ -448,6 +448,11 @@ namespace Telerik.Windows.Controls.BulletGraph
         private static bool TryCreateDataRange<T>(
             ref double min, ref double max, IList<T> collection) where T : IProvideMeasureValue
         {
+            if (collection == null)
+            {
+                return false;
+            }
+
             var values = collection.Select(range => range.Value).ToArray();
             return RadBulletGraphBase.TryCreateDataRange(ref min, ref max, values);
         }
