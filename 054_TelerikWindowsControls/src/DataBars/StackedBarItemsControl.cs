@@ -92,18 +92,18 @@ namespace Telerik.Windows.Controls.DataBars
         /// <summary>
         /// Gets or sets the Style to apply to the BarItems in the collection.
         /// </summary>
-        public double BarStyle
+        public Style BarStyle
         {
-            get { return (double)this.GetValue(StackedBarItemsControl.BarStyleProperty); }
+            get { return (Style)this.GetValue(StackedBarItemsControl.BarStyleProperty); }
             set { this.SetValue(StackedBarItemsControl.BarStyleProperty, value); }
         }
 
         /// <summary>
         /// Gets or sets a value indicating whether the tooltips over the BarItems is shown or not.
         /// </summary>
-        public double ShowToolTips
+        public bool ShowToolTips
         {
-            get { return (double)this.GetValue(StackedBarItemsControl.ShowToolTipsProperty); }
+            get { return (bool)this.GetValue(StackedBarItemsControl.ShowToolTipsProperty); }
             set { this.SetValue(StackedBarItemsControl.ShowToolTipsProperty, value); }
         }
 
