@@ -504,7 +504,11 @@ namespace Telerik.Windows.Controls.Gauge
 
         private void BiuldDefaultPath(ScaleBase scale, Path path, Grid grid)
         {
-            ClearTempPathes(grid);
+            if (grid != null)
+            {
+                ClearTempPathes(grid);
+            }
+
             this.SetBarPathGeometry(scale, path, scale.Min, this.Value, null);
         }
 
