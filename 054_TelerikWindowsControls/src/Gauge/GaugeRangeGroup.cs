@@ -191,7 +191,9 @@ namespace Telerik.Windows.Controls.Gauge {
             if (childGroup != null) {
                 // Subgroups inherit the item template, and their collection changes bubble up
                 // through this group's event.
-                childGroup.Children.ItemTemplate = this.WorkCollection.ItemTemplate;
+                if (childGroup.Children != null) {
+                    childGroup.Children.ItemTemplate = this.WorkCollection.ItemTemplate;
+                }
                 childGroup.ChildrenCollectionChanged += new NotifyCollectionChangedEventHandler(GroupChildrenCollectionChanged);
             }
             // Children take this group's owner scale, which appearance and tooltip handlers use; a
@@ -216,7 +218,9 @@ namespace Telerik.Windows.Controls.Gauge {
             eventSource.SizeChanged -= new System.EventHandler (this.Range_SizeChanged);
             GaugeRangeGroup childGroup = eventSource as GaugeRangeGroup;
             if (childGroup != null) {
-                childGroup.Children.ItemTemplate = null;
+                if (childGroup.Children != null) {
+                    childGroup.Children.ItemTemplate = null;
+                }
                 childGroup.ChildrenCollectionChanged -= new NotifyCollectionChangedEventHandler(GroupChildrenCollectionChanged);
             }
             ScaleObject.SetOwner(eventSource, null);
