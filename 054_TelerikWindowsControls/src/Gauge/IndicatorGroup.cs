@@ -162,6 +162,11 @@ namespace Telerik.Windows.Controls.Gauge
         {
             ScaleBase scale = ScaleObject.GetOwner(this);
             
+            if (scale == null)
+            {
+                return base.MeasureOverride(availableSize);
+            }
+
             foreach (UIElement child in this.Children)
             {
                 // The owner is read before it is overwritten, so the code below can tell whether
