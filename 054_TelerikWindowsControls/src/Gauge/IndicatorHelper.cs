@@ -172,7 +172,7 @@ namespace Telerik.Windows.Controls.Gauge
             do
             {
             }
-            while (!worker.Thread.IsAlive);
+            while ((worker.Thread.ThreadState & ThreadState.Unstarted) != 0);
             
             Thread.Sleep(1);
 
