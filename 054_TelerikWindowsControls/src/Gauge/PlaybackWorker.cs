@@ -78,9 +78,10 @@ namespace Telerik.Windows.Controls.Gauge
         protected void NotifyPropertyChanged(string propertyName) 
         {
             // Raise the PropertyChanged event, passing the name of the property whose value has changed.
-            if (this.propertyChanged != null) 
+            PropertyChangedEventHandler handler = this.propertyChanged;
+            if (handler != null) 
             {             
-                this.propertyChanged(this, new PropertyChangedEventArgs(propertyName)); 
+                handler(this, new PropertyChangedEventArgs(propertyName)); 
             } 
         }
 
