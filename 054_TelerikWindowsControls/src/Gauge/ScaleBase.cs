@@ -1301,7 +1301,7 @@ namespace Telerik.Windows.Controls.Gauge
             if (itemsToRemove != null)
             {
                 var itemsCache = this.Items.Cast<object>().Where(item => itemsToRemove.Contains(item)).ToArray();
-                foreach (UIElement el in itemsCache)
+                foreach (var el in itemsCache)
                 {
                     this.Items.Remove(el);
                 }
