@@ -575,8 +575,9 @@ namespace Telerik.Windows.Controls.HeatMap
         {
             HeatMapColorGrid colorGrid = (HeatMapColorGrid)sender;
 
-            // Only the stored colour is updated. The new colour appears on the next full redraw.
+            // The stored colour is updated and the whole frame is redrawn with it.
             colorGrid.cellBorderColorInt = ((Color)e.NewValue).ToColorInt();
+            colorGrid.RedrawAllCellsAndInvalidate();
         }
 
         private static void HoveredCellBorderColorPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -1063,6 +1064,9 @@ namespace Telerik.Windows.Controls.HeatMap
                 oldDefinition.Reset -= this.Definition_Reset;
                 oldDefinition.SelectedItemsChanged -= this.Definition_SelectedItemsChanged;
             }
+
+            // The hovered indices may not exist in the new definition, so the hover is cleared.
+            this.HoveredCellDataPoint = null;
 
             // The cache must be set before subscribing and redrawing, because both read
             // this.Definition.
