@@ -195,7 +195,7 @@ namespace Telerik.Windows.Controls.HeatMap
 
             // An absolute colorizer ignores the range, so adding its column cannot change other
             // cells.
-            if (!colorizer.IsAbsolute)
+            if (colorizer != null && !colorizer.IsAbsolute)
             {
                 if (this.MinimumOrMaximumChangedByInsertedOrReplacedColumn(index))
                 {
@@ -502,10 +502,21 @@ namespace Telerik.Windows.Controls.HeatMap
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
+                    // Every new row enters the cache before any bound is checked, so the cache
+                    // matches the source whenever colours are recomputed.
+                    bool insertOnly = true;
                     for (int i = 0; i < e.AffectedElementsCount; i++)
                     {
                         int addIndex = e.StartIndex + i;
-                        this.Source_RowsChanged_Add(addIndex, ref minMaxChanged);
+                        this.Source_RowsChanged_Add(addIndex, ref insertOnly);
+                    }
+
+                    for (int i = 0; i < e.AffectedElementsCount; i++)
+                    {
+                        if (!minMaxChanged && this.MinimumOrMaximumChangedByInserterOrReplacedRow(e.StartIndex + i))
+                        {
+                            minMaxChanged = true;
+                        }
                     }
                     break;
                 case NotifyCollectionChangedAction.Remove:
@@ -630,7 +641,8 @@ namespace Telerik.Windows.Controls.HeatMap
 
             foreach (var colorizer in colorizersToRemove)
             {
-                //// colorizers already went through all columns when we replaced cachedColors row (we created empty row), so that we don't need to clear their colors
+                //// colours in other rows were computed with the old range, so they are cleared as well
+                this.ClearCachedColorsForColorizer(colorizer);
                 this.colorizerToRegionInfo.Remove(colorizer);
             }
 
