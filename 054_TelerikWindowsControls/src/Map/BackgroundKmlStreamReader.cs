@@ -592,6 +592,9 @@ namespace Telerik.Windows.Controls.Map
 					});
 					break;
 				}
+			default:
+				reader.Read();
+				break;
 			}
 		}
 
@@ -626,13 +629,17 @@ namespace Telerik.Windows.Controls.Map
 				try
 				{
 					int recordNumber = 0;
-					while (!base.CancellationPending && reader.Read())
+					while (!base.CancellationPending && !reader.EOF)
 					{
 						if (reader.NodeType == XmlNodeType.Element)
 						{
 							this.ProcessElement(reader, ref recordNumber);
 						}
-						if (this.streamLength > 0)
+						else
+						{
+							reader.Read();
+						}
+						if (this.streamLength > 0 && this.parameters.StreamSource.CanSeek)
 						{
 							// Position counts the bytes the reader has buffered, so this ratio is
 							// approximate and can reach 1 before parsing ends.
