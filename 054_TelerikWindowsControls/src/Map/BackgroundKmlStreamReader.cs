@@ -773,7 +773,13 @@ namespace Telerik.Windows.Controls.Map
 			// Decrement and signal run even when cancelled or given empty text, so the pending
 			// count always returns to zero.
 			Interlocked.Decrement(ref this.pendingShapesCounter);
-			this.synchronizationManager.Set();
+			try
+			{
+				this.synchronizationManager.Set();
+			}
+			catch (ObjectDisposedException)
+			{
+			}
 		}
 
 		private void ProcessPlacemarkElement(XElement placemark, int recordNumber)

@@ -208,7 +208,13 @@ namespace Telerik.Windows.Controls.Map
             }
 
             Interlocked.Increment(ref this.processedShapesCounter);
-            this.synchronizationManager.Set();
+            try
+            {
+                this.synchronizationManager.Set();
+            }
+            catch (ObjectDisposedException)
+            {
+            }
         }
 
         private object GetGeospatialObject(object item)
