@@ -135,8 +135,8 @@ namespace Telerik.Windows.Controls.Map
                     break;
             }
 
-            // Keeps the low nine bits as the base geometry type.
-            temp = temp & 511;
+            // Keeps the part below the thousands as the base geometry type.
+            temp = temp % 1000;
             return temp;
         }
 
