@@ -210,6 +210,10 @@ namespace Telerik.Windows.Controls.Map
                     }
                 }
             }
+            else
+            {
+                points = this.ParseLineString(content);
+            }
 
             return points;
         }
