@@ -196,7 +196,7 @@ namespace Telerik.Windows.Controls.Map
                     XElement textContainer = new XElement(
                         NS + "TextBlock",
                         new XAttribute("Foreground", Foreground.ToString()),
-                        new XAttribute("Text", text ?? string.Empty));
+                        new XAttribute("Text", text.StartsWith("{", StringComparison.Ordinal) ? "{}" + text : text));
                     stackPanel.Add(textContainer);
                 }
             }
@@ -388,13 +388,20 @@ namespace Telerik.Windows.Controls.Map
 
                     foreach (string part in splittedContent)
                     {
+                        string value = part ?? string.Empty;
+                        if (value.StartsWith("{", StringComparison.Ordinal) &&
+                            !value.StartsWith("{Binding Converter={StaticResource XElementConverter},", StringComparison.Ordinal))
+                        {
+                            // "{}" keeps literal text starting with a brace from being read as a markup extension.
+                            value = "{}" + value;
+                        }
                         XElement text = new XElement(
                             NS + "TextBlock",
                             new XAttribute("Foreground", color.ToString()),
                             new XAttribute("FontWeight", weight.ToString()),
                             new XAttribute("FontFamily", fontFamily.Source),
                             new XAttribute("FontSize", size.ToString()),
-                            new XAttribute("Text", part ?? string.Empty));
+                            new XAttribute("Text", value));
                         container.Add(text);
                     }
                 }
