@@ -400,7 +400,7 @@ namespace Telerik.Windows.Controls.Map
                             new XAttribute("Foreground", color.ToString()),
                             new XAttribute("FontWeight", weight.ToString()),
                             new XAttribute("FontFamily", fontFamily.Source),
-                            new XAttribute("FontSize", size.ToString()),
+                            new XAttribute("FontSize", size.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                             new XAttribute("Text", value));
                         container.Add(text);
                     }

@@ -406,7 +406,13 @@ namespace Telerik.Windows.Controls.Map
 
                     foreach (string token in tokens)
                     {
-                        XElement textElement = new XElement(NS + "TextBlock", new XAttribute("Foreground", fontColor.ToString()), new XAttribute("FontWeight", fontWeight.ToString()), new XAttribute("FontFamily", fontFamily.Source), new XAttribute("FontSize", fontSize.ToString()), new XAttribute("Text", token ?? string.Empty));
+                        string value = token ?? string.Empty;
+                        if (value.StartsWith("{", StringComparison.Ordinal) && !Regex.IsMatch(value, @"^\{Binding\s+Converter\=\{StaticResource\sXElementConverter\},[^\}]+\}$"))
+                        {
+                            value = "{}" + value;
+                        }
+
+                        XElement textElement = new XElement(NS + "TextBlock", new XAttribute("Foreground", fontColor.ToString()), new XAttribute("FontWeight", fontWeight.ToString()), new XAttribute("FontFamily", fontFamily.Source), new XAttribute("FontSize", fontSize.ToString(CultureInfo.InvariantCulture)), new XAttribute("Text", value));
                         container.Add(textElement);
                     }
                 }
