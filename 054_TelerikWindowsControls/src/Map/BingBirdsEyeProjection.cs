@@ -134,9 +134,9 @@ namespace Telerik.Windows.Controls.Map
         /// </summary>
         internal Uri GetUri(string url, int zoom, int tilePositionX, int tilePositionY)
         {
-            // Scale factor between the requested zoom and the reference zoom. It grows linearly,
-            // not by powers of two: one zoom below the reference gives 2, two below gives 3.
-            int difference = this.zoomLevel - zoom + 1;
+            // Scale factor between the requested zoom and the reference zoom. It grows by powers
+            // of two: one zoom below the reference gives 2, two below gives 4.
+            int difference = (int)Math.Pow(2, this.zoomLevel - zoom);
             tilePositionX *= difference;
             tilePositionY *= difference;
             if (this.infoEsists && this.tileRect.Contains(new Point(tilePositionX, tilePositionY)))
