@@ -241,7 +241,14 @@ namespace Telerik.Windows.Controls.Map
             AsyncCompletedEventArgs args = new AsyncCompletedEventArgs(null, false, descriptor);
             // The client is closed before listeners are notified, so handlers never see an open
             // client.
-            descriptor.Client.Close();
+            if (descriptor.Client.State == CommunicationState.Faulted)
+            {
+                descriptor.Client.Abort();
+            }
+            else
+            {
+                descriptor.Client.Close();
+            }
 
             this.GeocodeServiceCloseCompleted(this, args);
         }
@@ -259,7 +266,14 @@ namespace Telerik.Windows.Controls.Map
             descriptor.Response = this.ProcessGeocodeResponse(responseBing, e.Error);
 
             AsyncCompletedEventArgs args = new AsyncCompletedEventArgs(null, false, descriptor);
-            descriptor.Client.Close();
+            if (descriptor.Client.State == CommunicationState.Faulted)
+            {
+                descriptor.Client.Abort();
+            }
+            else
+            {
+                descriptor.Client.Close();
+            }
             this.GeocodeServiceCloseCompleted(this, args);
         }
 
