@@ -432,8 +432,8 @@ namespace Telerik.Windows.Controls.Map
             else
             {
                 this.RaiseInitializationFaulted(this.UniqueId, e.Error);
-                // The fault event is raised before the exception is thrown on the callback.
-                throw new Exception(string.Format("Imagery Metadata Service Exception: {0}", e.Error.Message));
+                // The fault event is raised and initialization stops here.
+                return;
             }
 
             this.initialized = true;
