@@ -425,8 +425,8 @@ namespace Telerik.Windows.Controls.Map
             else
             {
                 this.RaiseInitializationFaulted(this.UniqueId, e.Error);
-                // Throws from the completion callback after the fault has been reported.
-                throw new Exception(string.Format("Imagery Metadata Service Exception: {0}", e.Error.Message));
+                // The fault has been reported, so the source is not marked as initialized.
+                return;
             }
 
             this.initialized = true;
