@@ -390,7 +390,14 @@ namespace Telerik.Windows.Controls.Map
                 var closecompletedargs = new AsyncCompletedEventArgs(null, false, descriptor);
                 // The proxy is closed before the completed event is raised, so handlers never see
                 // an open client.
-                descriptor.Client.Close();
+                if (descriptor.Client.State == CommunicationState.Faulted)
+                {
+                    descriptor.Client.Abort();
+                }
+                else
+                {
+                    descriptor.Client.Close();
+                }
                 RouteServiceCloseCompleted(this, closecompletedargs);
             }
             catch (Exception exc)
@@ -426,7 +433,14 @@ namespace Telerik.Windows.Controls.Map
             }
 
             var completedargs = new AsyncCompletedEventArgs(null, false, descriptor);
-            descriptor.Client.Close();
+            if (descriptor.Client.State == CommunicationState.Faulted)
+            {
+                descriptor.Client.Abort();
+            }
+            else
+            {
+                descriptor.Client.Close();
+            }
             RouteServiceCloseCompleted(this, completedargs);
         }
 

@@ -570,7 +570,14 @@ namespace Telerik.Windows.Controls.Map
             var args = new AsyncCompletedEventArgs(null, false, descriptor);
             // The client is closed before the caller is notified. Close is synchronous, and the
             // close-completed step is called directly afterwards.
-            descriptor.Client.Close();
+            if (descriptor.Client.State == CommunicationState.Faulted)
+            {
+                descriptor.Client.Abort();
+            }
+            else
+            {
+                descriptor.Client.Close();
+            }
             this.SearchServiceCloseCompleted(this, args);
         }
 
