@@ -360,16 +360,22 @@ namespace Telerik.Windows.Controls.Map
 
         private void OnClusterStateChanged()
         {
+            var layer = this.Layer;
+            if (layer == null)
+            {
+                return;
+            }
+
             switch (this.ClusterState)
             {
                 case ClusterState.Collapsed:
-                    this.Layer.Collapse(this);
+                    layer.Collapse(this);
                     break;
                 case ClusterState.Expanded:
-                    this.Layer.Expand(this, false);
+                    layer.Expand(this, false);
                     break;
                 case ClusterState.ExpandedToPolygon:
-                    this.Layer.Expand(this, true);
+                    layer.Expand(this, true);
                     break;
             }
         }

@@ -308,16 +308,22 @@ namespace Telerik.Windows.Controls.Map
 
         private void OnClusterStateChanged()
         {
+            var dataSource = this.DataSource;
+            if (dataSource == null)
+            {
+                return;
+            }
+
             if (this.ClusterState == ClusterState.Collapsed)
             {
                 // Any state other than Collapsed counts as an expand. Only ExpandedToPolygon
                 // places the children on a ring.
-                this.DataSource.Collapse(this, false);
+                dataSource.Collapse(this, false);
             }
             else
             {
                 var expandToPolygon = this.ClusterState == ClusterState.ExpandedToPolygon;
-                this.DataSource.Expand(this, false, expandToPolygon);
+                dataSource.Expand(this, false, expandToPolygon);
             }
         }
 
