@@ -597,7 +597,11 @@ namespace Telerik.Windows.Controls.Map
         {
             foreach (var item in list)
             {
-                this.DeleteItem(item);
+                var clusteredItem = this.DeleteItem(item);
+                if (clusteredItem != null)
+                {
+                    this.items.Remove(clusteredItem);
+                }
             }
         }        
 
