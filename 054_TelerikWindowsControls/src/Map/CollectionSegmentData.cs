@@ -168,6 +168,11 @@ namespace Telerik.Windows.Controls.Map
 
         internal override void ShiftFromBase(Location shift)
         {
+            if (this.Points == null)
+            {
+                return;
+            }
+
             // The flag stops each single point replacement from raising a segment change; one
             // change is raised at the end.
             this.groupOperation = true;

@@ -117,9 +117,14 @@ namespace Telerik.Windows.Controls.Map
         /// </param>
         internal override void ShiftFromBase(Location shift)
         {
+            if (this.Points == null)
+            {
+                return;
+            }
+
             this.groupOperation = true;
-            // Points must not be null here. Each indexed assignment raises CollectionChanged,
-            // which the flag suppresses until the loop ends.
+            // Each indexed assignment raises CollectionChanged, which the flag suppresses until
+            // the loop ends.
             for (int i = 0; i < this.Points.Count; i++)
             {
                 Location point = this.Points[i];
