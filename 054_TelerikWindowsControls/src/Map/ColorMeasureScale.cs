@@ -284,7 +284,7 @@ namespace Telerik.Windows.Controls.Map
             {
                 if (!this.SetColor(shape, propertyName))
                 {
-                    break;
+                    continue;
                 }
             }
         }
@@ -561,8 +561,8 @@ namespace Telerik.Windows.Controls.Map
                 }
                 else
                 {
-                    // A value with no matching range returns false, and the caller stops coloring
-                    // the rest of the shapes.
+                    // A value with no matching range returns false, and the caller moves on to
+                    // the next shape.
                     return false;
                 }
             }
@@ -1060,8 +1060,8 @@ namespace Telerik.Windows.Controls.Map
                     stepCount = this.TickMarkCount;
                     break;
                 case ColorScaleMode.Step:
-                    // Truncates toward zero. A span smaller than TickMarkStep gives 0, and the
-                    // division by step below then fails.
+                    // Truncates toward zero. A span smaller than TickMarkStep gives 0, and step
+                    // below is then kept at least 1.
                     stepCount = (int)((this.MaxValue - this.MinValue) / this.TickMarkStep);
                     break;
             }
@@ -1075,10 +1075,11 @@ namespace Telerik.Windows.Controls.Map
             {
                 // Integer division spreads stepCount evenly between adjacent samples. Example: 10
                 // steps over 3 offsets gives 5 steps per pair. If there are more offsets than
-                // stepCount, step becomes 0 and the division below throws.
+                // stepCount, step would be 0, so it is raised to 1 below.
                 step = stepCount / (offsetCollection.Count - 1);
             }
 
+            step = Math.Max(step, 1);
             int currentOffset = stepNumber / step;
 
             // Steps past the last pair of samples, and the only sample in a one-item list, return
