@@ -76,8 +76,21 @@ namespace Telerik.Windows.Controls.Map
         /// </returns>
         public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
         {
-            // Converting to any type returns the converter for a string key; any other value gives
-            // null or throws like the lookup above.
+            // A converter instance becomes its key when text is requested; otherwise a string key
+            // gives the converter, and any other value gives null or throws like the lookup above.
+            if (destinationType == typeof(string) && value is ICoordinateConverter)
+            {
+                foreach (KeyValuePair<string, ICoordinateConverter> pair in converters)
+                {
+                    if (pair.Value.GetType() == value.GetType())
+                    {
+                        return pair.Key;
+                    }
+                }
+
+                return base.ConvertTo(context, culture, value, destinationType);
+            }
+
             return ConvertFromAString(value as string);
         }
 
