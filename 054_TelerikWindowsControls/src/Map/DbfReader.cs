@@ -42,8 +42,9 @@ namespace Telerik.Windows.Controls.Map
             this.record = null;
             BinaryReader reader = new BinaryReader(this.dbfStream);
             // 0x1A marks the end of the file and yields a null record. PeekChar also returns -1 at
-            // the end of the stream, and in that case ReadBytes yields a short record.
-            if (reader.PeekChar() == EndOfFileMarker)
+            // the end of the stream, which likewise yields a null record.
+            int nextChar = reader.PeekChar();
+            if (nextChar == EndOfFileMarker || nextChar == -1)
             {
                 return;
             }
