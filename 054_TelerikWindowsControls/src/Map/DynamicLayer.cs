@@ -471,8 +471,9 @@ namespace Telerik.Windows.Controls.Map
             if (matrixIndex == -1)
             {
                 this.layerSquares.PrepareSetVisibility();
-                // The whole-map square has no matching CheckVisibility call.
+                // The whole-map square is checked like any grid square.
                 this.DataRequest(1.0, this.MapControl.MaxZoomLevel, new Point(0, 0), new Point(1, 1));
+                this.layerSquares.CheckVisibility();
             }
             else
             {
