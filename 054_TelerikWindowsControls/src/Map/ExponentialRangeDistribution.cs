@@ -39,6 +39,10 @@ namespace Telerik.Windows.Controls.Map
                 // Normaliser that makes the edge at z = 1 land on maxValue. For example, with
                 // minValue 0 and maxValue 99, a = log(100).
                 double a = Math.Log(interval + 1, this.PowerBase);
+                if (a == 0)
+                {
+                    a = 1;
+                }
                 double t = 1 / (double)tickMarkCount;
 
                 for (int i = 0; i < tickMarkCount; i++)
