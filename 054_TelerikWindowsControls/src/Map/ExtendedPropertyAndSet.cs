@@ -306,7 +306,7 @@ namespace Telerik.Windows.Controls.Map
             coordinates = regex.Replace(coordinates, " ");
 
             // Extract from 3-dimensional coordinates(longitude,latitude,altitude) 2-dimensional coordinate(longitude,latitude).
-            regex = new Regex(@"([^,\s]+,[^,\s]+),[^,\s$]*(\s|$)");
+            regex = new Regex(@"(^|\s)([^,\s]+,[^,\s]+),[^,\s$]*(?=\s|$)");
             coordinates = regex.Replace(coordinates, "$1$2");
 
             // Remove space at the begining and end.

@@ -32,5 +32,14 @@ namespace Telerik.BlackDragon.Tests.Map
 
             Assert.Equal("52° 30' 00.00\" N 00° 07' 30.00\" W ", degrees.ToString(CultureInfo.InvariantCulture));
         }
+
+        [Fact]
+        public void PropertyListWrittenWithCommasOnlyKeepsEveryProperty()
+        {
+            var properties = ExtendedPropertySet.Parse("Name,string,Population,int");
+
+            Assert.Equal(new[] { "Name", "Population" }, properties.Keys.ToArray());
+            Assert.Equal(typeof(int), properties["Population"].Type);
+        }
     }
 }
