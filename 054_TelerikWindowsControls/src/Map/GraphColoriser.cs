@@ -172,8 +172,8 @@ namespace Telerik.Windows.Controls.Map
         }
 
         /// <summary>
-        /// Builds the hash-to-index map and the adjacency matrix. A second shape with an equal hash
-        /// code makes the Add in PrepareHashToIndexDictionary throw.
+        /// Builds the hash-to-index map and the adjacency matrix. Shapes with an equal hash code
+        /// share one index and so one colour.
         /// </summary>
         public void Prepare(IEnumerable<object> shapes)
         {
@@ -372,7 +372,7 @@ namespace Telerik.Windows.Controls.Map
             int counter = 0;
             foreach (IGeoSizeProvider shape in shapesCollection)
             {
-                this.hashToIndexDictionary.Add(shape.GetHashCode(), counter);
+                this.hashToIndexDictionary[shape.GetHashCode()] = counter;
                 counter++;
             }
         }
