@@ -1501,25 +1501,23 @@ namespace Telerik.Windows.Controls.Map
                         // Gets the extent to which will be fitted and updates maximum northwest and minimum southeast locations.
                         if (northwest.IsEmpty)
                         {
-                            // When the bounds are first seeded from a shape's box, both corners
-                            // start at (nw.Latitude, se.Longitude); from then on the north edge
-                            // takes the maximum latitude and the south edge the minimum.
-                            // Longitudes are mixed on purpose between the two branches, so keep
-                            // the pairs exactly as written when changing this block.
+                            // As in UpdateCorner, northwest holds the largest latitude and
+                            // longitude and southeast the smallest; LocationRect sorts them into
+                            // edges. So a corner seeded from a shape's box takes its north-east
+                            // corner, (nw.Latitude, se.Longitude), and southeast its south-west one.
                             northwest = new Location(nw.Latitude, se.Longitude);
                         }
                         else
                         {
                             northwest.Latitude = Math.Max(northwest.Latitude, nw.Latitude);
                             // Northwest longitude grows with the shape's east edge and southeast
-                            // longitude shrinks with its west edge, which is the reverse of the
-                            // latitude handling just above.
+                            // longitude shrinks with its west edge, like the latitudes.
                             northwest.Longitude = Math.Max(northwest.Longitude, se.Longitude);
                         }
 
                         if (southeast.IsEmpty)
                         {
-                            southeast = new Location(nw.Latitude, se.Longitude);
+                            southeast = new Location(se.Latitude, nw.Longitude);
                         }
                         else
                         {
@@ -1565,7 +1563,7 @@ namespace Telerik.Windows.Controls.Map
                     // Mappings are applied one after another into the same HotSpot, so separate X,
                     // Y, unit and element-name mappings combine. A mapping whose field is null
                     // resets the accumulated hotspot to null.
-                    if (itemMapping.ValueMember == DataMember.Unknown || itemMapping.ValueMember == DataMember.HotspotElementName || itemMapping.ValueMember == DataMember.HotspotX || itemMapping.ValueMember == DataMember.HotspotXUnit || itemMapping.ValueMember == DataMember.HotspotY || itemMapping.ValueMember == DataMember.HotspotYUnit)
+                    if (itemMapping.ValueMember == DataMember.Hotspot || itemMapping.ValueMember == DataMember.HotspotElementName || itemMapping.ValueMember == DataMember.HotspotX || itemMapping.ValueMember == DataMember.HotspotXUnit || itemMapping.ValueMember == DataMember.HotspotY || itemMapping.ValueMember == DataMember.HotspotYUnit)
                     {
                         hotSpot = MapDataToHotspot(item, hotSpot, itemMapping);
                     }
