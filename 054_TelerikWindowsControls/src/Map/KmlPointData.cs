@@ -242,6 +242,7 @@ namespace Telerik.Windows.Controls.Map
                 ScaleX = this.ImageScale,
                 ScaleY = this.ImageScale
             };
+            this.OnPropertyChanged("ImageTransform");
         }
     }
 }
