@@ -41,13 +41,13 @@ namespace Telerik.Windows.Controls.Map
                 {
                     MapRange range = new MapRange();
 
-                    double p = step * i / w;
+                    double p = w == 0 ? 0 : step * i / w;
 
                     // The edge at fraction p is minValue + (w+1)^p - 1. With 0..99 and 2 ticks,
                     // the bands are 0-9 and 9-99, so low values get narrow bands.
                     range.MinValue = minValue + Math.Pow(this.LogarithmicBase, p * a) - 1;
 
-                    p = step * (i + 1) / w;
+                    p = w == 0 ? 0 : step * (i + 1) / w;
 
                     range.MaxValue = minValue + Math.Pow(this.LogarithmicBase, p * a) - 1;
 
