@@ -33,6 +33,7 @@ namespace Telerik.Windows.Controls.Map
             // no other collection replaces it.
             this.Geometry = new GeometryGroup();
             this.SetValue(ChildrenProperty, new MapGeometryCollection());
+            this.Children.CollectionChanged -= this.ChildrenCollectionChanged;
             this.Children.CollectionChanged += this.ChildrenCollectionChanged;
         }
 
@@ -111,6 +112,8 @@ namespace Telerik.Windows.Controls.Map
         {
             Location northwest = Location.Empty;
             Size size = new Size(0, 0);
+            double east = 0;
+            double south = 0;
             foreach (MapGeometry geometry in this.Children)
             {
                 // The child is unhooked while it updates, so its own bounds events do not start
@@ -121,19 +124,24 @@ namespace Telerik.Windows.Controls.Map
                 if (northwest.IsEmpty)
                 {
                     northwest = geometry.Northwest;
+                    east = geometry.Northwest.Longitude + geometry.GeoSize.Width;
+                    south = geometry.Northwest.Latitude - geometry.GeoSize.Height;
                 }
                 else
                 {
                     northwest = new Location(
                         Math.Max(northwest.Latitude, geometry.Northwest.Latitude),
                         Math.Min(northwest.Longitude, geometry.Northwest.Longitude));
+                    east = Math.Max(east, geometry.Northwest.Longitude + geometry.GeoSize.Width);
+                    south = Math.Min(south, geometry.Northwest.Latitude - geometry.GeoSize.Height);
                 }
 
-                // The size grows to cover each child relative to the running northwest, so its
-                // final value depends on the order of the children.
+                // The size covers all children from the running northwest to the running
+                // southeast extent, so its final value does not depend on the order of the children.
+                // A child with an empty size adds no extent and leaves the size at least 0.
                 size = new Size(
-                    Math.Max(size.Width, geometry.Northwest.Longitude - northwest.Longitude + geometry.GeoSize.Width),
-                    Math.Max(size.Height, northwest.Latitude - geometry.Northwest.Latitude + geometry.GeoSize.Height));
+                    Math.Max(0, east - northwest.Longitude),
+                    Math.Max(0, northwest.Latitude - south));
             }
 
             // With no children the group's northwest becomes Location.Empty and its size 0 by 0.
