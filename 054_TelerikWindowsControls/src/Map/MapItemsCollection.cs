@@ -161,14 +161,43 @@ namespace Telerik.Windows.Controls.Map
         /// </remarks>
         public IDisposable DeferRefresh()
         {
-            // Only the outermost call opens a defer on the view. Nested calls only raise the level
-            // and get the same handle back.
+            // Only the outermost call opens a defer on the view. Each call gets its own handle, and
+            // disposing the last one ends the defer on the view.
             if (this.deferLevel == 0 && this.collectionView != null)
             {
                 this.deferInnerRefresh = this.collectionView.DeferRefresh();
             }
             this.deferLevel++;
-            return this.deferInnerRefresh;
+            return new DeferHelper(this);
+        }
+
+        private void EndDefer()
+        {
+            this.deferLevel--;
+            if (this.deferLevel == 0 && this.deferInnerRefresh != null)
+            {
+                this.deferInnerRefresh.Dispose();
+                this.deferInnerRefresh = null;
+            }
+        }
+
+        private class DeferHelper : IDisposable
+        {
+            private MapItemsCollection collection;
+
+            public DeferHelper(MapItemsCollection collection)
+            {
+                this.collection = collection;
+            }
+
+            public void Dispose()
+            {
+                if (this.collection != null)
+                {
+                    this.collection.EndDefer();
+                    this.collection = null;
+                }
+            }
         }
 
         /// <summary>
@@ -255,6 +284,9 @@ namespace Telerik.Windows.Controls.Map
                 this.SetCollectionView(null);
                 this.internalSource.Source = null;
                 this.internalSource = null;
+                this.internalSource = new CollectionViewSource();
+                this.internalSource.Source = this;
+                this.SetCollectionView(this.internalSource.View);
             }
         }
 
