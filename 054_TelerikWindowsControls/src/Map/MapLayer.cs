@@ -443,11 +443,11 @@ namespace Telerik.Windows.Controls.Map
                         contentPresenter = MapLayer.ParentOfType<ContentPresenter, DynamicLayer>(element);
                         if (contentPresenter != null)
                         {
-                            dynamicLayer.MoveItem(contentPresenter, (Location)eventArgs.NewValue);
+                            dynamicLayer.MoveItem(contentPresenter, MapLayer.GetLocation(element));
                         }
                         else
                         {
-                            dynamicLayer.MoveItem(element, (Location)eventArgs.NewValue);
+                            dynamicLayer.MoveItem(element, MapLayer.GetLocation(element));
                         }
                     }
                 }
