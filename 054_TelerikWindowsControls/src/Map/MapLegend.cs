@@ -477,10 +477,10 @@ namespace Telerik.Windows.Controls.Map
                         double firstLegendItemLength = firstLegendItem.MinLabel.DesiredSize.Width;
                         double lastLegendItemLength = lastLegendItem.MaxLabel.DesiredSize.Width;
 
-                        // Horizontal, Center layout, three 20-wide markers, spacing 2, end labels
+                        // Horizontal, Between layout, three 20-wide markers, spacing 2, end labels
                         // 30 and 40: 20*3 + 2*2 + 15 + 20 = 99 before padding.
                         measureSize.Width = this.Orientation == Orientation.Horizontal ?
-                            this.MarkerSize.Width * this.Items.Count + this.MarkerSpacing * (this.Items.Count - 1) + (this.LabelLayout == LabelLayoutMode.Center ? (firstLegendItemLength / 2 + lastLegendItemLength / 2) : 0) :
+                            this.MarkerSize.Width * this.Items.Count + this.MarkerSpacing * (this.Items.Count - 1) + (this.LabelLayout == LabelLayoutMode.Between ? (firstLegendItemLength / 2 + lastLegendItemLength / 2) : 0) :
                             this.MarkerSize.Width + textSize + MapLegendCanvasItem.TextRectGap;
 
                         if (this.HasHeader && this.HeaderContentControl != null)
@@ -520,7 +520,7 @@ namespace Telerik.Windows.Controls.Map
 
                         measureSize.Height = this.Orientation == Orientation.Horizontal ?
                             this.MarkerSize.Height + textSize + MapLegendCanvasItem.TextRectGap :
-                            this.MarkerSize.Height * this.Items.Count + this.MarkerSpacing * (this.Items.Count - 1) + (this.LabelLayout == LabelLayoutMode.Center ? (firstLabelLength / 2 + lastLabelLength / 2) : 0);
+                            this.MarkerSize.Height * this.Items.Count + this.MarkerSpacing * (this.Items.Count - 1) + (this.LabelLayout == LabelLayoutMode.Between ? (firstLabelLength / 2 + lastLabelLength / 2) : 0);
 
                         if (this.HasHeader && this.HeaderContentControl != null)
                         {
@@ -690,10 +690,10 @@ namespace Telerik.Windows.Controls.Map
                             double firstLegendItemLength = firstLegendItem.MinLabel.DesiredSize.Width;
                             double lastLegendItemLength = lastLegendItem.MaxLabel.DesiredSize.Width;
 
-                            // Width 200, four items, spacing 2, Center, end labels 30 and 50: (200
+                            // Width 200, four items, spacing 2, Between, end labels 30 and 50: (200
                             // - 6 - 40) / 4 = 38.5 per marker.
                             double requiredHorizontalSpace =
-                                (legendSize.Width - this.MarkerSpacing * (this.Items.Count - 1) - (this.LabelLayout == LabelLayoutMode.Center ? (firstLegendItemLength + lastLegendItemLength) / 2 : 0)) /
+                                (legendSize.Width - this.MarkerSpacing * (this.Items.Count - 1) - (this.LabelLayout == LabelLayoutMode.Between ? (firstLegendItemLength + lastLegendItemLength) / 2 : 0)) /
                                 this.Items.Count;
 
                             markerShapeSize.Width = Math.Max(0, requiredHorizontalSpace);
@@ -727,7 +727,7 @@ namespace Telerik.Windows.Controls.Map
                             double lastLegendItemLength = lastLegendItem.MaxLabel.DesiredSize.Height;
 
                             double requiredVerticalSpace =
-                                (legendSize.Height - this.MarkerSpacing * (this.Items.Count - 1) - (this.LabelLayout == LabelLayoutMode.Center ? (firstLegendItemLength + lastLegendItemLength) / 2 : 0)) /
+                                (legendSize.Height - this.MarkerSpacing * (this.Items.Count - 1) - (this.LabelLayout == LabelLayoutMode.Between ? (firstLegendItemLength + lastLegendItemLength) / 2 : 0)) /
                                 this.Items.Count;
 
                             markerShapeSize.Height = Math.Max(0, requiredVerticalSpace);

@@ -58,9 +58,9 @@ namespace Telerik.Windows.Controls.Map
 
                 if (this.Legend != null)
                 {
-                    // In Center layout, items start half a label in, so the first centred label is
-                    // not cut off at the origin.
-                    double startShift = this.Legend.LabelLayout == LabelLayoutMode.Center ? (this.Legend.Orientation == Orientation.Horizontal ? labelWidth : labelHeight) / 2 : 0;
+                    // In Between layout, items start half a label in, so the first min label
+                    // centred on the leading edge is not cut off at the origin.
+                    double startShift = this.Legend.LabelLayout == LabelLayoutMode.Between ? (this.Legend.Orientation == Orientation.Horizontal ? labelWidth : labelHeight) / 2 : 0;
 
                     for (int i = 0; i < collection.Count; i++)
                     {
