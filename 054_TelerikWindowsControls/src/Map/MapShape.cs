@@ -190,9 +190,9 @@ namespace Telerik.Windows.Controls.Map
                 // Latitude decreases going south and longitude increases going east. Example:
                 // northwest (10, 20) with GeoSize 2 wide and 1 high gives southeast (9, 22).
                 Location southEast = this.GeoSize.IsEmpty ? northWest : new Location(northWest.Latitude - this.GeoSize.Height, northWest.Longitude + this.GeoSize.Width);
-                // The transform can only be measured in pixels when a map is attached and the
-                // shape has an extent.
-                if (!this.GeoSize.IsEmpty && this.RenderTransform != null && this.MapControl != null)
+                // The transform can only be measured in pixels when a map and a canvas are
+                // attached and the shape has an extent.
+                if (!this.GeoSize.IsEmpty && this.RenderTransform != null && this.MapControl != null && this.MapCanvas != null)
                 {
                     MatrixTransform matrixTransform = this.RenderTransform as MatrixTransform;
                     // Any transform other than an identity matrix changes the bounds. That
