@@ -440,9 +440,10 @@ namespace Telerik.Windows.Controls.Map
         private void QueryItems(object state)
         {
             var args = state as MapItemsRequestEventArgs;
-            // The cache is read from a thread pool thread, and the Resolution value is read during
+            // The cache is copied on the dispatcher thread, and the Resolution value is read during
             // filtering.
-            IEnumerable<ExtendedDataProvider> items = this.InternalCache.Cast<ExtendedDataProvider>()
+            var snapshot = (ExtendedDataProvider[])Application.Current.Dispatcher.Invoke(new Func<ExtendedDataProvider[]>(() => this.InternalCache.ToArray()));
+            IEnumerable<ExtendedDataProvider> items = snapshot.Cast<ExtendedDataProvider>()
                 .Where(item => ShouldBeAdded(args.Region, item, args.MinZoom, this.Resolution));
 
             // The filter is materialised here, so the lazy query does not run again inside
