@@ -50,9 +50,9 @@ namespace Telerik.Windows.Controls.Map
             string extension = System.IO.Path.GetExtension(uriString); 
             if (!string.IsNullOrEmpty(extension)) 
             { 
-                // The extension is used as a regex pattern anchored at the end, e.g. "map.shp"
-                // with ".dbf" gives "map.dbf". Its dot matches any character.
-                uriString = Regex.Replace(uriString, extension + "$", newExtension); 
+                // The extension is matched literally, anchored at the end, e.g. "map.shp"
+                // with ".dbf" gives "map.dbf".
+                uriString = Regex.Replace(uriString, Regex.Escape(extension) + "$", newExtension); 
             } 
             else 
             { 

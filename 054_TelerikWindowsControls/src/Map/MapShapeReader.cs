@@ -283,9 +283,9 @@ namespace Telerik.Windows.Controls.Map
             string extension = Path.GetExtension(uriString);
             if (!string.IsNullOrEmpty(extension))
             {
-                // The extension is used as a regex pattern anchored at the end, so "world.shp"
+                // The extension is matched literally, anchored at the end, so "world.shp"
                 // becomes "world.dbf".
-                uriString = Regex.Replace(uriString, extension + "$", newExtension);
+                uriString = Regex.Replace(uriString, Regex.Escape(extension) + "$", newExtension);
             }
             else
             {
