@@ -23,7 +23,7 @@ namespace Telerik.Windows.Controls.Map
             this.LatitudeOfOrigin = 0;
             this.UnitAuthority = "Meter";
 
-            this.ScaleX = HalfPI;
+            this.ScaleX = 1.0 / 360.0;
             // -1/(2π), negative so that north points up on screen.
             this.ScaleY = -0.159154943091895;
             this.OffsetX = 0.5;
