@@ -204,8 +204,8 @@ namespace Telerik.Windows.Controls.Map
 
             // The digits are split in half for easting and northing; an odd count gives northing
             // one digit more.
-            e += double.Parse(gridref.Substring(0, gridref.Length / 2));
-            n += double.Parse(gridref.Substring(gridref.Length / 2));
+            e = (e * 100000) + (double.Parse(gridref.Substring(0, gridref.Length / 2)) * Math.Pow(10, 5 - (gridref.Length / 2)));
+            n = (n * 100000) + (double.Parse(gridref.Substring(gridref.Length / 2)) * Math.Pow(10, 5 - (gridref.Length - (gridref.Length / 2))));
 
             // Six or eight digits add half the precision step so the point lands in the centre of
             // the square they name; other lengths are left as they are.

@@ -41,5 +41,14 @@ namespace Telerik.BlackDragon.Tests.Map
             Assert.Equal(new[] { "Name", "Population" }, properties.Keys.ToArray());
             Assert.Equal(typeof(int), properties["Population"].Type);
         }
+
+        [Fact]
+        public void LetteredGridReferenceNamesTheSpotOfItsMetres()
+        {
+            // TG is the 100 km square at 600 km east, 300 km north; eight digits name a 10 m square, read at its centre.
+            var converter = new OSGB36Converter();
+
+            Assert.Equal(converter.ToLocation(new Location(313175, 651405)), converter.ToLocation("TG 5140 1317"));
+        }
     }
 }
