@@ -85,7 +85,7 @@ namespace Telerik.Windows.Controls.Map
             uint featureType = this.reader.ReadUInt32();
             // The thousands digit of the type code gives the number of extra ordinates per point.
             // 1000 and 2000 give one extra (Z or M), 3000 gives two (Z and M), and 0 gives none.
-            // For example 3002 yields 2 extra doubles, and the low bits 3002 & 511 give 2, a line
+            // For example 3002 yields 2 extra doubles, and the remainder 3002 % 1000 gives 2, a line
             // string.
             this.pointTrail = (int)featureType / 1000;
             switch (this.pointTrail) {
@@ -100,9 +100,9 @@ namespace Telerik.Windows.Controls.Map
                     break;
             }
 
-            // Masking with 511 keeps the low bits, so a code such as 1001 comes out as the base
-            // point type 1.
-            featureType = featureType & 511;
+            // Taking the remainder by 1000 drops the thousands offset, so a code such as 1001 comes
+            // out as the base point type 1.
+            featureType = featureType % 1000;
             return featureType;
         }
 
