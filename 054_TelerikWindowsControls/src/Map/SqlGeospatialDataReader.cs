@@ -122,7 +122,7 @@ namespace Telerik.Windows.Controls.Map
             if (!collectionChangedInvoked)
             {
                 collectionChangedInvoked = true;
-                var dispatcher = Dispatcher.CurrentDispatcher;
+                var dispatcher = this.Dispatcher;
                 dispatcher.BeginInvoke(new Action(this.RefreshItems));
             }
         }
