@@ -108,8 +108,8 @@ namespace Telerik.Windows.Controls.Map
                     image.BeginInit();
                     image.CreateOptions = BitmapCreateOptions.None;
                     image.StreamSource = stream;
-                    // With caching off, the decoder does not keep its own copy of the pixels.
-                    image.CacheOption = BitmapCacheOption.None;
+                    // Caching on load decodes the pixels at EndInit, so the image keeps its own copy.
+                    image.CacheOption = BitmapCacheOption.OnLoad;
                     try
                     {
                         image.EndInit();
