@@ -104,7 +104,7 @@ namespace Telerik.Windows.Controls.Map
 			foreach( TilePresenter presenter in this.notInitialized )
 			{
 				MapProviderBase provider = presenter.Provider;
-				if( provider.SupportedSources.Length > 0 )
+				if( provider != null && provider.SupportedSources.Length > 0 )
 				{
 					if( provider.CurrentSource == null )
 					{
@@ -271,7 +271,7 @@ namespace Telerik.Windows.Controls.Map
 					{
 						if( presenter.UIElement != null )
 						{
-							this.ContentGrid.Children.RemoveAt( order );
+							this.ContentGrid.Children.Remove( presenter.UIElement );
 						}
 					}
 					else
@@ -486,9 +486,9 @@ namespace Telerik.Windows.Controls.Map
 					{
 						// The index is clamped so that Insert stays in range after children were
 						// removed.
-						if( elementOrder >= this.ContentGrid.Children.Count && this.ContentGrid.Children.Count > 0 )
+						if( elementOrder > this.ContentGrid.Children.Count )
 						{
-							elementOrder = this.ContentGrid.Children.Count - 1;
+							elementOrder = this.ContentGrid.Children.Count;
 						}
 
 						this.ContentGrid.Children.Insert( elementOrder, e.NewElement );
