@@ -78,7 +78,7 @@ namespace Telerik.Windows.Controls.Map
         {
             // Setting Uri and BaseAddress on the clone runs UriChanged, so the clone's own source
             // is configured before the current source and parameters are inherited.
-            UriImageProvider clone = new UriImageProvider() { BaseAddress = this.BaseAddress, Uri = this.Uri, ZoomNumericFormat = this.ZoomNumericFormat };
+            UriImageProvider clone = new UriImageProvider() { ZoomNumericFormat = this.ZoomNumericFormat, BaseAddress = this.BaseAddress, Uri = this.Uri };
             base.InheritCurrentSource(clone);
             base.InheritParameters(clone);
             return clone;
@@ -145,11 +145,10 @@ namespace Telerik.Windows.Controls.Map
                 {
                     uri = CompleteUri(newUri);
                 }
-                // Setting Uri raises ImageSourceChanged. At that moment the format may still be
-                // the old one, because it is assigned on the next line.
-                imageSource.Uri = uri;
-
+                // Setting Uri raises ImageSourceChanged, so the format is assigned first.
                 imageSource.ZoomNumericFormat = zoomNumericFormat;
+
+                imageSource.Uri = uri;
             }
         }
         /// <summary>

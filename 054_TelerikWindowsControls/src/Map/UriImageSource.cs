@@ -35,7 +35,7 @@ namespace Telerik.Windows.Controls.Map
         /// Identifies the ZoomNumericFormat dependency property.
         /// </summary>
         public static readonly DependencyProperty ZoomNumericFormatProperty = DependencyProperty.Register("ZoomNumericFormat",
-            typeof(string), typeof(UriImageSource), new PropertyMetadata((PropertyChangedCallback)null));
+            typeof(string), typeof(UriImageSource), new PropertyMetadata((string)null, UriChanged));
 
         /// <summary>
         /// Gets or sets the uri.
@@ -67,8 +67,8 @@ namespace Telerik.Windows.Controls.Map
         {
             if (Uri != null)
             {
-                // ZoomNumericFormat has no change callback, so a new format only takes effect on
-                // the next image request.
+                // A new ZoomNumericFormat raises ImageSourceChanged like a new Uri, so the image is
+                // requested again with it.
                 string format = string.IsNullOrEmpty(ZoomNumericFormat) ? "{0}" : "{0:" + ZoomNumericFormat + "}";
                 var tempString = this.Uri.OriginalString.Replace("{zoom}", format);
                 tempString = string.Format(tempString, zoomLevel);
