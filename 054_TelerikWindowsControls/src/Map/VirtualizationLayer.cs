@@ -616,10 +616,10 @@ namespace Telerik.Windows.Controls.Map
             bool layerAdded = false;
 
             // The response is used only if the map is still in the zoom range it was requested
-            // for; MaxZoom is exclusive.
-            if (hasItems && zoomLevel >= e.MinZoom && zoomLevel < e.MaxZoom)
+            // for; MaxZoom is exclusive unless it is the map's maximum zoom level.
+            if (hasItems && zoomLevel >= e.MinZoom && (zoomLevel < e.MaxZoom || (zoomLevel == e.MaxZoom && e.MaxZoom == this.MapControl.MaxZoomLevel)))
             {
-                if (this.MapControl.LocationRect.Intersect(locationRect))
+                if (this.MapControl.LocationRect.Intersect(locationRect) && this.MapControl.Items.IndexOf(this) > -1)
                 {
                     InformationLayer infoLayer = new InformationLayer();
                     lock (this.requestCacheSynchronizer)
@@ -1186,9 +1186,17 @@ namespace Telerik.Windows.Controls.Map
                     {
                         BackgroundItemsRequestEventArgs e = new BackgroundItemsRequestEventArgs(minZoom, maxZoom, northwest, southeast, key);
                         e.Layer = this;
-                        // This throws if no source handler is attached; UpdateThreadParameters
-                        // requires a VirtualizationSource before any request.
-                        this.backgroundItemsRequest(this, e);
+                        // The handler is read once, since the source may be detached on the UI
+                        // thread at any time.
+                        BackgroundItemsRequestEventHandler request = this.backgroundItemsRequest;
+                        if (request != null)
+                        {
+                            request(this, e);
+                        }
+                        else
+                        {
+                            this.RemoveRequestCacheItem(key);
+                        }
                     }
                 }
             }
