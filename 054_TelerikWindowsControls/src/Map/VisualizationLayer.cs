@@ -4719,8 +4719,9 @@ namespace Telerik.Windows.Controls.Map
                 try
                 {
                     Monitor.Enter(this.handledObjectsSynchronizer, ref lockTaken);
-                    MapShapeData shapeData = element.DataContext as MapShapeData;
-                    // Only shape presenters subscribe to this handler, so DataContext is expected
+                    ContentPresenter shapePresenter = element as ContentPresenter;
+                    MapShapeData shapeData = (shapePresenter != null ? shapePresenter.Content : element.DataContext) as MapShapeData;
+                    // Only shape presenters subscribe to this handler, so their Content is expected
                     // to be a MapShapeData here.
                     shapeData.UseHighlightFill();
                 }
@@ -4744,7 +4745,8 @@ namespace Telerik.Windows.Controls.Map
             FrameworkElement element = sender as FrameworkElement;
             if (element != null)
             {
-                MapShapeData shapeData = element.DataContext as MapShapeData;
+                ContentPresenter shapePresenter = element as ContentPresenter;
+                MapShapeData shapeData = (shapePresenter != null ? shapePresenter.Content : element.DataContext) as MapShapeData;
                 object item = GetDataItemFromElement(element);
 
                 bool lockTaken = false;
