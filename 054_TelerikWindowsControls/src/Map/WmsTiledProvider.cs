@@ -101,6 +101,8 @@ namespace Telerik.Windows.Controls.Map
 		{
 			WmsTiledProvider wmsTiledProvider = new WmsTiledProvider(this.BaseUri);
 			wmsTiledProvider.Layers = this.Layers;
+			wmsTiledProvider.Projection = this.Projection;
+			wmsTiledProvider.Version = this.Version;
 			base.InheritParameters(wmsTiledProvider);
 			return wmsTiledProvider;
 		}
