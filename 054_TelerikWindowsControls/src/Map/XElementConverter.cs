@@ -16,10 +16,10 @@ namespace Telerik.Windows.Controls.Map
 
             XElement element = value as XElement;
             string xpath = parameter as string;
-            if (!string.IsNullOrEmpty(xpath))
+            if (element != null && !string.IsNullOrEmpty(xpath))
             {
                 string[] reductions = xpath.Split('/');
-                // A non-XElement value makes current null and throws on the first step.
+                // A non-XElement value never reaches this walk and yields an empty string.
                 XElement current = element;
                 foreach (string reduction in reductions)
                 {
