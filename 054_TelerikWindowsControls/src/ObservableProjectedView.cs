@@ -49,9 +49,9 @@ namespace Telerik.Windows.Controls
         /// <param name="addedItem">The new item.</param>
         internal override void OnItemAddedCore(T addedItem)
         {
-            // The derived hook is called before subscribing, and the base version is not called,
-            // so items are never given to the base add path twice.
-            this.OnItemAdded(addedItem);
+            // The base hook runs first, which calls OnItemAdded before this view starts
+            // listening, as the remove path does with its base hook.
+            base.OnItemAddedCore(addedItem);
             // Each projected item is hooked once per add; a reset first detaches all items before
             // re-projecting to avoid double subscriptions.
             addedItem.PropertyChanged += this.ItemPropertyChanged;
