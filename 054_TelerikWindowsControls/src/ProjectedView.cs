@@ -262,17 +262,31 @@ namespace Telerik.Windows.Controls
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
+                    // Until the first read the list is not built; the lazy projection will
+                    // include the new source item itself.
+                    if (this.projectedItemList == null)
+                    {
+                        break;
+                    }
+
                     // The projected item is inserted at the same index as in the source, which
                     // keeps both lists aligned position by position.
                     item = this.ProjectItem(e.NewItems[0]);
-                    // Reading ProjectedItemList here can trigger the first full projection, which
-                    // already includes the new source item before this insert runs.
+                    // The list is already built here, so this insert adds the new source item
+                    // only once.
                     this.ProjectedItemList.Insert(e.NewStartingIndex, item);
                     this.OnItemAddedCore(item);
                     this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, e.NewStartingIndex));
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
+                    // Until the first read the list is not built; the lazy projection will
+                    // already omit the removed source item.
+                    if (this.projectedItemList == null)
+                    {
+                        break;
+                    }
+
                     // The item is read before RemoveAt so it can be reported in the event and
                     // passed to the removal hook.
                     T itemToRemove = this.ProjectedItemList[e.OldStartingIndex];
