@@ -97,9 +97,11 @@ namespace Telerik.Windows.Controls
             // characters of BarcodeEncodedText.
             this.EncodedUnitLength = 7;
 
+            int halfLength = this.BarcodeEncodedText.Length / 2;
+
             // Removing the last 7 modules drops the bars of the final digit, taken here as the
-            // checksum. This happens before the halves are split, so both halves are measured on
-            // the shortened string.
+            // checksum. This happens before the halves are split, so both halves come from the
+            // shortened string.
             if (!this.RenderChecksum)
             {
                this.BarcodeEncodedText = this.BarcodeEncodedText.Substring(0, this.BarcodeEncodedText.Length - this.EncodedUnitLength);
@@ -113,11 +115,11 @@ namespace Telerik.Windows.Controls
             // printed digit, not the bars.
             RightText = ShowChecksum ? ean.RightTextboxText : ean.RightTextboxText.Substring(0, ean.RightTextboxText.Length - 1);
 
-            // The encoding is split at its midpoint so the centre guard can be drawn between the
-            // halves. With 84 modules each half gets 42; after the checksum trim, 77 gives 38 and
-            // 39.
-            string leftEncodedText = this.BarcodeEncodedText.Substring(0, this.BarcodeEncodedText.Length / 2);
-            string rightEncodedText = this.BarcodeEncodedText.Substring(this.BarcodeEncodedText.Length / 2);
+            // The encoding is split at the midpoint of the full encoding so the centre guard can be
+            // drawn between the halves. With 84 modules each half gets 42; after the checksum trim,
+            // the left half keeps 42 and the right half gets 35.
+            string leftEncodedText = this.BarcodeEncodedText.Substring(0, halfLength);
+            string rightEncodedText = this.BarcodeEncodedText.Substring(halfLength);
 
             int leftLeadingZeros = GetLeadingZeros(leftEncodedText);
             // The extra column taken from each side of the centre widens the space around the

@@ -59,6 +59,8 @@ namespace Telerik.Windows.Controls
             // one digit's bars.
             this.EncodedUnitLength = 7;
 
+            int halfLength = this.BarcodeEncodedText.Length / 2;
+
             // The trim happens before the halves are split, so both halves come from the shortened
             // string.
             if (!this.RenderChecksum)
@@ -73,10 +75,10 @@ namespace Telerik.Windows.Controls
             // instead.
             RightText = ShowChecksum ? ean.RightTextboxText : ean.RightTextboxText.Substring(0, ean.RightTextboxText.Length - 1);
 
-            // The encoding is split at its midpoint so the centre guard falls between the two
-            // halves.
-            string leftEncodedText = this.BarcodeEncodedText.Substring(0, this.BarcodeEncodedText.Length / 2);
-            string rightEncodedText = this.BarcodeEncodedText.Substring(this.BarcodeEncodedText.Length / 2);
+            // The encoding is split at the midpoint of the full encoding so the centre guard falls
+            // between the two halves.
+            string leftEncodedText = this.BarcodeEncodedText.Substring(0, halfLength);
+            string rightEncodedText = this.BarcodeEncodedText.Substring(halfLength);
 
             int leftLeadingZeros = GetLeadingZeros(leftEncodedText);
             int leftTrailingZeros = GetTrailingZeros(leftEncodedText);

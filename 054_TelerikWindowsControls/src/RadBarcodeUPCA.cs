@@ -101,6 +101,8 @@ namespace Telerik.Windows.Controls
 
             this.EncodedUnitLength = 7;
 
+            int halfLength = this.BarcodeEncodedText.Length / 2;
+
             // Without a rendered checksum, the final 7 modules, which are the check digit's bars,
             // are dropped before the halves are split, so the left and right halves then differ in
             // width.
@@ -117,10 +119,10 @@ namespace Telerik.Windows.Controls
             this.RightText = (this.ShowChecksum) ? upca.RightTextboxText : upca.RightTextboxText.Substring(0, upca.RightTextboxText.Length - 1);
             this.TrailingText = upca.EndTextboxText;
 
-            // For an odd-length encoding the right half gets the extra module, because integer
-            // division rounds the left length down.
-            string left = this.BarcodeEncodedText.Substring(0, this.BarcodeEncodedText.Length / 2);
-            string right = this.BarcodeEncodedText.Substring(this.BarcodeEncodedText.Length / 2);
+            // The split is at the midpoint of the full encoding, so each half holds whole digits
+            // and only the right half is shorter when the check digit's bars are dropped.
+            string left = this.BarcodeEncodedText.Substring(0, halfLength);
+            string right = this.BarcodeEncodedText.Substring(halfLength);
             // The leading and trailing zeros of each half become their own grid columns, so only
             // the span between the outer bars is stretched.
             int leftLeadingZeros = BarcodeBase.GetLeadingZeros(left);
