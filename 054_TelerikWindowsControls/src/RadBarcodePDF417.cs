@@ -235,14 +235,16 @@ namespace Telerik.Windows.Controls
             {
                 // The image takes the whole available size. GeneratePDF417Image uses these values
                 // as the bitmap size, with minimums enforced there.
-                this.PDF417Image.Width = availableSize.Width;
-                this.PDF417Image.Height = availableSize.Height;
+                this.PDF417Image.Width = double.IsInfinity(availableSize.Width) ? double.NaN : availableSize.Width;
+                this.PDF417Image.Height = double.IsInfinity(availableSize.Height) ? double.NaN : availableSize.Height;
             }
 
-            base.MeasureOverride(availableSize);
-            // Returns the available size unchanged, so the control always claims all the space
-            // offered.
-            return availableSize;
+            Size baseSize = base.MeasureOverride(availableSize);
+            // Returns the available size where it is finite, so the control claims all the space
+            // offered; an unbounded dimension uses the measured content size instead.
+            return new Size(
+                double.IsInfinity(availableSize.Width) ? baseSize.Width : availableSize.Width,
+                double.IsInfinity(availableSize.Height) ? baseSize.Height : availableSize.Height);
         }
 
         /// <summary>
