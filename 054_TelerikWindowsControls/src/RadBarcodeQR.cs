@@ -301,7 +301,8 @@ namespace Telerik.Windows.Controls
             // The Image is set to the largest whole multiple of the module count that fits. For
             // example, 200x150 available with 21 modules gives 150 / 21 = 7 pixels per module, so
             // the image is 147x147.
-            double imageSize = this.GetContainerDimensions(availableSize);
+            double an = availableSize.Width < availableSize.Height ? availableSize.Width : availableSize.Height;
+            double imageSize = this.GetContainerDimensions(double.IsInfinity(an) ? new Size(0, 0) : availableSize);
 
             if (this.QRCodeImage != null)
             {
@@ -310,9 +311,9 @@ namespace Telerik.Windows.Controls
             }
 
             base.MeasureOverride(availableSize);
-            // The control always asks for a square whose side is the smaller available dimension.
-            double an = availableSize.Width < availableSize.Height ? availableSize.Width : availableSize.Height;
-            return new Size(an, an);
+            // The control asks for a square whose side is the smaller available dimension, or the
+            // image size when both dimensions are unbounded.
+            return double.IsInfinity(an) ? new Size(imageSize, imageSize) : new Size(an, an);
         }
 
         protected override void OnInitialized(EventArgs e)
