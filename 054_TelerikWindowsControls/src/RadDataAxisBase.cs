@@ -335,6 +335,7 @@ namespace Telerik.Windows.Controls
             // positive values get through.
             if ((int)e.NewValue <= 0)
             {
+                sender.SetValue(LabelStepProperty, e.OldValue);
                 throw new InvalidOperationException("LabelStep must be positive.");
             }
 
