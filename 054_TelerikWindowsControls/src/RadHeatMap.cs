@@ -656,14 +656,14 @@ namespace Telerik.Windows.Controls
 
                 // The old label is cleared before the new one is set. When both points share a row
                 // or column, that label ends up hovered rather than cleared.
-                if( oldDataPoint.RowIndex % stepYUnhover == 0 )
+                if( oldDataPoint.RowIndex % stepYUnhover == 0 && oldDataPoint.RowIndex / stepYUnhover < this.RowHeaders.Count )
                 {
                     this.RowHeaders[ oldDataPoint.RowIndex / stepYUnhover ].IsHovered = false;
                 }
 
                 int stepXUnhover = ( this.ColumnHeaderSettings != null ? this.ColumnHeaderSettings.LabelInterval : 1 );
 
-                if( oldDataPoint.ColumnIndex % stepXUnhover == 0 )
+                if( oldDataPoint.ColumnIndex % stepXUnhover == 0 && oldDataPoint.ColumnIndex / stepXUnhover < this.ColumnHeaders.Count )
                 {
                     this.ColumnHeaders[ oldDataPoint.ColumnIndex / stepXUnhover ].IsHovered = false;
                 }
