@@ -660,8 +660,7 @@ namespace Telerik.Windows.Controls
         /// </summary>
         private void OnDefinitionPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            PivotMapGroupDefinitionBase definition = sender as PivotMapGroupDefinitionBase;
-            this.OnLayoutStrategyChanged(definition, definition.LayoutStrategy);
+            this.SynchronizeLayoutStrategies();
         }
 
         /// <summary>
