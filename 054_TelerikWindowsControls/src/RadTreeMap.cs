@@ -210,7 +210,7 @@ namespace Telerik.Windows.Controls
             // Descriptors from all definitions go into one shared collection. Every
             // HierarchySelectDescriptor gets that same collection, so child levels can project
             // items of any defined type.
-            IEnumerable<ISelectDescriptor> hierarchicalDescriptors = this.TypeDefinitions.SelectMany(typeDefinition => typeDefinition.SelectDescriptors);
+            IEnumerable<ISelectDescriptor> hierarchicalDescriptors = this.TypeDefinitions != null ? this.TypeDefinitions.SelectMany(typeDefinition => typeDefinition.SelectDescriptors) : Enumerable.Empty<ISelectDescriptor>();
             descriptors.AddRange(hierarchicalDescriptors);
 
             foreach (HierarchySelectDescriptor descriptor in hierarchicalDescriptors.OfType<HierarchySelectDescriptor>())
