@@ -261,9 +261,9 @@ namespace Telerik.Windows.Controls.Sparklines
 
         private TItem FindVisualItemFromDataItem(object dataItem)
         {
-            // Matches by reference on DataContext and takes the first hit, so equal duplicate
+            // Matches by equality on DataContext and takes the first hit, so equal duplicate
             // values remove the earliest visual; First throws when no visual matches.
-            return this.Children.Cast<TItem>().Where(child => child.DataContext == dataItem).First();
+            return this.Children.Cast<TItem>().Where(child => object.Equals(child.DataContext, dataItem)).First();
         }
 
         private void RemoveItems(IEnumerable data)
