@@ -21,7 +21,7 @@ namespace Telerik.Windows.Controls.Sparklines
         /// Identifies the ItemStyle property.
         /// </summary>
         public static readonly DependencyProperty ItemStyleProperty =
-            DependencyProperty.Register("ItemStyle", typeof(Style), typeof(RadItemDrawnSparklineBase), new PropertyMetadata());
+            DependencyProperty.Register("ItemStyle", typeof(Style), typeof(RadItemDrawnSparklineBase), new PropertyMetadata(OnIndicatorPropertyChanged));
 
         /// <summary>
         /// Gets or sets the column brush
