@@ -1172,7 +1172,7 @@ namespace Telerik.Windows.Controls.Sparklines
             double maxY;
             double minX;
             double maxX;
-            GetExtrema(out minY, out maxY, out minX, out maxX, dataPoints);
+            GetExtrema(out minY, out maxY, out minX, out maxX, dataPoints.Where(dataPoint => dataPoint.XValue.HasValue));
 
             // AutoRange ignores the explicit Min and Max values entirely. Without it, each bound
             // that is left as NaN (the default) falls back to the data extreme.
