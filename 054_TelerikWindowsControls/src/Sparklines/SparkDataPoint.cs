@@ -191,9 +191,8 @@ namespace Telerik.Windows.Controls.Sparklines
             {
                 if (!this.yValueCached)
                 {
-                    // Reading YValue refills the cache and sets isEmpty on the way. This extra
-                    // check repeats that result.
-                    this.isEmpty = CheckIsEmpty(this.YValue);
+                    // Reading YValue refills the cache and sets isEmpty on the way.
+                    double? yValue = this.YValue;
                 }
 
                 return this.isEmpty;
