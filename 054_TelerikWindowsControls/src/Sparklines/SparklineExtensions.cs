@@ -24,8 +24,10 @@ namespace Telerik.Windows.Controls.Sparklines
 
             // The bounds may be given in either order; they are sorted here and then clipped to
             // the data range.
-            double normalRangeTop = Math.Max(normalRange.NormalRangeTop, normalRange.NormalRangeBottom);
-            double normalRangeBottom = Math.Min(normalRange.NormalRangeTop, normalRange.NormalRangeBottom);
+            double givenTop = double.IsNaN(normalRange.NormalRangeTop) ? double.PositiveInfinity : normalRange.NormalRangeTop;
+            double givenBottom = double.IsNaN(normalRange.NormalRangeBottom) ? double.NegativeInfinity : normalRange.NormalRangeBottom;
+            double normalRangeTop = Math.Max(givenTop, givenBottom);
+            double normalRangeBottom = Math.Min(givenTop, givenBottom);
 
             normalRangeTop = Math.Min(yRange.Max, normalRangeTop);
             normalRangeBottom = Math.Max(yRange.Min, normalRangeBottom);
