@@ -83,6 +83,7 @@ namespace Telerik.Windows.Controls.Sparklines
                         // Switching on drops every eagerly created container. The next arrange
                         // creates only the ones in view.
                         this.Children.Clear();
+                        this.collapsedContainers.Clear();
                         // Returning here skips clearing the map and rebuilding, which only the
                         // switch-off path needs.
                         return;
@@ -234,6 +235,11 @@ namespace Telerik.Windows.Controls.Sparklines
                     var itemStyle = this.ItemStyle;
                     foreach (var dataItem in itemsToAdd)
                     {
+                        if (this.visibleContainers.ContainsKey(dataItem))
+                        {
+                            continue;
+                        }
+
                         // Recycling runs before new items take containers, so freed containers are
                         // reused before any new ones are made.
                         var container = this.GetContainer();
@@ -298,9 +304,9 @@ namespace Telerik.Windows.Controls.Sparklines
 
         private void ResetItemsSource(IEnumerable newItemsSource, IEnumerable oldItemsSource)
         {
-            // Trimming only happens when both sources are non-null. Otherwise the pool keeps all
+            // Trimming only happens when the old source is non-null. Otherwise the pool keeps all
             // its containers.
-            if (oldItemsSource != null && newItemsSource != null)
+            if (oldItemsSource != null)
             {
                 int count = this.visibleContainers.Count + this.collapsedContainers.Count;
                 int newCount = this.itemsArray.Count();
@@ -345,9 +351,13 @@ namespace Telerik.Windows.Controls.Sparklines
             var source = this.ItemsSource as IEnumerable;
             if (source != null)
             {
-                // When the source is null, the previous snapshot is kept. The return value is
+                // When the source is null, the snapshot is emptied. The return value is
                 // always null.
                 this.itemsArray = source.Cast<object>().ToArray();
+            }
+            else
+            {
+                this.itemsArray = new object[0];
             }
             return null;
         }
