@@ -229,11 +229,11 @@ namespace Telerik.Windows.Controls
         /// </summary>
         protected override void SynchronizePoints()
         {
-            // The base call must run first because it refills LinePoints, which are then extended
-            // in place.
+            // The base call must run first because it refills LinePoints, which are then copied
+            // and extended.
             base.SynchronizePoints();
 
-            var points = LinePoints;
+            var points = LinePoints != null ? new PointCollection(LinePoints) : null;
 
             var allDataPoints = VisualDataPoints;
 
@@ -244,8 +244,8 @@ namespace Telerik.Windows.Controls
                 this.CalculateAreaPoints(points);
             }
 
-            // AreaPoints is set to the same collection as LinePoints, so the two baseline points
-            // also appear in LinePoints.
+            // AreaPoints is set to a copy of LinePoints, so the two baseline points do not
+            // appear in LinePoints.
             AreaPoints = points;
         }
 
