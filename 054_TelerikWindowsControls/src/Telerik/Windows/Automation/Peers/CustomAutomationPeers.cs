@@ -238,9 +238,8 @@ namespace Telerik.Windows.Automation.Peers
 
         string IValueProvider.Value
         {
-            // The value is formatted with the current culture, while SetValue parses with the
-            // invariant culture.
-            get { return this.OwningDataBar.Value.ToString(); }
+            // The value is formatted with the invariant culture, matching the parsing in SetValue.
+            get { return this.OwningDataBar.Value.ToString(CultureInfo.InvariantCulture); }
         }
 
         internal RadDataBar OwningDataBar
