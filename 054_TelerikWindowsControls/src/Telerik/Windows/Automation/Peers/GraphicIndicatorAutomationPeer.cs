@@ -45,9 +45,8 @@ namespace Telerik.Windows.Automation.Peers
 		/// </returns>
 		string IValueProvider.Value
 		{
-			// Formatted with the current culture, while SetValue parses with the invariant
-			// culture. The text read back may therefore differ in format from the text written.
-			get { return this.OwningIndicator.Value.ToString(); }
+			// Formatted with the invariant culture, matching the format that SetValue parses.
+			get { return this.OwningIndicator.Value.ToString(CultureInfo.InvariantCulture); }
 		}
 		
 		/// <summary>
