@@ -34,8 +34,8 @@ namespace Telerik.Windows.Automation.Peers
         {
             get
             {
-                // Only Multiple reports true; any other selection mode reports single selection.
-                return this.OwningTimeline.SelectionMode == SelectionMode.Multiple;
+                // Only Single reports false; any other selection mode allows several selected items.
+                return this.OwningTimeline.SelectionMode != SelectionMode.Single;
             }
         }
 
