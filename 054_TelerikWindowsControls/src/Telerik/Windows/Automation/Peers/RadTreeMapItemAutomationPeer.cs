@@ -109,7 +109,7 @@ namespace Telerik.Windows.Automation.Peers
         {
             // Starts from the visual children the base peer finds, then appends peers for the
             // generated child tiles.
-            List<AutomationPeer> children = base.GetChildrenCore();
+            List<AutomationPeer> children = base.GetChildrenCore() ?? new List<AutomationPeer>();
 
             ItemCollection myITems = this.OwningTreeMapItem.Items;
             for (int i = 0; i < myITems.Count; i++)
