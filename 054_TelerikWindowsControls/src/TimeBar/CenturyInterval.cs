@@ -54,9 +54,9 @@ namespace Telerik.Windows.Controls.TimeBar
         /// <returns>The start of the century containing the date.</returns>
         public static DateTime GetCenturyStart(DateTime date)
         {
-            // Centuries run from year xx01, so 1900 maps to 1901 and 1901 maps to 1901; years 1 to
-            // 99 give 1, and no clamp is needed for them.
-            int minYear = date.Year - (date.Year % 100) + 1;
+            // Centuries run from year xx01, so 1900 maps to 1801 and 1901 maps to 1901; years 1 to
+            // 100 give 1, and no clamp is needed for them.
+            int minYear = ((date.Year - 1) / 100) * 100 + 1;
 
             if (minYear <= 0)
             {
