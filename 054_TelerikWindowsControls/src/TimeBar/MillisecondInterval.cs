@@ -130,7 +130,7 @@ namespace Telerik.Windows.Controls.TimeBar
         {
             // Millisecond is always below 1000, so this keeps it unchanged; ticks below a
             // millisecond are dropped.
-            var millisecond = date.Millisecond - (date.Millisecond % 1000);
+            var millisecond = date.Millisecond;
             return new DateTime(date.Year, date.Month, date.Day, date.Hour, date.Minute, date.Second, millisecond);
         }
 

@@ -16,5 +16,13 @@ namespace Telerik.BlackDragon.Tests.DataVisualization
             Assert.Equal(new DateTime(1901, 1, 1), CenturyInterval.GetCenturyEnd(date));
         }
 
+        /// <summary>A millisecond period starts at its own millisecond; only the ticks below it are dropped.</summary>
+        [Fact]
+        public void AMillisecondPeriodStartsAtItsMillisecond()
+        {
+            var date = new DateTime(2020, 3, 4, 12, 30, 15, 250).AddTicks(3);
+
+            Assert.Equal(new DateTime(2020, 3, 4, 12, 30, 15, 250), new MillisecondInterval().ExtractIntervalStart(date));
+        }
     }
 }
