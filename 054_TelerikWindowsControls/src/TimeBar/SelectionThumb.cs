@@ -644,8 +644,12 @@ namespace Telerik.Windows.Controls.TimeBar
 
             // A cancelled drag or a click without movement does not commit a selection. The timer
             // and the mouse handler are still released above.
-            if (e.Canceled || e.HorizontalChange == 0)
+            if (e.Canceled || this.StartDate == this.Selection.Start)
             {
+                this.HideSelectionPreview();
+                this.actualStartDate = this.Selection.Start;
+                this.StartDate = this.actualStartDate;
+                this.InvalidatePanel();
                 return;
             }
 
@@ -679,8 +683,14 @@ namespace Telerik.Windows.Controls.TimeBar
             this.StopTimer();
             this.DetachMouseMoveHandler();
 
-            if (e.Canceled || e.HorizontalChange == 0)
+            if (e.Canceled || (this.StartDate == this.Selection.Start && this.EndDate == this.Selection.End))
             {
+                this.HideSelectionPreview();
+                this.actualStartDate = this.Selection.Start;
+                this.StartDate = this.actualStartDate;
+                this.actualEndDate = this.Selection.End;
+                this.EndDate = this.actualEndDate;
+                this.InvalidatePanel();
                 return;
             }
 
@@ -722,8 +732,12 @@ namespace Telerik.Windows.Controls.TimeBar
             this.StopTimer();
             this.DetachMouseMoveHandler();
 
-            if (e.Canceled || e.HorizontalChange == 0)
+            if (e.Canceled || this.EndDate == this.Selection.End)
             {
+                this.HideSelectionPreview();
+                this.actualEndDate = this.Selection.End;
+                this.EndDate = this.actualEndDate;
+                this.InvalidatePanel();
                 return;
             }
 
