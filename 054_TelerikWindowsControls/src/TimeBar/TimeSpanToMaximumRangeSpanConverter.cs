@@ -31,7 +31,7 @@ namespace Telerik.Windows.Controls.TimeBar
 				}
 
 				// Any other span becomes its tick count, e.g. one second gives 10,000,000.
-				return timeSpan.Ticks;
+				return (double)timeSpan.Ticks;
 			}
 
 			// Non-TimeSpan input yields null instead of throwing.
