@@ -55,7 +55,7 @@ namespace Telerik.Windows.Controls.Timeline
             {
                 // At equal time ends sort first, so an item ending exactly where another starts
                 // frees its row in time.
-                result = other.isStart - this.isStart;
+                result = this.isStart - other.isStart;
 
                 if (result == 0)
                 {
