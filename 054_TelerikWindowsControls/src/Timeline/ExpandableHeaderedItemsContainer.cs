@@ -221,7 +221,7 @@ namespace Telerik.Windows.Controls.Timeline
             {
                 foreach (ExpandableHeaderedItemsControl child in panel.Children)
                 {
-                    if (groupToSkip != child && child.IsExpanded)
+                    if (groupToSkip != child && child.IsExpanded && child.ContentControl != null)
                     {
                         var height = child.ContentControl.ActualHeight;
                         expandedGroups.Add(child, height);
@@ -269,7 +269,7 @@ namespace Telerik.Windows.Controls.Timeline
 
         private void RunCollapseAnimation(ExpandableHeaderedItemsControl group)
         {
-            group.BeginAnimation(group.ContentControl.ActualHeight);
+            group.BeginAnimation(group.ContentControl != null ? group.ContentControl.ActualHeight : 0);
             group.PlayAnimation(() => this.EndGroupAnimation(group), ExpandableHeaderedItemsControl.CollapseAnimationName);
         }
 
