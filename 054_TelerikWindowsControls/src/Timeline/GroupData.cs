@@ -95,9 +95,8 @@ namespace Telerik.Windows.Controls.Timeline
         /// <returns>True if the groupData1 is before, False if the groupData1 is after groupData2.</returns>
 		public static bool operator <(GroupData groupData1, GroupData groupData2)
 		{
-			// The comparison goes through CompareTo(object), which accepts only a DateTime, so
-			// comparing two groups this way throws an ArgumentException.
-			int compareResult = groupData1.CompareTo(groupData2);
+			// Groups are ordered by their start ticks.
+			int compareResult = groupData1.StartTicks.CompareTo(groupData2.StartTicks);
 			return compareResult < 0;
 		}
 
@@ -109,7 +108,7 @@ namespace Telerik.Windows.Controls.Timeline
         /// <returns>True if the groupData1 is after, False if the groupData1 is before the groupData2.</returns>
 		public static bool operator >(GroupData groupData1, GroupData groupData2)
 		{
-			int compareResult = groupData1.CompareTo(groupData2);
+			int compareResult = groupData1.StartTicks.CompareTo(groupData2.StartTicks);
 			return compareResult > 0;
 		}
 
