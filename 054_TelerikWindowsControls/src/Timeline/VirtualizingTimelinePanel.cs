@@ -424,13 +424,13 @@ namespace Telerik.Windows.Controls.Timeline
 			TimelineGroupData[] dataGroups = this.DataGroups;
 			if (0 <= groupStartIndex && groupStartIndex <= groupEndIndex && groupEndIndex < dataGroups.Length)
 			{
-				// Only the two outer groups are checked for missing items; inner groups are
-				// assumed to have items.
-				if (dataGroups[groupStartIndex].DataItems == null)
+				// Groups without items are skipped from both ends; inner groups only need to lie
+				// within the bounding range.
+				while (groupStartIndex <= groupEndIndex && (dataGroups[groupStartIndex].DataItems == null || dataGroups[groupStartIndex].DataItems.Count == 0))
 				{
 					groupStartIndex++;
 				}
-				if (dataGroups[groupEndIndex].DataItems == null)
+				while (groupEndIndex >= groupStartIndex && (dataGroups[groupEndIndex].DataItems == null || dataGroups[groupEndIndex].DataItems.Count == 0))
 				{
 					groupEndIndex--;
 				}
