@@ -22,8 +22,8 @@ namespace Telerik.Windows.Controls.TreeMap
             DependencyProperty.Register("ParentSourceBrushProperty", typeof(string), typeof(BrushColorizer), new PropertyMetadata(OnParentSourceBrushPropertyChanged));
         
         /// <summary>
-        /// Holds the last brush read from a parent. Prepare only replaces it when a non-null brush
-        /// is found, so a tile without one reuses the previous parent's brush.
+        /// Holds the brush read from the parent of the item being prepared; it is null when
+        /// that parent is missing or has no brush.
         /// </summary>
         private Brush parentBrush;
 
@@ -80,6 +80,7 @@ namespace Telerik.Windows.Controls.TreeMap
         {
             base.Prepare(item);
 
+            this.parentBrush = null;
             var container = item.ParentOfType<RadTreeMapItem>();
             if (container != null)
             {
