@@ -121,8 +121,16 @@ namespace Telerik.Windows.Controls.TreeMap
                 }
                 catch (InvalidCastException)
                 {
-                    // Only cast failures map to 0. A FormatException from non-numeric text still
-                    // propagates.
+                    // A value that cannot be converted maps to 0, and so does text that is not a
+                    // number or is out of range.
+                    return 0d;
+                }
+                catch (FormatException)
+                {
+                    return 0d;
+                }
+                catch (OverflowException)
+                {
                     return 0d;
                 }
             }

@@ -35,9 +35,16 @@ namespace Telerik.Windows.Controls.TreeMap
                 }
                 catch (InvalidCastException)
                 {
-                    // A value that cannot be converted counts as 0. Only InvalidCastException is
-                    // caught; a string that is not a number throws FormatException, which passes
-                    // through.
+                    // A value that cannot be converted counts as 0. This also holds for a string
+                    // that is not a number or is out of range.
+                    return 0;
+                }
+                catch (FormatException)
+                {
+                    return 0;
+                }
+                catch (OverflowException)
+                {
                     return 0;
                 }
             }
