@@ -369,7 +369,7 @@ namespace Telerik.Windows.Controls.TreeMap
             if (e.Action == NotifyCollectionChangedAction.Replace)
             {
                 var item = e.NewItems[0] as TreeMapHierarchicalData;
-                var collectionView = item.Children as ICollectionView;
+                var collectionView = item != null ? item.Children as ICollectionView : null;
                 if (collectionView != null)
                 {
                     collectionView.Refresh();
