@@ -41,11 +41,10 @@ namespace Telerik.Windows.Controls
         /// <returns>A <see cref="DataTemplate"/> that is based on the data item and the element in which the item is to be displayed.</returns>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            // Rules are checked in parallel, so several conditions may be evaluated for the same
-            // item; the template of the first matching rule is returned, and base is only used
-            // when none matches or the item is null.
+            // Rules are checked in order on the calling thread; the template of the first matching
+            // rule is returned, and base is only used when none matches or the item is null.
             IEnumerable<DataTemplateRule> rules = this.Rules;
-            rules = rules.AsParallel();
+            rules = rules.AsEnumerable();
             var template = rules.FirstOrDefault(rule => rule.IsRuleSatisfiedForItem(item));
 
             if (template != null)

@@ -42,11 +42,11 @@ namespace Telerik.Windows.Controls
         /// <returns>Returns an application-specific style to apply.</returns>
         public override Style SelectStyle(object item, DependencyObject container)
         {
-            // Rules are checked in parallel, so several conditions may be evaluated for the same
-            // item; the style of the first matching rule is returned, and base is only used when
+            // Rules are checked in order on the calling thread; the style of the first matching
+            // rule is returned, and base is only used when
             // none matches or the item is null.
             IEnumerable<StyleRule> rules = this.Rules;
-            rules = rules.AsParallel();
+            rules = rules.AsEnumerable();
             var style = rules.FirstOrDefault(rule => rule.IsRuleSatisfiedForItem(item));
 
             if (style != null)
