@@ -60,6 +60,12 @@ namespace Telerik.Windows.Controls.GridView.Clipboard
                         && !(column is GridViewSelectColumn)
                         && !(column is GridViewToggleRowDetailsColumn))
                     {
+                        columnDisplayIndex = column.DisplayIndex + 1;
+                        if (!column.IsVisible)
+                        {
+                            i--;
+                        }
+
                         continue;
                     }
                     else
@@ -112,6 +118,12 @@ namespace Telerik.Windows.Controls.GridView.Clipboard
                         && !(column is GridViewSelectColumn)
                         && !(column is GridViewToggleRowDetailsColumn))
                     {
+                        columnDisplayIndex = column.DisplayIndex + 1;
+                        if (!column.IsVisible)
+                        {
+                            i--;
+                        }
+
                         continue;
                     }
                     else
