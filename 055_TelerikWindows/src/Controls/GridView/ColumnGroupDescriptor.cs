@@ -167,10 +167,12 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnColumnChanged(GridViewColumn oldColumn, GridViewColumn newColumn)
         {
-            // Setting Column to null returns early, so handlers on the old column stay attached
-            // and no change is raised.
+            // Setting Column to null returns early, so handlers on the old column stay attached;
+            // a change is still raised so listeners rebuild the grouping.
             if (newColumn == null)
             {
+                this.InitializeColumn();
+                this.OnPropertyChanged("Column");
                 return;
             }
 

@@ -50,8 +50,10 @@ namespace Telerik.Windows.Controls.GridView {
 
         private void OnColumnChanged(GridViewColumn oldColumn, GridViewColumn newColumn) {
             // Setting the column to null returns early, so the handler on the old column stays
-            // attached and no change is raised.
+            // attached; a change is still raised so listeners rebuild the sort.
             if (newColumn == null) {
+                this.InitializeColumn();
+                this.OnPropertyChanged("Column");
                 return;
             }
 
