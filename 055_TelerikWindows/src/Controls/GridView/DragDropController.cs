@@ -166,7 +166,10 @@ namespace Telerik.Windows.Controls.GridView
             // Handle GroupPanel
             this.UntrackGroupPanel(this.groupPanel);
 
-            this.InitializeGroupPanelDragDrop(panel);
+            if (panel != null)
+            {
+                this.InitializeGroupPanelDragDrop(panel);
+            }
 
             this.groupPanel = panel;
 
@@ -646,6 +649,7 @@ namespace Telerik.Windows.Controls.GridView
             e.Handled = true;
 
             IsControllerSourceOfDrag = true;
+            this.ShouldCancelColumnReorder = false;
 
             // Kept statically so AdjustDropIndex has an index to fall back on for destination
             // cells without a column.
