@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Xml.Linq;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.GridView.Clipboard;
@@ -52,6 +53,22 @@ namespace Telerik.BlackDragon.Tests.GridView
         public void PastedTextWithRaggedRowsIsNotATable()
         {
             Assert.Null(ClipboardHelper.ParseStringToTabSeparatedValues("a\tb" + Environment.NewLine + "c"));
+        }
+
+        [Fact]
+        public void ExportedStyleWritesEachAlignmentAttributeOnce()
+        {
+            var style = new ExcelMLStyle("s1");
+            style.Alignment.Orientation = ExcelMLOrientation.Vertical;
+            style.Alignment.HorizontalAlignment = ExcelMLHorizontalAlignment.Center;
+            style.Alignment.VerticalAlignment = ExcelMLVerticalAlignment.Top;
+
+            var alignment = ExcelMLStyle.ParseStyle(style).Element("Alignment");
+
+            XNamespace ns = "urn:schemas-microsoft-com:office:spreadsheet";
+            Assert.Equal("Vertical", (string)alignment.Attribute(ns + "Orientation"));
+            Assert.Equal("Center", (string)alignment.Attribute(ns + "Horizontal"));
+            Assert.Equal("Top", (string)alignment.Attribute(ns + "Vertical"));
         }
     }
 }

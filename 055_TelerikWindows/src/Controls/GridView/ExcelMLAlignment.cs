@@ -190,9 +190,14 @@ namespace Telerik.Windows.Controls.GridView
                 alignmentElement.Add(new XAttribute(ns + "Orientation", style.Alignment.Orientation.Value));
             }
 
-            if (style.Alignment.Orientation != null)
+            if (style.Alignment.HorizontalAlignment != null)
             {
-                alignmentElement.Add(new XAttribute(ns + "Orientation", style.Alignment.Orientation.Value));
+                alignmentElement.Add(new XAttribute(ns + "Horizontal", style.Alignment.HorizontalAlignment.Value));
+            }
+
+            if (style.Alignment.VerticalAlignment != null)
+            {
+                alignmentElement.Add(new XAttribute(ns + "Vertical", style.Alignment.VerticalAlignment.Value));
             }
 
             if (style.Alignment.WrapText != null)
