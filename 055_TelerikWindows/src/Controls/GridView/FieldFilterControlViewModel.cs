@@ -234,8 +234,8 @@ namespace Telerik.Windows.Controls.GridView
             if (this.IsBooleanFilter)
             {
                 // For true/false columns the selection follows the value, not the operator, since
-                // both true and false items use IsEqualTo. Any other value leaves the selection
-                // unchanged.
+                // both true and false items use IsEqualTo. Any other value selects the matching
+                // real operator, or the clear item when there is none.
                 if (object.Equals(this.filterDescriptor.Value, true))
                 {
                     this.selectedOperatorViewModel = this.AvailableOperatorViewModels.SingleOrDefault(vm => vm.LocalizationKey == GridViewFilterIsTrue);
@@ -247,6 +247,11 @@ namespace Telerik.Windows.Controls.GridView
                 else if (object.Equals(this.filterDescriptor.Value, OperatorValueFilterDescriptorBase.UnsetValue))
                 {
                     this.selectedOperatorViewModel = this.AvailableOperatorViewModels.SingleOrDefault(vm => vm.LocalizationKey == GridViewClearFilter);
+                }
+                else
+                {
+                    this.selectedOperatorViewModel = this.AvailableOperatorViewModels.FirstOrDefault(vm => vm.IsReal && vm.FilterOperator == this.filterDescriptor.Operator)
+                        ?? this.AvailableOperatorViewModels.SingleOrDefault(vm => vm.LocalizationKey == GridViewClearFilter);
                 }
             }
             else
