@@ -282,12 +282,11 @@ namespace Telerik.Windows.Controls.GridView
 
             public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
             {
-                if (value == OperatorValueFilterDescriptorBase.UnsetValue)
+                if (value == OperatorValueFilterDescriptorBase.UnsetValue || value == null)
                 {
                     return string.Empty;
                 }
-                // A null value reaching here throws; only the unset marker is turned into an empty
-                // string.
+                // Both the unset marker and null are turned into an empty string.
                 return value.ToString();
             }
 
