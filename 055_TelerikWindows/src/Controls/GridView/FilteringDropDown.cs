@@ -255,9 +255,12 @@ namespace Telerik.Windows.Controls.GridView
                 this.InsertFilteringControlInPopupContentControl();
             }
 
-            // Throws when no PART_DropDownPopup template part was found, because the wrapper is
+            // Skipped when no PART_DropDownPopup template part was found, because the wrapper is
             // then null.
-            this.dropDownPopupWrapper.IsOpen = newValue;
+            if (this.dropDownPopupWrapper != null)
+            {
+                this.dropDownPopupWrapper.IsOpen = newValue;
+            }
         }
 
         /// <inheritdoc/>
