@@ -54,7 +54,7 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
         {
             base.OnMouseDoubleClick(e);
-            if (e.ClickCount == 1)
+            if (e.ClickCount == 2)
             {
                 this.RaiseEvent(new RadRoutedEventArgs(CellDoubleClickEvent, this));
             }
@@ -317,7 +317,7 @@ namespace Telerik.Windows.Controls.GridView
 
         internal virtual void OnTapDown(Point position, int tapCount)
         {
-            if (tapCount == 1)
+            if (tapCount == 2)
             {
                 this.RaiseEvent(new RadRoutedEventArgs(CellDoubleClickEvent, this));
 
