@@ -1171,7 +1171,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             // When the frozen count shrinks, cells of columns that are no longer frozen are
             // recycled so they can be re-realized as scrolling cells.
-            if (PreviousMeasureIndices.LastFrozenColumnDisplayIndex > currentFrozenColumnLastIndex && PreviousMeasureIndices.LastFrozenColumnDisplayIndex > 0)
+            if (PreviousMeasureIndices.LastFrozenColumnDisplayIndex > currentFrozenColumnLastIndex && PreviousMeasureIndices.LastFrozenColumnDisplayIndex >= 0)
             {
                 MarkFrozenCellsForRecycle(currentFrozenColumnLastIndex + 1, PreviousMeasureIndices.LastFrozenColumnDisplayIndex);
             }
