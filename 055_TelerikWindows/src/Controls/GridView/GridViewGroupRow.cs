@@ -443,9 +443,9 @@ namespace Telerik.Windows.Controls.GridView
 
             // The template and view model depend on Level through GroupDescriptor, so they are
             // updated after Level is set.
-            UpdateGroupHeaderTemplate();
-
             this.UpdateGroupViewModelAndAggregatesResults();
+
+            UpdateGroupHeaderTemplate();
 
             this.SetItemsSource();
         }
@@ -908,10 +908,10 @@ namespace Telerik.Windows.Controls.GridView
             bool isInViewport = false;
 
             // An element whose top is above the viewport is visible while part of its height
-            // reaches past the top edge. For example, a top at -10 with height 25 gives 35 > 0.
+            // reaches past the top edge. For example, a top at -10 with height 25 gives 15 > 0.
             if (originPoint.Y < 0)
             {
-                isInViewport = (height - originPoint.Y) > 0;
+                isInViewport = (height + originPoint.Y) > 0;
             }
             else
             {
