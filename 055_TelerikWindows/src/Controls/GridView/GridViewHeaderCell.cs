@@ -1212,9 +1212,15 @@ namespace Telerik.Windows.Controls.GridView
             GridViewDataControl dataControl = this.Column.DataControl;
             if (dataControl != null)
             {
-                // This cell's column resizability drives the right gripper of the cell before it,
-                // so that neighbour is refreshed and this cell's left gripper follows the
-                // neighbour's own IsResizable flag.
+                // This cell's column resizability drives the left gripper of the cell after it,
+                // so that neighbour is refreshed. The cell before it is refreshed too, and this
+                // cell's left gripper follows that neighbour's own IsResizable flag.
+                GridViewHeaderCell nextHeaderCell = dataControl.HeaderCellFromDisplayIndex(this.Column.DisplayIndex + 1);
+                if (nextHeaderCell != null)
+                {
+                    nextHeaderCell.SetLeftGripperVisibility();
+                }
+
                 GridViewHeaderCell headerToResize = dataControl.HeaderCellFromDisplayIndex(this.Column.DisplayIndex - 1);
                 if (headerToResize != null)
                 {
