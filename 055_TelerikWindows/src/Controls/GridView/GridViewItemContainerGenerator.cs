@@ -2451,6 +2451,7 @@ namespace Telerik.Windows.Controls.GridView
                 // otherwise put the new item into the preceding unrealized block
                 // to avoid shifting items in the typical Add() case
                 block.ItemCount++;
+                offset = block.ItemCount - 1;
             }
             else
             {
