@@ -70,5 +70,13 @@ namespace Telerik.BlackDragon.Tests.GridView
             Assert.Equal("Center", (string)alignment.Attribute(ns + "Horizontal"));
             Assert.Equal("Top", (string)alignment.Attribute(ns + "Vertical"));
         }
+
+        [Fact]
+        public void ColumnWidthTextWithAUnitSuffixParsesToPixels()
+        {
+            AssertParses("40px", GridViewLengthUnitType.Pixel, 40);
+            AssertParses("72pt", GridViewLengthUnitType.Pixel, 96);
+            AssertParses("2.54cm", GridViewLengthUnitType.Pixel, 96);
+        }
     }
 }

@@ -21,9 +21,9 @@ namespace Telerik.Windows.Controls.GridView
         /// Pixels per unit at 96 per inch, matched by index to Units: 1 in = 96, 1 cm ≈ 37.8, 1 pt
         /// ≈ 1.333.
         /// </summary>
-        private static readonly double[] Pixels = new double[] { 96.0, 37.795275590551178, 1.3333333333333333 };
+        private static readonly double[] Pixels = new double[] { 96.0, 1.3333333333333333, 37.795275590551178 };
         /// <summary>
-        /// The first three Strings entries are whole keywords; the remaining entries ("px", "*")
+        /// Three Strings entries are whole keywords; the remaining entries ("px", "*")
         /// are suffixes.
         /// </summary>
         private const int AllNumberOfUnits = 3;
@@ -146,10 +146,15 @@ namespace Telerik.Windows.Controls.GridView
             // Matching is case-insensitive and ignores surrounding whitespace.
             string workingString = stringValue.Trim().ToLower(CultureInfo.InvariantCulture);
 
-            // Only the first three keywords are matched whole, so "auto" gives Auto (1), while
+            // Only three keywords are matched whole, so "auto" gives Auto (1), while
             // "px" alone falls into the suffix handling below.
-            for (int i = 0; i < AllNumberOfUnits; i++)
+            for (int i = 0; i <= AllNumberOfUnits; i++)
             {
+                if (i == (int)GridViewLengthUnitType.Pixel)
+                {
+                    continue;
+                }
+
                 string s = Strings[i];
                 if (workingString == s)
                 {
@@ -164,7 +169,7 @@ namespace Telerik.Windows.Controls.GridView
             double unitFactor = 1.0;
 
             // Checks "px" then "*", and the first suffix that matches sets the unit kind.
-            for (int j = AllNumberOfUnits; j < Strings.Length; j++)
+            foreach (int j in new int[] { (int)GridViewLengthUnitType.Pixel, (int)GridViewLengthUnitType.Star })
             {
                 var unit = Strings[j];
                 if (workingString.EndsWith(unit, StringComparison.Ordinal))
