@@ -449,8 +449,8 @@ namespace Telerik.Windows.Controls.GridView
         {
             base.ChangeVisualState(useTransitions);
 
-            // Both branches first go to RowValid, then to the edit or read-only state that matches
-            // IsInEditMode.
+            // As in GridViewRow, in edit mode an invalid row keeps RowValid and shows
+            // InvalidEditMode. Outside edit mode it shows RowInvalid.
             if (this.ShouldEnterInValidState())
             {
                 if (this.IsInEditMode)
@@ -460,7 +460,7 @@ namespace Telerik.Windows.Controls.GridView
                 }
                 else
                 {
-                    GridVisualStates.GoToState(this, useTransitions, "RowValid");
+                    GridVisualStates.GoToState(this, useTransitions, "RowInvalid");
                     GridVisualStates.GoToState(this, useTransitions, "ReadOnlyMode");
                 }
             }
