@@ -626,9 +626,9 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
         {
             base.OnMouseDoubleClick(e);
-            // Handles only a ClickCount of 1 and raises RowActivated with this row as both the
+            // Handles only a ClickCount of 2 and raises RowActivated with this row as both the
             // sender and the row.
-            if (e.ClickCount == 1 && this.GridViewDataControl != null && this.ShouldHandleMouseDoubleClick(e))
+            if (e.ClickCount == 2 && this.GridViewDataControl != null && this.ShouldHandleMouseDoubleClick(e))
             {
                 this.GridViewDataControl.RaiseRowActivated(this, this);
             }
