@@ -49,6 +49,7 @@ namespace Telerik.Windows.Controls.GridView
                 if (this.groupDescriptor != value)
                 {
                     this.groupDescriptor = value;
+                    this.convertedAndFormattedValueFunc = null;
                     this.OnPropertyChanged("GroupDescriptor");
                 }
             }
