@@ -316,11 +316,11 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnDataItemCollectionGroupCollectionChanged(object sender, NotifyGroupCollectionChangedEventArgs e)
         {
-            // Expanding or collapsing only changes that group's count, so only its entry is
-            // dropped. Other changes are passed on and the cache is left as it is.
+            // Expanding or collapsing changes the counts of that group, its parents and the root,
+            // so only those entries are dropped. Other changes are passed on and the cache is left as it is.
             if (e.Action == NotifyGroupCollectionChangedAction.ItemExpanded)
             {
-                this.groupToRowCountCache.Remove(e.AffectedGroup);
+                this.UpdateGroupToRowCountCache(e.AffectedGroup);
             }
             else
             {
