@@ -304,12 +304,14 @@ namespace Telerik.Windows.Controls.GridView.Selection
 
         /// <summary>
         /// The row index is cached per item because IndexOf on Items is a linear search. The cache
-        /// is compared by reference and is not cleared when rows change, so a stale row index can
-        /// be returned after items move.
+        /// is compared by reference and is reused only while the row at the cached index still
+        /// holds the same item.
         /// </summary>
         internal CellLocation ConvertToCellLocation(GridViewCellInfo cellInfo)
         {
-            if (this.cachedCellInfoItem != cellInfo.Item)
+            if (this.cachedCellInfoItem != cellInfo.Item
+                || !this.ItemIndexIsInRange(this.cachedCellInfoRowIndex)
+                || this.Owner.Items[this.cachedCellInfoRowIndex] != cellInfo.Item)
             {
                 this.cachedCellInfoItem = cellInfo.Item;
                 this.cachedCellInfoRowIndex = this.Owner.Items.IndexOf(cellInfo.Item);
