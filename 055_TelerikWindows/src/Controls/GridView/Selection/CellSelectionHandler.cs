@@ -394,11 +394,6 @@ namespace Telerik.Windows.Controls.GridView.Selection
 
         public void UnselectAll()
         {
-            if (!this.CanMultipleSelect)
-            {
-                return;
-            }
-
             this.BeginSelection();
 
             int rowCount = this.owner.Items.Count;
