@@ -341,6 +341,7 @@ namespace Telerik.Windows.Controls.GridView
 
             if (cell.updatingIsCurrent)
             {
+                cell.ChangeVisualState(false);
                 return;
             }
 
