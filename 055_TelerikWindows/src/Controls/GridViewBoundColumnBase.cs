@@ -1552,9 +1552,10 @@ namespace Telerik.Windows.Controls
                     }
                 }
                 List<System.Windows.Controls.Control> editorChildList = editor.ChildrenOfType<System.Windows.Controls.Control>().ToList();
-                // Children are scanned only when the editor hosts more than one control. A single
-                // child is assumed to be covered by the editor's own bindings.
-                if (editorChildList.Count > 1)
+                // Children are scanned when the editor hosts more than one control, or when the
+                // editor is not a control itself (a panel), whose own bindings are not collected
+                // above. A single child of a control editor is covered by the editor's own bindings.
+                if (editorChildList.Count > 1 || editorControl == null)
                 {
                     foreach (System.Windows.Controls.Control editorChild in editorChildList)
                     {
