@@ -135,7 +135,7 @@ namespace Telerik.Windows.Controls
         {
             // Removed visible star columns no longer share the proportional width, so the count is
             // lowered here. Reset has no OldItems, so the count simply goes back to zero.
-            if (e.Action == NotifyCollectionChangedAction.Remove)
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (var removedColumn in e.OldItems)
                 {
@@ -237,13 +237,21 @@ namespace Telerik.Windows.Controls
                     break;
 
                 case NotifyCollectionChangedAction.Move:
-                    // For a move, the slot is removed from its old position. Widths are later
+                    // For a move, the slot is removed from its old position and inserted again
+                    // at the new one. Widths are later
                     // written back per display index through the DisplayIndex change
                     // notifications.
                     index = e.OldStartingIndex + e.OldItems.Count;
                     for (int i = e.OldStartingIndex; i < index; i++)
                     {
                         this.IndexStorage.RemoveAt(i);
+                    }
+
+                    index = e.NewStartingIndex + e.NewItems.Count;
+                    for (int i = e.NewStartingIndex; i < index; i++)
+                    {
+                        var column = e.NewItems[i - e.NewStartingIndex] as GridViewColumn;
+                        this.IndexStorage.Insert(i, column.IsVisible ? column.ActualWidth : 0);
                     }
                     break;
 
