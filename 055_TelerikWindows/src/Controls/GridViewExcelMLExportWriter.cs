@@ -113,7 +113,7 @@ namespace Telerik.Windows.Controls
                             metadata = "ss:StyleID=\"GeneralDate\"";
                             // The GeneralDate style is declared in RenderTableBegin; the StyleId
                             // from the event parameters, if set, replaces it further down.
-                            cellValue = data.Value != null ? ((DateTime)data.Value).ToString("yyyy-MM-ddTHH:mm:sss.fff") : string.Empty;
+                            cellValue = data.Value != null ? ((DateTime)data.Value).ToString("yyyy-MM-ddTHH:mm:sss.fff", CultureInfo.InvariantCulture) : string.Empty;
                         }
                         else
                         {
@@ -182,11 +182,11 @@ namespace Telerik.Windows.Controls
                 {
                     if (styleAndHeightParams.StyleId != null)
                     {
-                        this.WriteLine(string.Format("<Row ss:Height=\"{0}\" ss:StyleID=\"{1}\">", styleAndHeightParams.RowHeight.Value, styleAndHeightParams.StyleId));
+                        this.WriteLine(string.Format(CultureInfo.InvariantCulture, "<Row ss:Height=\"{0}\" ss:StyleID=\"{1}\">", styleAndHeightParams.RowHeight.Value, styleAndHeightParams.StyleId));
                     }
                     else
                     {
-                        this.WriteLine(string.Format("<Row ss:Height=\"{0}\">", styleAndHeightParams.RowHeight.Value));
+                        this.WriteLine(string.Format(CultureInfo.InvariantCulture, "<Row ss:Height=\"{0}\">", styleAndHeightParams.RowHeight.Value));
                     }
                 }
                 else if (styleAndHeightParams.StyleId != null)
