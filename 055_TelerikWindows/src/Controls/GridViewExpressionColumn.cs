@@ -255,13 +255,11 @@ namespace Telerik.Windows.Controls
         {
             object dataContext = this.GetDataContext(element);
             object obj = this.GetEvaluatedData(dataContext);
-            // When evaluation gives null, the cell keeps whatever it showed before.
-            if (obj == null)
-                return;
+            // When evaluation gives null, the cell is cleared.
             TextBlock textBlock = element as TextBlock;
             if (textBlock != null)
             {
-                textBlock.Text = obj.ToString();
+                textBlock.Text = obj != null ? obj.ToString() : string.Empty;
             }
             else
             {
