@@ -85,7 +85,7 @@ namespace Telerik.Windows.Controls
                 return null;
             }
 
-            if (type == typeof(DateTime))
+            if (type == typeof(DateTime) || type == typeof(DateTime?))
             {
                 return MaskedInput.MaskType.DateTimeMask;
             }
