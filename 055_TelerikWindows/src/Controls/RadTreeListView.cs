@@ -1200,6 +1200,7 @@ namespace Telerik.Windows.Controls
             // The cancel flag is cleared at the start of each drag; otherwise an Escape from an
             // earlier drag would end this one as cancelled.
             this.cancelDragging = false;
+            this.PreviewDragEndResult = null;
 
             Collection<object> draggedItems = new Collection<object>();
             this.PopulatePayload(item, draggedItems);
@@ -1252,8 +1253,6 @@ namespace Telerik.Windows.Controls
             // to the pointer as where the row was grabbed.
             e.DragVisualOffset = e.RelativeStartPoint;
             this.CurrentDragVisual = dragCue;
-
-            this.OnDragStarted(new RadTreeListViewDragEventArgs(draggedItems as Collection<object>, DragStartedEvent, this));
 
             if (dragCue != null)
             {
