@@ -48,8 +48,9 @@ namespace Telerik.Windows.Touch.Behaviors
         public override void TapUp(Point position)
         {
             // Only one drop-down stays open across taps: the last one opened by touch is closed
-            // first. When that is this same drop-down, the next toggle reopens it.
-            if (FilteringDropDownTouchInputBehavior.PreviousOpenedDropDown != null)
+            // first. When that is this same drop-down, it is left to the toggle below.
+            if (FilteringDropDownTouchInputBehavior.PreviousOpenedDropDown != null
+                && FilteringDropDownTouchInputBehavior.PreviousOpenedDropDown != this.FilteringDropDown)
             {
                 FilteringDropDownTouchInputBehavior.PreviousOpenedDropDown.IsDropDownOpen = false;
             }
