@@ -313,8 +313,12 @@ namespace Telerik.Windows.Controls.CodeEditor.Folding
             {
                 if (region.IsFolded)
                 {
-                    // Two folded regions on the same first line make Add throw.
-                    firstLines.Add(region.FirstLineNumber, region);
+                    // Two folded regions on the same first line keep the outermost, widest one.
+                    FoldingRegion existing;
+                    if (!firstLines.TryGetValue(region.FirstLineNumber, out existing) || existing.Span.Length < region.Span.Length)
+                    {
+                        firstLines[region.FirstLineNumber] = region;
+                    }
                     // The first line of a folded region stays visible as its header, so hiding
                     // starts one line later. A single-line region hides nothing.
                     var firstFoldedLine = region.FirstLineNumber + 1;
