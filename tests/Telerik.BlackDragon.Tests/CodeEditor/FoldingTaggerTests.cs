@@ -44,6 +44,18 @@ namespace Telerik.BlackDragon.Tests.CodeEditor
             Assert.Single(GetAllTags(editor, tagger));
         }
 
+        [Fact]
+        public void ARegionOnTheLastLineWithoutATrailingNewLineFolds()
+        {
+            const string text = "int x;\n#region Fields #endregion";
+            var editor = new DocumentEditor(new TextDocument(text));
+            var tagger = new FoldingTagger(editor);
+
+            var region = Assert.Single(GetAllTags(editor, tagger));
+            Assert.Equal(text.IndexOf("#region", StringComparison.Ordinal), region.SnapshotSpan.Start);
+            Assert.Equal(text.Length, region.SnapshotSpan.End);
+        }
+
         private static TagSpan<FoldingRegionTag>[] GetAllTags(DocumentEditor editor, FoldingTagger tagger)
         {
             TextSnapshot snapshot = editor.Document.CurrentSnapshot;

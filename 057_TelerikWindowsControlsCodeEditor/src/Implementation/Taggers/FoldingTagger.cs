@@ -56,8 +56,8 @@ namespace Telerik.Windows.Controls.CodeEditor.Implementation.Taggers
                 {
                     // move backward to the first non white space character in the line (to fold the mathod truly from its header)
                     int lineStart = i;
-                    // Walks back over whitespace before the brace, so a brace on its own indented
-                    // line starts at its indentation.
+                    // Walks back over whitespace before the brace, at most up to the end of the
+                    // previous line, so a brace on its own line folds from the end of its header.
                     while (lineStart > 0 && Char.IsWhiteSpace(text[lineStart - 1]) && !LineBreak.IsLineBreak(text[lineStart]))
                     {
                         lineStart--;
@@ -132,7 +132,7 @@ namespace Telerik.Windows.Controls.CodeEditor.Implementation.Taggers
 
                             string title = string.Empty;
                             // The title is the rest of the line.
-                            while (!LineBreak.IsLineBreak(text[textStart]))
+                            while (textStart < text.Length && !LineBreak.IsLineBreak(text[textStart]))
                             {
                                 title += text[textStart];
                                 textStart++;
