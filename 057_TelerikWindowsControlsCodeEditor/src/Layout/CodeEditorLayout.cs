@@ -210,6 +210,12 @@ namespace Telerik.Windows.Controls.CodeEditor.Layout
 
             foreach (var theChange in originalChanges)
             {
+                if (theChange.LineCountDelta != 0)
+                {
+                    this.InitTextLineBoxesCollection();
+                    return;
+                }
+
                 // Each change is copied with only its old start and texts kept, so the copies can
                 // be rebased below.
                 normbefore.Add(new TextChange(theChange.OldSpan.Start, theChange.OldText, theChange.NewText));
