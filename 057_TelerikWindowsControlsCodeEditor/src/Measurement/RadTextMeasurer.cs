@@ -40,10 +40,12 @@ namespace Telerik.Windows.Controls.CodeEditor.Measurement
 
         /// <summary>
         /// Each thread gets its own TextBlock, because WPF elements are bound to the thread that
-        /// created them. The static caches, by contrast, are shared across threads without locking.
+        /// created them. The static caches, by contrast, are shared across threads and guarded by cacheLock.
         /// </summary>
         [ThreadStatic]
         private static TextBlock measureBlock;
+
+        private static readonly object cacheLock = new object();
 
         private static TextBlock MeasureBlock
         {
@@ -95,14 +97,17 @@ namespace Telerik.Windows.Controls.CodeEditor.Measurement
             keyBuilder.Append(fontProperties.FontWeight);
             keyBuilder.Append(fontProperties.FontStyle);
             string key = keyBuilder.ToString();
-            if (!RadTextMeasurer.letterSizeCache.TryGetValue(key, out symbolSize))
+            lock (RadTextMeasurer.cacheLock)
             {
-                // Text and font settings must both be applied before reading size, because the
-                // shared block keeps whatever the last caller left in it.
-                RadTextMeasurer.MeasureBlock.Text = symbol.ToString();
-                RadTextMeasurer.ApplyBlockSettings(fontProperties);
-                symbolSize = new Size(RadTextMeasurer.MeasureBlock.GetWidth(), RadTextMeasurer.MeasureBlock.GetHeight());
-                RadTextMeasurer.letterSizeCache[key] = symbolSize;
+                if (!RadTextMeasurer.letterSizeCache.TryGetValue(key, out symbolSize))
+                {
+                    // Text and font settings must both be applied before reading size, because the
+                    // shared block keeps whatever the last caller left in it.
+                    RadTextMeasurer.MeasureBlock.Text = symbol.ToString();
+                    RadTextMeasurer.ApplyBlockSettings(fontProperties);
+                    symbolSize = new Size(RadTextMeasurer.MeasureBlock.GetWidth(), RadTextMeasurer.MeasureBlock.GetHeight());
+                    RadTextMeasurer.letterSizeCache[key] = symbolSize;
+                }
             }
 
             if (isTabulation)
@@ -119,15 +124,18 @@ namespace Telerik.Windows.Controls.CodeEditor.Measurement
             double ratio;
             // The ratio is cached per family only, ignoring weight and style. Because it is a
             // ratio, it is independent of font size.
-            if (!RadTextMeasurer.fontBaseLineOffsetCache.TryGetValue(fontFamily, out ratio))
+            lock (RadTextMeasurer.cacheLock)
             {
-                TextBlock block = new TextBlock();
-                block.FontFamily = new FontFamily(fontFamily);
-                block.Text = RadTextMeasurer.BASELINE_STRING;
-                // Stores the baseline as a fraction of line height. For example, a baseline at 80
-                // with a height of 100 gives 0.8, which Measure multiplies by the scaled height.
-                ratio = block.GetBaselineOffset() / block.GetHeight();
-                RadTextMeasurer.fontBaseLineOffsetCache[fontFamily] = ratio;
+                if (!RadTextMeasurer.fontBaseLineOffsetCache.TryGetValue(fontFamily, out ratio))
+                {
+                    TextBlock block = new TextBlock();
+                    block.FontFamily = new FontFamily(fontFamily);
+                    block.Text = RadTextMeasurer.BASELINE_STRING;
+                    // Stores the baseline as a fraction of line height. For example, a baseline at 80
+                    // with a height of 100 gives 0.8, which Measure multiplies by the scaled height.
+                    ratio = block.GetBaselineOffset() / block.GetHeight();
+                    RadTextMeasurer.fontBaseLineOffsetCache[fontFamily] = ratio;
+                }
             }
 
             return ratio;
@@ -193,28 +201,31 @@ namespace Telerik.Windows.Controls.CodeEditor.Measurement
             keyBuilder.Append(fontProperties.FontWeight);
             keyBuilder.Append(fontProperties.FontStyle);
             string key = keyBuilder.ToString();
-            Dictionary<string, double> fontDictionary;
-            if (!RadTextMeasurer.fontsKerningTable.TryGetValue(key, out fontDictionary))
+            lock (RadTextMeasurer.cacheLock)
             {
-                fontDictionary = RadTextMeasurer.FillFontKerningTable(fontProperties);
-                RadTextMeasurer.fontsKerningTable[key] = fontDictionary;
-            }
-
-            double widthKerning;
-            // Pairs not listed in the font's table contribute zero correction.
-            if (fontDictionary.TryGetValue(pair, out widthKerning))
-            {
-                if (double.IsNaN(widthKerning))
+                Dictionary<string, double> fontDictionary;
+                if (!RadTextMeasurer.fontsKerningTable.TryGetValue(key, out fontDictionary))
                 {
-                    widthKerning = CalculateKerning(pair, fontProperties);
-                    fontDictionary[pair] = widthKerning;
+                    fontDictionary = RadTextMeasurer.FillFontKerningTable(fontProperties);
+                    RadTextMeasurer.fontsKerningTable[key] = fontDictionary;
                 }
 
-                return widthKerning;
-            }
-            else
-            {
-                return 0;
+                double widthKerning;
+                // Pairs not listed in the font's table contribute zero correction.
+                if (fontDictionary.TryGetValue(pair, out widthKerning))
+                {
+                    if (double.IsNaN(widthKerning))
+                    {
+                        widthKerning = CalculateKerning(pair, fontProperties);
+                        fontDictionary[pair] = widthKerning;
+                    }
+
+                    return widthKerning;
+                }
+                else
+                {
+                    return 0;
+                }
             }
         }
 
