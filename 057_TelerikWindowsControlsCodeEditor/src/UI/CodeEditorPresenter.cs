@@ -180,6 +180,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 
         private void InitializeUILayers()
         {
+            this.ClearPresenterUI();
             this.uiLayers.Clear();
             this.Owner.UILayersBuilder.BuildUILayers(this.uiLayers);
 
