@@ -305,6 +305,10 @@ namespace Telerik.Windows.Controls.CodeEditor.UI.Layers
                             {
                                 currentIntersectedTagSpan = Span.FromBounds(intersectedTagSpan.End, currentIntersectedTagSpan.End);
                             }
+                            else
+                            {
+                                currentIntersectedTagSpan = Span.Empty;
+                            }
                         }
                     }
                     else
