@@ -1,3 +1,4 @@
+using System.ServiceModel;
 using Telerik.Windows.Controls.Map.WPFBingGeocodeService;
 using Telerik.Windows.Controls.Map.WPFBingRouteService;
 using Telerik.Windows.Controls.Map.WPFBingSearchService;
@@ -11,6 +12,22 @@ namespace Telerik.Windows.Controls.Map
     /// </summary>
     internal static class BingCommonHelper
     {
+        /// <summary>
+        /// Closes a service proxy once its call has completed. A faulted proxy cannot be closed, so
+        /// it is aborted instead.
+        /// </summary>
+        internal static void CloseClient(ICommunicationObject client)
+        {
+            if (client.State == CommunicationState.Faulted)
+            {
+                client.Abort();
+            }
+            else
+            {
+                client.Close();
+            }
+        }
+
         /// <summary>
         /// Returns null for a null input. Otherwise it copies all eight address fields into a new
         /// control Address.

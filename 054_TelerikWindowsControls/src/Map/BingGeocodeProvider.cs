@@ -241,14 +241,7 @@ namespace Telerik.Windows.Controls.Map
             AsyncCompletedEventArgs args = new AsyncCompletedEventArgs(null, false, descriptor);
             // The client is closed before listeners are notified, so handlers never see an open
             // client.
-            if (descriptor.Client.State == CommunicationState.Faulted)
-            {
-                descriptor.Client.Abort();
-            }
-            else
-            {
-                descriptor.Client.Close();
-            }
+            BingCommonHelper.CloseClient(descriptor.Client);
 
             this.GeocodeServiceCloseCompleted(this, args);
         }
@@ -266,14 +259,7 @@ namespace Telerik.Windows.Controls.Map
             descriptor.Response = this.ProcessGeocodeResponse(responseBing, e.Error);
 
             AsyncCompletedEventArgs args = new AsyncCompletedEventArgs(null, false, descriptor);
-            if (descriptor.Client.State == CommunicationState.Faulted)
-            {
-                descriptor.Client.Abort();
-            }
-            else
-            {
-                descriptor.Client.Close();
-            }
+            BingCommonHelper.CloseClient(descriptor.Client);
             this.GeocodeServiceCloseCompleted(this, args);
         }
 

@@ -390,14 +390,7 @@ namespace Telerik.Windows.Controls.Map
                 var closecompletedargs = new AsyncCompletedEventArgs(null, false, descriptor);
                 // The proxy is closed before the completed event is raised, so handlers never see
                 // an open client.
-                if (descriptor.Client.State == CommunicationState.Faulted)
-                {
-                    descriptor.Client.Abort();
-                }
-                else
-                {
-                    descriptor.Client.Close();
-                }
+                BingCommonHelper.CloseClient(descriptor.Client);
                 RouteServiceCloseCompleted(this, closecompletedargs);
             }
             catch (Exception exc)
@@ -433,14 +426,7 @@ namespace Telerik.Windows.Controls.Map
             }
 
             var completedargs = new AsyncCompletedEventArgs(null, false, descriptor);
-            if (descriptor.Client.State == CommunicationState.Faulted)
-            {
-                descriptor.Client.Abort();
-            }
-            else
-            {
-                descriptor.Client.Close();
-            }
+            BingCommonHelper.CloseClient(descriptor.Client);
             RouteServiceCloseCompleted(this, completedargs);
         }
 

@@ -570,14 +570,7 @@ namespace Telerik.Windows.Controls.Map
             var args = new AsyncCompletedEventArgs(null, false, descriptor);
             // The client is closed before the caller is notified. Close is synchronous, and the
             // close-completed step is called directly afterwards.
-            if (descriptor.Client.State == CommunicationState.Faulted)
-            {
-                descriptor.Client.Abort();
-            }
-            else
-            {
-                descriptor.Client.Close();
-            }
+            BingCommonHelper.CloseClient(descriptor.Client);
             this.SearchServiceCloseCompleted(this, args);
         }
 
