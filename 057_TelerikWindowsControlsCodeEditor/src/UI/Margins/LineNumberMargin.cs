@@ -377,9 +377,9 @@ namespace Telerik.Windows.Controls.CodeEditor.UI.Margins
                 block.FontFamily = this.Editor.FontFamily;
             }
 
-            if (block.Foreground != this.Foreground)
+            if (block.Foreground != this.NumbersBrush)
             {
-                block.Foreground = this.Foreground;
+                block.Foreground = this.NumbersBrush;
             }
 
             if (block.Culture != CultureInfo.CurrentCulture)
