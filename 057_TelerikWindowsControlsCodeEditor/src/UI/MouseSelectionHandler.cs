@@ -37,6 +37,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
         private bool isClickSelecting = false;
         private bool moveCaretOnMouseUp = false;
         private Point lastTrackingPosition;
+        private Point lastButtonDownPosition;
         private CaretPosition dragStartPosition;
         private CaretPosition dropPosition;
 
@@ -158,6 +159,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
             }
 
             this.lastTrackingPosition = position;
+            this.lastButtonDownPosition = position;
 
             if (!this.CheckMultipleClick())
             {
@@ -267,6 +269,9 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
                 return;
             }
 
+            // Measured from the last press, so slow moves between clicks still add up.
+            bool beyondThreshold = Math.Max(Math.Abs(this.lastButtonDownPosition.X - position.X), Math.Abs(this.lastButtonDownPosition.Y - position.Y)) > MOUSE_MOVE_THRESHOLD;
+
             if (this.isTracking && !this.isSelectDragging && !this.isMoveSelectionDragging)
             {
                 double xMove = Math.Abs(this.lastTrackingPosition.X - position.X);
@@ -343,11 +348,14 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
                 this.UpdateSelectionAndCaretPosition();
             }
 
-            // Any real movement ends the multi-click sequence, so the next press counts as a
-            // single click.
-            this.lastRegisteredButtonDown = DateTime.MinValue;
-            this.subsequentClicks = 0;
-            this.isClickSelecting = false;
+            // Movement past the threshold, or during a drag, ends the multi-click sequence, so the
+            // next press counts as a single click.
+            if (beyondThreshold || this.IsDragging)
+            {
+                this.lastRegisteredButtonDown = DateTime.MinValue;
+                this.subsequentClicks = 0;
+                this.isClickSelecting = false;
+            }
         }
 
         /// <summary>
