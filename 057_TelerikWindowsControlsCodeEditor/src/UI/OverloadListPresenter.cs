@@ -52,8 +52,8 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
             
             private set
             {
-                // Equal values are ignored, so SelectedIndexText is not refreshed by a reset to
-                // the same index.
+                // Equal values are ignored; ResetSelectedIndex clears the field first so that a
+                // reset always refreshes SelectedItem and SelectedIndexText.
                 if (this.selectedIndex != value)
                 {
                     this.selectedIndex = value;
@@ -192,6 +192,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
                 return;
             }
 
+            this.selectedIndex = -1;
             this.SelectedIndex = 0;
         }
 
