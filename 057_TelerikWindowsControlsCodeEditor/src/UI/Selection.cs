@@ -401,18 +401,19 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
             //// more complex case - block selection
             //// get the column numbers
             int selectionEndColumn = this.GetColumnNumberRespectingTabSize(selectionState.EndPosition.LineNumber, selectionState.EndPosition.ColumnNumber);
+            int selectionStartVisualColumn = this.GetColumnNumberRespectingTabSize(selectionState.StartPosition.LineNumber, selectionState.StartPosition.ColumnNumber);
 
-            //// iterate all lines until the selection end line checking whether the selection end column is available on that line
+            //// iterate all lines until the selection end line checking whether the selection start column is available on that line
             CaretPosition selectionStartPosition = null;
-            // The start is taken as the first line in range that reaches the end column, at that
-            // same visual column; the stored start column is not used.
+            // The start is taken as the first line in range that reaches the stored start column,
+            // at that same visual column.
             for (int i = selectionState.StartPosition.LineNumber; i <= selectionState.EndPosition.LineNumber; i++)
             {
                 TextSnapshotLine line = this.Document.CurrentSnapshot.GetLineFromLineNumber(i);
                 int lineContentEndColumn = TextHelper.GetColumnNumberRespectingTabSize(line, line.Span.Length, this.editor.Properties.TabSize);
-                if (selectionEndColumn <= lineContentEndColumn)
+                if (selectionStartVisualColumn <= lineContentEndColumn)
                 {
-                    int selectionStartColumn = TextHelper.GetOriginalColumnNumberRespectingTabSize(line, selectionEndColumn, this.editor.Properties.TabSize);
+                    int selectionStartColumn = TextHelper.GetOriginalColumnNumberRespectingTabSize(line, selectionStartVisualColumn, this.editor.Properties.TabSize);
                     selectionStartPosition = new CaretPosition(this.Document, i, selectionStartColumn);
 
                     break;
