@@ -115,15 +115,29 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 			Guard.ThrowExceptionIfNull(formatDefinitionKey, "formatDefinitionKey");
 			Guard.ThrowExceptionIfNull(formatDefinition, "formatDefinition");
 
-			// Read before AddToDictionary, which may remove the new key from the list and shift
-			// this index. That matters when the new key already sits ahead of the presented key.
+			// Read before AddToDictionary, which may remove the new key from the list. When the new
+			// key already sits ahead of the presented key, the index is moved down by one to match.
 			int presentedNameIndex = this.textFormatDefinitionsList.IndexOf(presentedFormatDefinitionKey);
 
 			if (presentedNameIndex != -1)
 			{
+				int existingIndex = this.textFormatDefinitionsList.IndexOf(formatDefinitionKey);
+
+				if (existingIndex != -1 && existingIndex < presentedNameIndex)
+				{
+					presentedNameIndex--;
+				}
+
+				bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
+
 				this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 				this.textFormatDefinitionsList.Insert(presentedNameIndex, formatDefinitionKey);
+
+				if (isNewDefinition)
+				{
+					this.OnChanged();
+				}
 
 				return true;
 			}
@@ -151,9 +165,23 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 
 			if (presentedNameIndex != -1)
 			{
+				int existingIndex = this.textFormatDefinitionsList.IndexOf(formatDefinitionKey);
+
+				if (existingIndex != -1 && existingIndex <= presentedNameIndex)
+				{
+					presentedNameIndex--;
+				}
+
+				bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
+
 				this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 				this.textFormatDefinitionsList.Insert(presentedNameIndex + 1, formatDefinitionKey);
+
+				if (isNewDefinition)
+				{
+					this.OnChanged();
+				}
 
 				return true;
 			}
@@ -175,9 +203,16 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 			Guard.ThrowExceptionIfNull(formatDefinition, "formatDefinition");
 
 
+			bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
+
 			this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 			this.textFormatDefinitionsList.Insert(0, formatDefinitionKey);
+
+			if (isNewDefinition)
+			{
+				this.OnChanged();
+			}
 		}
 
 		public void AddLast(string formatDefinitionName, TextFormatDefinition formatDefinition)
@@ -193,33 +228,40 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 			Guard.ThrowExceptionIfNull(formatDefinitionKey, "formatDefinitionKey");
 			Guard.ThrowExceptionIfNull(formatDefinition, "formatDefinition");
 
+			bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
+
 			this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 			this.textFormatDefinitionsList.Add(formatDefinitionKey);
+
+			if (isNewDefinition)
+			{
+				this.OnChanged();
+			}
 		}
 
 		/// <summary>
 		/// Keeps each key in the list only once: the caller inserts the key again at its new place.
-		/// Changed is raised only when the stored definition instance differs, so reinserting the
-		/// same instance at a new position raises no event here.
+		/// Callers raise Changed after reinserting the key, and only when the stored definition
+		/// instance differs, so reinserting the same instance at a new position raises no event.
 		/// </summary>
 		private void AddToDictionary(ITextFormatDefinitionKey formatDefinitionKey, TextFormatDefinition formatDefinition)
 		{
 			// remove it if already exists
 			this.textFormatDefinitionsList.Remove(formatDefinitionKey);
 
+			// The indexer adds or overwrites, so duplicate keys never throw.
+			this.keyToFormatDefinition[formatDefinitionKey] = formatDefinition;
+		}
+
+		private bool IsNewDefinition(ITextFormatDefinitionKey formatDefinitionKey, TextFormatDefinition formatDefinition)
+		{
 			TextFormatDefinition alreadyAddedFormatDefinition;
 
 			this.keyToFormatDefinition.TryGetValue(formatDefinitionKey, out alreadyAddedFormatDefinition);
 
-			// The indexer adds or overwrites, so duplicate keys never throw.
-			this.keyToFormatDefinition[formatDefinitionKey] = formatDefinition;
-
 			// check if just overwrite previous key
-			if (alreadyAddedFormatDefinition != formatDefinition)
-			{
-				this.OnChanged();
-			}
+			return alreadyAddedFormatDefinition != formatDefinition;
 		}
 
 		public bool Remove(string formatDefinitionName)
