@@ -8,7 +8,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI.TextRendering
     /// </summary>
     public class RadRun
     {
-        string text;
+        string text = string.Empty;
 
         [System.Windows.Localizability(System.Windows.LocalizationCategory.Text)]
         public string Text
