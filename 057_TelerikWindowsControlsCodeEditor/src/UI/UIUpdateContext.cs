@@ -174,11 +174,11 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 
             this.visibleLineNumberToLineBox = new Dictionary<int, TextLineLayoutBox>();
 
-            // Dictionary.Add throws on a duplicate key. This requires that no two visible spans
-            // share a ParentLineBox line number.
+            // Several visible spans can share a ParentLineBox line number. They map to the same
+            // line box, so each line number is stored once.
             foreach (TextLineSpanLayoutBox lineSpanBox in this.VisibleLines)
             {
-                this.visibleLineNumberToLineBox.Add(lineSpanBox.ParentLineBox.LineNumber, lineSpanBox.ParentLineBox);
+                this.visibleLineNumberToLineBox[lineSpanBox.ParentLineBox.LineNumber] = lineSpanBox.ParentLineBox;
             }
         }
 
