@@ -400,7 +400,6 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 
             //// more complex case - block selection
             //// get the column numbers
-            int selectionEndColumn = this.GetColumnNumberRespectingTabSize(selectionState.EndPosition.LineNumber, selectionState.EndPosition.ColumnNumber);
             int selectionStartVisualColumn = this.GetColumnNumberRespectingTabSize(selectionState.StartPosition.LineNumber, selectionState.StartPosition.ColumnNumber);
 
             //// iterate all lines until the selection end line checking whether the selection start column is available on that line

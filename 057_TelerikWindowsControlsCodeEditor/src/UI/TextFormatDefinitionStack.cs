@@ -128,9 +128,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 					presentedNameIndex--;
 				}
 
-				bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
-
-				this.AddToDictionary(formatDefinitionKey, formatDefinition);
+				bool isNewDefinition = this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 				this.textFormatDefinitionsList.Insert(presentedNameIndex, formatDefinitionKey);
 
@@ -172,9 +170,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 					presentedNameIndex--;
 				}
 
-				bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
-
-				this.AddToDictionary(formatDefinitionKey, formatDefinition);
+				bool isNewDefinition = this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 				this.textFormatDefinitionsList.Insert(presentedNameIndex + 1, formatDefinitionKey);
 
@@ -203,9 +199,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 			Guard.ThrowExceptionIfNull(formatDefinition, "formatDefinition");
 
 
-			bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
-
-			this.AddToDictionary(formatDefinitionKey, formatDefinition);
+			bool isNewDefinition = this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 			this.textFormatDefinitionsList.Insert(0, formatDefinitionKey);
 
@@ -228,9 +222,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 			Guard.ThrowExceptionIfNull(formatDefinitionKey, "formatDefinitionKey");
 			Guard.ThrowExceptionIfNull(formatDefinition, "formatDefinition");
 
-			bool isNewDefinition = this.IsNewDefinition(formatDefinitionKey, formatDefinition);
-
-			this.AddToDictionary(formatDefinitionKey, formatDefinition);
+			bool isNewDefinition = this.AddToDictionary(formatDefinitionKey, formatDefinition);
 
 			this.textFormatDefinitionsList.Add(formatDefinitionKey);
 
@@ -242,23 +234,20 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
 
 		/// <summary>
 		/// Keeps each key in the list only once: the caller inserts the key again at its new place.
-		/// Callers raise Changed after reinserting the key, and only when the stored definition
-		/// instance differs, so reinserting the same instance at a new position raises no event.
+		/// Returns whether the stored definition instance changed; callers raise Changed only then,
+		/// after reinserting the key, so reinserting the same instance at a new position raises no event.
 		/// </summary>
-		private void AddToDictionary(ITextFormatDefinitionKey formatDefinitionKey, TextFormatDefinition formatDefinition)
+		private bool AddToDictionary(ITextFormatDefinitionKey formatDefinitionKey, TextFormatDefinition formatDefinition)
 		{
 			// remove it if already exists
 			this.textFormatDefinitionsList.Remove(formatDefinitionKey);
 
-			// The indexer adds or overwrites, so duplicate keys never throw.
-			this.keyToFormatDefinition[formatDefinitionKey] = formatDefinition;
-		}
-
-		private bool IsNewDefinition(ITextFormatDefinitionKey formatDefinitionKey, TextFormatDefinition formatDefinition)
-		{
 			TextFormatDefinition alreadyAddedFormatDefinition;
 
 			this.keyToFormatDefinition.TryGetValue(formatDefinitionKey, out alreadyAddedFormatDefinition);
+
+			// The indexer adds or overwrites, so duplicate keys never throw.
+			this.keyToFormatDefinition[formatDefinitionKey] = formatDefinition;
 
 			// check if just overwrite previous key
 			return alreadyAddedFormatDefinition != formatDefinition;
