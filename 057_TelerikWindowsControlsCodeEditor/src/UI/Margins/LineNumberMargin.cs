@@ -270,7 +270,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI.Margins
 
         private void UpdateMarginPropertiesCache()
         {
-            this.lineNumberPropertiesCache.Foreground = this.Foreground;
+            this.lineNumberPropertiesCache.Foreground = this.NumbersBrush;
             this.lineNumberPropertiesCache.FontSize = this.Editor.FontSize;
             this.lineNumberPropertiesCache.FontFamily = this.Editor.FontFamily;
             this.lineNumberPropertiesCache.Culture = CultureInfo.CurrentCulture;
@@ -278,9 +278,8 @@ namespace Telerik.Windows.Controls.CodeEditor.UI.Margins
 
         private bool MarginPropertiesChanged()
         {
-            // Foreground here is the margin's own Foreground, not NumbersBrush, so changes to
-            // NumbersBrush alone do not trigger a refresh.
-            return this.lineNumberPropertiesCache.Foreground != this.Foreground ||
+            // The blocks are drawn with NumbersBrush, so that is the brush compared here.
+            return this.lineNumberPropertiesCache.Foreground != this.NumbersBrush ||
                 this.lineNumberPropertiesCache.FontSize != this.Editor.FontSize ||
                 this.lineNumberPropertiesCache.Culture != CultureInfo.CurrentCulture ||
                 this.lineNumberPropertiesCache.FontFamily != this.Editor.FontFamily;
