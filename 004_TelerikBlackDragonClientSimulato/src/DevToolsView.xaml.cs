@@ -42,7 +42,7 @@ namespace Telerik.BlackDragon.Client.Simulator
         /// </summary>
         void OnDockSideChanged(object sender, EventArgs<DockSide> e)
 		{
-			this.Dispatcher.BeginInvoke((Action)(() =>
+			this.Dispatcher.BeginInvoke(() =>
 			{
                 if (e.Value == DockSide.Right)
 				{
@@ -67,7 +67,7 @@ namespace Telerik.BlackDragon.Client.Simulator
 					this.DevToolsContainer.Width = double.NaN;
 					this.DevToolsContainer.Height = this.bottomPaneHeight;
 				}
-			}));
+			});
 		}
 
         /// <summary>

@@ -25,22 +25,22 @@ namespace Telerik.BlackDragon.Client.UI
         {
             // The item must also implement IIdentifiable and IInteractable, or these getters throw
             // InvalidCastException.
-            get { return ((IIdentifiable)this.Item).Identifier; }
+            get { return this.Item.Identifier; }
         }
 
         public string Text
         {
-            get { return ((IInteractable)this.Item).Text; }
+            get { return this.Item.Text; }
         }
 
         public string ToolTip
         {
-            get { return ((IInteractable)this.Item).ToolTip; }
+            get { return this.Item.ToolTip; }
         }
 
         public string ImageUri
         {
-            get { return ((IInteractable)this.Item).ImageUri; }
+            get { return this.Item.ImageUri; }
         }
 
         public InteractionItemVisibilityBehavior VisibilityBehavior

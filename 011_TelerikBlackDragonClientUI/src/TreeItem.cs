@@ -201,7 +201,7 @@ namespace Telerik.BlackDragon.Client.UI
 
             while (true)
             {
-                parent = (TreeItem<T>)parent.Parent;
+                parent = parent.Parent;
 
                 if (parent == null)
                 {

@@ -110,7 +110,7 @@ namespace Telerik.BlackDragon.Client.UI
 
         public object BusyContent
         {
-            get { return (object)GetValue(BusyContentProperty); }
+            get { return GetValue(BusyContentProperty); }
             set { SetValue(BusyContentProperty, value); }
         }
     }

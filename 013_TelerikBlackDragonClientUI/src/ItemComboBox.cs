@@ -92,7 +92,7 @@ namespace Telerik.BlackDragon.Client.UI
         /// <param name="comboBox">The control on which the event is attached.</param>
         public static object GetCreateNewItemButtonContent(RadComboBox comboBox)
         {
-            return (object)comboBox.GetValue(CreateNewItemButtonContentProperty);
+            return comboBox.GetValue(CreateNewItemButtonContentProperty);
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace Telerik.BlackDragon.Client.UI
 
         public object OkCommandParameter
         {
-            get { return (object)this.GetValue(OkCommandParameterProperty); }
+            get { return this.GetValue(OkCommandParameterProperty); }
             set { this.SetValue(OkCommandParameterProperty, value); }
         }
 
@@ -54,7 +54,7 @@ namespace Telerik.BlackDragon.Client.UI
 
         public object CancelCommandParameter
         {
-            get { return (object)this.GetValue(CancelCommandParameterProperty); }
+            get { return this.GetValue(CancelCommandParameterProperty); }
             set { this.SetValue(CancelCommandParameterProperty, value); }
         }
 

@@ -60,13 +60,13 @@ namespace Telerik.BlackDragon.Client.UI
             var toolTipShowDurationInMilliseconds = ToolTipService.GetShowDuration(AssociatedObject);
             timer.Interval = TimeSpan.FromMilliseconds(toolTipShowDurationInMilliseconds);
             EventHelper.HandleOnce(
-                (EventHandler)((o, e) =>
+                (o, e) =>
                 {
                     toolTip.IsOpen = false;
                     timer.Stop();
-                }),
-                (Action<EventHandler>)(handler => { timer.Tick += handler; }),
-                (Action<EventHandler>)(handler => { timer.Tick -= handler; }));
+                },
+                handler => { timer.Tick += handler; },
+                handler => { timer.Tick -= handler; });
 
             timer.Start();
         }

@@ -103,7 +103,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             uint elementsReturned;
             IEnumDebugPropertyInfo2 enumObject;
             // Locals are formatted in decimal here, whatever radix the debugger uses elsewhere.
-            this.CreateLocalProperties((uint)10, out elementsReturned, out enumObject);
+            this.CreateLocalProperties(10, out elementsReturned, out enumObject);
             ppProperty = new AD7LocalsProperty(enumObject);
             return VSConstants.S_OK;
         }

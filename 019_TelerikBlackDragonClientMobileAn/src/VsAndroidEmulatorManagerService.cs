@@ -59,12 +59,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator
                     await this.TryGetEmulatorId(e.Value, vsEmulatorManagerDeviceId, emulatorIdTaskCompletionSource);
                 };
 
-            ((IDeviceDiscovery)this.DeviceService).DeviceFound += this.onDeviceFound;
+            this.DeviceService.DeviceFound += this.onDeviceFound;
         }
 
         protected override void StopListeningForDeviceFound(TaskCompletionSource<string> emulatorIdTaskCompletionSource, bool isAlreadyRunning)
         {
-            ((IDeviceDiscovery)this.DeviceService).DeviceFound -= this.onDeviceFound;
+            this.DeviceService.DeviceFound -= this.onDeviceFound;
             this.listenForDeviceFound = false;
 
             if (isAlreadyRunning)
@@ -98,7 +98,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.Emulator
                     {
                         if (matches.Value)
                         {
-                            ((IDeviceDiscovery)this.DeviceService).DeviceFound -= this.onDeviceFound;
+                            this.DeviceService.DeviceFound -= this.onDeviceFound;
                             this.onDeviceFound = null;
                             emulatorIdTaskCompletionSource.SetResult(deviceId);
                         }

@@ -12,7 +12,7 @@ namespace Telerik.BlackDragon.Common.ServiceModel.Http.Duplex
             proxyFactory.Implement(typeof(TProxyInterface));
             proxyFactory.Register(new OperationDescriptorInterceptor<TTargetObject>());
             proxyFactory.CallingConstructor = new Ctor(proxyConstructorArguments);
-            return (TProxyInterface)(object)proxyFactory.Create();
+            return (TProxyInterface)proxyFactory.Create();
         }
     }
 }

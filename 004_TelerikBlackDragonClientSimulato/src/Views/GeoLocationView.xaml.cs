@@ -64,13 +64,13 @@ namespace Telerik.BlackDragon.Client.Simulator.Views
         /// </summary>
         private void SetLocation(double latitude, double longitude)
         {
-            this.Dispatcher.Invoke((Action)(() =>
+            this.Dispatcher.Invoke(() =>
             {
                 this.isUpdatingViewModel = true;
                 this.GeoLocationSimulatorViewModel.Latitude = latitude;
                 this.GeoLocationSimulatorViewModel.Longitude = longitude;
                 this.isUpdatingViewModel = false;
-            }));
+            });
         }
 
         private void OnLocationChanged(object sender, EventArgs e)

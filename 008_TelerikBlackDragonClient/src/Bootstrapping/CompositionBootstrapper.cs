@@ -98,7 +98,7 @@ namespace Telerik.BlackDragon.Client.Bootstrapping
 			this.Container.ComposeExportedValue(this.ServiceLocator);
 			// The cast throws InvalidCastException if the service locator does not implement
 			// IServiceProvider.
-			this.Container.ComposeExportedValue<IServiceProvider>((IServiceProvider)this.ServiceLocator);
+			this.Container.ComposeExportedValue<IServiceProvider>(this.ServiceLocator);
 
 			base.RegisterServiceLocator();
 		}

@@ -14,7 +14,7 @@ namespace Telerik.BlackDragon.Client.UI.WeakEvents
         /// </summary>
         protected override void StartListening(IObservableEnumerable<T> source)
         {
-            ((INotifyCollectionChanged)source).CollectionChanged += OnEventReceived;
+            source.CollectionChanged += OnEventReceived;
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Telerik.BlackDragon.Client.UI.WeakEvents
         /// </summary>
         protected override void StopListening(IObservableEnumerable<T> source)
         {
-            ((INotifyCollectionChanged)source).CollectionChanged -= OnEventReceived;
+            source.CollectionChanged -= OnEventReceived;
         }
     }
 }

@@ -53,7 +53,7 @@ namespace Telerik.BlackDragon.Client.UI.Attached
 
 		public static object GetScriptObject(DependencyObject owner)
 		{
-			return (object) owner.GetValue(ScriptObjectProperty);
+			return owner.GetValue(ScriptObjectProperty);
 		}
 
 		public static void SetScriptObject(DependencyObject owner, object value)

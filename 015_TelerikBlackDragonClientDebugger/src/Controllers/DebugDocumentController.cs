@@ -100,18 +100,18 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.Controllers
             IVsUIHierarchy uiHierarchy;
             IVsWindowFrame windowFrame;
 
-            if (VsShellUtilities.IsDocumentOpen((IServiceProvider)this.SelnoRex, document.FullName, Guid.Empty, out uiHierarchy, out itemId, out windowFrame))
+            if (VsShellUtilities.IsDocumentOpen(this.SelnoRex, document.FullName, Guid.Empty, out uiHierarchy, out itemId, out windowFrame))
             {
                 textView = VsShellUtilities.GetTextView(windowFrame);
                 IVsTextLines vstextBuffer;
 
                 if (textView != null && textView.GetBuffer(out vstextBuffer) == VSConstants.S_OK)
                 {
-                    IVsTextBuffer vsBuffer = vstextBuffer as IVsTextBuffer;
+                    IVsTextBuffer vsBuffer = vstextBuffer;
 
                     if (vsBuffer != null)
                     {
-                        var componentModel = (IComponentModel)((IServiceProvider)this.SelnoRex).GetService(typeof(SComponentModel));
+                        var componentModel = (IComponentModel)this.SelnoRex.GetService(typeof(SComponentModel));
                         var factory = componentModel.GetService<IVsEditorAdaptersFactoryService>();
                         // Edit cancellation needs the editor's ITextBuffer, so the shell buffer is
                         // converted through the adapter factory.

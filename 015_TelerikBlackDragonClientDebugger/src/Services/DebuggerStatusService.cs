@@ -24,7 +24,7 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine.Services
         public void OnImportsSatisfied()
         {
             //The IVsMonitorSelection can be requested only after the package imports are satisfied, i.e. Site is non-null.
-            this.monitorSelection = (IVsMonitorSelection)((IServiceProvider)this.SelnoRex).GetService(typeof(SVsShellMonitorSelection));
+            this.monitorSelection = (IVsMonitorSelection)this.SelnoRex.GetService(typeof(SVsShellMonitorSelection));
         }
 
         public bool IsNotBuildingAndNotDebugging()

@@ -71,7 +71,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Android.ViewModels
                     // Re-evaluates the build command, because CanBuild depends on whether an
                     // identity is selected.
                     this.RaisePropertyChanged("SelectedIdentity");
-                    ((DelegateCommandBase)this.BuildCommand).RaiseCanExecuteChanged();
+                    this.BuildCommand.RaiseCanExecuteChanged();
                 }
             }
         }

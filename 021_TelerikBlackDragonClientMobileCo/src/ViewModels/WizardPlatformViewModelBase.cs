@@ -138,7 +138,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
             var placeholders = new Dictionary<string, string>();
             // The cast throws InvalidCastException if the metadata does not also implement
             // IDevicePlatformMetadata.
-            var devicePlatform = ((IDevicePlatformMetadata)metadata).DevicePlatform;
+            var devicePlatform = metadata.DevicePlatform;
             var context = this.DeploymentContextProvider.Context;
             var framework = context.ProjectMetadata.GetFramework();
             var infos = AppInfoViewModel.Create(devicePlatform, framework);

@@ -655,7 +655,7 @@ namespace iMobileDeviceSharp.WebInspectorRemote
                     try
                     {
                         var plistObject = plistObjectReader.ReadObject(stream);
-                        task.SetResult((IDictionary)plistObject);
+                        task.SetResult(plistObject);
                     }
                     catch (Exception e)
                     {

@@ -99,10 +99,10 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS
             {
                 // Upload fills the first half of the progress range. For example, 25 MB copied of
                 // a 100 MB package reports 12.5.
-                Func<long, Percentage> installProgressTranslation = x => (Percentage)(((double)x / (double)package.Length) * 50.0);
+                Func<long, Percentage> installProgressTranslation = x => (Percentage)((x / (double)package.Length) * 50.0);
                 // Installation fills the second half. An installer value of 40 reports 50 + 40 / 2
                 // = 70, and 100 reports 100.
-                Action<int> uninstallProgressTranslation = x => progress.Report((Percentage)(50.0 + (((double)x) / 2.0)));
+                Action<int> uninstallProgressTranslation = x => progress.Report((Percentage)(50.0 + (x / 2.0)));
                 using (var connection = await this.ConnectAsync("com.apple.afc").OnDefaultScheduler())
                 using (var afc = new AfcClient(connection))
                 {

@@ -59,7 +59,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 				    // The arguments are a JSON array: index 0 holds the field names and index 1
 				    // holds the find options.
 				    var parsed = JArray.Parse(arguments);
-				    var fieldNames = ((IEnumerable<JToken>)parsed[0]).Select(f => f.ToString());
+				    var fieldNames = parsed[0].Select(f => f.ToString());
 				    // An empty field list is reported to the app as an invalid argument, and the
 				    // search is never run.
 				    if (!fieldNames.Any())

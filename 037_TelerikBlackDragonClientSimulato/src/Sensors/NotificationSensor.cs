@@ -128,7 +128,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
                 // A null result means the dialog was canceled, which InvocatorCallbackHandle
                 // reports as an error.
-                int? buttonIndex = (result == null) ? (int?)null : result.ButtonIndex;
+                int? buttonIndex = (result == null) ? null : result.ButtonIndex;
 
                 this.InvocatorCallbackHandle(invocator, buttonIndex);
             }

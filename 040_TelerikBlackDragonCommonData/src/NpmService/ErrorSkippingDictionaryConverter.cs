@@ -25,7 +25,7 @@ namespace Telerik.BlackDragon.Common.Data.NpmService
                 {
                     // Each value is round-tripped through JSON with default settings, not the
                     // passed serializer's settings.
-                    convertedValue = (TValue)JsonConvert.DeserializeObject<TValue>(JsonConvert.SerializeObject(kvp.Value));
+                    convertedValue = JsonConvert.DeserializeObject<TValue>(JsonConvert.SerializeObject(kvp.Value));
                 }
                 catch
                 {

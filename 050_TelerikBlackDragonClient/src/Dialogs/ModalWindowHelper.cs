@@ -18,7 +18,7 @@ namespace Telerik.BlackDragon.Client.Dialogs
             var result = WindowHelper.ShowModal(modalWindow, ownerHandle);
 
             // The result of ShowModal maps 0 to null, 1 to true and anything else to false.
-            return result == 0 ? (bool?)null : result == 1;
+            return result == 0 ? null : result == 1;
         }
     }
 }

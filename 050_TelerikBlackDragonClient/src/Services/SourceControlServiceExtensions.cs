@@ -7,7 +7,7 @@ namespace Telerik.BlackDragon.Client.Services
         /// </summary>
         public static void BulkCheckoutSafe(this ISourceControlService sourceControlService, params string[] filesToCheckout)
         {
-            sourceControlService.BulkCheckoutSafe((System.Collections.Generic.IEnumerable<string>)filesToCheckout);
+            sourceControlService.BulkCheckoutSafe(filesToCheckout);
         }
     }
 }

@@ -85,7 +85,7 @@ namespace Telerik.BlackDragon.Client.VersionControl
 
         private IVsSolution GetSolutionService()
         {
-            return ((IServiceProvider)this.SelnoRex).GetService<IVsSolution, SVsSolution>();
+            return this.SelnoRex.GetService<IVsSolution, SVsSolution>();
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
             }
             else
             {
-                return (int)OleConstants.OLECMDERR_E_NOTSUPPORTED;
+                return OleConstants.OLECMDERR_E_NOTSUPPORTED;
             }
 
             // Other commands in the two standard sets keep the base behaviour.

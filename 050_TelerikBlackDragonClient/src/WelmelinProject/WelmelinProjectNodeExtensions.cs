@@ -18,7 +18,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
         /// </summary>
         public static void OpenItem(this WelmelinProjectNode projectNode, string fullFilePath)
         {
-            ((ProjectNode)projectNode).OpenItem(fullFilePath, false);
+            projectNode.OpenItem(fullFilePath, false);
         }
 
         /// <summary>

@@ -145,7 +145,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
         {
             errorMessage = string.Empty;
 
-            var queryEditQuerySave = ((IServiceProvider)this.SelnoRex).GetService<IVsQueryEditQuerySave2, SVsQueryEditQuerySave>();
+            var queryEditQuerySave = this.SelnoRex.GetService<IVsQueryEditQuerySave2, SVsQueryEditQuerySave>();
             return queryEditQuerySave.CanEditFiles(this.FileSystemHelper, projectFileFullPath, out errorMessage);
         }
 

@@ -20,7 +20,7 @@ namespace Telerik.BlackDragon.Client.Intellisense.Schema
         /// </summary>
         public SchemaModel GetSchema()
         {
-            var version = project.Metadata.GetProperty("FrameworkVersion", (string)null);
+            var version = project.Metadata.GetProperty("FrameworkVersion", null);
             return schemaModelProvider.GetSchemaModelOrDefault(version);
         }
     }

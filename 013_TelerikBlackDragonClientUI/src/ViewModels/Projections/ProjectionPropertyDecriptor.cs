@@ -99,7 +99,7 @@ namespace Telerik.BlackDragon.Client.UI.ViewModels.Projections
             Expression projectedAsObject = Expression.Convert(projected, typeof(object));
             Expression<Func<object, object>> lambda = Expression.Lambda<Func<object, object>>(projectedAsObject, new[] { param });
 
-            var projector = lambda.Compile() as Func<object, object>;
+            var projector = lambda.Compile();
 
             return projector;
         }

@@ -111,7 +111,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
 
             // A weak listener keeps the view from holding this view model alive; a changed view
             // triggers a new automatic selection.
-            CollectionChangedEventManager.AddListener((INotifyCollectionChanged)collectionView, this);
+            CollectionChangedEventManager.AddListener(collectionView, this);
 
             return collectionView;
         }
@@ -121,7 +121,7 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
         public void OnImportsSatisfied()
         {
             // Identities is assumed to raise collection changes; the cast throws if it does not.
-            CollectionChangedEventManager.AddListener((INotifyCollectionChanged)this.CryptographicIdentityStoreService.Identities, this);
+            CollectionChangedEventManager.AddListener(this.CryptographicIdentityStoreService.Identities, this);
         }
 
         #endregion IPartImportsSatisfiedNotification Members

@@ -73,16 +73,16 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
 			// provisions and identities. The subscriptions are handed to AddEventSubscription.
 			var provisionStoreSubscription = Observable
 				.FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
-					eventHandler => ((INotifyCollectionChanged)MobileProvisionStoreService.Provisions).CollectionChanged += eventHandler,
-					eventHandler => ((INotifyCollectionChanged)MobileProvisionStoreService.Provisions).CollectionChanged -= eventHandler)
+					eventHandler => MobileProvisionStoreService.Provisions.CollectionChanged += eventHandler,
+					eventHandler => MobileProvisionStoreService.Provisions.CollectionChanged -= eventHandler)
 				.Subscribe(eventPattern => this.RefreshProvisions());
 
 			AddEventSubscription(provisionStoreSubscription);
 
 		    var identitySubscription = Observable
 		        .FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
-		            eventHandler => ((INotifyCollectionChanged)this.CryptographicIdentityStoreService.Identities).CollectionChanged += eventHandler,
-		            eventHandler => ((INotifyCollectionChanged)this.CryptographicIdentityStoreService.Identities).CollectionChanged -= eventHandler)
+		            eventHandler => this.CryptographicIdentityStoreService.Identities.CollectionChanged += eventHandler,
+		            eventHandler => this.CryptographicIdentityStoreService.Identities.CollectionChanged -= eventHandler)
 		        .Subscribe(eventPattern => this.RefreshProvisions());
 
             AddEventSubscription(identitySubscription);

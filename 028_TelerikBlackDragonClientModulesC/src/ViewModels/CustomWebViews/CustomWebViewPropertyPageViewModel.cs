@@ -169,8 +169,8 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels.CustomWebViews
 
                 // Observe when a custom webview plugin is installed/removed
                 this.AddEventSubscription(Observable.FromEventPattern<MetadataPropertyChangedEventArgs>(
-                    handler => { ((IMetadataObject)this.ProjectContext.Project).MetadataPropertyChanged += handler; },
-                    handler => { ((IMetadataObject)this.ProjectContext.Project).MetadataPropertyChanged -= handler; })
+                    handler => { this.ProjectContext.Project.MetadataPropertyChanged += handler; },
+                    handler => { this.ProjectContext.Project.MetadataPropertyChanged -= handler; })
                     .Where(e => e.EventArgs.PropertyName == "CorePlugins").Subscribe(
                             e => { this.SetCurrentWebView(); }));
             }

@@ -64,7 +64,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors.ContactsObjects
             set
             {
                 this.BirthdayRaw = value == null
-                    ? (double?)null
+                    ? null
                     : value.Value.Subtract(new DateTime(1970, 1, 1).ToLocalTime()).TotalMilliseconds;
             }
         }

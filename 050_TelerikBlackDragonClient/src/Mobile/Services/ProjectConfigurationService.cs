@@ -38,12 +38,12 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
             // configuration-change subscription is dropped exactly once when the build manager
             // goes away.
             Telerik.BlackDragon.Common.Helpers.EventHelper.HandleOnce(
-                (EventHandler)((o, e) =>
+                (o, e) =>
                     {
                         this.UnsubscribeSolutionUpdateEvents();
-                    }),
-                (Action<EventHandler>)(handler => solutionBuildManagerService.Disposing += handler),
-                (Action<EventHandler>)(handler => solutionBuildManagerService.Disposing -= handler));
+                    },
+                handler => solutionBuildManagerService.Disposing += handler,
+                handler => solutionBuildManagerService.Disposing -= handler);
         }
 
         protected override IProjectMetadata GetActiveProjectMetadata()

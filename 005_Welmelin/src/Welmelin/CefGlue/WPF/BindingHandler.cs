@@ -114,7 +114,7 @@ namespace Welmelin.CefGlue.WPF
         {
             var listOfObjects = new List<object>();
             // The cast makes this a reference check, bypassing any == overload on the CEF type.
-            if ((object)listValue != null)
+            if (listValue != null)
             {
                 for (var listValueArguments = 0; listValueArguments < listValue.Count; listValueArguments++)
                 {
@@ -232,7 +232,7 @@ namespace Welmelin.CefGlue.WPF
             }
             
             var localValue = value as CefListValue;
-            if ((object)localValue != null)
+            if (localValue != null)
             {
                 return ConvertCefListValueToObjects(localValue);
             }

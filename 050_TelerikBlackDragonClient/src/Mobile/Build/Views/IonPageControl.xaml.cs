@@ -29,7 +29,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Build.Views
         {
             // The binding is set before InitializeComponent. Because it is two-way, setting
             // ViewModel also replaces DataContext.
-            this.SetBinding(ViewModelProperty, (BindingBase) new Binding("DataContext")
+            this.SetBinding(ViewModelProperty, new Binding("DataContext")
             {
                 Source = this,
                 Mode = BindingMode.TwoWay

@@ -34,7 +34,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Simulator.Services
         /// <inheritdoc/>
         public int? RunningSimulatorProcessId
         {
-            get { return this.IsSimulatorRunning ? this.simulatorProcess.Id : (int?)null; }
+            get { return this.IsSimulatorRunning ? this.simulatorProcess.Id : null; }
         }
 
         /// <inheritdoc/>

@@ -76,7 +76,7 @@ namespace Telerik.BlackDragon.Client.StartPage.ViewModels.Sidebar
             this.menuCommandSource = menuCommandSource;
 
             // The solution service is fetched once here and reused by both create actions.
-            this.solutionService = ((IServiceProvider)this.selnoRex).GetService<Microsoft.VisualStudio.Shell.Interop.IVsSolution,
+            this.solutionService = this.selnoRex.GetService<Microsoft.VisualStudio.Shell.Interop.IVsSolution,
                 Microsoft.VisualStudio.Shell.Interop.SVsSolution>();
 
             var templateStartNodePath = VSEnvironment.VisualStudioVersion.MajorVersion == 10

@@ -46,7 +46,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 		{
 			// Assumes the imported context also implements IHttpOperationContext; the cast throws
 			// InvalidCastException otherwise.
-			var remoteExecutor = ((IHttpOperationContext)this.HttpServiceContext).GetExecutor<IKendoServiceContract>();
+			var remoteExecutor = this.HttpServiceContext.GetExecutor<IKendoServiceContract>();
 			return remoteExecutor;
 		}
 
@@ -55,7 +55,7 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 		/// </summary>
 		private IOperationExecutor<IApplicationKendoServiceContract> GetApplicationRemoteExecutor()
 		{
-			var remoteExecutor = ((IHttpOperationContext)this.HttpServiceContext).GetExecutor<IApplicationKendoServiceContract>();
+			var remoteExecutor = this.HttpServiceContext.GetExecutor<IApplicationKendoServiceContract>();
 			return remoteExecutor;
 		}
 	}

@@ -111,7 +111,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             {
                 // Any failure while parsing arguments is reported as an invalid URL with status
                 // 400.
-                ReportCordovaError(localFileName, address, invocator, (int)CordovaFileTransferError.InvalidUrlError, 400);
+                ReportCordovaError(localFileName, address, invocator, CordovaFileTransferError.InvalidUrlError, 400);
                 return;
             }
 
@@ -123,13 +123,13 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
             if (!this.FileSystemHelper.FileExists(localFullFileUrl.LocalPath))
             {
-                ReportCordovaError(localFullFileName, address, invocator, (int)CordovaFileTransferError.FileNotFoundError, 400);
+                ReportCordovaError(localFullFileName, address, invocator, CordovaFileTransferError.FileNotFoundError, 400);
                 return;
             }
 
             if (!ValidateAddress(address))
             {
-                ReportCordovaError(localFullFileName, address, invocator, (int)CordovaFileTransferError.InvalidUrlError, 400);
+                ReportCordovaError(localFullFileName, address, invocator, CordovaFileTransferError.InvalidUrlError, 400);
                 return;
             }
 
@@ -137,7 +137,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             // would.
             if (this.NetworkConnectionService.CurrentNetworkConnectionType == NetworkConnectionType.None)
             {
-                ReportCordovaError(localFullFileName, address, invocator, (int)CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.RequestTimeout);
+                ReportCordovaError(localFullFileName, address, invocator, CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.RequestTimeout);
                 return;
             }
 
@@ -159,7 +159,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             {
                 // Releases the client only if no other upload with this id is still pending.
                 this.DisposeHttpClient(fileUploadOptions.Id);
-                ReportCordovaError(localFullFileName, address, invocator, (int)CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.InternalServerError);
+                ReportCordovaError(localFullFileName, address, invocator, CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.InternalServerError);
             }
         }
 
@@ -183,7 +183,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             }
             catch (Exception)
             {
-                ReportCordovaError(address, filePath, invocator, (int)CordovaFileTransferError.InvalidUrlError, 400);
+                ReportCordovaError(address, filePath, invocator, CordovaFileTransferError.InvalidUrlError, 400);
                 return;
             }
 
@@ -192,7 +192,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
             if (!ValidateAddress(address))
             {
-                ReportCordovaError(localFullFileName, address, invocator, (int)CordovaFileTransferError.InvalidUrlError, 400);
+                ReportCordovaError(localFullFileName, address, invocator, CordovaFileTransferError.InvalidUrlError, 400);
                 return;
             }
 
@@ -200,7 +200,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             {
                 // Source and target are passed in the opposite order here from the address check
                 // above.
-                ReportCordovaError(address, localFullFileName, invocator, (int)CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.RequestTimeout);
+                ReportCordovaError(address, localFullFileName, invocator, CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.RequestTimeout);
                 return;
             }
 
@@ -247,7 +247,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
                 // for that id is replaced.
                 if (!this.TryCreateWebClient(id, out webClient))
                 {
-                    ReportCordovaError(address, localFullFileName, invocator, (int)CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.InternalServerError);
+                    ReportCordovaError(address, localFullFileName, invocator, CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.InternalServerError);
                     return;
                 }
 
@@ -258,7 +258,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
             {
                 // Forced disposal, so the client is released even while it is busy.
                 this.DisposeWebClient(id, true);
-                ReportCordovaError(address, localFullFileName, invocator, (int)CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.InternalServerError);
+                ReportCordovaError(address, localFullFileName, invocator, CordovaFileTransferError.ConnectionError, (int)HttpStatusCode.InternalServerError);
             }
         }
 
@@ -287,7 +287,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
             if (e.Cancelled)
             {
-                ReportCordovaError(address, localFullFileName, invocator, (int)CordovaFileTransferError.AbortError, 400);
+                ReportCordovaError(address, localFullFileName, invocator, CordovaFileTransferError.AbortError, 400);
             }
             else if (cordovaFileEntry != null && this.FileSystemHelper.FileExists(localFullFileName)
                                               && e.Error == null)
@@ -303,7 +303,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
                     this.Logger.LogException(e.Error.InnerException != null ? e.Error.InnerException.Message : e.Error.Message);
                 }
 
-                ReportCordovaError(address, localFullFileName, invocator, (int)CordovaFileTransferError.ConnectionError, 400);
+                ReportCordovaError(address, localFullFileName, invocator, CordovaFileTransferError.ConnectionError, 400);
             }
 
             this.DisposeWebClient(uploadToken.Id, true);
@@ -443,7 +443,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
             if (uploadTask.IsCanceled)
             {
-                ReportCordovaError(localFileName, address, invocator, (int)CordovaFileTransferError.AbortError, 400);
+                ReportCordovaError(localFileName, address, invocator, CordovaFileTransferError.AbortError, 400);
                 return;
             }
 
@@ -453,7 +453,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
                 {
                     if (!responseMessage.IsSuccessStatusCode)
                     {
-                        ReportCordovaError(localFileName, address, invocator, (int)CordovaFileTransferError.ConnectionError, (int)responseMessage.StatusCode);
+                        ReportCordovaError(localFileName, address, invocator, CordovaFileTransferError.ConnectionError, (int)responseMessage.StatusCode);
                         return;
                     }
 
@@ -475,7 +475,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 
             // Any failure other than cancellation ends up here, including when the task itself
             // faulted.
-            ReportCordovaError(localFileName, address, invocator, (int)CordovaFileTransferError.ConnectionError, 400);
+            ReportCordovaError(localFileName, address, invocator, CordovaFileTransferError.ConnectionError, 400);
         }
 
         private static void InitializeHttpHeaders(IDictionary<string, string> headers, HttpHeaders httpHeadersCollection)
