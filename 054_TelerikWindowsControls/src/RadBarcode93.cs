@@ -72,7 +72,7 @@ namespace Telerik.Windows.Controls
 
             this.Checksum = this.ShowChecksum ? code.CheckSum : string.Empty;
 
-            Grid barContainer = this.DefaultBarContainer as Grid;
+            Grid barContainer = this.DefaultBarContainer;
 
             this.FullText = this.Text + this.Checksum;
 
@@ -105,7 +105,7 @@ namespace Telerik.Windows.Controls
                     const double narrowBarWidth = 4;
                     const double barHeight = 1;
                     double totalAspectRatio = narrowBarWidth / barHeight;
-                    Grid barContainer = this.DefaultBarContainer as Grid;
+                    Grid barContainer = this.DefaultBarContainer;
 
                     BarcodeBase.SetGridDimensions(totalAspectRatio, availableSize, barContainer, narrowBarWidth, barHeight);
                 }

@@ -63,7 +63,7 @@ namespace Telerik.Windows.Controls
             Codebar codebar = new Codebar();
             this.BarcodeEncodedText = codebar.GetEncoding(this.Text);
 
-            Grid barContainer = this.DefaultBarContainer as Grid;
+            Grid barContainer = this.DefaultBarContainer;
 
             // With no check character, the caption is exactly Text.
             this.FullText = this.Text;
@@ -97,7 +97,7 @@ namespace Telerik.Windows.Controls
                     const double narrowBarWidth = 4;
                     const double barHeight = 1;
                     double totalAspectRatio = narrowBarWidth / barHeight;
-                    Grid barContainer = this.DefaultBarContainer as Grid;
+                    Grid barContainer = this.DefaultBarContainer;
 
                     BarcodeBase.SetGridDimensions(totalAspectRatio, availableSize, barContainer, narrowBarWidth, barHeight);
                 }

@@ -1065,7 +1065,7 @@ namespace Telerik.Windows.Controls
                 return;
             }
 
-            List<TimelineDataItem> items = ((IEnumerable<TimelineDataItem>)this.projectedView).ToList();
+            List<TimelineDataItem> items = this.projectedView.ToList();
             if (items.Count == 0)
             {
                 return;

@@ -45,7 +45,7 @@ namespace Telerik.Windows.Controls
                 {
                     // A source that is already a view is used as it is; any other source is
                     // wrapped in a QueryableCollectionView.
-                    this.internalCollectionViewSource = this.internalSource as ICollectionView ?? new QueryableCollectionView(this.internalSource) as ICollectionView;
+                    this.internalCollectionViewSource = this.internalSource as ICollectionView ?? new QueryableCollectionView(this.internalSource);
                 }   
 
                 return this.internalCollectionViewSource;

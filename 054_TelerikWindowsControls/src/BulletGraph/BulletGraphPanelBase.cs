@@ -35,7 +35,7 @@ namespace Telerik.Windows.Controls.BulletGraph
 
             // Placement needs the range of the enclosing graph; without a graph or a range the
             // children keep the base arrangement.
-            var parent = this.GetVisualParent<RadBulletGraphBase>() as RadBulletGraphBase;
+            var parent = this.GetVisualParent<RadBulletGraphBase>();
             if (parent == null || parent.Range == null)
             {
                 return size;

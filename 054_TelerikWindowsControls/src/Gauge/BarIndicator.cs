@@ -423,16 +423,16 @@ namespace Telerik.Windows.Controls.Gauge
         /// </summary>
         private static Color MixColors(Color color, Color colorToMix, double sensitivity)
         {
-            int a = color.A + (int)((double)(colorToMix.A - color.A) * sensitivity);
+            int a = color.A + (int)((colorToMix.A - color.A) * sensitivity);
             a = a > 255 ? 255 : a;
 
-            int r = color.R + (int)((double)(colorToMix.R - color.R) * sensitivity);
+            int r = color.R + (int)((colorToMix.R - color.R) * sensitivity);
             r = r > 255 ? 255 : r;
 
-            int g = color.G + (int)((double)(colorToMix.G - color.G) * sensitivity);
+            int g = color.G + (int)((colorToMix.G - color.G) * sensitivity);
             g = g > 255 ? 255 : g;
 
-            int b = color.B + (int)((double)(colorToMix.B - color.B) * sensitivity);
+            int b = color.B + (int)((colorToMix.B - color.B) * sensitivity);
             b = b > 255 ? 255 : b;
 
             return Color.FromArgb((byte)a, (byte)r, (byte)g, (byte)b);

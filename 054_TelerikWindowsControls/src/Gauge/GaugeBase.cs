@@ -15,7 +15,7 @@ namespace Telerik.Windows.Controls.Gauge
         /// DependencyProperty backing the <see cref="CellHeight"/> property.
         /// </summary>
         public static readonly DependencyProperty CellHeightProperty =
-          DependencyProperty.Register("CellHeight", typeof(double), typeof(GaugeBase), new PropertyMetadata((double)double.NaN));
+          DependencyProperty.Register("CellHeight", typeof(double), typeof(GaugeBase), new PropertyMetadata(double.NaN));
 
         /// <summary>
         /// DependencyProperty backing the <see cref="CellSize"/> property.
@@ -27,13 +27,13 @@ namespace Telerik.Windows.Controls.Gauge
         /// DependencyProperty backing the <see cref="CellWidth"/> property.
         /// </summary>
         public static readonly DependencyProperty CellWidthProperty =
-          DependencyProperty.Register("CellWidth", typeof(double), typeof(GaugeBase), new PropertyMetadata((double)double.NaN));
+          DependencyProperty.Register("CellWidth", typeof(double), typeof(GaugeBase), new PropertyMetadata(double.NaN));
 
         /// <summary>
         /// Identifies the ScaleStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty ScaleStyleProperty =
-            DependencyProperty.Register("ScaleStyle", typeof(Style), typeof(GaugeBase), new PropertyMetadata((PropertyChangedCallback)null));
+            DependencyProperty.Register("ScaleStyle", typeof(Style), typeof(GaugeBase), new PropertyMetadata(null));
 
         /// <summary>
         /// Initializes a new instance of the <see cref="GaugeBase"/> class.

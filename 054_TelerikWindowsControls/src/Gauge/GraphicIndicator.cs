@@ -69,7 +69,7 @@ namespace Telerik.Windows.Controls.Gauge
         /// <summary>
         /// Identifies the <see cref="ValueSource"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty ValueSourceProperty = DependencyProperty.Register("ValueSource", typeof(System.Collections.IEnumerable), typeof(GraphicIndicator), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty ValueSourceProperty = DependencyProperty.Register("ValueSource", typeof(System.Collections.IEnumerable), typeof(GraphicIndicator), new PropertyMetadata(null));
 
         /// <summary>
         /// Identifies the <see cref="UseRangeColor"/> dependency property.

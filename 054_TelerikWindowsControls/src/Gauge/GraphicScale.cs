@@ -1209,7 +1209,7 @@ namespace Telerik.Windows.Controls.Gauge
             double newValue = value;
             try
             {
-                IEnumerable<TickMark> ticks = (IEnumerable<TickMark>)this.TickList;
+                IEnumerable<TickMark> ticks = this.TickList;
                 double minDistance = ticks.Min(tickMark => Math.Abs(ScaleObject.GetValue(tickMark) - newValue));
                 // The "<=" against the minimum picks the first tick at the smallest distance, so
                 // ties between two equally near ticks resolve in list order.

@@ -123,13 +123,13 @@ namespace Telerik.Windows.Controls.HeatMap
         {
             if (oldColors != null)
             {
-                ((INotifyCollectionChanged)oldColors).CollectionChanged -= this.Colors_CollectionChanged;
+                oldColors.CollectionChanged -= this.Colors_CollectionChanged;
                 oldColors.ItemChanged -= this.Colors_ItemChanged;
             }
 
             if (this.Colors != null)
             {
-                ((INotifyCollectionChanged)this.Colors).CollectionChanged += this.Colors_CollectionChanged;
+                this.Colors.CollectionChanged += this.Colors_CollectionChanged;
                 this.Colors.ItemChanged += this.Colors_ItemChanged;
             }
 

@@ -26,7 +26,7 @@ namespace Telerik.Windows.Controls.HeatMap
             DependencyProperty.Register("ShowDuration",
                                         typeof(int),
                                         typeof(HeatMapToolTipSettings),
-                                        new PropertyMetadata((int)5000));
+                                        new PropertyMetadata(5000));
 
         /// <summary>
         /// Provides access to the <see cref="InitialShowDelay"/> dependency property.
@@ -35,7 +35,7 @@ namespace Telerik.Windows.Controls.HeatMap
             DependencyPropertyExtensions.Register("InitialShowDelay",
                                                   typeof(int),
                                                   typeof(HeatMapToolTipSettings),
-                                                  new FrameworkPropertyMetadata((int)400,
+                                                  new FrameworkPropertyMetadata(400,
                                                                                 null,
                                                                                 CoerceToNonNegative));
 

@@ -196,7 +196,7 @@ namespace Telerik.Windows.Controls.Map
             if (!this.collectionChangedInvoked)
             {
                 this.collectionChangedInvoked = true;
-                this.Dispatcher.BeginInvoke((Action)this.RefreshItems);
+                this.Dispatcher.BeginInvoke(this.RefreshItems);
             }
         }
 

@@ -79,7 +79,7 @@ namespace Telerik.Windows.Controls.Map
 						// Second half of the bar counts finished placemarks. Example: 40
 						// placemarks pending when the stream ended and 10 still pending gives 50 +
 						// (50 - 50 * 10 / 40) = 87.5, rounded to 88.
-						result = (int)Math.Round(50.0 + (50.0 - 50.0 * (double)this.pendingShapesCounter / (double)this.completePendingShapesCounter));
+						result = (int)Math.Round(50.0 + (50.0 - 50.0 * this.pendingShapesCounter / this.completePendingShapesCounter));
 					}
 					else
 					{
@@ -643,7 +643,7 @@ namespace Telerik.Windows.Controls.Map
 						{
 							// Position counts the bytes the reader has buffered, so this ratio is
 							// approximate and can reach 1 before parsing ends.
-							this.streamProgress = (double)this.parameters.StreamSource.Position / (double)this.streamLength;
+							this.streamProgress = this.parameters.StreamSource.Position / (double)this.streamLength;
 						}
 					}
 				}

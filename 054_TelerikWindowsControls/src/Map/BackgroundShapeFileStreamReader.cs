@@ -322,7 +322,7 @@ namespace Telerik.Windows.Controls.Map
             {
                 // Stream progress fills 0..50; it is capped at 1 because the content length may be
                 // smaller than the bytes actually read.
-                percent = (double)this.streamsLoaded / (double)this.streamsLength;
+                percent = this.streamsLoaded / (double)this.streamsLength;
 
                 if (percent > 1)
                 {

@@ -28,7 +28,7 @@ namespace Telerik.Windows.Controls.Map
             }
 
             IMapSource shown = mode == MapMode.Birdseye ? (labelVisible ? birdsEyeLabel : birdsEye)
-                : mode == MapMode.Road ? (IMapSource)road
+                : mode == MapMode.Road ? road
                 : labelVisible ? aerialLabel : aerial;
             this.SetMapSource(shown.UniqueId);
         }

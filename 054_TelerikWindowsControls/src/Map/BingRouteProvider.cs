@@ -365,7 +365,7 @@ namespace Telerik.Windows.Controls.Map
                 descriptor.Response = responseBase;
                 if (e.Error == null)
                 {
-                    var majorRoutesResponse = e.Result as WPFBingRouteService.MajorRoutesResponse;
+                    var majorRoutesResponse = e.Result;
                     // Common response fields are copied before routes and starting points are
                     // filled in.
                     BingCommonHelper.ProcessResponseBase(majorRoutesResponse, descriptor.Response);
@@ -413,7 +413,7 @@ namespace Telerik.Windows.Controls.Map
 
             if (e.Error == null)
             {
-                response = (WPFBingRouteService.RouteResponse)e.Result;
+                response = e.Result;
 
                 BingCommonHelper.ProcessResponseBase(response, descriptor.Response);
 

@@ -145,7 +145,7 @@ namespace Telerik.Windows.Controls.Map
         {
             // The value is boxed and sent through Equals(object), which ends in the static
             // field-by-field comparison.
-            return metric1.Equals((object)metric2);
+            return metric1.Equals(metric2);
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace Telerik.Windows.Controls.Map
         /// <returns>The <see cref="bool"/> value.</returns>
         public static bool operator !=(DegreeMetric metric1, DegreeMetric metric2)
         {
-            return !metric1.Equals((object)metric2);
+            return !metric1.Equals(metric2);
         }
 
         /// <summary>

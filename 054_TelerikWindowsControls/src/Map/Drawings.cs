@@ -497,7 +497,7 @@ namespace Telerik.Windows.Controls.Map
         /// <summary>
         /// Identifies the <see cref="MapGeometryGroupView.Children"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty ChildrenProperty = DependencyProperty.Register("Children", typeof(MapGeometryViewCollection), typeof(MapGeometryGroupView), new PropertyMetadata((MapGeometryViewCollection)null, new PropertyChangedCallback(ChildrenChangedHandler)));
+        public static readonly DependencyProperty ChildrenProperty = DependencyProperty.Register("Children", typeof(MapGeometryViewCollection), typeof(MapGeometryGroupView), new PropertyMetadata(null, new PropertyChangedCallback(ChildrenChangedHandler)));
 
         /// <summary>
         /// Identifies the <see cref="MapGeometryGroupView.FillRule"/> dependency property.
@@ -690,7 +690,7 @@ namespace Telerik.Windows.Controls.Map
         /// <summary>
         /// Identifies the <see cref="MapPathFigureView.Segments"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty SegmentsProperty = DependencyProperty.Register("Segments", typeof(MapPathSegmentViewCollection), typeof(MapPathFigureView), new PropertyMetadata((MapPathSegmentViewCollection)null, new PropertyChangedCallback(SegmentsChangedHandler)));
+        public static readonly DependencyProperty SegmentsProperty = DependencyProperty.Register("Segments", typeof(MapPathSegmentViewCollection), typeof(MapPathFigureView), new PropertyMetadata(null, new PropertyChangedCallback(SegmentsChangedHandler)));
 
         /// <summary>
         /// Identifies the <see cref="MapPathFigureView.StartPoint"/> dependency property.
@@ -889,7 +889,7 @@ namespace Telerik.Windows.Controls.Map
         /// <summary>
         /// Identifies the <see cref="MapPathGeometryView.Figures"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty FiguresProperty = DependencyProperty.Register("Figures", typeof(MapPathFigureViewCollection), typeof(MapPathGeometryView), new PropertyMetadata((MapPathFigureViewCollection)null, new PropertyChangedCallback(FiguresChangedHandler)));
+        public static readonly DependencyProperty FiguresProperty = DependencyProperty.Register("Figures", typeof(MapPathFigureViewCollection), typeof(MapPathGeometryView), new PropertyMetadata(null, new PropertyChangedCallback(FiguresChangedHandler)));
 
         /// <summary>
         /// Identifies the <see cref="MapPathGeometryView.FillRule"/> dependency property.

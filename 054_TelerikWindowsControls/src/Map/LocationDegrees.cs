@@ -47,12 +47,12 @@ namespace Telerik.Windows.Controls.Map
 
 		public static bool operator ==( LocationDegrees metric1, LocationDegrees metric2 )
 		{
-			return metric1.Equals( ( object )metric2 );
+			return metric1.Equals( metric2 );
 		}
 
 		public static bool operator !=( LocationDegrees metric1, LocationDegrees metric2 )
 		{
-			return !metric1.Equals( ( object )metric2 );
+			return !metric1.Equals( metric2 );
 		}
 
 		public override int GetHashCode()

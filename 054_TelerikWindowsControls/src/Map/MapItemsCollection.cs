@@ -360,11 +360,11 @@ namespace Telerik.Windows.Controls.Map
         {
             // collection-changed handler for (1) underlying collection, 
             // (2) sorting, (3) grouping
-            CollectionChangedEventManager.AddListener((INotifyCollectionChanged)view, this);
+            CollectionChangedEventManager.AddListener(view, this);
 
             // listen for (1) current item life cycle
             //                              CurrentChanging, CurrentChanged
-            CurrentChangingEventManager.AddListener((ICollectionView)view, this);
+            CurrentChangingEventManager.AddListener(view, this);
             CurrentChangedEventManager.AddListener(view, this);
 
             // Collection View Sources with shaping on can change any of their properties
@@ -479,8 +479,8 @@ namespace Telerik.Windows.Controls.Map
         {
             // This mirrors HookCollectionView check for check, so every listener added there is
             // removed.
-            CollectionChangedEventManager.RemoveListener((INotifyCollectionChanged)view, this);
-            CurrentChangingEventManager.RemoveListener((ICollectionView)view, this);
+            CollectionChangedEventManager.RemoveListener(view, this);
+            CurrentChangingEventManager.RemoveListener(view, this);
             CurrentChangedEventManager.RemoveListener(view, this);
             INotifyPropertyChanged incc = view as INotifyPropertyChanged;
             if (incc != null)

@@ -328,7 +328,7 @@ namespace Telerik.Windows.Controls.Map
                 return null;
             }
 
-            DependencyObject parent = VisualTreeHelper.GetParent((DependencyObject)element);
+            DependencyObject parent = VisualTreeHelper.GetParent(element);
             // The walk stops at the first ancestor of either type. Because only a T1 is returned,
             // reaching T2 first, such as the owning layer, yields null and keeps the search from
             // leaving that layer.

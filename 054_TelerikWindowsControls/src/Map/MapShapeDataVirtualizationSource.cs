@@ -442,7 +442,7 @@ namespace Telerik.Windows.Controls.Map
             var args = state as MapItemsRequestEventArgs;
             // The cache is copied on the dispatcher thread, and the Resolution value is read during
             // filtering.
-            var snapshot = (ExtendedDataProvider[])Application.Current.Dispatcher.Invoke(new Func<ExtendedDataProvider[]>(() => this.InternalCache.ToArray()));
+            var snapshot = Application.Current.Dispatcher.Invoke(new Func<ExtendedDataProvider[]>(() => this.InternalCache.ToArray()));
             IEnumerable<ExtendedDataProvider> items = snapshot.Cast<ExtendedDataProvider>()
                 .Where(item => ShouldBeAdded(args.Region, item, args.MinZoom, this.Resolution));
 

@@ -469,7 +469,7 @@ namespace Telerik.Windows.Controls.Map
             if (newSource != null && tilePresenter != null && tilePresenter.MapControl != null && provider != null)
             {
                 var tilePresenterProvider = tilePresenter.MapControl.Provider as ICloneable;
-                if (tilePresenterProvider != null && (object)tilePresenterProvider == (object)initialProvider)
+                if (tilePresenterProvider != null && tilePresenterProvider == initialProvider)
                 {
                     initialProvider.SetMapSourceToClone(provider, newSource.UniqueId);
                 }

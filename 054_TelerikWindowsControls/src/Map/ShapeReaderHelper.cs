@@ -133,7 +133,7 @@ namespace Telerik.Windows.Controls.Map
             {
                 if (record.PropertySet.ContainsKey(field.FieldName))
                 {
-                    string val = header.Encoding.GetString(recordContent, start, (int)field.FieldLengthInBytes);
+                    string val = header.Encoding.GetString(recordContent, start, field.FieldLengthInBytes);
                     switch ((char)field.FieldType)
                     {
                         case 'N':

@@ -161,12 +161,12 @@ namespace Telerik.Windows.Controls.Map
         /// Identifies the Uri dependency property.
         /// </summary>
         public static readonly DependencyProperty UriProperty = DependencyProperty.Register("Uri",
-            typeof(Uri), typeof(UriImageProvider), new PropertyMetadata((Uri)null, UriChanged));
+            typeof(Uri), typeof(UriImageProvider), new PropertyMetadata(null, UriChanged));
 
         /// <summary>
         /// Identifies the ZoomNumericFormat dependency property.
         /// </summary>
         public static readonly DependencyProperty ZoomNumericFormatProperty = DependencyProperty.Register("ZoomNumericFormat",
-            typeof(string), typeof(UriImageProvider), new PropertyMetadata((string)null, ZoomNumericFormatChanged));
+            typeof(string), typeof(UriImageProvider), new PropertyMetadata(null, ZoomNumericFormatChanged));
     }
 }

@@ -29,13 +29,13 @@ namespace Telerik.Windows.Controls.Map
         /// Identifies the Uri dependency property.
         /// </summary>
         public static readonly DependencyProperty UriProperty = DependencyProperty.Register("Uri",
-            typeof(Uri), typeof(UriImageSource), new PropertyMetadata((Uri)null, UriChanged));
+            typeof(Uri), typeof(UriImageSource), new PropertyMetadata(null, UriChanged));
 
         /// <summary>
         /// Identifies the ZoomNumericFormat dependency property.
         /// </summary>
         public static readonly DependencyProperty ZoomNumericFormatProperty = DependencyProperty.Register("ZoomNumericFormat",
-            typeof(string), typeof(UriImageSource), new PropertyMetadata((string)null, UriChanged));
+            typeof(string), typeof(UriImageSource), new PropertyMetadata(null, UriChanged));
 
         /// <summary>
         /// Gets or sets the uri.

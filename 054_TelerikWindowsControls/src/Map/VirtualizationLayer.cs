@@ -937,7 +937,7 @@ namespace Telerik.Windows.Controls.Map
             {
                 // The layer is checked and removed on the UI thread; the request thread waits for
                 // it.
-                this.Dispatcher.BeginInvoke((Action)(() => 
+                this.Dispatcher.BeginInvoke(() => 
                 {
                     if (this.MapControl != null)
                     {
@@ -951,7 +951,7 @@ namespace Telerik.Windows.Controls.Map
                     }
 
                     handle.Set();
-                }));
+                });
 
                 handle.WaitOne();
             }

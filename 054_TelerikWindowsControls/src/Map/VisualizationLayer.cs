@@ -172,7 +172,7 @@ namespace Telerik.Windows.Controls.Map
         [SuppressMessage("Microsoft.Design", "CA1044:PropertiesShouldNotBeWriteOnly", Justification = "Dependency property.")]
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "No minimal solution.")]
         public static readonly DependencyProperty PropertyAccessorProperty =
-            DependencyProperty.Register("PropertyAccessor", typeof(IMapPropertyAccessor), typeof(VisualizationLayer), new PropertyMetadata((PropertyChangedCallback)null));
+            DependencyProperty.Register("PropertyAccessor", typeof(IMapPropertyAccessor), typeof(VisualizationLayer), new PropertyMetadata(null));
 
         /// <summary>
         /// Identifies the Reader dependency property.

@@ -102,12 +102,12 @@ namespace Telerik.Windows.Controls.Map
 		/// </summary>
 		private string XYZoomToBBox(int x, int y, int zoom)
 		{
-			double num = (double)base.TileWidth * Math.Pow(2.0, (double)zoom);
-			double num2 = (double)x * (double)base.TileWidth * 360.0 / num - 180.0;
-			double num3 = Math.Exp((0.5 - y * base.TileHeight / base.TileWidth / Math.Pow(2.0, (double)zoom)) * 4.0 * 3.1415926535897931);
+			double num = base.TileWidth * Math.Pow(2.0, zoom);
+			double num2 = x * (double)base.TileWidth * 360.0 / num - 180.0;
+			double num3 = Math.Exp((0.5 - y * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
 			double num4 = (Math.Asin((num3 - 1.0) / (num3 + 1.0)) * 180.0 / 3.1415926535897931);
-			double num5 = (double)(x + 1) * (double)base.TileWidth * 360.0 / num - 180.0;
-			num3 = Math.Exp((0.5 - (y + 1) * base.TileHeight / base.TileWidth / Math.Pow(2.0, (double)zoom)) * 4.0 * 3.1415926535897931);
+			double num5 = (x + 1) * (double)base.TileWidth * 360.0 / num - 180.0;
+			num3 = Math.Exp((0.5 - (y + 1) * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
 			double num6 = (Math.Asin((num3 - 1.0) / (num3 + 1.0)) * 180.0 / 3.1415926535897931);
 			string[] value = new string[]
 			{

@@ -140,7 +140,7 @@ namespace QRClassLibrary
                 // The lookup key is the UTF-16 code unit in upper-case hex, padded to four digits,
                 // so 'é' (0xE9) becomes "00E9". Unicode table entries must be written in exactly
                 // this form, or nothing matches.
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 // A character with no entry is dropped without any error. IndexOf returns the
                 // first match, so a duplicated Unicode entry always maps through its first
                 // position.
@@ -170,7 +170,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 // This builds the same four-digit key as EncodeData, so every character kept here
                 // is one EncodeData can encode. Feeding the result to EncodeData gives consecutive
                 // keys and the same bits as encoding the original text.
@@ -210,7 +210,7 @@ namespace QRClassLibrary
             {
                 // Each lookup scans the list from the start, so the cost grows with input length
                 // times table size.
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -225,7 +225,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -257,7 +257,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -272,7 +272,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -304,7 +304,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -319,7 +319,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -351,7 +351,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -366,7 +366,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -398,7 +398,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -413,7 +413,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -445,7 +445,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -460,7 +460,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -492,7 +492,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -507,7 +507,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -539,7 +539,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -554,7 +554,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -586,7 +586,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -601,7 +601,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -633,7 +633,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -648,7 +648,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -680,7 +680,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -695,7 +695,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -727,7 +727,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -742,7 +742,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -774,7 +774,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -789,7 +789,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -821,7 +821,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -836,7 +836,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);
@@ -868,7 +868,7 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (num != -1)
                 {
                     int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
@@ -883,7 +883,7 @@ namespace QRClassLibrary
             System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
             for (int i = 0; i < valueToValidate.Length; i++)
             {
-                int value = (int)valueToValidate[i];
+                int value = valueToValidate[i];
                 if (base.UnicodeValues.Contains(System.Convert.ToString(value, 16).ToUpper().PadLeft(4, '0')))
                 {
                     stringBuilder.Append(valueToValidate[i]);

@@ -36,7 +36,7 @@ namespace QRClassLibrary
                 // The key is the code point as four upper-case hex digits. For example, 0x4A
                 // prints as "4a" and becomes "004A"; without ToUpper and the padding, no entry
                 // would match.
-                var unicodeIndex = UnicodeValues.IndexOf(Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                var unicodeIndex = UnicodeValues.IndexOf(Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (unicodeIndex != -1)
                 {
                     int dec = int.Parse(EncodedValues[unicodeIndex], NumberStyles.HexNumber);

@@ -36,7 +36,7 @@ namespace QRClassLibrary
             {
                 // The lookup key is four upper-case hex digits, so 0x4A turns from "4a" into
                 // "004A". Lower-case or unpadded text would never match a table entry.
-                var unicodeIndex = UnicodeValues.IndexOf(Convert.ToString((int)dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                var unicodeIndex = UnicodeValues.IndexOf(Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 if (unicodeIndex != -1)
                 {
                     int dec = int.Parse(EncodedValues[unicodeIndex], NumberStyles.HexNumber);

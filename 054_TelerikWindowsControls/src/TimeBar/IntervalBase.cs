@@ -36,7 +36,7 @@ namespace Telerik.Windows.Controls.TimeBar
                 "IntervalSpans",
                 typeof(IntervalSpanCollection),
                 typeof(IntervalBase),
-                new PropertyMetadata((PropertyChangedCallback)IntervalSpansPropertyChanged));
+                new PropertyMetadata(IntervalSpansPropertyChanged));
 
             CurrentIntervalSpanPropertyKey = DependencyPropertyExtensions.RegisterReadOnly(
                 "CurrentIntervalSpan",

@@ -56,7 +56,7 @@ namespace Telerik.Windows.Controls.TimeBar
 			{
 				if (owner == null)
 				{
-					owner = (TimeBarBase)this.GetParent<TimeBarBase>();
+					owner = this.GetParent<TimeBarBase>();
 				}
 
 				return owner;

@@ -372,7 +372,7 @@ namespace Telerik.Windows.Controls.TimeBar
         [Conditional("DEBUG")]
         private void VerifyRealizedChild(UIElement child, int childIndex)
         {
-            UIElement correctChild = (UIElement)this.InternalChildren[childIndex];
+            UIElement correctChild = this.InternalChildren[childIndex];
         }
 
         /// <summary>

@@ -177,7 +177,7 @@ namespace Telerik.Windows.Controls.Timeline
 				// share it evenly; for example 4 rows in a 100 px panel sit 25 px apart.
 				if (timelineDataItem2.RowsInGroup * height > result.Height)
 				{
-					num5 = timelineDataItem2.RowIndex * (result.Height / (double)timelineDataItem2.RowsInGroup);
+					num5 = timelineDataItem2.RowIndex * (result.Height / timelineDataItem2.RowsInGroup);
 				}
 				double num6 = current.DesiredSize.Width;
 				if (timelineDataItem2.Duration > TimeSpan.Zero)
@@ -234,11 +234,11 @@ namespace Telerik.Windows.Controls.Timeline
 			if (!double.IsInfinity(availableSize.Height))
 			{
 				// Height is rows times the tallest row, capped by a finite available height.
-				size.Height = Math.Min(availableSize.Height, num * (double)this.RowsCount);
+				size.Height = Math.Min(availableSize.Height, num * this.RowsCount);
 			}
 			else
 			{
-				size.Height = num * (double)this.RowsCount;
+				size.Height = num * this.RowsCount;
 			}
 			return size;
 		}
@@ -287,7 +287,7 @@ namespace Telerik.Windows.Controls.Timeline
 		{
 			// A zero-length visible period gives infinity or NaN here, so the scale falls back to
 			// 0 and every span gets zero width.
-			double num = size / (double)ticks;
+			double num = size / ticks;
 			if (double.IsInfinity(num) || double.IsNaN(num))
 			{
 				num = 0.0;
@@ -328,7 +328,7 @@ namespace Telerik.Windows.Controls.Timeline
 
 		private double CalculateItemSize(long ticks)
 		{
-			return (double)ticks * this.PixelsPerTick;
+			return ticks * this.PixelsPerTick;
 		}
 
 		private double CalculatePixelsPerTick(double size)
@@ -449,8 +449,8 @@ namespace Telerik.Windows.Controls.Timeline
 		{
 			if (this.Slider != null)
 			{
-				this.PeriodStart = ((RangeBase)this.Slider).Minimum.ToDateTime();
-				this.PeriodEnd = ((RangeBase)this.Slider).Maximum.ToDateTime();
+				this.PeriodStart = this.Slider.Minimum.ToDateTime();
+				this.PeriodEnd = this.Slider.Maximum.ToDateTime();
 				this.VisiblePeriodStart = this.Slider.Selection.Start.ToDateTime();
 				this.VisiblePeriodEnd = this.Slider.Selection.End.ToDateTime();
 			}

@@ -178,9 +178,9 @@ namespace Telerik.Windows.Controls.TreeMap
             // per channel.
             return Color.FromArgb(
                             (byte)(this.A * byte.MaxValue),
-                            (byte)((rgb[(int)map.R] * byte.MaxValue)),
-                            (byte)((rgb[(int)map.G] * byte.MaxValue)),
-                            (byte)((rgb[(int)map.B] * byte.MaxValue)));
+                            (byte)((rgb[map.R] * byte.MaxValue)),
+                            (byte)((rgb[map.G] * byte.MaxValue)),
+                            (byte)((rgb[map.B] * byte.MaxValue)));
         }
     }
 }

@@ -271,7 +271,7 @@ namespace Telerik.Windows.Controls.TreeMap
         {
             get
             {
-                return (object)this.GetValue(RadTreeMapBase.SelectedItemProperty);
+                return this.GetValue(RadTreeMapBase.SelectedItemProperty);
             }
             private set
             {
@@ -287,7 +287,7 @@ namespace Telerik.Windows.Controls.TreeMap
         {
             get
             {
-                return (object)this.GetValue(RadTreeMapBase.SelectedValueProperty);
+                return this.GetValue(RadTreeMapBase.SelectedValueProperty);
             }
             set
             {

@@ -70,7 +70,7 @@ namespace Telerik.Windows.Controls
             /// <summary>
             /// Identifies the <see cref="Rules"/> dependency property.
             /// </summary>
-            public static readonly DependencyProperty RulesProperty = DependencyProperty.Register( "Rules", typeof(RuleCollection<StyleRule>), typeof(DependencyObjectHelper), new PropertyMetadata( (PropertyChangedCallback)null ) );
+            public static readonly DependencyProperty RulesProperty = DependencyProperty.Register( "Rules", typeof(RuleCollection<StyleRule>), typeof(DependencyObjectHelper), new PropertyMetadata( null ) );
         }
     }
 }

@@ -35,22 +35,22 @@ namespace Telerik.Windows.Controls
         /// <summary>
         /// Identifies the <see cref="GridViewBoundColumnBase.EditorStyle"/> property.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty EditorStyleProperty = System.Windows.DependencyProperty.Register("EditorStyle", typeof(System.Windows.Style), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata((System.Windows.PropertyChangedCallback)null));
+        public static readonly System.Windows.DependencyProperty EditorStyleProperty = System.Windows.DependencyProperty.Register("EditorStyle", typeof(System.Windows.Style), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata(null));
         /// <summary>
         /// Identifies the <see cref="GridViewBoundColumnBase.ValidatesOnDataErrors"/> property.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty ValidatesOnDataErrorsProperty = System.Windows.DependencyProperty.Register("ValidatesOnDataErrors", typeof(GridViewValidationMode), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata((object)GridViewValidationMode.Default));
+        public static readonly System.Windows.DependencyProperty ValidatesOnDataErrorsProperty = System.Windows.DependencyProperty.Register("ValidatesOnDataErrors", typeof(GridViewValidationMode), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata(GridViewValidationMode.Default));
         private System.Windows.Data.Binding isReadOnlyBinding;
         private System.Collections.Generic.Dictionary<System.Type, System.Func<object, object>> parentGridReadOnlyAccessFuncs = null;
         private System.Collections.Generic.Dictionary<System.Type, System.Func<object, object>> isReadOnlyAccessFuncs = null;
         /// <summary>
         /// Identifies the <see cref="GridViewBoundColumnBase.DataType"/> property.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty DataTypeProperty = System.Windows.DependencyProperty.Register("DataType", typeof(System.Type), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata((object)null, new System.Windows.PropertyChangedCallback(GridViewBoundColumnBase.OnDataTypeChanged)));
+        public static readonly System.Windows.DependencyProperty DataTypeProperty = System.Windows.DependencyProperty.Register("DataType", typeof(System.Type), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata(null, new System.Windows.PropertyChangedCallback(GridViewBoundColumnBase.OnDataTypeChanged)));
         /// <summary>
         /// Identifies the <see cref="GridViewBoundColumnBase.DataFormatString"/> property.
         /// </summary>
-        public static readonly System.Windows.DependencyProperty DataFormatStringProperty = System.Windows.DependencyProperty.Register("DataFormatString", typeof(string), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata((object)string.Empty, new System.Windows.PropertyChangedCallback(GridViewBoundColumnBase.OnDataFormatStringChanged)));
+        public static readonly System.Windows.DependencyProperty DataFormatStringProperty = System.Windows.DependencyProperty.Register("DataFormatString", typeof(string), typeof(GridViewBoundColumnBase), new System.Windows.PropertyMetadata(string.Empty, new System.Windows.PropertyChangedCallback(GridViewBoundColumnBase.OnDataFormatStringChanged)));
         /// <exclude/>
         public double ExportedElementWidth
         {
@@ -73,10 +73,10 @@ namespace Telerik.Windows.Controls
             // the export handling below reads it.
             if (!this.DataControl.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.Invoke((Action)(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     result = this.GetCellContent(parameter);
-                }));
+                });
             }
             else
             {

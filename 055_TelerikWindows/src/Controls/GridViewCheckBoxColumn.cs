@@ -39,7 +39,7 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(GridViewCheckBoxColumn), new PropertyMetadata((object)false));
+        public static readonly DependencyProperty IsThreeStateProperty = DependencyProperty.Register("IsThreeState", typeof(bool), typeof(GridViewCheckBoxColumn), new PropertyMetadata(false));
 
         public bool AutoSelectOnEdit
         {
@@ -53,7 +53,7 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        public static readonly DependencyProperty AutoSelectOnEditProperty = DependencyProperty.Register("AutoSelectOnEdit", typeof(bool), typeof(GridViewCheckBoxColumn), new PropertyMetadata((object)false));
+        public static readonly DependencyProperty AutoSelectOnEditProperty = DependencyProperty.Register("AutoSelectOnEdit", typeof(bool), typeof(GridViewCheckBoxColumn), new PropertyMetadata(false));
 
         public GridViewCheckBoxColumn()
         {
@@ -62,14 +62,14 @@ namespace Telerik.Windows.Controls
         
         public override FrameworkElement CreateCellElement(GridViewCell cell, object dataItem)
         {
-            GridViewCheckBox gridViewCheckBox = (GridViewCheckBox)null;
+            GridViewCheckBox gridViewCheckBox = null;
             if (cell.Content != null)
                 gridViewCheckBox = cell.Content as GridViewCheckBox;
             if (gridViewCheckBox == null)
             {
                 gridViewCheckBox = new GridViewCheckBox();
                 if (cell.ParentDataControl != null)
-                    GridViewBoundColumnBase.SetTheme((Control)gridViewCheckBox, cell);
+                    GridViewBoundColumnBase.SetTheme(gridViewCheckBox, cell);
                 // The view-mode box ignores hit testing, so a click reaches the cell and goes
                 // through editing instead of changing the value directly.
                 gridViewCheckBox.IsHitTestVisible = false;
@@ -77,11 +77,11 @@ namespace Telerik.Windows.Controls
             if (this.DataMemberBinding != null)
             {
                 if (this.ShouldUseBinding)
-                    this.SetBindingIfNeeded((FrameworkElement)gridViewCheckBox, GridViewCheckBox.IsCheckedProperty);
+                    this.SetBindingIfNeeded(gridViewCheckBox, GridViewCheckBox.IsCheckedProperty);
                 else
                     gridViewCheckBox.IsChecked = this.GetCellContent(dataItem) as bool?;
             }
-            TouchManager.SetIsTouchHitTestVisible((DependencyObject)gridViewCheckBox, false);
+            TouchManager.SetIsTouchHitTestVisible(gridViewCheckBox, false);
             // Recording the grid here hooks its KeyDown the first time a cell is made for a new
             // grid.
             this.OwnerGridReference = this.DataControl;
@@ -93,20 +93,20 @@ namespace Telerik.Windows.Controls
             CheckBox checkBox = new CheckBox();
             checkBox.IsThreeState = this.IsThreeState;
             GridViewDataColumn.ApplyCheckBoxMargin(checkBox, this);
-            TouchInteraction.SetBehavior((DependencyObject)checkBox, (TouchInputBehavior)new CheckBoxTouchInputBehavior());
+            TouchInteraction.SetBehavior(checkBox, new CheckBoxTouchInputBehavior());
             if (this.DataMemberBinding != null && this.DataMemberBinding.Path != null && this.DataMemberBinding.Path.Path != null)
             {
-                GridViewCheckBoxColumn.ConfigureCheckBox(checkBox, (GridViewBoundColumnBase)this, true);
-                this.BindingTarget = (DependencyProperty)ToggleButton.IsCheckedProperty;
+                GridViewCheckBoxColumn.ConfigureCheckBox(checkBox, this, true);
+                this.BindingTarget = ToggleButton.IsCheckedProperty;
             }
             if (cell.ParentDataControl != null)
             {
                 if (this.EditorStyle != null)
                     checkBox.Style = this.EditorStyle;
                 else
-                    GridViewBoundColumnBase.SetTheme((Control)checkBox, cell);
+                    GridViewBoundColumnBase.SetTheme(checkBox, cell);
             }
-            return (FrameworkElement)checkBox;
+            return checkBox;
         }
 
         protected internal override object PrepareCellForEdit(FrameworkElement editingElement, RoutedEventArgs editingEventArgs)
@@ -201,7 +201,7 @@ namespace Telerik.Windows.Controls
 
         private static Binding CreateValueBinding(Binding dataMemberBinding, GridViewValidationMode effectiveValidationMode, bool isEditable)
         {
-            Binding binding = (Binding)null;
+            Binding binding = null;
             if (isEditable)
                 binding = dataMemberBinding.CloneBindingForEdit(effectiveValidationMode);
             else

@@ -3081,7 +3081,7 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public object Footer
         {
-            get { return (object)this.GetValue(GridViewColumn.FooterProperty); }
+            get { return this.GetValue(GridViewColumn.FooterProperty); }
             set { this.SetValue(GridViewColumn.FooterProperty, value); }
         }
 
@@ -3090,7 +3090,7 @@ namespace Telerik.Windows.Controls
         /// </summary>
         public virtual object Header
         {
-            get { return (object)this.GetValue(GridViewColumn.HeaderProperty); }
+            get { return this.GetValue(GridViewColumn.HeaderProperty); }
             set { this.SetValue(GridViewColumn.HeaderProperty, value); }
         }
 

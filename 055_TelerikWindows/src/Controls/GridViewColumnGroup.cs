@@ -28,7 +28,7 @@ namespace Telerik.Windows.Controls
         {
             get
             {
-                return (object)this.GetValue(GridViewColumnGroup.HeaderProperty);
+                return this.GetValue(GridViewColumnGroup.HeaderProperty);
             }
             set
             {
@@ -58,7 +58,7 @@ namespace Telerik.Windows.Controls
             }
             set
             {
-                this.SetValue(GridViewColumnGroup.HeaderTemplateProperty, (object)value);
+                this.SetValue(GridViewColumnGroup.HeaderTemplateProperty, value);
             }
         }
 
@@ -70,11 +70,11 @@ namespace Telerik.Windows.Controls
             }
             set
             {
-                this.SetValue(GridViewColumnGroup.HeaderStyleProperty, (object)value);
+                this.SetValue(GridViewColumnGroup.HeaderStyleProperty, value);
             }
         }
 
-        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(GridViewColumnGroup), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register("Header", typeof(object), typeof(GridViewColumnGroup), new PropertyMetadata(null));
         /// <summary>
         /// Changing the template runs the grid's template-change handler instead of a handler of
         /// this class.

@@ -162,10 +162,10 @@ namespace Telerik.Windows.Controls
         {
             string dataFormatString = null;
             DependencyObject obj = (DependencyObject)column;
-            obj.Dispatcher.Invoke((Action)(() =>
+            obj.Dispatcher.Invoke(() =>
             {
                 dataFormatString = column.DataFormatString;
-            }));
+            });
             return dataFormatString;
         }
 

@@ -158,7 +158,7 @@ namespace Telerik.Windows.Controls
 
             // A grouped grid exports its top-level groups, which recurse into their items.
             // Explicit Options.Items takes precedence over both.
-            IEnumerable items = this.Source.IsGrouping ? (IEnumerable)this.Source.Items.Groups : this.Source.Items;
+            IEnumerable items = this.Source.IsGrouping ? this.Source.Items.Groups : this.Source.Items;
             this.RenderDataRows(this.Options.Items ?? items);
 
             if (this.Options.ShowColumnFooters)
@@ -214,7 +214,7 @@ namespace Telerik.Windows.Controls
             // thread.
             Task task1 = Task.Factory.StartNew(tableBeginTask, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             
-            IEnumerable items = this.Source.IsGrouping ? (IEnumerable)this.Source.Items.Groups : this.Source.Items;
+            IEnumerable items = this.Source.IsGrouping ? this.Source.Items.Groups : this.Source.Items;
 
             Action<Task[]> renderDataRowsTask = (t) =>
             {

@@ -77,13 +77,13 @@ namespace Telerik.Windows.Controls
         {
             if (this.DataControl == null || this.DataControl.Items.ElementType == null || this.Expression == null)
             {
-                return (LambdaExpression)null;
+                return null;
             }
             NodeExpression nodeExpression = this.Expression as NodeExpression;
             if (nodeExpression != null)
             {
                 Type elementType = this.DataControl.Items.ElementType;
-                object obj = (object)null;
+                object obj = null;
                 // For element types implementing ICustomTypeDescriptor the properties can differ
                 // per instance, so the first item is passed as a sample; with no items the sample
                 // stays null.
@@ -116,7 +116,7 @@ namespace Telerik.Windows.Controls
 
         private void InvalidateLambdaExpression()
         {
-            this.lambda = (LambdaExpression)null;
+            this.lambda = null;
         }
 
         public string DataFormatString
@@ -160,9 +160,9 @@ namespace Telerik.Windows.Controls
                 // a default instead of throwing during sort or group.
                 if (options.LiftMemberAccessToNull)
                     lambdaExpression = ExpressionExtensions.NestInTryCatch(lambdaExpression);
-                return ParameterRewriter.Rewrite((Expression)lambdaExpression, parameterExpression);
+                return ParameterRewriter.Rewrite(lambdaExpression, parameterExpression);
             }
-            return (Expression)null;
+            return null;
         }
 
         public override bool CanGroup()
@@ -197,7 +197,7 @@ namespace Telerik.Windows.Controls
         {
             if (this.LambdaExpression != null)
                 return BindingToExpressionHelper.CreateUntypedMemberAccessFunc(this.LambdaExpression);
-            return (Func<object, object>)null;
+            return null;
         }
 
         private Func<object, object> CreateStringFormatFunc(Func<object, object> func)
@@ -205,15 +205,15 @@ namespace Telerik.Windows.Controls
             // DataFormatString and the culture are read when the delegate runs, not when it is
             // built; a format string such as "{0:N2}" turns 3.14159 into "3.14" in an
             // invariant-style culture.
-            return (Func<object, object>)(item => string.Format((IFormatProvider)this.DataControl.GetCultureInfo(), this.DataFormatString, new object[1]
+            return item => string.Format(this.DataControl.GetCultureInfo(), this.DataFormatString, new object[1]
       {
         func(item)
-      }));
+      });
         }
 
         void InvalidateCachedExpressionFunc()
         {
-            this.cachedExpressionFunc = (Func<object, object>)null;
+            this.cachedExpressionFunc = null;
         }
 
         public override void CopyPropertiesFrom(GridViewColumn source)
@@ -276,11 +276,11 @@ namespace Telerik.Windows.Controls
                 // DataContext may already hold an evaluated value.
                 if (element.DataContext != null && element.DataContext.GetType().IsCompatibleWith(this.DataControl.Items.ElementType))
                     return element.DataContext;
-                ContentPresenter contentPresenter = VisualTreeHelper.GetParent((DependencyObject)element) as ContentPresenter;
+                ContentPresenter contentPresenter = VisualTreeHelper.GetParent(element) as ContentPresenter;
                 if (contentPresenter != null)
                     return contentPresenter.DataContext;
             }
-            return (object)null;
+            return null;
         }
 
         internal override void OnDataItemPropertyChanged(GridViewCellBase affectedCell, string propertyName)
@@ -321,12 +321,12 @@ namespace Telerik.Windows.Controls
             TextBlock textBlock = cell.Content as TextBlock;
             if (textBlock == null)
                 textBlock = new TextBlock();
-            GridViewPropertyUpdater.UpdateValue((DependencyObject)this, (DependencyObject)textBlock, GridViewColumn.TextAlignmentProperty, TextBlock.TextAlignmentProperty);
-            GridViewPropertyUpdater.UpdateValue((DependencyObject)this, (DependencyObject)textBlock, GridViewColumn.TextDecorationsProperty, TextBlock.TextDecorationsProperty);
-            GridViewPropertyUpdater.UpdateValue((DependencyObject)this, (DependencyObject)textBlock, GridViewColumn.TextWrappingProperty, TextBlock.TextWrappingProperty);
-            GridViewPropertyUpdater.UpdateValue((DependencyObject)this, (DependencyObject)textBlock, GridViewColumn.TextTrimmingProperty, TextBlock.TextTrimmingProperty);
+            GridViewPropertyUpdater.UpdateValue(this, textBlock, GridViewColumn.TextAlignmentProperty, TextBlock.TextAlignmentProperty);
+            GridViewPropertyUpdater.UpdateValue(this, textBlock, GridViewColumn.TextDecorationsProperty, TextBlock.TextDecorationsProperty);
+            GridViewPropertyUpdater.UpdateValue(this, textBlock, GridViewColumn.TextWrappingProperty, TextBlock.TextWrappingProperty);
+            GridViewPropertyUpdater.UpdateValue(this, textBlock, GridViewColumn.TextTrimmingProperty, TextBlock.TextTrimmingProperty);
             textBlock.Text = evaluatedData != null ? evaluatedData.ToString() : string.Empty;
-            return (FrameworkElement)textBlock;
+            return textBlock;
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace Telerik.Windows.Controls
         private object GetEvaluatedData(object dataItem)
         {
             if (this.CachedExpressionFunc == null || dataItem == null)
-                return (object)null;
+                return null;
             try
             {
                 object value = this.CachedExpressionFunc(dataItem);
@@ -345,7 +345,7 @@ namespace Telerik.Windows.Controls
             catch (Exception)
             {
             }
-            return (object)null;
+            return null;
         }
 
         public object GetValueForItem(object item)
@@ -374,10 +374,10 @@ namespace Telerik.Windows.Controls
                         IEnumerable<object> results = this.AggregateFunctions.Select(f =>
                         {
                             if (aggregateResults[f.FunctionName] == null)
-                                return (object)null;
+                                return null;
                             return aggregateResults[f.FunctionName].FormattedValue;
                         });
-                        evaluatedData = (object)string.Join(",", results.Where(i => !(i == null)).Select(i => i.ToString()).ToArray());
+                        evaluatedData = string.Join(",", results.Where(i => !(i == null)).Select(i => i.ToString()).ToArray());
                     }
                 }
             }
@@ -406,14 +406,14 @@ namespace Telerik.Windows.Controls
         {
             if (this.EffectiveFilterMemberPath != null)
                 return base.CreateSimpleFilterDescriptor(value, filterOperator);
-            return (OperatorValueFilterDescriptorBase)new LambdaFilterDescriptor(this.LambdaExpression, filterOperator, value, false);
+            return new LambdaFilterDescriptor(this.LambdaExpression, filterOperator, value, false);
         }
 
         public override IColumnFilterDescriptor CreateColumnFilterDescriptor()
         {
             if (this.EffectiveFilterMemberPath != null)
                 return base.CreateColumnFilterDescriptor();
-            return (IColumnFilterDescriptor)new LambdaColumnFilterDescriptor((GridViewColumn)this);
+            return new LambdaColumnFilterDescriptor(this);
         }
 
         /// <summary>
@@ -428,12 +428,12 @@ namespace Telerik.Windows.Controls
                 return Enumerable.Empty<object>();
             try
             {
-                return (IEnumerable)this.GetDistinctValuesQuery(queryableSource, filter, maximumValueCount);
+                return this.GetDistinctValuesQuery(queryableSource, filter, maximumValueCount);
             }
             catch
             {
-                IQueryable listSource = ((IEnumerable)queryableSource.ToIList()).AsQueryable();
-                return (IEnumerable)this.GetDistinctValuesQuery(listSource, filter, maximumValueCount);
+                IQueryable listSource = queryableSource.ToIList().AsQueryable();
+                return this.GetDistinctValuesQuery(listSource, filter, maximumValueCount);
             }
         }
 
@@ -462,7 +462,7 @@ namespace Telerik.Windows.Controls
             if (this.EffectiveFilterMemberPath != null)
                 base.DiscoverFilteringType();
             else
-                this.DiscoveredFilteringType = this.LambdaExpression != null ? this.LambdaExpression.Body.Type : (Type)null;
+                this.DiscoveredFilteringType = this.LambdaExpression != null ? this.LambdaExpression.Body.Type : null;
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs args)
@@ -473,8 +473,8 @@ namespace Telerik.Windows.Controls
             this.InvalidateColumnFilterDescriptor();
         }
 
-        public static readonly DependencyProperty ExpressionProperty = DependencyPropertyExtensions.Register("Expression", typeof(Expression), typeof(GridViewExpressionColumn), new PropertyMetadata((object)null, new PropertyChangedCallback(GridViewExpressionColumn.OnExpressionRelatedPropertyChanged)));
-        public static readonly DependencyProperty DataFormatStringProperty = DependencyProperty.Register("DataFormatString", typeof(string), typeof(GridViewExpressionColumn), new PropertyMetadata((object)string.Empty, new PropertyChangedCallback(GridViewExpressionColumn.OnExpressionRelatedPropertyChanged)));
+        public static readonly DependencyProperty ExpressionProperty = DependencyPropertyExtensions.Register("Expression", typeof(Expression), typeof(GridViewExpressionColumn), new PropertyMetadata(null, new PropertyChangedCallback(GridViewExpressionColumn.OnExpressionRelatedPropertyChanged)));
+        public static readonly DependencyProperty DataFormatStringProperty = DependencyProperty.Register("DataFormatString", typeof(string), typeof(GridViewExpressionColumn), new PropertyMetadata(string.Empty, new PropertyChangedCallback(GridViewExpressionColumn.OnExpressionRelatedPropertyChanged)));
         private Func<object, object> cachedExpressionFunc;
         private LambdaExpression lambda;
     }

@@ -293,7 +293,7 @@ namespace Telerik.Windows.Controls
             {
                 // A row that is not realized gets the collapsed state through ItemStorage, so it
                 // appears once the row is created.
-                GridViewRow row = this.DataControl.GetRowForItem(dataItem, false) as GridViewRow;
+                GridViewRow row = this.DataControl.GetRowForItem(dataItem, false);
                 if (row != null)
                 {
                     row.DetailsVisibility = Visibility.Collapsed;

@@ -92,7 +92,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
             Underline other = obj as Underline;
             // Casting null avoids a reference comparison and uses the overloaded operator, which
             // returns true for null.
-            if (other == (Underline)null)
+            if (other == null)
             {
                 return false;
             }

@@ -133,7 +133,7 @@ namespace Telerik.Windows.Automation.Peers
                 // The child id embeds this peer's name and the text box's ToString, and is written
                 // onto the element itself as its AutomationId.
                 var watermarkAutomationId = string.Format("{0}_{1}", this.GetNameCore(), watermark);
-                AutomationProperties.SetAutomationId((DependencyObject)watermark, watermarkAutomationId);
+                AutomationProperties.SetAutomationId(watermark, watermarkAutomationId);
                 childrenAutomationList.Add(new RadWatermarkTextBoxAutomationPeer(watermark as RadWatermarkTextBox));
             }
 

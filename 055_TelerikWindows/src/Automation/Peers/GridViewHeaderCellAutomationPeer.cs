@@ -108,7 +108,7 @@ namespace Telerik.Windows.Automation.Peers
             // otherwise clients see no Invoke pattern at all instead of one that does nothing.
             if (patternInterface == PatternInterface.Invoke
                 && this.OwnerCell.Column.CanSort()
-                && (this.OwnerCell.ParentRow.GridViewDataControl as GridViewDataControl).CanUserSortColumns)
+                && this.OwnerCell.ParentRow.GridViewDataControl.CanUserSortColumns)
             {
                 return this;
             }

@@ -32,13 +32,13 @@ namespace Telerik.Windows.Controls.GridView
         /// Identifies the ItemTemplate dependency property.
         /// </summary>
         public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(
-            "ItemTemplate", typeof(DataTemplate), typeof(BaseItemsControl), new PropertyMetadata((DataTemplate)null, OnItemTemplateChanged));
+            "ItemTemplate", typeof(DataTemplate), typeof(BaseItemsControl), new PropertyMetadata(null, OnItemTemplateChanged));
 
         /// <summary>
         /// Identifies the ItemContainerStyle dependency property.
         /// </summary>
         public static readonly DependencyProperty ItemContainerStyleProperty = DependencyProperty.Register(
-            "ItemContainerStyle", typeof(Style), typeof(BaseItemsControl), new PropertyMetadata((Style)null, OnItemContainerStyleChanged));
+            "ItemContainerStyle", typeof(Style), typeof(BaseItemsControl), new PropertyMetadata(null, OnItemContainerStyleChanged));
 
         /// <summary>
         /// Identifies the AlternationIndex dependency property.

@@ -23,7 +23,7 @@ namespace Telerik.Windows.Controls.GridView
         /// </summary>
         public static readonly DependencyProperty ColumnProperty =
             DependencyProperty.Register("Column", typeof(GridViewColumn), typeof(ColumnGroupDescriptor),
-                                        new PropertyMetadata((PropertyChangedCallback)null,
+                                        new PropertyMetadata(null,
                                                              new PropertyChangedCallback(OnColumnPropertyChanged)));
 
         /// <summary>

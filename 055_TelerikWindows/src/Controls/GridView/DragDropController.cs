@@ -592,7 +592,7 @@ namespace Telerik.Windows.Controls.GridView
             // Records the source grid so header cells in a different grid refuse the drop.
             SourceDataControl = cell.Column.DataControl;
 
-            Thumb thumb = cell.GetElementsInHostCoordinates<Thumb>(e.RelativeStartPoint).FirstOrDefault() as Thumb;
+            Thumb thumb = cell.GetElementsInHostCoordinates<Thumb>(e.RelativeStartPoint).FirstOrDefault();
 
             GridViewHeaderCell parentCell = (e.OriginalSource as GridViewHeaderCell) ?? (e.OriginalSource as FrameworkElement).ParentOfType<GridViewHeaderCell>(); ;
 

@@ -232,7 +232,7 @@ namespace Telerik.Windows.Controls.GridView
 
         private void OnDragDropCompleted(object sender, DragDropCompletedEventArgs e)
         {
-            ((RoutedEventArgs)e).Handled = true;
+            e.Handled = true;
             if (this.ParentGrid.FrozenColumnsPreview != null)
             {
                 this.ParentGrid.FrozenColumnsPreview.Visibility = Visibility.Collapsed;
@@ -261,7 +261,7 @@ namespace Telerik.Windows.Controls.GridView
         private void OnDragInitialize(object sender, DragInitializeEventArgs e)
         {
             e.AllowedEffects = System.Windows.DragDropEffects.All;
-            ((RoutedEventArgs)e).Handled = true;
+            e.Handled = true;
 
             // Assumes the transform to the grid is a MatrixTransform; the start point becomes the
             // press point in grid coordinates.

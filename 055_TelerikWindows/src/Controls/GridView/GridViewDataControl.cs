@@ -979,7 +979,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             // The point is converted from this control's coordinates into the panel's, which is
             // the viewport.
-            return this.TranslatePoint(positionInDropTarget, (UIElement)this.VirtualizingPanel);
+            return this.TranslatePoint(positionInDropTarget, this.VirtualizingPanel);
         }
 
         double IScrollingInfo.VerticalOffset
@@ -4740,7 +4740,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             object dataSource = definition.DataSource;
 
-            RelationBase relation = definition.Relation as RelationBase;
+            RelationBase relation = definition.Relation;
             if (relation != null)
             {
                 DataItemCollection rootItems = null;
@@ -6653,9 +6653,9 @@ namespace Telerik.Windows.Controls.GridView
             {
                 // The scroll host is invalidated at ApplicationIdle so the work runs after pending
                 // layout and input have been processed.
-                this.Dispatcher.BeginInvoke((Action)this.InternalScrollHost.InvalidateMeasure, DispatcherPriority.ApplicationIdle);
-                this.Dispatcher.BeginInvoke((Action)this.InternalScrollHost.InvalidateArrange, DispatcherPriority.ApplicationIdle);
-                this.Dispatcher.BeginInvoke((Action)this.InternalScrollHost.InvalidateScrollInfo, DispatcherPriority.ApplicationIdle);
+                this.Dispatcher.BeginInvoke(this.InternalScrollHost.InvalidateMeasure, DispatcherPriority.ApplicationIdle);
+                this.Dispatcher.BeginInvoke(this.InternalScrollHost.InvalidateArrange, DispatcherPriority.ApplicationIdle);
+                this.Dispatcher.BeginInvoke(this.InternalScrollHost.InvalidateScrollInfo, DispatcherPriority.ApplicationIdle);
             }
         }
 
@@ -6740,7 +6740,7 @@ namespace Telerik.Windows.Controls.GridView
             // With preserveLocalSettings, expandability comes from a RowStyle or RowStyleSelector
             // setter and falls back to true; otherwise it is forced to true. GetRowIsExpandable
             // never returns null, so the row's own IsExpandable is never used as a fallback here.
-            bool? hierarchyItemIsExpandableObject = preserveLocalSettings ? this.GetRowIsExpandable(hierarchyItem) : (bool?)true;
+            bool? hierarchyItemIsExpandableObject = preserveLocalSettings ? this.GetRowIsExpandable(hierarchyItem) : true;
 
             bool? shouldSet;
 
@@ -10716,12 +10716,12 @@ namespace Telerik.Windows.Controls.GridView
 
         private void ScrollIndexIntoViewAsync(int index)
         {
-            this.ScrollIndexIntoViewAsync(index, (Action<FrameworkElement>)null);
+            this.ScrollIndexIntoViewAsync(index, null);
         }
 
         private void ScrollIntoViewAsync(object dataItem)
         {
-            this.ScrollIntoViewAsync(dataItem, (Action<FrameworkElement>)null);
+            this.ScrollIntoViewAsync(dataItem, null);
         }
 
         private void ScrollRowIndexIntoViewInternal(int index, Action<FrameworkElement> scrollFinishedCallback, Action scrollFailedCallback)
@@ -11631,7 +11631,7 @@ namespace Telerik.Windows.Controls.GridView
         /// </summary>
         internal bool CanCellBecomeCurrent(GridViewCell cell)
         {
-            this.contentIsValid = this.CommitCellEdit((GridViewCell)this.CurrentCell, this.LeavingRow(cell));
+            this.contentIsValid = this.CommitCellEdit(this.CurrentCell, this.LeavingRow(cell));
             return this.contentIsValid;
         }
 
@@ -11916,7 +11916,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             if (this.CurrentCell != null)
             {
-                return this.BeginEdit((GridViewCell)this.CurrentCell, editEventArgs);
+                return this.BeginEdit(this.CurrentCell, editEventArgs);
             }
             return false;
         }
@@ -13317,8 +13317,8 @@ namespace Telerik.Windows.Controls.GridView
                     // Otherwise the failed callback runs. Either one is queued at Render priority,
                     // so it always runs after the current layout pass.
                     Action callback = IsRowInViewport(index, this.VirtualizingPanel)
-                        ? (scrollFinishedCallback == null ? (Action)null : () => scrollFinishedCallback((FrameworkElement)this.ItemContainerGeneratorInternal.ContainerFromIndex(index)))
-                        : scrollFailedCallback == null ? (Action)null : () => scrollFailedCallback();
+                        ? (scrollFinishedCallback == null ? null : () => scrollFinishedCallback((FrameworkElement)this.ItemContainerGeneratorInternal.ContainerFromIndex(index)))
+                        : scrollFailedCallback == null ? null : () => scrollFailedCallback();
 
                     if (callback != null)
                     {
@@ -13380,7 +13380,7 @@ namespace Telerik.Windows.Controls.GridView
                     QueryableCollectionViewGroup group = null;
                     if (this.Items != null && this.Items.CollectionView != null && this.Items.CollectionView.RootQCVGGroup != null)
                     {
-                        group = ((QueryableCollectionViewGroup)this.Items.CollectionView.RootQCVGGroup).FindLastLevelGroupByItem(dataItem);
+                        group = this.Items.CollectionView.RootQCVGGroup.FindLastLevelGroupByItem(dataItem);
                     }
 
                     if (group == null)
@@ -13701,7 +13701,7 @@ namespace Telerik.Windows.Controls.GridView
                 // item in the deepest generator it reached, which may not find it.
                 if (this.IsGrouping && this.Items.CollectionView.IsGrouped)
                 {
-                    var qcvg = ((QueryableCollectionViewGroup)this.Items.CollectionView.RootQCVGGroup).FindLastLevelGroupByItem(item);
+                    var qcvg = this.Items.CollectionView.RootQCVGGroup.FindLastLevelGroupByItem(item);
                     if (qcvg != null)
                     {
                         List<IGroup> groups = qcvg.ParentsAndSelf().ToList();

@@ -47,7 +47,7 @@ namespace Telerik.Windows.Controls.GridView
             }
             set
             {
-                this.SetValue(SelectionUnitProperty, (GridViewSelectionUnit)value);
+                this.SetValue(SelectionUnitProperty, value);
             }
         }
 
@@ -355,7 +355,7 @@ namespace Telerik.Windows.Controls.GridView
             }
             // Only peers already in the cache are notified; a row with no cached peer raises no
             // automation event.
-            DataItemAutomationPeer automationPeer = rootPeer.CachedPeers.FindPeer(container.Item) as DataItemAutomationPeer;
+            DataItemAutomationPeer automationPeer = rootPeer.CachedPeers.FindPeer(container.Item);
             if (automationPeer != null)
             {
                 automationPeer.RaiseAutomationIsSelectedChanged(isSelected);
@@ -423,7 +423,7 @@ namespace Telerik.Windows.Controls.GridView
 
             // Whether selection waits for mouse up is decided after a row drag is prepared;
             // otherwise the row is selected at once.
-            if (this.ShouldHandleSelectionOnMouseUp((GridViewRowItem)row))
+            if (this.ShouldHandleSelectionOnMouseUp(row))
             {
                 this.handleSelectionOnMouseUp = true;
             }
@@ -513,7 +513,7 @@ namespace Telerik.Windows.Controls.GridView
                 return;
             }
 
-            if (!this.ShouldHandleSelectionOnMouseUp((GridViewRowItem)row))
+            if (!this.ShouldHandleSelectionOnMouseUp(row))
             {
                 return;
             }

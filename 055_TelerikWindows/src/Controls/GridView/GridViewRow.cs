@@ -1865,7 +1865,7 @@ namespace Telerik.Windows.Controls.GridView
             {
                 // Selecting a row moves every nested row of the same grid to Unfocused, so that
                 // focus cues show only on this row.
-                var allRows = this.ChildrenOfType<GridViewRow>().Where(r => r != (this as GridViewRow) && r.GridViewDataControl == this.GridViewDataControl);
+                var allRows = this.ChildrenOfType<GridViewRow>().Where(r => r != this && r.GridViewDataControl == this.GridViewDataControl);
                 foreach (var row in allRows)
                 {
                     GridVisualStates.GoToState(row, useTransitions, "Unfocused");
@@ -1901,7 +1901,7 @@ namespace Telerik.Windows.Controls.GridView
 
             if (this.IsCurrent)
             {
-                var allRows = this.ChildrenOfType<GridViewRow>().Where(r => r != (this as GridViewRow) && r.GridViewDataControl == this.GridViewDataControl);
+                var allRows = this.ChildrenOfType<GridViewRow>().Where(r => r != this && r.GridViewDataControl == this.GridViewDataControl);
                 foreach (var row in allRows)
                 {
                     GridVisualStates.GoToState(row, useTransitions, "Unfocused");

@@ -132,7 +132,7 @@ namespace Telerik.Windows.Controls.GridView
                 UIElement source = e.OriginalSource as UIElement;
                 if (source != null)
                 {
-                    GridViewCell cell = source.ParentOfType<GridViewCell>() as GridViewCell;
+                    GridViewCell cell = source.ParentOfType<GridViewCell>();
                     if (cell != null)
                     {
                         // An open cell tooltip is closed before scrolling, so it does not stay

@@ -166,7 +166,7 @@ namespace Telerik.Windows.Controls.GridView
             this.DataControl.IsTapInside = true;
 
             // Handle the taps for all visual children that have a behavior.
-            var behavioralElements = (this.DataControl as UIElement).GetElementsInHostCoordinates<UIElement>(point).Where(x => TouchInteraction.GetBehavior(x) != null);
+            var behavioralElements = this.DataControl.GetElementsInHostCoordinates<UIElement>(point).Where(x => TouchInteraction.GetBehavior(x) != null);
             if (behavioralElements.Count() > 0)
             {
                 this.HandleBehavioralElementsTapDown(behavioralElements, point, taps);
@@ -194,7 +194,7 @@ namespace Telerik.Windows.Controls.GridView
             }), DispatcherPriority.Background);
 
             // Handle the taps for all visual children that have a behavior.
-            var behavioralElements = (this.DataControl as UIElement).GetElementsInHostCoordinates<UIElement>(point).Where(x => TouchInteraction.GetBehavior(x) != null);
+            var behavioralElements = this.DataControl.GetElementsInHostCoordinates<UIElement>(point).Where(x => TouchInteraction.GetBehavior(x) != null);
             if (behavioralElements.Count() > 0)
             {
                 this.HandleBehavioralElementsTapUp(behavioralElements, point);
@@ -212,7 +212,7 @@ namespace Telerik.Windows.Controls.GridView
             Point point = position;
 
             // Handle the taps for all visual children that have a behavior.
-            var behavioralElements = (this.DataControl as UIElement).GetElementsInHostCoordinates<UIElement>(point).Where(x => TouchInteraction.GetBehavior(x) != null);
+            var behavioralElements = this.DataControl.GetElementsInHostCoordinates<UIElement>(point).Where(x => TouchInteraction.GetBehavior(x) != null);
             if (behavioralElements.Count() > 0)
             {
                 this.HandleBehavioralElementsTapMove(behavioralElements, point);
@@ -230,7 +230,7 @@ namespace Telerik.Windows.Controls.GridView
         private void HandleRowTapDown(Point position, int taps)
         {
             // First search for a row cell.
-            var cell = (this.DataControl as UIElement).GetElementsInHostCoordinates<GridViewCellBase>(position).FirstOrDefault();
+            var cell = this.DataControl.GetElementsInHostCoordinates<GridViewCellBase>(position).FirstOrDefault();
             if (cell != null && cell.IsEnabled)
             {
                 cell.OnTapDown(position, taps);
@@ -238,13 +238,13 @@ namespace Telerik.Windows.Controls.GridView
             else
             {
                 // Then search for a row.
-                var rowItem = (this.DataControl as UIElement).GetElementsInHostCoordinates<GridViewRowItem>(position).FirstOrDefault();
+                var rowItem = this.DataControl.GetElementsInHostCoordinates<GridViewRowItem>(position).FirstOrDefault();
                 if (rowItem != null && rowItem.IsEnabled)
                 {
                     rowItem.OnTapDown(position, taps);
                 }
 
-                var groupRow = (this.DataControl as UIElement).GetElementsInHostCoordinates<GridViewGroupRow>(position).FirstOrDefault();
+                var groupRow = this.DataControl.GetElementsInHostCoordinates<GridViewGroupRow>(position).FirstOrDefault();
                 if (groupRow != null)
                 {
                     // Marks the group row so the matching tap up toggles it only if the tap both
@@ -252,7 +252,7 @@ namespace Telerik.Windows.Controls.GridView
                     groupRow.IsTapped = true;
                 }
 
-                var groupHeader = (this.DataControl as UIElement).GetElementsInHostCoordinates<GroupHeaderRow>(position).FirstOrDefault();
+                var groupHeader = this.DataControl.GetElementsInHostCoordinates<GroupHeaderRow>(position).FirstOrDefault();
                 if (groupHeader != null)
                 {
                     groupHeader.IsTapped = true;
@@ -262,7 +262,7 @@ namespace Telerik.Windows.Controls.GridView
 
         private void HandleFrozenColumnSplitterTapDown(Point position, int taps)
         {
-            FrozenColumnsSplitter splitter = (this.DataControl as UIElement).GetElementsInHostCoordinates<FrozenColumnsSplitter>(position).FirstOrDefault();
+            FrozenColumnsSplitter splitter = this.DataControl.GetElementsInHostCoordinates<FrozenColumnsSplitter>(position).FirstOrDefault();
             if (splitter != null)
             {
                 splitter.TapDown(position, taps);
@@ -293,7 +293,7 @@ namespace Telerik.Windows.Controls.GridView
         private void HandleRowTapUp(Point position)
         {
             // First search for a row cell.
-            var cell = (this.DataControl as UIElement).GetElementsInHostCoordinates<GridViewCellBase>(position).FirstOrDefault();
+            var cell = this.DataControl.GetElementsInHostCoordinates<GridViewCellBase>(position).FirstOrDefault();
             if (cell != null && cell.IsEnabled)
             {
                 cell.OnTapUp(position);
@@ -301,13 +301,13 @@ namespace Telerik.Windows.Controls.GridView
             else
             {
                 // Then search for a row.
-                var rowItem = (this.DataControl as UIElement).GetElementsInHostCoordinates<GridViewRowItem>(position).FirstOrDefault();
+                var rowItem = this.DataControl.GetElementsInHostCoordinates<GridViewRowItem>(position).FirstOrDefault();
                 if (rowItem != null && rowItem.IsEnabled)
                 {
                     rowItem.OnTapUp(position);
                 }
 
-                var groupRow = (this.DataControl as UIElement).GetElementsInHostCoordinates<GridViewGroupRow>(position).FirstOrDefault();
+                var groupRow = this.DataControl.GetElementsInHostCoordinates<GridViewGroupRow>(position).FirstOrDefault();
                 // Toggles only when the tap down was also on this group row, then clears the mark
                 // so a later tap starts fresh.
                 if (groupRow != null && groupRow.IsTapped)
@@ -316,7 +316,7 @@ namespace Telerik.Windows.Controls.GridView
                     groupRow.IsTapped = false;
                 }
 
-                var groupHeader = (this.DataControl as UIElement).GetElementsInHostCoordinates<GroupHeaderRow>(position).FirstOrDefault();
+                var groupHeader = this.DataControl.GetElementsInHostCoordinates<GroupHeaderRow>(position).FirstOrDefault();
                 if (groupHeader != null && groupHeader.IsTapped)
                 {
                     groupHeader.IsExpanded = !groupHeader.IsExpanded;

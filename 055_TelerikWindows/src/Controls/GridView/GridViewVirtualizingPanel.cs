@@ -586,7 +586,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             if (this.ItemsControl != null)
             {
-                ((UIElement)this.ItemsControl).RaiseEvent(e);
+                this.ItemsControl.RaiseEvent(e);
             }
         }
 

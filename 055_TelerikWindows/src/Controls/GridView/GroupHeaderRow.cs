@@ -195,7 +195,7 @@ namespace Telerik.Windows.Controls.GridView
                     {
                         // The edited row belongs to this group when its data item is found in the
                         // group, that is when IndexOf returns 0 or more.
-                        isEditingItemInCurrentRow = queryableCollectionViewGroup.IndexOf(((FrameworkElement)this.parentDataControl.RowInEditMode).DataContext) > -1;
+                        isEditingItemInCurrentRow = queryableCollectionViewGroup.IndexOf(this.parentDataControl.RowInEditMode.DataContext) > -1;
                     }
                 }
 

@@ -56,7 +56,7 @@ namespace Telerik.Windows.Controls.GridView
 
         public object SelectedValue
         {
-            get { return (object)this.GetValue(SelectedValueProperty); }
+            get { return this.GetValue(SelectedValueProperty); }
             set { this.SetValue(SelectedValueProperty, value); }
         }
 

@@ -131,7 +131,7 @@ namespace Telerik.Windows.Controls.GridView
             var checkBox = this.Owner as System.Windows.Controls.CheckBox;
             if (checkBox != null && checkBox.IsEnabled)
             {
-                checkBox.IsChecked = checkBox.IsThreeState && checkBox.IsChecked == true ? null : (bool?)(checkBox.IsChecked != true);
+                checkBox.IsChecked = checkBox.IsThreeState && checkBox.IsChecked == true ? null : (checkBox.IsChecked != true);
                 this.Handled = true;
             }
         }

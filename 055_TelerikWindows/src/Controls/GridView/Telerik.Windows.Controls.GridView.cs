@@ -1927,9 +1927,9 @@ namespace Telerik.Windows.Controls.GridView
 
         internal void UpdateValue()
         {
-            if (this.DataColumn != null && this.ParentRow != null && ((FrameworkElement)this.ParentRow).DataContext != null)
+            if (this.DataColumn != null && this.ParentRow != null && this.ParentRow.DataContext != null)
             {
-                this.Value = this.DataColumn.GetCellContent(((FrameworkElement)this.ParentRow).DataContext);
+                this.Value = this.DataColumn.GetCellContent(this.ParentRow.DataContext);
             }
 
             this.UpdateIsValidState();

@@ -59,7 +59,7 @@ namespace Telerik.Windows.Controls.Data.DataPager
                     {
                         // Rounds up so a partial last page counts; 25 items at size 10 give 3
                         // pages, and 0 items still give 1 page.
-                        return Math.Max(1, (int)Math.Ceiling((double)this.ItemCount / (double)this.PageSize));
+                        return Math.Max(1, (int)Math.Ceiling(this.ItemCount / (double)this.PageSize));
                     }
 
                     // A page size of zero or less means no paging, so everything is on one page.

@@ -19,7 +19,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
 		/// <summary>
 		/// Identifies the <see cref="P:PropertyGridIndentPresenter.IndentLevel" /> dependency property.
 		/// </summary>
-		public static readonly DependencyProperty IndentLevelProperty = DependencyProperty.Register("IndentLevel", typeof(int), typeof(PropertyGridIndentPresenter), new PropertyMetadata((object)0, new PropertyChangedCallback(PropertyGridIndentPresenter.OnIndentLevelChange)));
+		public static readonly DependencyProperty IndentLevelProperty = DependencyProperty.Register("IndentLevel", typeof(int), typeof(PropertyGridIndentPresenter), new PropertyMetadata(0, new PropertyChangedCallback(PropertyGridIndentPresenter.OnIndentLevelChange)));
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PropertyGridIndentPresenter" /> class.
@@ -59,7 +59,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
 			// The number of indent cells equals the indent level. The ItemsSource is an array of
 			// that many zeros, whose values are never read; for example, level 3 gives three
 			// cells. A negative level makes the array constructor throw.
-			propertyGridIndentPresenter.ItemsSource = (IEnumerable)new int[(int)e.NewValue];
+			propertyGridIndentPresenter.ItemsSource = new int[(int)e.NewValue];
 		}
 
         /// <summary>

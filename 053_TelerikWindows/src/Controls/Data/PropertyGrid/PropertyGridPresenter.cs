@@ -36,12 +36,12 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.SelectedPropertyDefinition"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty SelectedPropertyDefinitionProperty = DependencyProperty.Register("SelectedPropertyDefinition", typeof(PropertyDefinition), typeof(PropertyGridPresenter), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty SelectedPropertyDefinitionProperty = DependencyProperty.Register("SelectedPropertyDefinition", typeof(PropertyDefinition), typeof(PropertyGridPresenter), new PropertyMetadata(null));
 
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.LabelColumnWidth"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty LabelColumnWidthProperty = DependencyProperty.Register("LabelColumnWidth", typeof(GridLength), typeof(PropertyGridPresenter), new PropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty LabelColumnWidthProperty = DependencyProperty.Register("LabelColumnWidth", typeof(GridLength), typeof(PropertyGridPresenter), new PropertyMetadata(null));
 
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.FilterText"/> dependency property.
@@ -51,12 +51,12 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.RenderMode"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty RenderModeProperty = DependencyProperty.Register("RenderMode", typeof(RenderMode), typeof(PropertyGridPresenter), new PropertyMetadata((object)RenderMode.Hierarchical));
+        public static readonly DependencyProperty RenderModeProperty = DependencyProperty.Register("RenderMode", typeof(RenderMode), typeof(PropertyGridPresenter), new PropertyMetadata(RenderMode.Hierarchical));
 
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.IsGrouped"/> dependency property.
         /// </summary>
-        public static readonly DependencyProperty IsGroupedProperty = DependencyProperty.Register("IsGrouped", typeof(bool), typeof(PropertyGridPresenter), new PropertyMetadata((object)false, new PropertyChangedCallback(PropertyGridPresenter.OnIsGroupedPropertyChanged)));
+        public static readonly DependencyProperty IsGroupedProperty = DependencyProperty.Register("IsGrouped", typeof(bool), typeof(PropertyGridPresenter), new PropertyMetadata(false, new PropertyChangedCallback(PropertyGridPresenter.OnIsGroupedPropertyChanged)));
 
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.PropertyDefinitions"/> dependency property.
@@ -66,7 +66,7 @@ namespace Telerik.Windows.Controls.Data.PropertyGrid
         /// <summary>
         /// Identifies the <see cref="PropertyGridPresenter.SearchInNestedProperties" /> dependency property.
         /// </summary>
-        public static readonly DependencyProperty SearchInNestedPropertiesProperty = DependencyProperty.Register("SearchInNestedProperties", typeof(bool), typeof(PropertyGridPresenter), new PropertyMetadata((object)false, new PropertyChangedCallback(PropertyGridPresenter.OnSearchInNestedPropertiesChanged)));
+        public static readonly DependencyProperty SearchInNestedPropertiesProperty = DependencyProperty.Register("SearchInNestedProperties", typeof(bool), typeof(PropertyGridPresenter), new PropertyMetadata(false, new PropertyChangedCallback(PropertyGridPresenter.OnSearchInNestedPropertiesChanged)));
 
         /// <summary>
         /// Called when <see cref="IsGroupedProperty"/> has changed.

@@ -650,7 +650,7 @@ namespace Telerik.Windows.Controls.Barcode.CodeTypes.BarcodeReader
                 {
                     sum += item;
                 }
-                double avgcurrentAvgModule = ((double)sum / (double)avgNumbers.Count);
+                double avgcurrentAvgModule = (sum / (double)avgNumbers.Count);
                 result = (double)avgcurrentAvgModule;
             }
 

@@ -64,7 +64,7 @@ namespace Telerik.Windows.Automation.Peers
 
             // The cast runs before the null check, so the common control properties are always
             // listed first and the sparkline-specific ones are added after them.
-            List<PropertyValuePair> valueList = ((Control)sparklineBase).ListControlProperties();
+            List<PropertyValuePair> valueList = sparklineBase.ListControlProperties();
             if (sparklineBase != null)
             {
                 valueList.Add(new PropertyValuePair("AutoRange", sparklineBase.AutoRange));

@@ -194,7 +194,7 @@ namespace Telerik.Windows.Automation.Peers
             var owner = this.Owner as RadTreeMapItem;
             // The cast runs before the null check, so the header and items properties are listed
             // before any tile-specific values.
-            List<PropertyValuePair> values = ((HeaderedItemsControl)owner).ListHeaderedItemsControlProperties();
+            List<PropertyValuePair> values = owner.ListHeaderedItemsControlProperties();
             // The tile values are added only when the owner really is a RadTreeMapItem.
             if (owner != null)
             {

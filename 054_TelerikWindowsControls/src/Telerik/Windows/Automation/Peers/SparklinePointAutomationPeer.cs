@@ -116,7 +116,7 @@ namespace Telerik.Windows.Automation.Peers
 
             // The cast to Control happens before the null check, so the list of control properties
             // is taken even when the owner is not a SparklineItemBase.
-            List<PropertyValuePair> valueList = ((Control)itemBase).ListControlProperties();
+            List<PropertyValuePair> valueList = itemBase.ListControlProperties();
             if (itemBase != null)
             {
                 valueList.Add(new PropertyValuePair("Fill", itemBase.Fill));
