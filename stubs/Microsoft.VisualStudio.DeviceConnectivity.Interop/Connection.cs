@@ -163,7 +163,7 @@ namespace Microsoft.VisualStudio.DeviceConnectivity.Interop
         public void GetFileInfo(string path, out tagFileInfo fileInfo)
         {
             var local = this.Local(path);
-            FileSystemInfo info = Directory.Exists(local) ? (FileSystemInfo)new DirectoryInfo(local) : new FileInfo(local);
+            FileSystemInfo info = Directory.Exists(local) ? new DirectoryInfo(local) : new FileInfo(local);
             if (!info.Exists)
             {
                 throw new FileNotFoundException("No such file on the device.", path);

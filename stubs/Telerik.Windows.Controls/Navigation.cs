@@ -350,7 +350,7 @@ namespace Telerik.Windows.Controls
         {
             var control = (RadNumericUpDown)d;
             var number = (double?)value;
-            return number.HasValue ? (object)Math.Max(control.Minimum, Math.Min(control.Maximum, number.Value)) : null;
+            return number.HasValue ? Math.Max(control.Minimum, Math.Min(control.Maximum, number.Value)) : null;
         }
 
         private static void OnRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

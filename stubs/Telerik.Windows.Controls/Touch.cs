@@ -265,7 +265,7 @@ namespace Telerik.Windows.Input.Touch
 
             private static bool IsHitTestVisible(DependencyObject source)
             {
-                for (var current = source; current != null; current = System.Windows.Media.VisualTreeHelper.GetParent(current) as DependencyObject)
+                for (var current = source; current != null; current = System.Windows.Media.VisualTreeHelper.GetParent(current))
                 {
                     if (!GetIsTouchHitTestVisible(current))
                     {

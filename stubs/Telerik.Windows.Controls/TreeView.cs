@@ -216,8 +216,8 @@ namespace Telerik.Windows.Controls
                 this.syncing = false;
             }
 
-            IList removed = e.Action == NotifyCollectionChangedAction.Reset ? new object[0] : (IList)e.OldItems ?? new object[0];
-            IList added = (IList)e.NewItems ?? new object[0];
+            IList removed = e.Action == NotifyCollectionChangedAction.Reset ? new object[0] : e.OldItems ?? new object[0];
+            IList added = e.NewItems ?? new object[0];
             this.RaiseEvent(new SelectionChangedEventArgs(SelectionChangedEvent, removed, added));
         }
 

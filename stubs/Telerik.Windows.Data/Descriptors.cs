@@ -946,7 +946,7 @@ namespace Telerik.Windows.Data
         {
             if (left == null || right == null)
             {
-                return left == null && right == null ? 0 : (int?)null;
+                return left == null && right == null ? 0 : null;
             }
 
             if (left is string || right is string)
@@ -967,7 +967,7 @@ namespace Telerik.Windows.Data
             }
 
             var comparable = left as IComparable;
-            return comparable != null ? comparable.CompareTo(right) : (left.Equals(right) ? 0 : (int?)null);
+            return comparable != null ? comparable.CompareTo(right) : (left.Equals(right) ? 0 : null);
         }
     }
 }

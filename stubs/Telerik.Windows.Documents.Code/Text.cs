@@ -60,7 +60,7 @@ namespace Telerik.Windows.Documents.Code.Text
         {
             int start = Math.Max(this.Start, span.Start);
             int end = Math.Min(this.End, span.End);
-            return start <= end ? FromBounds(start, end) : (Span?)null;
+            return start <= end ? FromBounds(start, end) : null;
         }
 
         public bool Equals(Span other)

@@ -100,7 +100,7 @@ namespace Telerik.BlackDragon.Tests.Build
             container.ComposeExportedValue(Answers<IFileContentsProvider>.With(call => Task.FromResult<IFileContents>(new LocalFileContents(((FileSystemReference)call.GetArg(0)).Path))));
             container.ComposeExportedValue(Answers<ILogger>.Nothing());
             container.ComposeExportedValue(Answers<Telerik.BlackDragon.Client.ServerClient.IHttpServiceContext>.Nothing());
-            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? (object)true : "Tester");
+            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? true : "Tester");
             // The tasks import the signed-in service by its class (exported as itself too), not by its interface.
             var authentication = Answers<IAuthenticationService>.With(call => user);
             var contract = AttributedModelServices.GetContractName(typeof(AuthenticationService));

@@ -195,7 +195,7 @@ namespace Telerik.BlackDragon.Tests.Debugger
                 page.Theirs.Send(new byte[] { 0x81, 126, (byte)(payload.Length >> 8), (byte)payload.Length }.Concat(payload).ToArray());
 
                 var message = new TaskCompletionSource<string>();
-                Activator.CreateInstance(AndroidType("WebSocketProxy"), page.Ours, (Action)(() => { }), (Action<string>)(m => message.TrySetResult(m)));
+                Activator.CreateInstance(AndroidType("WebSocketProxy"), page.Ours, () => { }, (Action<string>)(m => message.TrySetResult(m)));
 
                 Assert.Equal(text, await Within(message.Task));
             }

@@ -25,7 +25,7 @@ namespace Telerik.BlackDragon.Tests.Mobile
             var metadata = Answers<IProjectMetadata>.With(call => call.MethodName == "GetProperty"
                 ? properties.GetValueOrDefault((string)call.GetArg(0))
                 : call.MethodName == "get_Configurations" ? new string[0] : null);
-            var context = Answers<IDeploymentContext>.With(call => call.MethodName == "get_ProjectMetadata" ? metadata : (object)"Release");
+            var context = Answers<IDeploymentContext>.With(call => call.MethodName == "get_ProjectMetadata" ? metadata : "Release");
             var package = new PackageBuildResult();
             var summary = new BuildSummary
             {

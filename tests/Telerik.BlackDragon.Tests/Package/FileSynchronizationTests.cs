@@ -74,7 +74,7 @@ namespace Telerik.BlackDragon.Tests.Package
         [Fact]
         public void AProjectOpenedWhileTheUserIsSignedInIsSynchronized()
         {
-            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? (object)true : null);
+            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? true : null);
             var registry = new List<EventHandler<EventArgs<WelmelinProjectNode>>>();
             var synchronized = new List<object>();
             var controller = new InitialSynchronizationController

@@ -58,7 +58,7 @@ namespace Telerik.BlackDragon.Tests.Package
             var device = Answers<IRemoteStorage>.With(call =>
             {
                 calls.Add(call.MethodName);
-                return call.MethodName == "CanProcess" ? (object)true : null;
+                return call.MethodName == "CanProcess" ? true : null;
             });
             var controller = new Controller { StorageRegistry = Answers<IRemoteStorageRegistry>.With(call => new[] { device }) };
             var operations = new Dictionary<FileSystemReference, Action>

@@ -64,7 +64,7 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
             {
                 container.ComposeExportedValue<ICompositionService>(container);
                 container.ComposeExportedValue(Answers<ILogger>.Nothing());
-                container.ComposeExportedValue(Answers<IFileSystemService>.With(call => call.MethodName == "Exists" ? (object)true : null));
+                container.ComposeExportedValue(Answers<IFileSystemService>.With(call => call.MethodName == "Exists" ? true : null));
                 var output = new BlockingCollection<string>();
                 container.GetExportedValue<INpmInstallerService>().NpmOutputReceived += (sender, e) => output.Add(e.Value);
                 container.GetExportedValues<IController>();

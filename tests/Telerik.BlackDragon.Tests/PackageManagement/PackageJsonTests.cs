@@ -64,7 +64,7 @@ namespace Telerik.BlackDragon.Tests.PackageManagement
             });
             this.container.ComposeExportedValue<ICompositionService>(this.container);
             this.container.ComposeExportedValue(Answers<ILogger>.Nothing());
-            this.container.ComposeExportedValue(Answers<IFileSystemService>.With(call => call.MethodName == "Exists" ? (object)(this.packageJson != null) : null));
+            this.container.ComposeExportedValue(Answers<IFileSystemService>.With(call => call.MethodName == "Exists" ? (this.packageJson != null) : null));
         }
 
         [Fact]

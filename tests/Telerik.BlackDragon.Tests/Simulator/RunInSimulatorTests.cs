@@ -66,8 +66,8 @@ namespace Telerik.BlackDragon.Tests.Simulator
             var provider = typeof(SimulatorService).Assembly.GetType("Telerik.BlackDragon.Client.Simulator.Services.SimulatorConfigurationProvider");
             this.container = new CompositionContainer(new TypeCatalog(typeof(SimulatorConfigurationService), provider, typeof(SimulatorChangeNotification), typeof(SimulatorNotificationService)));
             this.container.ComposeExportedValue(Answers<IProjectConfigurationService>.With(call => call.MethodName == "get_ActiveConfiguration" ? "Debug" : null));
-            this.container.ComposeExportedValue(Answers<IPluginsLoadService>.With(call => call.MethodName == "get_CachePath" ? Path.Combine(this.root, "plugins") : (object)Task.FromResult(0)));
-            this.container.ComposeExportedValue(Answers<IAnalyticsConfigurationProvider>.With(call => call.MethodName.Contains("AccountCode") ? (object)Task.FromResult("a1b2") : Task.FromResult(true)));
+            this.container.ComposeExportedValue(Answers<IPluginsLoadService>.With(call => call.MethodName == "get_CachePath" ? Path.Combine(this.root, "plugins") : Task.FromResult(0)));
+            this.container.ComposeExportedValue(Answers<IAnalyticsConfigurationProvider>.With(call => call.MethodName.Contains("AccountCode") ? Task.FromResult("a1b2") : Task.FromResult(true)));
         }
 
         public void Dispose()
@@ -111,7 +111,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
         {
             SynchronizationContext.SetSynchronizationContext(null);
             var processId = new Random().Next(100000, int.MaxValue);
-            this.container.ComposeExportedValue(Answers<ISimulatorService>.With(call => call.MethodName == "get_RunningSimulatorProcessId" ? (object)processId : call.MethodName == "get_IsSimulatorRunning"));
+            this.container.ComposeExportedValue(Answers<ISimulatorService>.With(call => call.MethodName == "get_RunningSimulatorProcessId" ? processId : call.MethodName == "get_IsSimulatorRunning"));
             this.container.ComposeExportedValue<ICommunicationService>(new CommunicationService());
             var simulator = new CommunicationService { ChannelPrefix = processId.ToString() };
             var received = new BlockingCollection<CommunicationMessage>();

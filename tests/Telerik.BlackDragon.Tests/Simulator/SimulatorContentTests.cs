@@ -113,7 +113,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
             var handlers = typeof(FileSensor).Assembly.GetTypes().Where(type => type.Namespace == typeof(Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects.ICordovaFileObjectsHandler).Namespace);
             var container = this.Compose(new TypeCatalog(handlers.Concat(new[] { typeof(CordovaExecutionProcessor), typeof(FileSensor) })), loadService);
             container.ComposeExportedValue(Answers<ISimulatorSettings>.With(call =>
-                call.MethodName == "get_FileStoragePersistentRootFolder" ? storage : call.MethodName == "get_DevicePlatform" ? (object)DevicePlatform.WP8 : null));
+                call.MethodName == "get_FileStoragePersistentRootFolder" ? storage : call.MethodName == "get_DevicePlatform" ? DevicePlatform.WP8 : null));
             ServiceLocator.Current = new CompositionServiceLocator(container);
             var processor = container.GetExportedValue<CordovaExecutionProcessor>();
 
@@ -143,7 +143,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
             var handlers = typeof(FileSensor).Assembly.GetTypes().Where(type => type.Namespace == typeof(Telerik.BlackDragon.Client.Simulator.Sensors.CordovaFileObjects.ICordovaFileObjectsHandler).Namespace);
             var container = this.Compose(new TypeCatalog(handlers.Concat(new[] { typeof(CordovaExecutionProcessor), typeof(FileSensor) })), loadService);
             container.ComposeExportedValue(Answers<ISimulatorSettings>.With(call =>
-                call.MethodName == "get_FileStoragePersistentRootFolder" ? storage : call.MethodName == "get_DevicePlatform" ? (object)DevicePlatform.WP8 : null));
+                call.MethodName == "get_FileStoragePersistentRootFolder" ? storage : call.MethodName == "get_DevicePlatform" ? DevicePlatform.WP8 : null));
             ServiceLocator.Current = new CompositionServiceLocator(container);
 
             container.GetExportedValue<CordovaExecutionProcessor>().Execute("File", "readAsBinaryString", "File1", JsonConvert.SerializeObject(new object[] { Path.Combine(storage, "data.bin"), 0, 3 }));

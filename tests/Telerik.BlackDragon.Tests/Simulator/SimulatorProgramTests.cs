@@ -273,7 +273,7 @@ namespace Telerik.BlackDragon.Tests.Simulator
                         this.test.scripts.Add((string)call.GetArg(0));
                     }
 
-                    return call.MethodName == "get_IsInitialized" ? (object)this.test.browserInitialized : null;
+                    return call.MethodName == "get_IsInitialized" ? this.test.browserInitialized : null;
                 });
                 this.Container.ComposeExportedValue(Answers<IWebBrowserFactory>.With(call =>
                 {

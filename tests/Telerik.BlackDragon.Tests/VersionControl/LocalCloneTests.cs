@@ -33,7 +33,7 @@ namespace Telerik.BlackDragon.Tests.VersionControl
                 module.GetType("Telerik.BlackDragon.Client.Modules.VersionControl.Services.LocalVersionControlService", true),
                 module.GetType("Telerik.BlackDragon.Client.Modules.VersionControl.Services.VersionControlProviderFactory", true),
                 typeof(ClientCallback)));
-            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? (object)true : call.MethodName == "get_UserName" ? "Tester" : "tester@example.test");
+            var user = Answers<IUser>.With(call => call.MethodName == "get_IsAuthenticated" ? true : call.MethodName == "get_UserName" ? "Tester" : "tester@example.test");
             this.container.ComposeExportedValue(Answers<IAuthenticationService>.With(call => this.signedIn ? user : null));
             this.container.ComposeExportedValue(Answers<ICredentialStoreService>.Nothing());
             this.container.ComposeExportedValue(Answers<IMessageDisplayService>.Nothing());
