@@ -5,7 +5,7 @@ using System.Runtime.ConstrainedExecution;
 using System.Security;
 using System.Threading;
 
-namespace b;
+namespace CrtImplementationDetails;
 
 /// <summary>
 /// Process-wide stack of handlers that run when the application domain unloads or the process
