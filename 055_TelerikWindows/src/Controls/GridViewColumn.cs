@@ -1013,8 +1013,8 @@ namespace Telerik.Windows.Controls
             }
             catch
             {
-                IQueryable source2 = queryableSource.ToIList().AsQueryable();
-                return this.GetDistinctValuesQuery(source2, filter, maximumValueCount);
+                IQueryable materializedSource = queryableSource.ToIList().AsQueryable();
+                return this.GetDistinctValuesQuery(materializedSource, filter, maximumValueCount);
             }
         }
 

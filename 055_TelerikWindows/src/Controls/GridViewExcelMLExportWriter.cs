@@ -161,8 +161,8 @@ namespace Telerik.Windows.Controls
         private static string DataFormatStringSafeAccess(IExportableColumn column)
         {
             string dataFormatString = null;
-            DependencyObject obj = (DependencyObject)column;
-            obj.Dispatcher.Invoke(() =>
+            DependencyObject columnObject = (DependencyObject)column;
+            columnObject.Dispatcher.Invoke(() =>
             {
                 dataFormatString = column.DataFormatString;
             });
@@ -264,10 +264,10 @@ namespace Telerik.Windows.Controls
             foreach (var style in styles)
             {
                 // Styles that ParseStyle turns into null are left out of the output.
-                var xElement = ExcelMLStyle.ParseStyle(style);
-                if (xElement != null)
+                var styleElement = ExcelMLStyle.ParseStyle(style);
+                if (styleElement != null)
                 {
-                    sb.Append(xElement.ToString());
+                    sb.Append(styleElement.ToString());
                     sb.Append("\n");
                 }
             }

@@ -212,7 +212,7 @@ namespace Telerik.Windows.Controls
             // FromCurrentSynchronizationContext throws when the calling thread has no
             // synchronization context, so this must be called from such a thread, such as the UI
             // thread.
-            Task task1 = Task.Factory.StartNew(tableBeginTask, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
+            Task tableBeginStage = Task.Factory.StartNew(tableBeginTask, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
             
             IEnumerable items = this.Source.IsGrouping ? this.Source.Items.Groups : this.Source.Items;
 
@@ -238,7 +238,7 @@ namespace Telerik.Windows.Controls
                     
                 }
             };
-            Task task2 = Task.Factory.ContinueWhenAll(new[] { task1 }, renderDataRowsTask);
+            Task dataRowsStage = Task.Factory.ContinueWhenAll(new[] { tableBeginStage }, renderDataRowsTask);
 
             Action<Task[]> tableEndTask = (t) =>
             {
@@ -250,7 +250,7 @@ namespace Telerik.Windows.Controls
                 this.RenderTableEnd();
             };
 
-            Task task3 = Task.Factory.ContinueWhenAll(new[] { task2 }, tableEndTask, CancellationToken.None, 
+            Task tableEndStage = Task.Factory.ContinueWhenAll(new[] { dataRowsStage }, tableEndTask, CancellationToken.None, 
                                       TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
 
             // Disposing the base stream is the last step, and only when requested; otherwise the
@@ -265,7 +265,7 @@ namespace Telerik.Windows.Controls
                     }
                 };
             
-            Task.Factory.ContinueWhenAll(new[] { task3 }, flushAndCloseTask, CancellationToken.None, 
+            Task.Factory.ContinueWhenAll(new[] { tableEndStage }, flushAndCloseTask, CancellationToken.None, 
                          TaskContinuationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
         }
 

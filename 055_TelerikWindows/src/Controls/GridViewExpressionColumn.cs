@@ -83,15 +83,15 @@ namespace Telerik.Windows.Controls
             if (nodeExpression != null)
             {
                 Type elementType = this.DataControl.Items.ElementType;
-                object obj = null;
+                object sampleItem = null;
                 // For element types implementing ICustomTypeDescriptor the properties can differ
                 // per instance, so the first item is passed as a sample; with no items the sample
                 // stays null.
                 if (elementType != null && elementType.IsCompatibleWith(typeof(ICustomTypeDescriptor)) && this.DataControl.Items.Count > 0)
                 {
-                    obj = this.DataControl.Items[0];
+                    sampleItem = this.DataControl.Items[0];
                 }
-                return nodeExpression.ToLambda(elementType, obj);
+                return nodeExpression.ToLambda(elementType, sampleItem);
             }
             LambdaExpression lambdaExpression = this.Expression as LambdaExpression;
             if (lambdaExpression != null)
@@ -254,16 +254,16 @@ namespace Telerik.Windows.Controls
         private void RefreshCellContent(FrameworkElement element)
         {
             object dataContext = this.GetDataContext(element);
-            object obj = this.GetEvaluatedData(dataContext);
+            object evaluatedValue = this.GetEvaluatedData(dataContext);
             // When evaluation gives null, the cell is cleared.
             TextBlock textBlock = element as TextBlock;
             if (textBlock != null)
             {
-                textBlock.Text = obj != null ? obj.ToString() : string.Empty;
+                textBlock.Text = evaluatedValue != null ? evaluatedValue.ToString() : string.Empty;
             }
             else
             {
-                element.DataContext = obj;
+                element.DataContext = evaluatedValue;
             }
         }
 

@@ -113,9 +113,9 @@ namespace Telerik.Windows.Controls.GridView
                 this.defaultOperator = FilterOperator.IsEqualTo;
             }
 
-            foreach (var operator1 in args.AvailableOperators)
+            foreach (var filterOperator in args.AvailableOperators)
             {
-                this.availableOperatorViewModels.Add(new FilterOperatorViewModel(operator1));
+                this.availableOperatorViewModels.Add(new FilterOperatorViewModel(filterOperator));
             }
         }
 

@@ -92,9 +92,9 @@ namespace Telerik.Windows.Controls.GridView
 				binding.Source = this.GridViewDataControl;
 				base.SetBinding(GridViewHeaderRow.RowIndicatorVisibilityProperty, binding);
 				this.IndentLevel = this.GridViewDataControl.GroupDescriptors.Count;
-				Binding binding2 = new Binding("HorizontalScrollOffset");
-				binding2.Source = this.GridViewDataControl;
-				base.SetBinding(GridViewHeaderRow.HorizontalOffsetProperty, binding2);
+				Binding horizontalOffsetBinding = new Binding("HorizontalScrollOffset");
+				horizontalOffsetBinding.Source = this.GridViewDataControl;
+				base.SetBinding(GridViewHeaderRow.HorizontalOffsetProperty, horizontalOffsetBinding);
 				if (this.GridViewDataControl.Items != null)
 				{
 					// Unsubscribing first means a repeated template apply never adds the same
@@ -212,8 +212,8 @@ namespace Telerik.Windows.Controls.GridView
 		/// </summary>
 		protected override Size ArrangeOverride(Size finalSize)
 		{
-			UIElement uIElement = (VisualTreeHelper.GetChildrenCount(this) > 0) ? (VisualTreeHelper.GetChild(this, 0) as UIElement) : null;
-			if (uIElement != null)
+			UIElement firstChild = (VisualTreeHelper.GetChildrenCount(this) > 0) ? (VisualTreeHelper.GetChild(this, 0) as UIElement) : null;
+			if (firstChild != null)
 			{
 				Rect finalRect = new Rect(finalSize);
 				if (this.GridViewDataControl != null)
@@ -228,7 +228,7 @@ namespace Telerik.Windows.Controls.GridView
 						finalRect.Width = Math.Max(finalRect.Width, this.GridViewDataControl.InternalScrollHost.ExtentWidth);
 					}
 				}
-				uIElement.Arrange(finalRect);
+				firstChild.Arrange(finalRect);
 			}
 			base.Clip = new RectangleGeometry
 			{

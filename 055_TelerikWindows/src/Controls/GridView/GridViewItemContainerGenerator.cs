@@ -2153,25 +2153,25 @@ namespace Telerik.Windows.Controls.GridView
                     // A first NewItems entry that is itself a list is treated as a batch. Each
                     // item is added without its own ItemsChanged, followed by one Add event for
                     // the batch with Index -1.
-                    IList list1 = args.NewItems[0] as IList;
-                    if (list1 != null)
+                    IList addedBatch = args.NewItems[0] as IList;
+                    if (addedBatch != null)
                     {
                         index = args.NewStartingIndex;
-                        if (list1.Count == 1)
+                        if (addedBatch.Count == 1)
                         {
-                            this.OnItemAdded(list1[0], index, true);
+                            this.OnItemAdded(addedBatch[0], index, true);
                         }
-                        else if (list1.Count > 1)
+                        else if (addedBatch.Count > 1)
                         {
-                            for (int i = 0; i < list1.Count; i++)
+                            for (int i = 0; i < addedBatch.Count; i++)
                             {
-                                this.OnItemAdded(list1[i], index + i, false);
+                                this.OnItemAdded(addedBatch[i], index + i, false);
                             }
 
                             ItemsChangedEventHandler handler1 = this.itemsChanged;
                             if (handler1 != null)
                             {
-                                handler1(this, new ItemsChangedEventArgs(NotifyCollectionChangedAction.Add, new GeneratorPosition(-1, 0), list1.Count, 0));
+                                handler1(this, new ItemsChangedEventArgs(NotifyCollectionChangedAction.Add, new GeneratorPosition(-1, 0), addedBatch.Count, 0));
                             }
                         }
                     }
@@ -2182,19 +2182,19 @@ namespace Telerik.Windows.Controls.GridView
                     break;
 
                 case NotifyCollectionChangedAction.Remove:
-                    IList list2 = args.OldItems[0] as IList;
-                    if (list2 != null)
+                    IList removedBatch = args.OldItems[0] as IList;
+                    if (removedBatch != null)
                     {
                         index = args.OldStartingIndex;
-                        if (list2.Count == 1)
+                        if (removedBatch.Count == 1)
                         {
-                            this.OnItemRemoved(list2[0], index, true);
+                            this.OnItemRemoved(removedBatch[0], index, true);
                         }
-                        else if (list2.Count > 1)
+                        else if (removedBatch.Count > 1)
                         {
                             // Every item in the batch is removed at the same index, since each
                             // removal shifts the next item down into it.
-                            foreach (object item in list2)
+                            foreach (object item in removedBatch)
                             {
                                 this.OnItemRemoved(item, index, false);
                             }
@@ -2205,8 +2205,8 @@ namespace Telerik.Windows.Controls.GridView
                                 GeneratorPosition position;
                                 ItemBlock block;
                                 int stub1, stub2;
-                                this.GetBlockAndPosition(list2[0], index, true, out position, out block, out stub1, out stub2);
-                                handler2(this, new ItemsChangedEventArgs(NotifyCollectionChangedAction.Remove, position, list2.Count, Math.Min(list2.Count, block.ContainerCount)));
+                                this.GetBlockAndPosition(removedBatch[0], index, true, out position, out block, out stub1, out stub2);
+                                handler2(this, new ItemsChangedEventArgs(NotifyCollectionChangedAction.Remove, position, removedBatch.Count, Math.Min(removedBatch.Count, block.ContainerCount)));
                             }
                         }
                     }
@@ -2311,10 +2311,10 @@ namespace Telerik.Windows.Controls.GridView
             GeneratorPosition gp;
             ItemBlock block;
             int offset;
-            int itemIndex2;
+            int correctedIndex;
             // By this point the item is gone from Items, so the search by item passes
             // deletedFromItems to offset its index arithmetic.
-            this.GetBlockAndPosition(item, itemIndex, true, out gp, out block, out offset, out itemIndex2);
+            this.GetBlockAndPosition(item, itemIndex, true, out gp, out block, out offset, out correctedIndex);
 
             RealizedItemBlock rib = block as RealizedItemBlock;
             if (rib != null)
@@ -2400,53 +2400,53 @@ namespace Telerik.Windows.Controls.GridView
             // remove the item from its block
             UnrealizedItemBlock block;
             GeneratorPosition gp;
-            ItemBlock block2;
+            ItemBlock itemBlock;
             int offset, stub;
-            this.GetBlockAndPosition(item, oldIndex, true, out gp, out block2, out offset, out stub);
+            this.GetBlockAndPosition(item, oldIndex, true, out gp, out itemBlock, out offset, out stub);
 
             GeneratorPosition removeInfo = gp;
 
-            RealizedItemBlock rib = block2 as RealizedItemBlock;
+            RealizedItemBlock rib = itemBlock as RealizedItemBlock;
             if (rib != null)
             {
                 visualIndex = 1;
                 container = rib.ContainerAt(offset);
             }
 
-            this.MoveItems(block2, offset + 1, block2.ItemCount - offset - 1, block2, offset, 0);
-            block2.ItemCount--;
+            this.MoveItems(itemBlock, offset + 1, itemBlock.ItemCount - offset - 1, itemBlock, offset, 0);
+            itemBlock.ItemCount--;
 
             // now see if this was the last item in the block - if so, remove the block and merge
             // the neighbors.
-            this.RemoveAndCoalesceBlocksIfNeeded(block2);
+            this.RemoveAndCoalesceBlocksIfNeeded(itemBlock);
 
             // now add it into the block that covers the new index
             gp = new GeneratorPosition(-1, 0);
-            block2 = this.itemMap.Next;
+            itemBlock = this.itemMap.Next;
             offset = newIndex;
-            while (block2 != this.itemMap && offset >= block2.ItemCount)
+            while (itemBlock != this.itemMap && offset >= itemBlock.ItemCount)
             {
-                offset -= block2.ItemCount;
-                if (block2.ContainerCount > 0)
+                offset -= itemBlock.ItemCount;
+                if (itemBlock.ContainerCount > 0)
                 {
-                    gp.Index += block2.ContainerCount;
+                    gp.Index += itemBlock.ContainerCount;
                     gp.Offset = 0;
                 }
                 else
                 {
-                    gp.Offset += block2.ItemCount;
+                    gp.Offset += itemBlock.ItemCount;
                 }
-                block2 = block2.Next;
+                itemBlock = itemBlock.Next;
             }
             gp.Offset += offset + 1;  // move to the item after
 
-            block = block2 as UnrealizedItemBlock;
+            block = itemBlock as UnrealizedItemBlock;
             if (block != null)
             {
                 this.MoveItems(block, offset, 1, block, offset + 1, 0);
                 block.ItemCount++;
             }
-            else if ((offset == 0 || block2 == this.itemMap) && (block = block2.Prev as UnrealizedItemBlock) != null)
+            else if ((offset == 0 || itemBlock == this.itemMap) && (block = itemBlock.Prev as UnrealizedItemBlock) != null)
             {
                 // otherwise put the new item into the preceding unrealized block
                 // to avoid shifting items in the typical Add() case
@@ -2461,19 +2461,19 @@ namespace Telerik.Windows.Controls.GridView
 
                 if (offset > 0)
                 {
-                    if ((rib = block2 as RealizedItemBlock) != null)
+                    if ((rib = itemBlock as RealizedItemBlock) != null)
                     {
                         RealizedItemBlock newRib = new RealizedItemBlock();
                         this.MoveItems(rib, offset, rib.ItemCount - offset, newRib, 0, offset);
                         newRib.InsertAfter(rib);
-                        gp.Index += block2.ContainerCount;
+                        gp.Index += itemBlock.ContainerCount;
                         gp.Offset = 1;
                         offset = 0;
-                        block2 = newRib;
+                        itemBlock = newRib;
                     }
                 }
 
-                block.InsertBefore(block2);
+                block.InsertBefore(itemBlock);
             }
 
             // The container's visual parent is recorded before the event. If handlers detach or
@@ -2507,7 +2507,7 @@ namespace Telerik.Windows.Controls.GridView
             if (this.alternationCount > 0)
             {
                 int minIndex = Math.Min(oldIndex, newIndex);
-                this.GetBlockAndPosition(minIndex, out gp, out block2, out offset);
+                this.GetBlockAndPosition(minIndex, out gp, out itemBlock, out offset);
             }
         }
         #endregion

@@ -420,26 +420,26 @@ namespace Telerik.Windows.Controls.GridView
 
             if (this.UserErrors != null)
             {
-                foreach (object obj in this.UserErrors)
+                foreach (object userError in this.UserErrors)
                 {
                     // Errors are compared by their string form, so a user error and a data error
                     // with the same text appear once. Order is kept: user errors first, then data
                     // errors. Every element must be non-null, because ToString is called on each
                     // one.
-                    if (!errorsList.Contains(obj.ToString()))
+                    if (!errorsList.Contains(userError.ToString()))
                     {
-                        errorsList.Add(obj.ToString());
+                        errorsList.Add(userError.ToString());
                     }
                 }
             }
 
             if (this.DataErrors != null)
             {
-                foreach (object obj in this.DataErrors)
+                foreach (object dataError in this.DataErrors)
                 {
-                    if (!errorsList.Contains(obj.ToString()))
+                    if (!errorsList.Contains(dataError.ToString()))
                     {
-                        errorsList.Add(obj.ToString());
+                        errorsList.Add(dataError.ToString());
                     }
                 }
             }

@@ -481,19 +481,19 @@ namespace Telerik.Windows.Controls.GridView
         /// </summary>
         public static void AddCleanUpVirtualizedItemHandler(DependencyObject element, CleanUpVirtualizedItemEventHandler handler)
         {
-            UIElement uIElement = element as UIElement;
-            if (uIElement != null)
+            UIElement target = element as UIElement;
+            if (target != null)
             {
-                uIElement.AddHandler(GridViewVirtualizingPanel.CleanUpVirtualizedItemEvent, handler);
+                target.AddHandler(GridViewVirtualizingPanel.CleanUpVirtualizedItemEvent, handler);
             }
         }
 
         public static void RemoveCleanUpVirtualizedItemHandler(DependencyObject element, CleanUpVirtualizedItemEventHandler handler)
         {
-            UIElement uIElement = element as UIElement;
-            if (uIElement != null)
+            UIElement target = element as UIElement;
+            if (target != null)
             {
-                uIElement.RemoveHandler(GridViewVirtualizingPanel.CleanUpVirtualizedItemEvent, handler);
+                target.RemoveHandler(GridViewVirtualizingPanel.CleanUpVirtualizedItemEvent, handler);
             }
         }
 
