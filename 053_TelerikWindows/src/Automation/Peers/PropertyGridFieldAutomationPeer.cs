@@ -178,10 +178,10 @@ namespace Telerik.Windows.Automation.Peers
                 children.Remove(columnResizer);
             }
 
-            AutomationPeer nestedPropertiesButton2 = children.FirstOrDefault(child => child.GetName() == "PART_NestedPropertiesButton");
-            if (nestedPropertiesButton2 != null)
+            AutomationPeer nestedPropertiesButtonPeer = children.FirstOrDefault(child => child.GetName() == "PART_NestedPropertiesButton");
+            if (nestedPropertiesButtonPeer != null)
             {
-                children.Remove(nestedPropertiesButton2);
+                children.Remove(nestedPropertiesButtonPeer);
             }
 
             return children;

@@ -25,29 +25,29 @@ namespace Telerik.Windows.Controls.Data.DataPager
             add
             {
                 NotifyCollectionChangedEventHandler handle = this.eh;
-                NotifyCollectionChangedEventHandler handle2;
+                NotifyCollectionChangedEventHandler snapshot;
                 
                 // Retry until eh still equals the snapshot at the moment of the swap, so a handler
                 // added or removed by another thread in between is kept, not overwritten.
                 do
                 {
-                    handle2 = handle;
-                    NotifyCollectionChangedEventHandler handle3 = (NotifyCollectionChangedEventHandler)System.Delegate.Combine(handle2, value);
-                    handle = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.eh, handle3, handle2);
-                } while (handle != handle2);
+                    snapshot = handle;
+                    NotifyCollectionChangedEventHandler updated = (NotifyCollectionChangedEventHandler)System.Delegate.Combine(snapshot, value);
+                    handle = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.eh, updated, snapshot);
+                } while (handle != snapshot);
             }
             remove
             {
                 NotifyCollectionChangedEventHandler handle = this.eh;
-                NotifyCollectionChangedEventHandler handle2;
+                NotifyCollectionChangedEventHandler snapshot;
                 // Same compare-and-swap retry as add. Removing a handler that is not subscribed
                 // leaves the list unchanged.
                 do
                 {
-                    handle2 = handle;
-                    NotifyCollectionChangedEventHandler handle3 = (NotifyCollectionChangedEventHandler)System.Delegate.Remove(handle2, value);
-                    handle = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.eh, handle3, handle2);
-                } while (handle != handle2);
+                    snapshot = handle;
+                    NotifyCollectionChangedEventHandler updated = (NotifyCollectionChangedEventHandler)System.Delegate.Remove(snapshot, value);
+                    handle = System.Threading.Interlocked.CompareExchange<NotifyCollectionChangedEventHandler>(ref this.eh, updated, snapshot);
+                } while (handle != snapshot);
             }
         }
 
