@@ -148,27 +148,27 @@ namespace Telerik.Windows.Controls.CodeEditor.Utilities
             // Elements that are not UIElement are never walked and always give false.
             if (element is UIElement)
             {
-                DependencyObject obj2 = element;
+                DependencyObject current = element;
                 do
                 {
-                    DependencyObject parent = VisualTreeHelper.GetParent(obj2);
-                    FrameworkElement element2 = obj2 as FrameworkElement;
+                    DependencyObject parent = VisualTreeHelper.GetParent(current);
+                    FrameworkElement frameworkElement = current as FrameworkElement;
                     // When there is no visual parent, the walk falls back to the logical parent so
                     // that detached or popup content can still reach target.
-                    if ((parent == null) && (element2 != null))
+                    if ((parent == null) && (frameworkElement != null))
                     {
-                        obj2 = element2.Parent;
+                        current = frameworkElement.Parent;
                     }
                     else
                     {
-                        obj2 = parent;
+                        current = parent;
                     }
-                    if (obj2 == target)
+                    if (current == target)
                     {
                         return true;
                     }
                 }
-                while (obj2 != null);
+                while (current != null);
             }
             return false;
         }
