@@ -100,21 +100,21 @@ namespace Telerik.Windows.Controls.Map
         {
             // Items are added as they are read; an invalid element throws after earlier elements
             // were already added.
-            foreach (object obj in enumerable)
+            foreach (object element in enumerable)
             {
-                AsyncReaderSource sourceObj = obj as AsyncReaderSource;
+                AsyncReaderSource sourceObj = element as AsyncReaderSource;
                 if (sourceObj != null)
                 {
                     collection.Add(sourceObj);
                 }
                 else
                 {
-                    Uri sourceUri = obj as Uri;
-                    if (sourceUri == null && obj is string)
+                    Uri sourceUri = element as Uri;
+                    if (sourceUri == null && element is string)
                     {
                         // RelativeOrAbsolute accepts relative paths, which can then be resolved
                         // against BaseAddress.
-                        sourceUri = new Uri((string)obj, UriKind.RelativeOrAbsolute);
+                        sourceUri = new Uri((string)element, UriKind.RelativeOrAbsolute);
                     }
                     if (sourceUri == null)
                     {

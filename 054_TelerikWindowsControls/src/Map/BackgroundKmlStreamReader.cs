@@ -214,21 +214,21 @@ namespace Telerik.Windows.Controls.Map
 		/// </summary>
 		private static bool IsProcessMultiGeometryRequired(XElement element)
 		{
-			int num = 0;
-			for (XNode xNode = element.FirstNode; xNode != null; xNode = xNode.NextNode)
+			int lineOrPolygonCount = 0;
+			for (XNode childNode = element.FirstNode; childNode != null; childNode = childNode.NextNode)
 			{
-				XElement xElement = xNode as XElement;
-				if (xElement != null && xElement.NodeType == XmlNodeType.Element)
+				XElement childElement = childNode as XElement;
+				if (childElement != null && childElement.NodeType == XmlNodeType.Element)
 				{
 					string localName;
-					if ((localName = xElement.Name.LocalName) != null)
+					if ((localName = childElement.Name.LocalName) != null)
 					{
 						switch (localName)
 						{
 						case "LineString":
 						case "Polygon":
-							num++;
-							if (num > 1)
+							lineOrPolygonCount++;
+							if (lineOrPolygonCount > 1)
 							{
 								return true;
 							}
@@ -252,13 +252,13 @@ namespace Telerik.Windows.Controls.Map
 		{
 			// Without a style, only points are changed, and they only get their placemark name as
 			// text. Other shapes keep their defaults.
-			bool flag = style != null;
+			bool hasStyle = style != null;
 			foreach (ExtendedDataProvider parsedItem in parsedItems)
 			{
 				MapShapeData mapShapeData = parsedItem as MapShapeData;
 				if (mapShapeData != null)
 				{
-					if (flag)
+					if (hasStyle)
 					{
 						BackgroundKmlStreamReader.SetMapShapeDataStyle(mapShapeData, style);
 					}
@@ -268,7 +268,7 @@ namespace Telerik.Windows.Controls.Map
 					KmlPointData kmlPointData = parsedItem as KmlPointData;
 					if (kmlPointData != null)
 					{
-						if (flag)
+						if (hasStyle)
 						{
 							BackgroundKmlStreamReader.SetKmlPointDataStyle(kmlPointData, placemark, style);
 						}
@@ -290,13 +290,13 @@ namespace Telerik.Windows.Controls.Map
 				point.HotSpot = style.IconStyle.HotSpot;
 			}
 			BackgroundKmlStreamReader.SetKmlPointDataText(point);
-			XElement xElement = BackgroundKmlStreamReader.GetChildByName(placemark, "ExtendedData");
+			XElement extendedDataElement = BackgroundKmlStreamReader.GetChildByName(placemark, "ExtendedData");
 			// A balloon is attached only when the placemark has ExtendedData and the style defines
 			// a balloon.
-			if (xElement != null && style.BalloonStyle != null)
+			if (extendedDataElement != null && style.BalloonStyle != null)
 			{
 				point.BalloonStyle = style.BalloonStyle;
-				point.BalloonData = xElement;
+				point.BalloonData = extendedDataElement;
 			}
 		}
 
@@ -336,12 +336,12 @@ namespace Telerik.Windows.Controls.Map
 			}
 			else if (shape is PolylineData)
 			{
-				MapShapeDataFill mapShapeDataFill2 = new MapShapeDataFill();
+				MapShapeDataFill polylineFill = new MapShapeDataFill();
 				if (style.LineStyle != null)
 				{
-					mapShapeDataFill2.StrokeThickness = style.LineStyle.Width;
-					mapShapeDataFill2.StrokeColor = style.LineStyle.Color;
-					shape.SerializedShapeFill = mapShapeDataFill2;
+					polylineFill.StrokeThickness = style.LineStyle.Width;
+					polylineFill.StrokeColor = style.LineStyle.Color;
+					shape.SerializedShapeFill = polylineFill;
 				}
 			}
 		}
@@ -453,15 +453,15 @@ namespace Telerik.Windows.Controls.Map
 					// LinearRing is looked up in the polygon's namespace, which is the same
 					// namespace its inner boundaries use.
 					name = XName.Get("LinearRing", element.Name.NamespaceName);
-					IEnumerable<XElement> enumerable2 = current.Elements(name);
-					using (IEnumerator<XElement> enumerator2 = enumerable2.GetEnumerator())
+					IEnumerable<XElement> linearRings = current.Elements(name);
+					using (IEnumerator<XElement> linearRingEnumerator = linearRings.GetEnumerator())
 					{
-						while (enumerator2.MoveNext())
+						while (linearRingEnumerator.MoveNext())
 						{
-							XElement current2 = enumerator2.Current;
+							XElement linearRing = linearRingEnumerator.Current;
 							// Coordinates may be null for an empty ring. AddInnerPolygons checks
 							// for this before reading points.
-							LocationCollection coordinates = this.GetCoordinates(current2);
+							LocationCollection coordinates = this.GetCoordinates(linearRing);
 							PolyLineSegmentData polyLineSegmentData = new PolyLineSegmentData();
 							polyLineSegmentData.BeginInit();
 							polyLineSegmentData.Points = coordinates;
@@ -761,9 +761,9 @@ namespace Telerik.Windows.Controls.Map
 		{
 			if (!base.CancellationPending)
 			{
-				object[] array = (object[])state;
-				int recordNumber = (int)array[0];
-				string text = (string)array[1];
+				object[] placemarkState = (object[])state;
+				int recordNumber = (int)placemarkState[0];
+				string text = (string)placemarkState[1];
 				if (!string.IsNullOrEmpty(text))
 				{
 					XElement placemark = XElement.Parse(text);
@@ -787,7 +787,7 @@ namespace Telerik.Windows.Controls.Map
 			List<ExtendedDataProvider> list = new List<ExtendedDataProvider>();
 			ExtendedData extendedData = null;
 			IEnumerable<XElement> enumerable = placemark.Elements();
-			bool flag;
+			bool isStyleApplied;
 			foreach (XElement item in enumerable)
 			{
 				string localName;
@@ -812,9 +812,9 @@ namespace Telerik.Windows.Controls.Map
 			{
 				// A placemark whose referenced style has not been read yet is recorded without a
 				// style and completed later, when that style is registered.
-				flag = this.SetStyle(list, placemark);
+				isStyleApplied = this.SetStyle(list, placemark);
 				this.AddShapeDataRecord(recordNumber, list);
-				if (!flag)
+				if (!isStyleApplied)
 				{
 					return;
 				}
@@ -849,11 +849,11 @@ namespace Telerik.Windows.Controls.Map
 					}
 					else
 					{
-						MapShapeData item2 = BackgroundReaderHelper.CreatePolygon(new Collection<LocationCollection>
+						MapShapeData polygon = BackgroundReaderHelper.CreatePolygon(new Collection<LocationCollection>
 						{
 							coordinates
 						});
-						parsedItems.Add(item2);
+						parsedItems.Add(polygon);
 					}
 				}
 			}
@@ -944,19 +944,19 @@ namespace Telerik.Windows.Controls.Map
 		{
 			KmlStyleData kmlStyleData = null;
 			KmlStyleData style = null;
-			XElement childByName = BackgroundKmlStreamReader.GetChildByName(placemark, "Style");
-			if (childByName != null)
+			XElement inlineStyleElement = BackgroundKmlStreamReader.GetChildByName(placemark, "Style");
+			if (inlineStyleElement != null)
 			{
-				style = new KmlStyleData(childByName);
+				style = new KmlStyleData(inlineStyleElement);
 			}
-			XElement xElement = BackgroundKmlStreamReader.GetChildByName(placemark, "styleUrl");
-			if (xElement != null)
+			XElement styleUrlElement = BackgroundKmlStreamReader.GetChildByName(placemark, "styleUrl");
+			if (styleUrlElement != null)
 			{
-				kmlStyleData = this.GetStyle(xElement, parsedItems, placemark);
+				kmlStyleData = this.GetStyle(styleUrlElement, parsedItems, placemark);
 			}
 			// A referenced style that is not known yet defers the whole placemark, even when it
 			// also has an inline style.
-			if (xElement != null && kmlStyleData == null)
+			if (styleUrlElement != null && kmlStyleData == null)
 			{
 				return false;
 			}
@@ -973,8 +973,8 @@ namespace Telerik.Windows.Controls.Map
 		private void SynchronizationThread()
 		{
 			this.ReportProgress(0);
-			bool flag = false;
-			while (!flag)
+			bool allWorkDone = false;
+			while (!allWorkDone)
 			{
 				// Woken by the parser finishing, by each placemark finishing, or by cancellation.
 				// An AutoResetEvent can merge several signals into one wake-up, which is why the
@@ -984,8 +984,8 @@ namespace Telerik.Windows.Controls.Map
 					this.synchronizationManager
 				});
 				// Exits only once the parser is done and no placemark work item remains.
-				flag = (this.kmlProcessorComplete && this.pendingShapesCounter == 0);
-				if (!flag)
+				allWorkDone = (this.kmlProcessorComplete && this.pendingShapesCounter == 0);
+				if (!allWorkDone)
 				{
 					this.ReportProgress(-1);
 				}

@@ -176,9 +176,9 @@ namespace Telerik.Windows.Controls.Map
             Exception ex = null;
             if (!this.CancellationPending)
             {
-                var obj = (object[])state;
-                var recordNumber = (int)obj[0];
-                var item = obj[1];
+                var recordState = (object[])state;
+                var recordNumber = (int)recordState[0];
+                var item = recordState[1];
                 
                 var parser = this.GetParser();
                 var geospatialObject = this.GetGeospatialObject(item);

@@ -500,8 +500,8 @@ namespace Telerik.Windows.Controls.Map
                 {
                     try
                     {
-                        object obj = Convert.ChangeType(extendedValue, typeof(double), CultureInfo.InvariantCulture);
-                        value = (double)obj;
+                        object convertedValue = Convert.ChangeType(extendedValue, typeof(double), CultureInfo.InvariantCulture);
+                        value = (double)convertedValue;
                     }
                     catch
                     {

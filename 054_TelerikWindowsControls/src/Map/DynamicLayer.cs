@@ -72,26 +72,26 @@ namespace Telerik.Windows.Controls.Map
             add
             {
                 ItemsRequestEventHandler handler = this.itemsRequestHandler;
-                ItemsRequestEventHandler handler2;
+                ItemsRequestEventHandler expectedHandler;
                 do
                 {
-                    handler2 = handler;
-                    ItemsRequestEventHandler handler3 = (ItemsRequestEventHandler)Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange<ItemsRequestEventHandler>(ref this.itemsRequestHandler, handler3, handler2);
+                    expectedHandler = handler;
+                    ItemsRequestEventHandler combinedHandler = (ItemsRequestEventHandler)Delegate.Combine(expectedHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<ItemsRequestEventHandler>(ref this.itemsRequestHandler, combinedHandler, expectedHandler);
                 }
-                while (handler != handler2);
+                while (handler != expectedHandler);
             }
             remove
             {
                 ItemsRequestEventHandler handler = this.itemsRequestHandler;
-                ItemsRequestEventHandler handler2;
+                ItemsRequestEventHandler expectedHandler;
                 do
                 {
-                    handler2 = handler;
-                    ItemsRequestEventHandler handler3 = (ItemsRequestEventHandler)Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange<ItemsRequestEventHandler>(ref this.itemsRequestHandler, handler3, handler2);
+                    expectedHandler = handler;
+                    ItemsRequestEventHandler remainingHandler = (ItemsRequestEventHandler)Delegate.Remove(expectedHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<ItemsRequestEventHandler>(ref this.itemsRequestHandler, remainingHandler, expectedHandler);
                 }
-                while (handler != handler2);
+                while (handler != expectedHandler);
             }
         }
 

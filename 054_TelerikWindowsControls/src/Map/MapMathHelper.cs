@@ -346,11 +346,11 @@ namespace Telerik.Windows.Controls.Map
                         }
                         else
                         {
-                            DependencyObject obj = item as DependencyObject;
+                            DependencyObject dependencyItem = item as DependencyObject;
 
-                            if (obj != null)
+                            if (dependencyItem != null)
                             {
-                                result = MapLayer.GetLocation(obj);
+                                result = MapLayer.GetLocation(dependencyItem);
                             }
 
                             if (result.IsEmpty)

@@ -500,10 +500,10 @@ namespace Telerik.Windows.Controls.Map
                             // row under this button reaches exactly down to that button's level.
                             for (int i = index - 1; i >= 0; i--)
                             {
-                                var prevZoomLevel2 = (int) sortedCommands[i].CommandParameter;
-                                if (sortedCommands[i].IsAllowed && prevZoomLevel2 >= this.MapControl.MinZoomLevel && prevZoomLevel2 <= this.MapControl.MaxZoomLevel)
+                                var lowerZoomLevel = (int) sortedCommands[i].CommandParameter;
+                                if (sortedCommands[i].IsAllowed && lowerZoomLevel >= this.MapControl.MinZoomLevel && lowerZoomLevel <= this.MapControl.MaxZoomLevel)
                                 {
-                                    currentZoom = prevZoomLevel2;
+                                    currentZoom = lowerZoomLevel;
                                     prevComand = sortedCommands[i];
                                     break;
                                 }

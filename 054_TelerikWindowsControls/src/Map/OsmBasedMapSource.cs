@@ -49,19 +49,19 @@ namespace Telerik.Windows.Controls.Map
 		/// </summary>
 		private static string[] GetSourcePrefixes(ref string sourceFormat)
 		{
-			string[] array = null;
+			string[] prefixes = null;
 			Regex regex = new Regex("\\[([^\\]]*)\\]");
 			System.Text.RegularExpressions.Match match = regex.Match(sourceFormat);
 			if (match.Success)
 			{
 				sourceFormat = regex.Replace(sourceFormat, "{prefix}", 1);
 				regex = new Regex("[\\s|,;-]+");
-				array = regex.Split(match.Groups[1].Value);
+				prefixes = regex.Split(match.Groups[1].Value);
 			}
 			regex = new Regex("\\$");
 			sourceFormat = regex.Replace(sourceFormat, string.Empty);
 			sourceFormat = sourceFormat.Replace("{z}", "{zoom}");
-			return array;
+			return prefixes;
 		}
 	}
 }

@@ -165,29 +165,29 @@ namespace Telerik.Windows.Controls.Map
                 // Lock-free add: the combined delegate is published only if no other thread
                 // replaced the field in the meantime, otherwise the loop retries with the newer
                 // value.
-                BackgroundItemsRequestEventHandler backgroundItemsRequestEventHandler = this.backgroundItemsRequest;
+                BackgroundItemsRequestEventHandler currentHandler = this.backgroundItemsRequest;
                 BackgroundItemsRequestEventHandler dataRequestEventHandler;
                 do
                 {
-                    dataRequestEventHandler = backgroundItemsRequestEventHandler;
-                    BackgroundItemsRequestEventHandler value2 = (BackgroundItemsRequestEventHandler)System.Delegate.Combine(dataRequestEventHandler, value);
-                    backgroundItemsRequestEventHandler = System.Threading.Interlocked.CompareExchange<BackgroundItemsRequestEventHandler>(ref this.backgroundItemsRequest, value2, dataRequestEventHandler);
+                    dataRequestEventHandler = currentHandler;
+                    BackgroundItemsRequestEventHandler combinedHandler = (BackgroundItemsRequestEventHandler)System.Delegate.Combine(dataRequestEventHandler, value);
+                    currentHandler = System.Threading.Interlocked.CompareExchange<BackgroundItemsRequestEventHandler>(ref this.backgroundItemsRequest, combinedHandler, dataRequestEventHandler);
                 }
-                while (backgroundItemsRequestEventHandler != dataRequestEventHandler);
+                while (currentHandler != dataRequestEventHandler);
             }
             remove
             {
                 // Lock-free remove, mirroring the add accessor, so a source can be detached while
                 // the request thread reads the field.
-                BackgroundItemsRequestEventHandler backgroundItemsRequestEventHandler = this.backgroundItemsRequest;
+                BackgroundItemsRequestEventHandler currentHandler = this.backgroundItemsRequest;
                 BackgroundItemsRequestEventHandler dataRequestEventHandler;
                 do
                 {
-                    dataRequestEventHandler = backgroundItemsRequestEventHandler;
-                    BackgroundItemsRequestEventHandler value2 = (BackgroundItemsRequestEventHandler)System.Delegate.Remove(dataRequestEventHandler, value);
-                    backgroundItemsRequestEventHandler = System.Threading.Interlocked.CompareExchange<BackgroundItemsRequestEventHandler>(ref this.backgroundItemsRequest, value2, dataRequestEventHandler);
+                    dataRequestEventHandler = currentHandler;
+                    BackgroundItemsRequestEventHandler remainingHandler = (BackgroundItemsRequestEventHandler)System.Delegate.Remove(dataRequestEventHandler, value);
+                    currentHandler = System.Threading.Interlocked.CompareExchange<BackgroundItemsRequestEventHandler>(ref this.backgroundItemsRequest, remainingHandler, dataRequestEventHandler);
                 }
-                while (backgroundItemsRequestEventHandler != dataRequestEventHandler);
+                while (currentHandler != dataRequestEventHandler);
             }
         }
         

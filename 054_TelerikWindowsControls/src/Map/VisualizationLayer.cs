@@ -1181,9 +1181,9 @@ namespace Telerik.Windows.Controls.Map
             // items without a location never pull the box toward (0,0).
             Location northeastCorner = Location.Empty;
             Location southwestCorner = Location.Empty;
-            foreach (object obj in itemsList)
+            foreach (object item in itemsList)
             {
-                MapShapeData shapeData = obj as MapShapeData;
+                MapShapeData shapeData = item as MapShapeData;
                 Location location = Location.Empty;
                 if (shapeData != null)
                 {
@@ -1205,7 +1205,7 @@ namespace Telerik.Windows.Controls.Map
                 {
                     // Items that are not shapes are located through the supplied accessor; the
                     // instance overload locates them through this layer instead.
-                    location = MapMathHelper.GetLocationFromItem(obj, propertyAccessor);
+                    location = MapMathHelper.GetLocationFromItem(item, propertyAccessor);
                 }
 
                 if (!location.IsEmpty)
@@ -1431,9 +1431,9 @@ namespace Telerik.Windows.Controls.Map
 
             Location northeastCorner = Location.Empty;
             Location southwestCorner = Location.Empty;
-            foreach (object obj in itemsList)
+            foreach (object item in itemsList)
             {
-                MapShapeData shapeData = obj as MapShapeData;
+                MapShapeData shapeData = item as MapShapeData;
                 Location location = Location.Empty;
                 if (shapeData != null)
                 {
@@ -1452,7 +1452,7 @@ namespace Telerik.Windows.Controls.Map
                 {
                     // Unlike the static overload, this resolves locations through handledObjects,
                     // so items not added to this layer add nothing to the box.
-                    location = this.GetLocationFromItem(obj);
+                    location = this.GetLocationFromItem(item);
                 }
 
                 if (!location.IsEmpty)
@@ -3692,10 +3692,10 @@ namespace Telerik.Windows.Controls.Map
                             // instead.
                             if (myCluster == null)
                             {
-                                var location2 = this.GetLocationFromInfo(newInfo);
-                                if (!location2.IsEmpty)
+                                var resolvedLocation = this.GetLocationFromInfo(newInfo);
+                                if (!resolvedLocation.IsEmpty)
                                 {
-                                    myCluster = clusterGenerator.CreateCluster(location2, newInfo.Item);
+                                    myCluster = clusterGenerator.CreateCluster(resolvedLocation, newInfo.Item);
                                     Cluster container = this.GenerateClusterContainer(myCluster);
                                     this.clusters.Add(myCluster, container);
                                     this.AddItemToLayerCell(container);
@@ -4827,8 +4827,8 @@ namespace Telerik.Windows.Controls.Map
                     try
                     {
                         Monitor.Enter(this.handledObjectsSynchronizer, ref lockTaken);
-                        int num = this.handledObjects.Values.Where(info => viewPort.Contains(this.GetLocationFromInfo(info))).Count();
-                        if (num > PreliminaryClearThreshold)
+                        int visibleItemCount = this.handledObjects.Values.Where(info => viewPort.Contains(this.GetLocationFromInfo(info))).Count();
+                        if (visibleItemCount > PreliminaryClearThreshold)
                         {
                             foreach (var info in this.handledObjects.Values)
                             {
@@ -4849,7 +4849,7 @@ namespace Telerik.Windows.Controls.Map
                 }
                 else
                 {
-                    int num = 0;
+                    int visibleItemCount = 0;
 
                     // Otherwise the visible load is counted with an expanded cluster counting its
                     // items and a collapsed one counting once.
@@ -4862,17 +4862,17 @@ namespace Telerik.Windows.Controls.Map
                             {
                                 if (cData.ClusterState != ClusterState.Collapsed)
                                 {
-                                    num += cData.Count;
+                                    visibleItemCount += cData.Count;
                                 }
                                 else
                                 {
-                                    num++;
+                                    visibleItemCount++;
                                 }
                             }
                         }
                     }
 
-                    if (num > PreliminaryClearThreshold)
+                    if (visibleItemCount > PreliminaryClearThreshold)
                     {
                         foreach (Cluster cl in this.clusters.Values)
                         {
@@ -4964,8 +4964,8 @@ namespace Telerik.Windows.Controls.Map
             // added.
             for (int i = index + 1; i < this.Items.Count; i++)
             {
-                object obj = this.Items[i];
-                if (obj != null)
+                object followingItem = this.Items[i];
+                if (followingItem != null)
                 {
                     MapObjectInfo info = null;
 
@@ -4973,7 +4973,7 @@ namespace Telerik.Windows.Controls.Map
                     try
                     {
                         Monitor.Enter(this.handledObjectsSynchronizer, ref lockTaken);
-                        if (this.handledObjects.TryGetValue(obj, out info))
+                        if (this.handledObjects.TryGetValue(followingItem, out info))
                         {
                             info.Index = i;
                         }
@@ -4990,10 +4990,10 @@ namespace Telerik.Windows.Controls.Map
 
             var mapObjectInfo = this.GenerateContainer(item, index);
 
-            bool lockTaken2 = false;
+            bool addLockTaken = false;
             try
             {
-                Monitor.Enter(this.handledObjectsSynchronizer, ref lockTaken2);
+                Monitor.Enter(this.handledObjectsSynchronizer, ref addLockTaken);
                 // The info is keyed by the original item, which is the key every later lookup
                 // uses.
                 this.handledObjects.Add(mapObjectInfo.OriginalItem, mapObjectInfo);
@@ -5004,7 +5004,7 @@ namespace Telerik.Windows.Controls.Map
             }
             finally
             {
-                if (lockTaken2)
+                if (addLockTaken)
                 {
                     Monitor.Exit(this.handledObjectsSynchronizer);
                 }
@@ -5067,15 +5067,15 @@ namespace Telerik.Windows.Controls.Map
             // Indices from the removed slot onwards are rewritten to their current positions.
             for (int i = index; i < this.Items.Count; i++)
             {
-                object obj = this.Items[i];
-                if (obj != null)
+                object followingItem = this.Items[i];
+                if (followingItem != null)
                 {
                     info = null;
                     bool lockTaken = false;
                     try
                     {
                         Monitor.Enter(this.handledObjectsSynchronizer, ref lockTaken);
-                        if (this.handledObjects.TryGetValue(obj, out info))
+                        if (this.handledObjects.TryGetValue(followingItem, out info))
                         {
                             info.Index = i;
                         }
@@ -5090,10 +5090,10 @@ namespace Telerik.Windows.Controls.Map
                 }
             }
 
-            bool lockTaken2 = false;
+            bool removeLockTaken = false;
             try
             {
-                Monitor.Enter(this.handledObjectsSynchronizer, ref lockTaken2);
+                Monitor.Enter(this.handledObjectsSynchronizer, ref removeLockTaken);
                 if (this.handledObjects.TryGetValue(item, out info))
                 {
                     INotifyLocationChanged notifyLocationModel = item as INotifyLocationChanged;
@@ -5116,7 +5116,7 @@ namespace Telerik.Windows.Controls.Map
             }
             finally
             {
-                if (lockTaken2)
+                if (removeLockTaken)
                 {
                     Monitor.Exit(this.handledObjectsSynchronizer);
                 }

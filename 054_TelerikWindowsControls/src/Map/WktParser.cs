@@ -162,9 +162,9 @@ namespace Telerik.Windows.Controls.Map
                     // A capture ends at Index + Length, and that end bounds which line string
                     // captures belong to this polygon group.
                     int endLineStringCaptureIndex = item.Index + item.Length;
-                    LocationCollection points2 = this.ParseLineString(match, endLineStringCaptureIndex, ref pointCaptureIndex, ref lineStringCaptureIndex);
-                    if (points2.Count > 0) {
-                        points.Add(points2[0]);
+                    LocationCollection lineStringPoints = this.ParseLineString(match, endLineStringCaptureIndex, ref pointCaptureIndex, ref lineStringCaptureIndex);
+                    if (lineStringPoints.Count > 0) {
+                        points.Add(lineStringPoints[0]);
                     }
                 }
             }

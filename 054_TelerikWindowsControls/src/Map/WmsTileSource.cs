@@ -102,19 +102,19 @@ namespace Telerik.Windows.Controls.Map
 		/// </summary>
 		private string XYZoomToBBox(int x, int y, int zoom)
 		{
-			double num = base.TileWidth * Math.Pow(2.0, zoom);
-			double num2 = x * (double)base.TileWidth * 360.0 / num - 180.0;
-			double num3 = Math.Exp((0.5 - y * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
-			double num4 = (Math.Asin((num3 - 1.0) / (num3 + 1.0)) * 180.0 / 3.1415926535897931);
-			double num5 = (x + 1) * (double)base.TileWidth * 360.0 / num - 180.0;
-			num3 = Math.Exp((0.5 - (y + 1) * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
-			double num6 = (Math.Asin((num3 - 1.0) / (num3 + 1.0)) * 180.0 / 3.1415926535897931);
+			double mapWidth = base.TileWidth * Math.Pow(2.0, zoom);
+			double west = x * (double)base.TileWidth * 360.0 / mapWidth - 180.0;
+			double mercatorFactor = Math.Exp((0.5 - y * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
+			double north = (Math.Asin((mercatorFactor - 1.0) / (mercatorFactor + 1.0)) * 180.0 / 3.1415926535897931);
+			double east = (x + 1) * (double)base.TileWidth * 360.0 / mapWidth - 180.0;
+			mercatorFactor = Math.Exp((0.5 - (y + 1) * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
+			double south = (Math.Asin((mercatorFactor - 1.0) / (mercatorFactor + 1.0)) * 180.0 / 3.1415926535897931);
 			string[] value = new string[]
 			{
-				num2.ToString(CultureInfo.InvariantCulture), 
-				num6.ToString(CultureInfo.InvariantCulture), 
-				num5.ToString(CultureInfo.InvariantCulture), 
-				num4.ToString(CultureInfo.InvariantCulture)
+				west.ToString(CultureInfo.InvariantCulture), 
+				south.ToString(CultureInfo.InvariantCulture), 
+				east.ToString(CultureInfo.InvariantCulture), 
+				north.ToString(CultureInfo.InvariantCulture)
 			};
 			return string.Join(",", value);
 		}
