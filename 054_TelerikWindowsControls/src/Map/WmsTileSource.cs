@@ -104,11 +104,11 @@ namespace Telerik.Windows.Controls.Map
 		{
 			double mapWidth = base.TileWidth * Math.Pow(2.0, zoom);
 			double west = x * (double)base.TileWidth * 360.0 / mapWidth - 180.0;
-			double mercatorFactor = Math.Exp((0.5 - y * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
-			double north = (Math.Asin((mercatorFactor - 1.0) / (mercatorFactor + 1.0)) * 180.0 / 3.1415926535897931);
+			double mercatorFactor = Math.Exp((0.5 - y * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * Math.PI);
+			double north = (Math.Asin((mercatorFactor - 1.0) / (mercatorFactor + 1.0)) * 180.0 / Math.PI);
 			double east = (x + 1) * (double)base.TileWidth * 360.0 / mapWidth - 180.0;
-			mercatorFactor = Math.Exp((0.5 - (y + 1) * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * 3.1415926535897931);
-			double south = (Math.Asin((mercatorFactor - 1.0) / (mercatorFactor + 1.0)) * 180.0 / 3.1415926535897931);
+			mercatorFactor = Math.Exp((0.5 - (y + 1) * base.TileHeight / base.TileWidth / Math.Pow(2.0, zoom)) * 4.0 * Math.PI);
+			double south = (Math.Asin((mercatorFactor - 1.0) / (mercatorFactor + 1.0)) * 180.0 / Math.PI);
 			string[] value = new string[]
 			{
 				west.ToString(CultureInfo.InvariantCulture), 
