@@ -1791,10 +1791,10 @@ namespace Telerik.Windows.Controls
             // SelectedItem always follows the first entry of the selection.
             this.UpdateSelectedItem();
 
-            List<object> newSelectedItems2 = newTimelineItems.Select(timelineItem => ItemFromTimelineItem(timelineItem as TimelineDataItem)).ToList();
-            List<object> oldSelectedItems2 = oldTimelineItems.Select(timelineItem => ItemFromTimelineItem(timelineItem as TimelineDataItem)).ToList();
+            List<object> addedItems = newTimelineItems.Select(timelineItem => ItemFromTimelineItem(timelineItem as TimelineDataItem)).ToList();
+            List<object> removedItems = oldTimelineItems.Select(timelineItem => ItemFromTimelineItem(timelineItem as TimelineDataItem)).ToList();
 
-            this.RaiseSelectionEvent(newSelectedItems2, oldSelectedItems2);
+            this.RaiseSelectionEvent(addedItems, removedItems);
 
             this.ResumeSelectionHandling();
         }

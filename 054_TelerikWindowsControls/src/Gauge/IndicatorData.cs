@@ -90,32 +90,32 @@ namespace Telerik.Windows.Controls.Gauge
             {
                 // The loop retries until no other thread replaced the delegate between the read
                 // and the swap, so a concurrent subscription is never lost.
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler expectedHandler;
                 PropertyChangedEventHandler propertyChanged = this.propertyChanged;
                 do
                 {
-                    handler2 = propertyChanged;
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Combine(handler2, value);
+                    expectedHandler = propertyChanged;
+                    PropertyChangedEventHandler combinedHandler = (PropertyChangedEventHandler)Delegate.Combine(expectedHandler, value);
                     // CompareExchange returns the field's previous value; if that differs from the
                     // snapshot, another thread changed it and the combine is redone.
-                    propertyChanged = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, value2, handler2);
+                    propertyChanged = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, combinedHandler, expectedHandler);
                 }
-                while (propertyChanged != handler2);
+                while (propertyChanged != expectedHandler);
             }
 
             remove
             {
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler expectedHandler;
                 PropertyChangedEventHandler propertyChanged = this.propertyChanged;
                 do
                 {
-                    handler2 = propertyChanged;
+                    expectedHandler = propertyChanged;
                     // Removing a handler that was never added leaves the delegate unchanged, and
                     // the swap still succeeds.
-                    PropertyChangedEventHandler value2 = (PropertyChangedEventHandler)Delegate.Remove(handler2, value);
-                    propertyChanged = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, value2, handler2);
+                    PropertyChangedEventHandler reducedHandler = (PropertyChangedEventHandler)Delegate.Remove(expectedHandler, value);
+                    propertyChanged = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChanged, reducedHandler, expectedHandler);
                 }
-                while (propertyChanged != handler2);
+                while (propertyChanged != expectedHandler);
             }
         }
 		

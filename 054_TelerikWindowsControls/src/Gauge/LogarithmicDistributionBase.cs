@@ -81,10 +81,10 @@ namespace Telerik.Windows.Controls.Gauge
                     }
                     else
                     {
-                        int num = scale.MajorTicksCount * scale.MiddleTicks * scale.MinorTicks;
+                        int tickStepCount = scale.MajorTicksCount * scale.MiddleTicks * scale.MinorTicks;
                         // Keeps the divisor at least 1 when any tick count is zero.
-                        num = Math.Max(1, num);
-                        this.relativeTickStep = this.relativeTickScale / num;
+                        tickStepCount = Math.Max(1, tickStepCount);
+                        this.relativeTickStep = this.relativeTickScale / tickStepCount;
                     }
                 }
             }
@@ -119,9 +119,9 @@ namespace Telerik.Windows.Controls.Gauge
                     double relativeTickScale = this.GetRelativeValue(scale.Min, scale.Max, orderedTickValues[majorTickIndex + 1]) -
                                                this.GetRelativeValue(scale.Min, scale.Max, orderedTickValues[majorTickIndex]);
 
-                    int num = scale.MiddleTicks * scale.MinorTicks;
-                    num = Math.Max(1, num);
-                    double relativeTickStep = relativeTickScale / num;
+                    int tickStepCount = scale.MiddleTicks * scale.MinorTicks;
+                    tickStepCount = Math.Max(1, tickStepCount);
+                    double relativeTickStep = relativeTickScale / tickStepCount;
                     int number = (scale.MinorTicks * middleTickIndex) + minorTickIndex;
                     double tickRelativeValue = this.GetRelativeValue(scale.Min, scale.Max, orderedTickValues[majorTickIndex]) +
                                                (relativeTickStep * number);

@@ -40,11 +40,11 @@ namespace Telerik.Windows.Controls.Gauge
                 }
                 else
                 {
-                    int num = scale.MajorTicksCount * scale.MiddleTicks * scale.MinorTicks;
-                    num = Math.Max(1, num);
+                    int tickStepCount = scale.MajorTicksCount * scale.MiddleTicks * scale.MinorTicks;
+                    tickStepCount = Math.Max(1, tickStepCount);
                     // In count mode the span is divided evenly. For example, a span of 100 with
                     // counts of 5, 2 and 5 gives a step of 2.
-                    this.linearStep = this.tickScale / num;
+                    this.linearStep = this.tickScale / tickStepCount;
                 }
             }
         }
@@ -112,9 +112,9 @@ namespace Telerik.Windows.Controls.Gauge
                     // Sub-ticks divide the gap to the next listed major, so majorTickIndex + 1
                     // must exist.
                     double relativeTickScale = orderedTickValues[majorTickIndex + 1] - orderedTickValues[majorTickIndex];
-                    int num = scale.MiddleTicks * scale.MinorTicks;
-                    num = Math.Max(1, num);
-                    double relativeTickStep = relativeTickScale / num;
+                    int tickStepCount = scale.MiddleTicks * scale.MinorTicks;
+                    tickStepCount = Math.Max(1, tickStepCount);
+                    double relativeTickStep = relativeTickScale / tickStepCount;
                     int number = (scale.MinorTicks * middleTickIndex) + minorTickIndex;
                     tickValue = orderedTickValues[majorTickIndex] + (relativeTickStep * number);
                 }

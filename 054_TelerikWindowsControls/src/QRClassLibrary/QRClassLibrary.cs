@@ -140,22 +140,22 @@ namespace QRClassLibrary
                 // The lookup key is the UTF-16 code unit in upper-case hex, padded to four digits,
                 // so 'é' (0xE9) becomes "00E9". Unicode table entries must be written in exactly
                 // this form, or nothing matches.
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
                 // A character with no entry is dropped without any error. IndexOf returns the
                 // first match, so a duplicated Unicode entry always maps through its first
                 // position.
-                if (num != -1)
+                if (unicodeIndex != -1)
                 {
                     // The encoded entry is read as hex and written as binary padded to eight
                     // digits: "E9" gives 233, then "11101001". PadLeft never shortens a string, so
                     // an entry above FF would give more than eight digits. An entry that is not
                     // hex throws FormatException.
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
                     // Keys are positions in the input, not in the output, so a dropped character
                     // leaves a gap. If the middle character of a three-character string has no
                     // entry, the keys are 0 and 2. Running the text through ValidateData first
                     // gives keys 0 to n-1.
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -210,11 +210,11 @@ namespace QRClassLibrary
             {
                 // Each lookup scans the list from the start, so the cost grows with input length
                 // times table size.
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -257,11 +257,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -304,11 +304,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -351,11 +351,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -398,11 +398,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -445,11 +445,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -492,11 +492,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -539,11 +539,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -586,11 +586,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -633,11 +633,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -680,11 +680,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -727,11 +727,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -774,11 +774,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -821,11 +821,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;
@@ -868,11 +868,11 @@ namespace QRClassLibrary
             System.Collections.Generic.Dictionary<int, string> dictionary = new System.Collections.Generic.Dictionary<int, string>();
             for (int i = 0; i < dataToEncode.Length; i++)
             {
-                int num = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
-                if (num != -1)
+                int unicodeIndex = base.UnicodeValues.IndexOf(System.Convert.ToString(dataToEncode[i], 16).ToUpper().PadLeft(4, '0'));
+                if (unicodeIndex != -1)
                 {
-                    int num2 = int.Parse(base.EncodedValues[num], System.Globalization.NumberStyles.HexNumber);
-                    dictionary.Add(i, System.Convert.ToString(num2, 2).PadLeft(8, '0'));
+                    int encodedValue = int.Parse(base.EncodedValues[unicodeIndex], System.Globalization.NumberStyles.HexNumber);
+                    dictionary.Add(i, System.Convert.ToString(encodedValue, 2).PadLeft(8, '0'));
                 }
             }
             return dictionary;

@@ -29,9 +29,9 @@ namespace Telerik.Windows.Controls.Timeline
 			IList<object> list = new List<object>();
 			if (newItem != null && oldItem != null && !newItem.Equals(oldItem))
 			{
-				bool flag = base.Contains(newItem);
+				bool wasAlreadyPresent = base.Contains(newItem);
 				base[index] = newItem;
-				if (!flag)
+				if (!wasAlreadyPresent)
 				{
 					list.Add(newItem);
 				}
@@ -70,17 +70,17 @@ namespace Telerik.Windows.Controls.Timeline
 		protected override void SetItem(int index, T item)
 		{
 			T t = base[index];
-			int num = -1;
+			int duplicateIndex = -1;
 			if (item != null && t != null && !item.Equals(t))
 			{
 				// A duplicate elsewhere is removed after the set, with notifications suspended so
 				// listeners see one change.
-				num = base.IndexOf(item);
+				duplicateIndex = base.IndexOf(item);
 				base.SuspendNotifications();
 				base.SetItem(index, item);
-				if (num > -1)
+				if (duplicateIndex > -1)
 				{
-					base.RemoveAt(num);
+					base.RemoveAt(duplicateIndex);
 				}
 				base.ResumeNotifications();
 			}

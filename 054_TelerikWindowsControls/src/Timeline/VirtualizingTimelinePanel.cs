@@ -115,9 +115,9 @@ namespace Telerik.Windows.Controls.Timeline
 				{
 					return;
 				}
-				double obj = this.pixelsPerTicks;
+				double oldPixelsPerTick = this.pixelsPerTicks;
 				this.pixelsPerTicks = value;
-				this.OnPixelsPerTickChanged(obj, value);
+				this.OnPixelsPerTickChanged(oldPixelsPerTick, value);
 			}
 		}
 
@@ -151,8 +151,8 @@ namespace Telerik.Windows.Controls.Timeline
 			// All horizontal positions are measured from the start of the visible period, so items
 			// starting before it get negative X.
 			long ticks = this.VisiblePeriodStart.Ticks;
-			double num = 0;
-			double num2 = 0;
+			double carriedRemainder = 0;
+			double nextRemainder = 0;
 			// The first child's offset from the visible start seeds the rounding remainder, so
 			// fractional pixels carried across widths begin from that child's own position.
 			if (base.InternalChildren.Count > 0)
@@ -160,37 +160,37 @@ namespace Telerik.Windows.Controls.Timeline
 				TimelineDataItem timelineDataItem = (TimelineDataItem)(base.InternalChildren[0] as System.Windows.FrameworkElement).DataContext;
 				if (timelineDataItem.Duration > TimeSpan.Zero)
 				{
-					long num3 = timelineDataItem.Start.Ticks - ticks;
-					this.CalculateItemSize(num3, 0, out num2, null);
-					num = num2;
+					long startOffsetTicks = timelineDataItem.Start.Ticks - ticks;
+					this.CalculateItemSize(startOffsetTicks, 0, out nextRemainder, null);
+					carriedRemainder = nextRemainder;
 				}
 			}
 			double top = this.Padding.Top;
 			double pixelsPerTick = this.PixelsPerTick;
 			foreach (System.Windows.FrameworkElement current in base.InternalChildren)
 			{
-				TimelineDataItem timelineDataItem2 = (TimelineDataItem)current.DataContext;
+				TimelineDataItem dataItem = (TimelineDataItem)current.DataContext;
 				double height = current.DesiredSize.Height;
-				double num4 = (timelineDataItem2.Start.Ticks - ticks) * pixelsPerTick;
-				double num5 = timelineDataItem2.RowIndex * height;
+				double left = (dataItem.Start.Ticks - ticks) * pixelsPerTick;
+				double rowTop = dataItem.RowIndex * height;
 				// When the group's rows would overflow the arranged height, rows are squeezed to
 				// share it evenly; for example 4 rows in a 100 px panel sit 25 px apart.
-				if (timelineDataItem2.RowsInGroup * height > result.Height)
+				if (dataItem.RowsInGroup * height > result.Height)
 				{
-					num5 = timelineDataItem2.RowIndex * (result.Height / timelineDataItem2.RowsInGroup);
+					rowTop = dataItem.RowIndex * (result.Height / dataItem.RowsInGroup);
 				}
-				double num6 = current.DesiredSize.Width;
-				if (timelineDataItem2.Duration > TimeSpan.Zero)
+				double width = current.DesiredSize.Width;
+				if (dataItem.Duration > TimeSpan.Zero)
 				{
-					num6 = this.CalculateItemSize(timelineDataItem2.Ticks, num, out num2, current);
-					num = num2;
+					width = this.CalculateItemSize(dataItem.Ticks, carriedRemainder, out nextRemainder, current);
+					carriedRemainder = nextRemainder;
 				}
 				else
 				{
 					// Instant items are centred on their moment instead of starting at it.
-					num4 -= num6 / 2.0;
+					left -= width / 2.0;
 				}
-				current.Arrange(new Rect(num4, num5 + top, num6, height));
+				current.Arrange(new Rect(left, rowTop + top, width, height));
 			}
 			return result;
 		}
@@ -213,32 +213,32 @@ namespace Telerik.Windows.Controls.Timeline
 			this.UpdateScroll(size);
 			this.VirtualizeChildren();
 			// A sample container gives a row height even when no children are realized yet.
-			double num = this.MeasureRow(availableSize);
-			double num2 = 0;
-			double num3 = 0;
+			double rowHeight = this.MeasureRow(availableSize);
+			double carriedRemainder = 0;
+			double nextRemainder = 0;
 			foreach (System.Windows.FrameworkElement current in base.InternalChildren)
 			{
 				TimelineDataItem timelineDataItem = (TimelineDataItem)current.DataContext;
 				// Instant items are measured against the full width; only spans get a width from
 				// their duration.
-				double num4 = availableSize.Width;
+				double width = availableSize.Width;
 				if (timelineDataItem.Duration > TimeSpan.Zero)
 				{
-					num4 = this.CalculateItemSize(timelineDataItem.Ticks, num2, out num3, current);
-					num2 = num3;
+					width = this.CalculateItemSize(timelineDataItem.Ticks, carriedRemainder, out nextRemainder, current);
+					carriedRemainder = nextRemainder;
 				}
-				current.Measure(new Size(num4, availableSize.Height));
+				current.Measure(new Size(width, availableSize.Height));
 				size.Height = Math.Max(size.Height, current.DesiredSize.Height);
-				num = Math.Max(num, current.DesiredSize.Height);
+				rowHeight = Math.Max(rowHeight, current.DesiredSize.Height);
 			}
 			if (!double.IsInfinity(availableSize.Height))
 			{
 				// Height is rows times the tallest row, capped by a finite available height.
-				size.Height = Math.Min(availableSize.Height, num * this.RowsCount);
+				size.Height = Math.Min(availableSize.Height, rowHeight * this.RowsCount);
 			}
 			else
 			{
-				size.Height = num * this.RowsCount;
+				size.Height = rowHeight * this.RowsCount;
 			}
 			return size;
 		}
@@ -277,9 +277,9 @@ namespace Telerik.Windows.Controls.Timeline
 
 		private static Size CalculateAvailableSize(Size availableSize)
 		{
-			double num = double.IsInfinity(availableSize.Width) ? 0.0 : availableSize.Width;
+			double width = double.IsInfinity(availableSize.Width) ? 0.0 : availableSize.Width;
 			double height = double.IsInfinity(availableSize.Height) ? 0.0 : availableSize.Height;
-			Size result = new Size(num, height);
+			Size result = new Size(width, height);
 			return result;
 		}
 
@@ -287,12 +287,12 @@ namespace Telerik.Windows.Controls.Timeline
 		{
 			// A zero-length visible period gives infinity or NaN here, so the scale falls back to
 			// 0 and every span gets zero width.
-			double num = size / ticks;
-			if (double.IsInfinity(num) || double.IsNaN(num))
+			double pixelsPerTick = size / ticks;
+			if (double.IsInfinity(pixelsPerTick) || double.IsNaN(pixelsPerTick))
 			{
-				num = 0.0;
+				pixelsPerTick = 0.0;
 			}
-			return num;
+			return pixelsPerTick;
 		}
 
 		/// <summary>
@@ -301,7 +301,7 @@ namespace Telerik.Windows.Controls.Timeline
 		/// </summary>
 		private double CalculateItemSize(long ticks, double remainderIn, out double remainderOut, System.Windows.FrameworkElement child = null)
 		{
-			double num = this.CalculateItemSize(ticks) + remainderIn;
+			double width = this.CalculateItemSize(ticks) + remainderIn;
 			TimelineItemControl timelineItemControl;
 			if (child != null && (timelineItemControl = child.GetChildren<TimelineItemControl>().FirstOrDefault<TimelineItemControl>()) != null)
 			{
@@ -309,21 +309,21 @@ namespace Telerik.Windows.Controls.Timeline
 				double maxWidth = timelineItemControl.MaxWidth;
 				// The item control's MinWidth and MaxWidth clamp the width before flooring, so the
 				// carried remainder is taken from the clamped value.
-				if (num < minWidth)
+				if (width < minWidth)
 				{
-					num = minWidth;
+					width = minWidth;
 				}
 				else
 				{
-					if (num > maxWidth)
+					if (width > maxWidth)
 					{
-						num = maxWidth;
+						width = maxWidth;
 					}
 				}
 			}
-			double num2 = Math.Floor(num);
-			remainderOut = num - num2;
-			return num2;
+			double flooredWidth = Math.Floor(width);
+			remainderOut = width - flooredWidth;
+			return flooredWidth;
 		}
 
 		private double CalculateItemSize(long ticks)
@@ -346,12 +346,12 @@ namespace Telerik.Windows.Controls.Timeline
 			for (int i = base.InternalChildren.Count - 1; i >= 0; i--)
 			{
 				GeneratorPosition generatorPosition = new GeneratorPosition(i, 0);
-				int num = recyclingItemContainerGenerator.IndexFromGeneratorPosition(generatorPosition);
+				int itemIndex = recyclingItemContainerGenerator.IndexFromGeneratorPosition(generatorPosition);
 				// Items of the edge groups lie outside the inner range but are kept when they were
 				// found visible.
-				if (num < startIndex || num > endIndex)
+				if (itemIndex < startIndex || itemIndex > endIndex)
 				{
-					if (!edgeIndeces.Contains(num))
+					if (!edgeIndeces.Contains(itemIndex))
 					{
 						this.RemoveInternalChildRange(i, 1);
 						recyclingItemContainerGenerator.Remove(generatorPosition, 1);
@@ -391,28 +391,28 @@ namespace Telerik.Windows.Controls.Timeline
 			{
 				return false;
 			}
-			TimelineGroupData[] array = enumerable.ToArray<TimelineGroupData>();
+			TimelineGroupData[] groups = enumerable.ToArray<TimelineGroupData>();
 			// This relies on the groups being sorted and comparable with a DateTime; a miss yields
 			// the complement of the insertion point.
-			startIndex = Array.BinarySearch(array, this.VisiblePeriodStart);
+			startIndex = Array.BinarySearch(groups, this.VisiblePeriodStart);
 			if (startIndex < 0)
 			{
 				startIndex = ~startIndex;
 			}
 			// A start past every group means nothing is visible.
-			if (startIndex >= array.Length)
+			if (startIndex >= groups.Length)
 			{
 				return false;
 			}
-			endIndex = Array.BinarySearch(array, this.VisiblePeriodEnd);
+			endIndex = Array.BinarySearch(groups, this.VisiblePeriodEnd);
 			if (endIndex < 0)
 			{
 				endIndex = ~endIndex;
 			}
 			// An end past the last group is clamped to the last group.
-			if (endIndex >= array.Length)
+			if (endIndex >= groups.Length)
 			{
-				endIndex = array.Length - 1;
+				endIndex = groups.Length - 1;
 			}
 			return true;
 		}
@@ -462,14 +462,14 @@ namespace Telerik.Windows.Controls.Timeline
 		[Conditional("DEBUG")]
 		private void VerifyRealizedChild(UIElement child, int childIndex)
 		{
-			UIElement uIElement = base.InternalChildren[childIndex];
+			UIElement realizedChild = base.InternalChildren[childIndex];
 		}
 
 		private void VirtualizeChildren()
 		{
-			int num;
-			int num2;
-			if (!this.TryGetVisibleGroupRange(out num, out num2))
+			int startGroupIndex;
+			int endGroupIndex;
+			if (!this.TryGetVisibleGroupRange(out startGroupIndex, out endGroupIndex))
 			{
 				return;
 			}
@@ -477,58 +477,58 @@ namespace Telerik.Windows.Controls.Timeline
 			UIElementCollection internalChildren = base.InternalChildren;
 			// Edge groups are realized item by item, since only part of their items may overlap
 			// the visible period.
-			bool flag = this.VirtualizeEdgeGroupChildren(num, out list);
-			int num3;
-			int num4;
+			bool childrenChanged = this.VirtualizeEdgeGroupChildren(startGroupIndex, out list);
+			int startItemIndex;
+			int endItemIndex;
 			// The inner groups lie wholly inside the visible period, so all their items are
 			// realized as one contiguous index range.
-			this.GetVisibleItemRange(out num3, out num4, num + 1, num2 - 1);
-			if (num3 >= 0 && num4 >= 0)
+			this.GetVisibleItemRange(out startItemIndex, out endItemIndex, startGroupIndex + 1, endGroupIndex - 1);
+			if (startItemIndex >= 0 && endItemIndex >= 0)
 			{
 				IItemContainerGenerator itemContainerGenerator = base.ItemContainerGenerator;
-				GeneratorPosition generatorPosition = itemContainerGenerator.GeneratorPositionFromIndex(num3);
+				GeneratorPosition generatorPosition = itemContainerGenerator.GeneratorPositionFromIndex(startItemIndex);
 				// A non-zero offset means the position follows an existing child, so the insertion
 				// point is the next slot.
-				int num5 = (generatorPosition.Offset == 0) ? generatorPosition.Index : (generatorPosition.Index + 1);
+				int insertIndex = (generatorPosition.Offset == 0) ? generatorPosition.Index : (generatorPosition.Index + 1);
 				using (itemContainerGenerator.StartAt(generatorPosition, GeneratorDirection.Forward, true))
 				{
-					for (int i = num3; i <= num4; i++)
+					for (int i = startItemIndex; i <= endItemIndex; i++)
 					{
-						bool flag2;
-						UIElement uIElement = itemContainerGenerator.GenerateNext(out flag2) as UIElement;
-						if (flag2)
+						bool isNewlyRealized;
+						UIElement container = itemContainerGenerator.GenerateNext(out isNewlyRealized) as UIElement;
+						if (isNewlyRealized)
 						{
-							if (num5 >= internalChildren.Count)
+							if (insertIndex >= internalChildren.Count)
 							{
-								base.AddInternalChild(uIElement);
+								base.AddInternalChild(container);
 							}
 							else
 							{
-								base.InsertInternalChild(num5, uIElement);
+								base.InsertInternalChild(insertIndex, container);
 							}
-							itemContainerGenerator.PrepareItemContainer(uIElement);
-							flag = true;
+							itemContainerGenerator.PrepareItemContainer(container);
+							childrenChanged = true;
 						}
-						else if (!base.InternalChildren.Contains(uIElement))
+						else if (!base.InternalChildren.Contains(container))
 						{
-							base.InsertInternalChild(num5, uIElement);
-							itemContainerGenerator.PrepareItemContainer(uIElement);
-							flag = true;
+							base.InsertInternalChild(insertIndex, container);
+							itemContainerGenerator.PrepareItemContainer(container);
+							childrenChanged = true;
 						}
-						num5++;
+						insertIndex++;
 					}
 				}
 			}
 			// When the range covers a single group it is handled once as the start edge, not
 			// twice.
-			if (num2 > num)
+			if (endGroupIndex > startGroupIndex)
 			{
-				List<int> list2;
-				bool flag3 = this.VirtualizeEdgeGroupChildren(num2, out list2);
-				flag |= flag3;
-				list.AddRange(list2);
+				List<int> endGroupVisibleIndices;
+				bool endGroupChanged = this.VirtualizeEdgeGroupChildren(endGroupIndex, out endGroupVisibleIndices);
+				childrenChanged |= endGroupChanged;
+				list.AddRange(endGroupVisibleIndices);
 			}
-			this.CleanUp(list, num3, num4, flag);
+			this.CleanUp(list, startItemIndex, endItemIndex, childrenChanged);
 		}
 
 		private bool VirtualizeEdgeGroupChildren(int groupIndex, out List<int> visibleIndeces)
@@ -551,28 +551,28 @@ namespace Telerik.Windows.Controls.Timeline
 				if (current.Start < visiblePeriodEnd && current.End >= visiblePeriodStart)
 				{
 					GeneratorPosition generatorPosition = itemContainerGenerator.GeneratorPositionFromIndex(current.Index);
-					int num = (generatorPosition.Offset == 0) ? generatorPosition.Index : (generatorPosition.Index + 1);
+					int insertIndex = (generatorPosition.Offset == 0) ? generatorPosition.Index : (generatorPosition.Index + 1);
 					using (itemContainerGenerator.StartAt(generatorPosition, GeneratorDirection.Forward, true))
 					{
-						bool flag;
-						UIElement uIElement = itemContainerGenerator.GenerateNext(out flag) as UIElement;
-						if (flag)
+						bool isNewlyRealized;
+						UIElement container = itemContainerGenerator.GenerateNext(out isNewlyRealized) as UIElement;
+						if (isNewlyRealized)
 						{
-							if (num >= internalChildren.Count)
+							if (insertIndex >= internalChildren.Count)
 							{
-								base.AddInternalChild(uIElement);
+								base.AddInternalChild(container);
 							}
 							else
 							{
-								base.InsertInternalChild(num, uIElement);
+								base.InsertInternalChild(insertIndex, container);
 							}
-							itemContainerGenerator.PrepareItemContainer(uIElement);
+							itemContainerGenerator.PrepareItemContainer(container);
 							result = true;
 						}
-						else if (!base.InternalChildren.Contains(uIElement))
+						else if (!base.InternalChildren.Contains(container))
 						{
-							base.InsertInternalChild(num, uIElement);
-							itemContainerGenerator.PrepareItemContainer(uIElement);
+							base.InsertInternalChild(insertIndex, container);
+							itemContainerGenerator.PrepareItemContainer(container);
 							result = true;
 						}
 						visibleIndeces.Add(current.Index);
@@ -622,29 +622,29 @@ namespace Telerik.Windows.Controls.Timeline
 			UIElementCollection internalChildren = base.InternalChildren;
 			IItemContainerGenerator itemContainerGenerator = base.ItemContainerGenerator;
 			GeneratorPosition generatorPosition = itemContainerGenerator.GeneratorPositionFromIndex(timelineGroupData.DataItems[0].Index);
-			int num = (generatorPosition.Offset == 0) ? generatorPosition.Index : (generatorPosition.Index + 1);
+			int insertIndex = (generatorPosition.Offset == 0) ? generatorPosition.Index : (generatorPosition.Index + 1);
 			using (itemContainerGenerator.StartAt(generatorPosition, GeneratorDirection.Forward, true))
 			{
-				bool flag;
-				UIElement uIElement = itemContainerGenerator.GenerateNext(out flag) as UIElement;
-				if (flag)
+				bool isNewlyRealized;
+				UIElement container = itemContainerGenerator.GenerateNext(out isNewlyRealized) as UIElement;
+				if (isNewlyRealized)
 				{
-					if (num >= internalChildren.Count)
+					if (insertIndex >= internalChildren.Count)
 					{
-						base.AddInternalChild(uIElement);
+						base.AddInternalChild(container);
 					}
 					else
 					{
-						base.InsertInternalChild(num, uIElement);
+						base.InsertInternalChild(insertIndex, container);
 					}
-					itemContainerGenerator.PrepareItemContainer(uIElement);
+					itemContainerGenerator.PrepareItemContainer(container);
 				}
-				else if (!internalChildren.Contains(uIElement))
+				else if (!internalChildren.Contains(container))
 				{
-					base.InsertInternalChild(num, uIElement);
-					itemContainerGenerator.PrepareItemContainer(uIElement);
+					base.InsertInternalChild(insertIndex, container);
+					itemContainerGenerator.PrepareItemContainer(container);
 				}
-				result = (uIElement as System.Windows.FrameworkElement);
+				result = (container as System.Windows.FrameworkElement);
 			}
 			return result;
 		}
