@@ -349,9 +349,9 @@ namespace Telerik.Windows.Controls
             // than updated.
             this.projectedItemList = new List<T>();
 
-            foreach (object obj in this.sourceList)
+            foreach (object sourceItem in this.sourceList)
             {
-                T item = this.ProjectItem(obj);
+                T item = this.ProjectItem(sourceItem);
                 this.projectedItemList.Add(item);
 
                 this.OnItemAddedCore(item);

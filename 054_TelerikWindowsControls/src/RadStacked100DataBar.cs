@@ -350,38 +350,38 @@ namespace Telerik.Windows.Controls
 
         private static void ItemsSourcePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStacked100DataBar obj = sender as RadStacked100DataBar;
+            RadStacked100DataBar dataBar = sender as RadStacked100DataBar;
             // The cast is not checked. The callback is registered only on this type, so the sender
             // is always a RadStacked100DataBar.
-            obj.OnItemsSourceChanged(e.NewValue as IEnumerable);
+            dataBar.OnItemsSourceChanged(e.NewValue as IEnumerable);
         }
 
         private static void ValuePathPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStacked100DataBar obj = sender as RadStacked100DataBar;
+            RadStacked100DataBar dataBar = sender as RadStacked100DataBar;
             // Before ItemsSource is set there is no view. The path is applied later by
             // UpdateProjectedView when the view is created.
-            if (obj.projectedView != null)
+            if (dataBar.projectedView != null)
             {
-                obj.projectedView.ValuePath = obj.ValuePath;
+                dataBar.projectedView.ValuePath = dataBar.ValuePath;
             }
         }
 
         private static void ToolTipPathPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStacked100DataBar obj = sender as RadStacked100DataBar;
-            if (obj.projectedView != null)
+            RadStacked100DataBar dataBar = sender as RadStacked100DataBar;
+            if (dataBar.projectedView != null)
             {
-                obj.projectedView.ToolTipPath = obj.ToolTipPath;
+                dataBar.projectedView.ToolTipPath = dataBar.ToolTipPath;
             }
         }
 
         private static void ToolTipFormatPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStacked100DataBar obj = sender as RadStacked100DataBar;
-            if (obj.projectedView != null)
+            RadStacked100DataBar dataBar = sender as RadStacked100DataBar;
+            if (dataBar.projectedView != null)
             {
-                obj.projectedView.ToolTipFormat = obj.ToolTipFormat;
+                dataBar.projectedView.ToolTipFormat = dataBar.ToolTipFormat;
             }
         }
 

@@ -371,37 +371,37 @@ namespace Telerik.Windows.Controls
 
         private static void ItemsSourcePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStackedDataBar obj = sender as RadStackedDataBar;
+            RadStackedDataBar dataBar = sender as RadStackedDataBar;
             // The cast is not checked. The callback is registered only on this type.
-            obj.OnItemsSourceChanged(e.NewValue as IEnumerable);
+            dataBar.OnItemsSourceChanged(e.NewValue as IEnumerable);
         }
 
         private static void ValuePathPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStackedDataBar obj = sender as RadStackedDataBar;
-            if (obj.projectedView != null)
+            RadStackedDataBar dataBar = sender as RadStackedDataBar;
+            if (dataBar.projectedView != null)
             {
                 // Without a view there is nothing to update. UpdateProjectedView applies the path
                 // once a view exists.
-                obj.projectedView.ValuePath = obj.ValuePath;
+                dataBar.projectedView.ValuePath = dataBar.ValuePath;
             }
         }
 
         private static void ToolTipPathPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStackedDataBar obj = sender as RadStackedDataBar;
-            if (obj.projectedView != null)
+            RadStackedDataBar dataBar = sender as RadStackedDataBar;
+            if (dataBar.projectedView != null)
             {
-                obj.projectedView.ToolTipPath = obj.ToolTipPath;
+                dataBar.projectedView.ToolTipPath = dataBar.ToolTipPath;
             }
         }
 
         private static void ToolTipFormatPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            RadStackedDataBar obj = sender as RadStackedDataBar;
-            if (obj.projectedView != null)
+            RadStackedDataBar dataBar = sender as RadStackedDataBar;
+            if (dataBar.projectedView != null)
             {
-                obj.projectedView.ToolTipFormat = obj.ToolTipFormat;
+                dataBar.projectedView.ToolTipFormat = dataBar.ToolTipFormat;
             }
         }
 

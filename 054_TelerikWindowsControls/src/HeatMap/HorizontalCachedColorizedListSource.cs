@@ -416,7 +416,7 @@ namespace Telerik.Windows.Controls.HeatMap
             var shouldStartColorizingFromZero = false;
             ColorizerRegionInfo colorizerRegionInfo;
             ColorizerRegionInfo newRegionInfo;
-            ColorizerRegionInfo newRegionInfo2;
+            ColorizerRegionInfo maximumRescanInfo;
 
             if (!colorizer.IsAbsolute)
             {
@@ -448,8 +448,8 @@ namespace Telerik.Windows.Controls.HeatMap
                     if (e.OldValue == colorizerRegionInfo.Maximum)
                     {
                         this.UpdateRegionInfo(colorizer);
-                        newRegionInfo2 = this.FetchRegionInfo(colorizer);
-                        if (newRegionInfo2.Maximum != colorizerRegionInfo.Maximum)
+                        maximumRescanInfo = this.FetchRegionInfo(colorizer);
+                        if (maximumRescanInfo.Maximum != colorizerRegionInfo.Maximum)
                         {
                             shouldStartColorizingFromZero = true;
                         }

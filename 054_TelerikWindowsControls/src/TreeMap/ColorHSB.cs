@@ -147,13 +147,13 @@ namespace Telerik.Windows.Controls.TreeMap
 
         private void ConvertRGBtoHSB(Color value)
         {
-            int[] array = new int[] { value.R, value.G, value.B };
+            int[] rgbComponents = new int[] { value.R, value.G, value.B };
 
-            int min = array.Min();
-            int max = array.Max();
+            int min = rgbComponents.Min();
+            int max = rgbComponents.Max();
 
             this.A = (double)value.A / byte.MaxValue;
-            this.H = EvaluateHue(min, max, array);
+            this.H = EvaluateHue(min, max, rgbComponents);
             this.S = EvaluateSaturation(min, max);
             this.B = (double)max / byte.MaxValue;
         }

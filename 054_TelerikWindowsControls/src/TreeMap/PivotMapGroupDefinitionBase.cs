@@ -136,9 +136,9 @@ namespace Telerik.Windows.Controls.TreeMap
             var intValue = args.NewValue as string;
             // The callback assumes the sender is a PivotMapGroupDefinitionBase, since the property
             // is registered on that type.
-            var obj = sender as PivotMapGroupDefinitionBase;
+            var groupDefinition = sender as PivotMapGroupDefinitionBase;
 
-            obj.GroupDescriptor.Member = intValue;
+            groupDefinition.GroupDescriptor.Member = intValue;
         }
 
         private void OnGroupLevelChanged()
