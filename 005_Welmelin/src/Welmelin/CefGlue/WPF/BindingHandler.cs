@@ -279,24 +279,24 @@ namespace Welmelin.CefGlue.WPF
                 return 0;
             }
 
-            int num = 0;
+            int nullableCost = 0;
             var nonNullable = Nullable.GetUnderlyingType(conversionType);
             if (nonNullable != null)
             {
                 conversionType = nonNullable;
-                num++;
+                nullableCost++;
             }
 
             if (type == conversionType)
             {
-                return num;
+                return nullableCost;
             }
 
             if (type == typeof(bool))
             {
                 if (conversionType == typeof(bool))
                 {
-                    return num;
+                    return nullableCost;
                 }
 
                 return -1;
@@ -310,44 +310,44 @@ namespace Welmelin.CefGlue.WPF
 
                 if (conversionType == typeof(int))
                 {
-                    return num;
+                    return nullableCost;
                 }
 
                 if (conversionType == typeof(uint) && integerValue >= 0)
                 {
-                    return num + 1;
+                    return nullableCost + 1;
                 }
                 if (conversionType == typeof(short) && integerValue >= -32768 && integerValue <= 32767)
                 {
-                    return num + 2;
+                    return nullableCost + 2;
                 }
                 if (conversionType == typeof(ushort) && integerValue >= 0 && integerValue <= 65535)
                 {
-                    return num + 3;
+                    return nullableCost + 3;
                 }
                 if (conversionType == typeof(char) && integerValue >= 0 && integerValue <= 65535)
                 {
-                    return num + 4;
+                    return nullableCost + 4;
                 }
                 if (conversionType == typeof(sbyte) && integerValue >= -128 && integerValue <= 127)
                 {
-                    return num + 5;
+                    return nullableCost + 5;
                 }
                 if (conversionType == typeof(byte) && integerValue >= 0 && integerValue <= 255)
                 {
-                    return num + 6;
+                    return nullableCost + 6;
                 }
                 if (conversionType == typeof(double))
                 {
-                    return num + 9;
+                    return nullableCost + 9;
                 }
                 if (conversionType == typeof(float))
                 {
-                    return num + 10;
+                    return nullableCost + 10;
                 }
                 if (conversionType == typeof(decimal))
                 {
-                    return num + 11;
+                    return nullableCost + 11;
                 }
                 if (conversionType == typeof(long))
                 {
@@ -366,47 +366,47 @@ namespace Welmelin.CefGlue.WPF
 
                 if (conversionType == typeof(double))
                 {
-                    return num;
+                    return nullableCost;
                 }
                 // The bounds are float's largest magnitude, so a double outside them is refused
                 // for float instead of becoming infinity.
                 if (conversionType == typeof(float) && doubleValue >= -3.4028234663852886E+38
                     && doubleValue <= 3.4028234663852886E+38)
                 {
-                    return (num + 1);
+                    return (nullableCost + 1);
                 }
                 if (conversionType == typeof(decimal))
                 {
-                    return (num + 2);
+                    return (nullableCost + 2);
                 }
                 // Fractional values pass these checks; the conversion then rounds them.
                 if (conversionType == typeof(int) && doubleValue >= -2147483648.0 && doubleValue <= 2147483647.0)
                 {
-                    return (num + 3);
+                    return (nullableCost + 3);
                 }
                 if (conversionType == typeof(uint) && doubleValue >= 0.0 && doubleValue <= 4294967295.0)
                 {
-                    return (num + 4);
+                    return (nullableCost + 4);
                 }
                 if (conversionType == typeof(short) && doubleValue >= -32768.0 && doubleValue <= 32767.0)
                 {
-                    return (num + 5);
+                    return (nullableCost + 5);
                 }
                 if (conversionType == typeof(ushort) && doubleValue >= 0.0 && doubleValue <= 65535.0)
                 {
-                    return (num + 6);
+                    return (nullableCost + 6);
                 }
                 if (conversionType == typeof(char) && doubleValue >= 0.0 && doubleValue <= 65535.0)
                 {
-                    return (num + 6);
+                    return (nullableCost + 6);
                 }
                 if (conversionType == typeof(sbyte) && doubleValue >= -128.0 && doubleValue <= 127.0)
                 {
-                    return (num + 8);
+                    return (nullableCost + 8);
                 }
                 if (conversionType == typeof(byte) && doubleValue >= 0.0 && doubleValue <= 255.0)
                 {
-                    return (num + 9);
+                    return (nullableCost + 9);
                 }
                 if (conversionType == typeof(long))
                 {
@@ -422,7 +422,7 @@ namespace Welmelin.CefGlue.WPF
             {
                 if (conversionType == typeof(string))
                 {
-                    return num;
+                    return nullableCost;
                 }
                 return -1;
             }
@@ -431,7 +431,7 @@ namespace Welmelin.CefGlue.WPF
             {
                 if (conversionType == typeof(object[]) || conversionType == typeof(IEnumerable<object>))
                 {
-                    return num;
+                    return nullableCost;
                 }
             }
 
