@@ -69,7 +69,7 @@ namespace Telerik.BlackDragon.Client.UI.ViewModels
             {
                 // The predicate is read from ItemsFilter on every call, so a subclass may return a
                 // different predicate later.
-                this.ItemsView.Filter = (obj) => this.ItemsFilter((T)obj);
+                this.ItemsView.Filter = (item) => this.ItemsFilter((T)item);
             }
         }
 
