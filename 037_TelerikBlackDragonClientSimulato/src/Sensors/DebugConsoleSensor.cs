@@ -29,10 +29,10 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 		protected override string ParseArguments(string arguments)
 		{
 			// The console log call is expected to carry exactly one element, the message.
-			var array = JArray.Parse(arguments);
-			if (array.Count == 1)
+			var parsedArguments = JArray.Parse(arguments);
+			if (parsedArguments.Count == 1)
 			{
-				return array[0].ToString();
+				return parsedArguments[0].ToString();
 			}
 			// Any other argument count yields null, so the base class logs nothing.
 			return null;

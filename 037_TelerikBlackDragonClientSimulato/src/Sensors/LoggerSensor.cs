@@ -28,12 +28,12 @@ namespace Telerik.BlackDragon.Client.Simulator.Sensors
 		/// <inheritdoc />
 		protected override string ParseArguments(string arguments)
 		{
-			var array = JArray.Parse(arguments);
+			var parsedArguments = JArray.Parse(arguments);
 			// The logLevel call is expected to carry two elements, the level and then the message.
 			// Only the message is logged.
-			if (array.Count == 2)
+			if (parsedArguments.Count == 2)
 			{
-				return array[1].ToString();
+				return parsedArguments[1].ToString();
 			}
 			// Any other argument count yields null, so nothing is logged.
 			return null;

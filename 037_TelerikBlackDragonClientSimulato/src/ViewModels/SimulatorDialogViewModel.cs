@@ -129,7 +129,7 @@ namespace Telerik.BlackDragon.Client.Simulator.ViewModels
             // Uses the configuration saved in SimulatorConfiguration, compared case-insensitively,
             // and falls back to the first one; with no configurations this is null and
             // ApplyConfiguration does nothing.
-            var configurationViewModel = configurationVms.FirstOrDefault(configurationViewModel1 => configurationViewModel1.Name.EqualsOrdinalIgnoreCase(selectedConfiguration)) ??
+            var configurationViewModel = configurationVms.FirstOrDefault(candidate => candidate.Name.EqualsOrdinalIgnoreCase(selectedConfiguration)) ??
                                          configurationVms.FirstOrDefault();
             this.SelectedConfiguration = configurationViewModel;
 
