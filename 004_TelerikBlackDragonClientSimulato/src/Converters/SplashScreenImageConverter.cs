@@ -46,13 +46,13 @@ namespace Telerik.BlackDragon.Client.Simulator.Converters
             }
 
             var size = deviceDefinition.GetRealDeviceSizeForOrientation(orientation);
-            var nInePatchImage = NinePatchImageHelper.GetNinePatchImage(imagePath, (int)size.Width, (int)size.Height);
+            var ninePatchResult = NinePatchImageHelper.GetNinePatchImage(imagePath, (int)size.Width, (int)size.Height);
 
-            if (nInePatchImage.IsSucceeded)
+            if (ninePatchResult.IsSucceeded)
             {
                 // Both the bitmap and the source are sized to the device size for the given
                 // orientation.
-                var hBitmap = nInePatchImage.Image.GetHbitmap();
+                var hBitmap = ninePatchResult.Image.GetHbitmap();
                 try
                 {
                     return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromWidthAndHeight((int)size.Width, (int)size.Height));
@@ -60,7 +60,7 @@ namespace Telerik.BlackDragon.Client.Simulator.Converters
                 finally
                 {
                     DeleteObject(hBitmap);
-                    nInePatchImage.Image.Dispose();
+                    ninePatchResult.Image.Dispose();
                 }
             }
 
