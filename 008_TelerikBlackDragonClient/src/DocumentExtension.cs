@@ -13,10 +13,10 @@ namespace Telerik.BlackDragon.Client
         {
             Argument.MustNotBeNull(document, "document");
 
-            object obj;
-            if (document.Properties.TryGetValue(key, out obj))
+            object storedValue;
+            if (document.Properties.TryGetValue(key, out storedValue))
             {
-                value = (T)obj;
+                value = (T)storedValue;
                 return true;
             }
             

@@ -56,18 +56,18 @@ namespace Telerik.BlackDragon.Client
         {
             if (query != null)
             {
-                int num = query.Length;
+                int queryLength = query.Length;
                 //Skip the first character if it is '?'
-                int start = ((num > 0) && (query[0] == '?')) ? 1 : 0;
+                int start = ((queryLength > 0) && (query[0] == '?')) ? 1 : 0;
 
                 // Each pass consumes one segment up to the next '&'. Only the first '=' splits key
                 // from value, so "a=b=c" gives key "a" and value "b=c".
-                for (int index = start; index < num; index++)
+                for (int index = start; index < queryLength; index++)
                 {
                     int startIndex = index;
                     int equalsIndex = -1;
                     char ch;
-                    while (index < num)
+                    while (index < queryLength)
                     {
                         ch = query[index];
                         if (ch == '=')
@@ -99,7 +99,7 @@ namespace Telerik.BlackDragon.Client
                     this.Add((key != null) ? Uri.UnescapeDataString(key) : null, Uri.UnescapeDataString(value));
                     // A trailing '&' adds one more empty keyless entry. The loop ends before
                     // creating a segment after it, so "a=1&" yields two entries.
-                    if ((index == (num - 1)) && (query[index] == '&'))
+                    if ((index == (queryLength - 1)) && (query[index] == '&'))
                     {
                         this.Add(null, string.Empty);
                     }

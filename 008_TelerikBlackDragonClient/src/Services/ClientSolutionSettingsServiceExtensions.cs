@@ -15,8 +15,8 @@ namespace Telerik.BlackDragon.Client.Services
         {
             return service.WithSolutionUserSettingsAsync<TSettings>(async (settings) =>
             {
-                TSettings settings2 = settings.Get<TSettings>();
-                callback(settings2);
+                TSettings typedSettings = settings.Get<TSettings>();
+                callback(typedSettings);
             });
         }
 
@@ -28,8 +28,8 @@ namespace Telerik.BlackDragon.Client.Services
         {
             return service.WithSolutionUserSettingsAsync<TSettings>(async (settings) =>
             {
-                TSettings settings2 = settings.Get<TSettings>();
-                if (callback(settings2) == true) 
+                TSettings typedSettings = settings.Get<TSettings>();
+                if (callback(typedSettings) == true) 
                 {
                     await service.SaveSolutionUserSettings(settings).ConfigureAwait(false);
                 }
