@@ -179,12 +179,12 @@ namespace Telerik.BlackDragon.Client.Services
             var serverCookies = CookieManager.Cookies.GetCookies(serverUriForCookies);
             var client = HttpClientFactory.CreateHttpClient((httpHandler) =>
             {
-                foreach (Cookie cookie1 in serverCookies)
+                foreach (Cookie serverCookie in serverCookies)
                 {
                     // Copies only name and value, so the server cookie's domain and path are
                     // dropped and the cookie is re-scoped to the platform API address when added.
-                    Cookie cookie2 = new Cookie(cookie1.Name, cookie1.Value);
-                    httpHandler.CookieContainer.Add(platformUri, cookie2);
+                    Cookie platformCookie = new Cookie(serverCookie.Name, serverCookie.Value);
+                    httpHandler.CookieContainer.Add(platformUri, platformCookie);
                 }
             });
             // This is set after creation because relative request paths resolve against it; a
