@@ -37,8 +37,8 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             TaskCompletionSource<object> @lock = new TaskCompletionSource<object>();
             // The completion source is registered before sending, so a reply that arrives quickly
             // still finds its pending entry.
-            bool flag = this.requests.TryAdd(id, @lock);
-            if (flag)
+            bool isRegistered = this.requests.TryAdd(id, @lock);
+            if (isRegistered)
             {
                 // If SendAsync throws, the entry stays in the dictionary and the id stays
                 // reserved.
