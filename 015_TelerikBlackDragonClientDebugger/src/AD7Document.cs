@@ -129,12 +129,12 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             {
                 using (var reader = new StringReader(this.ScriptText))
                 {
-                    int num = 0;
+                    int lineNumber = 0;
                     string text;
                     while ((text = reader.ReadLine()) != null)
                     {
-                        list.Add(SourceSpan.GetValidSpanFromLineText(num, SourcePositionType.ZeroBased, text));
-                        num++;
+                        list.Add(SourceSpan.GetValidSpanFromLineText(lineNumber, SourcePositionType.ZeroBased, text));
+                        lineNumber++;
                     }
                 }
             }
@@ -152,17 +152,17 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             {
                 return (int)textPosition.dwColumn;
             }
-            string[] array = this.ScriptText.Split(new char[]
+            string[] lines = this.ScriptText.Split(new char[]
             {
                 '\n'
             });
-            int num = 0;
+            int offset = 0;
             // Lines past the end of the text stop at the last line instead of failing.
-            for (int i = 0; i < array.Length && i < (long)((ulong)textPosition.dwLine); i++)
+            for (int i = 0; i < lines.Length && i < (long)((ulong)textPosition.dwLine); i++)
             {
-                num += array[i].Length + 1;
+                offset += lines[i].Length + 1;
             }
-            return num + (int)textPosition.dwColumn;
+            return offset + (int)textPosition.dwColumn;
         }
     }
 }
