@@ -15,16 +15,16 @@ namespace Telerik.BlackDragon.Common.Data.NpmService {
         }
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) {
-            var obj = JToken.Load(reader);
+            var token = JToken.Load(reader);
 
-            if (obj.Type == JTokenType.Array) {
-                var multipleItems = obj.ToObject<List<T>>();
+            if (token.Type == JTokenType.Array) {
+                var multipleItems = token.ToObject<List<T>>();
                 // Only the first element is kept. An empty array throws
                 // ArgumentOutOfRangeException.
                 return multipleItems[0];
             }
 
-            return obj.ToObject<T>();
+            return token.ToObject<T>();
         }
 
         public override bool CanConvert(Type objectType) {
