@@ -22,15 +22,15 @@ namespace Telerik.BlackDragon.Common.Templating
         /// </summary>
         public static string ConvertToSafeTypeName(string text)
         {
-            string[] array = text.Split(new char[]{'.'});
-            string text2 = array[0];
-            if (string.IsNullOrEmpty(text2))
+            string[] parts = text.Split(new char[]{'.'});
+            string firstPart = parts[0];
+            if (string.IsNullOrEmpty(firstPart))
             {
                 return "_";
             }
 
-            text2 = text2.Replace(' ', '_');
-            return ConvertToSafeProjectName(text2);
+            firstPart = firstPart.Replace(' ', '_');
+            return ConvertToSafeProjectName(firstPart);
         }
 
         /// <summary>
@@ -49,8 +49,8 @@ namespace Telerik.BlackDragon.Common.Templating
             var stringBuilder = new StringBuilder();
             for (int i = 0; i < text.Length; i++)
             {
-                char c2 = text[i];
-                if (c2 == c || ShouldEscape(c2))
+                char ch = text[i];
+                if (ch == c || ShouldEscape(ch))
                 {
                     stringBuilder.Append(c);
                 }
@@ -93,8 +93,8 @@ namespace Telerik.BlackDragon.Common.Templating
                     return true;
                 }
 
-                char text2 = text[i - 1];
-                if (text2 == '.')
+                char previousChar = text[i - 1];
+                if (previousChar == '.')
                 {
                     return true;
                 }
