@@ -88,8 +88,8 @@ namespace Telerik.BlackDragon.Client.Intellisense
             {
                 // ActiveSolutionProjects can be empty when nothing is selected; a solution with
                 // exactly one project then uses that project.
-                var array = dte.ActiveSolutionProjects as object[];
-                if (array == null || array.Length == 0)
+                var activeProjects = dte.ActiveSolutionProjects as object[];
+                if (activeProjects == null || activeProjects.Length == 0)
                 {
                     var project = GetProjectIfOnlyOne();
                     if (project != null)
@@ -98,7 +98,7 @@ namespace Telerik.BlackDragon.Client.Intellisense
                     }
                 }
 
-                return array ?? Enumerable.Empty<object>();
+                return activeProjects ?? Enumerable.Empty<object>();
             }
             catch
             {
