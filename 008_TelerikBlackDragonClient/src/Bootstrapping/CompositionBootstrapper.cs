@@ -96,8 +96,6 @@ namespace Telerik.BlackDragon.Client.Bootstrapping
 		protected virtual void RegisterServiceLocator()
 		{
 			this.Container.ComposeExportedValue(this.ServiceLocator);
-			// The cast throws InvalidCastException if the service locator does not implement
-			// IServiceProvider.
 			this.Container.ComposeExportedValue<IServiceProvider>(this.ServiceLocator);
 
 			base.RegisterServiceLocator();

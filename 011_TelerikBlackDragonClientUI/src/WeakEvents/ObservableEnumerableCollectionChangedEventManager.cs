@@ -9,8 +9,7 @@ namespace Telerik.BlackDragon.Client.UI.WeakEvents
     public class ObservableEnumerableCollectionChangedEventManager<T> : WeakEventManager<ObservableEnumerableCollectionChangedEventManager<T>, IObservableEnumerable<T>, NotifyCollectionChangedEventArgs>
     {
         /// <summary>
-        /// The source must also implement INotifyCollectionChanged, or the cast throws
-        /// InvalidCastException.
+        /// Subscribes to the source's collection changes.
         /// </summary>
         protected override void StartListening(IObservableEnumerable<T> source)
         {
@@ -18,7 +17,7 @@ namespace Telerik.BlackDragon.Client.UI.WeakEvents
         }
 
         /// <summary>
-        /// Same cast and handler as StartListening, so the subscription is removed.
+        /// Same handler as StartListening, so the subscription is removed.
         /// </summary>
         protected override void StopListening(IObservableEnumerable<T> source)
         {

@@ -136,8 +136,6 @@ namespace Telerik.BlackDragon.Client.Mobile.Core.UI.ViewModels
         private IDictionary<string, string> GetPlaceholders(IPlatformItemViewModelMetadata metadata)
         {
             var placeholders = new Dictionary<string, string>();
-            // The cast throws InvalidCastException if the metadata does not also implement
-            // IDevicePlatformMetadata.
             var devicePlatform = metadata.DevicePlatform;
             var context = this.DeploymentContextProvider.Context;
             var framework = context.ProjectMetadata.GetFramework();

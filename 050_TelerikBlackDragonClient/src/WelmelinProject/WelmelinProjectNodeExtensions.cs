@@ -14,7 +14,7 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
     public static class WelmelinProjectNodeExtensions
     {
         /// <summary>
-        /// The cast binds the call to ProjectNode's two-argument OpenItem.
+        /// Calls ProjectNode's two-argument OpenItem.
         /// </summary>
         public static void OpenItem(this WelmelinProjectNode projectNode, string fullFilePath)
         {

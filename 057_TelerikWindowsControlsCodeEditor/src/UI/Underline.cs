@@ -90,8 +90,7 @@ namespace Telerik.Windows.Controls.CodeEditor.UI
         public override bool Equals(object obj)
         {
             Underline other = obj as Underline;
-            // Casting null avoids a reference comparison and uses the overloaded operator, which
-            // returns true for null.
+            // This uses the overloaded operator, which returns true for null.
             if (other == null)
             {
                 return false;

@@ -120,7 +120,6 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS.ViewModels
 
         public void OnImportsSatisfied()
         {
-            // Identities is assumed to raise collection changes; the cast throws if it does not.
             CollectionChangedEventManager.AddListener(this.CryptographicIdentityStoreService.Identities, this);
         }
 

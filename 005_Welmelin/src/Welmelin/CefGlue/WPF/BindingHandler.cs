@@ -114,7 +114,7 @@ namespace Welmelin.CefGlue.WPF
         {
             var listOfObjects = new List<object>();
             // The cast makes this a reference check, bypassing any == overload on the CEF type.
-            if (listValue != null)
+            if ((object)listValue != null)
             {
                 for (var listValueArguments = 0; listValueArguments < listValue.Count; listValueArguments++)
                 {

@@ -62,7 +62,7 @@ namespace Telerik.Windows.Automation.Peers
         {
             RadSparklineBase sparklineBase = this.Owner as RadSparklineBase;
 
-            // The cast runs before the null check, so the common control properties are always
+            // The list is taken before the null check, so the common control properties are always
             // listed first and the sparkline-specific ones are added after them.
             List<PropertyValuePair> valueList = sparklineBase.ListControlProperties();
             if (sparklineBase != null)

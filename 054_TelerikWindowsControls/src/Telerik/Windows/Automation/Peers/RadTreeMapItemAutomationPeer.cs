@@ -192,7 +192,7 @@ namespace Telerik.Windows.Automation.Peers
         private List<PropertyValuePair> GetCustomPropertyValuesCore()
         {
             var owner = this.Owner as RadTreeMapItem;
-            // The cast runs before the null check, so the header and items properties are listed
+            // The list is taken before the null check, so the header and items properties are listed
             // before any tile-specific values.
             List<PropertyValuePair> values = owner.ListHeaderedItemsControlProperties();
             // The tile values are added only when the owner really is a RadTreeMapItem.

@@ -114,7 +114,7 @@ namespace Telerik.Windows.Automation.Peers
         {
             SparklineItemBase itemBase = this.Owner as SparklineItemBase;
 
-            // The cast to Control happens before the null check, so the list of control properties
+            // The list is taken before the null check, so the list of control properties
             // is taken even when the owner is not a SparklineItemBase.
             List<PropertyValuePair> valueList = itemBase.ListControlProperties();
             if (itemBase != null)

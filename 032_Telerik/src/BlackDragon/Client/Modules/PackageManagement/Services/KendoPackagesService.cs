@@ -44,8 +44,6 @@ namespace Telerik.BlackDragon.Client.Modules.PackageManagement.Services
 
 		private IOperationExecutor<IKendoServiceContract> GetRemoteExecutor()
 		{
-			// Assumes the imported context also implements IHttpOperationContext; the cast throws
-			// InvalidCastException otherwise.
 			var remoteExecutor = this.HttpServiceContext.GetExecutor<IKendoServiceContract>();
 			return remoteExecutor;
 		}
