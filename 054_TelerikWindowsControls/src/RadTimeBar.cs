@@ -864,7 +864,7 @@ namespace Telerik.Windows.Controls
         static void OnSelectionPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var timeBar = sender as RadTimeBar;
-            var selectionNew = timeBar.Selection;
+            var selectionNew = (SelectionRange<DateTime>)timeBar.Selection;
             var selectionOld = (SelectionRange<DateTime>)e.OldValue;
 
             // Set so the start and end coercions below only copy the new bounds instead of pushing

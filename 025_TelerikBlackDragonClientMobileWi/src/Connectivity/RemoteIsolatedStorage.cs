@@ -49,21 +49,21 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
         /// <inheritdoc />
         public void CreateDirectory(string devicePath)
         {
-            ExecuteComAction(() => this.conManServer.MakeDirectory(this.ToAbsolutePath(devicePath)));
+            ExecuteComAction(() => ((ICcConnection)this.conManServer).MakeDirectory(this.ToAbsolutePath(devicePath)));
         }
 
         /// <inheritdoc />
         public void DeleteDirectory(string devicePath)
         {
             ExecuteComAction(
-                () => this.conManServer.DeleteDirectory(this.ToAbsolutePath(devicePath), true));
+                () => ((ICcConnection)this.conManServer).DeleteDirectory(this.ToAbsolutePath(devicePath), true));
         }
 
         /// <inheritdoc />
         public void DeleteFile(string deviceFilePath)
         {
             ExecuteComAction(
-                () => this.conManServer.RemoveFile(this.ToAbsolutePath(deviceFilePath)));
+                () => ((ICcConnection)this.conManServer).RemoveFile(this.ToAbsolutePath(deviceFilePath)));
         }
 
         /// <inheritdoc />
@@ -91,7 +91,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
             string isolatedStorageFilePath = this.ToAbsolutePath(sourceDeviceFilePath);
             ExecuteComAction(
                 () =>
-                    this.conManServer.ReceiveFile(
+                    ((ICcConnection)this.conManServer).ReceiveFile(
                         isolatedStorageFilePath,
                         targetDesktopFilePath,
                         (uint)tagFileTransferOptions.CC_FILE_TRANSFER_OVERWRITE));
@@ -123,7 +123,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
             string isolatedStorageFilePath = this.ToAbsolutePath(deviceFilePath);
             ExecuteComAction(
                 () =>
-                    this.conManServer.SendFile(
+                    ((ICcConnection)this.conManServer).SendFile(
                         sourceDesktopFilePath,
                         isolatedStorageFilePath,
                         (uint)tagFileTransferOptions.CC_FILE_TRANSFER_OVERWRITE,
@@ -254,7 +254,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
             {
                 tagFileInfo fileInfo = new tagFileInfo();
 #pragma warning disable RCS1163 // Unused parameter.
-                this.conManServer.GetFileInfo(absolutePath, out fileInfo);
+                ((ICcConnection)this.conManServer).GetFileInfo(absolutePath, out fileInfo);
 #pragma warning restore RCS1163 // Unused parameter.
 
                 return RemoteFileSystemInfo.Create(relativePath, fileInfo);
@@ -270,7 +270,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
 
         private ICcConnection4 Connection
         {
-            get { return this.conManServer; }
+            get { return (ICcConnection4)this.conManServer; }
         }
 
         private IFileSystemHelper FileSystemHelper

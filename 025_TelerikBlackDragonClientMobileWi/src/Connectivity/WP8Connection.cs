@@ -49,7 +49,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
         {
             get
             {
-                return this.conmanServer;
+                return (ICcConnection3)this.conmanServer;
             }
         }
 
@@ -92,10 +92,10 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
                 // A new connection object replaces any earlier one; the out connectionType is not
                 // used.
                 conmanServer = datastoreManager.ConmanObject.GetConnection(device, Timeout, null, out connectionType);
-                this.conmanServer.ConnectDevice();
+                ((ICcConnection)this.conmanServer).ConnectDevice();
 
                 var platformInfo = default(tagPlatformInfo);
-                this.conmanServer.GetSystemInfo(out platformInfo);
+                ((ICcConnection)this.conmanServer).GetSystemInfo(out platformInfo);
 
                 // Only major and minor are kept, for example 8 and 0 give Version 8.0, so build
                 // and revision are always unset.
@@ -302,7 +302,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
                 {
                     // A COM failure while asking the device is reported as not connected rather
                     // than thrown.
-                    bool isDeviceConnected = this.conmanServer.IsConnected();
+                    bool isDeviceConnected = ((ICcConnection)this.conmanServer).IsConnected();
                     return isDeviceConnected;
                 }
             }

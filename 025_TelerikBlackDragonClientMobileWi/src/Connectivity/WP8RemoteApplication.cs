@@ -82,7 +82,7 @@ namespace Telerik.BlackDragon.Client.Mobile.WindowsPhone.Connectivity
         {
             get
             {
-                return this.deviceConnection;
+                return (ICcConnection3)this.deviceConnection;
             }
         }
 

@@ -63,7 +63,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
         {
             this.ExecuteAndLogException(() =>
             {
-                var window = this.projectNode.OpenItem(fileReference.LocalFileReference.Path, true);
+                var window = ((ProjectNode)this.projectNode).OpenItem(fileReference.LocalFileReference.Path, true);
                 activeViews.Add(window);
             });
         }
@@ -72,7 +72,7 @@ namespace Telerik.BlackDragon.Client.CloudProjects
         {
             this.ExecuteAndLogException(() =>
             {
-                var window = this.projectNode.OpenItem(fileReference.CachedRemoteFileReference.Path, true);
+                var window = ((ProjectNode)this.projectNode).OpenItem(fileReference.CachedRemoteFileReference.Path, true);
                 activeViews.Add(window);
             });
         }

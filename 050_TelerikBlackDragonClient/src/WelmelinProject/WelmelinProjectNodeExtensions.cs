@@ -14,11 +14,11 @@ namespace Telerik.BlackDragon.Client.WelmelinProject
     public static class WelmelinProjectNodeExtensions
     {
         /// <summary>
-        /// Calls ProjectNode's two-argument OpenItem.
+        /// The cast binds the call to ProjectNode's two-argument OpenItem.
         /// </summary>
         public static void OpenItem(this WelmelinProjectNode projectNode, string fullFilePath)
         {
-            projectNode.OpenItem(fullFilePath, false);
+            ((ProjectNode)projectNode).OpenItem(fullFilePath, false);
         }
 
         /// <summary>

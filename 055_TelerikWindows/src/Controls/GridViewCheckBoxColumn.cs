@@ -93,7 +93,7 @@ namespace Telerik.Windows.Controls
             CheckBox checkBox = new CheckBox();
             checkBox.IsThreeState = this.IsThreeState;
             GridViewDataColumn.ApplyCheckBoxMargin(checkBox, this);
-            TouchInteraction.SetBehavior(checkBox, new CheckBoxTouchInputBehavior());
+            TouchInteraction.SetBehavior((DependencyObject)checkBox, (TouchInputBehavior)new CheckBoxTouchInputBehavior());
             if (this.DataMemberBinding != null && this.DataMemberBinding.Path != null && this.DataMemberBinding.Path.Path != null)
             {
                 GridViewCheckBoxColumn.ConfigureCheckBox(checkBox, this, true);

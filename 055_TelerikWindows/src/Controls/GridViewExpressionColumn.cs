@@ -406,7 +406,7 @@ namespace Telerik.Windows.Controls
         {
             if (this.EffectiveFilterMemberPath != null)
                 return base.CreateSimpleFilterDescriptor(value, filterOperator);
-            return new LambdaFilterDescriptor(this.LambdaExpression, filterOperator, value, false);
+            return (OperatorValueFilterDescriptorBase)new LambdaFilterDescriptor(this.LambdaExpression, filterOperator, value, false);
         }
 
         public override IColumnFilterDescriptor CreateColumnFilterDescriptor()

@@ -33,7 +33,7 @@ namespace Telerik.Windows.Controls
             base.CopyChildTableDefinitionsFrom(source);
 
             //self reference - detail collection
-            var sourceRelation = source.Relation;
+            var sourceRelation = source.Relation as Telerik.Windows.Data.RelationBase;
             // A self-referencing relation gets one child that shares the source's relation, data
             // source and owner, so each level can nest again; its own child definitions are not
             // copied.

@@ -115,7 +115,7 @@ namespace Telerik.Windows.Controls
                 && !collectionView.IsItemExpanded(cellInfo.Item)
                 && collectionView.GetChildrenView(cellInfo.Item) != null
                 && collectionView.GetChildrenView(cellInfo.Item) is HierarchicalChildCollectionView
-                && !collectionView.GetChildrenView(cellInfo.Item).IsLeaf;
+                && !(collectionView.GetChildrenView(cellInfo.Item) as HierarchicalChildCollectionView).IsLeaf;
         }
 
         internal override IKeyboardCommandProvider GetKeyboardCommandProviderOverride()
@@ -579,7 +579,7 @@ namespace Telerik.Windows.Controls
                 // expand properties are left untouched. The binding-based overrides still run.
                 var view = this.HierarchicalCollectionView.GetChildrenView(item);
 
-                row.Items = view;
+                row.Items = view as HierarchicalChildCollectionView;
 
                 if (view != null)
                 {

@@ -40,7 +40,7 @@ namespace Telerik.BlackDragon.Tests.Devices
                             break;
                         case "GetValue":
                             response.Add("Value", request.GetValue<string>("Key") == "DevicePublicKey"
-                                ? new PListData(new byte[] { 1, 2, 250 })
+                                ? (IPListElement)new PListData(new byte[] { 1, 2, 250 })
                                 : new PListString("iPhone of " + request.GetValue<string>("Key")));
                             break;
                         case "StartService":

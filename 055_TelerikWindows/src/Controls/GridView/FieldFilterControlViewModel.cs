@@ -548,13 +548,13 @@ namespace Telerik.Windows.Controls.GridView
             }
 
             // NOTE: Suspend, because notification is already sent when setting ColumnFilterDescriptor.FieldFilter.Filter1.Value in the following line.
-            this.column.ColumnFilterDescriptor.SuspendNotifications();
+            ((ISuspendNotifications)this.column.ColumnFilterDescriptor).SuspendNotifications();
             // HasChanges is checked again because Filtering listeners may have changed the state.
             if (this.HasChanges)
             {
                 this.AcceptChanges();
             }
-            this.column.ColumnFilterDescriptor.ResumeNotifications();
+            ((ISuspendNotifications)this.column.ColumnFilterDescriptor).ResumeNotifications();
 
             this.CallFiltered(addedFilters, removedFilters);
         }

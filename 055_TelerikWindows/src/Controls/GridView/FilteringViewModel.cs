@@ -187,7 +187,7 @@ namespace Telerik.Windows.Controls.GridView
             }
             else
             {
-                this.column.ColumnFilterDescriptor.SuspendNotifications();
+                ((ISuspendNotifications)this.column.ColumnFilterDescriptor).SuspendNotifications();
 
                 foreach (var dvvm in activeDistinctValues)
                 {
@@ -218,7 +218,7 @@ namespace Telerik.Windows.Controls.GridView
                     this.Filter2.AcceptChanges();
                 }
 
-                this.column.ColumnFilterDescriptor.ResumeNotifications();
+                ((ISuspendNotifications)this.column.ColumnFilterDescriptor).ResumeNotifications();
 
                 // Filtered is raised only after notifications resume, so handlers see the
                 // committed descriptor state.
@@ -237,12 +237,12 @@ namespace Telerik.Windows.Controls.GridView
 
             if (this.Filter1.IsActive)
             {
-                removedFilterDescriptors.Add(this.Filter1.CreateCopyOfActual());
+                removedFilterDescriptors.Add((IFilterDescriptor)this.Filter1.CreateCopyOfActual());
             }
 
             if (this.Filter2.IsActive)
             {
-                removedFilterDescriptors.Add(this.Filter2.CreateCopyOfActual());
+                removedFilterDescriptors.Add((IFilterDescriptor)this.Filter2.CreateCopyOfActual());
             }
 
             if (removedFilterDescriptors.Count > 0)

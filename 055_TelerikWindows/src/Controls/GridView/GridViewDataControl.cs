@@ -4740,7 +4740,7 @@ namespace Telerik.Windows.Controls.GridView
         {
             object dataSource = definition.DataSource;
 
-            RelationBase relation = definition.Relation;
+            RelationBase relation = definition.Relation as RelationBase;
             if (relation != null)
             {
                 DataItemCollection rootItems = null;
@@ -13380,7 +13380,7 @@ namespace Telerik.Windows.Controls.GridView
                     QueryableCollectionViewGroup group = null;
                     if (this.Items != null && this.Items.CollectionView != null && this.Items.CollectionView.RootQCVGGroup != null)
                     {
-                        group = this.Items.CollectionView.RootQCVGGroup.FindLastLevelGroupByItem(dataItem);
+                        group = ((QueryableCollectionViewGroup)this.Items.CollectionView.RootQCVGGroup).FindLastLevelGroupByItem(dataItem);
                     }
 
                     if (group == null)
@@ -13701,7 +13701,7 @@ namespace Telerik.Windows.Controls.GridView
                 // item in the deepest generator it reached, which may not find it.
                 if (this.IsGrouping && this.Items.CollectionView.IsGrouped)
                 {
-                    var qcvg = this.Items.CollectionView.RootQCVGGroup.FindLastLevelGroupByItem(item);
+                    var qcvg = ((QueryableCollectionViewGroup)this.Items.CollectionView.RootQCVGGroup).FindLastLevelGroupByItem(item);
                     if (qcvg != null)
                     {
                         List<IGroup> groups = qcvg.ParentsAndSelf().ToList();

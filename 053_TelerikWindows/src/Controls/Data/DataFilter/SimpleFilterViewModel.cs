@@ -62,9 +62,9 @@ namespace Telerik.Windows.Controls.Data.DataFilter
             // from the descriptor below are only stored locally and not written back to it.
             this.UpdateSelectedMember(this.Descriptor.Member);
 
-            this.Operator = this.Descriptor.Operator;
-            this.Value = this.Descriptor.Value;
-            this.IsCaseSensitive = this.Descriptor.IsCaseSensitive;
+            this.Operator = ((OperatorValueFilterDescriptorBase)this.Descriptor).Operator;
+            this.Value = ((OperatorValueFilterDescriptorBase)this.Descriptor).Value;
+            this.IsCaseSensitive = ((OperatorValueFilterDescriptorBase)this.Descriptor).IsCaseSensitive;
 
             // Subscribing only after the initial copy means the writes made during construction do
             // not echo back through ReceiveWeakEvent.
@@ -118,15 +118,15 @@ namespace Telerik.Windows.Controls.Data.DataFilter
                     break;
 
                 case "Operator":
-                    this.Operator = this.Descriptor.Operator;
+                    this.Operator = ((OperatorValueFilterDescriptorBase)this.Descriptor).Operator;
                     break;
 
                 case "Value":
-                    this.Value = this.Descriptor.Value;
+                    this.Value = ((OperatorValueFilterDescriptorBase)this.Descriptor).Value;
                     break;
 
                 case "IsCaseSensitive":
-                    this.IsCaseSensitive = this.Descriptor.IsCaseSensitive;
+                    this.IsCaseSensitive = ((OperatorValueFilterDescriptorBase)this.Descriptor).IsCaseSensitive;
                     break;
             }
         }
@@ -192,7 +192,7 @@ namespace Telerik.Windows.Controls.Data.DataFilter
 
                     if (this.isInitialized)
                     {
-                        this.Descriptor.IsCaseSensitive = value;
+                        ((OperatorValueFilterDescriptorBase)this.Descriptor).IsCaseSensitive = value;
                     }
 
                     this.OnPropertyChanged("IsCaseSensitive");
@@ -491,7 +491,7 @@ namespace Telerik.Windows.Controls.Data.DataFilter
             this.value = value;
             if (this.isInitialized)
             {
-                this.Descriptor.Value = value;
+                ((OperatorValueFilterDescriptorBase)this.Descriptor).Value = value;
             }
         }
 
