@@ -114,8 +114,8 @@ namespace Telerik.Windows.Automation.Peers
         {
             SparklineItemBase itemBase = this.Owner as SparklineItemBase;
 
-            // The list is taken before the null check, so the list of control properties
-            // is taken even when the owner is not a SparklineItemBase.
+            // The control properties are listed before the null check, so they are taken
+            // even when the owner is not a SparklineItemBase.
             List<PropertyValuePair> valueList = itemBase.ListControlProperties();
             if (itemBase != null)
             {
