@@ -6347,8 +6347,8 @@ namespace Telerik.Windows.Controls.GridView
 
                 // When the new row sits at the top, the step away from it goes to the first data
                 // item, or to the second one when the new row's own item is already first in
-                // Items.
-                nextItem = this.Items.Count > 0 ? (currentRow.Item != this.Items[0]) ? this.Items[0] : this.Items[1] : null;
+                // Items; with no such item there is nowhere to go.
+                nextItem = this.Items.Count > 0 ? (currentRow.Item != this.Items[0]) ? this.Items[0] : this.Items.Count > 1 ? this.Items[1] : null : null;
             }
             else
             {
