@@ -13109,9 +13109,14 @@ namespace Telerik.Windows.Controls.GridView
             {
                 // Only the group itself is collapsed. Its parents keep their state, and its
                 // subgroups keep their stored state for the next time it is expanded.
+                // The rows are counted before the collapse is stored, while the group still shows
+                // them, so that the rowCount - 1 entries of the rows it hides are removed.
+                var qcvgGroup = group as QueryableCollectionViewGroup;
+                int rowCount = qcvgGroup != null ? qcvgGroup.GetRowCount(this.IsGroupExpanded, this.Owner.ShowGroupFooters,
+                    this.FlatContainerGenerator.Rows.GroupToRowCountCache) : 0;
+
                 this.ToggleGroupsExpandState(new[] { group }, false);
 
-                var qcvgGroup = group as QueryableCollectionViewGroup;
                 var rebuilResult = true;
                 if (qcvgGroup != null)
                 {
@@ -13119,12 +13124,6 @@ namespace Telerik.Windows.Controls.GridView
                         this.FlatContainerGenerator.Rows.IndexOf(new GroupRowItem(qcvgGroup, GroupRowType.GroupHeader));
                     if (groupToExpandIndex > -1)
                     {
-                        // The count is taken after the collapse is stored, and the same rowCount -
-                        // 1 is removed from after the header. This mirrors ExpandGroup, so the two
-                        // calls must count rows the same way.
-                        int rowCount = qcvgGroup.GetRowCount(this.IsGroupExpanded, this.Owner.ShowGroupFooters,
-                            this.FlatContainerGenerator.Rows.GroupToRowCountCache);
-
                         if (this.VirtualizingPanel.IndexStorage != null)
                         {
                             this.VirtualizingPanel.IndexStorage.RemoveRange(groupToExpandIndex, rowCount - 1);
