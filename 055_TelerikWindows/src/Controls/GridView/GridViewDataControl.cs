@@ -14007,7 +14007,7 @@ namespace Telerik.Windows.Controls.GridView
                                 // The next level is posted at Render priority after
                                 // InvalidateArrange, so the expanded group has been laid out
                                 // before its panel is searched.
-                                Action action = () => this.ScrollIndexIntoViewRecursive(e.Element, index, indexesQueue, scrollFinishedCallback, scrollFailedCallback);
+                                Action action = () => this.ScrollIndexIntoViewRecursive(e.Element, originalIndex, indexesQueue, scrollFinishedCallback, scrollFailedCallback);
 
                                 this.Owner.Dispatcher.BeginInvoke(action, DispatcherPriority.Render);
                                 panel.InvalidateArrange();
