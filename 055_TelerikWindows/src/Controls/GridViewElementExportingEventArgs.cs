@@ -28,13 +28,6 @@ namespace Telerik.Windows.Controls
             this.Value = value;
             this.Context = context;
 
-            var contextColumn = this.Context as GridViewColumn;
-            if (contextColumn != null &&
-                this.Element == ExportElement.HeaderCell)
-            {
-                this.Width = contextColumn.Width.DisplayValue;
-            }
-
             // Values are escaped by default; a handler must clear this flag explicitly to emit raw
             // markup.
             this.ShouldEncodeValue = true;
@@ -46,6 +39,13 @@ namespace Telerik.Windows.Controls
                 // values. It stays null for other formats, and those properties then read null and
                 // ignore writes.
                 this.htmlVisualParameters = this.VisualParameters as GridViewHtmlVisualExportParameters;
+            }
+
+            var contextColumn = this.Context as GridViewColumn;
+            if (contextColumn != null &&
+                this.Element == ExportElement.HeaderCell)
+            {
+                this.Width = contextColumn.Width.DisplayValue;
             }
         }
 
