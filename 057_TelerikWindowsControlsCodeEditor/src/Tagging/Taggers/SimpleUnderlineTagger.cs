@@ -5,7 +5,7 @@ namespace Telerik.Windows.Controls.CodeEditor.Tagging.Taggers
     using Telerik.Windows.Documents.Code.Tagging;
     using Telerik.Windows.Documents.Code.Text;
 
-    public class SimpleUnderlineTagger : TaggerBase<ClassificationTag>
+    public class SimpleUnderlineTagger : TaggerBase<UnderlineTag>
     {
         public static readonly ITextFormatDefinitionKey ErrorUnderlineDefinition = new TextFormatDefinitionKey("ErrorUnderlineDefinition");
         public static readonly ITextFormatDefinitionKey WarningUnderlineDefinition = new TextFormatDefinitionKey("WarningUnderlineDefinition");
@@ -34,7 +34,7 @@ namespace Telerik.Windows.Controls.CodeEditor.Tagging.Taggers
         /// Matching is case-sensitive and culture-sensitive, and matches never overlap: searching
         /// "aa" in "aaaa" yields offsets 0 and 2.
         /// </summary>
-        public override IEnumerable<TagSpan<ClassificationTag>> GetTags(NormalizedSnapshotSpanCollection spans)
+        public override IEnumerable<TagSpan<UnderlineTag>> GetTags(NormalizedSnapshotSpanCollection spans)
         {
             // A null or empty word yields no tags, which also avoids an endless IndexOf loop on an
             // empty string.
@@ -57,7 +57,7 @@ namespace Telerik.Windows.Controls.CodeEditor.Tagging.Taggers
                     // positions.
                     TextSnapshotSpan tempSnapshotSpan = new TextSnapshotSpan(snapshot, new Span(snapshotSpan.Start + index, this.searchWord.Length));
 
-                    yield return new TagSpan<ClassificationTag>(tempSnapshotSpan, new ClassificationTag(ClassificationTypes.Comment));
+                    yield return new TagSpan<UnderlineTag>(tempSnapshotSpan, new UnderlineTag(this.formatDefinitionKey));
 
                     index = text.IndexOf(this.searchWord, index + this.searchWord.Length);
                 }
