@@ -36,10 +36,10 @@ namespace Telerik.Windows.Controls.Gauge
         protected override void OnContentChanged(object oldContent, object newContent)
         {
             base.OnContentChanged(oldContent, newContent);
-            // Content has to be a ContentPropertyBridge; any other content makes o null, and
-            // reading o.Content throws.
+            // A ContentPropertyBridge hands on its Content; any other content, null included, is
+            // itself given to the selector.
             var o = newContent as ContentPropertyBridge;
-            this.ContentTemplate = this.Selector.SelectTemplate(o.Content, this);
+            this.ContentTemplate = this.Selector.SelectTemplate(o != null ? o.Content : newContent, this);
         }
 
         protected override void OnInitialized(EventArgs e)
