@@ -219,9 +219,8 @@ namespace Telerik.Windows.Controls.Map
 
         internal void BuildScreenGeometry(StringBuilder builder, LogicalToScreenParameters logicalToScreenParameters, Point basePoint)
         {
-            // A figure with IsFilled false writes no markup at all, so it is neither filled nor
-            // stroked.
-            if (this.IsFilled)
+            // Path markup has no unfilled figure, so a figure with IsFilled false is written like
+            // any other and its outline is still drawn.
             {
                 Point screenPoint = MapMathHelper.LogicalToPixel(logicalToScreenParameters, this.logicalStartPoint); 
                 // Screen coordinates are made relative to basePoint so the markup is local to the

@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Windows;
 using Telerik.Windows.Controls.Map;
 using Xunit;
 
@@ -49,6 +51,19 @@ namespace Telerik.BlackDragon.Tests.Map
             var converter = new OSGB36Converter();
 
             Assert.Equal(converter.ToLocation(new Location(313175, 651405)), converter.ToLocation("TG 5140 1317"));
+        }
+
+        [Fact]
+        public void UnfilledPathFigureStillWritesItsOutline()
+        {
+            // The KML reader makes each line string of a multi-geometry an open, unfilled figure.
+            var figure = new PathFigureData { IsFilled = false, StartPoint = new Location(0, 90) };
+            figure.CalculateLogicalCoordinates(new MercatorProjection());
+            var builder = new StringBuilder();
+
+            figure.BuildScreenGeometry(builder, new LogicalToScreenParameters { LogicalWidth = 1, PixelWidth = 256 }, new Point());
+
+            Assert.Equal("M192,128", builder.ToString());
         }
     }
 }
