@@ -415,12 +415,12 @@ namespace Telerik.Windows.Controls.Map
 
 						foreach( TilePresenter itemToModify in presentersToCheck )
 						{
-							if( item != itemToModify )
+							if( item != itemToModify && this.presenterIndex.ContainsKey( itemToModify ) )
 							{
 								int itemOrder = this.presenterIndex[ itemToModify ];
 								if( itemOrder > order )
 								{
-									this.presenterIndex[ item ] = itemOrder - 1;
+									this.presenterIndex[ itemToModify ] = itemOrder - 1;
 								}
 							}
 						}
