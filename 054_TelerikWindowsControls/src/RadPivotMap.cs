@@ -582,7 +582,7 @@ namespace Telerik.Windows.Controls
 
             // Descriptors are cleared and rebuilt as a whole, so the order of grouping always
             // matches the order of GroupDefinitions.
-            this.DataItems.GroupDescriptions.Clear();
+            this.DataItems.GroupDescriptors.Clear();
             this.AddGroupDescriptors();
             this.Rebind();
         }
