@@ -179,9 +179,7 @@ namespace Telerik.Windows.Controls
             DefaultTypeTemplateSelector selector = owner.ItemTemplateSelector as DefaultTypeTemplateSelector;
             if (selector != null)
             {
-                // The cast is to HierarchicalDataTemplate, so a plain DataTemplate leaves
-                // DefaultTemplate null.
-                selector.DefaultTemplate = e.NewValue as HierarchicalDataTemplate;
+                selector.DefaultTemplate = e.NewValue as DataTemplate;
             }
         }
 
