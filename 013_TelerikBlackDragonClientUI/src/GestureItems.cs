@@ -78,13 +78,14 @@ namespace Telerik.BlackDragon.Client.UI
         public override string ToString()
         {
             var sb = new System.Text.StringBuilder(base.ToString());
-            // The key is appended only when the base text is non-empty, so an item whose base text
-            // is empty prints as an empty string.
+            // The '+' separates the modifiers from the key only when there are modifiers, so an
+            // item without modifiers prints as just its key.
             if (sb.Length > 0)
             {
                 sb.Append("+");
-                sb.Append(this.Key);
             }
+
+            sb.Append(this.Key);
 
             return sb.ToString();
         }        

@@ -69,5 +69,11 @@ namespace Telerik.BlackDragon.Tests.UI
 
             Assert.Equal("Ctrl+,", model.KeyBindingsInfo);
         }
+
+        [Fact]
+        public void AChordStepWithoutModifiersPrintsItsKey()
+        {
+            Assert.Equal("F5", new KeyChordGestureItem { Key = Key.F5 }.ToString());
+        }
     }
 }
