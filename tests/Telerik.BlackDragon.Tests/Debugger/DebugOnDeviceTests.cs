@@ -5,6 +5,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Net;
+using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -20,6 +21,7 @@ using Telerik.BlackDragon.Client.UI;
 using Telerik.BlackDragon.Client.UI.DevTools;
 using Telerik.BlackDragon.Common.Data.MobileService;
 using Telerik.BlackDragon.Common.Helpers;
+using Telerik.BlackDragon.Common.ServiceModel.Http;
 using Telerik.BlackDragon.Tests.Fakes;
 using Telerik.Javascript;
 using Xunit;
@@ -62,7 +64,11 @@ namespace Telerik.BlackDragon.Tests.Debugger
         public void Dispose()
         {
             this.page.Dispose();
-            Directory.Delete(DebugOnDevicesBootstrapper.DebuggingResourcesFolderPath, recursive: true);
+            if (Directory.Exists(DebugOnDevicesBootstrapper.DebuggingResourcesFolderPath))
+            {
+                Directory.Delete(DebugOnDevicesBootstrapper.DebuggingResourcesFolderPath, recursive: true);
+            }
+
             if (Directory.Exists(this.cacheRoot))
             {
                 Directory.Delete(this.cacheRoot, recursive: true);
@@ -180,6 +186,40 @@ namespace Telerik.BlackDragon.Tests.Debugger
             connection.Push("{\"id\":1,\"result\":{}}");
             Assert.Equal(1d, this.page.Run("received[0].id"));
             Assert.Empty(this.logged);
+        }
+
+        [Fact]
+        public async Task AScriptAskedForTranspiledAndAsItIsIsCachedAndServedEachWay()
+        {
+            var versionUrl = "http://devtools.host/Client/Telerik.BlackDragon.Client.ide_1_Release_" + Guid.NewGuid().ToString("N") + "/";
+            var cache = new ResourcesCache(versionUrl + "inspector.html")
+            {
+                FileSystemHelper = new FileSystemHelper(),
+                TranspilerService = Answers<ITranspilerService>.With(call => "transpiled"),
+                HttpClientFactory = Answers<IHttpClientFactory>.With(call => new HttpClient(new Server("downloaded"))),
+            };
+            cache.OnImportsSatisfied();
+            try
+            {
+                Assert.Equal("transpiled", await Read(cache.GetResourceTask(versionUrl + "script.js", true)));
+                Assert.Equal("downloaded", await Read(cache.GetResourceTask(versionUrl + "script.js", false)));
+                var cached = cache.GetResourceTask(versionUrl + "script.js", true);
+                Assert.True(cached.IsCached);
+                Assert.Equal("transpiled", await Read(cached));
+            }
+            finally
+            {
+                cache.Dispose();
+                Directory.Delete(PackageCacheHelper.GetCachePath("DevTools"), recursive: true);
+            }
+        }
+
+        private static async Task<string> Read(IResourceTask resource)
+        {
+            using (var reader = new StreamReader(await resource.Task))
+            {
+                return reader.ReadToEnd();
+            }
         }
 
         private CompositionContainer Compose()
@@ -370,6 +410,24 @@ namespace Telerik.BlackDragon.Tests.Debugger
 
             public void Dispose()
             {
+            }
+        }
+
+        /// <summary>
+        /// The dev tools' server: answers every request with the same text.
+        /// </summary>
+        private class Server : HttpMessageHandler
+        {
+            private readonly string text;
+
+            public Server(string text)
+            {
+                this.text = text;
+            }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(this.text) });
             }
         }
 

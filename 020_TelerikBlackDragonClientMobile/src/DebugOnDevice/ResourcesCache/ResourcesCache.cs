@@ -26,6 +26,11 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice.ResourcesCache
 		/// </summary>
 		private const string DevToolsCacheRootFolderName = "DevTools";
 
+		/// <summary>
+		/// Ends the name of the folder beside the version folder that holds the transpiled scripts.
+		/// </summary>
+		private const string TranspiledFolderSuffix = ".transpiled";
+
 		#region Properties
 
 		[Import]
@@ -135,6 +140,12 @@ namespace Telerik.BlackDragon.Client.Mobile.DebugOnDevice.ResourcesCache
 			};
 			// Only ".js" files are transpiled, whatever the caller asks.
 			resourceTask.Transpile = transpile && Path.GetExtension(resourceTask.FilePath).EqualsOrdinalIgnoreCase(".js");
+			// A transpiled script is cached apart from the downloaded one, so a script asked for
+			// both ways is served each way.
+			if (resourceTask.Transpile)
+			{
+				resourceTask.FilePath = Path.Combine(this.cachePath + ResourcesCache.TranspiledFolderSuffix, resourcePath);
+			}
 
 			if (this.FileSystemHelper.FileExists(resourceTask.FilePath))
 			{
