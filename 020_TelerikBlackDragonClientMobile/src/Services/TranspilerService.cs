@@ -66,8 +66,8 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
         #endregion
 
         /// <summary>
-        /// Loads Babel afresh for every call. On any failure it logs and returns an empty string,
-        /// which callers will save as the file content.
+        /// Loads Babel afresh for every call. On any failure it logs and rethrows, so callers never
+        /// take an empty result for the transpiled code.
         /// </summary>
         public string TranspileJs(string code)
         {
@@ -86,7 +86,7 @@ namespace Telerik.BlackDragon.Client.Mobile.Services
             catch (Exception exc)
             {
                 this.Logger.LogException(exc);
-                return string.Empty;
+                throw;
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -30,7 +31,7 @@ namespace Telerik.BlackDragon.Tests.Debugger
         }
 
         [Fact]
-        public async Task AnEs2015ClassIsTranspiledToScriptThatRunsAsEs5()
+        public async Task AnEs2015ClassIsTranspiledToScriptThatRunsAsEs5AndCodeThatDoesNotParseIsAnError()
         {
             var resources = DebugOnDevicesBootstrapper.DebuggingResourcesFolderPath;
             await typeof(TranspilerService).Assembly.ExtractResourcesAsync(Path.GetDirectoryName(resources), "DevToolsResources", new FileSystemHelper());
@@ -38,15 +39,22 @@ namespace Telerik.BlackDragon.Tests.Debugger
             {
                 var container = new CompositionContainer(new TypeCatalog(typeof(TranspilerService)));
                 container.ComposeExportedValue<IFileSystemHelper>(new FileSystemHelper());
-                container.ComposeExportedValue(Answers<ILogger>.With(call => throw (Exception)call.GetArg(0)));
+                var logged = new List<object>();
+                container.ComposeExportedValue(Answers<ILogger>.With(call => { logged.Add(call.GetArg(0)); return null; }));
+                var transpiler = container.GetExportedValue<ITranspilerService>();
 
-                string es5 = container.GetExportedValue<ITranspilerService>().TranspileJs("class Point { constructor(x) { this.x = x; } get twice() { return this.x * 2; } }");
+                string es5 = transpiler.TranspileJs("class Point { constructor(x) { this.x = x; } get twice() { return this.x * 2; } }");
 
+                Assert.Empty(logged);
                 Assert.DoesNotContain("class Point", es5);
                 using (var context = new JavascriptContext())
                 {
                     Assert.Equal(6d, context.Run(es5 + "; new Point(3).twice"));
                 }
+
+                // The error is logged and reaches the caller, which would otherwise keep an empty script.
+                Assert.ThrowsAny<JavascriptException>(() => transpiler.TranspileJs("class {"));
+                Assert.Single(logged);
             }
             finally
             {
