@@ -159,7 +159,7 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels
             // shared integrated plugin's data object as well.
             pluginData.Identifier = pluginProjectIdentifier;
 
-            var isNewerVersionAvailable = integratedPluginVersionsData.DefaultVersion.ToSemVer().IsNewerThan(version.ToSemVer());
+            var isNewerVersionAvailable = integratedPluginVersionsData != null && integratedPluginVersionsData.DefaultVersion.ToSemVer().IsNewerThan(version.ToSemVer());
             return new PluginViewModel(pluginData, pluginProjectIdentifier, isNewerVersionAvailable);
         }
 
@@ -299,8 +299,8 @@ namespace Telerik.BlackDragon.Client.Modules.Cordova.ViewModels
                 if (isConfigurationEnabled && !containsPluginById)
                 {
                     // This can be null when the marketplace does not list the replacement. In that
-                    // case the Try call below returns false and the fallback reads DefaultVersion
-                    // from targetPlugin.
+                    // case the Try call below returns false and the fallback reports no newer
+                    // version.
                     targetPlugin = marketplaceListOfPlugins.FirstOrDefault(item => item.Identifier == obsoletedById);
 
                     PluginViewModel viewModel;
