@@ -66,6 +66,11 @@ namespace Xilium.CefGlue
 
         public bool IsMouseCursorChangeDisabled { get; private set; }
 
+        public CefClient GetClient()
+        {
+            return this.client;
+        }
+
         /// <summary>
         /// Creates the browser object and tells the client's life span handler that it exists.
         /// </summary>

@@ -7,8 +7,8 @@ using Xilium.CefGlue;
 namespace Welmelin.CefGlue.WPF
 {
     /// <summary>
-    /// Serves local:// requests from the owner's RequestResource listeners; a URL no listener answers is not handled
-    /// here.
+    /// Serves local:// requests from the RequestResource listeners of the requesting browser's control; a URL no
+    /// listener answers is not handled here.
     /// </summary>
     public class WelmelinWpfAppSchemeHandlerFactory : CefSchemeHandlerFactory
     {
@@ -22,7 +22,11 @@ namespace Welmelin.CefGlue.WPF
         protected override CefResourceHandler Create(CefBrowser browser, CefFrame frame, string schemeName, CefRequest request)
         {
             HttpResponseMessage response;
-            return this.owner.TryProcessRequest(request.Url, out response) ? new ResponseResourceHandler(response) : null;
+            // The scheme has one factory for all browsers, so a request goes to the control whose
+            // client made the requesting browser; one that comes from no browser goes to the owner.
+            var client = browser != null ? browser.GetHost().GetClient() as WelmelinWpfCefClient : null;
+            var target = client != null ? client.Owner : this.owner;
+            return target.TryProcessRequest(request.Url, out response) ? new ResponseResourceHandler(response) : null;
         }
 
         /// <summary>

@@ -143,7 +143,8 @@ namespace Welmelin.CefGlue.WPF
         public WelmelinWpfCefBrowser(string startUrl, CefBrowserSettings browserSettings)
         {
             // Registers the local scheme handler factory for every browser created, including dev
-            // tools browsers.
+            // tools browsers; each replaces the last, and each routes a request to the control of
+            // the browser that made it.
             CefRuntime.RegisterSchemeHandlerFactory(Constants.LocalSchemeName, string.Empty, new WelmelinWpfAppSchemeHandlerFactory(this));
             this.StartUrl = startUrl;
             this.cefBrowserSettings = browserSettings;

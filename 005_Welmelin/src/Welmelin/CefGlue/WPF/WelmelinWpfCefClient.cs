@@ -32,6 +32,14 @@ namespace Welmelin.CefGlue.WPF
             this.contextMenuHandler = new WelmelinWpfCefContextMenuHandler();
         }
 
+        /// <summary>
+        /// The control whose browsers were created with this client.
+        /// </summary>
+        internal WelmelinWpfCefBrowser Owner
+        {
+            get { return this.owner; }
+        }
+
         protected override CefLifeSpanHandler GetLifeSpanHandler()
         {
             return lifeSpanHandler;
