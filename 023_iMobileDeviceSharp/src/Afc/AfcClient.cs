@@ -280,11 +280,10 @@ namespace iMobileDeviceSharp.Afc
 			byte[] buffer = new byte[16];
 
 			BitConverter.GetBytes(handle).CopyTo(buffer, 0);
-			// Sent with the FileSeek type, in the same handle-plus-value layout as
-			// SetPositionAsync.
+			// Layout is an 8-byte handle then the new size at offset 8.
 			BitConverter.GetBytes(newLength).CopyTo(buffer, 8);
 
-			var request = new AfcPacket(AfcPacketType.FileSeek, buffer);
+			var request = new AfcPacket(AfcPacketType.SetFileSize, buffer);
 
 			await this.SendAndThrowIfNotSuccessful(request).ConfigureAwait(false);
 		}
