@@ -261,14 +261,13 @@ namespace iMobileDeviceSharp.Afc
 
 		internal async Task SetPositionAsync(long handle, long position)
 		{
-			// Layout is an 8-byte handle then an 8-byte value at offset 8.
-			byte[] buffer = new byte[16];
+			// Layout is an 8-byte handle, an 8-byte origin (0, from the start) and the 8-byte
+			// position.
+			byte[] buffer = new byte[24];
 
 			BitConverter.GetBytes(handle).CopyTo(buffer, 0);
-			BitConverter.GetBytes(1).CopyTo(buffer, 8);
-			// This write lands on the same offset 8 as the one above it, so the position replaces
-			// the 1.
-			BitConverter.GetBytes(position).CopyTo(buffer, 8);
+			BitConverter.GetBytes(0L).CopyTo(buffer, 8);
+			BitConverter.GetBytes(position).CopyTo(buffer, 16);
 
 			var request = new AfcPacket(AfcPacketType.FileSeek, buffer);
 

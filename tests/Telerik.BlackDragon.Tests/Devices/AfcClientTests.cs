@@ -117,5 +117,32 @@ namespace Telerik.BlackDragon.Tests.Devices
 
             Assert.Equal(new[] { "13:3 PublicStaging/app.ipa", "16:7 package bytes", "20:7 " }, requests);
         }
+
+        [Fact]
+        public async Task SeekingAndResizingAnOpenFileSendASeekFromTheStartAndASetSize()
+        {
+            var requests = new List<string>();
+            using (var device = new FakeDevice())
+            {
+                ServeAfc(device, requests, (operation, path) =>
+                    operation == 10 ? Tuple.Create(2L, Encoding.UTF8.GetBytes("st_size\0" + "9\0st_ifmt\0S_IFREG\0"))
+                    : operation == 13 ? Tuple.Create(14L, BitConverter.GetBytes(7L))
+                    : Status(0));
+
+                using (var afc = new AfcClient(await device.ConnectAsync(AfcPort)))
+                using (var file = await afc.OpenFileAsync("Documents/notes.txt", FileAccess.ReadWrite))
+                {
+                    file.Position = 5;
+                    file.SetLength(3);
+                    Assert.Equal(3, file.Length);
+                }
+            }
+
+            // The size request is not a file operation to the fake, so its whole payload (handle, size) is the path.
+            // The payloads are binary, so they are compared as character codes.
+            Func<long[], string> packed = values => Encoding.UTF8.GetString(values.SelectMany(BitConverter.GetBytes).ToArray());
+            Func<string, string> codes = text => string.Join(",", text.Select(c => (int)c));
+            Assert.Equal(new[] { "17:7 " + packed(new[] { 0L, 5L }), "21:" + packed(new[] { 7L, 3L }).TrimEnd('\0'), "20:7 " }.Select(codes), requests.Skip(2).Select(codes));
+        }
     }
 }
