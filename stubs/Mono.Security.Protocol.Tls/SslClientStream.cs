@@ -28,6 +28,7 @@ namespace Mono.Security.Protocol.Tls
     /// </summary>
     public class SslClientStream : Stream
     {
+        private readonly Stream innerStream;
         private readonly SslStream sslStream;
         private readonly string targetHost;
         private readonly SecurityProtocolType securityProtocol;
@@ -37,6 +38,7 @@ namespace Mono.Security.Protocol.Tls
 
         public SslClientStream(Stream stream, string targetHost, bool ownsStream, SecurityProtocolType securityProtocolType, X509CertificateCollection clientCertificates)
         {
+            this.innerStream = stream;
             this.targetHost = targetHost;
             this.securityProtocol = securityProtocolType;
             this.clientCertificates = clientCertificates ?? new X509CertificateCollection();
@@ -49,11 +51,14 @@ namespace Mono.Security.Protocol.Tls
 
         public CertificateValidationCallback ServerCertValidationDelegate { get; set; }
 
-        public override bool CanRead => this.sslStream.CanRead;
+        /// <summary>
+        /// As in Mono.Security, the inner stream's, so they hold before the handshake too.
+        /// </summary>
+        public override bool CanRead => this.innerStream.CanRead;
 
         public override bool CanSeek => false;
 
-        public override bool CanWrite => this.sslStream.CanWrite;
+        public override bool CanWrite => this.innerStream.CanWrite;
 
         public override long Length => throw new NotSupportedException();
 

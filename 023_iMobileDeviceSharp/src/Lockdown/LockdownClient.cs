@@ -70,7 +70,7 @@ namespace iMobileDeviceSharp.Lockdown
             this.sessionId = response.GetValue<string>("SessionID");
             if (response.GetValue<bool>("EnableSessionSSL"))
             {
-                this.sslConnection.EnableSsl(pairRecord.GetHostCertificates());
+                this.sslConnection.EnableSsl(pairRecord.GetHostCertificates(), pairRecord.RootCertificate);
             }
         }
 

@@ -5,6 +5,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.IO;
 using Mono.Security.Protocol.Tls;
 using System.Security.Cryptography;
+using Org.BouncyCastle.Security;
+using BcCertificate = Org.BouncyCastle.X509.X509Certificate;
 
 
 namespace iMobileDeviceSharp.Transport
@@ -13,6 +15,7 @@ namespace iMobileDeviceSharp.Transport
     {
         private readonly IStreamConnection innerConnection;
         private SslClientStream sslStream;
+        private BcCertificate issuerCertificate;
 
         public event EventHandler Closed;
 
@@ -28,8 +31,12 @@ namespace iMobileDeviceSharp.Transport
             innerConnection.Closed += OnInnerConnectionClosed;
         }
 
-        public void EnableSsl(X509CertificateCollection certificateCollection)
+        /// <summary>
+        /// The peer's certificate is accepted only when it is signed by the issuer certificate's key.
+        /// </summary>
+        public void EnableSsl(X509CertificateCollection certificateCollection, BcCertificate issuerCertificate)
         {
+            this.issuerCertificate = issuerCertificate;
             sslStream = new SslClientStream(innerConnection.GetStream(), "iPhone Device", true, SecurityProtocolType.Tls, certificateCollection) {
                 ClientCertSelectionDelegate = SelectClientCertificate,
                 PrivateKeyCertSelectionDelegate = SelectPrivateKey,
@@ -112,9 +119,17 @@ namespace iMobileDeviceSharp.Transport
             return (certificate as X509Certificate2).PrivateKey;
         }
 
-        private static bool IsRemoteCertificateValid(X509Certificate certificate, int[] certificateErrors)
+        private bool IsRemoteCertificateValid(X509Certificate certificate, int[] certificateErrors)
         {
-            return true;
+            try
+            {
+                DotNetUtilities.FromX509Certificate(certificate).Verify(issuerCertificate.GetPublicKey());
+                return true;
+            }
+            catch (GeneralSecurityException)
+            {
+                return false;
+            }
         }
     }
 }

@@ -1,9 +1,17 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Security;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using CE.iPhone.PList;
 using iMobileDeviceSharp;
 using iMobileDeviceSharp.Lockdown;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
 using Xunit;
 
 namespace Telerik.BlackDragon.Tests.Devices
@@ -13,9 +21,10 @@ namespace Telerik.BlackDragon.Tests.Devices
         private const ushort InstallProxyPort = 49200;
 
         /// <summary>
-        /// A lockdown peer without session SSL: answers each request by its Request key and records them.
+        /// A lockdown peer: answers each request by its Request key and records them. With a certificate it turns on
+        /// session SSL after StartSession and serves the rest over it.
         /// </summary>
-        private static void ServeLockdown(FakeDevice device, List<PListDict> requests, string startSessionError = null)
+        private static void ServeLockdown(FakeDevice device, List<PListDict> requests, string startSessionError = null, X509Certificate2 sslCertificate = null)
         {
             device.Serve(LockdownClient.LockdownPort, stream =>
             {
@@ -33,7 +42,7 @@ namespace Telerik.BlackDragon.Tests.Devices
                                 break;
                             }
                             response.Add("SessionID", "S-1");
-                            response.Add("EnableSessionSSL", new PListBool(false));
+                            response.Add("EnableSessionSSL", new PListBool(sslCertificate != null));
                             break;
                         case "Pair":
                             response.Add("Error", "PasswordProtected");
@@ -48,6 +57,12 @@ namespace Telerik.BlackDragon.Tests.Devices
                             break;
                     }
                     FakeDevice.WritePList(stream, response);
+                    if (sslCertificate != null && response.ContainsKey("SessionID"))
+                    {
+                        var ssl = new SslStream(stream);
+                        ssl.AuthenticateAsServer(sslCertificate);
+                        stream = ssl;
+                    }
                 }
             });
         }
@@ -113,6 +128,38 @@ namespace Telerik.BlackDragon.Tests.Devices
             var pair = (PListDict)requests.Single(r => r.GetValue<string>("Request") == "Pair")["PairRecord"];
             Assert.Equal(new[] { "DeviceCertificate", "HostCertificate", "HostID", "RootCertificate" }, pair.Keys.OrderBy(k => k));
             Assert.StartsWith("-----BEGIN CERTIFICATE-----", System.Text.Encoding.ASCII.GetString(pair.GetValue<byte[]>("DeviceCertificate")));
+        }
+
+        [Fact]
+        public async Task SessionSslTrustsOnlyADeviceCertificateIssuedByThePairRecordsRoot()
+        {
+            var generator = new RsaKeyPairGenerator();
+            generator.Init(new KeyGenerationParameters(new SecureRandom(), 1024));
+            var deviceKey = generator.GenerateKeyPair();
+            var record = PairRecord.GenerateNew();
+            record.PopulateDeviceCertificate(deviceKey.Public);
+            var otherHost = PairRecord.GenerateNew();
+            otherHost.PopulateDeviceCertificate(deviceKey.Public);
+            Func<PairRecord, X509Certificate2> presented = issuer => new X509Certificate2(issuer.DeviceCertificate.GetEncoded())
+                .CopyWithPrivateKey(DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)deviceKey.Private));
+
+            using (var device = new FakeDevice())
+            {
+                ServeLockdown(device, new List<PListDict>(), sslCertificate: presented(record));
+                using (var lockdown = await LockdownClient.CreateAndStartSessionAsync(device, record))
+                {
+                    Assert.Equal("iPhone of DeviceName", await lockdown.GetValueAsync<string>("DeviceName"));
+                }
+            }
+
+            using (var device = new FakeDevice())
+            {
+                ServeLockdown(device, new List<PListDict>(), sslCertificate: presented(otherHost));
+                using (var lockdown = await LockdownClient.CreateAndStartSessionAsync(device, record))
+                {
+                    await Assert.ThrowsAsync<AuthenticationException>(() => lockdown.GetValueAsync<string>("DeviceName"));
+                }
+            }
         }
     }
 }
