@@ -189,5 +189,19 @@ namespace Telerik.BlackDragon.Tests.Client
             await second;
             Assert.Equal(1, this.received.Count(line => line.StartsWith("BATCH")));
         }
+
+        [Fact]
+        public async Task TypedAnswersBindTheProductsTypesAndRefuseOthers()
+        {
+            Func<string, Task<object>> read = json => new StringContent(json, Encoding.UTF8, "application/vnd.welmelin+json")
+                .ReadAsAsync<object>(HttpRequestMessageCreator.MediaTypeFormatters);
+            var item = typeof(Item).FullName + ", " + typeof(Item).Assembly.GetName().Name;
+
+            var items = (Dictionary<string, Item>)await read("{\"$type\":\"System.Collections.Generic.Dictionary`2[[System.String, mscorlib],[" + item + "]], mscorlib\","
+                + "\"a\":{\"$type\":\"" + item + "\",\"Name\":\"one\"}}");
+
+            Assert.Equal("one", items["a"].Name);
+            await Assert.ThrowsAsync<Newtonsoft.Json.JsonSerializationException>(() => read("{\"$type\":\"System.Text.StringBuilder, mscorlib\"}"));
+        }
     }
 }
