@@ -147,17 +147,17 @@ namespace iMobileDeviceSharp.Afc
 		}
 
 		/// <summary>
-		/// Read maps to ReadWrite as well, so opening for reading needs write permission on the
-		/// device.
+		/// Read opens the file read-only, so reading needs no write permission on the device.
 		/// </summary>
 		private AfcFileMode FileAccessToAfcFileMode(FileAccess access)
 		{
 			switch (access)
 			{				
+				case FileAccess.Read:
+					return AfcFileMode.ReadOnly;
 				case FileAccess.Write:
 					return AfcFileMode.WriteOnly;
 				case FileAccess.ReadWrite:
-				case FileAccess.Read:
 				default:
 					return AfcFileMode.ReadWrite;
 			}
@@ -168,6 +168,7 @@ namespace iMobileDeviceSharp.Afc
 		/// </summary>
 		private enum AfcFileMode : long
 		{
+			ReadOnly = 1,
 			ReadWrite = 2,
 			WriteOnly = 3
 		}

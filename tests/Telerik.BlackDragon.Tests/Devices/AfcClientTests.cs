@@ -119,6 +119,29 @@ namespace Telerik.BlackDragon.Tests.Devices
         }
 
         [Fact]
+        public async Task ReadsAFileThroughAReadOnlyOpen()
+        {
+            var requests = new List<string>();
+            using (var device = new FakeDevice())
+            {
+                ServeAfc(device, requests, (operation, path) =>
+                    operation == 10 ? Tuple.Create(2L, Encoding.UTF8.GetBytes("st_size\0" + "5\0st_ifmt\0S_IFREG\0"))
+                    : operation == 13 ? Tuple.Create(14L, BitConverter.GetBytes(7L))
+                    : operation == 15 ? Tuple.Create(2L, Encoding.ASCII.GetBytes("notes"))
+                    : Status(0));
+
+                using (var afc = new AfcClient(await device.ConnectAsync(AfcPort)))
+                using (var file = await afc.ReadFileAsync("Documents/notes.txt"))
+                {
+                    Assert.Equal("notes", Encoding.ASCII.GetString(file.ToArray()));
+                }
+            }
+
+            // Mode 1 opens the file read-only, so a file the app may not write can still be read.
+            Assert.Equal("13:1 Documents/notes.txt", requests[1]);
+        }
+
+        [Fact]
         public async Task SeekingAndResizingAnOpenFileSendASeekFromTheStartAndASetSize()
         {
             var requests = new List<string>();
