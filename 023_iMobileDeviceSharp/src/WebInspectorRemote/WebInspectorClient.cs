@@ -212,9 +212,8 @@ namespace iMobileDeviceSharp.WebInspectorRemote
 
         private void OnApplicationUpdated(IDictionary arguments)
         {
-            // An update marked active is handled as a connect, which calls AddApplication again
-            // for a known top-level app. TryAdd leaves the stored app in place, but
-            // ApplicationConnected is still raised with the new object.
+            // An update marked active is handled as a connect. For a known top-level app,
+            // AddApplication keeps the stored app and raises no second ApplicationConnected.
             if (IsApplicationActive(arguments))
             {
                 this.OnApplicationConnected(arguments);
@@ -262,9 +261,11 @@ namespace iMobileDeviceSharp.WebInspectorRemote
 
         private void AddApplication(Application application)
         {
-            // TryAdd keeps an existing entry, yet the event below is raised either way.
-            this.connectedApplications.TryAdd(application.Identifier, application);
-            this.RaiseApplicationConnected(application);
+            // TryAdd keeps an existing entry, and only a newly added app is announced.
+            if (this.connectedApplications.TryAdd(application.Identifier, application))
+            {
+                this.RaiseApplicationConnected(application);
+            }
         }
 
         private void RaiseApplicationConnected(Application application)
@@ -358,6 +359,8 @@ namespace iMobileDeviceSharp.WebInspectorRemote
 
         public void Dispose()
         {
+            this.isDisposed = true;
+
             if (this.notificationSubscriptionToken != null)
             {
                 this.notificationSubscriptionToken.Dispose();
@@ -369,11 +372,6 @@ namespace iMobileDeviceSharp.WebInspectorRemote
 
         private void DisposeAndClearConnection()
         {
-            // This sets isDisposed on every teardown, including the one OnRpcError runs, so the
-            // !isDisposed check there is false right after this call and RequestCloseAsync stops
-            // sending once any teardown has happened.
-            this.isDisposed = true;
-
             if (this.connectionSubscriptionToken != null)
             {
                 this.connectionSubscriptionToken.Dispose();
@@ -395,8 +393,8 @@ namespace iMobileDeviceSharp.WebInspectorRemote
             }
 
             // Each proxy is removed before Close is called, so the onClose callback's own
-            // TryRemove finds nothing, and its RequestCloseAsync returns the completed task
-            // because isDisposed is already true.
+            // TryRemove finds nothing. The connection is already gone, so its close request
+            // cannot be sent.
             foreach(var guid in this.inspectorConnections.Keys.ToArray())
             {
                 WebSocketProxy proxy;
@@ -411,7 +409,7 @@ namespace iMobileDeviceSharp.WebInspectorRemote
 
         /// <summary>
         /// A task that is already completed, shared so RequestCloseAsync can return without sending
-        /// after teardown.
+        /// after Dispose.
         /// </summary>
         private static readonly TaskCompletionSource<object> completedTask = new TaskCompletionSource<object>();
 
@@ -464,13 +462,13 @@ namespace iMobileDeviceSharp.WebInspectorRemote
             // proxy.Guid below, so the callbacks only carry the right sender once that assignment
             // has run.
             Func<byte[], Task> onSend = (data) => this.SendDataAsync(applicationIdentifier, socketGuid, pageIdentifier, data);
-            Action onClose = async () =>
+            Action onClose = () =>
             {
-                await this.RequestCloseAsync(applicationIdentifier, socketGuid, pageIdentifier).ConfigureAwait(false);
                 WebSocketProxy removedProxy;
-                // Removal happens after the close request completes; if that request faults, the
-                // await throws inside an async void lambda and the entry is not removed.
                 this.inspectorConnections.TryRemove(socketGuid, out removedProxy);
+                // The close request is not awaited: when the connection is lost it faults and is
+                // dropped, and the teardown that follows cleans up the rest.
+                this.RequestCloseAsync(applicationIdentifier, socketGuid, pageIdentifier);
             };
             var proxy = new WebSocketProxy(onSend, onClose);
 
