@@ -10,6 +10,7 @@ namespace iMobileDeviceSharp.Transport
         readonly Subject<T> subject;
         readonly Func<T, bool> completionPredicate;
         readonly IPacketConnection<T> connection;
+        bool isReceiving;
 
         internal PacketObservable(IPacketConnection<T> connection, Func<T, bool> completionPredicate)
             : base()
@@ -17,7 +18,6 @@ namespace iMobileDeviceSharp.Transport
             subject = new Subject<T>();
             this.connection = connection;
             this.completionPredicate = completionPredicate;
-            DoReceiveAsync();
         }
 
         /// <summary>
@@ -46,7 +46,16 @@ namespace iMobileDeviceSharp.Transport
 
         protected override IDisposable SubscribeCore(global::System.IObserver<T> observer)
         {
-            return subject.Subscribe(observer);
+            // Receiving starts with the first subscriber, so no packet arrives before anyone
+            // observes it.
+            var subscription = subject.Subscribe(observer);
+            if (!isReceiving)
+            {
+                isReceiving = true;
+                DoReceiveAsync();
+            }
+
+            return subscription;
         }
     }
 }
