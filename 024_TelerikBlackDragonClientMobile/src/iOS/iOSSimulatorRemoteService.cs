@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Net.Http;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Telerik.BlackDragon.Client.Mobile.iOS.ViewModels.NativeEmulatorsWizard;
 using Telerik.BlackDragon.Client.Services;
@@ -11,6 +12,8 @@ using Telerik.BlackDragon.Common.ServiceModel.Http;
 namespace Telerik.BlackDragon.Client.Mobile.iOS {
     [Export]
     public class iOSSimulatorRemoteService {
+        private static readonly TimeSpan pollingInterval = TimeSpan.FromSeconds(3);
+
         /// <summary>
         /// Serialises disposing the polling handle and raising the disconnect event when several
         /// callers disconnect at once.
@@ -37,6 +40,9 @@ namespace Telerik.BlackDragon.Client.Mobile.iOS {
             // Raised only after the server accepted the upload; a failed request throws first and
             // no device is added.
             RaiseSimulatorConnected();
+            // The server is then asked whether it is alive on each interval, until a check fails
+            // or the simulator is disconnected.
+            this.pollingHandler = Observable.Interval(pollingInterval).Subscribe(_ => PollSimulatorConnectionCore());
         }
 
         public Task Save(string path, Stream content) {
