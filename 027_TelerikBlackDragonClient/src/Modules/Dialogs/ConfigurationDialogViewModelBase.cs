@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Telerik.BlackDragon.Client.Modules.Tabs;
 using Telerik.BlackDragon.Client.UI;
@@ -148,8 +149,9 @@ namespace Telerik.BlackDragon.Client.Modules.Dialogs
         /// <summary>
         /// Saves the settings of the configuration pages.
         /// </summary>
-        public virtual void SaveSettings()
+        public virtual Task SaveSettings()
         {
+            return Task.FromResult<object>(null);
         }
 
         /// <summary>
@@ -208,7 +210,7 @@ namespace Telerik.BlackDragon.Client.Modules.Dialogs
             this.Closed(this, e);
         }
 
-        private void SaveSettingsCore()
+        private async void SaveSettingsCore()
         {
             // Null entries come from descriptors with no page and no default. Only pages that were
             // actually opened get saved.
@@ -220,8 +222,9 @@ namespace Telerik.BlackDragon.Client.Modules.Dialogs
             }
 
             // Pages write into the shared settings first, then the derived class persists them,
-            // and only then is the dialog closed.
-            this.SaveSettings();
+            // and only once that succeeds is the dialog closed. A failed save stays open and its
+            // error reaches the dispatcher.
+            await this.SaveSettings();
             this.OnClosed(EventArgs.Empty);
         }
 

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
 using System.Windows;
 using Telerik.BlackDragon.Client.Services;
 using Telerik.BlackDragon.Client.UI.Settings;
@@ -47,10 +48,10 @@ namespace Telerik.BlackDragon.Client.Modules.Dialogs
         /// <summary>
         /// Saves the settings of the configuration pages.
         /// </summary>
-        public override void SaveSettings()
+        public override Task SaveSettings()
         {
             // Persists the settings object that the pages wrote into during the base save.
-            this.UserSettingsService.SaveSettings();
+            return this.UserSettingsService.SaveSettings();
         }
 
         protected override IConfigurationPage CreateConfigurationPage(IConfigurationPageDescriptor pageDescriptor)
