@@ -554,8 +554,17 @@ namespace Telerik.BlackDragon.Client.DebuggerEngine
             {
                 if (this.TryMapRelativePath(relativePath, out filePath) == true)
                 {
-                    int index = scriptUrl.Length - relativePath.Length;
-                    this.baseUrl = scriptUrl.Remove(index);
+                    // The base URL ends before the URL's last path segments, one per segment of
+                    // the relative path. Counted by segments, as a query or an escaped character
+                    // makes the URL longer than the local path.
+                    int index = Uri.IsWellFormedUriString(scriptUrl, UriKind.Absolute) ? scriptUrl.IndexOfAny(new[] { '?', '#' }) : -1;
+                    index = index < 0 ? scriptUrl.Length : index;
+                    foreach (string segment in relativePath.Split(separator))
+                    {
+                        index = scriptUrl.LastIndexOfAny(new[] { '/', '\\' }, index - 1);
+                    }
+
+                    this.baseUrl = scriptUrl.Remove(index + 1);
                     return true;
                 }
                 else

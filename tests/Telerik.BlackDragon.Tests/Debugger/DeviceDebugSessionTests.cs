@@ -38,6 +38,7 @@ namespace Telerik.BlackDragon.Tests.Debugger
             this.projectFolder = Path.Combine(Path.GetTempPath(), "v8session-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(this.projectFolder, "app"));
             File.WriteAllText(Path.Combine(this.projectFolder, "app", "main.js"), "var a = 1;\nvar b = 2;\nvar c = a + b;\n");
+            File.WriteAllText(Path.Combine(this.projectFolder, "app", "lib.js"), "var d = 4;\n");
 
             // The session's host process: it only has to live until the session ends.
             this.hostProgram = Path.Combine(this.projectFolder, "host.sh");
@@ -125,9 +126,10 @@ namespace Telerik.BlackDragon.Tests.Debugger
             };
 
             var moduleLoaded = new TaskCompletionSource<IModule>();
+            var laterModuleLoaded = new TaskCompletionSource<IModule>();
             var bound = new TaskCompletionSource<IBreakpointBinding>();
             var hit = new TaskCompletionSource<IBreakpointBinding>();
-            process.ModuleLoaded += (s, e) => moduleLoaded.TrySetResult(e.Value);
+            process.ModuleLoaded += (s, e) => (moduleLoaded.Task.IsCompleted ? laterModuleLoaded : moduleLoaded).TrySetResult(e.Value);
             process.BreakpointBound += (s, e) => bound.TrySetResult(e.Value);
             process.BreakpointHit += (s, e) => hit.TrySetResult(e.Value);
 
@@ -138,10 +140,14 @@ namespace Telerik.BlackDragon.Tests.Debugger
                 var active = await Within(connection.Received("Debugger.setBreakpointsActive"));
                 Assert.True((bool)active["params"]["active"]);
 
-                connection.Push("{\"method\":\"Debugger.scriptParsed\",\"params\":{\"scriptId\":\"41\",\"url\":\"http://localhost:8080/app/main.js\"}}");
+                // The first script's URL, query included, teaches the session the server's base URL, which
+                // later scripts are mapped below.
+                connection.Push("{\"method\":\"Debugger.scriptParsed\",\"params\":{\"scriptId\":\"41\",\"url\":\"http://localhost:8080/www/app/main.js?v=2\"}}");
                 var fileName = Path.Combine(this.projectFolder, "app", "main.js");
                 var module = await Within(moduleLoaded.Task);
                 Assert.Equal(fileName, module.FullName);
+                connection.Push("{\"method\":\"Debugger.scriptParsed\",\"params\":{\"scriptId\":\"42\",\"url\":\"http://localhost:8080/www/app/lib.js\"}}");
+                Assert.Equal(Path.Combine(this.projectFolder, "app", "lib.js"), (await Within(laterModuleLoaded.Task)).FullName);
 
                 var breakpoint = new DebugBreakpoint(process)
                 {
