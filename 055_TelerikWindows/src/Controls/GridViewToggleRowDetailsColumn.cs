@@ -167,13 +167,16 @@ namespace Telerik.Windows.Controls
             {
                 GridViewToggleButton button = cell.Content as GridViewToggleButton;
 
-                // A button that is reused keeps its style; a new one is kept out of tab
-                // navigation.
+                // A button that is reused keeps its style and handlers; a new one is kept out of
+                // tab navigation.
                 if (button == null)
                 {
                     button = new GridViewToggleButton();
                     button.IsTabStop = false;
                     this.ApplyButtonStyle(button);
+                    button.GotFocus += this.OnExpandButtonGotFocus;
+                    button.LostFocus += this.OnExpandButtonLostFocus;
+                    button.RequestBringIntoView += (s, e) => e.Handled = true;
                 }
 
                 GridViewRow row = cell.ParentRow as GridViewRow;
@@ -190,11 +193,6 @@ namespace Telerik.Windows.Controls
                     }
                 }
 
-                // These handlers are attached on every call, including when the button is reused
-                // from the cell.
-                button.GotFocus += this.OnExpandButtonGotFocus;
-                button.LostFocus += this.OnExpandButtonLostFocus;
-                button.RequestBringIntoView += (s, e) => e.Handled = true;
                 TouchManager.SetIsTouchHitTestVisible(button, false);
                 return button;
             }

@@ -13409,15 +13409,17 @@ namespace Telerik.Windows.Controls.GridView
                         }
                     }
 
-                    // After expanding, the whole lookup is rerun at Render priority. If no expand
-                    // is needed, the index is searched within the chain of groups. When no index
-                    // is found, the failed callback is queued rather than called directly.
+                    // After expanding, the whole lookup is rerun at Render priority, and that rerun
+                    // reports the outcome. If no expand is needed, the index is searched within the
+                    // chain of groups. When no index is found, the failed callback is queued rather
+                    // than called directly.
                     if (expandIsNeeded)
                     {
                         this.ExpandGroup(group);
 
                         // This recursion must be done with a dispatcher since the row index might not yet be available.
                         this.Owner.Dispatcher.BeginInvoke(new Action(() => this.ScrollRowIntoView(dataItem, scrollFinishedCallback, scrollFailedCallback)), DispatcherPriority.Render);
+                        return;
                     }
                     else
                     {

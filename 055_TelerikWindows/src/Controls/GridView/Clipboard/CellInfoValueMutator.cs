@@ -143,9 +143,12 @@ namespace Telerik.Windows.Controls.GridView.Clipboard
                         else
                         {
                             // Looks the cell up by column among the selected cells given for this
-                            // row.
+                            // row; a column with no selected cell there gets no value.
                             var cell = cellsToUpdate.Where(c => c.Column == column).FirstOrDefault();
-                            cell.SetPastedValue(this.values[i]);
+                            if (cell != null)
+                            {
+                                cell.SetPastedValue(this.values[i]);
+                            }
                         }
                     }
                 }
