@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Runtime.CompilerServices;
 using Telerik.BlackDragon.Common.Collections;
 
 namespace System.Collections.ObjectModel
@@ -20,17 +21,33 @@ namespace System.Collections.ObjectModel
         {
             private readonly IObservableEnumerable<T> enumerable; 
             /// <summary>
-            /// Holds handlers through WeakReference; a handler given as a lambda or a bound
-            /// delegate with no other strong reference can be collected at once and never fire.
+            /// Holds handlers through WeakReference; each handler is kept alive by its owner (the
+            /// delegate's target) through ownedHandlers, so it fires for as long as the owner lives.
             /// </summary>
             private readonly List<WeakReference> collectionChangedHandlers;
+            private readonly ConditionalWeakTable<object, List<NotifyCollectionChangedEventHandler>> ownedHandlers = new ConditionalWeakTable<object, List<NotifyCollectionChangedEventHandler>>();
 
             public event NotifyCollectionChangedEventHandler CollectionChanged
             {
-                add { collectionChangedHandlers.Add(new WeakReference(value)); }
+                add
+                {
+                    collectionChangedHandlers.Add(new WeakReference(value));
+                    if (value.Target != null)
+                    {
+                        ownedHandlers.GetOrCreateValue(value.Target).Add(value);
+                    }
+                }
                 // Removes every entry equal to the handler, so adding the same handler twice and
                 // removing it once leaves none.
-                remove { collectionChangedHandlers.RemoveAll(w => value.Equals(w.Target)); }
+                remove
+                {
+                    collectionChangedHandlers.RemoveAll(w => value.Equals(w.Target));
+                    List<NotifyCollectionChangedEventHandler> handlers;
+                    if (value.Target != null && ownedHandlers.TryGetValue(value.Target, out handlers))
+                    {
+                        handlers.RemoveAll(value.Equals);
+                    }
+                }
             }
 
             internal WeakObservableCollectionProxy(IObservableEnumerable<T> collection)
