@@ -9,6 +9,7 @@ using Telerik.BlackDragon.Client.UI.Commands;
 using Telerik.BlackDragon.Client.UI.Settings;
 using Telerik.BlackDragon.Client.UI.Tabs;
 using Telerik.BlackDragon.Common;
+using Telerik.BlackDragon.Common.Tasks;
 
 namespace Telerik.BlackDragon.Client.Modules.Dialogs
 {
@@ -151,7 +152,7 @@ namespace Telerik.BlackDragon.Client.Modules.Dialogs
         /// </summary>
         public virtual Task SaveSettings()
         {
-            return Task.FromResult<object>(null);
+            return TaskHelpers.Completed();
         }
 
         /// <summary>
